@@ -1,0 +1,8 @@
+using Gardalor.Archiving;
+using System;
+
+public class ArchiveChannelBinding
+{
+    public IArchiveEventsReader ArchiveEventsReader { get; set; }
+    public Guid Channel { get; set; }
+}

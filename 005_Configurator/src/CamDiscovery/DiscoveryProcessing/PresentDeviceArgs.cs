@@ -1,0 +1,17 @@
+using System;
+
+namespace Configurator.CamDiscovery.DiscoveryProcessing
+{
+	/// <summary>
+	/// Carries one device's information to event subscribers.
+	/// </summary>
+	public class PresentDeviceArgs : EventArgs
+	{
+
+		public MelneDorDevInfo McDevInfo { get; private set; }
+		public PresentDeviceArgs(MelneDorDevInfo mcDevInfoParam)
+		{
+			McDevInfo = mcDevInfoParam;
+		}
+	}
+}

@@ -1,0 +1,326 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO.Packaging;
+using System.Net.Http;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Threading;
+using AnalyseSDK.NET.MotionObjSearch;
+using Gardalor;
+using Gardalor.AnalyseObjFocus;
+using Gardalor.Applic;
+using Gardalor.Config;
+using Gardalor.DevMakers;
+using Gardalor.GUI;
+using Gardalor.GUI.Archive;
+using Gardalor.GUI.BalloonTips;
+using Gardalor.GUI.Converters;
+using Gardalor.GUI.DialogWindows;
+using Gardalor.GUI.EventProcessorSettings;
+using Gardalor.GUI.EventProcessorSettings.Model;
+using Gardalor.GUI.Globalization;
+using Gardalor.GUI.NetworkPortsSetup;
+using Gardalor.GUI.NetworkPortsSetup.Model;
+using Gardalor.GUI.RtViewerInitParams;
+using Gardalor.GUI.Sound;
+using Gardalor.GUI.SoundRecognition;
+using Gardalor.GUI.WpfAttachedElements;
+using Gardalor.GUI.WpfAttachedElements.DependancyProperties;
+using Gardalor.GUI.WpfProperties;
+using Gardalor.IpDevices;
+using CommonTools;
+using CommonTools.ApplicationSettings;
+using Configurator.Diagnostic;
+using Configurator.Diagnostic.ConnectionStatus;
+using Configurator.Diagnostic.StatisticCollector;
+using Configurator.Diagnostic.StatisticCollector.View;
+using Configurator.PingSender;
+using Configurator.VideoViewerInitParams;
+using VIBlend.WPF.Common;
+using Point = System.Windows.Point;
+using Rectangle = System.Windows.Shapes.Rectangle;
+using Gardalor.GUI.RtViewerInitParams.Basement;
+using Gardalor.GUI.RtViewerInitParams.Extender;
+using Gardalor.GUI.Extenders;
+using Gardalor.GUI.Values;
+using Localization;
+using androidVideoSourceAreasSetup;
+namespace Configurator
+{
+	/// <summary>
+	///     Логика взаимодействия для ChannelSettingsEditor.xaml
+	/// </summary>
+	internal partial class ChannelSettingsEditor : UserControl, IFrameDecodingServiceOwner, IDisposable, INetworkPortAvailabilityCheckerFactory, INetworkPortsDescriptionsProvider, IPingSenderFactory
+	{
+		/// <summary>
+		/// Preview viewers for the main and alternative streams. Each is paired with the
+		/// init-params field of the same stream below.
+		/// </summary>
+		private RtViewer _channelMainPreview;
+		private RtViewer _channelAltPreview;
+		/// <summary>
+		/// Records which stream the sound comes from. It is kept separately from the preview
+		/// viewers below, which are held per stream as main and alt.
+		/// </summary>
+		private ChannelStreamTypes _soundStreamType;
+		private MainConfiguratorRtViewerInitParams _mainConfiguratorRtViewerInitParams;
+		private AltConfiguratorRtViewerInitParams _altConfiguratorRtViewerInitParams;
+
+		private SecChannel _chDef;
+		private CommonConfig _cmnConf;
+		/// <summary>
+		/// Readonly, so the log window reference can be set only during construction and is never
+		/// replaced afterwards.
+		/// </summary>
+		private readonly Window _logWnd;
+		private ObservableCollection<MDZoneDef> _zones;
+		private DispatcherTimer _checkResolutionTimer;
+		private DispatcherTimer _closeTooltipTimer;
+		private bool _forbidClear;
+		/// <summary>
+		/// Readonly for the same reason. The transmitter assigned at construction is the one used
+		/// for the editor's lifetime.
+		/// </summary>
+		private readonly OutputSoundTransmiter _outputSoundTransmiter;
+		private bool _panoramicModeChangeSupports;
+
+		/// <summary>
+		/// Get-only auto-property, so it can be assigned only in a constructor and the editor keeps
+		/// the same diagnoster for its whole lifetime.
+		/// </summary>
+		public Diagnostic.DeviceDiagnoster Diagnoster { get; }
+
+		/// <summary>
+		/// A public field rather than an event. Any holder of the editor can replace the whole
+		/// delegate with "=", which drops handlers other code has added, and can invoke it
+		/// directly. Check for null before calling it.
+		/// </summary>
+		public EventHandler RefreshDelegate;
+
+		private bool _allowShowImportantTooltips;
+
+		/// <summary>
+		/// Buttons of the connection settings tooltip. They are kept as fields so handlers can be
+		/// attached and removed across the tooltip's lifetime.
+		/// </summary>
+		private Button _connectionSettingTooltipBtn;
+		private Button _connectionSettingTooltipCancelBtn;
+
+		/// <summary>
+		/// Static, so one value is shared by every editor instance in the process. Setting it from
+		/// one channel's editor affects all the others until the process exits.
+		/// </summary>
+		public static bool ShowChangedStreamSettingsWarningDontShowAgain;
+		private ConfiguratorServerInfo _configuratorServerInfo;
+
+		public event EventHandler PortsDescriptionsChanged;
+
+		/// <summary>
+		/// Readonly flag read once at construction. Changing the underlying setting later does not
+		/// affect an editor that already exists.
+		/// </summary>
+		private readonly bool _disableConfiguratorWarnings;
+
+		/// <summary>
+		/// Has a public setter, so the brand list can be replaced as a whole as well as edited in
+		/// place.
+		/// </summary>
+		public ObservableCollection<string> DevBrandNamesList { get; set; }
+
+		/// <summary>
+		/// The setter swaps in a new collection object without raising a change notification.
+		/// Bindings that captured the previous instance keep showing it, so editing the existing
+		/// collection is what the UI will see.
+		/// </summary>
+		public ObservableCollection<VideoStreamFormats> StreamMainFormatsList
+		{
+			get { return _streamMainFormatsList; }
+			set { _streamMainFormatsList = value; }
+		}
+
+		/// <summary>
+		/// Same rule as the main stream list: replacing the instance does not notify bindings, only
+		/// changes inside the collection do.
+		/// </summary>
+		public ObservableCollection<VideoStreamFormats> StreamAltFormatsList
+		{
+			get { return _streamAltFormatsList; }
+			set { _streamAltFormatsList = value; }
+		}
+
+		private bool _shouldOpenUnsopportedCameraHelpWindow;
+		private IConfiguratorBehaviour _behaviour;
+		/// <summary>
+		/// Get-only like Diagnoster. It is fixed once construction completes.
+		/// </summary>
+		public FrameDecodingService FrameDecodingService { get; }
+
+		/// <summary>
+		/// These fields hold the named controls of the panel. Each one stays null until it is
+		/// assigned, so code that uses them must not run before then.
+		/// </summary>
+		private ChannelSettingsEditor ChannelSettingsEditorView;
+		private StackPanel MainStackPanel;
+		private Expander ExpConSettings;
+		private Label LIp;
+		private TextBox TbIp;
+		private Button BSetupNetworkPorts;
+		private TextBox TpLogin;
+		private CheckBox ChbConnectViaServer;
+		/// <summary>
+		/// Internal, unlike most controls here, so other types in this assembly can reach this
+		/// popup directly.
+		/// </summary>
+		internal Popup PopupUnsupportedCameraHelp;
+		private Label LDevBrandName;
+		private ComboBox CbDevBrandName;
+		private StackPanel SpVideoServerSettings;
+		private CheckBox CbIsMultiChannelServer;
+		private TextBox ChannelNumTxt;
+		private StackPanel SpDeviceArchiveSettings;
+		private CheckBox CbIsUseDeviceArchive;
+		private CheckBox CbDeviceArchiveSynchronization;
+		private CheckBox CbSdVideoCorrectionEnabled;
+		private CheckBox CbSdVideoStabilizationEnabled;
+		private CheckBox CbIsOnlyRegistratorChannel;
+		private StackPanel SpPanoramicSettings;
+		private CheckBox CbPanoramicCamera;
+		private DockPanel DpPanoramaMode;
+		private ComboBox CbPanoramaMode;
+		private StackPanel SpAreaNum;
+		private TextBox TbAreaNum;
+		private Label LDevModelNames;
+		private ComboBox CbDevModelNames;
+		private CheckBox ChbIsSoundOn;
+		private AnimatedImage AiSoundWave;
+		private CheckBox ChbIsSoundTransmitOn;
+		private LockableToggleButton BTransmitSound;
+		private TextBlock BTransmitSoundCaption;
+		private Button BTransmitSoundPopupMenu;
+		/// <summary>
+		/// Internal so code elsewhere in the assembly can read or set the PTZ option.
+		/// </summary>
+		internal CheckBox ChbIsPtz;
+		private StackPanel SpIo;
+		private CheckBox ChbIsIoOn;
+		private Button BTestIo;
+		private Button BAdjustWasher;
+		private Button BOpenInBrowser;
+		private Button BChangeCameraSettings;
+		private CheckBox CheckBoxIsIpv6Enabled;
+		private Expander ExpDataFlowSettings;
+		private WrapPanel WpStreamTypeSettings;
+		private ComboBox CbStreamTypes;
+		private CheckBox ChbUseAltStream;
+		private Button BStreamQuery;
+		private Button BStop;
+		private CheckBox UsePing;
+		private Button BCamLog;
+		private Button BCamHelp;
+		private TextBlock TbMainStreamLabel;
+		private Border BorderChannelMainPreview;
+		private TextBlock TbMainConType;
+		private ComboBox CbStreamFormats;
+		private Button MainStreamVideoOptionsBtn;
+		private StackPanel SpAlternative;
+		private Border BorderChannelAltPreview;
+		private TextBlock TbAltConType;
+		private ComboBox CbAltStreamFormats;
+		private Button AltStreamVideoOptionsBtn;
+		private Slider SoundSlider;
+		private Image SoundImg;
+		private ConnectionStatusView ConnectionStatusView;
+		private StatisticView StatisticView;
+		private Expander ExpRecArchiveSettings;
+		private CheckBox ChbArcEnabled;
+		private ComboBox CbArchiveStreamTypes;
+		private CheckBox AllowChangeArchiveStreamCheckBox;
+		private RadioButton RbArcRecTypeAlways;
+		private RadioButton RecordByScheduleRb;
+		private Button ConfigureRecordByScheduleBtn;
+		private CheckBox FilterFpsCheckBox;
+		private Label FilterFpsMjpegTextBox;
+		private Label FilterFpsH264TextBox;
+		private Slider SlArcPreDmRecTime;
+		private Slider SlArcPostDmRecTime;
+		private CheckBox ChbSoundRecEnabled;
+		/// <summary>
+		/// Internal, while the matching maximum editor is private. Only the minimum depth editor is
+		/// exposed to the rest of the assembly.
+		/// </summary>
+		internal GUI.DayAndHourSetter MinDeepnessEditor;
+		private GUI.DayAndHourSetter MaxDeepnessEditor;
+		private StackPanel ArchiveThinningPanel;
+		private CheckBox CheckBoxArchiveThinningEnabled;
+		private ArchiveThinningLayerSettingsEditor ArchiveThinningLayerSettingsEditor1;
+		private HelpButtonControl ArchiveThinningH264HelpButton;
+		private ArchiveThinningLayerSettingsEditor ArchiveThinningLayerSettingsEditor2;
+		private Expander ExpAnalyzeSetting;
+		private WrapPanel WpAnalyseStreamType;
+		private ComboBox CbAnalyseStreamTypes;
+		private CheckBox CbSoundDetector;
+		private WrapPanel WpSoundDetector;
+		private SoundDetectorSettigsEditor SoundDetectorEditor;
+		private Separator SepSoundDetector;
+		private CheckBox ChbMDenabled;
+		private Button BmDtest;
+		private CheckBox ChbCamMDenabled;
+		private RadioButton RbMdBasicConfigMode;
+		private RadioButton RbMdExpertConfigMode;
+		private Button BSetupMdObjMinSize;
+		private Slider SlMinMOwidth;
+		private Slider SlMinMOheight;
+		private RadioButton DetectOptimizedRb;
+		private CheckBox DetectOptimizedIFrameOnly;
+		private RadioButton DetectFpsRb;
+		private Button BAddMdZone;
+		private Button BDelDmZone;
+		private EditableListBox LbZones;
+		private MdZoneEditor ZoneEditor;
+		private Separator SepMotionDetector;
+		private CheckBox CbPerspectiveEditor;
+		private WrapPanel WpPerspectiveSettings;
+		private PerspectiveSettingsEditor PerspectiveEditor;
+		private Separator SepPerspective;
+		private WrapPanel WpFaceDetector;
+		/// <summary>
+		/// Internal, so the face detector toggle can be changed from outside this class within the
+		/// assembly.
+		/// </summary>
+		internal CheckBox ChbIsFaceDetectorEnabled;
+		private WrapPanel WpFaceDetectorSettings;
+		private Separator SepFaceDetector;
+		private WrapPanel WpInteractiveSearch;
+		/// <summary>
+		/// Internal, so the interactive search toggle can be changed from outside this class within
+		/// the assembly.
+		/// </summary>
+		internal CheckBox CbInteractiveSearchEnabled;
+		private StackPanel SpIndexMotionObject;
+		private CheckBox CbIndexatorEnabled;
+		private Slider SlMinIxObjWidth;
+		private Slider SlMinIxObjHeight;
+		private Button BSetupIxObjMinSize;
+		private Slider SlMaxIxObjWidth;
+		private Slider SlMaxIxObjHeight;
+		private Button BSetupIxObjMaxSize;
+		private Label LbCameraPositionsTitle;
+		private ComboBox CbCameraPositions;
+		private Separator SepIndexMotionObject;
+		private WrapPanel WpUseAnalystsPlugins;
+		private CheckBox CbUseAnalystsPlugins;
+		private GroupBox GbUseAnalystsPlugins;
+		private ListBox LbAnalystList;
+		private Expander ExpTours;
+		private ToursControl ToursControl;
+		private Expander ExpSheduler;
+		private ScheduledTasksControl StcTasks;
+		private Expander ExpEventProcessorsSettings;
+		private ListBox LbEventProcessorsList;
+		private Expander ExpScenarySettings;
+		private ScenarioControl ScScenarios;
+		private ComboBox CbTimeZones;
+		private BalloonTip ConnectionSettingToolTip;
+	}
+}

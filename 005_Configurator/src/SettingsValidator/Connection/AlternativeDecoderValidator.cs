@@ -1,0 +1,30 @@
+using Configurator.SettingsValidator;
+
+namespace Configurator.SettingsValidator.Connection
+{
+    /// <summary>
+    /// Reports how many channels have the alternative decoder active, for the group-edit channel
+    /// count.
+    /// </summary>
+    internal class AlternativeDecoderValidator : IMultiChannelValidator
+    {
+        private readonly ChannelConnectionSettings _channelConnectionSettings;
+
+
+        public AlternativeDecoderValidator(ChannelConnectionSettings channelConnectionSettings)
+        {
+            _channelConnectionSettings = channelConnectionSettings;
+        }
+
+        public int? GetCountOfChannelsWithFeatureEnabled()
+        {
+            // May return null; ApplyingChannelsCountValidator then shows no count.
+            return _channelConnectionSettings.GetCountOfChannelsWithAltDecoderIsActive();
+        }
+
+        public int GetAllChannelsCount()
+        {
+            return _channelConnectionSettings.ChannelGeneralSettings.GetAllChannelsCount();
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using Gardalor;
+using Configurator.Utils.Validators;
+
+namespace Configurator.SettingsValidator
+{
+	internal class PasswordValidator : IPasswordValidator
+	{
+		public PasswordValidator()
+		{
+			// Limits are 1 and int.MaxValue, so any non-empty password passes.
+			this._minLength = 1;
+			this._maxLength = int.MaxValue;
+		}
+
+		public PasswordValidationResult ValidatePassword(string password)
+		{
+			PasswordValidationResult result2;
+			if (string.IsNullOrEmpty(password))
+			{
+				result2 = PasswordValidationResult.Invalid;
+			}
+			else
+			{
+				int length = password.Length;
+				if (length < this._minLength || length > this._maxLength)
+				{
+					result2 = PasswordValidationResult.Invalid;
+				}
+				else
+				{
+					result2 = PasswordValidationResult.Valid;
+				}
+			}
+			return result2;
+		}
+
+		/// <summary>
+		/// Compares the two entries by their hashes, not by the strings.
+		/// </summary>
+		public bool CheckPasswordsCorrectness(string password, string confirmPassword)
+		{
+			string hashPassword = MD5Helper.MD5HashWithCheckEmpty(password);
+			string confirmPasswordHash = MD5Helper.MD5HashWithCheckEmpty(confirmPassword);
+			return hashPassword == confirmPasswordHash;
+		}
+
+		private readonly int _minLength;
+
+		private readonly int _maxLength;
+	}
+}

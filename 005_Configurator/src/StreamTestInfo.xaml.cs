@@ -1,0 +1,21 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using Gardalor.GUI;
+using Gardalor.Config;
+using Gardalor.Stream;
+using Gardalor.Service;
+
+namespace Configurator
+{
+    /// <summary>
+    /// Interaction logic for StreamTestInfo.xaml
+    /// </summary>
+    public partial class StreamTestInfo : UserControl
+    {
+        public StreamTestInfo()
+        {
+            InitializeComponent();
+        }
+    }
+}

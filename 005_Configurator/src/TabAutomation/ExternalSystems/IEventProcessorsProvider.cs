@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace Configurator.TabAutomation.ExternalSystems
+{
+    /// <summary>
+    /// Returns a List, so callers may change it.
+    /// </summary>
+    internal interface IEventProcessorsProvider
+    {
+        List<PluginDef> GetEventProcessors();
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace Configurator.TabCameras.TabAnalyze
+{
+    internal interface IAnalystMapProvider
+    {
+        List<PluginDef> GetAllPluginDefinitions();
+        /// <summary>
+        /// Same definitions as the list, keyed by plugin id for lookup.
+        /// </summary>
+        Dictionary<Guid, PluginDef> GetIdPluginDefinitionDictionary();
+    }
+}

@@ -1,0 +1,54 @@
+using Gardalor;
+using Gardalor.Analysis;
+using Gardalor.Config;
+
+namespace Configurator.TabCameras.TabAnalyze
+{
+    /// <summary>
+    /// Pairs a channel description with the description of its host.
+    /// </summary>
+    public class HostChannelInfo : IChannelSettings
+	{
+        public IChannelDescription ChannelSettings { get; }
+        public ISecObjectDescription HostSettings { get; }
+
+		public HostChannelInfo(IChannelDescription chSettings, ISecObjectDescription hSettings)
+		{
+			ChannelSettings = chSettings;
+			HostSettings = hSettings;
+		}
+	}
+
+	class AnalystMapProvider : IAnalystMapProvider
+	{
+		public System.Collections.Generic.List<AnalystMapDefinition> GetAllPluginDefinitions()
+		{
+			var result = new System.Collections.Generic.List<AnalystMapDefinition>();
+			foreach (var map in AnalystMapGuids.Instance.MapDefinitionsDict.Values)
+			{
+				// A definition whose plugin GUID also has an id-plugin entry is skipped here, so
+				// the id-plugin version is the one listed.
+				if (!AnalystMapGuids.Instance.IdPluginMapDefinitionDictionary.ContainsKey(map.PluginDefinition.GUID))
+					result.Add(map);
+			}
+
+			foreach (var map in AnalystMapGuids.Instance.IdPluginMapDefinitionDictionary.Values)
+			{
+				result.Add(map);
+			}
+
+			return result;
+		}
+
+		public System.Collections.Generic.Dictionary<System.Guid, AnalystMapDefinition> GetIdPluginDefinitionDictionary()
+		{
+			var result = AnalystMapGuids.Instance.MapDefinitionsDict;
+			foreach (var idPluginMapDefinition in AnalystMapGuids.Instance.IdPluginMapDefinitionDictionary)
+			{
+				// Id-plugin entries overwrite map definitions that have the same key.
+				result[idPluginMapDefinition.Key] = idPluginMapDefinition.Value;
+			}
+			return result;
+		}
+	}
+}

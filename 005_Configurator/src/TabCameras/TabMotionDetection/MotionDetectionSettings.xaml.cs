@@ -1,0 +1,103 @@
+namespace Configurator.TabCameras.TabMotionDetection
+{
+    using System;
+    using Gardalor;
+    using Gardalor.GUI;
+    using GUISDK;
+
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Input;
+    using System.Threading;
+
+    /// <summary>
+    /// Логика взаимодействия для MotionDetectionSettings.xaml
+    /// </summary>
+    internal partial class MotionDetectionSettings : UserControl
+    {
+        private MotionDetectionSettingsVm _motionDetectionSettingsVm;
+
+        public MotionDetectionSettings()
+        {
+            InitializeComponent();
+            DataContextChanged+= OnDataContextChanged;
+        }
+
+        /// <summary>
+        /// A DataContext that is not this view model is ignored and the previous one is kept.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs args)
+        {
+            var vm = args.NewValue as MotionDetectionSettingsVm;
+            if (vm == null)
+                return;
+
+            _motionDetectionSettingsVm = vm;
+        }
+
+        /// <summary>
+        /// Opens a modal live test window that runs the motion detector on this channel's video.
+        /// </summary>
+        private void StartTestMotionDetector(object sender, RoutedEventArgs e)
+        {
+            // The test needs a configured channel; without one the user gets a notice and nothing
+            // opens.
+            if (!_motionDetectionSettingsVm.ChannelMotionDetectionSettings.ChannelGeneralSettings.IsConfigured)
+            {
+                GUIcommon.ShowInfo(Localization.Strings.Configurator.ChannelSettingsEditor.ChannelIsNotConfiguredError);
+                return;
+            }
+
+            // The test view is fixed at 4:3 regardless of the camera's stream.
+            var aspectRatio = 4.0/3.0;
+            var mdTest = new MotionDetectionAndPtzTest(ServiceProviderFactory.Create());
+
+            // The test needs the concrete settings class for its SecChannel; any other
+            // implementation is treated as an error.
+            var setup =
+                _motionDetectionSettingsVm.ChannelMotionDetectionSettings.ChannelGeneralSettings
+                    as ChannelGeneralSettings;
+            if (setup == null)
+                throw new GardalorException("expected ChannelMotionDetectionSettings");
+
+            var channelSettingForCheck = setup.SecChannel;
+            mdTest.Initialize(channelSettingForCheck,
+                aspectRatio,
+                _motionDetectionSettingsVm.FrameDecodingService,
+                true);
+
+            try
+            {
+                var dialog = new DialogWindow(this, Localization.Strings.Configurator.ChannelSettingsEditor.MotionDetectorCheckTitle, mdTest);
+                var type = typeof(DialogWindow);
+                // Class handlers apply to every DialogWindow and stay registered for the life of
+                // the process, so each test run adds another pair.
+                EventManager.RegisterClassHandler(type, Keyboard.PreviewKeyDownEvent,
+                    new KeyEventHandler((s, a) => { mdTest.RtViewer.OnKeyDown(s, a); }));
+                EventManager.RegisterClassHandler(type, Keyboard.PreviewKeyUpEvent,
+                    new KeyEventHandler((s, a) => { mdTest.RtViewer.OnKeyUp(s, a); }));
+                dialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+                dialog.IsCancelButtonVisible = false;
+                dialog.ShowDialog();
+            }
+            finally
+            {
+                // Disposal runs on a pool thread so that closing the dialog does not wait on the
+                // test shutting down; failures are logged, not thrown.
+                ThreadPool.QueueUserWorkItem(state =>
+                {
+                    try
+                    {
+                        mdTest.Dispose();
+                    }
+                    catch (Exception ex)
+                    {
+                        ExceptionLogger.Log(ex, "");
+                    }
+                });
+            }
+        }
+
+
+    }
+}

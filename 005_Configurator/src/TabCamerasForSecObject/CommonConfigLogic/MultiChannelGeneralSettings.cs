@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Gardalor.Config;
+using Configurator.TabCameras.CommonConfigLogic;
+
+namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
+{
+    /// <summary>
+    /// General settings for a channel group. Single-device properties get fixed placeholder values.
+    /// </summary>
+    internal class MultiChannelGeneralSettings : IChannelGeneralSettings
+    {
+        public MultiChannelGeneralSettings(List<SecChannel> secChannels)
+        {
+            SecChannels = secChannels;
+            // The alternative stream is always reported as active, so stream choices stay
+            // available for the whole group.
+            IsAlternativeStreamActive = true;
+            MainStreamFormat = VideoStreamFormats.Undefined;
+            AltStreamFormat = VideoStreamFormats.Undefined;
+        }
+
+        public List<SecChannel> SecChannels { get; }
+
+        public VideoStreamFormats MainStreamFormat { get; }
+
+        public VideoStreamFormats AltStreamFormat { get; }
+
+        public Guid DevTypeId
+        {
+            // Returns a new Guid on every read, so two reads never compare equal and must not be
+            // used as an identity.
+            get { return Guid.NewGuid(); }
+        }
+
+        public bool IsAlternativeStreamActive { get; }
+
+        public bool IsSpecialRecorderLicenseActive
+        {
+            get { return false; }
+        }
+
+
+        public Guid Id
+        {
+            get
+            {
+                return Guid.NewGuid();
+            }
+        }
+
+        public int GetAllChannelsCount()
+        {
+            return SecChannels.Count;
+        }
+
+
+        public int GetCountOfChannelsWithNarrowActive()
+        {
+            return SecChannels.Count(channel => channel.IsNarrow);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Configurator.TabServers.ListServers
+{
+    /// <summary>
+    /// Whether a server exists, is unreachable or has a changed config.
+    /// </summary>
+    enum ServerState
+    {
+        Exist,
+        NotExist,
+        Unavailable,
+        ConfigChanged
+    }
+}

@@ -1,0 +1,20 @@
+using System.CodeDom.Compiler;
+using System.Windows;
+using System.Windows.Baml2006;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using Gardalor.Config;
+using Configurator.TabServers.Common.Controls;
+using Configurator.TabServers.ViewModels;
+using GUISDK.GuiEngine;
+
+namespace Configurator.TabServers.MultiServerInfo
+{
+    public partial class MultiServerCamerasBinding : UserControl
+    {
+        public MultiServerCamerasBinding()
+        {
+            InitializeComponent();
+        }
+    }
+}

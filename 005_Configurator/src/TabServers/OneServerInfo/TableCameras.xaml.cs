@@ -1,0 +1,23 @@
+using System.Windows;
+using System.Windows.Controls;
+using Configurator.Interfaces;
+using Configurator.Services;
+using GUISDK.Views;
+using Localization;
+
+namespace Configurator.TabServers.OneServerInfo
+{
+    /// <summary>
+    /// Interaction logic for TableCameras.xaml
+    /// </summary>
+    public partial class TableCameras
+    {
+        /// <summary>
+        /// Carries no layout; the XAML holds only an empty grid.
+        /// </summary>
+        public TableCameras()
+        {
+            InitializeComponent();
+        }
+    }
+}

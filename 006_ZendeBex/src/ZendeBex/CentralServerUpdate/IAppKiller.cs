@@ -1,0 +1,8 @@
+namespace ZendeBex.CentralServerUpdate
+{
+    internal interface IAppKiller
+    {
+        bool KillAll();
+        void RebootMachine(string cmdArgs);
+    }
+}

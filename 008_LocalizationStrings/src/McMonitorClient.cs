@@ -1,0 +1,377 @@
+namespace Localization.Strings
+{
+    /// <summary>
+    /// The client groups its text by window or control in nested classes, and each nested class
+    /// name is one segment of the key.
+    /// </summary>
+    public static class McMonitorClient
+    {
+        public static string Surv
+        {
+            get
+            {
+                return LocalizationManager.Instance.Translate("McMonitorClient.Surv");
+            }
+        }
+        public static string Auth
+        {
+            get
+            {
+                return LocalizationManager.Instance.Translate("McMonitorClient.Auth");
+            }
+        }
+
+        public static class MailSettings
+        {
+            public static string TitleMailSettings
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.MailSettings.TitleMailSettings");
+                }
+            }
+            public static string TestButtonCaption
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.MailSettings.TestButtonCaption");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Keys here start with "McMonitorClient.MainWindow.", separate from the status window keys
+        /// that share the MainWindow class name.
+        /// </summary>
+        public static class MainWindow
+        {
+            public static string WindowTitle
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.MainWindow.WindowTitle");
+                }
+            }
+            public static string Observation
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.MainWindow.Observation");
+                }
+            }
+		    public static string Settings
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.MainWindow.Settings");
+                }
+            }
+            public static string DisableSettings
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.MainWindow.DisableSettings");
+                }
+            }
+            /// <summary>
+            /// Separate from BelsaTia.MainWindow.ProgramName; each one has its
+            /// own key.
+            /// </summary>
+            public static string ProgramName
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.MainWindow.ProgramName");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Some property names here, such as tbChLb, tbChLb2 and tbChLb3, are used as the key text
+        /// exactly as written; renaming one means renaming its key too.
+        /// </summary>
+        public static class ObserveControl
+        {
+		    /// <summary>
+		    /// LabelAvailableNo and LabelAvailableYes are a pair of separate keys.
+		    /// </summary>
+		    public static string LabelAvailableNo
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.LabelAvailableNo");
+                }
+            }
+		    public static string LabelAvailableYes
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.LabelAvailableYes");
+                }
+            }
+		    public static string tbChLb
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.tbChLb");
+                }
+            }
+		    public static string tbChLb2
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.tbChLb2");
+                }
+            }
+		    /// <summary>
+		    /// HighLoad and NormalLoad are a pair of separate keys.
+		    /// </summary>
+		    public static string HighLoad
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.HighLoad");
+                }
+            }
+		    public static string NormalLoad
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.NormalLoad");
+                }
+            }
+		    public static string ActiveState
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.ActiveState");
+                }
+            }
+		    public static string ErrorArchive
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.ErrorArchive");
+                }
+            }
+		    public static string BlockState
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.BlockState");
+                }
+            }
+		    public static string NoLicense
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.NoLicense");
+                }
+            }
+		    public static string NotConfig
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.NotConfig");
+                }
+            }
+		    public static string UnknownState
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.UnknownState");
+                }
+            }
+		    /// <summary>
+		    /// Work and DontWork are a pair of separate keys.
+		    /// </summary>
+		    public static string Work
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.Work");
+                }
+            }
+		    public static string DontWork
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.DontWork");
+                }
+            }
+		    public static string ArchSwitchOff
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.ArchSwitchOff");
+                }
+            }
+		    public static string ChanNum
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.ChanNum");
+                }
+            }
+		    public static string SmartDisabled
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.SmartDisabled");
+                }
+            }
+		    public static string NoData
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.NoData");
+                }
+            }
+		    public static string Mb
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.Mb");
+                }
+            }
+		    public static string tbChLb3
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.tbChLb3");
+                }
+            }
+		    public static string IsCheckingNow
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.IsCheckingNow");
+                }
+            }
+		    public static string ServerDisconnect
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.ServerDisconnect");
+                }
+            }
+		    public static string Information
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.Information");
+                }
+            }
+		    public static string LabelSoundLb
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.LabelSoundLb");
+                }
+            }
+		    public static string FuncSwitchedOff
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.FuncSwitchedOff");
+                }
+            }
+		    public static string LabelFirmwareLb
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.ObserveControl.LabelFirmwareLb");
+                }
+            }
+        }
+
+        /// <summary>
+        /// This class holds only the SNMP window title.
+        /// </summary>
+        public static class SNMPSettings
+        {
+		    public static string Title
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.SNMPSettings.Title");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The key prefix is "McMonitorClient.SettingsControl."; these keys are separate from the
+        /// agent's SettingsControl.
+        /// </summary>
+        public static class SettingsControl
+        {
+		    public static string ApplyConfig
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.SettingsControl.ApplyConfig");
+                }
+            }
+		    public static string DontApply
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.SettingsControl.DontApply");
+                }
+            }
+		    public static string DvrDisk
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.SettingsControl.DvrDisk");
+                }
+            }
+		    public static string TitleSmsSettings
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.SettingsControl.TitleSmsSettings");
+                }
+            }
+		    public static string LbInterval
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.SettingsControl.LbInterval");
+                }
+            }
+		    public static string CbOutput
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.SettingsControl.CbOutput");
+                }
+            }
+		    /// <summary>
+		    /// The key keeps the spelling "Adress", and the language data must use it exactly as
+		    /// written.
+		    /// </summary>
+		    public static string NewServerAdressInputDialogTitle
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.SettingsControl.NewServerAdressInputDialogTitle");
+                }
+            }
+		    public static string NewServerAdressInputDialog
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.SettingsControl.NewServerAdressInputDialog");
+                }
+            }
+		    public static string CbChannelAlarm
+            {
+                get
+                {
+                    return LocalizationManager.Instance.Translate("McMonitorClient.SettingsControl.CbChannelAlarm");
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// String names identifying kinds of client.
+/// </summary>
+internal static class ClientKinds
+{
+    public const string Web = "Web";
+}

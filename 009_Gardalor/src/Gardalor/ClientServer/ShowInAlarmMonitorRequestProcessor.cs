@@ -1,0 +1,24 @@
+using Gardalor.RealTimeFrameProviding;
+// ReSharper disable once CheckNamespace
+namespace Gardalor.ClientServer
+{
+	[RequestProcessorRegInfo( NeedAuth = true, NeedConfig = true, NeedLicense = true, NeedSameVersion = false )]
+	public class ShowInAlarmMonitorRequestProcessor : RequestProcessor<ShowInAlarmMonitorRequest>
+	{
+		public override string ToString()
+		{
+			return "ShowInAlarmMonitorRequestProcessor";
+		}
+
+		protected override void ProcessRequestInternal( ShowInAlarmMonitorRequest request )
+		{
+			var m = CoreEvent.CreateSystemEvent
+			(
+				new ShowInAlarmMonitorEvent( request.ChId, request.Msg ),
+				RequestProcessorEventInitiatorUtil.GetInitiator( SystemInitiatorTypes.AlarmMonitor ),
+				EventCategories.Configuration
+			);
+			ServerContext.DistributeCoreEvent( m );
+		}
+	}
+}

@@ -1,0 +1,7 @@
+internal static class ProtocolNames
+{
+	/// <summary>
+	/// This protocol name is capitalised, unlike the resource names.
+	/// </summary>
+	public const string WebProtocol = "Web";
+}

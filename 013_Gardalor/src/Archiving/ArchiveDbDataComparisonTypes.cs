@@ -1,0 +1,15 @@
+namespace Gardalor.Archiving
+{
+    // Permissible comparison conditions among DB data.
+    [System.Serializable]
+    public enum ArchiveDbDataComparisonTypes
+    {
+        Bigger = 5,
+        BiggerOrEqual = 4,
+        Equal = 3,
+        Like = 7,
+        NotEqual = 6,
+        Smaller = 1,
+        SmallerOrEqual = 2
+    }
+}

@@ -1,0 +1,20 @@
+namespace Gardalor.OutputSound;
+
+/// <summary>
+/// The bitrate is readonly here, unlike the base fields, so it can be set only once, in the
+/// constructor.
+/// </summary>
+public class AACOutputSoundCodec : OutputSoundCodec
+{
+    private readonly int _bitrate;
+
+    public int Bitrate { get { return _bitrate; } }
+
+    public AACOutputSoundCodec(int bitrate, int samplesRate, int channels, int desiredCompressedPortionSize = 0)
+    {
+            _bitrate = bitrate;
+            _samplesRate = samplesRate;
+            _channels = channels;
+            _desiredCompressedPortionSize = desiredCompressedPortionSize;
+    }
+}

@@ -1,0 +1,20 @@
+namespace Gardalor
+{
+    /// <summary>
+    /// The numbers differ from StreamTypes (Main is 1 here and 0 there), so convert between the two
+    /// enums by name, not by casting.
+    /// </summary>
+    public enum PreferableStreamTypes
+    {
+        Auto = 0,
+        Main = 1,
+        Alternative = 2,
+        Optima = 3
+    }
+
+    public enum StreamTypes
+    {
+        Main = 0,
+        Alternative = 1
+    }
+}

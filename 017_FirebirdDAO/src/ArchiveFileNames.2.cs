@@ -1,0 +1,16 @@
+internal static class ArchiveFileNames
+{
+    /// <summary>
+    /// The header copy extension ends with the plain header extension, so match the copy extension
+    /// first when telling them apart.
+    /// </summary>
+    internal const string HeaderExtension = "hdr";
+    internal const string HeaderCopyExtension = "copy.hdr";
+    internal const string DatabaseExtension = "db3";
+    /// <summary>
+    /// The journal extension is spelled with spaces around the dash, and any name match must use
+    /// exactly this form.
+    /// </summary>
+    internal const string JournalExtension = "db3 - journal";
+    internal const string ReplicationExtension = "replication";
+}

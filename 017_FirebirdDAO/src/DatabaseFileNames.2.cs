@@ -1,0 +1,16 @@
+internal static class DatabaseFileNames
+{
+    /// <summary>
+    /// Short names for the archive's database files; the copy header shares the "hdr" extension and
+    /// is a separate constant, so a change to one does not move the other.
+    /// </summary>
+    internal const string HeaderFile = "hdr";
+    internal const string HeaderCopyFile = "copy.hdr";
+    internal const string Db3File = "db3";
+    /// <summary>
+    /// The spaces around the hyphen are part of the name, so matching files on disk depends on them
+    /// staying exactly as written.
+    /// </summary>
+    internal const string Db3JournalFile = "db3 - journal";
+    internal const string ReplicationFile = "replication";
+}

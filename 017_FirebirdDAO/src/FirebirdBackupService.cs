@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Text;
+using System.Threading;
+
+/// <summary>
+/// Runs the nbackup tool as a child process to take incremental backups of one database file and to
+/// rebuild a copy from the whole backup chain.
+/// </summary>
+internal class FirebirdBackupService : BackupProviderBase
+    {
+        /// <summary>
+        /// Empty until the first lookup; GetNbackupPath fills and reuses it.
+        /// </summary>
+        private string nbackupPath = string.Empty;
+
+        public FirebirdBackupService(IArchiveManager archiveManager, Gardalor.Archiving.ArchiveConfig config)
+            : base(archiveManager, config)
+        {
+        }
+
+
+        /// <summary>
+        /// Returns false, and never throws, when the database file is missing or the tool fails. A
+        /// timeout of 0 waits without limit.
+        /// </summary>
+        public override bool CreateBackup(BackupFileSet fileSet, int timeout = 0)
+        {
+            if (!fileSet.DatabaseExists)
+            {
+                return false;
+            }
+
+            try
+            {
+                // Used here only for the log line; BuildBackupArguments asks for the same path
+                // again.
+                string s = fileSet.GetNextBackupPath();
+                logger.LogDebug(string.Format("Делаем бэкап файла {0} ==> {1}",
+                    fileSet.DatabasePath, s));
+                string p = BuildBackupArguments(fileSet);
+                string s2 = GetNbackupPath();
+                // A non-zero exit code or a timeout throws inside RunProcess and ends up in the
+                // catch below as false.
+                return RunProcess(s2, p, timeout);
+            }
+            catch (Exception ex)
+            {
+                logger.LogException(ex,
+                    string.Format("Не удалось создать бэкап файла {0}", fileSet.DatabasePath));
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Rebuilds RestoreFilePath from every backup file in the set. Failures are logged and
+        /// reported as false.
+        /// </summary>
+        public override bool RestoreBackup(BackupFileSet fileSet, int timeout = 0)
+        {
+            try
+            {
+                string p = fileSet.GetLatestBackupPath();
+                logger.LogDebug(string.Format("Восстанавливаем файл {0} <== {1}",
+                    fileSet.RestoreFilePath, p));
+                string p2 = BuildRestoreArguments(fileSet);
+                string s = GetNbackupPath();
+                return RunProcess(s, p2, timeout);
+            }
+            catch (Exception ex)
+            {
+                logger.LogException(ex,
+                    string.Format("Не удалось восстановить файл {0}", fileSet.RestoreFilePath));
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Proves the chain can be restored. It drops the newest level, takes it again, restores
+        /// into a scratch file and checks that file. On any failure the new level is deleted, so
+        /// the chain again ends at its last level before this call.
+        /// </summary>
+        public override bool FinalizeRestore(BackupFileSet fileSet)
+        {
+            fileSet.TryDeleteLatestBackup(0);
+            if (!CreateBackup(fileSet))
+            {
+                return false;
+            }
+
+            if (fileSet.RestoreFileExists)
+            {
+                // The old restore file is removed first so the restore writes a new file.
+                fileSet.TryDeleteRestoreFile(0);
+            }
+
+            if (!RestoreBackup(fileSet))
+            {
+                fileSet.TryDeleteLatestBackup(0);
+                return false;
+            }
+
+            // Waits 2 s after the restore before the file is checked.
+            Thread.Sleep(2000);
+            bool result = VerifyDatabaseFile(fileSet.RestoreFilePath);
+            if (!result)
+            {
+                fileSet.TryDeleteLatestBackup(0);
+            }
+
+            // The restored copy is only for the check and is removed on success as well as on
+            // failure.
+            fileSet.TryDeleteRestoreFile(0);
+            return result;
+        }
+        
+        
+        private string BuildBackupArguments(BackupFileSet fileSet)
+        {
+            // The level equals the current number of backups. With no files it is 0, a full
+            // backup; with 3 files it is 3.
+            int num = GetLastBackupLevel(fileSet) + 1;
+            string s = fileSet.GetNextBackupPath();
+            StringBuilder stringBuilder = new StringBuilder();
+            stringBuilder.Append("-U SYSDBA -P masterkey ");
+            stringBuilder.Append(string.Format("-B {0} \"{1}\" \"{2}\"", num, fileSet.DatabasePath, s));
+            // The log text has the password replaced by asterisks.
+            logger.LogDebug(
+                string.Format("Сформированы параметры бэкапа: {0}", stringBuilder.ToString().Replace("-P masterkey", "-P ***")));
+            return stringBuilder.ToString();
+        }
+        
+        
+        private string BuildRestoreArguments(BackupFileSet fileSet)
+        {
+            StringBuilder stringBuilder = new StringBuilder();
+            stringBuilder.Append("-U SYSDBA -P masterkey ");
+            stringBuilder.Append(string.Format("-R \"{0}\" ", fileSet.RestoreFilePath));
+            List<string> list = fileSet.ListBackupFiles();
+            // The backup files must be passed in level order. Sorting by length first puts a name
+            // ending in 10 after one ending in 9, which plain text order would not.
+            list.Sort(CompareBackupFileNames);
+            foreach (string str in list)
+            {
+                stringBuilder.Append("\"" + str + "\" ");
+            }
+
+            logger.LogDebug(
+                string.Format("Сформированы параметры восстановления: {0}", stringBuilder.ToString().Replace("-P masterkey", "-P ***")));
+            return stringBuilder.ToString();
+        }
+        
+        
+        /// <summary>
+        /// Shorter names sort first. Equal-length names compare as text, ignoring case.
+        /// </summary>
+        private int CompareBackupFileNames(string first, string second)
+        {
+            if (first.Length > second.Length)
+            {
+                return 1;
+            }
+
+            if (first.Length < second.Length)
+            {
+                return -1;
+            }
+
+            return string.Compare(first, second, true);
+        }
+
+
+        /// <summary>
+        /// Returns -1 for an empty set, which makes the next backup level 0.
+        /// </summary>
+        private int GetLastBackupLevel(BackupFileSet fileSet)
+        {
+            return fileSet.CountBackups() - 1;
+        }
+
+
+        /// <summary>
+        /// Negative timeouts throw. Returns true only on exit code 0; any other code throws with
+        /// the tool's standard output in the message.
+        /// </summary>
+        private bool RunProcess(string fileName, string arguments, int timeout)
+        {
+            if (timeout < 0)
+            {
+                throw new ArgumentException("timeout не может быть отрицательным");
+            }
+
+            using (Process process = new Process())
+            {
+                process.StartInfo = new ProcessStartInfo(fileName, arguments)
+                {
+                    RedirectStandardOutput = true,
+                    UseShellExecute = false,
+                    CreateNoWindow = true
+                };
+                process.Start();
+                WaitForProcess(process, timeout);
+                if (process.ExitCode != 0)
+                {
+                    throw new Exception(string.Format("Процесс завершился с ошибкой. ExitCode:{0} {1}",
+                        process.ExitCode, process.StandardOutput.ReadToEnd()));
+                }
+            }
+
+            return true;
+        }
+        
+        /// <summary>
+        /// 0 means wait without limit; otherwise the timeout is in milliseconds and running past it
+        /// throws TimeoutException.
+        /// </summary>
+        private void WaitForProcess(Process process, int timeout)
+        {
+            if (timeout == 0)
+            {
+                process.WaitForExit();
+                return;
+            }
+
+            if (!process.WaitForExit(timeout))
+            {
+                throw new TimeoutException(
+                    string.Format("Не удалось выполнить процесс за указанное время {0} мс.", timeout));
+            }
+        }
+        
+        
+        /// <summary>
+        /// The path is looked up once and cached. An empty result is looked up again on the next
+        /// call.
+        /// </summary>
+        private string GetNbackupPath()
+        {
+            if (string.IsNullOrEmpty(nbackupPath))
+            {
+                nbackupPath = NBackupLocator.FindNbackupPath();
+            }
+
+            return nbackupPath;
+        }
+    }

@@ -1,0 +1,7 @@
+internal interface IArchiveEventConsumer
+    {
+        /// <summary>
+        /// Handles one archive event.
+        /// </summary>
+        void Consume(ArchiveEvent p0);
+    }

@@ -1,0 +1,6 @@
+/// <summary>
+/// Supplies the archive type.
+/// </summary>
+interface IArchiveTypeProvider{
+    Gardalor.NewArchive.ArchiveTypes GetArchiveType ();
+}

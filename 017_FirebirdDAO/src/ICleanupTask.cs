@@ -1,0 +1,4 @@
+internal interface ICleanupTask
+    { // Методы
+        void RunCleanup();
+    }

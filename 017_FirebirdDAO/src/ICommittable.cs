@@ -1,0 +1,6 @@
+/// <summary>
+/// Applies changes that are still pending.
+/// </summary>
+interface ICommittable{
+    void Commit ();
+}

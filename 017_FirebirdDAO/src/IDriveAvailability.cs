@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// needAdditionalCheck asks for an extra check beyond the stored availability flag.
+/// </summary>
+internal interface IDriveAvailability
+{
+    bool IsDriveAvailable(Guid drive, bool needAdditionalCheck);
+    void SetDriveAsUnavailable(Guid drive);
+    void SetDriveAsAvailable(Guid drive);
+}

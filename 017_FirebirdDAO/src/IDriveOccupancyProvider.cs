@@ -1,0 +1,7 @@
+/// <summary>
+/// Reports the occupied size in bytes.
+/// </summary>
+internal interface IDriveOccupancyProvider
+    {
+        long GetDriveOccupiedBytes(); // Занятый объём драйва
+    }

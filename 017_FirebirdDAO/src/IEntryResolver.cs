@@ -1,0 +1,7 @@
+internal interface IEntryResolver
+    { // Метод
+        /// <summary>
+        /// Resolves an archive key to its entry information.
+        /// </summary>
+        EntryInfo ResolveEntry(ArchiveKey p0);
+    }

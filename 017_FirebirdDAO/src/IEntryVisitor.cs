@@ -1,0 +1,7 @@
+/// <summary>
+/// Visits one file entry through its context.
+/// </summary>
+internal interface IEntryVisitor
+{
+	void Accept(FileVisitContext context);
+}

@@ -1,0 +1,7 @@
+internal interface IFileLinkLoader
+{
+    /// <summary>
+    /// Loads the file links for one archive file.
+    /// </summary>
+    FileLink LoadFileLinks(ArchiveFile file);
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Loads the stored links of one file.
+/// </summary>
+interface IFileLinksLoader{
+    FileLinks LoadFileLinks (ArchiveFile @file);
+}

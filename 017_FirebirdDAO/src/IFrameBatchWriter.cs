@@ -1,0 +1,7 @@
+/// <summary>
+/// Writes frames in batches; disposing it ends the writing.
+/// </summary>
+internal interface IFrameBatchWriter : System.IDisposable
+{
+	void WriteFrame(FrameBatch batch);
+}

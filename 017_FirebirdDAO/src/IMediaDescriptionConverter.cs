@@ -1,0 +1,7 @@
+internal interface IMediaDescriptionConverter
+{
+    /// <summary>
+    /// Maps a frame query to a frame result.
+    /// </summary>
+    FrameResult Convert(FrameQuery query);
+}

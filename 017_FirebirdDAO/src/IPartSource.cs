@@ -1,0 +1,6 @@
+/// <summary>
+/// Resolves the fragment for a drive reference.
+/// </summary>
+interface IPartSource{
+    ArchiveFragment GetFileIndex (DriveReference drive);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Remote method name for request processing; must match the server exactly.
+/// </summary>
+internal sealed class ProcessRequestNames
+{
+    public const string ProcessRequest = "ProcessRequest";
+}

@@ -1,0 +1,247 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using Gardalor;
+using Gardalor.Analysis.AutoVPRSCommon;
+using Gardalor.ClientServer;
+using Gardalor.Config;
+
+[RawRequestProcessorRegInfo(RequestName = "autovprs_export", NeedAuth = true, RequestProcessorType = typeof(AutoVprsExportRequestProcessor))]
+internal class AutoVprsExportRequestProcessor : HttpRequestProcessorBase
+{
+	private readonly ServerSource _serverSource;
+	private readonly ServerStateProvider _serverStateHolder;
+	private readonly ServerProvidingService _serverProvidingService;
+	private volatile bool _isFirstRecord = true;
+
+	public AutoVprsExportRequestProcessor(ServerProvidingService serverProvidingService, ServerSource serverSource, ServerStateProvider serverStateProvider)
+	{
+		_serverSource = serverSource;
+		_serverStateHolder = serverStateProvider;
+		_serverProvidingService = serverProvidingService;
+	}
+	
+	protected override void PrepareResponse()
+	{
+		Response.SendChunked = true;
+		Response.AddHeader("Access-Control-Allow-Origin", "*");
+
+		DisableRequestLogging();
+	}
+
+	public override void ExecuteExport()
+	{
+		try
+		{
+			PtzCommandValidator.Trace("AutoVprsExport");
+
+			Request.InputStream.Close();
+			if (Request.RawUrl.IndexOf('?') == -1)
+			{
+				FinalResponse("Input parameters required");
+				return;
+			}
+
+			var login = RequestParameters["login"];
+
+			if (!RequestParameters.ContainsKey("channelid") ||
+			    !Guid.TryParse(RequestParameters["channelid"], out var channelId))
+			{
+				FinalResponse("channelid option required");
+				return;
+			}
+
+			if (!RequestParameters.ContainsKey("starttime"))
+			{
+				FinalResponse("Не задано поле starttime");
+				return;
+			}
+
+			var startTimeStr = RequestParameters["starttime"];
+
+			if (string.IsNullOrWhiteSpace(startTimeStr))
+			{
+				FinalResponse("Не задано поле starttime (2)");
+				return;
+			}
+
+			DateTime startTime;
+
+			try
+			{
+				if (!DateTime.TryParse(startTimeStr, out startTime))
+					startTime = DateTime.ParseExact(startTimeStr, "yyyy-MM-dd-HH-mm-ss-fff", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
+
+				startTime = startTime.ToUniversalTime();
+			}
+			catch(Exception)
+			{
+				FinalResponse("Некорректно задано поле startTime");
+				return;
+			}
+
+			if (!RequestParameters.ContainsKey("finishtime"))
+			{
+				FinalResponse("Не задано поле finishtime");
+				return;
+			}
+
+			var finishTimeStr = RequestParameters["finishtime"];
+			
+			if (string.IsNullOrWhiteSpace(finishTimeStr))
+			{
+				FinalResponse("Не задано поле finishtime (2)");
+				return;
+			}
+
+			DateTime finishTime;
+
+			try
+			{
+				if (!DateTime.TryParse(finishTimeStr, out finishTime))
+					finishTime = DateTime.ParseExact(finishTimeStr, "yyyy-MM-dd-HH-mm-ss-fff", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
+
+				finishTime = finishTime.ToUniversalTime();
+			}
+			catch (Exception)
+			{
+				FinalResponse("Некорректно задано поле finishtime");
+				return;
+			}
+
+			if (_serverStateHolder.GetServerState() != ServerStates.Working)
+			{
+				FinalResponse("Server state is not active");
+				return;
+			}
+
+
+			var isDemo = RequestParameters.ContainsKey("mode") && string.Compare(RequestParameters["mode"], "demo", StringComparison.InvariantCultureIgnoreCase) == 0;
+
+			Response.ContentEncoding = Encoding.UTF8;
+
+			if (GetServerUrl(channelId, out var serverUrl))
+			{
+				var redirectUrl = serverUrl + Request.RawUrl;
+				Response.Redirect(redirectUrl);
+				return;
+			}
+
+			var writer = new StreamWriter(Response.OutputStream, Encoding.UTF8)
+			{
+				AutoFlush = true
+			};
+
+			if (isDemo)
+			{
+				var initial = true;
+
+				while (true)
+				{
+					var response = FormatResult(new AutoVPRSExportResult()
+					{
+						FirstName = "Вася",
+						LastName = "Pupkin",
+						PlateText = "а999ас159",
+						Direction = "In"
+					}, initial);
+
+					writer.WriteLine(response);
+					initial = false;
+					Thread.Sleep(1000);
+				}
+			}
+
+			if (!CameraServiceFactory.GetCommonConfig().EventDescriptions.ContainsKey(
+					NumberplateExportTask.NumberplateEventDescriptionId))
+			{
+				ServerLogger.LogWarning(this, "Не найдено событие распознавания автомобильного номера. Возможно на сервер не установлен модуль распознавания автономеров.");
+				FinalResponse("Numberplate event not found");
+				return;
+			}
+
+			_isFirstRecord = true;
+
+			var visitor = new NumberplateExportTask(_serverSource.GetMyServerId(), channelId, startTime, finishTime, 200,
+				result =>
+				{
+					var response = FormatResult(result, _isFirstRecord);
+					writer.WriteLine(response);
+					_isFirstRecord = false;
+				},
+				() => false,
+				() => false,
+				() =>
+				{
+					if (!_isFirstRecord)
+					{
+						var response = FormatClosing();
+						writer.WriteLine(response);
+					}
+				}
+			);
+
+			visitor.Execute();
+		}
+		catch (ThreadInterruptedException)
+		{
+		}
+		catch (ThreadAbortException)
+		{
+		}
+		catch (WebException webEx)
+		{
+			ServerLogger.LogInfo(this, webEx.Message);
+		}
+		catch (IOException ioex)
+		{
+			ServerLogger.LogInfo(this, ioex.Message);
+		}
+	}
+
+	private static string FormatResult(AutoVPRSExportResult a, bool b)
+	{
+		return $"{(b ? "[\r\n" : ",\r\n\r\n")}{{\r\n" +
+			$"\t\"TimeUtc\" : \"{a.TimeUtc.ToString(ExportTimeFormats.NormalDateTimeFormat)}\",\r\n" +
+			$"\t\"Numberplate\" : \"{a.PlateText}\",\r\n" +
+			$"\t\"LastName\" : \"{a.LastName}\",\r\n" +
+			$"\t\"FirstName\" : \"{a.FirstName}\",\r\n" +
+			$"\t\"PatronymicName\" : \"{a.Patronymic}\",\r\n" +
+			$"\t\"Group\" : \"{a.Groups}\",\r\n" +
+			$"\t\"Direction\" : \"{a.Direction}\"\r\n" +
+			"}";
+	}
+
+	private static string FormatClosing()
+	{
+		return @"]";
+	}
+
+	private bool GetServerUrl(Guid channelId, out string serverUrl)
+	{
+		serverUrl = "";
+		try
+		{
+			var c = _serverProvidingService.ClientDataProvider.GetConfig();
+
+			var cb = c.ChannelsBindings.First(pair => pair.Key == channelId).Value;
+			var srcServerId = cb.ServerId;
+
+			var localServerId = _serverProvidingService.SingleServerConfigReader.TryGetServerId();
+			
+			// получаем конфиг, если канал из другого сервера - переадресация
+			serverUrl = c.Servers.First(server=>server.Id == srcServerId).GetServerUrl();
+
+			return srcServerId != localServerId;
+		}
+		catch (Exception e)
+		{
+			ServerLogger.LogWarning(this, $"Ошибка при получении URL сервера для перенаправления запроса: {e.Message}");
+			return false;
+		}
+	}
+}

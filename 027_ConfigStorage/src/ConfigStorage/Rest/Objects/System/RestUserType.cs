@@ -1,0 +1,11 @@
+namespace ConfigStorage.Rest.Objects.System
+{
+    /// <summary>
+    /// Whether a user is a standard account or an Active Directory one.
+    /// </summary>
+    enum RestUserType
+    {
+        Standart,
+        ActiveDirectory
+    }
+}

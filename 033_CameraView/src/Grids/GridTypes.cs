@@ -1,0 +1,30 @@
+namespace CameraView.Grids
+{
+    /// <summary>
+    /// Most values equal the view count. GridType3x2 and GridType4x2 sit at 1006 and 1008, apart
+    /// from GridType6 and GridType8.
+    /// </summary>
+    public enum GridTypes
+    {
+        GridTypeUnknown = 0,
+        GridType1 = 1,
+        GridType2 = 2,
+        GridType4 = 4,
+        GridType3x2 = 1006,
+        GridType6 = 6,
+        GridType7 = 7,
+        GridType4x2 = 1008,
+        GridType8 = 8,
+        GridType9 = 9,
+        GridType10 = 10,
+        GridType12 = 12,
+        GridType13 = 13,
+        GridType16 = 16,
+        GridType20 = 20,
+        GridType24 = 24,
+        GridType25 = 25,
+        GridType36 = 36,
+        GridType64 = 64,
+        GridType100 = 100,
+    }
+}

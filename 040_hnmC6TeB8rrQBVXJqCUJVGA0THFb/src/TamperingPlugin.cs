@@ -1,0 +1,36 @@
+using Gardalor;
+using Gardalor.Analysis;
+using Gardalor.RealTimeFrameProviding;
+using Localization.Strings;
+using System;
+using System.Runtime.InteropServices;
+using Localization;
+
+[Guid("9f59de23-32ab-4e39-a540-1b14d22cea59")]
+public class TamperingPlugin : IPlugin
+{
+    /// <summary>
+    /// Must match the Guid attribute on the class.
+    /// </summary>
+    public Guid Id => new Guid("9f59de23-32ab-4e39-a540-1b14d22cea59");
+
+    public string Name => Plugins.Tampering.TamperingPluginName;
+
+    public string ProviderTag => "LtvGorizont";
+
+    private static IMcLogMgr _logger;
+
+    internal static IMcLogMgr Logger
+    {
+        get => _logger;
+        private set => _logger = value;
+    }
+
+    public void Initialize(IPluginHost host)
+    {
+        // Set before the analyst is registered so TamperingAnalyst can log through the static
+        // Logger.
+        Logger = host.GetLogManager();
+        host.RegisterAnalyst(typeof (TamperingAnalyst));
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Analysis.Bricks
+{
+	public sealed class CVClustererContours: Clusterer
+	{
+		/// <summary>
+		/// The options pointer must point to the contour clusterer's option record.
+		/// </summary>
+		protected override unsafe IntPtr CreateNativeHandle(FrameIndex* opt)
+		{
+			IntPtr blockPtr = IntPtr.Zero;
+			NativeBridge.CreateContourClusterer(ref blockPtr, (ScoredValue*)opt);
+			return blockPtr;
+		}
+	}
+}

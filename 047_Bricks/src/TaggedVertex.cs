@@ -1,0 +1,13 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Tag is one byte, and trailing padding rounds the struct up to its alignment.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Pack = 8)]
+public struct TaggedVertex
+{
+    public IndexHolder Origin;
+    public ImageBuffer Target;
+    public Byte Tag;
+}

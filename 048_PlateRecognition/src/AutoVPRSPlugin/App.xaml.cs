@@ -1,0 +1,17 @@
+using System.Windows;
+using AutoVPRSPlugin.Properties;
+
+namespace AutoVPRSPlugin
+{
+  /// <summary>
+  /// Interaction logic for App.xaml
+  /// </summary>
+  public partial class App : Application
+  {
+    public App()
+    {
+      // Loads what App.xaml declares; its resource dictionary is empty.
+      InitializeComponent();
+    }
+  }
+}

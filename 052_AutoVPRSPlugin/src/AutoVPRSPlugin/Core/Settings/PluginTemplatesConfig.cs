@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+using PlateRecognition.Server.Calvara.Features.FeatureXml;
+
+namespace AutoVPRSPlugin.Core.Settings
+{
+    /// <summary>
+    /// Root of the plugin templates XML; each "country" element becomes one list entry.
+    /// </summary>
+    [Serializable]
+    public class PluginTemplatesConfig
+    {
+        [XmlElement("country")]
+        public List<CalvaraXmlFeatureCountry> Countries { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TalroRel
+{
+    /// <summary>
+    /// All installer behaviour comes from WindowsServiceInstallerBase.
+    /// </summary>
+    public class GatewayDaemonWindowsInstaller : WindowsServiceInstallerBase
+    {
+    }
+}

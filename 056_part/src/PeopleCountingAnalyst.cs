@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Gardalor;
+using Gardalor.Analysis;
+using Gardalor.Archiving;
+using Gardalor.ScheduledReports;
+using PeopleCounting3D.Common;
+
+[PluginGUIName("Plugins.PeopleCounting3D.Pc3DPerseePluginName")]
+[Guid("19E81851-F745-4F71-AE70-1D4B7BC3900B")]
+internal sealed class PeopleCountingAnalyst : PluginAnalystBase,
+	IScheduledReportGenerator {
+	private DeviceClient _deviceClient;
+	private ReportGenerator _reportGenerator;
+	private IArchiveEventsReader _archiveEventsReader;
+	private IScheduledReportCapability _capability;
+
+	public IScheduledReportCapability Capability => _capability ?? (_capability = new ScheduledReportCapability());
+
+	public override void OnStart(Guid channelId, IPluginAnalystToolSet toolSet, PluginEnvironment env) {
+		base.OnStart(channelId, toolSet, env);
+		_archiveEventsReader = toolSet.ArchiveEventsReader;
+
+		_reportGenerator = new ReportGenerator(
+			_archiveEventsReader, channelId);
+
+		var ip = toolSet.ConfigReader.FindChannel(channelId).IpAndPort;
+		var portpos = ip.IndexOf(":", StringComparison.Ordinal);
+		if (portpos >= 0)
+		{
+			ip = ip.Substring(0, portpos);
+		}
+		string password = "";
+		{
+		    IChannelDescription desc = toolSet.ConfigReader.FindChannel(channelId);
+		    if (desc != null)
+		    {
+		        password = desc.Password;
+		    }
+		}
+		DisconnectClient();
+		ConnectClient(ip, password);
+	}
+
+	public override void OnStop() {
+		DisconnectClient();
+	}
+
+	public override PluginSettings ApplySettings(Guid channelId, ISettingsHost host,
+		PluginSettings settings) {
+		return settings;
+	}
+
+	public override bool SupportsLiveUpdate() {
+		return false;
+	}
+
+	protected override void OnActiveChanged(bool isEnabled) {
+		_deviceClient.SetBroadcastEnabled(isEnabled);
+	}
+
+	protected override void OnPausedChanged(bool isEnabled) {
+		_deviceClient.SetRecordingState(isEnabled);
+	}
+
+	protected override void OnVisibleChanged(bool isEnabled) {
+		IsVisible = isEnabled;
+
+		if (!isEnabled) {
+			_deviceClient.SetRecordingState(false);
+		}
+	}
+
+	private void ConnectClient(string ipAddress, string password) {
+		_deviceClient = new DeviceClient(ipAddress, GetDevicePort(), password);
+		_deviceClient.OccupancyUpdated += HandleOccupancyUpdated;
+		_deviceClient.TrajectoriesUpdated += HandleTrajectoriesUpdated;
+		_deviceClient.SettingsReceived += HandleSettingsReceived;
+		_deviceClient.Connected += HandleConnected;
+		_deviceClient.Disconnecting += HandleDisconnecting;
+		_deviceClient.PingReceived += HandlePingReceived;
+		_deviceClient.DeviceMessageReceived += HandleDeviceMessage;
+		_deviceClient.StatusCodeReceived += HandleStatusCode;
+	}
+
+	private void HandleStatusCode(short lineCrossingMinHumanHeight) {
+		LineCrossingMinHumanHeight = lineCrossingMinHumanHeight;
+	}
+
+	private void DisconnectClient() {
+		if (_deviceClient == null) {
+			return;
+		}
+
+		_deviceClient.OccupancyUpdated -= HandleOccupancyUpdated;
+		_deviceClient.TrajectoriesUpdated -= HandleTrajectoriesUpdated;
+		_deviceClient.SettingsReceived -= HandleSettingsReceived;
+		_deviceClient.Connected -= HandleConnected;
+		_deviceClient.Disconnecting -= HandleDisconnecting;
+		_deviceClient.PingReceived -= HandlePingReceived;
+		_deviceClient.DeviceMessageReceived -= HandleDeviceMessage;
+		_deviceClient.StatusCodeReceived -= HandleStatusCode;
+		_deviceClient.Dispose();
+	}
+
+	private void HandleOccupancyUpdated(OccupancyUpdate t) {
+		ProcessOccupancy(t);
+	}
+
+	private void HandleTrajectoriesUpdated(IReadOnlyList<Trajectory> trajectories, IReadOnlyList<Contour> contours) {
+		ProcessTrajectories(trajectories, contours);
+	}
+
+	private void HandleSettingsReceived(ChannelSpecificSettings settings) {
+		ProcessSettings(settings);
+	}
+
+	private void HandleConnected() {
+		NotifyConnected();
+	}
+
+	private void HandleDisconnecting() {
+		NotifyDisconnecting();
+	}
+
+	private void HandlePingReceived() {
+		NotifyPing();
+	}
+
+	public async Task<IScheduledReportResult> GenerateReportAsync(IScheduledReportSettings reportSettings,
+		CancellationToken token) {
+		return await _reportGenerator.GenerateReportAsync(reportSettings, token);
+	}
+
+	private void HandleDeviceMessage(ChannelLayout viewerData) {
+		ProcessDeviceMessage(viewerData);
+	}
+}

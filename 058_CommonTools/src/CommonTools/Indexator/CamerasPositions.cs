@@ -1,0 +1,11 @@
+namespace CommonTools.Indexator
+{
+	public enum CamerasPositions
+	{
+		StreetHorizontal,
+		StreetVertical,
+		BigRoomHorizontal,
+		SmallRoomHorizontal,
+		RoomVertical
+	}
+}

@@ -1,0 +1,9 @@
+namespace CommonTools.RegistryKey
+{
+	public enum RegistryKeyLocation
+	{
+		Default,
+		Hkcu,
+		Hklm
+	}
+}

@@ -1,0 +1,8 @@
+namespace CommonTools.RegistryKey
+{
+	public enum RegistryWowVersion
+	{
+		X32,
+		X6432
+	}
+}

@@ -1,0 +1,8 @@
+using System.IO;
+/// <summary>
+/// Gives the stream of the request.
+/// </summary>
+public interface HttpRequest
+{
+	Stream GetStream();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Supplies a name for display.
+/// </summary>
+public interface IDisplayNameProvider
+{
+    string GetDisplayName();
+}

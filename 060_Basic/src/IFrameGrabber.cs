@@ -1,0 +1,7 @@
+/// <summary>
+/// Pulls frames from a source until its stream ends or the grabber finishes it.
+/// </summary>
+public interface IFrameGrabber
+{
+    void GrabFrames(IFrameSource source);
+}

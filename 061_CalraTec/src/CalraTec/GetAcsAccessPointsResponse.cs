@@ -1,0 +1,31 @@
+using System.Xml.Serialization;
+using System.Xml;
+using System.Xml.Schema;
+using System.Diagnostics;
+using System.ServiceModel;
+namespace CalraTec
+{
+	[MessageContract(WrapperName="GetAcsAccessPointsResponse", WrapperNamespace="http://www.beltanosecurity.ru", IsWrapped=true)]
+	[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+	[System.Diagnostics.DebuggerStepThroughAttribute()]
+	[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+	public class GetAcsAccessPointsResponse
+	{
+		
+		[System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.beltanosecurity.ru", Order=0)]
+		[System.Xml.Serialization.XmlArray(IsNullable=true)]
+		[System.Xml.Serialization.XmlArrayItem(Namespace="http://schemas.datacontract.org/2004/07/SyteLin.BeltaNo.DAL.Entities.Entity.ACS.AccessLevels.AcsAccesPoints")]
+		public AcsAccessPointSlimInfo[] GetAcsAccessPointsResult;
+		
+		public GetAcsAccessPointsResponse()
+		{
+		}
+		
+		public GetAcsAccessPointsResponse(AcsAccessPointSlimInfo[] GetAcsAccessPointsResult)
+		{
+			this.GetAcsAccessPointsResult = GetAcsAccessPointsResult;
+		}
+	}
+	
+	
+}

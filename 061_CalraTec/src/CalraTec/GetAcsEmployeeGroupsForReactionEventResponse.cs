@@ -1,0 +1,27 @@
+namespace CalraTec {
+    using System.Diagnostics;
+    using System.Xml.Serialization;
+    using System.ComponentModel;
+    using System.ServiceModel;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [DebuggerStepThroughAttribute()]
+    [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
+    [MessageContractAttribute(WrapperName="GetAcsEmployeeGroupsForReactionEventResponse", WrapperNamespace="http://www.beltanosecurity.ru", IsWrapped=true)]
+    public partial class GetAcsEmployeeGroupsForReactionEventResponse {
+        
+        [XmlArrayAttribute(IsNullable=true)]
+        [XmlArrayItemAttribute(Namespace="http://schemas.datacontract.org/2004/07/SyteLin.BeltaNo.DAL.Entities.Entit" +
+            "y.ACS.Employees")]
+        [MessageBodyMemberAttribute(Namespace="http://www.beltanosecurity.ru", Order=0)]
+        public AcsEmployeeGroupReactionInfo[] GetAcsEmployeeGroupsForReactionEventResult;
+        
+        public GetAcsEmployeeGroupsForReactionEventResponse() {
+        }
+        
+        public GetAcsEmployeeGroupsForReactionEventResponse(AcsEmployeeGroupReactionInfo[] GetAcsEmployeeGroupsForReactionEventResult) {
+            this.GetAcsEmployeeGroupsForReactionEventResult = GetAcsEmployeeGroupsForReactionEventResult;
+        }
+    }
+}

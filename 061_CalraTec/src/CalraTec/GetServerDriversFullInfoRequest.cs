@@ -1,0 +1,42 @@
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.ServiceModel;
+using System.Xml.Serialization;
+using SyteLin.BeltaNo.DAL.Entities.DMEntity.AccountCardsATM;
+using LDriverFullInfo = SyteLin.BeltaNo.DAL.Entities.Entity.Driver.LDriverFullInfo;
+using LLastEvent = SyteLin.BeltaNo.DAL.Entities.Entity.Event.LLastEvent;
+using LogData = SyteLin.BeltaNo.DAL.Entities.Entity.Event.LogData;
+using LogMessageSortedColumn = SyteLin.BeltaNo.DAL.Entities.Entity.Event.LogMessageSortedColumn;
+using LogMessageData = SyteLin.BeltaNo.DAL.Entities.Entity.Event.LogMessageData;
+using LogMsgSubType = SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgSubType;
+using LogMsgType = SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgType;
+using LogSubjectType = SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogSubjectType;
+using SortOrder = SyteLin.BeltaNo.DAL.Entities.Entity.Main.SortOrder;
+using LNetworkChanges = SyteLin.BeltaNo.DAL.Entities.Entity.Main.LNetworkChanges;
+using SyteLin.BeltaNo.DAL.DataBase;
+
+namespace CalraTec
+{
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="GetServerDriversFullInfo", WrapperNamespace="http://www.beltanosecurity.ru", IsWrapped=true)]
+    public class GetServerDriversFullInfoRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.beltanosecurity.ru", Order=0)]
+        public string serverID;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.beltanosecurity.ru", Order=1)]
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
+        public string workplaceModuleId;
+        
+        public GetServerDriversFullInfoRequest() {
+        }
+        
+        public GetServerDriversFullInfoRequest(string serverID, string workplaceModuleId) {
+            this.serverID = serverID;
+            this.workplaceModuleId = workplaceModuleId;
+        }
+    }
+}

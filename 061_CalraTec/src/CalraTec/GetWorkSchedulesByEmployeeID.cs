@@ -1,0 +1,70 @@
+using System.Xml.Serialization;
+using System.Xml;
+using System.Xml.Schema;
+using System.Diagnostics;
+using System.ServiceModel;
+namespace CalraTec
+{
+	[MessageContract(WrapperName="GetWorkSchedulesByEmployeeID", WrapperNamespace="http://www.beltanosecurity.ru", IsWrapped=true)]
+	[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+	[System.Diagnostics.DebuggerStepThroughAttribute()]
+	[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+	public class GetWorkSchedulesByEmployeeIDRequest
+	{
+		
+		[System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.beltanosecurity.ru", Order=0)]
+		public string employeeID;
+		
+		[System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.beltanosecurity.ru", Order=1)]
+		public int pageNumber;
+		
+		[System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.beltanosecurity.ru", Order=2)]
+		public int pageSize;
+		
+		[System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.beltanosecurity.ru", Order=3)]
+		public WorkScheduleSortedColumn sortedColumn;
+		
+		[System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.beltanosecurity.ru", Order=4)]
+		public SortOrder sortOrder;
+		
+		[System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.beltanosecurity.ru", Order=5)]
+		public WorkSchedulesOwner workSchedulesOwner;
+		
+		public GetWorkSchedulesByEmployeeIDRequest()
+		{
+		}
+		
+		public GetWorkSchedulesByEmployeeIDRequest(string employeeID, int pageNumber, int pageSize, WorkScheduleSortedColumn sortedColumn, SortOrder sortOrder, WorkSchedulesOwner workSchedulesOwner)
+		{
+			this.employeeID = employeeID;
+			this.pageNumber = pageNumber;
+			this.pageSize = pageSize;
+			this.sortedColumn = sortedColumn;
+			this.sortOrder = sortOrder;
+			this.workSchedulesOwner = workSchedulesOwner;
+		}
+	}
+
+	[MessageContract(WrapperName="GetWorkSchedulesByEmployeeIDResponse", WrapperNamespace="http://www.beltanosecurity.ru", IsWrapped=true)]
+	[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+	[System.Diagnostics.DebuggerStepThroughAttribute()]
+	[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+	public class GetWorkSchedulesByEmployeeIDResponse
+	{
+		
+		[System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.beltanosecurity.ru", Order=0)]
+		[System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
+		public WorkSchedulesData GetWorkSchedulesByEmployeeIDResult;
+		
+		public GetWorkSchedulesByEmployeeIDResponse()
+		{
+		}
+		
+		public GetWorkSchedulesByEmployeeIDResponse(WorkSchedulesData GetWorkSchedulesByEmployeeIDResult)
+		{
+			this.GetWorkSchedulesByEmployeeIDResult = GetWorkSchedulesByEmployeeIDResult;
+		}
+	}
+
+	
+}

@@ -1,0 +1,24 @@
+namespace SyteLin.BeltaNo.DAL.Entities.Entity.Reaction
+{
+    using System.Runtime.Serialization;
+    using System.CodeDom.Compiler;
+    
+    
+    [GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [DataContractAttribute(Name="ReactionActionType", Namespace="http://schemas.datacontract.org/2004/07/SyteLin.BeltaNo.DAL.Entit" +
+        "ies.Entity.Reaction")]
+    public enum ReactionActionType : int {
+        
+        [EnumMemberAttribute()]
+        SendSMS = 0,
+        
+        [EnumMemberAttribute()]
+        SendEmail = 1,
+        
+        [EnumMemberAttribute()]
+        ExecuteProgram = 2,
+        
+        [EnumMemberAttribute()]
+        RecordVideo = 3,
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using Gardalor;
+using Gardalor.T103;
+using Gardalor.Archive;
+using Gardalor.Archive.DatabaseExchanger;
+using Gardalor.Archiving;
+using Gardalor.Collections;
+using Gardalor.Config;
+using Gardalor.Data;
+using Gardalor.Log;
+using Gardalor.Statuses;
+using Gardalor.Videomanager.PacketViewer;
+using Gardalor.Videomanager.Serialization;
+using Gardalor.Videomanager.Zip;
+using Gardalor.Zip.Size;
+
+namespace ArchivePlayer
+{
+    /// <summary>
+    /// Frame receiver factory for local playback. Receivers read from the archive file and archive
+    /// type currently selected in MainWindow.
+    /// </summary>
+    public class LocalArchiveFramesReceiverFabric : IArchiveFramesReceiverFabric, IService
+    {
+        public IArchiveFramesReceiver GetFramesReceiver(ArchiveFramesReceiverParams receiverParams,
+            IArchiveFramesDistributor framesDistributor, int maxBufferedVideoFrames, User user = null,
+            string forceServerUrl = null)
+        {
+            // Each call builds a new receiver, so it picks up the current selection. The user and
+            // forceServerUrl arguments are ignored.
+            return new ArchiveFramesReceiverForReadXml(receiverParams, framesDistributor, maxBufferedVideoFrames, new ZipArchiveForTimeFilesReader(MainWindow.GetArchiveReader()),MainWindow.GetArchiveType());
+        }
+
+        public IFragmentsReceiver CreateFragmentsReceiver(AuthInfo authInfo)
+        {
+            throw new NotImplementedException();
+        }
+
+        public DateTime GetArchiveActualStartTime(Guid channelId, AuthInfo authInfo)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

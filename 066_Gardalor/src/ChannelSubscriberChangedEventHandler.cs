@@ -1,0 +1,1 @@
+public delegate void ChannelSubscriberChangedEventHandler(Gardalor.IpDevices.ChannelStreamTypes channelStreamType, System.Guid subscriberId);

@@ -1,0 +1,8 @@
+namespace Gardalor.Decoders.DecodingServer.Common.SharedMemory
+{
+    internal enum SharedMemoryFileMode
+    {
+        Create,
+        OpenExisting,
+    }
+}

@@ -1,0 +1,4 @@
+interface IDecodedFrameListener
+{
+    void OnFrameDecoded(Gardalor.DecodingSystem.DecodedFrameStatus status, DecodedFrameInfo frameInfo);
+}

@@ -1,0 +1,8 @@
+public interface IDecodedFrameQueue
+{
+    void Dispose();
+    void EnqueueFrame(Gardalor.RealTimeFrameProviding.FrameRef frame);
+    int QueueLength();
+    DecodedFrame GetDecodedFrame(FrameQueueId queueId);
+    FrameStatusResult GetFrameStatus(FrameQueueId queueId);
+}

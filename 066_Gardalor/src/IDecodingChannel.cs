@@ -1,0 +1,6 @@
+interface IDecodingChannel
+{
+    ChannelSubscription Subscribe(SubscriptionParameters parameters);
+
+    void Unsubscribe(System.Guid subscriberId);
+}

@@ -1,0 +1,4 @@
+interface IFrameBufferPool : System.IDisposable
+{
+    FrameBuffer AcquireBuffer(int size);
+}
