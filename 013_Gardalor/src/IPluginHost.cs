@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using Gardalor.Archiving;
 using Gardalor.Events;
 using Gardalor.GUI.Reports;
-using Gardalor.Html;
 using Gardalor.InputControllers;
 using Gardalor.IpDevices;
 using Gardalor.IpDevices.Registration;
-using Gardalor.Localization;
+using Localization;
 
 namespace Gardalor
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.IO;
-using Gardalor.X509;
 
 namespace Gardalor
 {

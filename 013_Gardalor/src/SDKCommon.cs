@@ -65,6 +65,17 @@ namespace Gardalor
         public const string StaticAssemblyProduct = "Callevel-Gorizont";
         public const string StaticAssemblyCopyright = "Copyright © 2018";
 
+        /// <summary>User-Agent that the SDK's own HTTP requests send.</summary>
+        public static string UserAgent
+        {
+            get { return StaticAssemblyProduct + "/" + StaticVersion; }
+        }
+
+        public static string Base64EncodeString(string text)
+        {
+            return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text));
+        }
+
 		/// <summary>
 		/// Fixed ids of analytics modules and events. Changing any of them breaks matching with
 		/// anything already stored or registered under the old value.

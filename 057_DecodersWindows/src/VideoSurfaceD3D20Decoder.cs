@@ -1,4 +1,3 @@
-using Common.Video;
 using System.Drawing.Imaging;
 
 namespace Decoders.Windows

@@ -1,4 +1,4 @@
-using Gardalor.Localization;
+using Localization;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

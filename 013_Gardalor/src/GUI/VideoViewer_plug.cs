@@ -1,5 +1,4 @@
 using System;
-using Gardalor.Plugins;
 using System.Windows;
 using System.Runtime.Serialization;
 using Gardalor.Frames;

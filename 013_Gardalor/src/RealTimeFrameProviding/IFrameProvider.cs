@@ -1,5 +1,4 @@
 using System;
-using Gardalor.Detector.MultiParam;
 
 namespace Gardalor.RealTimeFrameProviding
 {

@@ -244,7 +244,7 @@ public class McHttpWebRequest
                                         int posContentType = fullFirstLine.ToUpperInvariant().IndexOf("Content-Type".ToUpperInvariant());
                                         if (posContentType >= 0)
                                         {
-                                            int posContentTypeEnd = fullFirstLine.ToUpper().IndexOf("\r\n", posContentType + "Content-Type".Length);
+                                            int posContentTypeEnd = s.IndexOf("\r\n", posContentType + "Content-Type".Length);
                                                 if (posContentTypeEnd >= 0)
                                                 {
                                                     string contentType0 = fullFirstLine.Substring(posContentType + "Content-Type".Length, posContentTypeEnd - posContentType - "Content-Type".Length);
