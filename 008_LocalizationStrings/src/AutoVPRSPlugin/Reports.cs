@@ -1,0 +1,15 @@
+namespace Localization.Strings.AutoVPRSPlugin
+{
+    /// <summary>
+    /// Generated accessors for the "AutoVPRSPlugin.Reports" strings: each key is the class path and the property
+    /// name, looked up on every read.
+    /// </summary>
+    public static class Reports
+    {
+        public static string CarReportButton => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.CarReportButton");
+        public static string DirectionIn => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.DirectionIn");
+        public static string DirectionOut => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.DirectionOut");
+        public static string DirectionUnknown => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.DirectionUnknown");
+        public static string ExportStarting => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.ExportStarting");
+    }
+}

@@ -1,0 +1,33 @@
+namespace Localization.Strings.Configurator
+{
+    /// <summary>
+    /// Generated accessors for the "Configurator.CamDiagnostic" strings: each key is the class path and the property
+    /// name, looked up on every read.
+    /// </summary>
+    public static class CamDiagnostic
+    {
+        public static string ConnectionAttemptTryingName => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.ConnectionAttemptTryingName");
+        public static string IcmpAvgReplyTimeName => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.IcmpAvgReplyTimeName");
+        public static string IcmpAvgReplyTimeTip => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.IcmpAvgReplyTimeTip");
+        public static string IcmpMaxReplyTimeName => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.IcmpMaxReplyTimeName");
+        public static string IcmpMaxReplyTimeTip => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.IcmpMaxReplyTimeTip");
+        public static string IcmpPacketLostPercentageName => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.IcmpPacketLostPercentageName");
+        public static string IcmpPacketLostPercentageTip => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.IcmpPacketLostPercentageTip");
+        public static string PacketLostCountName => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.PacketLostCountName");
+        public static string PacketLostCountTip => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.PacketLostCountTip");
+        public static string UnavaliablePortsFound => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.UnavaliablePortsFound");
+
+        public static class ConnectionStatus
+        {
+            public static string AuthorizedError => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.ConnectionStatus.AuthorizedError");
+        }
+
+        public static class LogVisualizer
+        {
+            public static string ConnectionUnknownErrorAdvice => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.LogVisualizer.ConnectionUnknownErrorAdvice");
+            public static string NextConnectionWillBeAdvice => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.LogVisualizer.NextConnectionWillBeAdvice");
+            public static string ReceivingAudioDataUnknownErrorAdvice => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.LogVisualizer.ReceivingAudioDataUnknownErrorAdvice");
+            public static string ReceivingDataUnknownErrorAdvice => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.LogVisualizer.ReceivingDataUnknownErrorAdvice");
+        }
+    }
+}

@@ -1,0 +1,40 @@
+namespace Localization.Strings.Configurator
+{
+    /// <summary>
+    /// Generated accessors for the "Configurator.PermissionsEditor" strings: each key is the class path and the property
+    /// name, looked up on every read.
+    /// </summary>
+    public static class PermissionsEditor
+    {
+        public static string Ad => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.Ad");
+        public static string AddingGroupHeader => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AddingGroupHeader");
+        public static string AddingUserHeader => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AddingUserHeader");
+        public static string Admin => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.Admin");
+        public static string AdminsGroupName => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AdminsGroupName");
+        public static string AllGrids => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllGrids");
+        public static string Allgrids => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.Allgrids");
+        public static string AllGroups => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllGroups");
+        public static string AllPlans => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllPlans");
+        public static string AllSystemRigths => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllSystemRigths");
+        public static string Archive => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.Archive");
+        public static string AttachToGroup => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AttachToGroup");
+        public static string CallevelGorizont => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CallevelGorizont");
+        public static string Comment => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.Comment");
+        public static string EditingUserHeader => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.EditingUserHeader");
+        public static string GroupEditingHeader => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.GroupEditingHeader");
+        public static string GroupSettings => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.GroupSettings");
+        public static string JuniourAdmin => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.JuniourAdmin");
+        public static string NameAndRole => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.NameAndRole");
+        public static string Operator => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.Operator");
+        public static string PasswordAreNotEquals => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.PasswordAreNotEquals");
+        public static string PasswordEmptyError => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.PasswordEmptyError");
+        public static string PlansStageName => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.PlansStageName");
+        public static string Profiles => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.Profiles");
+        public static string RigthOnSystemRigth => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.RigthOnSystemRigth");
+        public static string Role => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.Role");
+        public static string SystemRigths1 => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.SystemRigths1");
+        public static string TimeCreation => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.TimeCreation");
+        public static string UserName => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.UserName");
+        public static string UserType => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.UserType");
+    }
+}

@@ -1,0 +1,11 @@
+namespace Localization.Strings.GUI
+{
+    /// <summary>
+    /// Generated accessors for the "GUI.MonitoringGrid" strings: each key is the class path and the property
+    /// name, looked up on every read.
+    /// </summary>
+    public static class MonitoringGrid
+    {
+        public static string SelectChannelItem => LocalizationManager.Instance.Translate("GUI.MonitoringGrid.SelectChannelItem");
+    }
+}
