@@ -1,0 +1,12 @@
+namespace GUISDK.GuiEngine
+{
+    /// <summary>The buttons under a presented view. OkCancelButtons and Default are OkCancel under other names.</summary>
+    public enum WindowBottomButtons
+    {
+        OkCancel = 0,
+        OkCancelButtons = OkCancel,
+        Default = OkCancel,
+        Ok = 1,
+        None = 2
+    }
+}
