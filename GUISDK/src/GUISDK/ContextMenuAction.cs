@@ -1,0 +1,39 @@
+namespace GUISDK
+{
+    /// <summary>The commands of the trees' and lists' context menus.</summary>
+    public enum ContextMenuAction
+    {
+        Edit,
+        Delete,
+        Remove,
+        Rename,
+        ChangeName,
+        Copy,
+        Cut,
+        Paste,
+        Save,
+        MoveUp,
+        MoveDown,
+        AddChannel,
+        AddObject,
+        AddUser,
+        AddDefaultPlan,
+        AddCopyBinding,
+        AttachChannel,
+        Detach,
+        DetachChannel,
+        DeleteChannelOrServerBinding,
+        EditChannelSettings,
+        EditAttachmentAddresses,
+        EnableSecChannel,
+        DisableSecChannel,
+        ExpandTreeItemChildren,
+        CollapseTreeItemChildren,
+        GoToArchive,
+        MakeMainServer,
+        SetMainServer,
+        UnbindServer,
+        SaveConfiguratorSettings,
+        PasteConfiguratorSettings
+    }
+}

@@ -1,0 +1,68 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace GUISDK
+{
+    /// <summary>
+    /// A tree view over a <see cref="TreeViewModel"/> root: the root's children are the top lines,
+    /// and the nodes' expansion and selection follow their view models both ways.
+    /// </summary>
+    public class ExtendedTree : TreeView
+    {
+        private TreeViewModel _root;
+
+        public ExtendedTree()
+        {
+            var template = new HierarchicalDataTemplate(typeof(TreeViewModel)) { ItemsSource = new Binding("Children") };
+            var text = new FrameworkElementFactory(typeof(TextBlock));
+            text.SetBinding(TextBlock.TextProperty, new Binding("Name"));
+            template.VisualTree = text;
+            ItemTemplate = template;
+
+            var container = new Style(typeof(TreeViewItem));
+            container.Setters.Add(new Setter(TreeViewItem.IsExpandedProperty, new Binding("IsExpanded") { Mode = BindingMode.TwoWay }));
+            container.Setters.Add(new Setter(TreeViewItem.IsSelectedProperty, new Binding("IsSelected") { Mode = BindingMode.TwoWay }));
+            container.Setters.Add(new Setter(VisibilityProperty, new Binding("IsVisible") { Converter = new BooleanToVisibilityConverter() }));
+            ItemContainerStyle = container;
+
+            ReCreateRootCollection();
+        }
+
+        /// <summary>The hidden node whose children are the tree's top lines.</summary>
+        public TreeViewModel GetRoot()
+        {
+            return _root;
+        }
+
+        /// <summary>The top of what the tree shows.</summary>
+        public TreeViewModel TopVisibleNode
+        {
+            get { return _root; }
+        }
+
+        /// <summary>Starts the tree again with an empty root.</summary>
+        public void ReCreateRootCollection()
+        {
+            _root = new TreeViewModel(TreeItemType.None) { IsExpanded = true };
+            ItemsSource = _root.Children;
+        }
+
+        /// <summary>Called by the builders once the nodes are in: the top lines open.</summary>
+        public void AfterInitializeTree()
+        {
+            foreach (var node in _root.Children)
+                node.IsExpanded = true;
+        }
+
+        /// <summary>Selects the node and opens the nodes above it.</summary>
+        public void SetSelectedNode(TreeViewModel node)
+        {
+            if (node == null)
+                return;
+            for (var parent = node.Parent; parent != null; parent = parent.Parent)
+                parent.IsExpanded = true;
+            node.IsSelected = true;
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+
+namespace GUISDK
+{
+    /// <summary>
+    /// A zone of a video picture: a grid of cells (Map, one byte per cell, 1 = in the zone) laid
+    /// over the whole picture, and the same zone in pixels of a picture of a given size.
+    /// </summary>
+    public class ZoneBase
+    {
+        /// <summary>The grid that the zone editors use.</summary>
+        public const int DefaultWidth = 40, DefaultHeight = 30;
+
+        /// <summary>The zone in pixels, [y, x], after InitPixelMap.</summary>
+        public byte[,] pixelMap;
+
+        /// <summary>A zone over the whole picture on the editors' grid.</summary>
+        public ZoneBase() : this(DefaultWidth, DefaultHeight)
+        {
+        }
+
+        /// <summary>A zone over the whole picture on a grid of that many cells.</summary>
+        public ZoneBase(int width, int height)
+        {
+            Map = new byte[height, width];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                    Map[y, x] = 1;
+        }
+
+        /// <summary>A zone with a copy of the given grid, so that editing it leaves the grid as it was.</summary>
+        public ZoneBase(byte[,] map)
+        {
+            Map = (byte[,])map.Clone();
+        }
+
+        public Guid Id { get; set; } = Guid.NewGuid();
+
+        public string Name { get; set; }
+
+        /// <summary>The grid, [row, column].</summary>
+        public byte[,] Map { get; set; }
+
+        /// <summary>
+        /// Lays the grid over a picture of that size: each cell of the zone covers its share of the
+        /// pixels, the start rounded down and the end rounded up, so no pixel falls between cells.
+        /// </summary>
+        public void InitPixelMap(int pixelsWidth, int pixelsHeight)
+        {
+            int mapHeight = Map.GetLength(0), mapWidth = Map.GetLength(1);
+            pixelMap = new byte[pixelsHeight, pixelsWidth];
+            for (int y = 0; y < mapHeight; y++)
+            {
+                for (int x = 0; x < mapWidth; x++)
+                {
+                    if (Map[y, x] != 1)
+                        continue;
+                    int minX = (int)Math.Floor((double)pixelsWidth * x / mapWidth),
+                        maxX = (int)Math.Ceiling((double)pixelsWidth * (x + 1) / mapWidth),
+                        minY = (int)Math.Floor((double)pixelsHeight * y / mapHeight),
+                        maxY = (int)Math.Ceiling((double)pixelsHeight * (y + 1) / mapHeight);
+                    for (int py = minY; py < maxY; py++)
+                        for (int px = minX; px < maxX; px++)
+                            pixelMap[py, px] = 1;
+                }
+            }
+        }
+    }
+}
