@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Media;
-using System.Windows.Threading;
 using GUISDK.Helpers;
 using GUISDK.Themes;
 
@@ -95,24 +94,14 @@ namespace Gardalor.GUI
             return hit == null ? null : AncestorHelper.FindAncestor<T>(hit.VisualHit);
         }
 
-        /// <summary>Runs the action on the UI thread, at once when called there, else waiting for it.</summary>
         public static void InvokeIfRequired(Action action)
         {
-            var dispatcher = Application.Current != null ? Application.Current.Dispatcher : Dispatcher.CurrentDispatcher;
-            if (dispatcher.CheckAccess())
-                action();
-            else
-                dispatcher.Invoke(action);
+            Invoking.InvokeIfRequired(action);
         }
 
-        /// <summary>Runs the action on the UI thread, at once when called there, else later without waiting.</summary>
         public static void BeginInvokeIfRequired(Action action)
         {
-            var dispatcher = Application.Current != null ? Application.Current.Dispatcher : Dispatcher.CurrentDispatcher;
-            if (dispatcher.CheckAccess())
-                action();
-            else
-                dispatcher.BeginInvoke(action);
+            Invoking.BeginInvokeIfRequired(action);
         }
 
         /// <summary>Brings the main window of a running program (by its file name) to the front; false when none runs.</summary>

@@ -25,5 +25,11 @@ namespace GUISDK.Validators
         }
 
         protected abstract ValidationResult GetValidationResult();
+
+        /// <summary>The result that reports nothing.</summary>
+        protected ValidationResult GetEmptyValidationResult()
+        {
+            return ValidationResult.Empty;
+        }
     }
 }
