@@ -40,6 +40,12 @@ namespace Gardalor.GUI
             DependencyProperty.Register("PathImage", typeof(Geometry), typeof(MenuAction), new PropertyMetadata(null));
 
         /// <summary>
+        /// The brush that the icon geometry is painted with.
+        /// </summary>
+        public static readonly DependencyProperty PathBrushProperty =
+            DependencyProperty.Register("PathBrush", typeof(Brush), typeof(MenuAction), new PropertyMetadata(null));
+
+        /// <summary>
         /// Признак, что проигрывание архива вообще возможно.
         /// Выставляется в противоположность webViewer'у.
         /// Нужен для закрытия архива при переключении на рабочий стол.
@@ -85,6 +91,15 @@ namespace Gardalor.GUI
         {
             get { return (Geometry)GetValue(PathImageProperty); }
             set { SetValue(PathImageProperty, value); }
+        }
+
+        /// <summary>
+        /// The brush that the icon geometry is painted with.
+        /// </summary>
+        public Brush PathBrush
+        {
+            get { return (Brush)GetValue(PathBrushProperty); }
+            set { SetValue(PathBrushProperty, value); }
         }
 
         /// <summary>
