@@ -7,6 +7,7 @@ using System.Windows.Threading;
 using Gardalor;
 using Gardalor.GUI;
 using Gardalor.GUI.Reports;
+using GUISDK.Controls;
 
 namespace GUISDK.Reports
 {

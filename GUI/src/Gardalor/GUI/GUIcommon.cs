@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Media;
+using GUISDK.Controls;
 using GUISDK.Helpers;
 using GUISDK.Themes;
 

@@ -1,10 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using GUISDK.Controls;
 using GUISDK.Helpers;
 using GUISDK.Themes;
 
-namespace Gardalor.GUI
+namespace GUISDK.Controls
 {
     /// <summary>The buttons of a message box. Ok and Button0 (a single first button) are OK under other names.</summary>
     public enum McMessageBoxButton
