@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.IO;
 using FirebirdSql.Data.FirebirdClient;
 using Gardalor.Analysis.TrackerNS;
 
@@ -30,6 +32,50 @@ public abstract class TrackSearchProcedure
     {
         cmd.CommandText = CreateProcedureScript;
         cmd.ExecuteNonQuery();
+    }
+
+    /// <summary>
+    /// Runs the search through the procedure's call format: the numbers fill its places {0}..{15}
+    /// in order, the source id goes in as @srcid. Each row is one track element whose move crosses
+    /// the line (x1, y1)-(x2, y2) in the given direction (0: either) between t0 and tk, inside the
+    /// given box and size limits; at most elemCount rows.
+    /// </summary>
+    public FbDataReader ExecuteSearch(FbCommand cmd, Guid sourceId, int x1, int y1, int x2, int y2, int direction,
+        long t0, long tk, int elemCount, int xMin, int xMax, int yMin, int yMax, int wMin, int wMax, int hMin, int hMax)
+    {
+        cmd.CommandText = string.Format(CultureInfo.InvariantCulture, QueryTemplate, x1, y1, x2, y2, direction, t0, tk,
+            elemCount, xMin, xMax, yMin, yMax, wMin, wMax, hMin, hMax);
+        cmd.Parameters.Clear();
+        cmd.Parameters.Add("@srcid", FbDbType.Guid).Value = sourceId;
+        return cmd.ExecuteReader();
+    }
+
+    /// <summary>
+    /// Creates the archive's track database at the connection string's path: the tables of
+    /// TrackSchema.sql, then both search procedures.
+    /// </summary>
+    public static void CreateDatabase(string connectionString)
+    {
+        FbConnection.CreateDatabase(connectionString);
+        string schema;
+        using (Stream stream = typeof(TrackSearchProcedure).Assembly.GetManifestResourceStream("TrackSchema.sql"))
+        using (StreamReader reader = new StreamReader(stream))
+            schema = reader.ReadToEnd();
+        using (FbConnection connection = new FbConnection(connectionString))
+        {
+            connection.Open();
+            using (FbCommand cmd = connection.CreateCommand())
+            {
+                foreach (string statement in schema.Split(';'))
+                {
+                    if (statement.Trim().Length == 0) continue;
+                    cmd.CommandText = statement;
+                    cmd.ExecuteNonQuery();
+                }
+                Create(false).ExecuteCreateProcedure(cmd, typeof(TrackElementEvent).GUID, null);
+                Create(true).ExecuteCreateProcedure(cmd, typeof(TrackElementExEvent).GUID, null);
+            }
+        }
     }
 
     /// <summary>
