@@ -394,3 +394,23 @@ internal class StorageUnit
 internal class StoreState
 {
 }
+
+internal class ArchiveIdKey
+{
+}
+
+internal class ArchiveLocator
+{
+}
+
+internal class ArchiveStreamKey
+{
+}
+
+internal class FileMeta
+{
+}
+
+internal class MediaBlock
+{
+}

@@ -38,6 +38,14 @@ internal class BackupFileSet
     }
 
     /// <summary>
+    /// Whether the database was marked as damaged: its damaged copy (.CRPT) was set aside.
+    /// </summary>
+    public bool MarkedAsPerfectly
+    {
+        get { return CryptedFileExists; }
+    }
+
+    /// <summary>
     /// Проверяет, существует ли фаил первого нулевого архива
     /// </summary>
     public bool HasLevelZeroBackup
@@ -176,6 +184,15 @@ internal class BackupFileSet
         // The argument is ignored; the retry timeout is always 5 s.
         const int cTimeoutMs = 5000;
         return TryDeleteFile(RestoreFilePath, cTimeoutMs);
+    }
+
+    /// <summary>
+    /// Clears what a failed restore attempt left (the restore file), so the next attempt starts
+    /// from nothing.
+    /// </summary>
+    public bool ResetRestoreAttemptsCounter(int nRetryCount = 0)
+    {
+        return TryDeleteRestoreFile(nRetryCount);
     }
 
     /// <summary>

@@ -4,6 +4,7 @@ using FirebirdSql.Data.FirebirdClient;
 using Gardalor;
 using Gardalor.NewArchive;
 using Gardalor.Archiving;
+using Gardalor.Config;
 using System.Data.Common;
 
 /// <summary>
@@ -12,15 +13,23 @@ using System.Data.Common;
 /// </summary>
 internal abstract class BackupProviderBase
 {
-    protected readonly ArchiveProvider archiveService;
+    protected readonly IArchiveManager archiveService;
     protected readonly ArchiveConfig archiveConfig;
     protected readonly IMcLogger logger;
 
-    protected BackupProviderBase(ArchiveProvider archiveProvider, ArchiveConfig archiveConfig)
+    protected BackupProviderBase(IArchiveManager archiveProvider, ArchiveConfig archiveConfig)
     {
         this.archiveService = archiveProvider;
         this.archiveConfig = archiveConfig;
-        this.logger = LogManager.GetLogger("DatabaseBackup");
+        this.logger = Logger.CreateLogger("DatabaseBackup");
+    }
+
+    /// <summary>
+    /// Name of the Firebird server's service, from the settings; the restorer restarts it.
+    /// </summary>
+    public string FirebirdServiceName
+    {
+        get { return this.archiveConfig.FirebirdConfig.ServiceName; }
     }
 
     /// <summary>

@@ -33,7 +33,7 @@ internal class DatabaseBackupManager
     public DatabaseBackupManager(BackupProviderBase backupper, BackupFileSource provider) {
         this._provider = provider;
         this._backupper = backupper;
-        this._logger = LogManager.GetLogger("DatabaseBackup");
+        this._logger = Logger.CreateLogger("DatabaseBackup");
     }
 
     /// <summary>

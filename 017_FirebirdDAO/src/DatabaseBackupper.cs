@@ -4,6 +4,7 @@ using System.IO;
 using System.ServiceProcess;
 using Gardalor;
 using Gardalor.Archiving;
+using Gardalor.Config;
 using Gardalor.NewArchive;
 using Gardalor.Util.ThreadUtility;
 using FirebirdSql.Data.FirebirdClient;
@@ -15,7 +16,7 @@ using FirebirdSql.Data.Services;
 /// </summary>
 internal class DatabaseBackupper : BackupProviderBase
 {
-    public DatabaseBackupper(ArchiveProvider archiveProvider, ArchiveConfig archiveConfig)
+    public DatabaseBackupper(IArchiveManager archiveProvider, ArchiveConfig archiveConfig)
         : base(archiveProvider, archiveConfig) {
     }
 

@@ -20,7 +20,7 @@ internal class DatabaseRestorer
     public DatabaseRestorer(BackupProviderBase backupper, BackupFileSource provider) {
         this._provider = provider;
         this._backupper = backupper;
-        this._logger = LogManager.GetLogger("DatabaseBackup");
+        this._logger = Logger.CreateLogger("DatabaseBackup");
     }
 
     /// <summary>
@@ -90,9 +90,9 @@ internal class DatabaseRestorer
 
     private bool RestartFirebirdService() {
         try {
-            // Firebird's default Windows service name. A missing service raises ArgumentException
-            // below.
-            ServiceController serviceController = new ServiceController("FirebirdServerDefaultInstance");
+            // The Firebird service by the name in the settings (on Windows by default
+            // FirebirdServerDefaultInstance). A missing service raises ArgumentException below.
+            ServiceController serviceController = new ServiceController(this._backupper.FirebirdServiceName);
             if (serviceController.Status == ServiceControllerStatus.Running) {
                 serviceController.Stop();
                 serviceController.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(10.0));

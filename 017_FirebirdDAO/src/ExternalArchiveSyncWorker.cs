@@ -191,7 +191,7 @@ internal class ExternalArchiveSyncWorker : IDisposable
                     {
                         // Errors inside a pass are logged and the loop goes on; only the stop flag
                         // ends it.
-                        LogManager.Error(exc, "mdkwmdwkmk");
+                        Logger.LogError(exc, "mdkwmdwkmk");
                     }
                 }
             } 
@@ -199,7 +199,7 @@ internal class ExternalArchiveSyncWorker : IDisposable
         }
         catch (Exception exc)
         {
-            LogManager.Error(exc, "cklwkwk");
+            Logger.LogError(exc, "cklwkwk");
         }
         finally
         {

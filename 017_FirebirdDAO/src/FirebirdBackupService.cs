@@ -15,7 +15,7 @@ internal class FirebirdBackupService : BackupProviderBase
         /// </summary>
         private string nbackupPath = string.Empty;
 
-        public FirebirdBackupService(IArchiveManager archiveManager, Gardalor.Archiving.ArchiveConfig config)
+        public FirebirdBackupService(IArchiveManager archiveManager, Gardalor.Config.ArchiveConfig config)
             : base(archiveManager, config)
         {
         }
@@ -234,14 +234,16 @@ internal class FirebirdBackupService : BackupProviderBase
         
         
         /// <summary>
-        /// The path is looked up once and cached. An empty result is looked up again on the next
-        /// call.
+        /// The path is the one in the settings, else looked up once (in the Windows registry) and
+        /// cached. An empty result is looked up again on the next call.
         /// </summary>
         private string GetNbackupPath()
         {
             if (string.IsNullOrEmpty(nbackupPath))
             {
-                nbackupPath = NBackupLocator.FindNbackupPath();
+                nbackupPath = string.IsNullOrEmpty(archiveConfig.FirebirdConfig.NbackupPath)
+                    ? NBackupLocator.FindNbackupPath()
+                    : archiveConfig.FirebirdConfig.NbackupPath;
             }
 
             return nbackupPath;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Gardalor.NewArchive;
+using Gardalor.Config;
 
 /// <summary>
 /// Source of archive media: archives are added, then it is started and stopped, and media readers

@@ -125,7 +125,7 @@ internal class SyncIntervalList : ISnapshotStore
         }
         catch (Exception exc)
         {
-            LogManager.Error(exc, "usdhduihsudhsu");
+            Logger.LogError(exc, "usdhduihsudhsu");
         }
 
         return defaultValue;
@@ -154,7 +154,7 @@ internal class SyncIntervalList : ISnapshotStore
         }
         catch (Exception exc)
         {
-            LogManager.Error(exc, "kwddkwkdlwkdlk");
+            Logger.LogError(exc, "kwddkwkdlwkdlk");
         }
     }
 

@@ -69,7 +69,8 @@ namespace Gardalor.NewArchive
 		Main = 1,
 		Reserved = 2,
 		SdCards = 8,
-		Duplicate = 16
+		Duplicate = 16,
+		Database = 32
 	}
 }
 
