@@ -6,4 +6,9 @@ internal interface IDateFilterReader : IDisposable
     /// A null date removes the filter.
     /// </summary>
     void SetDateFilter(DateTime? date);
+
+    /// <summary>
+    /// Set when the write session wants the sync to stop between two parts.
+    /// </summary>
+    bool IsCancellationRequested { get; }
 }
