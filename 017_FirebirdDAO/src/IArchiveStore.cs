@@ -1,4 +1,5 @@
 using System;
+using Gardalor.Config;
 
 /// <summary>
 /// One drive's archive store with its file index and readers.
