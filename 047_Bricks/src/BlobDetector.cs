@@ -1,3 +1,4 @@
+using BlobBounds = GradientSample;
 using Gardalor;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 public struct ContourRecord
 {
     public CoreRef Key;
-    public ImageBuffer Label;
+    public PixelBuffer Label;
     public Byte Flag;
     public CountedPointer Tag;
 }

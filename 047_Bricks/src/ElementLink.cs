@@ -8,5 +8,5 @@ using System.Runtime.InteropServices;
 public unsafe struct ElementLink
 {
     public HandleWrapper Source;
-    public ImageBuffer* Target;
+    public PixelBuffer* Target;
 }

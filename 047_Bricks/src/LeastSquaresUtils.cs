@@ -1,7 +1,7 @@
 using System;
 // ReSharper disable InconsistentNaming
 
-public static class LeastSquaresUtils
+public static class NumericalMethods
 {
     /// <summary>
     /// Builds the normal equations for y ≈ x·b: the coefficient matrix is xᵀx and the constants are

@@ -8,6 +8,6 @@ using System.Runtime.InteropServices;
 public struct TaggedVertex
 {
     public IndexHolder Origin;
-    public ImageBuffer Target;
+    public PixelBuffer Target;
     public Byte Tag;
 }

@@ -8,6 +8,6 @@ using System.Runtime.InteropServices;
 public struct TripleIndex
 {
     public CoreRef Key;
-    public ImageBuffer First;
-    public ImageBuffer Second;
+    public PixelBuffer First;
+    public PixelBuffer Second;
 }

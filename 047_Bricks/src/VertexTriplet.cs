@@ -7,6 +7,6 @@ using System.Runtime.InteropServices;
 public struct VertexTriplet
 {
     public CoreRef Key;
-    public ImageBuffer First;
-    public ImageBuffer Second;
+    public PixelBuffer First;
+    public PixelBuffer Second;
 }

@@ -8,5 +8,5 @@ using System.Runtime.InteropServices;
 public struct WeightedValue
 {
     public Double Weight;
-    public GradientPoint Value;
+    public GradientSample Value;
 }

@@ -7,7 +7,7 @@ namespace Analysis.Bricks
 		/// <summary>
 		/// The options pointer must point to the contour clusterer's option record.
 		/// </summary>
-		protected override unsafe IntPtr CreateNativeHandle(FrameIndex* opt)
+		protected override unsafe IntPtr CreateNativeOptions(FrameIndex* opt)
 		{
 			IntPtr blockPtr = IntPtr.Zero;
 			NativeBridge.CreateContourClusterer(ref blockPtr, (ScoredValue*)opt);

@@ -8,7 +8,7 @@ namespace Analysis.Bricks
 		/// The options pointer is reinterpreted as the extractor's option record, so it must point
 		/// to that layout.
 		/// </summary>
-		protected override unsafe IntPtr CreateNativeHandle(FrameIndex* opt)
+		protected override unsafe IntPtr CreateNativeOptions(FrameIndex* opt)
 		{
 			IntPtr blockPtr = IntPtr.Zero;
 			NativeBridge.CreateRectExtractor(ref blockPtr, (ShortScore*)opt);

@@ -8,7 +8,7 @@ namespace Analysis.Bricks
 		/// <summary>
 		/// The options pointer is passed to native code as FloatImageUpdaterOptions.
 		/// </summary>
-		protected override unsafe IntPtr CreateNativeHandle(FrameIndex* opt)
+		protected override unsafe IntPtr CreateNativeOptions(FrameIndex* opt)
 		{
 			IntPtr blockPtr = IntPtr.Zero;
 			NativeBridge.CreateFloatImageUpdater(ref blockPtr, (FloatImageUpdaterOptions*)opt);

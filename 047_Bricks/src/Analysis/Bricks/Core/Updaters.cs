@@ -1,0 +1,26 @@
+namespace Analysis.Bricks
+{
+	/// <summary>
+	/// Background model: each processed frame updates the model and the result is the current
+	/// background image.
+	/// </summary>
+	public abstract class Background : Processor<BackgroundSettings, PairRecord, HandlePointer>
+	{
+		protected unsafe override SafeData<HandlePointer> ConvertResult(HandleWrapper* resptr)
+		{
+			return new SafeBackgroundResult(*(HandlePointer*)resptr);
+		}
+	}
+
+	/// <summary>
+	/// Running average of float images; the result is the current averaged image.
+	/// </summary>
+	public abstract class FloatImageUpdater<TOptions> : Processor<TOptions, DescriptorRecord, MatrixRecord>
+		where TOptions : unmanaged
+	{
+		protected unsafe override SafeData<MatrixRecord> ConvertResult(HandleWrapper* resptr)
+		{
+			return new SafeFloatImage(*((ReferenceRecord*)resptr)->Reference);
+		}
+	}
+}
