@@ -5,7 +5,7 @@ namespace Gardalor
     /// <summary>
     /// Образ кадра видеопотока
     /// </summary>
-    public class ReferencedImage : IReferencedData, IDisposable
+    public class ReferencedImage : IReferencedImage, IDisposable
     {
         private readonly DateTime _timestamp;
         private readonly System.Drawing.Size _size;
@@ -94,6 +94,15 @@ namespace Gardalor
             // The image keeps its own copy of the bytes reference, so the caller still owns and
             // must dispose the object it passed in.
             _referencedBytes = referencedBytes.CreateReferencedBytesCopy();
+        }
+
+        /// <summary>
+        /// The image's bytes pinned for native code, valid until the returned object is disposed.
+        /// </summary>
+        public IUnsafeBytes TryGetUnsafeBytes()
+        {
+            CheckDisposed();
+            return new UnsafeBytes(_referencedBytes);
         }
 
         public void Dispose()

@@ -6,6 +6,7 @@ using Gardalor;
 using Gardalor.Analysis;
 using Analysis.Bricks;
 using Size = System.Drawing.Size;
+using DisposableClassifier = System.IDisposable;
 
 // Класс-обвязка для обнаружения и распознавания людей.
 public class HumanDetector : IDisposable, IHumanDetector
@@ -114,7 +115,7 @@ public class HumanDetector : IDisposable, IHumanDetector
             // exits.
             using (var referencedBytes = _bytesManager.CreateReferencedBytesFrom(sourceImage.Data))
             {
-                using (var safeImageData = new ReferencedImage(sourceImage.Timestamp, new Size(sourceImage.Width, sourceImage.Height), sourceImage.Stride, sourceImage.BitsPerPixel, referencedBytes))
+                using (var safeImageData = ReferencedImage.CreateReferenced(sourceImage.Timestamp, new Size(sourceImage.Width, sourceImage.Height), sourceImage.Stride, sourceImage.BitsPerPixel, referencedBytes))
                 {
                     using (var safeImage = safeImageData.TryGetUnsafeBytes())
                     {

@@ -543,21 +543,23 @@ static void *rect_extract(const ExtendedRecord *in, Arena *a, void *res) {
     return res;
 }
 
-/* people detector: upright windows (width = height / 2) whose edge energy sits in the central band
-   and not at the sides; score = (centre - sides) / (centre + sides + 1); overlapping hits are
-   suppressed */
-static double window_score(const float *grad, int w, int x, int y, int ww, int wh) {
-    double centre = 0, sides = 0;
-    int nc = 0, ns = 0;
-    for (int v = y; v < y + wh; v++)
-        for (int u = x; u < x + ww; u++) {
-            int rel = (u - x) * 4 / ww;
-            if (rel == 1 || rel == 2) { centre += grad[v * w + u]; nc++; }
-            else { sides += grad[v * w + u]; ns++; }
-        }
-    centre /= nc ? nc : 1;
-    sides /= ns ? ns : 1;
-    return centre > sides ? (centre - sides) / (centre + sides + 1) : 0;
+/* people detector: an upright window (width = height / 2) scores when both inner quarters hold
+   edge energy (the two flanks of a body) and the outer quarters do not:
+   score = (min(inner) - max(outer)) / (min(inner) + max(outer) + 1); overlapping hits are
+   suppressed. grad is summed in an integral image, so each window costs a few lookups. */
+static double box_mean(const double *sum, int w, int x0, int y0, int x1, int y1) {
+    int stride = w + 1;
+    double s = sum[y1 * stride + x1] - sum[y0 * stride + x1] - sum[y1 * stride + x0] + sum[y0 * stride + x0];
+    int n = (x1 - x0) * (y1 - y0);
+    return n > 0 ? s / n : 0;
+}
+
+static double window_score(const double *sum, int w, int x, int y, int ww, int wh) {
+    int q = ww / 4;
+    double o0 = box_mean(sum, w, x, y, x + q, y + wh), i1 = box_mean(sum, w, x + q, y, x + 2 * q, y + wh);
+    double i2 = box_mean(sum, w, x + 2 * q, y, x + 3 * q, y + wh), o3 = box_mean(sum, w, x + 3 * q, y, x + ww, y + wh);
+    double inner = fmin(i1, i2), outer = fmax(o0, o3);
+    return inner > outer ? (inner - outer) / (inner + outer + 1) : 0;
 }
 
 static double overlap(const GradientSample *a, const GradientSample *b) {
@@ -573,10 +575,14 @@ static void *human(Brick *b, const ContourRecord *in, Arena *a, void *res) {
     const TripleScore *o = (const TripleScore *)b->options;
     const PixelBuffer *p = &in->label;
     int w = p->width, h = p->height, step = o->a >= 1 ? (int)o->a : 8, max = 256, n = 0;
-    float *grad = calloc((size_t)w * h + 1, sizeof(float));
-    for (int y = 1; y < h - 1; y++)
-        for (int x = 1; x < w - 1; x++)
-            grad[y * w + x] = (float)(abs(gray(p, x + 1, y) - gray(p, x - 1, y)) + abs(gray(p, x, y + 1) - gray(p, x, y - 1))) / 2;
+    double *sum = calloc((size_t)(w + 1) * (h + 1), sizeof(double));
+    for (int y = 0; y < h; y++)
+        for (int x = 0; x < w; x++) {
+            double g = 0;
+            if (x > 0 && y > 0 && x < w - 1 && y < h - 1)
+                g = (abs(gray(p, x + 1, y) - gray(p, x - 1, y)) + abs(gray(p, x, y + 1) - gray(p, x, y - 1))) / 2.0;
+            sum[(y + 1) * (w + 1) + x + 1] = g + sum[y * (w + 1) + x + 1] + sum[(y + 1) * (w + 1) + x] - sum[y * (w + 1) + x];
+        }
     WeightedValue *hits = calloc((size_t)max, sizeof(WeightedValue));
     int areas = in->flag || in->tag.count == 0 ? 1 : in->tag.count;
     GradientSample whole = { { 0, 0 }, { 1, 1 } };
@@ -587,8 +593,8 @@ static void *human(Brick *b, const ContourRecord *in, Arena *a, void *res) {
         for (int wh = minh; wh <= y1 - y0; wh = wh * 5 / 4 + 1) {
             int ww = wh / 2;
             for (int y = y0; y + wh <= y1; y += step)
-                for (int x = x0; x + ww <= x1 && ww >= 4; x += step) {
-                    double s = window_score(grad, w, x, y, ww, wh);
+                for (int x = x0; x + ww <= x1 && ww >= 8; x += step) {
+                    double s = window_score(sum, w, x, y, ww, wh);
                     if (s < o->key.score || s <= 0) continue;
                     GradientSample box = { { (float)x / w, (float)y / h }, { (float)ww / w, (float)wh / h } };
                     int merged = 0;
@@ -607,7 +613,7 @@ static void *human(Brick *b, const ContourRecord *in, Arena *a, void *res) {
     r->owner = arena_alloc(a, sizeof(WeightedValue) * (size_t)(n + 1));
     memcpy(r->owner, hits, sizeof(WeightedValue) * (size_t)n);
     free(hits);
-    free(grad);
+    free(sum);
     return res;
 }
 
