@@ -149,7 +149,7 @@ public class NativeTracker : NativeTrackerBase
     protected override bool GetZoneDetection(ref MDZoneDetectionInfo zoneDetection)
     {
         MDErrorCode err = NativeTrackerApi.GetZoneDetection(ref _nativePtrMD, ref zoneDetection);
-        return err == MDErrorCode.MDE_SUCCESS;
+        return err == MDErrorCode.SUCCESS;
     }
 
     protected override bool GetObjectInfo(ref MDObjectInfo objectInfo)
@@ -157,7 +157,7 @@ public class NativeTracker : NativeTrackerBase
         MDErrorCode err = NativeTrackerApi.GetObjectInfo(ref _nativePtrMD, ref objectInfo);
         // Failure is reported as false rather than an exception, so callers treat it as "no object
         // info".
-        return err == MDErrorCode.MDE_SUCCESS;
+        return err == MDErrorCode.SUCCESS;
     }
 
     protected override void ReleaseZone(ref MDZoneInfo zone)

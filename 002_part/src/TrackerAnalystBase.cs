@@ -187,7 +187,7 @@ public abstract class TrackerAnalystBase : VideoAnalyst
     /// Only the local copies are replaced; the running tracker keeps the settings it was created
     /// with, and the input is returned unchanged.
     /// </summary>
-    public override Gardalor.PluginSettings UpdateSettings(Guid channelID, ISettingsHost host, Gardalor.PluginSettings oldModuleSettings)
+    public override Gardalor.PluginSettings SetSettings(Guid channelID, ISettingsHost host, Gardalor.PluginSettings oldModuleSettings)
     {
         PluginSettings settings = CloneSettings(oldModuleSettings);
 
@@ -219,7 +219,7 @@ public abstract class TrackerAnalystBase : VideoAnalyst
         return null;
     }
 
-    public override void ProcessFrame(ImageData imdata,
+    public override void Process(ImageData imdata,
         Gardalor.Analysis.MotionMap motionMap,
         BackgroundImage bgImage)
     {
@@ -295,19 +295,19 @@ public abstract class TrackerAnalystBase : VideoAnalyst
         return average > _maxInputFPS;
     }
 
-    public override VAPixelFormat GetPixelFormat()
+    public override VAPixelFormat PixelFormat
     {
-        return VAPixelFormat.Format24bppRgb;
+        get { return VAPixelFormat.BGR24; }
     }
 
-    public override bool IsMotionMapRequired()
+    public virtual bool IsMotionMapRequired()
     {
         return true;
     }
 
-    public override bool IsBackgroundUpdateRequired()
+    public override bool NeedBackground
     {
-        return false;
+        get { return false; }
     }
 
     public override void Dispose()

@@ -80,7 +80,11 @@ namespace Gardalor.Analysis
         SUCCESS = 0,
         RES_INDEX_OUT_OF_RANGE = 1,
         RES_DETECTOR_NOT_READY = 2,
-        RES_INTERNAL_ERROR = 4
+        RES_INTERNAL_ERROR = 4,
+        /// <summary>
+        /// The detector no longer supports the call.
+        /// </summary>
+        MDE_FUNCTION_OBSOLETE = 8
     };
 
 
