@@ -38,6 +38,7 @@ namespace ZendeBex
 
                 var processService = new ProcessServiceWindows();
 
+            runMode:
                 if (args.Contains("-nvrmode"))
                 {
                     Logger.WriteToLog("Уходим в ветку обновления nvr");
@@ -81,7 +82,10 @@ namespace ZendeBex
                     if (i >= args.Length) break;
                     var exargs = ReadExternalArgs(args[i]);
                     if (exargs == null) break;
-                    break;
+                    // The arguments of the file (one a line) replace those of the command line, and the modes are
+                    // tried again with them.
+                    args = exargs;
+                    goto runMode;
                 }
                 // Reached when no mode matched; the catch below turns this into ErrorUnknown.
                 throw new Exception("Обнаружен недостяжимый код.");
@@ -103,12 +107,14 @@ namespace ZendeBex
             var res = new System.Collections.Generic.List<string>();
             // Splitting on quotes gives unquoted text at even indices and quoted text at odd ones.
             // Example: a "b c" d gives a, "b c", d.
+            // An executable path without spaces can come unquoted (Mono quotes it only when it holds a space): it
+            // is quoted here, so that it always stands at index 1.
+            cmdLine = System.Text.RegularExpressions.Regex.Replace(cmdLine, "^([^\" ]+)", "\"$1\"");
             var x1 = cmdLine.Split('"');
             var len = x1.Length;
             for (int i = 0; i < len; i++)
             {
-                // Index 1 is the quoted executable path when the program is started with a quoted
-                // path, so it is skipped.
+                // Index 1 is the quoted executable path, so it is skipped.
                 if (i == 1)//вынужденная мера, т.к. первый аргумент приходит криво, вообще непонятно как это правильно, т.к. очень много странностей в ОС, все сделал по принципу нечетные - пробелы, четные - строка
                     continue;
                 var iitem = x1[i];

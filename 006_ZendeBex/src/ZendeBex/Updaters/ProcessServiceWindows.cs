@@ -114,9 +114,20 @@ namespace ZendeBex.Updaters
 
             // Ordinal, case-sensitive substring matches; the updater process itself is excluded by
             // name.
-            return allProcesses.Where(process => process.ProcessName.Contains(nameTemplate)
-                                                 && process.ProcessName != currentProcessName
-                                                 && !process.ProcessName.Contains(excludeProcessNameTemplate)).ToArray();
+            return allProcesses.Where(process =>
+            {
+                try
+                {
+                    return process.ProcessName.Contains(nameTemplate)
+                           && process.ProcessName != currentProcessName
+                           && !process.ProcessName.Contains(excludeProcessNameTemplate);
+                }
+                catch (InvalidOperationException)
+                {
+                    // Under Mono the name is read only here, and a process that ended after the listing throws.
+                    return false;
+                }
+            }).ToArray();
         }
     }
 }
