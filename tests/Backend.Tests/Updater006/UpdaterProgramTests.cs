@@ -136,15 +136,26 @@ namespace Backend.Tests.Updater006
         }
 
         [Fact]
-        public void ExternalArgsFileRunsTheModeThatItHolds()
+        public void NvrModeWithALockedFileRebootsAndRunsAgainFromTheExternalArgsFile()
         {
             using (var box = new UpdaterSandbox())
             {
                 var nvr = MakeNvrFolders(box);
-                var argsFile = Path.Combine(box.Root, "externalArgsFile");
-                File.WriteAllLines(argsFile, NvrArgs(nvr).Split(' '));
+                // A file that cannot be opened counts as locked: a link to nothing.
+                var link = Path.Combine(nvr, "backup", "locked.dll");
+                System.Diagnostics.Process.Start("ln", $"-s {box.Root}/nothing {link}").WaitForExit();
+                var runOnce = Path.Combine(box.Root, "home", ".mono", "registry", "CurrentUser", "software", "microsoft", "windows", "currentversion", "runonce");
+                Directory.CreateDirectory(runOnce);
 
-                Assert.Equal(0, box.Run("-externalargs " + argsFile));
+                Assert.Equal(0, box.Run(NvrArgs(nvr)));
+                Assert.Equal("v1", File.ReadAllText(Path.Combine(nvr, "server", "server.dll")));
+                Assert.True(box.JournalHas("shutdown.exe -r -t 0 -f"));
+                var argsFile = Path.Combine(box.Package, "externalArgsFile");
+                Assert.Contains($"&quot;{box.Updater}&quot; -externalargs &quot;{argsFile}&quot;", File.ReadAllText(Path.Combine(runOnce, "values.xml")));
+
+                // After the reboot, Windows runs what RunOnce holds.
+                File.Delete(link);
+                Assert.Equal(0, box.Run($"-externalargs \"{argsFile}\""));
                 Assert.Equal("v2", File.ReadAllText(Path.Combine(nvr, "server", "server.dll")));
             }
         }
