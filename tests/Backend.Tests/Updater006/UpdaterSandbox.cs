@@ -109,12 +109,17 @@ namespace Backend.Tests.Updater006
 
         public void Dispose()
         {
-            try
+            // Programs that the updater started without waiting can still be writing to the journal.
+            for (var attempt = 0; attempt < 10 && Directory.Exists(Root); attempt++)
             {
-                Directory.Delete(Root, true);
-            }
-            catch (IOException)
-            {
+                try
+                {
+                    Directory.Delete(Root, true);
+                }
+                catch (IOException)
+                {
+                    Thread.Sleep(500);
+                }
             }
         }
     }

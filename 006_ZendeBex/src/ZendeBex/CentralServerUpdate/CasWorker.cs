@@ -83,7 +83,10 @@ namespace ZendeBex.CentralServerUpdate
             Directory.CreateDirectory(registryDirectory);
             new RegistryBackuper(ProcessService).BackupRegistry(registryDirectory);
 
-            Logger.WriteToLog("Ярлыки в бэкапе:" + new ShortcutsBackuper().BackupShortcuts(Path.Combine(backupDirectory, ShortcutsFolderName)));
+            // Made even when there is no shortcut folder to back up, so that the restore finds it.
+            var shortcutsDirectory = Path.Combine(backupDirectory, ShortcutsFolderName);
+            Directory.CreateDirectory(shortcutsDirectory);
+            Logger.WriteToLog("Ярлыки в бэкапе:" + new ShortcutsBackuper().BackupShortcuts(shortcutsDirectory));
             CopyConfigFiles(SysPaths.CommonApplicationConfigPath, Path.Combine(backupDirectory, ConfigFolderName));
 
             // The updater goes with the backup: the server starts it from there with -serverrevert.
