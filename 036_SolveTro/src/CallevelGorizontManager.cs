@@ -253,9 +253,22 @@ namespace SolveTro
             }
         }
 
+        /// <summary>
+        /// The answer carries nothing the client needs, but it must be ended and closed: an open
+        /// answer keeps its connection, and with the data stream holding another one, later
+        /// updates would wait for a free connection for ever.
+        /// </summary>
         private void UpdateResponseReady(IAsyncResult asyncResult)
         {
-
+            try
+            {
+                var request = (WebRequest)asyncResult.AsyncState;
+                request.EndGetResponse(asyncResult).Close();
+            }
+            catch (Exception e)
+            {
+                SLogger.LogException(e);
+            }
         }
 
         private void frameReceiver_Started(object sender, EventArgs args)

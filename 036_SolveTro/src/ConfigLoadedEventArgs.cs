@@ -3,11 +3,11 @@ using System;
 namespace SolveTro
 {
     /// <summary>
-    /// Carries no data, so the event alone signals that configuration has loaded.
+    /// Carries the load result and the user group; those members stand in ConfigLoader.cs.
     /// </summary>
     public delegate void ConfigLoadedEventHandler(object source, ConfigLoadedEventArgs arg);
 
-    public class ConfigLoadedEventArgs : EventArgs
+    public partial class ConfigLoadedEventArgs : EventArgs
     {
     }
 }

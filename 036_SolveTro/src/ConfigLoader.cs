@@ -298,7 +298,7 @@ namespace SolveTro
         }
     }
 
-    public class ConfigLoadedEventArgs : EventArgs
+    public partial class ConfigLoadedEventArgs : EventArgs
     {
         public StatusResult Result;
         public UserGroup UserGroup;

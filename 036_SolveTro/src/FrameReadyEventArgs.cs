@@ -3,11 +3,11 @@ using System;
 namespace SolveTro
 {
     /// <summary>
-    /// Carries no data. Handlers must fetch the frame some other way.
+    /// Carries the received part as Data; that member stands in FrameReceiver.cs.
     /// </summary>
     public delegate void FrameReadyEventHandler(object source, FrameReadyEventArgs arg);
 
-    public class FrameReadyEventArgs : EventArgs
+    public partial class FrameReadyEventArgs : EventArgs
     {
     }
 }

@@ -456,7 +456,7 @@ namespace SolveTro
 
 
 
-    public class FrameReadyEventArgs : EventArgs
+    public partial class FrameReadyEventArgs : EventArgs
     {
         public RawHttpDataWorkerResult Data;
     }
@@ -481,7 +481,7 @@ namespace SolveTro
         }
     }
 
-    public class RawChannelInfoEventArgs : EventArgs
+    public partial class RawChannelInfoEventArgs : EventArgs
     {
         public Guid QueryId;
         public string XmlInfo;

@@ -3,11 +3,11 @@ using System;
 namespace SolveTro
 {
     /// <summary>
-    /// Passes channel quality settings as a QueryIdChannelConnector.
+    /// Passes an info message as XmlInfo with its QueryId; those members stand in FrameReceiver.cs.
     /// </summary>
     public delegate void GetInfoEventHandler(object source, RawChannelInfoEventArgs args);
 
-    public class RawChannelInfoEventArgs : EventArgs
+    public partial class RawChannelInfoEventArgs : EventArgs
     {
         public QueryIdChannelConnector ConnectorInfo;
     }

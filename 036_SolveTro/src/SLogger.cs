@@ -11,12 +11,36 @@ namespace SolveTro
 
 
 
+        /// <summary>
+        /// Appends a timed line to this run's log file in isolated storage, starting the file on
+        /// the first call. A failure to write goes to the console only.
+        /// </summary>
         public static void Log(string msg)
         {
+            lock (_lockObject)
+            {
+                try
+                {
+                    if (_logFileName == null)
+                        LoadLog();
+                    CheckStore();
+                    using (IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForAssembly())
+                    using (IsolatedStorageFileStream stream = isolatedStorage.OpenFile(_logFileName, FileMode.Append))
+                    using (StreamWriter sw = new StreamWriter(stream))
+                    {
+                        sw.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " " + msg);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex);
+                }
+            }
         }
 
         public static void LogException(Exception ex)
         {
+            Log(ex.ToString());
         }
         private static object _lockObject = new object();
         /// <summary>
@@ -26,7 +50,7 @@ namespace SolveTro
         {
             try
             {
-                using (IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
+                using (IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForAssembly())
                 {
                     // The format runs from year down to second, so ordinal order of file names is
                     // also chronological order.
@@ -54,7 +78,7 @@ namespace SolveTro
         {
             try
             {
-                using (IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
+                using (IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForAssembly())
                 {
                     // Keep at least 102,400 bytes free. When less is free, ask for a quota that
                     // leaves 1,024,000 bytes free.
