@@ -16,7 +16,8 @@ namespace CameraView
     /// </summary>
     public static class ApplicationState
     {
-        public static MelneDorManager MelneDor;
+        public static CallevelGorizontManager MelneDor;
+        public static CallevelGorizontManager LtvGorizont { get { return MelneDor; } set { MelneDor = value; } }
         public static Guid SelectedChannelId;
         public static int SelectedChannelNumber = -1;
         public static NavigationService NavigationService;
@@ -38,7 +39,7 @@ namespace CameraView
         {
             try
             {
-                if (System.ComponentModel.DesignerProperties.IsInDesignTool)
+                if (System.ComponentModel.DesignerProperties.GetIsInDesignMode(new System.Windows.DependencyObject()))
                 {
                     return;
                 }

@@ -1,8 +1,10 @@
 using System;
+using System.Windows.Controls;
 using System.Windows.Browser;
 using System.Windows;
 using System.Windows.Resources;
 using System.Runtime.Serialization.Json;
+using System.Windows.Controls.Primitives;
 
 
 namespace SolveTro

@@ -18,7 +18,7 @@ namespace SolveTro
         {
             try
             {
-                if (!DesignerProperties.IsInDesignTool && IsolatedStorageSettings.ApplicationSettings != null)
+                if (LicenseManager.UsageMode != LicenseUsageMode.Designtime && IsolatedStorageSettings.ApplicationSettings != null)
                 {
                     Settings = IsolatedStorageSettings.ApplicationSettings;
                     LoadSettings();

@@ -336,7 +336,7 @@ namespace CameraView.Grids
                 var ret = new List<GridTypes>();
                 foreach (var g in GridTypes.GetValues(typeof (GridTypes)))
                 {
-                    if((GridTypes) g == GridTypes.Default)
+                    if((GridTypes) g == GridTypes.GridTypeUnknown)
                         continue;
                     int index = 0;
                     for (int i = 0; i < ret.Count; i++)

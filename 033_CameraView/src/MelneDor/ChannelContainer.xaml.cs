@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
+using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -12,7 +13,7 @@ using System.Windows.Threading;
 using CameraView.Controls;
 using CameraView.Controls.TimeLine;
 using SolveTro;
-using SolveTro.Annotations;
+using JetBrains.Annotations;
 using SolveTro.Stat;
 
 namespace CameraView.MelneDor
@@ -213,8 +214,8 @@ namespace CameraView.MelneDor
 
                 // The handler is removed before it is added, so setting Description again and
                 // again never attaches it more than once.
-                Application.Current.RootVisual.MouseLeftButtonDown -= RootVisualOnMouseLeftButtonDown;
-                Application.Current.RootVisual.MouseLeftButtonDown += RootVisualOnMouseLeftButtonDown;
+                Application.Current.MainWindow.MouseLeftButtonDown -= RootVisualOnMouseLeftButtonDown;
+                Application.Current.MainWindow.MouseLeftButtonDown += RootVisualOnMouseLeftButtonDown;
                 OnPropertyChanged(new PropertyChangedEventArgs("Description"));
             }
         }
@@ -982,7 +983,7 @@ namespace CameraView.MelneDor
             if (_checkNoConnectionDispatcherTimer != null)
                 _checkNoConnectionDispatcherTimer.Stop();
 
-            Application.Current.RootVisual.MouseLeftButtonDown -= RootVisualOnMouseLeftButtonDown;
+            Application.Current.MainWindow.MouseLeftButtonDown -= RootVisualOnMouseLeftButtonDown;
 
             _frameBuffer.Stop();
 
@@ -1050,7 +1051,7 @@ namespace CameraView.MelneDor
 
             // Path-invalid characters are trimmed only from the ends of the channel name. The time
             // uses a 12-hour clock with no AM/PM marker.
-            dialog.DefaultFileName = _channelName.Trim(Path.GetInvalidPathChars()).Trim() + " " + 
+            dialog.FileName = _channelName.Trim(Path.GetInvalidPathChars()).Trim() + " " + 
                 _lastTimeStamp.ToLocalTime().ToString("yyyy_MM_dd hh.mm.ss.fff") + ".jpg";
 
             try

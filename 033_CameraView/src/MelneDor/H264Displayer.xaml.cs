@@ -5,11 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using System.Runtime.InteropServices.Automation;
 using CameraView.MelneDor;
 using CameraView.Localization;
-using ImageTools;
-using ImageTools.IO.Jpeg;
 using SolveTro;
 using SolveTro.Sound;
 
@@ -22,7 +19,7 @@ namespace CameraView.MelneDor
         /// by one as the playback position moves forward.
         /// </summary>
         private readonly MelneDorMediaStreamSource _h264VideoSource = new MelneDorMediaStreamSource();
-        private readonly MelneDorAudioMediaStreamSource _audioSource = new MelneDorAudioMediaStreamSource();
+        private readonly CallevelGorizontAudioMediaStreamSource _audioSource = new CallevelGorizontAudioMediaStreamSource();
         private readonly DispatcherTimer _displayStatusChecktimer = new DispatcherTimer();
 
         /// <summary>
@@ -86,9 +83,6 @@ namespace CameraView.MelneDor
                 DebugGrid.Visibility = Visibility.Visible;
             }
             SoundPlayer.SetSource(_audioSource);
-            // A zero buffering time makes audio play as soon as it arrives, with no fixed startup
-            // delay added.
-            SoundPlayer.BufferingTime = new TimeSpan(0);   
         }
 
         public DateTime GetCurTimeStamp()
@@ -153,11 +147,12 @@ namespace CameraView.MelneDor
 
                 // Renders the MediaElement into a bitmap without moving it, so rotate and zoom do
                 // not show up in the capture.
-                var bitmap = new WriteableBitmap(VideoDisplay, new TranslateTransform());
-                var encoder = new JpegEncoder();
-                ExtendedImage xim = bitmap.ToImage();
+                var bitmap = new RenderTargetBitmap((int)VideoDisplay.ActualWidth, (int)VideoDisplay.ActualHeight, 96, 96, PixelFormats.Pbgra32);
+                bitmap.Render(VideoDisplay);
+                var encoder = new JpegBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(bitmap));
                 var fs = new MemoryStream();
-                encoder.Encode(xim, fs);
+                encoder.Save(fs);
                 return fs.ToArray();
             }
             catch (Exception)
@@ -382,8 +377,7 @@ namespace CameraView.MelneDor
                 return false;
             }
 
-            DebugInfo.Text = "H264 resolution:\n" + _videoWidth + "x" + _videoHeight +
-                             "\nDecodingOnGPU=" + VideoDisplay.IsDecodingOnGPU;
+            DebugInfo.Text = "H264 resolution:\n" + _videoWidth + "x" + _videoHeight;
             // The resolution is set only once. Later SPS frames with a different size do not
             // change it.
             if (!_h264VideoSource.IsResolutionSet())
@@ -412,8 +406,8 @@ namespace CameraView.MelneDor
             if (_ratio == null)
                 return null;
 
-            // The Original setting is shown as Fill.
-            if (_ratio.Ratio == ApplicationState.RatioValues.Original)
+            // The Fill setting stretches the picture.
+            if (_ratio.Ratio == ApplicationState.RatioValues.Fill)
                 return Stretch.Fill;
 
             if (_ratio.Ratio == ApplicationState.RatioValues.Uniform)

@@ -36,11 +36,9 @@ namespace CameraView.MelneDor
                 ResGrid.Visibility = System.Windows.Visibility.Visible;
             }
 
-            // The source is attached before any Play call; zero buffering time lets the
-            // MediaElement start without pre-buffering.
+            // The source is attached before any Play call.
             _audioSource.BufferLength = 500;
             SoundPlayer.SetSource(_audioSource);
-            SoundPlayer.BufferingTime = TimeSpan.Zero;
         }
 
         public DateTime GetCurTimeStamp()
@@ -89,7 +87,7 @@ namespace CameraView.MelneDor
         
 
         BitmapImage img1 = new BitmapImage();
-        private readonly MelneDorAudioMediaStreamSource _audioSource = new MelneDorAudioMediaStreamSource();
+        private readonly CallevelGorizontAudioMediaStreamSource _audioSource = new CallevelGorizontAudioMediaStreamSource();
 
         int _lastResolutionUpdateMs = 0;
 
@@ -132,7 +130,7 @@ namespace CameraView.MelneDor
                     return;
                 }
 
-                if (_ratio.Ratio == ApplicationState.RatioValues.Stretch)
+                if (_ratio.Ratio == ApplicationState.RatioValues.Fill)
                 {
                     Image.Stretch = System.Windows.Media.Stretch.Fill;
                 }

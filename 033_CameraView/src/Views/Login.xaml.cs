@@ -77,7 +77,7 @@ namespace CameraView.Views
                     port = "8080";
             }
 
-            LtvGorizontManager mgr = new LtvGorizontManager();
+            var mgr = new CallevelGorizontManager();
             ApplicationState.LtvGorizont = mgr;
             mgr.ConfigLoadedEvent += mgr_ConfigLoadedEvent;
 
@@ -91,7 +91,7 @@ namespace CameraView.Views
         {
             Dispatcher.BeginInvoke(() => LiLoadingIndicator.Visibility = Visibility.Collapsed);
 
-            if (args.Result == ConfigLoadedEventArgs.StatusResult.LoadingConfigError)
+            if (args.Result == ConfigLoadedEventArgs.StatusResult.Fail)
             {
                 Dispatcher.BeginInvoke(() =>
                 {
@@ -99,7 +99,7 @@ namespace CameraView.Views
                     TbIncorrectLogin.Visibility = Visibility.Collapsed;
                 });
             }
-            else if (args.Result == ConfigLoadedEventArgs.StatusResult.CredentialsAreIncorrect)
+            else if (args.Result == ConfigLoadedEventArgs.StatusResult.IncorrectLogin)
             {
                 Dispatcher.BeginInvoke(() =>
                 {
@@ -109,7 +109,7 @@ namespace CameraView.Views
             }
             else
             {
-                var uri = new Uri("/MultiView", UriKind.Relative);
+                var uri = new Uri("/src/Views/MultiView.xaml", UriKind.Relative);
                 Dispatcher.BeginInvoke(() =>
                 {
                     if (ApplicationState.Settings != null)
@@ -158,7 +158,7 @@ namespace CameraView.Views
 
         private void LayoutRoot_OnKeyUp(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Shift)
+            if (e.Key == Key.LeftShift || e.Key == Key.RightShift)
                 _isShiftDown = false;
         }
 
@@ -174,7 +174,7 @@ namespace CameraView.Views
             //selection length
             int sl = TbUsername.SelectionLength;
 
-            if (e.Key == Key.Shift)
+            if (e.Key == Key.LeftShift || e.Key == Key.RightShift)
             {
                 _isShiftDown = true;
                 return;

@@ -5,7 +5,7 @@ using System.Windows.Navigation;
 
 namespace CameraView.Views
 {
-    public partial class MultyView : Page
+    public partial class MultyView : NavigationPage
     {
         #region Constructors
 
@@ -28,7 +28,7 @@ namespace CameraView.Views
         {
             if (ApplicationState.LtvGorizont == null)
             {
-                var uri = new Uri("/Login", UriKind.Relative);
+                var uri = new Uri("/src/Views/Login.xaml", UriKind.Relative);
                 NavigationService.Navigate(uri);
             }
         }
@@ -43,7 +43,7 @@ namespace CameraView.Views
 
             if (ApplicationState.LtvGorizont == null)
             {
-                var uri = new Uri("/Login", UriKind.Relative);
+                var uri = new Uri("/src/Views/Login.xaml", UriKind.Relative);
                 NavigationService.Navigate(uri);
             }
         }

@@ -1,8 +1,11 @@
 // Stand-in for the browser plug-in runtime's System.Windows.Browser.HtmlPage: the web page that
 // hosts the plug-in. No browser hosts this build, so the page is the address given as the
 // program's first argument (for example http://host:port/web/index.html?lang=en), else a file
-// address of the working folder; Navigate moves the page to another address.
+// address of the working folder. Navigating the page loads the plug-in anew, so Navigate starts
+// the program again on the new address and ends this one.
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Reflection;
 
 namespace System.Windows.Browser
 {
@@ -54,6 +57,9 @@ namespace System.Windows.Browser
         {
             var document = HtmlPage.Document;
             document.SetAddress(navigateToUri.IsAbsoluteUri ? navigateToUri : new Uri(document.DocumentUri, navigateToUri));
+            Process.Start(Assembly.GetEntryAssembly().Location, "\"" + document.DocumentUri + "\"");
+            if (Application.Current != null)
+                Application.Current.Shutdown();
         }
     }
 
