@@ -180,6 +180,8 @@ namespace Backend.Tests.Updater006
                 Assert.Equal("v2", File.ReadAllText(Path.Combine(nvr, "server", "server.dll")));
                 Assert.True(box.JournalHas("Server.exe"));
                 Assert.DoesNotContain(box.JournalLines, l => l.StartsWith(ServerInstaller));
+                // The reboot is started without waiting: let it write before the journal is cleared.
+                Assert.True(box.JournalHas("cmd /C shutdown -f -r -t 5"));
 
                 File.Delete(box.Journal);
                 Assert.Equal(0, box.Run(NewRunName() + " -clientupdate -version 1.10 -serverupdate " + ClientArgs(box)));
