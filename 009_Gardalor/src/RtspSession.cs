@@ -105,7 +105,7 @@ internal class RtspSession : IDisposable
 						ResponseDecision decision = _requestHandler.HandleRequest(request);
 						string responseText = decision.Response.Serialize();
 						channel.SendMessage(responseText);
-						if (decision.Action == Gardalor.ClientServer.Rtsp.Responses.Action.ReceiveData)
+						if (decision.Action == Gardalor.ClientServer.Rtsp.Responses.Action.StartFramesSending)
 						{
 							reader = decision.FollowUp;
 							receivingData = true;

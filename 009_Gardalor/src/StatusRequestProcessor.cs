@@ -16,7 +16,7 @@ class StatusRequestProcessor : RequestProcessorBase
 		_serverStatesManager = serverStatesManager;
 	}
 
-	public override void ProcessStatus()
+	public override void ProcessRequest()
 	{
 		string configName;
 		// If there is no configuration, localized "not configured" text is shown in place of the

@@ -1,0 +1,17 @@
+namespace Gardalor
+{
+    /// <summary>The state of a video server, as its state manager reports it.</summary>
+    public enum ServerStates
+    {
+        None,
+        StartupExecuting,
+        StartupSuccess,
+        StartupWarning,
+        StartupError,
+        Started,
+        Blocked,
+        Error,
+        NoLicense,
+        IncorrectLicense,
+    }
+}
