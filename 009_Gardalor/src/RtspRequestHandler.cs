@@ -101,7 +101,7 @@ internal class RtspRequestHandler
 
     if (!CheckAndSetCSeq(getParameter, ref _seqIn)) throw new RtspException("Incorrect CSeq.");
 
-    NameValueCollection responseparams = _query.Get(getParameter.BodyLines, getParameter.Url, authInfo);
+    NameValueCollection responseparams = _query.GetParameters(getParameter.BodyLines, getParameter.Url, authInfo);
     return new ResponseDecision(getParameter.CreateResponse(responseparams), HandlingResult.Ok, Action.None, null);
   }
 
@@ -204,7 +204,7 @@ internal class RtspRequestHandler
     var range = _device.GetLastLogin(play.Url, authInfo);
     var responseText = play.CreateResponse(trackInfo, range);
 
-    Log.Trace("RTSP");
+    RtspLog.WriteDebug("RTSP");
     
     // The streams from WriteBatch go along with StartFramesSending so the caller sends frames from
     // them.

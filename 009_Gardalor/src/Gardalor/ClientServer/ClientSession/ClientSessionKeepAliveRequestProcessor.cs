@@ -1,4 +1,3 @@
-using Gardalor.Statistics.ClientApps;
 
 #region ClientSessionKeepAliveRequestProcessor
 

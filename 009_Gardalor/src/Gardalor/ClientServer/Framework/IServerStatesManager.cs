@@ -4,5 +4,8 @@ namespace Gardalor.ClientServer
     public interface IServerStatesManager
     {
         ServerStates GetState();
+
+        /// <summary>Leaves the Blocked state.</summary>
+        void Unblock();
     }
 }

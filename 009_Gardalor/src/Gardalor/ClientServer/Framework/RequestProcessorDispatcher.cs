@@ -209,11 +209,14 @@ namespace Gardalor.ClientServer
             return state == ServerStates.Blocked || state == ServerStates.StartupError || state == ServerStates.Error;
         }
 
-        /// <summary>The licence holds when the server's state says so; no state (no state manager) is no licence.</summary>
+        /// <summary>
+        /// The licence holds only in the states that the server reaches after its licence check passed; no state
+        /// (no state manager) is no licence.
+        /// </summary>
         private bool IsLicensed()
         {
             var state = GetServerState();
-            return state.HasValue && state.Value != ServerStates.NoLicense && state.Value != ServerStates.IncorrectLicense;
+            return state == ServerStates.Started || state == ServerStates.StartupSuccess || state == ServerStates.StartupWarning;
         }
 
         private bool Authenticate(AuthInfo authInfo, out User user)
@@ -235,20 +238,8 @@ namespace Gardalor.ClientServer
         public static AuthInfo ReadCredentials(HttpListenerRequest request)
         {
             var header = request.Headers["Authorization"];
-            if (header != null && header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
-            {
-                try
-                {
-                    var text = Encoding.UTF8.GetString(Convert.FromBase64String(header.Substring(6).Trim()));
-                    var colon = text.IndexOf(':');
-                    if (colon >= 0)
-                        return AuthInfo.CreateFromStrings(text.Substring(0, colon), MD5Helper.MD5HashWithCheckEmpty(text.Substring(colon + 1)));
-                }
-                catch (FormatException)
-                {
-                    return null;
-                }
-            }
+            if (header != null)
+                return AuthInfoFactory.ParseAuthInfo(header);
             var login = request.QueryString["login"];
             if (login != null)
                 return AuthInfo.CreateFromStrings(login, MD5Helper.MD5HashWithCheckEmpty(request.QueryString["password"] ?? string.Empty));

@@ -1,0 +1,79 @@
+using System;
+using Gardalor;
+using Gardalor.ClientServer;
+using Gardalor.Config;
+
+/// <summary>
+/// The running server as its request processors see it: its id, settings, state and start time. The server's
+/// host fills it in when it starts (Initialize, ServerSettings, SetNewServerSettings) and the processors read it.
+/// </summary>
+public static class ServerContext
+{
+    private static readonly object Sync = new object();
+    private static Guid _serverId;
+    private static DateTime _initTimeUtc = DateTime.UtcNow;
+    private static IServerStatesManager _statesManager;
+    private static bool _isApplyingSingleServerConfig;
+
+    /// <summary>The settings that the server runs with.</summary>
+    public static ServerSettings ServerSettings { get; set; }
+
+    /// <summary>Called by the server's host at start: its id and its state manager.</summary>
+    public static void Initialize(Guid serverId, IServerStatesManager statesManager)
+    {
+        lock (Sync)
+        {
+            _serverId = serverId;
+            _statesManager = statesManager;
+            _initTimeUtc = DateTime.UtcNow;
+        }
+    }
+
+    public static Guid GetServerId()
+    {
+        lock (Sync)
+            return _serverId;
+    }
+
+    /// <summary>When the server started, in UTC.</summary>
+    public static DateTime GetServerInitTime()
+    {
+        lock (Sync)
+            return _initTimeUtc;
+    }
+
+    /// <summary>The server's state; None until the host has given its state manager.</summary>
+    public static ServerStates GetServerState()
+    {
+        lock (Sync)
+            return _statesManager == null ? ServerStates.None : _statesManager.GetState();
+    }
+
+    /// <summary>Takes the server out of its blocked state.</summary>
+    public static void UnblockServer()
+    {
+        IServerStatesManager states;
+        lock (Sync)
+            states = _statesManager;
+        if (states != null)
+            states.Unblock();
+    }
+
+    /// <summary>True while the server applies a new configuration of its own.</summary>
+    public static bool IsApplyingSingleServerConfig()
+    {
+        lock (Sync)
+            return _isApplyingSingleServerConfig;
+    }
+
+    public static void SetApplyingSingleServerConfig(bool value)
+    {
+        lock (Sync)
+            _isApplyingSingleServerConfig = value;
+    }
+
+    public static void SetNewServerSettings(ServerSettings settings)
+    {
+        ServerSettings = settings;
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Text;
+
+namespace Gardalor
+{
+    /// <summary>Reads credentials from an HTTP or RTSP Authorization header.</summary>
+    public static class AuthInfoFactory
+    {
+        /// <summary>
+        /// "Basic base64(user:password)" gives the user and the password's hash (MD5Helper), as AuthInfo carries
+        /// them; any other header, or one that does not decode, gives null.
+        /// </summary>
+        public static AuthInfo ParseAuthInfo(string authorizationHeader)
+        {
+            if (authorizationHeader == null || !authorizationHeader.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+                return null;
+            string text;
+            try
+            {
+                text = Encoding.UTF8.GetString(Convert.FromBase64String(authorizationHeader.Substring(6).Trim()));
+            }
+            catch (FormatException)
+            {
+                return null;
+            }
+            var colon = text.IndexOf(':');
+            if (colon < 0)
+                return null;
+            return AuthInfo.CreateFromStrings(text.Substring(0, colon), MD5Helper.MD5HashWithCheckEmpty(text.Substring(colon + 1)));
+        }
+    }
+}

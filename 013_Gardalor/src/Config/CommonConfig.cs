@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Gardalor.Config
+{
+    /// <summary>
+    /// The configuration of a whole system of servers, kept as one serialized object: its servers, channels
+    /// (under security objects), the rights of user groups to each channel, users, groups and the super user.
+    /// </summary>
+    [Serializable]
+    public class CommonConfig
+    {
+        public CommonConfig()
+        {
+            Id = Guid.NewGuid();
+            Servers = new List<SecServer>();
+            Users = new List<User>();
+            UserGroups = new List<UserGroup>();
+            ChannelsConfig = new ChannelsConfig();
+            ChannelsBindings = new Dictionary<Guid, ChannelBindings>();
+        }
+
+        public Guid Id { get; set; }
+
+        public string Name { get; set; }
+
+        /// <summary>Changes with each saved revision of the configuration.</summary>
+        public Guid RevId { get; set; }
+
+        public DateTime TimeStamp { get; set; }
+
+        public string SuperUser { get; set; }
+
+        /// <summary>The super user's password hash (MD5Helper).</summary>
+        public string SuperPass { get; set; }
+
+        public List<SecServer> Servers { get; set; }
+
+        public List<User> Users { get; set; }
+
+        public List<UserGroup> UserGroups { get; set; }
+
+        public ChannelsConfig ChannelsConfig { get; set; }
+
+        /// <summary>What each user group may do with each channel, by channel id.</summary>
+        public Dictionary<Guid, ChannelBindings> ChannelsBindings { get; set; }
+
+        public SecServer GetServer(Guid serverId)
+        {
+            return Servers.FirstOrDefault(s => s.Id == serverId);
+        }
+    }
+
+    /// <summary>A server of the system.</summary>
+    [Serializable]
+    public class SecServer
+    {
+        public Guid Id { get; set; }
+
+        public string Name { get; set; }
+
+        public string Ip { get; set; }
+
+        public int Port { get; set; }
+    }
+
+    /// <summary>The channels of the configuration, each bound to the server that runs it.</summary>
+    [Serializable]
+    public class ChannelsConfig
+    {
+        public ChannelsConfig()
+        {
+            SecChannels = new List<SecChannel>();
+        }
+
+        public List<SecChannel> SecChannels { get; set; }
+
+        public SecChannel GetChannel(Guid channelId)
+        {
+            return SecChannels.FirstOrDefault(c => c.Id == channelId);
+        }
+    }
+
+    /// <summary>A video channel of the configuration.</summary>
+    [Serializable]
+    public class SecChannel
+    {
+        public Guid Id { get; set; }
+
+        public string Name { get; set; }
+
+        /// <summary>The server that runs the channel.</summary>
+        public Guid ServerId { get; set; }
+    }
+
+    /// <summary>The user groups that are refused a channel's live video or its archive.</summary>
+    [Serializable]
+    public class ChannelBindings
+    {
+        public ChannelBindings()
+        {
+            RealTimeForbiddenGroups = new List<Guid>();
+            ArchiveForbiddenGroups = new List<Guid>();
+        }
+
+        public List<Guid> RealTimeForbiddenGroups { get; set; }
+
+        public List<Guid> ArchiveForbiddenGroups { get; set; }
+
+        public bool IsRealTimeForbidden(UserGroup group)
+        {
+            return group != null && RealTimeForbiddenGroups.Contains(group.Id);
+        }
+
+        public bool IsArchiveForbidden(UserGroup group)
+        {
+            return group != null && ArchiveForbiddenGroups.Contains(group.Id);
+        }
+    }
+
+    /// <summary>A channel with its rights, as the channels reader finds it.</summary>
+    public class ChannelFullConfig
+    {
+        public ChannelFullConfig(SecChannel chDef, ChannelBindings bindings)
+        {
+            ChDef = chDef;
+            Bindings = bindings ?? new ChannelBindings();
+        }
+
+        public SecChannel ChDef { get; private set; }
+
+        public ChannelBindings Bindings { get; private set; }
+    }
+
+    /// <summary>Reads the configuration that the server runs (null while it has none).</summary>
+    public interface ICommonConfigReader
+    {
+        CommonConfig GetCommonConfig();
+    }
+
+    /// <summary>Finds the channels of the configuration.</summary>
+    public interface IChannelsConfigReader
+    {
+        /// <summary>The channel and its rights, or null when the configuration has no such channel.</summary>
+        ChannelFullConfig FindChannelConfig(Guid channelId);
+
+        IEnumerable<SecChannel> SecChannels { get; }
+    }
+}
