@@ -81,7 +81,7 @@ internal class ExportArchiveCommandProcessor
     _multiServerConfigReader = multiServerConfigReader;
     _chunkedResponseWriterFactory =
       platformServicesProvider
-        .GetChunkedResponseWriterFactory();
+        .GetStreamWriterFactory();
   }
 
   public override void
@@ -286,7 +286,7 @@ internal class ExportArchiveCommandProcessor
       ChunkedWriter
         binaryWriter =
           _chunkedResponseWriterFactory
-            .CreateWriter(
+            .CreateChunkedWriter(
               GetResponse().OutputStream,
               5,
               0)

@@ -105,7 +105,7 @@ class WebContentProcessor : RequestProcessorBase
                 //Chunked mode is not working with ASP.NET server
                 this.HttpListenerResponse.SendChunked = false;
 
-                using (ChunkedWriter compressor = _server.DataProcessor.CreateCompressor(this.HttpListenerResponse.OutputStream, 5, 0))
+                using (ChunkedWriter compressor = _server.GetStreamWriterFactory().CreateChunkedWriter(this.HttpListenerResponse.OutputStream, 5, 0))
                 {
                     using (FileStream  fileData = new System.IO.FileStream(fname, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                     {

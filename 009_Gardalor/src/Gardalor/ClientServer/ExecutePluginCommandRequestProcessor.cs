@@ -138,7 +138,7 @@ namespace Gardalor.ClientServer
 			var chunksCount = (resultBytes.Length + SendChunkSize - 1) / SendChunkSize;
 			var packageBytes = SerializationHelper.TrySerialize((object)new LargePayloadWrapper(chunksCount));
 
-			using (var windowedStreamWriter = _platformServicesProvider.GetServices().CreateChunkedWriter(OutputStream, 5, 0))
+			using (var windowedStreamWriter = _platformServicesProvider.GetStreamWriterFactory().CreateChunkedWriter(OutputStream, 5, 0))
 			{
 				WriteData(windowedStreamWriter, packageBytes, 0, packageBytes.Length);
 				for (int pos = 0; pos < resultBytes.Length; pos += SendChunkSize)

@@ -1,0 +1,65 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Gardalor.PlatformDependent.SystemClock;
+
+namespace Gardalor.ClientServer
+{
+    /// <summary>
+    /// The services of the machine that the server's processors use: writers for long answers, the system clock,
+    /// restart and shutdown of the machine. One instance serves the whole server.
+    /// </summary>
+    public class PlatformServicesProvider : IService
+    {
+        private readonly ChunkedResponseWriterFactory _writerFactory = new ChunkedResponseWriterFactory();
+
+        public ChunkedResponseWriterFactory GetStreamWriterFactory()
+        {
+            return _writerFactory;
+        }
+
+        public SystemClockService CreateSystemClock()
+        {
+            return new SystemClockService();
+        }
+
+        public SystemControlService GetSystemControlService()
+        {
+            return new SystemControlService();
+        }
+    }
+
+    /// <summary>Makes the writers of long answers (see ChunkedWriter).</summary>
+    public class ChunkedResponseWriterFactory
+    {
+        public ChunkedWriter CreateChunkedWriter(Stream stream, int bufferedBlocks, int timeoutMs)
+        {
+            return new ChunkedWriter(stream, bufferedBlocks, timeoutMs);
+        }
+    }
+
+    /// <summary>Restarts or shuts down the machine at once, with the system's own command.</summary>
+    public class SystemControlService
+    {
+        public void ForceRestart()
+        {
+            Run(IsWindows ? "shutdown" : "shutdown", IsWindows ? "/r /f /t 0" : "-r now");
+        }
+
+        public void ForceShutdown()
+        {
+            Run(IsWindows ? "shutdown" : "shutdown", IsWindows ? "/s /f /t 0" : "-h now");
+        }
+
+        internal static bool IsWindows
+        {
+            get { return Environment.OSVersion.Platform == PlatformID.Win32NT; }
+        }
+
+        internal static void Run(string file, string arguments)
+        {
+            using (var process = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, CreateNoWindow = true }))
+                process.WaitForExit();
+        }
+    }
+}
