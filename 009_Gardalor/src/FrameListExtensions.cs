@@ -12,7 +12,7 @@ internal static class FrameListExtensions
       var item = frames.ElementAt(index);
       if (item != null &&
           item.
-            IsIndependentFrame())
+            IsKeyFrame())
         return index;
     }
     return -1;

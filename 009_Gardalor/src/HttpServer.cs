@@ -661,7 +661,7 @@ public class RawHttpDataWorker
 
     private string getLoopBackUrl()
     {
-        return ServerContext.GetLtvServerConfiguration().GetStringOption(IPAddress.Loopback.ToString());
+        return ServerContext.GetGatewayResolver().GetInternalWebUrlBasedOnBindingAddress(IPAddress.Loopback.ToString());
     }
 
     public void Start()

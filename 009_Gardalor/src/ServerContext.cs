@@ -49,6 +49,12 @@ public static class ServerContext
             return _statesManager == null ? ServerStates.None : _statesManager.GetState();
     }
 
+    /// <summary>Where the server finds the mobile gateway that it runs beside itself.</summary>
+    public static GatewayResolver GetGatewayResolver()
+    {
+        return new GatewayResolver(ServerSettings);
+    }
+
     /// <summary>Takes the server out of its blocked state.</summary>
     public static void UnblockServer()
     {
@@ -75,5 +81,24 @@ public static class ServerContext
     public static void SetNewServerSettings(ServerSettings settings)
     {
         ServerSettings = settings;
+    }
+}
+
+/// <summary>The address of the mobile gateway, from the gateway port of the server's settings.</summary>
+public class GatewayResolver
+{
+    private readonly ServerSettings _settings;
+
+    public GatewayResolver(ServerSettings settings)
+    {
+        _settings = settings;
+    }
+
+    /// <summary>"http://host:port" of the gateway on the given address of this machine; empty without settings.</summary>
+    public string GetInternalWebUrlBasedOnBindingAddress(string host)
+    {
+        if (_settings == null || _settings.GatewaySettings == null)
+            return string.Empty;
+        return "http://" + host + ":" + _settings.GatewaySettings.Port;
     }
 }

@@ -2,6 +2,13 @@ using System;
 
 namespace Gardalor
 {
+    /// <summary>Where a user is kept.</summary>
+    public enum UserType
+    {
+        Standart,
+        External,
+    }
+
     /// <summary>
     /// Credentials that a request carries: the user name and the password as the configuration keeps it
     /// (its MD5 hash, see MD5Helper).
@@ -18,6 +25,9 @@ namespace Gardalor
         public string UserName { get; private set; }
 
         public string Password { get; private set; }
+
+        /// <summary>Where the user is kept: in the configuration (Standart) or in an external directory.</summary>
+        public UserType UserType { get; set; }
 
         public static AuthInfo CreateFromStrings(string userName, string password)
         {

@@ -35,6 +35,7 @@ namespace Backend.Tests.ClientServer009
             Services[typeof(IGeneralConfigParamsReader)] = authorizator;
             Services[typeof(IChannelsConfigReader)] = authorizator;
             Services[typeof(IServerStatesManager)] = States;
+            Services[typeof(PlatformServicesProvider)] = new PlatformServicesProvider();
 
             var locator = new RequestProcessorsLocator();
             locator.AddRequestProcessorsFromAssembly(typeof(RequestProcessorBase).Assembly);

@@ -225,7 +225,7 @@ class DataRequestProcessor : RequestProcessorBase {
             // Null settings leave the gateway allowed. The forbid check comes before any session
             // validation.
             if (_serverSettings != null && _serverSettings.GatewaySettings.ForbidGateway) {
-                HttpHelper.WriteResponse(GetContext().Response, HttpStatusCode.Forbidden, "TalroRel is forbidden");    
+                HttpHelper.SendWebErrorMessage(GetContext().Response, HttpStatusCode.Forbidden, "TalroRel is forbidden");    
                 return;
             }
             var guid = GetChannelsSessionId();
@@ -405,7 +405,7 @@ class DataRequestProcessor : RequestProcessorBase {
 
         if (!archiveChannel.isData.HasValue) {
             if (archiveChannel.data.Length > 0) {
-                var xml = CreateFrameHeader(archiveChannel.Channel, archiveChannel.IsArchive ? "archive" : "realtime", archiveChannel.data.Length, archiveChannel.timestamp, archiveChannel.QueryId);
+                var xml = CreateFrameHeader(archiveChannel.MessageType, archiveChannel.IsArchive ? "archive" : "realtime", archiveChannel.data.Length, archiveChannel.timestamp, archiveChannel.QueryId);
                 result = new byte[xml.Length + archiveChannel.data.Length];
                 System.Buffer.BlockCopy(xml, 0, result, 0, xml.Length);
                 System.Buffer.BlockCopy(archiveChannel.data.Data, archiveChannel.data.Offset, result, xml.Length, archiveChannel.data.Length);
@@ -508,7 +508,7 @@ class DataRequestProcessor : RequestProcessorBase {
                             cookieValue = cookie.Value;
 
 
-                        RawHttpDataWorker gv = new RawHttpDataWorker(GetUserHostAddress(), newReqChannel, cookieValue);
+                        RawHttpDataWorker gv = new RawHttpDataWorker(GetCredentials(), newReqChannel, cookieValue);
                         gv.Start();
 
                         queuegvs.Add(gv);

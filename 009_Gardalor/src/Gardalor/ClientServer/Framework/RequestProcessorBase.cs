@@ -33,6 +33,10 @@ namespace Gardalor.ClientServer
 
         protected HttpListenerResponse Response { get { return _context.Response; } }
 
+        protected HttpListenerRequest HttpListenerRequest { get { return _context.Request; } }
+
+        protected HttpListenerResponse HttpListenerResponse { get { return _context.Response; } }
+
         /// <summary>Hands the processor its request; called by the dispatcher before Execute.</summary>
         public void Attach(HttpListenerContext context, AuthInfo session, User user)
         {
@@ -150,6 +154,47 @@ namespace Gardalor.ClientServer
             {
                 Logger.LogException(e, "SendEmptyResponseWithError");
             }
+        }
+
+        /// <summary>
+        /// The header of one part of a streamed answer, as the clients' stream parsers read it: Content-Type,
+        /// Content-Length, Timestamp (local time as text), BinaryTimestamp (DateTime.ToBinary), a blank line.
+        /// </summary>
+        protected static byte[] CreateDataHeader(string contentType, int length, DateTime timestampUtc)
+        {
+            return Encoding.UTF8.GetBytes(DataHeaderLines(contentType, length, timestampUtc) + "\r\n");
+        }
+
+        /// <summary>The header of a frame part, which also says whether it is "realtime" or "archive" and which query it answers.</summary>
+        protected static byte[] CreateFrameHeader(string contentType, string kind, int length, DateTime timestampUtc, Guid queryId)
+        {
+            return Encoding.UTF8.GetBytes(DataHeaderLines(contentType, length, timestampUtc) +
+                                          "Kind: " + kind + "\r\nQueryId: " + queryId + "\r\n\r\n");
+        }
+
+        /// <summary>A text message of a streamed answer, such as "End of archive".</summary>
+        protected static string CreateXmlHeader(string message)
+        {
+            return "<?xml version=\"1.0\" encoding=\"utf-8\"?><message>" + System.Security.SecurityElement.Escape(message) + "</message>";
+        }
+
+        /// <summary>What keeps a streamed answer alive while it has nothing to send: an empty line, which the parsers skip.</summary>
+        protected byte[] GetKeepAlivePacket()
+        {
+            return Encoding.ASCII.GetBytes("\r\n");
+        }
+
+        /// <summary>The client's session cookie (RelayState), passed on to the requests made for it; null when it sent none.</summary>
+        protected Cookie GetSessionCookie()
+        {
+            return _context.Request.Cookies["RelayState"];
+        }
+
+        private static string DataHeaderLines(string contentType, int length, DateTime timestampUtc)
+        {
+            return "Content-Type: " + contentType + "\r\nContent-Length: " + length +
+                   "\r\nTimestamp: " + timestampUtc.ToLocalTime().ToString("dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) +
+                   "\r\nBinaryTimestamp: " + timestampUtc.ToBinary() + "\r\n";
         }
 
         private void WriteText(HttpStatusCode code, string text)

@@ -23,6 +23,11 @@ namespace Gardalor.ClientServer
             return new SystemClockService();
         }
 
+        internal HttpRequestClient CreateHttpRequestClient()
+        {
+            return new HttpRequestClient();
+        }
+
         public SystemControlService GetSystemControlService()
         {
             return new SystemControlService();

@@ -68,7 +68,7 @@ namespace Gardalor.ClientServer.RawProcessors.Queues
         return base._Shrink();
 
       if (!_lastEnqueuedData.
-        IsIndependentFrame())
+        IsKeyFrame())
         return false;
 
       bool shrunk = false;

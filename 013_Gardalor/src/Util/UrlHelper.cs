@@ -1,0 +1,35 @@
+using System;
+
+namespace Gardalor.Util
+{
+    /// <summary>Host and port of addresses given as URLs ("http://host:port/...") or as "host:port".</summary>
+    public static class UrlHelper
+    {
+        public static string GetHostFromUrl(string url)
+        {
+            Uri uri;
+            if (TryParse(url, out uri))
+                return uri.Host;
+            return url;
+        }
+
+        /// <summary>The address's port, or <paramref name="defaultPort"/> when it names none.</summary>
+        public static int GetPortFromUrl(string url, int defaultPort)
+        {
+            Uri uri;
+            if (TryParse(url, out uri) && !uri.IsDefaultPort && uri.Port > 0)
+                return uri.Port;
+            return defaultPort;
+        }
+
+        private static bool TryParse(string url, out Uri uri)
+        {
+            uri = null;
+            if (string.IsNullOrEmpty(url))
+                return false;
+            if (!url.Contains("://"))
+                url = "tcp://" + url;
+            return Uri.TryCreate(url, UriKind.Absolute, out uri);
+        }
+    }
+}
