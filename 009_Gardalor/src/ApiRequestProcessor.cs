@@ -65,32 +65,32 @@ internal class ApiRequestProcessor : RequestProcessorBase
         }
         catch (ConfigStorageConfigurationSaveException e)
         {
-            Writer.StatusCode = (int) HttpStatusCode.Conflict;
+            Response.StatusCode = (int) HttpStatusCode.Conflict;
             response = new RestErrorDescription($"Concurrent config modification is detected ({Request.RawUrl} | {Request.HttpMethod})");
             s_logger.LogException(e, $"Concurrent config modification is detected ({Request.RawUrl} | {Request.HttpMethod})");
         }
         catch (RestNotFoundException e)
         {
-            Writer.StatusCode = (int) HttpStatusCode.NotFound;
+            Response.StatusCode = (int) HttpStatusCode.NotFound;
             response = new RestErrorDescription($"Resource is not found ({Request.RawUrl} | {Request.HttpMethod})");
             s_logger.LogException(e, $"Resource is not found ({Request.RawUrl} | {Request.HttpMethod})");
         }
         catch (RestForbiddenException e)
         {
-            Writer.StatusCode = (int) HttpStatusCode.Forbidden;
+            Response.StatusCode = (int) HttpStatusCode.Forbidden;
             response = new RestErrorDescription($"Resource is forbidden for user {Session.UserName} ({Request.RawUrl} | {Request.HttpMethod})");
             s_logger.LogException(e, $"Resource is forbidden for user {Session.UserName} ({Request.RawUrl} | {Request.HttpMethod})");
         }
         catch (RestParsingException e)
         {
-            Writer.StatusCode = (int) HttpStatusCode.BadRequest;
+            Response.StatusCode = (int) HttpStatusCode.BadRequest;
             response = new RestErrorDescription($"Rest parsing exception: {e.Message} ({Request.RawUrl} | {Request.HttpMethod})");
             s_logger.LogException(e, $"RestParsingException: {Request.RawUrl} ({Request.HttpMethod})");
         }
         catch (RestUnknownException e)
         {
             // This covers a disabled API and a missing config, as well as mapper errors.
-            Writer.StatusCode = (int) HttpStatusCode.BadRequest;
+            Response.StatusCode = (int) HttpStatusCode.BadRequest;
             response = new RestErrorDescription($"Rest unknown exception: {e.Message} ({Request.RawUrl} | {Request.HttpMethod})");
             s_logger.LogException(e, $"RestUnknownException: {Request.RawUrl} ({Request.HttpMethod})");
         }
@@ -98,7 +98,7 @@ internal class ApiRequestProcessor : RequestProcessorBase
         {
             // Anything not caught above is reported as 400 with no detail, and the exception
             // itself goes only to the log.
-            Writer.StatusCode = (int) HttpStatusCode.BadRequest;
+            Response.StatusCode = (int) HttpStatusCode.BadRequest;
             response = new RestErrorDescription($"Exception occured ({Request.RawUrl} | {Request.HttpMethod})");
             s_logger.LogException(e, $"Exception: {Request.RawUrl} ({Request.HttpMethod})");
         }
@@ -138,15 +138,15 @@ internal class ApiRequestProcessor : RequestProcessorBase
         // The request body is never read and is closed before the response is written.
         Request.InputStream.Close();
 
-        Writer.ContentType = "text/json";
-        Writer.ContentEncoding = Encoding.UTF8;
+        Response.ContentType = "text/json";
+        Response.ContentEncoding = Encoding.UTF8;
 
         var str = JsonConvert.SerializeObject(response);
         var bytes = Encoding.UTF8.GetBytes(str);
 
         // This must be the UTF-8 byte count, not the string length, because non-ASCII names take
         // more than one byte per character.
-        Writer.ContentLength64 = bytes.Length;
-        Writer.OutputStream.Write(bytes, 0, bytes.Length);
+        Response.ContentLength64 = bytes.Length;
+        Response.OutputStream.Write(bytes, 0, bytes.Length);
     }
 }

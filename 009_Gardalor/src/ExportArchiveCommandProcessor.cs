@@ -85,7 +85,7 @@ internal class ExportArchiveCommandProcessor
   }
 
   public override void
-    Process() {
+    ProcessRequest() {
     Log.LogInfo("ExportArchive");
     ValidateRequest();
     CheckAccess();

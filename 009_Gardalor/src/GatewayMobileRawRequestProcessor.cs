@@ -38,10 +38,10 @@ internal class ServerSettingsRequestProcessor : RequestProcessorBase
 
     protected override void _WriteCommonHeaders()
     {
-        GetRequestResponse().AddHeader("Access-Control-Allow-Origin", "*");
+        GetResponse().AddHeader("Access-Control-Allow-Origin", "*");
     }
 
-    public override void ProcessRawRequest()
+    public override void ProcessRequest()
     {
         Statistic.MethodCalled("HttpSiteVideo");
 
@@ -49,20 +49,20 @@ internal class ServerSettingsRequestProcessor : RequestProcessorBase
         {
             if (_serverSettings.GatewaySettings.ForbidGateway)
             {
-                HttpHelper.SendWebErrorMessage(GetRequestResolver().Response, HttpStatusCode.Forbidden, "TalroRel is forbidden");
+                HttpHelper.SendWebErrorMessage(GetContext().Response, HttpStatusCode.Forbidden, "TalroRel is forbidden");
                 return;
             }
         }
 
         var appConfigManager = ServerContext.GetGatewayResolver();
 
-        var ip = UrlHelper.GetHostFromUrl(GetRequestContext().LocalEndPoint.ToString());
+        var ip = UrlHelper.GetHostFromUrl(GetRequest().LocalEndPoint.ToString());
 
         var address = appConfigManager.GetInternalWebUrlBasedOnBindingAddress(ip);
         if (string.IsNullOrEmpty(address))
         {
             Logger.LogInfo("Ошибка получения адреса TalroRel, возможно приложение не работает. Закрываем запрос.");
-            HttpHelper.SendWebErrorMessage(GetRequestResolver().Response, HttpStatusCode.NotFound, "TalroRel not found");
+            HttpHelper.SendWebErrorMessage(GetContext().Response, HttpStatusCode.NotFound, "TalroRel not found");
             return;
         }
 
@@ -70,12 +70,12 @@ internal class ServerSettingsRequestProcessor : RequestProcessorBase
         {
             var httpRequestClient = _platformServicesProvider.CreateHttpRequestClient();
 
-            HttpHelper.ProxyHttpRequest(GetRequestResolver(), httpRequestClient, address, _responseTimeout);
+            HttpHelper.ProxyHttpRequest(GetContext(), httpRequestClient, address, _responseTimeout);
         }
         else
         {
-            GetRequestContext().InputStream.Close();
-            GetRequestResponse().Redirect(address + GetRequestContext().RawUrl);
+            GetRequest().InputStream.Close();
+            GetResponse().Redirect(address + GetRequest().RawUrl);
         }
     }
     #endregion

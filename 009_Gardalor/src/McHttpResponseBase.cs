@@ -17,7 +17,7 @@ public abstract class McHttpResponseBase
 
   private readonly Action<HttpStatusCode, string, string> _sendResponse;
 
-  protected abstract string ResponseMimeType {
+  protected abstract string ContentType {
     get;
   }
 
@@ -73,7 +73,7 @@ public abstract class McHttpResponseBase
     string text = SerializeResponse(response);
     _sendResponse(
       HttpStatusCode.OK,
-      ResponseMimeType,
+      ContentType,
       text);
   }
 
@@ -107,7 +107,7 @@ public abstract class McHttpResponseBase
       BuildErrorBody(legacyStatusCode, message);
     _sendResponse(
       statusCode,
-      ResponseMimeType,
+      ContentType,
       arg);
   }
 

@@ -24,10 +24,12 @@ internal abstract class MessageChannelBase : IDisposable, IMessageChannel
   /// <summary>
   /// Флаг того, что в видеопоток есть сообщения для отправки.
   /// </summary>
-  public abstract bool IsOpen
+  public bool IsOpen
   {
-    get;
+    get { return IsDataAvailable(); }
   }
+
+  public abstract bool IsDataAvailable();
 
   /// <summary>
   /// Конструктор TextMessager.

@@ -1,19 +1,17 @@
 using System;
-using Gardalor;
+using Gardalor.ClientServer;
 
-/// <summary>The journal of what request processors did for their clients: the log "Requests".</summary>
+/// <summary>The journal of what request processors did for their clients, written to each request's own log.</summary>
 internal static class ProcessorEventJournal
 {
-    private static readonly IMcLogger Log = Logger.CreateLogger("Requests");
-
-    public static void LogRequest(object processor, string message)
+    public static void LogRequest(ClientRequestContext context, string message)
     {
-        Log.LogInfo(processor + ": " + message);
+        context.LoggerInstance.LogInfo(context.GetFormattedLogStr(message));
     }
 
-    public static void LogError(object processor, Exception exception, string message)
+    public static void LogError(ClientRequestContext context, Exception exception, string message)
     {
-        Log.LogException(exception, processor + ": " + message);
+        context.LoggerInstance.LogException(exception, context.GetFormattedLogStr(message));
     }
 }
 

@@ -44,7 +44,7 @@ class SpecialArchiveEventsRequestProcessor : AuthorizedRequestProcessor
 		SetStandardTimeWindowsHeaders();
 	}
 
-	public override void ProcessSpecialEvents()
+	public override void ProcessRequest()
 	{
 		ProcessingResult.TrySetSuccessSafe("SpecialArchiveEvents");
 		// The request body is not used, so the input stream is closed at once.

@@ -23,7 +23,7 @@ class UpdateServerRequestProcessor : RequestProcessorBase
   /// <summary>
   /// Executes update server query and exits the application when the update succeeds.
   /// </summary>
-  public override void Process()
+  public override void ProcessRequest()
   {
     const string loggerName = "Upgrade";
     Logger.

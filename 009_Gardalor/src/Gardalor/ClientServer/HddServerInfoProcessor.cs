@@ -64,7 +64,7 @@ class HddStatusRequestProcessor : RequestProcessorBase
 		_platformServicesProvider = platformServicesProvider;
 	}
 
-	public override void ProcessHddStatus()
+	public override void ProcessRequest()
 	{
 		ProcessingResult.TrySetSuccessSafe("HddStatus");
 		HddServerInfo info = ConvertToServerInfo(ServerInfoProvider2.Get(_serverConfigReader, _serverStatusService, _serverReserving, _platformServicesProvider));

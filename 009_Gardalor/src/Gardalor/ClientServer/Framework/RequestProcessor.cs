@@ -9,9 +9,10 @@ namespace Gardalor.ClientServer
     /// goes to OutputStream as frames (FrameHeaderBuilder): the answer objects, or the exception that refused
     /// or broke the request.
     /// </summary>
-    public abstract class TypedRequestProcessor
+    public abstract class TypedRequestProcessor : ClientRequestContext
     {
         private static readonly AntifloodService DefaultAntiflood = new AntifloodService();
+        private static readonly IMcLogger RequestsLog = Logger.CreateLogger("Requests");
 
         /// <summary>Who sent the request.</summary>
         public ClientData ClientData { get; private set; }
@@ -52,6 +53,16 @@ namespace Gardalor.ClientServer
             Buffer.BlockCopy(header, 0, frame, 0, header.Length);
             Buffer.BlockCopy(bytes, 0, frame, header.Length, bytes.Length);
             return writer.Write(frame, 0, frame.Length, true);
+        }
+
+        IMcLogger ClientRequestContext.LoggerInstance
+        {
+            get { return RequestsLog; }
+        }
+
+        string ClientRequestContext.GetFormattedLogStr(string info)
+        {
+            return string.Format("[{0}] {1}: {2}", ClientData == null ? string.Empty : ClientData.ClientAddress, this, info);
         }
 
         /// <summary>
