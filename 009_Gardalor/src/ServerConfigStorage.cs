@@ -40,7 +40,7 @@ internal class ServerConfigStorage : IService, IServerSettingsCache, ISingleServ
         if (_commonConfigKeeper.TryGetData(out config))
             return new SingleServerConfig(config);
 
-        _logger.LogInfo($"{nameof(SingleServerConfigModifier)} не удалось прочитать файл конфигурации сервера");
+        _logger.LogInfo($"{nameof(ServerConfigStorage)} не удалось прочитать файл конфигурации сервера");
         return null;
     }
 
@@ -54,7 +54,7 @@ internal class ServerConfigStorage : IService, IServerSettingsCache, ISingleServ
         if (_serverIdKeeper.TryGetData(out serverId))
             return new Guid(serverId);
 
-        _logger.LogInfo($"{nameof(SingleServerConfigModifier)} не удалось прочитать идентификатор сервера");
+        _logger.LogInfo($"{nameof(ServerConfigStorage)} не удалось прочитать идентификатор сервера");
         return Guid.Empty;
     }
 
@@ -72,7 +72,7 @@ internal class ServerConfigStorage : IService, IServerSettingsCache, ISingleServ
             return serverSettings;
         }
 
-        _logger.LogInfo($"{nameof(SingleServerConfigModifier)} не удалось прочитать файл конфигурации сервера");
+        _logger.LogInfo($"{nameof(ServerConfigStorage)} не удалось прочитать файл конфигурации сервера");
         return null;
     }
 

@@ -1,0 +1,73 @@
+using System;
+using System.Configuration;
+
+namespace Gardalor.Config
+{
+    /// <summary>What a server runs on: an ordinary machine, or the maker's video recorder.</summary>
+    public enum LtvGorizontEdition
+    {
+        Software,
+        Nvr,
+    }
+
+    /// <summary>
+    /// The edition of this server (appSettings "Edition", Software when not set) and the functions that each edition
+    /// offers: restarting the machine, installing a licence file, the drives' hardware and the network through
+    /// the client belong to the recorder; logs and UPnP are offered by both.
+    /// </summary>
+    public static class LtvGorizontEditionCapabilities
+    {
+        public static LtvGorizontEdition GetCurrentServerEdition()
+        {
+            LtvGorizontEdition edition;
+            var text = ConfigurationManager.AppSettings["Edition"];
+            return text != null && Enum.TryParse(text, true, out edition) ? edition : LtvGorizontEdition.Software;
+        }
+
+        public static bool IsSupportRestart(LtvGorizontEdition edition)
+        {
+            return edition == LtvGorizontEdition.Nvr;
+        }
+
+        public static bool IsSupportInstallLicence(LtvGorizontEdition edition)
+        {
+            return edition == LtvGorizontEdition.Nvr;
+        }
+
+        public static bool IsSupportDriveHadwareInfo(LtvGorizontEdition edition)
+        {
+            return edition == LtvGorizontEdition.Nvr;
+        }
+
+        public static bool IsSupportGetLogs(LtvGorizontEdition edition)
+        {
+            return true;
+        }
+
+        public static bool IsSupportUpnp(LtvGorizontEdition edition)
+        {
+            return true;
+        }
+    }
+
+    /// <summary>The settings that a new server starts with.</summary>
+    public class ServerSettingsDefaults
+    {
+        private static readonly ServerSettingsDefaults Instance = new ServerSettingsDefaults();
+
+        public static ServerSettingsDefaults GetInstance()
+        {
+            return Instance;
+        }
+
+        public ServerSettingsDefaults GetDefaultConfig()
+        {
+            return this;
+        }
+
+        public ServerSettings GetDefaultValue()
+        {
+            return new ServerSettings();
+        }
+    }
+}
