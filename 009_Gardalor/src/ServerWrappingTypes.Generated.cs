@@ -13,12 +13,15 @@ using Gardalor.MobilePush;
 /// <summary>
 /// Builds the receivers for one network client: plain, named by a control code, or relayed.
 /// </summary>
+// Left out of the build: older twin of IMessageChannelFactory (NetworkReader_Base.cs holds the one RtspSession calls).
+#if SERVER_WRAPPING_LEFTOVERS
 internal interface IMessageChannelFactory
 {
     IMessageReceiver CreateChannel(INetworkClient streamReceiver, IBytesMemoryManager manager);
     IMessageReceiver CreateNamedChannel(INetworkClient streamReceiver, IBytesMemoryManager manager, string controlCode);
     IMessageReceiver CreateRelayChannel(INetworkClient streamReceiver, IBytesMemoryManager manager, string controlCode);
 }
+#endif
 
 internal static class JsonFieldNames
 {
@@ -26,6 +29,8 @@ internal static class JsonFieldNames
     public const string StatusField = "status";
 }
 
+// Left out of the build: older generation of the RTSP text channels (INetworkClient, IMessageReceiver, TextChannelBase stand nowhere); the *MessageChannel.cs files replace them.
+#if SERVER_WRAPPING_LEFTOVERS
 internal partial class NetworkTextChannel : TextChannelBase
 {
     public override bool IsConnected() {
@@ -147,7 +152,10 @@ internal class BufferedTextChannel : TextChannelBase
         }
     }
 }
+#endif
 
+// Left out of the build: twin of IServerSettingsStore in NetHttpServer_ws.cs.
+#if SERVER_WRAPPING_LEFTOVERS
 public interface IServerSettingsStore : IService
 {
     void SaveServerSettings(ServerSettings serverSettings);
@@ -155,6 +163,7 @@ public interface IServerSettingsStore : IService
     Guid GenerateServerId();
     ServerSettings GenerateNewServerSettings();
 }
+#endif
 
 internal static class MediaTypes
 {
@@ -167,6 +176,8 @@ internal static class PlatformNames
     public const string WebPlatformName = "Web";
 }
 
+// Left out of the build: no caller, and the licence store and session types they name stand nowhere.
+#if SERVER_WRAPPING_LEFTOVERS
 public interface ILicenseManagerFactory : IService
 {
     ILicenseManager GetLicenseManager(int serverIndex);
@@ -183,6 +194,7 @@ internal interface IAuthExpiryReader
 {
     DateTime? GetSessionExpiry(string login, AuthInfo auth);
 }
+#endif
 
 public interface IWatchdogClient
 {
@@ -194,6 +206,8 @@ public interface IWatchdogClient
     Task<bool> IsAliveAsync(CancellationToken ct = default(CancellationToken));
 }
 
+// Left out of the build: ILicenseManager: no caller; IMobilePushSender and IMobilePushDeviceRegistry: twins of IMobilePushSender.cs and IMobilePushDeviceRegistry.cs.
+#if SERVER_WRAPPING_LEFTOVERS
 public interface ILicenseManager : IReplicationArchiveProvider
 {
     event Action<AvailabilityStatus> AvailabilityChanged;
@@ -218,3 +232,4 @@ public interface IMobilePushDeviceRegistry : IService
     bool CanSendTo(MobilePushDeviceInfo info);
     bool IsDeviceActive(MobilePushDeviceInfo info);
 }
+#endif

@@ -7,11 +7,11 @@ namespace Gardalor.ClientServer
         NeedAuth = true, NeedConfig = true, NeedLicense = true, NeedSameVersion = false)]
     public class MobilePushRequestProcessor : RequestProcessor<MobilePushRequest>
     {
-        private readonly IMobilePushService _mobilePush;
+        private readonly IMobilePushSender _mobilePush;
 
         #region Constructors & Destructor
 
-        public MobilePushRequestProcessor(IMobilePushService mobilePush)
+        public MobilePushRequestProcessor(IMobilePushSender mobilePush)
         {
             _mobilePush = mobilePush;
         }
