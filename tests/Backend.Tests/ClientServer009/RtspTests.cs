@@ -30,7 +30,7 @@ namespace Backend.Tests.ClientServer009
         public void SessionAnswersOptionsDescribeSetupAndTeardown()
         {
             var session = new FakeSession();
-            var handler = new RtspRequestHandler(new NoMemory(), session);
+            var handler = new RtspRequestHandler(new BytesMemoryManager(1 << 20, 65536), session);
             var auth = "Authorization: Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("admin:secret")) + "\r\n";
 
             var options = handler.HandleRequest("OPTIONS " + Url + " RTSP/1.0\r\nCSeq: 1\r\n\r\n");
@@ -54,17 +54,17 @@ namespace Backend.Tests.ClientServer009
         public void BrokenSequenceUnknownSourceAndRefusedLoginAreErrors()
         {
             var session = new FakeSession();
-            var handler = new RtspRequestHandler(new NoMemory(), session);
+            var handler = new RtspRequestHandler(new BytesMemoryManager(1 << 20, 65536), session);
             handler.HandleRequest("OPTIONS " + Url + " RTSP/1.0\r\nCSeq: 1\r\n\r\n");
 
             // CSeq must grow by one.
             Assert.Throws<RtspException>(() => handler.HandleRequest("OPTIONS " + Url + " RTSP/1.0\r\nCSeq: 5\r\n\r\n"));
 
-            var fresh = new RtspRequestHandler(new NoMemory(), session);
+            var fresh = new RtspRequestHandler(new BytesMemoryManager(1 << 20, 65536), session);
             session.Source = null;
             Assert.Throws<RtspException>(() => fresh.HandleRequest("DESCRIBE " + Url + " RTSP/1.0\r\nCSeq: 1\r\n\r\n"));
 
-            var refused = new RtspRequestHandler(new NoMemory(), new FakeSession { RefuseLogin = true });
+            var refused = new RtspRequestHandler(new BytesMemoryManager(1 << 20, 65536), new FakeSession { RefuseLogin = true });
             refused.HandleRequest("OPTIONS " + Url + " RTSP/1.0\r\nCSeq: 1\r\n\r\n");
             var decision = refused.HandleRequest("DESCRIBE " + Url + " RTSP/1.0\r\nCSeq: 2\r\n\r\n");
             Assert.Equal(HandlingResult.ClientUnauthorized, decision.HandlingResult);
@@ -102,19 +102,6 @@ namespace Backend.Tests.ClientServer009
             {
                 return null;
             }
-
-            public void Dispose()
-            {
-            }
-        }
-
-        private sealed class NoMemory : IBytesMemoryManager
-        {
-            public IReferencedBytes CreateReferencedBytes(int size) { throw new NotSupportedException(); }
-
-            public IReferencedBytes CreateReferencedBytesFrom(byte[] bytes) { throw new NotSupportedException(); }
-
-            public IReferencedBytes CreateReferencedBytesFrom(byte[] bytes, int offset, int count) { throw new NotSupportedException(); }
 
             public void Dispose()
             {
