@@ -65,7 +65,7 @@ public abstract class McHttpResponseBase
           headers,
           HttpRequestHeader.Accept,
           "application/json"))
-      return new ApplicationResponseProcessor(sendResponse, impl);
+      return new SerializedResponseProcessor(sendResponse, impl);
     return new TextResponseProcessor(sendResponse, impl);
   }
 

@@ -62,7 +62,7 @@ internal class RtspParams
     private RtspParams()
     {
         Password = string.Empty;
-        StreamType = StreamTypes.AvPrimary;
+        StreamType = StreamTypes.Main;
         Speed = 1;
         IsForward = true;
     }
@@ -142,7 +142,7 @@ internal class RtspParams
         // Only "alternative" selects the secondary stream. Any other value keeps the primary one.
         if (values.TryGetValue("streamtype", out value) && string.Compare(value, "alternative", StringComparison.InvariantCultureIgnoreCase) == 0)
         {
-            instance.StreamType = StreamTypes.AvSecondary;
+            instance.StreamType = StreamTypes.Alternative;
         }
     }
 
