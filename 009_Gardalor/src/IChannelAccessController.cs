@@ -16,4 +16,8 @@ internal interface IChannelAccessController
 	/// The result can depend on the mode, since isArchiveMode selects live or archive access.
 	/// </summary>
 	bool IsChannelForbidden(Gardalor.Config.User user, Guid channelId, bool isArchiveMode);
+
+	bool IsAuthorizationDisabled { get; }
+
+	bool IsMjpegAllowed { get; }
 }

@@ -152,7 +152,7 @@ class RtspMediaSource : IDisposable, IPayloadInfo
         var data = frameRef.FrameWrapper.Frame.UndecodedRefData;
         if(session.Tracks.FirstOrDefault(track => track.SupportsFrameType(RtpFrameTypes.Mjpeg)) == null)
             return null;
-        if(!channelAccessController.IsMjpegEnabled)
+        if(!channelAccessController.IsMjpegAllowed)
             return null;
         var timestamp = videoTimestampGenerator.NextTimestamp();
         using(var frames = new ReferencedList<RtpPacket>()) {
@@ -195,7 +195,7 @@ class RtspMediaSource : IDisposable, IPayloadInfo
         }
         // MJPEG with access disabled does not end startup and falls through to a copy that
         // TryPacketizeMjpeg then refuses.
-        if(fr.FrameWrapper.IsMjpeg() && channelAccessController.IsMjpegEnabled) {
+        if(fr.FrameWrapper.IsMjpeg() && channelAccessController.IsMjpegAllowed) {
             receivingFramesContext.startupPending = false;
             if(receivingFramesContext.huffmanCoeffsFailed) {
                 // When the limiter refuses a frame, null is returned and the loop skips that

@@ -16,18 +16,30 @@ namespace Gardalor
     [Serializable]
     public class AuthInfo
     {
+        public AuthInfo()
+            : this(string.Empty, string.Empty)
+        {
+        }
+
         public AuthInfo(string userName, string password)
         {
             UserName = userName ?? string.Empty;
             Password = password ?? string.Empty;
         }
 
-        public string UserName { get; private set; }
+        public string UserName { get; set; }
 
-        public string Password { get; private set; }
+        public string Password { get; set; }
 
         /// <summary>Where the user is kept: in the configuration (Standart) or in an external directory.</summary>
         public UserType UserType { get; set; }
+
+        /// <summary>True for a user of an external directory (UserType External).</summary>
+        public bool IsExternalUser
+        {
+            get { return UserType == UserType.External; }
+            set { UserType = value ? UserType.External : UserType.Standart; }
+        }
 
         public static AuthInfo CreateFromStrings(string userName, string password)
         {

@@ -7,8 +7,8 @@ namespace Gardalor
     public static class AuthInfoFactory
     {
         /// <summary>
-        /// "Basic base64(user:password)" gives the user and the password's hash (MD5Helper), as AuthInfo carries
-        /// them; any other header, or one that does not decode, gives null.
+        /// "Basic base64(user:password)" gives the user and the password as the client typed it (the caller hashes
+        /// it, see MD5Helper); any other header, or one that does not decode, gives null.
         /// </summary>
         public static AuthInfo ParseAuthInfo(string authorizationHeader)
         {
@@ -26,7 +26,7 @@ namespace Gardalor
             var colon = text.IndexOf(':');
             if (colon < 0)
                 return null;
-            return AuthInfo.CreateFromStrings(text.Substring(0, colon), MD5Helper.MD5HashWithCheckEmpty(text.Substring(colon + 1)));
+            return AuthInfo.CreateFromStrings(text.Substring(0, colon), text.Substring(colon + 1));
         }
     }
 }

@@ -82,16 +82,77 @@ namespace Gardalor.Config
         }
     }
 
-    /// <summary>A video channel of the configuration.</summary>
+    /// <summary>A video channel of the configuration: its device, streams, sound, archive and analytics settings.</summary>
     [Serializable]
-    public class SecChannel
+    public class SecChannel : IChannelDescription
     {
+        public SecChannel()
+        {
+            AttachedAnalysts = new List<Guid>();
+            ArchiveEnabled = true;
+        }
+
         public Guid Id { get; set; }
 
         public string Name { get; set; }
 
         /// <summary>The server that runs the channel.</summary>
         public Guid ServerId { get; set; }
+
+        public bool IsUseDeviceArchive { get; set; }
+
+        /// <summary>The device type (driver) of the channel's camera.</summary>
+        public Guid DevTypeId { get; set; }
+
+        public bool DeviceArchiveSynchronization { get; set; }
+
+        public DeviceStorageType DeviceStorageType { get; set; }
+
+        public bool ArchiveEnabled { get; set; }
+
+        public bool IsIndexatorEnabled { get; set; }
+
+        public bool IsInteractiveSearchEnabled { get; set; }
+
+        public bool IsDisabled { get; set; }
+
+        public int AnalyzeTemp { get; set; }
+
+        public bool IsFaceDetectorEnabled { get; set; }
+
+        public string OptionalDeviceName { get; set; }
+
+        public bool IsPTZ { get; set; }
+
+        public bool IsSoundOn { get; set; }
+
+        public bool IsSoundRecOn { get; set; }
+
+        public bool IsTransmitSoundOn { get; set; }
+
+        public bool UseAlternativeStream { get; set; }
+
+        public bool UseDeinterlacing { get; set; }
+
+        /// <summary>The camera's address.</summary>
+        public string Ip { get; set; }
+
+        public List<Guid> AttachedAnalysts { get; set; }
+
+        public bool? IsUseAlternativeDecoder { get; set; }
+
+        public string IpAndPort { get; set; }
+
+        public RotationModes MainStreamRotationMode { get; set; }
+
+        public RotationModes AltStreamRotationMode { get; set; }
+
+        public StreamTypes ArchiveStreamType { get; set; }
+
+        /// <summary>The camera's login and password.</summary>
+        public string Login { get; set; }
+
+        public string Password { get; set; }
     }
 
     /// <summary>The user groups that are refused a channel's live video or its archive.</summary>

@@ -40,7 +40,7 @@ namespace Backend.Tests.ClientServer009
             Assert.Contains("Content-Type: application/sdp", describe);
             Assert.Contains("a=control:trackID=1", describe);
             Assert.Equal("admin", session.LastAuth.UserName);
-            Assert.Equal(MD5Helper.MD5Hash("secret"), session.LastAuth.Password);
+            Assert.Equal("secret", session.LastAuth.Password);
 
             var setup = handler.HandleRequest("SETUP " + Url + "/trackID=1 RTSP/1.0\r\nCSeq: 3\r\nTransport: RTP/AVP/TCP;unicast;interleaved=2-3\r\n\r\n");
             Assert.Contains("Transport: RTP/AVP/TCP;unicast;interleaved=2-3", setup.Response.Serialize());

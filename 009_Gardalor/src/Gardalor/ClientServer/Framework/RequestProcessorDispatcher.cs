@@ -239,7 +239,10 @@ namespace Gardalor.ClientServer
         {
             var header = request.Headers["Authorization"];
             if (header != null)
-                return AuthInfoFactory.ParseAuthInfo(header);
+            {
+                var plain = AuthInfoFactory.ParseAuthInfo(header);
+                return plain == null ? null : AuthInfo.CreateFromStrings(plain.UserName, MD5Helper.MD5HashWithCheckEmpty(plain.Password));
+            }
             var login = request.QueryString["login"];
             if (login != null)
                 return AuthInfo.CreateFromStrings(login, MD5Helper.MD5HashWithCheckEmpty(request.QueryString["password"] ?? string.Empty));
