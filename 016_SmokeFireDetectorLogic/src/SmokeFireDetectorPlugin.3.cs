@@ -24,7 +24,7 @@ public class SmokeFireDetectorPlugin : IPlugin
     /// <summary>
     /// код плагина
     /// </summary>
-    public string Code => "LtvGorizont";
+    public string Manufacturer => "LtvGorizont";
     /// <summary>
     /// Метод загрузки плагина
     /// </summary>

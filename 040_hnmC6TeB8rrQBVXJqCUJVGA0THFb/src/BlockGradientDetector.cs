@@ -63,7 +63,7 @@ public class BlockGradientDetector : TamperDetectorBase
     {
         if (!b)
             return Tampering.Common.TamperingType.None;
-        return Tampering.Common.TamperingType.Brightness;
+        return Tampering.Common.TamperingType.Defocusing;
     }
 
     private MotionSample[] РазбитьНаБлоки(byte[] dataImg, bool[] маска, bool[] фоновые)

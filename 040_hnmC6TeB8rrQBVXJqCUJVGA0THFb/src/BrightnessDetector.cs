@@ -79,7 +79,7 @@ public class BrightnessDetector : TamperDetectorBase
 		{
 			return Tampering.Common.TamperingType.None;
 		}
-		return Tampering.Common.TamperingType.Blinding;
+		return Tampering.Common.TamperingType.Lightening;
 	}
 
 	/// <summary>

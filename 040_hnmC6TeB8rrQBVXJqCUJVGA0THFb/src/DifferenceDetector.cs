@@ -46,7 +46,7 @@ internal class DifferenceDetector : TamperDetectorBase
 		{
 			return Tampering.Common.TamperingType.None;
 		}
-		return Tampering.Common.TamperingType.SceneChange;
+		return Tampering.Common.TamperingType.CameraMoving;
 	}
     public class DifferenceResult : TamperDetectorBase.DetectionResultBase
     {

@@ -43,7 +43,7 @@ internal class FrameHistoryDetector : TamperDetectorBase
     {
         if (!b)
             return Tampering.Common.TamperingType.None;
-        return Tampering.Common.TamperingType.Flip;
+        return Tampering.Common.TamperingType.CameraMoving;
     }
 
     private float ДоляИзменений(byte[] фон1, byte[] фон2, int count)

@@ -70,7 +70,7 @@ public class SpectralBrightnessDetector : TamperDetectorBase
     {
         if (!b)
             return Tampering.Common.TamperingType.None;
-        return Tampering.Common.TamperingType.Brightness;
+        return Tampering.Common.TamperingType.Defocusing;
     }
 
     /// <summary>

@@ -1,7 +1,7 @@
 using Gardalor;
 using Gardalor.Analysis;
 using Gardalor.RealTimeFrameProviding;
-using Localization.Strings;
+using Plugins = Localization.Strings.Plugins;
 using System;
 using System.Runtime.InteropServices;
 using Tampering.Common;
@@ -46,14 +46,15 @@ public class TamperingAnalyst : VideoAnalyst
 
     private DateTime _startTime;
 
-    public override void Start(Guid id, IPluginAnalystToolSet toolSet,
+    public override void Initialize(Guid id, IPluginAnalystToolSet toolSet,
         PluginEnvironment environment)
     {
         // The cast throws if the channel settings are of another type.
         TamperingSettings tamperingSettings = (TamperingSettings) environment.pluginSettings.channelSpecificSettings;
 
 
-        _enabledTypes =
+        // The kinds chosen in the channel settings; with none stored, every kind is looked for.
+        _enabledTypes = tamperingSettings != null ? tamperingSettings.Enum :
             TamperingType.Defocusing |
             TamperingType.Lightening |
             TamperingType.CameraCovered |
@@ -95,7 +96,7 @@ public class TamperingAnalyst : VideoAnalyst
         _startTime = DateTime.UtcNow;
     }
 
-    public override void ProcessFrame(ImageData frame, MotionMap motionMap,
+    public override void Process(ImageData frame, MotionMap motionMap,
         BackgroundImage background)
     {
         try
@@ -132,7 +133,12 @@ public class TamperingAnalyst : VideoAnalyst
         }
     }
 
-    public override bool IsThreadSafe() => true;
+    public bool IsThreadSafe() => true;
+
+    /// <summary>
+    /// The detectors compare each frame with the channel's background.
+    /// </summary>
+    public override bool NeedBackground => true;
 
     private bool IsStartupDelay(DateTime now)
     {
@@ -183,17 +189,17 @@ public class TamperingAnalyst : VideoAnalyst
         return (value & flags) != 0;
     }
 
-    public override void Shutdown()
+    public override void Dispose()
     {
     }
 
-    public override PluginSettings ApplySettings(Guid id, ISettingsHost settingsUI,
+    public override PluginSettings SetSettings(Guid id, ISettingsHost settingsUI,
         PluginSettings defaultSettings)
     {
         return defaultSettings;
     }
 
-    public override bool IsCompatible() => true;
+    public bool IsCompatible() => true;
 
     private void RaiseEvents(TamperingType types)
     {

@@ -1,7 +1,7 @@
 using Gardalor;
 using Gardalor.Analysis;
 using Gardalor.RealTimeFrameProviding;
-using Localization.Strings;
+using Plugins = Localization.Strings.Plugins;
 using System;
 using System.Runtime.InteropServices;
 using Localization;
@@ -16,7 +16,7 @@ public class TamperingPlugin : IPlugin
 
     public string Name => Plugins.Tampering.TamperingPluginName;
 
-    public string ProviderTag => "LtvGorizont";
+    public string Manufacturer => "LtvGorizont";
 
     private static IMcLogMgr _logger;
 
@@ -31,6 +31,9 @@ public class TamperingPlugin : IPlugin
         // Set before the analyst is registered so TamperingAnalyst can log through the static
         // Logger.
         Logger = host.GetLogManager();
+        host.RegisterExternalEvent(typeof(Tampering.Common.TamperingOnScreenEvent));
+        host.RegisterExternalEvent(typeof(Tampering.Common.TamperingAlertEvent));
+        host.RegisterExternalEvent(typeof(Tampering.Common.TamperingNoAlertEvent));
         host.RegisterAnalyst(typeof (TamperingAnalyst));
     }
 }

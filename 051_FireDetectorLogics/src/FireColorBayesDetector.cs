@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Gardalor;
-using Ltv.Gorizont.Sdk.DomainObjects.ArmPackage.Organization;
-using Ltv.Gorizont.Sdk.DomainObjects.Enums;
-using Ltv.Gorizont.Sdk.DomainObjects.IOPackage.ShapePackage;
-using Ltv.Gorizont.Sdk.PlugIns.AnalyticApi;
-using Ltv.Gorizont.Sdk.PlugIns.ConfigurationApi;
 using Ltv.Gorizont.Sdk.PlugIns.Math.Metrics.Grayscale;
 
 /// <summary>

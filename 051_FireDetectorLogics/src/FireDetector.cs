@@ -60,18 +60,18 @@ public class FireDetector : IDisposable, IMotionDetector
     ChannelMap objectsGroup = fireDetector.GetRegionValue(detectFrame.Region);
     phasesTimeCounter[0].Stop();
 
-    ChannelMap motionValues = fireDetector.GetMotionValue(detectFrame.MotionMap);
+    ChannelMap motionValues = fireDetector.FromMotionMap(detectFrame.MotionMap);
 
     phasesTimeCounter[1].Start();
     ChannelMap regionValues = fireDetector.SetRegionValue(detectFrame.Region, objectsGroup);
     phasesTimeCounter[1].Stop();
 
     phasesTimeCounter[2].Start();
-    ChannelMap colorValues = fireDetector.GetColorValue(detectFrame.Region, objectsGroup);
+    ChannelMap colorValues = fireDetector.MergeRegionValue(detectFrame.Region, objectsGroup);
     phasesTimeCounter[2].Stop();
 
     // Compares against the previous frame and groups; on the first call both are still null.
-    ChannelMap changeValues = fireDetector.GetChangeValue(frame, objGroup, detectFrame.Image, objectsGroup);
+    ChannelMap changeValues = fireDetector.ComputeColorMap(frame, objGroup, detectFrame.Image, objectsGroup);
 
     ChannelMap resultValues = fireDetector.ApplyRegion(detectFrame.Region, objectsGroup, regionValues, colorValues, changeValues, motionValues);
 

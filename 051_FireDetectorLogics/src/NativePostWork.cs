@@ -28,7 +28,7 @@ public class NativeDetector
   public const String NativeLibraryName = "sfd64.dll";
 
   [DllImport(NativeLibraryName, CallingConvention = CallingConvention.StdCall)]
-  public static extern Int32 InitBigDetector(ref IntPtr ExplosionDetector, Int32 width, Int32 height, ref SettingsStruct settings);
+  public static extern Int32 InitBigDetector(ref IntPtr ExplosionDetector, Int32 width, Int32 height, ref NativeBuffer settings);
 
   [DllImport(NativeLibraryName, CallingConvention = CallingConvention.StdCall)]
   public static extern void ProcessBigDetector(ref IntPtr ExplosionDetector, ref ImageBuffer normalFrame);

@@ -27,7 +27,7 @@ public class SmokeDetector : IDisposable, IMotionDetector
     state = DetectorState.NoSmoke;
     string classifierPath = Path.Combine(SettingsUtils.appInfo.AppPath, SmokeFireAnalyst.ResourcePath, SmokeDetector.ClassifierFolderName);
 
-    SettingsStruct s = new SettingsStruct();
+    NativeBuffer s = new NativeBuffer();
     // One byte per character, so the path is only passed intact if it holds single-byte
     // characters.
     s.Length = classifierPath.Length;

@@ -41,7 +41,7 @@ public unsafe class SmokeFireAnalyst : VideoAnalyst
     scaleManager = analystTools.ImageResizer;
   }
 
-  public override void ProcessFrame(ImageData frame, MotionMap motionMap, BackgroundImage backgroundImage)
+  public override void Process(ImageData frame, MotionMap motionMap, BackgroundImage backgroundImage)
   {
     if (_isError)
       return;
@@ -52,7 +52,7 @@ public unsafe class SmokeFireAnalyst : VideoAnalyst
     int scaleWidth = (int)Math.Round(frame.Width / scale);
     int scaleHeight = (int)Math.Round(frame.Height / scale);
     System.Drawing.Size scaleSize = new System.Drawing.Size(scaleWidth, scaleHeight);
-    frame = scaleManager.ScaleImage(frame, scaleSize, ScaleQuality.BoxScaling);
+    frame = scaleManager.ScaleImage(frame, scaleSize, ScaleQuality.Middle);
     ImageBuffer normalFrame = new ImageBuffer();
     try
     {
@@ -80,7 +80,7 @@ public unsafe class SmokeFireAnalyst : VideoAnalyst
           // Detectors return a null event when nothing changed, so only real transitions reach
           // GenerateEvent.
           if (eventInfo.DetectorEvent != null)
-            GenerateEvent(eventInfo.DetectorEvent, eventInfo.IsAlarm);
+            GenerateEvent(eventInfo.DetectorEvent, eventInfo.IsAlarmEvent);
         }
       }
     }
@@ -121,7 +121,7 @@ public unsafe class SmokeFireAnalyst : VideoAnalyst
     }
   }
 
-  public override void ReleaseDetectors()
+  public override void Dispose()
   {
     if (_detectors != null)
     {
@@ -133,7 +133,7 @@ public unsafe class SmokeFireAnalyst : VideoAnalyst
     }
   }
 
-  public override Gardalor.PluginSettings FilterSettings(Guid id,ISettingsHost host, PluginSettings channelSettings)
+  public override Gardalor.PluginSettings SetSettings(Guid id,ISettingsHost host, PluginSettings channelSettings)
   {
     return channelSettings;
   }
@@ -141,7 +141,7 @@ public unsafe class SmokeFireAnalyst : VideoAnalyst
   /// <summary>
   /// Интервал обработки
   /// </summary>
-  public override TimeSpan ProcessInterval
+  public override TimeSpan MinTimeBetweenFrames
   {
     // Frames are requested every 100 ms.
     get { return new TimeSpan(0, 0, 0, 0, 100); }

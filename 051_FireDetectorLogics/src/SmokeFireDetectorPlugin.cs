@@ -22,7 +22,7 @@ public class SmokeFireDetectorPlugin : IPlugin
   /// <summary>
   /// идентификатор типа сервера
   /// </summary>
-  public string PluginCode { get { return "LtvGorizont"; } }
+  public string Manufacturer { get { return "LtvGorizont"; } }
 
   /// <summary>
   /// Инициализация плагина

@@ -6,6 +6,8 @@ namespace Localization.Strings.Plugins
     /// </summary>
     public static class Tampering
     {
+        public static string TamperingDetectedMessage => LocalizationManager.Instance.Translate("Plugins.Tampering.TamperingDetectedMessage");
+        public static string TamperingNotDetectedMessage => LocalizationManager.Instance.Translate("Plugins.Tampering.TamperingNotDetectedMessage");
         public static string TamperingPluginName => LocalizationManager.Instance.Translate("Plugins.Tampering.TamperingPluginName");
     }
 }

@@ -1,8 +1,8 @@
 using System;
-
-using Gardalor;
-using Gardalor.Core;
-using Gardalor.DataLogger;
+using System.Runtime.InteropServices;
+using System.Windows;
+using Gardalor.Events;
+using Gardalor.RealTimeFrameProviding;
 using Localization.Strings.Plugins;
 
 
@@ -13,24 +13,22 @@ namespace SmokeFireDetectorLogic
     /// Initialize; the GUID identifies the event to the host, so changing it makes the host treat
     /// it as a different event.
     /// </summary>
-    [GardalorExternalEvent("{C5310665-B5B8-46D5-9F99-0086B7A8228B}", Category = "Property")]
-    public class SmokeAlarmEvent : DeviceSourceActionCore
+    [Serializable, Guid("C5310665-B5B8-46D5-9F99-0086B7A8228B")]
+    public class SmokeAlarmEvent : RectContainingEvent
     {
         /// <summary>
-        /// The parameterless constructor passes Guid.Empty as the device id, so an instance built
-        /// this way refers to no device until the host supplies one.
+        /// The parameterless constructor leaves the rectangle empty (all zero).
         /// </summary>
-        public SmokeAlarmEvent() : this(Guid.Empty) { }
+        public SmokeAlarmEvent() { }
 
-        public SmokeAlarmEvent(Guid deviceId) : base(deviceId) { }
+        public SmokeAlarmEvent(Rect rect) { Rect = rect; }
 
         /// <summary>
-        /// The configuration text is the localized event name; the host and mobile arguments are
-        /// ignored, so every client shows the same label.
+        /// The description is the localized event name, the same for every client.
         /// </summary>
-        public override string GetConfigText(IPluginHost _host, bool mobile = false)
+        public override EventTextDescription GetDescription(IToStringConverter converter)
         {
-            return SmokeFireDetector.SmokeAlarmEventId;
+            return new EventTextDescription(SmokeFireDetector.SmokeAlarmEventId);
         }
     }
 
@@ -38,42 +36,42 @@ namespace SmokeFireDetectorLogic
     /// Visualisator events are the visual-detection counterparts of the alarm events and follow the
     /// same pattern.
     /// </summary>
-    [GardalorExternalEvent("{7E1576CC-03AB-4D8A-92EA-210B696F02A7}", Category = "Property")]
-    public class SmokeVisualisatorEvent : DeviceSourceActionCore
+    [Serializable, Guid("7E1576CC-03AB-4D8A-92EA-210B696F02A7")]
+    public class SmokeVisualisatorEvent : SmokeFireBaseEvent
     {
-        public SmokeVisualisatorEvent() : this(Guid.Empty) { }
+        public SmokeVisualisatorEvent() { }
 
-        public SmokeVisualisatorEvent(Guid deviceId) : base(deviceId) { }
+        public SmokeVisualisatorEvent(Rect rect, DetectorState state) : base(rect, state) { }
 
-        public override string GetConfigText(IPluginHost _host, bool mobile = false)
+        public override EventTextDescription GetDescription(IToStringConverter converter)
         {
-            return SmokeFireDetector.SmokeVisualisatorEventId;
+            return new EventTextDescription(SmokeFireDetector.SmokeVisualisatorEventId);
         }
     }
 
-    [GardalorExternalEvent("{617477CB-101F-4202-8F40-682B4DBECD28}", Category = "Property")]
-    public class FireAlarmEvent : DeviceSourceActionCore
+    [Serializable, Guid("617477CB-101F-4202-8F40-682B4DBECD28")]
+    public class FireAlarmEvent : RectContainingEvent
     {
-        public FireAlarmEvent() : this(Guid.Empty) { }
+        public FireAlarmEvent() { }
 
-        public FireAlarmEvent(Guid deviceId) : base(deviceId) { }
+        public FireAlarmEvent(Rect rect) { Rect = rect; }
 
-        public override string GetConfigText(IPluginHost _host, bool mobile = false)
+        public override EventTextDescription GetDescription(IToStringConverter converter)
         {
-            return SmokeFireDetector.FireAlarmEventId;
+            return new EventTextDescription(SmokeFireDetector.FireAlarmEventId);
         }
     }
 
-    [GardalorExternalEvent("{1526BD3C-6EA4-4AD3-97A1-EBD13CB2D105}", Category = "Property")]
-    public class FireVisualisatorEvent : DeviceSourceActionCore
+    [Serializable, Guid("1526BD3C-6EA4-4AD3-97A1-EBD13CB2D105")]
+    public class FireVisualisatorEvent : SmokeFireBaseEvent
     {
-        public FireVisualisatorEvent() : this(Guid.Empty) { }
+        public FireVisualisatorEvent() { }
 
-        public FireVisualisatorEvent(Guid deviceId) : base(deviceId) { }
+        public FireVisualisatorEvent(Rect rect, DetectorState state) : base(rect, state) { }
 
-        public override string GetConfigText(IPluginHost _host, bool mobile = false)
+        public override EventTextDescription GetDescription(IToStringConverter converter)
         {
-            return SmokeFireDetector.FireVisualisatorEventId;
+            return new EventTextDescription(SmokeFireDetector.FireVisualisatorEventId);
         }
     }
 }
