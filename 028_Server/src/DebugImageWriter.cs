@@ -52,11 +52,11 @@ internal static class DebugImageWriter
     /// <summary>
     /// Визуализация обнаруженной наружности для отладок
     /// </summary>
-    public static void SaveDetectionImages(ImageData source, IReadOnlyList<DetectionSample> detectionResults, string path)
+    public static void SaveImages(ImageData source, IReadOnlyList<DetectionSample> detectionResults, string path)
     {
         foreach (var detectionResult in detectionResults)
         {
-            var location = detectionResult.TrackedRegion.SourceDetection.Area;
+            var location = detectionResult.TrackedRegion.Tracker.Bounds;
 
             // Cropper must be set before this is called. 0.2 and 0.4 match WidthRatio and
             // HeightRatio, but they are written as literals here.
@@ -99,7 +99,7 @@ internal static class DebugImageWriter
                     throw new ArgumentOutOfRangeException();
             }
 
-            var bounds = detectionResult.FrameDetection.Bounds;
+            var bounds = detectionResult.FrameDetection.Region;
             // FrameDetection bounds are drawn in the coordinates of the crop bitmap.
             graphics.DrawRectangle(pen, bounds);
             graphics.DrawString(text, font, solidBrush, 0, bitmap.Height - 15);

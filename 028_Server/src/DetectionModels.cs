@@ -184,7 +184,7 @@ internal sealed class TrajectoryTracker
     }
 
     /// <summary>
-    /// With no samples this reports an inactive NoHardhat state with an empty rectangle.
+    /// With no samples this reports an inactive HumanWithoutHardHat state with an empty rectangle.
     /// </summary>
     public TrajectoryState GetCurrentState()
     {
@@ -194,7 +194,7 @@ internal sealed class TrajectoryTracker
             return new TrajectoryState(last.ResultType, last.TrackedRegion.Bounds, IsActive, ActiveFrameCount);
         }
 
-        return new TrajectoryState(DetectionResultType.NoHardhat, new System.Windows.Rect(), false, 0);
+        return new TrajectoryState(DetectionResultType.HumanWithoutHardHat, new System.Windows.Rect(), false, 0);
     }
 }
 

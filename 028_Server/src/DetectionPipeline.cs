@@ -34,7 +34,7 @@ internal sealed class DetectionPipeline : IDisposable
     /// </summary>
     public DetectionPipeline()
     {
-        ModuleRegistry.Register();
+        TensorFlowLoader.LoadTensorFlow();
         _stagesList = new List<TensorFlowStage>();
         // IsReady starts true and each stage added by Configure can only clear it, never set it
         // back.

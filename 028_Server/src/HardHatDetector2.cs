@@ -5,6 +5,7 @@ using System.Linq;
 using Gardalor;
 using Gardalor.Analysis;
 using HardHatDetection.Common;
+using HardHatDetection.Server;
 
 /// <summary>
 /// The HardHat detection.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using HardHatDetection.Common;
 
 /// <summary>
-/// Marks trackers whose recent samples show a helmet
+/// Marks trackers whose recent samples show a person without a helmet
 /// </summary>
 internal sealed class HelmetAlertMarker
 {
@@ -11,7 +11,7 @@ internal sealed class HelmetAlertMarker
     {
         foreach (var tracker in trackers)
         {
-            // A tracker is flagged only if it shows a helmet and its active frame count is zero.
+            // A tracker is flagged only if it shows no helmet and its active frame count is zero.
             tracker.IsActive = HasHardHat(tracker) && tracker.ActiveFrameCount == 0;
         }
     }
@@ -42,7 +42,7 @@ internal sealed class HelmetAlertMarker
                     // earlier run that was reset is lost.
                     consecutiveGreenCounter = 0;
                     break;
-                case DetectionResultType.GreenDetection:
+                case DetectionResultType.HumanWithoutHardHat:
                     consecutiveGreenCounter++;
                     break;
             }

@@ -154,6 +154,6 @@ internal sealed class ImageCropper
 
     public ImageData ScaleImageTo(ImageData source, int newWidth, int newHeight)
     {
-        return _imageResizer.ScaleImage(source, new Size(newWidth, newHeight), ScaleQuality.Fastest);
+        return _imageResizer.ScaleImage(source, new Size(newWidth, newHeight), ScaleQuality.Low);
     }
 }

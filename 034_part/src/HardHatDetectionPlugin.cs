@@ -16,7 +16,7 @@ sealed class HardHatDetectionPlugin : IPlugin
 
     public string Name => "HardHatDetection.Common";
 
-    public string Vendor => "Contoso Vision Works";
+    public string Manufacturer => "Contoso Vision Works";
 
     public void Initialize(IPluginHost host)
     {

@@ -15,7 +15,7 @@ public static Dictionary<Guid, string> Modules{get{lock (syncRoot)
 }
 
 if (searchError != null)
-{Logger.Error(searchError, "Failed to find analytics modules");
+{Logger.LogError(searchError, "Failed to find analytics modules");
 }
 
 // A copy is returned so callers never hold the shared dictionary outside the lock.
@@ -27,7 +27,7 @@ return new Dictionary<Guid, string>(modules);
 {FindLibrary();
 if (searchError != null)
 {
-Logger.Error(searchError, "Failed to load TensorFlow");
+Logger.LogError(searchError, "Failed to load TensorFlow");
 }
 
 // The search error is only logged; LoadLibrary is still called with whatever path is set, and any
@@ -38,7 +38,7 @@ LoadLibrary(libraryPath);
 int c = Marshal.GetLastWin32Error();
 if (c != 0)
 {
-Logger.Warning(string.Format("Tensorflow load failed with error code {0}", c));
+Logger.LogError(string.Format("Tensorflow load failed with error code {0}", c));
 }
 
 return;

@@ -47,7 +47,7 @@ namespace Backend.Tests.Analysts14
             var analyst = (VideoAnalyst)Activator.CreateInstance(Analysts.Single(), true);
             analyst.GenerateEvent = (e, alarm) => { lock (Raised) Raised.Add(Tuple.Create(e, alarm)); };
             var env = new PluginEnvironment { pluginSettings = new PluginSettings { channelSpecificSettings = channelSettings } };
-            analyst.Initialize(Guid.NewGuid(), new ToolSet(), env);
+            analyst.Initialize(Guid.NewGuid(), new TestToolSet(), env);
             return analyst;
         }
 
@@ -96,35 +96,35 @@ namespace Backend.Tests.Analysts14
         public void CreateLogger(string name, string pattern) { }
         public void CreateLogger(string name) { }
         public IMcLogger GetLogger(string name) { return null; }
+    }
 
-        /// <summary>The analysts' tool set: a resizer over the program's managed resize.</summary>
-        private sealed class ToolSet : IPluginAnalystToolSet, IImageResizer
+    /// <summary>The analysts' tool set: a resizer over the program's managed resize.</summary>
+    internal sealed class TestToolSet : IPluginAnalystToolSet, IImageResizer
+    {
+        public IPluginsConfigReader ConfigReader => null;
+        public IArchiveEventsReader ArchiveEventsReader => null;
+        public IImageResizer ImageResizer => this;
+        public IImageCreator ImageCreator => null;
+
+        public ImageData ScaleImage(ImageData src, Size dstSize, ScaleQuality quality)
         {
-            public IPluginsConfigReader ConfigReader => null;
-            public IArchiveEventsReader ArchiveEventsReader => null;
-            public IImageResizer ImageResizer => this;
-            public IImageCreator ImageCreator => null;
-
-            public ImageData ScaleImage(ImageData src, Size dstSize, ScaleQuality quality)
-            {
-                return ImageResizeService.Create().DoResize(src, dstSize, quality == ScaleQuality.Low ? IppScaleQuality.Nearest : IppScaleQuality.Linear);
-            }
-
-            public ImageData ScaleImageWithLowQuality(ImageData originalImage, int w, int h)
-            {
-                return ImageResizeService.Create().DoResize(originalImage, new Size(w, h), IppScaleQuality.Nearest);
-            }
-
-            public ImageData ScaleImageWithLowQuality(ImageData originalImage, double scale)
-            {
-                return ScaleImageWithLowQuality(originalImage, (int)(originalImage.Width * scale), (int)(originalImage.Height * scale));
-            }
-
-            public void ScaleBgrV(byte[] bgrV, ref byte[] bgrV1, int srcW, int srcH, int srcNChannels, int srcStride, int dstW, int dstH, ref int dstStride, ScaleQuality quality) { throw new NotSupportedException(); }
-            public bool ScaleBgrV(IReferencedImage srcImage, IReferencedImage dstImage, ScaleQuality quality) { throw new NotSupportedException(); }
-            public bool ScaleBgrV(ImageData src, IReferencedImage dstImage, ScaleQuality quality) { throw new NotSupportedException(); }
-            public bool ZoomRegion(IReferencedImage originalImage, IReferencedImage outImage, System.Windows.Rect relativeZoomRect) { throw new NotSupportedException(); }
+            return ImageResizeService.Create().DoResize(src, dstSize, quality == ScaleQuality.Low ? IppScaleQuality.Nearest : IppScaleQuality.Linear);
         }
+
+        public ImageData ScaleImageWithLowQuality(ImageData originalImage, int w, int h)
+        {
+            return ImageResizeService.Create().DoResize(originalImage, new Size(w, h), IppScaleQuality.Nearest);
+        }
+
+        public ImageData ScaleImageWithLowQuality(ImageData originalImage, double scale)
+        {
+            return ScaleImageWithLowQuality(originalImage, (int)(originalImage.Width * scale), (int)(originalImage.Height * scale));
+        }
+
+        public void ScaleBgrV(byte[] bgrV, ref byte[] bgrV1, int srcW, int srcH, int srcNChannels, int srcStride, int dstW, int dstH, ref int dstStride, ScaleQuality quality) { throw new NotSupportedException(); }
+        public bool ScaleBgrV(IReferencedImage srcImage, IReferencedImage dstImage, ScaleQuality quality) { throw new NotSupportedException(); }
+        public bool ScaleBgrV(ImageData src, IReferencedImage dstImage, ScaleQuality quality) { throw new NotSupportedException(); }
+        public bool ZoomRegion(IReferencedImage originalImage, IReferencedImage outImage, System.Windows.Rect relativeZoomRect) { throw new NotSupportedException(); }
     }
 
     /// <summary>Frames (BGR24) and motion maps made for the tests.</summary>

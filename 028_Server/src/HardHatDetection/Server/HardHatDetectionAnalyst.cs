@@ -6,7 +6,7 @@ using HardHatDetection.Common;
 using HardHatDetection.Common.Events;
 using Gardalor;
 using Gardalor.Analysis;
-using LtvGorizontSDK.CustomNativeInterfaces;
+
 
 namespace HardHatDetection.Server
 {
@@ -32,7 +32,7 @@ namespace HardHatDetection.Server
         /// <summary>
         /// 111.1 ms between frames, about 9 frames per second.
         /// </summary>
-        override protected TimeSpan AverageDelayBetweenFrames
+        public override TimeSpan MinTimeBetweenFrames
             => TimeSpan.FromMilliseconds(111.11111111111111);
 
         public HardHatDetectionAnalyst()
@@ -40,14 +40,14 @@ namespace HardHatDetection.Server
             string appFolder = null;
             // On success the folder is stored globally in DetectionSettings before any detector is
             // built.
-            if(ModuleRegistry.GetApplicationPaths().TryGetValue(ModuleId, out appFolder))
+            if(TensorFlowLoader.Modules.TryGetValue(ModuleId, out appFolder))
             {
                 DetectionSettings.AppDirectory = appFolder;
                 _installed = false;
             }
             else
             {
-                    AppLogger.GetLog()?.LogError("HardHat: Folder with module not found. The module might not haven been installed.");
+                    AppLogger.GetLogger()?.LogError("HardHat: Folder with module not found. The module might not haven been installed.");
                     _installed = true;
             }
             _hardHatDetector        = new HardHatDetector2();
@@ -82,7 +82,7 @@ namespace HardHatDetection.Server
             DebugImageWriter.Cropper = helper;
         }
 
-        public override void Stop()
+        public override void Dispose()
         {
             // Guards against a second Stop disposing the detector twice.
             if (_disposed)
@@ -94,7 +94,7 @@ namespace HardHatDetection.Server
             _disposed = true;
         }
 
-        override protected void PerformFrameAnalyze(ImageData imageData, MotionMap motionMap, BackgroundImage backgroundImage)
+        public override void Process(ImageData imageData, MotionMap motionMap, BackgroundImage backgroundImage)
         {
             if (_installed)
             {
@@ -125,22 +125,25 @@ namespace HardHatDetection.Server
             }
             catch (Exception e)
             {
-                AppLogger.GetLog()?.LogException(e, "Exception in hard hat detection");
+                AppLogger.GetLogger()?.LogException(e, "Exception in hard hat detection");
             }
         }
 
-        public override PluginSettings UpdateSettings(Guid cameraId, ISettingsHost videoAnalystEngineInterface, PluginSettings pluginSettings)
+        public override PluginSettings SetSettings(Guid cameraId, ISettingsHost videoAnalystEngineInterface, PluginSettings pluginSettings)
         {
             _channelSpecificSettings =
                 pluginSettings.channelSpecificSettings as ChannelSpecificSettings;
             return pluginSettings;
         }
 
-        public override object IsModuleInstalled()
+        /// <summary>
+        /// Whether the module is installed, for the client's settings (GetAdditionalInfoFromServer).
+        /// </summary>
+        public override object GetAdditionalInfo()
         {
             // Reports only whether the module folder is registered, independent of the _installed
             // flag.
-            return ModuleRegistry.GetApplicationPaths().ContainsKey(ModuleId);
+            return TensorFlowLoader.Modules.ContainsKey(ModuleId);
         }
 
         private void CalcTrajectoriesAndRaiseAlarms(

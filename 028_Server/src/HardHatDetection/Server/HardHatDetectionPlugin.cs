@@ -10,7 +10,7 @@ namespace HardHatDetection.Server
     {
         public Guid   Id   => new Guid("CC375333-EA7B-4A88-BE2D-DF0BF76152DF");
         public string Name => "HardHatDetection.Server";
-        public string Vendor => "Example Vendor, LLC";
+        public string Manufacturer => "Example Vendor, LLC";
 
         /// <summary>
         /// The logger is set up before the analyst is registered so the analyst can log from its

@@ -32,22 +32,22 @@ namespace HardHatDetection.Server
             var stageList = stages as IList<ClassifierModel> ?? stages.ToList();
             _trackedTrajectories.Configure(stageList);
             // Single throws unless exactly one stage is given.
-            _trackingImageSizeValue = stageList.Select(stage => stage.InputTensorDimensions.Resolution).Single();
+            _trackingImageSizeValue = stageList.Select(stage => stage.Parameters.WindowSize).Single();
             _imageHelperValue = imageHelper;
         }
 
         public DetectionResultType Classify(ImageData image)
         {
             var originalImage = CropOriginalImage(image);
-            return ConvertToDetectionResult(_trackedTrajectories.Evaluate(originalImage).PredictedClass);
+            return ConvertToDetectionResult(_trackedTrajectories.Evaluate(originalImage).Scale);
         }
 
         private static DetectionResultType ConvertToDetectionResult(int predictedClass)
         {
             // Class 1 means a helmet, class 0 means invalid, and any other class means no helmet.
-            if (predictedClass == 1) return DetectionResultType.HasHardHat;
-            if (predictedClass == 0) return DetectionResultType.Invalid;
-            return DetectionResultType.HasNoHardHat;
+            if (predictedClass == 1) return DetectionResultType.HumanInHardHat;
+            if (predictedClass == 0) return DetectionResultType.Undefined;
+            return DetectionResultType.HumanWithoutHardHat;
         }
 
         private ImageData CropOriginalImage(ImageData imageData)

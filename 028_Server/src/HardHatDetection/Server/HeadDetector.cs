@@ -29,8 +29,8 @@ namespace HardHatDetection.Server
             ImageCropper imageHelper, ClassifierModel firstStage, byte[,] networkMask, bool persistedFrames)
         {
             _imageHelper = imageHelper;
-            _inputTensorSize = firstStage.InputTensorDimensions.Resolution;
-            _headConfidenceThreshold = firstStage.InputTensorDimensions.Threshold;
+            _inputTensorSize = firstStage.Parameters.WindowSize;
+            _headConfidenceThreshold = firstStage.Parameters.ScaleFactor;
             _disposed = false;
             IsInitialized = true;
             _networkMask = networkMask;
@@ -64,7 +64,7 @@ namespace HardHatDetection.Server
         {
             // Crops a pattern image around the region using the factors 0, 0.2 and 0.4.
             var upperImage = _imageHelper.CreatePatternImage(
-                imageData, region.Rectangle, 0d, 0.2, 0.4);
+                imageData, region.Bounds, 0d, 0.2, 0.4);
 
             var resizedUpperImage = _imageHelper.ScaleImageLowQuality(upperImage, _inputTensorSize.Width, _inputTensorSize.Height);
             // Scale from network pixels back to crop pixels, for example a 400 px crop on a 200 px
@@ -124,10 +124,10 @@ namespace HardHatDetection.Server
         {
             // The mask rectangle skips 10% of the region width on the left, spans 80% of the width
             // and 40% of the height, all in network pixels.
-            var xf = (int)((region.Rectangle.Left + 0.2 * region.Rectangle.Width * 0.5) / relativeScaling);
-            var yf = Math.Max(0, (int)(region.Rectangle.Top / relativeScaling));
-            var deltaXf = (int)(region.Rectangle.Width * 0.8 / relativeScaling);
-            var deltaYf = (int)(region.Rectangle.Height * 0.4 / relativeScaling);
+            var xf = (int)((region.Bounds.Left + 0.2 * region.Bounds.Width * 0.5) / relativeScaling);
+            var yf = Math.Max(0, (int)(region.Bounds.Top / relativeScaling));
+            var deltaXf = (int)(region.Bounds.Width * 0.8 / relativeScaling);
+            var deltaYf = (int)(region.Bounds.Height * 0.4 / relativeScaling);
 
             var rct = new Rectangle(xf, yf, deltaXf, deltaYf);
             // Converts mask cells to network pixels: frame width divided by mask columns, then
@@ -157,7 +157,7 @@ namespace HardHatDetection.Server
             }
             catch (Exception exception)
             {
-                AppLogger.GetLog()?.LogException(exception, "HardHatDetection: Failed to retrieve result from graph 1");
+                AppLogger.GetLogger()?.LogException(exception, "HardHatDetection: Failed to retrieve result from graph 1");
                 // Rethrown so that the warm-up run can mark the detector as not initialized and
                 // frame analysis can log it.
                 throw;
@@ -188,7 +188,7 @@ namespace HardHatDetection.Server
             catch (Exception exception)
             {
                 // A debug image failure is only logged; the caller gets null.
-                AppLogger.GetLog()?.LogException(exception, "HeadDetector: Failed to retrieve debug image from graph");
+                AppLogger.GetLogger()?.LogException(exception, "HeadDetector: Failed to retrieve debug image from graph");
             }
             finally
             {
@@ -211,7 +211,7 @@ namespace HardHatDetection.Server
             catch (Exception)
             {
                 IsInitialized = false;
-                AppLogger.GetLog()?.LogInfo("Failed to initialize HardHatDetection.");
+                AppLogger.GetLogger()?.LogInfo("Failed to initialize HardHatDetection.");
             }
         }
 
