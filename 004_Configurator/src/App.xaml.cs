@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using Localization;
+using Strings = Localization.Strings;
 using SmokeFireDetector.Client.Configurator;
 using SmokeFireDetectorLogic;
 using MenuAction = Gardalor.GUI.MenuAction;
@@ -33,7 +34,7 @@ public class SmokeFireDetectorPlugin : IPlugin
 
 	public string Name => Strings.Plugins.SmokeFireDetector.PluginName + ". Client.";
 
-    public string ProductLine => "Northbridge Video";
+    public string Manufacturer => "Northbridge Video";
 
 	public void Initialize(IPluginHost host)
 	{

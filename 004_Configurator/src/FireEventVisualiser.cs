@@ -2,7 +2,7 @@ using Gardalor;
 using Gardalor.GUI;
 using GUISDK.Themes;
 using Localization;
-using SmokeFireDetector.Client;
+using Strings = Localization.Strings;
 using SmokeFireDetectorLogic;
 using System;
 using System.Windows;

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Gardalor.Common;
-using Gardalor.Modularity;
 using GUISDK.Themes;
 
 /// <summary>
@@ -66,9 +65,9 @@ abstract class SmokeFireVisualiserBase : PluginVisualiser
     if (chEv is TVisAlarmEvent)
     {
       TVisAlarmEvent smokeVisEv = (TVisAlarmEvent)chEv;
-      // Inactive wipes the frame instead of drawing; Active draws red with the confirmed name, any
+      // NoSmoke wipes the frame instead of drawing; StrongSmoke draws red with the confirmed name, any
       // other state orange with the possible name.
-      if (smokeVisEv.State == DetectorState.Inactive)
+      if (smokeVisEv.State == DetectorState.NoSmoke)
       {
         Clear();
         return;
@@ -77,7 +76,7 @@ abstract class SmokeFireVisualiserBase : PluginVisualiser
       var indicatorColor = StyleDictionary.OrangeBrush;
       var notificationMessage = PossibleEventName;
 
-      if (smokeVisEv.State == DetectorState.Active)
+      if (smokeVisEv.State == DetectorState.StrongSmoke)
       {
         indicatorColor = new SolidColorBrush(Colors.Red);
         notificationMessage = EventName;
@@ -109,7 +108,7 @@ abstract class SmokeFireVisualiserBase : PluginVisualiser
 
     double aimW = DrawPanel.PanelWidth;
     double aimH = DrawPanel.PanelHeight;
-    double scaledFrontSize = _dpi.ScaleSize(aimW);
+    double scaledFrontSize = _dpi.GetFontSize(aimW);
 
     // RenderOpen replaces the previous content, so only the latest event is shown; an invalid rect
     // therefore clears the frame.
@@ -135,7 +134,7 @@ abstract class SmokeFireVisualiserBase : PluginVisualiser
 
         // Text is skipped when the panel is too small for a readable font, but the frame is still
         // drawn.
-        if (_dpi.IsFontCorrect(aimW))
+        if (_dpi.IsTextVisible(aimW))
         {
           drawingContext.DrawText(formatedText, frontPoint);
         }

@@ -18,7 +18,7 @@ public class HardHatDetectionPlugin : IPlugin
         get { return "HardHatDetection.Client"; }
     }
 
-    public string Vendor
+    public string Manufacturer
     {
         get { return "Example Vision Systems Ltd"; }
     }

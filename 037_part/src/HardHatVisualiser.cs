@@ -12,6 +12,7 @@ using HardHatDetection.Client;
 using HardHatDetection.Common;
 using HardHatDetection.Common.Events;
 using Localization;
+using Strings = Localization.Strings;
 
 internal class HardHatVisualiser : Gardalor.GUI.PluginVisualiser
 {
@@ -24,9 +25,9 @@ internal class HardHatVisualiser : Gardalor.GUI.PluginVisualiser
     private VisualizerParams visualizerParams;
     #endregion
 
-    public override DrawingVisual GetDrawingVisual()
+    public override DrawingVisual Visual
     {
-        return drawingVisual;
+        get { return drawingVisual; }
     }
 
     public HardHatVisualiser(Guid clientPluginTypeGuid)
@@ -71,7 +72,7 @@ internal class HardHatVisualiser : Gardalor.GUI.PluginVisualiser
             _hardHatUserControl.WarningText = $"{Strings.Plugins.TFMemoryOverflow} {Strings.Plugins.HardHatDetection.DetectorTitle.ToLowerInvariant()}.";
     }
 
-    public override void ClearDrawing()
+    public override void Clear()
     {
         drawingVisual.RenderOpen().Close();
     }
@@ -185,7 +186,7 @@ internal class HardHatVisualiser : Gardalor.GUI.PluginVisualiser
         shawnTrajectoryStates.Clear();
         // Archive alerts carry only a rectangle, so a state is built with Alarm true to pass the
         // drawing filter.
-        var trajectoryState = new TrajectoryState(DetectionResultType.NoHardHat, hardHatDetectionAlertEvent.Rect, true, 1);
+        var trajectoryState = new TrajectoryState(DetectionResultType.HumanWithoutHardHat, hardHatDetectionAlertEvent.Rect, true, 1);
         shawnTrajectoryStates.Add(trajectoryState);
         RedrawFrame();
     }

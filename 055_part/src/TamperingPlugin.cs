@@ -11,6 +11,7 @@ using Gardalor.GUI;
 using Gardalor.RealTimeFrameProviding;
 using GUISDK.Themes;
 using Localization;
+using Strings = Localization.Strings;
 using Tampering.Common;
 using Application = System.Windows.Application;
 using Brush = System.Windows.Media.Brush;
@@ -32,7 +33,7 @@ public class TamperingPlugin : IPlugin
     public string Name =>
          Strings.Plugins.Tampering.TamperingPluginName;
 
-    public string ProductName =>
+    public string Manufacturer =>
         "LtvGorizont";
 
     public void Initialize(IPluginHost host)
@@ -47,7 +48,7 @@ public class TamperingPlugin : IPlugin
 }
 
 [Guid("37EA4B56-949B-4AB7-B8A7-80EB116BF56D")]
-[RegistrationMarker]
+[PluginHasSettings]
 [Gardalor.PluginGUILocalizedNameAttribute("Plugins.Tampering.TamperingPluginName")]
 class TamperingAnalystClient : IVideoAnalystClient
 {
@@ -61,8 +62,8 @@ class TamperingAnalystClient : IVideoAnalystClient
             defectsSetting = new TamperingSettings()
             {
                 // сначала включаем все настройки по умолчанию
-                Enum = TamperingType.IsCoveredCamera | TamperingType.IsLightering | TamperingType.IsMovedCamera |
-                       TamperingType.IsDefocusing | TamperingType.IsDarkening
+                Enum = TamperingType.CameraCovered | TamperingType.Lightening | TamperingType.CameraMoving |
+                       TamperingType.Defocusing | TamperingType.ShutoffLight
             };
 
 
@@ -199,7 +200,7 @@ class TamperingVisualiser : PluginVisualiser
         
             // Only VerticalFlip sets a transform; other modes leave whatever transform was set
             // earlier.
-            if (rotationMode == RotationModes.VerticalFlip)
+            if (rotationMode == RotationModes.By180Degree)
             {
                 // Определите точку для поворота (центр панели рисования)
                 var center = new Point(_drawingPanel.PanelWidth / 2, _drawingPanel.PanelHeight / 2);

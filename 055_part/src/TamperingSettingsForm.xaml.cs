@@ -59,54 +59,54 @@ public partial class TamperingSettingsWindow : Window
 
         public bool IsDefocusing
         {
-            get => (_originalState & TamperingType.IsDefocusing) == TamperingType.IsDefocusing;
+            get => (_originalState & TamperingType.Defocusing) == TamperingType.Defocusing;
             set
             {
                 // XOR clears a bit only when it is set; setting false on an unset bit would turn
                 // it on. Binding writes only on toggles, so the bit is set at that point.
                 if (value)
-                    _originalState |= TamperingType.IsDefocusing;
+                    _originalState |= TamperingType.Defocusing;
                 else
-                    _originalState ^= TamperingType.IsDefocusing;
+                    _originalState ^= TamperingType.Defocusing;
 
                 OnPropertyChanged("IsDefocusing");
             }
         }
         public bool IsMovedCamera
         {
-            get => (_originalState & TamperingType.IsMovedCamera) == TamperingType.IsMovedCamera;
+            get => (_originalState & TamperingType.CameraMoving) == TamperingType.CameraMoving;
             set
             {
                 if (value)
-                    _originalState |= TamperingType.IsMovedCamera;
+                    _originalState |= TamperingType.CameraMoving;
                 else
-                    _originalState ^= TamperingType.IsMovedCamera;
+                    _originalState ^= TamperingType.CameraMoving;
 
                 OnPropertyChanged("IsMovedCamera");
             }
         }
         public bool IsLightering
         {
-            get => (_originalState & TamperingType.IsLightering) == TamperingType.IsLightering;
+            get => (_originalState & TamperingType.Lightening) == TamperingType.Lightening;
             set
             {
                 if (value)
-                    _originalState |= TamperingType.IsLightering;
+                    _originalState |= TamperingType.Lightening;
                 else
-                    _originalState ^= TamperingType.IsLightering;
+                    _originalState ^= TamperingType.Lightening;
 
                 OnPropertyChanged("IsLightering");
             }
         }
         public bool IsCoveredCamera
         {
-            get => (_originalState & TamperingType.IsCoveredCamera) == TamperingType.IsCoveredCamera;
+            get => (_originalState & TamperingType.CameraCovered) == TamperingType.CameraCovered;
             set
             {
                 if (value)
-                    _originalState |= TamperingType.IsCoveredCamera;
+                    _originalState |= TamperingType.CameraCovered;
                 else
-                    _originalState ^= TamperingType.IsCoveredCamera;
+                    _originalState ^= TamperingType.CameraCovered;
 
                 OnPropertyChanged("IsCoveredCamera");
             }
