@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Primitives;
 
 namespace Recar2.Algorithms

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Setup.Settings;
 using Dalledor.Storage;
 

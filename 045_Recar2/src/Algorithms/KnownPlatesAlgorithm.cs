@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.AppServices;
 using Dalledor.Diagnostics.Logs;
 

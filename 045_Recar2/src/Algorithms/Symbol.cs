@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Primitives;
 
 namespace Recar2.Algorithms

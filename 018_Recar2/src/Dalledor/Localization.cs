@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Reflection;
+
+// Localized strings of the Dalledor base library (missing from the repository), written from their callers in the
+// Recar2 engine. String ids are "<scope>.<name>"; a locale gives the text loaded for an id, else the caller's fallback,
+// else the id itself. The engine's assemblies carry no string tables in this repository, so ids are what is shown.
+namespace Dalledor.Localization
+{
+    public interface ILocale
+    {
+        string Name { get; }
+
+        string GetString(string id, string fallback = null);
+    }
+
+    /// <summary>A text that is looked up for a locale when it is shown.</summary>
+    public interface IStringSource
+    {
+        string GetValueForLocale(ILocale locale);
+    }
+
+    public sealed class Locale : ILocale
+    {
+        private static ILocale _current;
+
+        private readonly ConcurrentDictionary<string, string> _strings = new ConcurrentDictionary<string, string>();
+
+        public Locale(string name)
+        {
+            Name = name;
+        }
+
+        public static ILocale Current
+        {
+            get => _current ?? (_current = new Locale(CultureInfo.CurrentUICulture.Name));
+            set => _current = value;
+        }
+
+        public string Name { get; }
+
+        public void Add(string id, string text) => _strings[id] = text;
+
+        public string GetString(string id, string fallback = null) =>
+            id != null && _strings.TryGetValue(id, out var text) ? text : fallback ?? id;
+    }
+
+    public static class Locales
+    {
+        private static readonly ConcurrentDictionary<Assembly, bool> Loaded = new ConcurrentDictionary<Assembly, bool>();
+
+        /// <summary>Registers the assembly's string tables once; an assembly without tables adds no strings.</summary>
+        public static void LoadFromAssembly(Assembly assembly)
+        {
+            Loaded.TryAdd(assembly, true);
+        }
+    }
+
+    /// <summary>The common prefix of a group of string ids.</summary>
+    public sealed class LocalizationScope
+    {
+        public LocalizationScope(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+
+        public static string operator +(LocalizationScope scope, string id) => scope.Name + "." + id;
+
+        public override string ToString() => Name;
+    }
+
+    public sealed class LocalizedString : IStringSource
+    {
+        public LocalizedString(string id, string fallback = null)
+        {
+            Id = id;
+            Fallback = fallback;
+        }
+
+        public string Id { get; }
+
+        public string Fallback { get; }
+
+        public string GetValueForLocale(ILocale locale) => (locale ?? Locale.Current).GetString(Id, Fallback);
+
+        public override string ToString() => GetValueForLocale(null);
+    }
+
+    public sealed class ConstantString : IStringSource
+    {
+        public ConstantString(string value)
+        {
+            Value = value;
+        }
+
+        public string Value { get; }
+
+        public string GetValueForLocale(ILocale locale) => Value;
+
+        public override string ToString() => Value;
+    }
+}
