@@ -1,5 +1,4 @@
 using System.Windows;
-using AutoVPRSPlugin.Properties;
 
 namespace AutoVPRSPlugin
 {

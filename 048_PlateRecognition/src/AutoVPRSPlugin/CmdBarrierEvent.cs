@@ -1,9 +1,7 @@
 using System;
 using System.CodeDom.Compiler;
-using Gardalor.Core.Listeners;
 using Gardalor.Events;
 using Gardalor.RealTimeFrameProviding;
-using AutoVPRSPlugin.Core.Serialization;
 
 namespace AutoVPRSPlugin
 {

@@ -1,17 +1,13 @@
 using System;
 using System.Runtime.InteropServices;
-using Gardalor.Core.Listeners;
 using Gardalor.Events;
 using Gardalor.RealTimeFrameProviding;
-using AutoVPRSPlugin.Core.Serialization;
-using CommonTools.SerializationHelpers;
-using GenericMessagesProviding.TcpProviding.Serialization;
 using Localization.Strings.UnifiedLog;
 
 namespace AutoVPRSPlugin
 {
   [Serializable]
-  [EventSaveable(EventSaveMode.EventDescriptionAndUsedFields, "cmdUpBarrier", EventGenerationFrequency.Rare)]
+  [EventSaveable(EventSaveMode.SpecialAndUnifiedLog, "cmdUpBarrier", EventGenerationFrequency.Low)]
   [EventIsUsedInHttpApi]
   [EventLocalizedName("AutoVPRSPlugin.Messages.BarrierNeedOpened")]
   [EventSource("5E779E1C-6AC9-4561-A004-1F4B11760B31")]

@@ -1,11 +1,9 @@
 using System;
 using System.Runtime.InteropServices;
-using Gardalor.Core.Listeners;
 using Gardalor.Events;
 using Gardalor.RealTimeFrameProviding;
 using AutoVPRSPlugin.Core;
 using AutoVPRSPlugin.Core.Events;
-using AutoVPRSPlugin.Core.Serialization;
 using Localization.Strings.AutoVPRSPlugin;
 using Localization.Strings.UnifiedLog;
 using PlateRecognition.Common;
@@ -17,7 +15,7 @@ namespace AutoVPRSPlugin
   /// owner and car text fields.
   /// </summary>
   [Serializable]
-  [EventSaveable(EventSaveMode.All, "plates", EventGenerationFrequency.Often)]
+  [EventSaveable(EventSaveMode.SpecialAndUnifiedLog, "plates", EventGenerationFrequency.High)]
   [EventIsUsedInHttpApi]
   [EventIsUsedInOnvif("tns1:VideoAnalytics/NumberPlateRecognized", "apkbg:Analytics/NumberPlateRecognized")]
   [EventLocalizedName("AutoVPRSPlugin.PlateEvent.Recognized")]

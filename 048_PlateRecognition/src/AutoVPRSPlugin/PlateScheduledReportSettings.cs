@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Gardalor.ScheduledReports;
 using Gardalor.ScheduledReports.Common;
-using Gardalor.ScheduledReports.Settings;
 using AutoVPRSPlugin.Core.Events;
-using EmbeddedMediaApplication.Common.FormsAndReports;
 using PlateRecognition.Common;
 
 namespace AutoVPRSPlugin

@@ -1,10 +1,5 @@
 using System.Windows;
 using AutoVPRSPlugin.Core.Events;
-using LtvGorizontSDK;
-using LtvGorizontSDK.VODI;
-using LtvSdk_v_2;
-using LtvSdk_v_2.Util;
-using LtvSdk_v_2.Utils;
 using PlateRecognition.Common;
 using PlateRecognition.Common.Settings.AutoMarshal;
 using Localization;

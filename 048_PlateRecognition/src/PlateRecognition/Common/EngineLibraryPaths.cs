@@ -105,7 +105,7 @@ namespace PlateRecognition.Common
                 // Opens the registry view that matches the bitness of the process.
                 localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitProcess ? RegistryView.Registry64 : RegistryView.Registry32);
                 string productCode = "Auto\\";
-                string productGuid = RegistryKeyUtils.GetProductKey(productCode);
+                string productGuid = RegistryKeyUtil.GetComplexBrandKey(productCode);
 
                 if ((productKey = localKey.OpenSubKey(productGuid, false)) != null)  //модуль установлен
                 {

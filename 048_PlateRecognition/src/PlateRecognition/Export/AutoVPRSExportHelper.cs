@@ -2,6 +2,7 @@ using Gardalor;
 using Gardalor.Archiving;
 using Gardalor.Events;
 using Gardalor.RealTimeFrameProviding;
+using Gardalor.Util;
 using AutoVPRSPlugin;
 using AutoVPRSPlugin.Core.Events;
 using PlateRecognition.Common;

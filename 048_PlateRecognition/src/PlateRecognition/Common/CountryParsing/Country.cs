@@ -1,5 +1,3 @@
-using LtvSdk_v_2;
-using LtvSdk_v_2.LocalizedStringKeys;
 using System;
 using Localization;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.IO;
-using LtvSdk_v_2.LocalizedStringKeys;
 using System.Windows.Media.Imaging;
 using System.Drawing.Imaging;
 

@@ -1,11 +1,9 @@
 using Localization;
 using System.Collections.Generic;
-using LtvSdk_v_2;
 using PlateRecognition.Common.CountryParsing;
 using System.Linq;
 using System;
 using System.Windows;
-using LtvSdk_v_2.Extensions;
 
 namespace PlateRecognition.Common.Settings.AutoMarshal
 {   
