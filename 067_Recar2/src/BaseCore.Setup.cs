@@ -1,4 +1,5 @@
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Setup;
 using Recar2.Internals;
 using Recar2.Controls;

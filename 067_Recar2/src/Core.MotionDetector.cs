@@ -1,4 +1,5 @@
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Recar2.Algorithms;
 using Recar2.Core;
 using Recar2.Internals;

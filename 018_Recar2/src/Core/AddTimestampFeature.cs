@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Imaging;
 using Dalledor.Imaging.GdiPlus;
 using Dalledor.Primitives;

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using JetBrains.Annotations;
 
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Imaging;
 using Dalledor.Video;
 

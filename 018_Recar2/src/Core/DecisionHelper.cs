@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.AppServices;
 using Recar2.Algorithms;
 using Recar2.ProcessUnit;

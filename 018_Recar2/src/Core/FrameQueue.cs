@@ -5,6 +5,7 @@ using System;
 using JetBrains.Annotations;
 
 using Dalledor;
+using Verify = Dalledor.Verify;
 
 using Recar2.Algorithms;
 

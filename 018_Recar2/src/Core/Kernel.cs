@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.AppUtility;
 using Dalledor.AppUtility.Software;
 using Dalledor.Diagnostics;

@@ -1,5 +1,6 @@
 using System;
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Imaging;
 
 namespace Recar2.Core

@@ -6,6 +6,7 @@ using System.Linq;
 using JetBrains.Annotations;
 
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Storage;
 
 using Recar2.Models;

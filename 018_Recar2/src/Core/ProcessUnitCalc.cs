@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using JetBrains.Annotations;
 
 using Dalledor;
+using Verify = Dalledor.Verify;
 
 using Recar2.Shared;
 using Recar2.ProcessUnit;

@@ -3,6 +3,7 @@
 using JetBrains.Annotations;
 
 using Dalledor;
+using Verify = Dalledor.Verify;
 
 using Recar2.Models;
 using Recar2.Protection;

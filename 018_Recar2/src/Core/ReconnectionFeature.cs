@@ -1,4 +1,5 @@
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.ComponentModel;
 using Dalledor.Storage;
 using Dalledor.Diagnostics.Logs;

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using JetBrains.Annotations;
 
 using Dalledor;
+using Verify = Dalledor.Verify;
 
 #endregion
 

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Globalization;
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Diagnostics.Logs;
 using Dalledor.Imaging;
 using Dalledor.Video;

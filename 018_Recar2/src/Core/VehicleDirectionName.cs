@@ -1,4 +1,5 @@
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Localization;
 using Dalledor.Storage;
 using Recar2.Algorithms;

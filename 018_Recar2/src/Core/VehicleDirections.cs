@@ -1,6 +1,7 @@
 using System;
 
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Localization;
 using Dalledor.Storage;
 

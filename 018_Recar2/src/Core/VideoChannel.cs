@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Diagnostics.Logs;
 using Dalledor.Imaging;
 using Dalledor.Imaging.GdiPlus;

@@ -1,5 +1,6 @@
 using System;
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Diagnostics.Logs;
 using Dalledor.Imaging;
 using Dalledor.Video;

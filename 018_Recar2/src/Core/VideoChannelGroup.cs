@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.Storage;
 
 namespace Recar2.Core

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Dalledor;
+using Verify = Dalledor.Verify;
 using Dalledor.ApplicationUtility;
 using Dalledor.Diagnostics.Logs;
 using Dalledor.Localization;
