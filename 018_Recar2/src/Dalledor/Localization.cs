@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 
@@ -11,6 +12,8 @@ namespace Dalledor.Localization
     public interface ILocale
     {
         string Name { get; }
+
+        CultureInfo Culture { get; }
 
         string GetString(string id, string fallback = null);
     }
@@ -27,18 +30,20 @@ namespace Dalledor.Localization
 
         private readonly ConcurrentDictionary<string, string> _strings = new ConcurrentDictionary<string, string>();
 
-        public Locale(string name)
+        public Locale(CultureInfo culture)
         {
-            Name = name;
+            Culture = culture;
         }
 
         public static ILocale Current
         {
-            get => _current ?? (_current = new Locale(CultureInfo.CurrentUICulture.Name));
+            get => _current ?? (_current = new Locale(CultureInfo.CurrentUICulture));
             set => _current = value;
         }
 
-        public string Name { get; }
+        public string Name => Culture.Name;
+
+        public CultureInfo Culture { get; }
 
         public void Add(string id, string text) => _strings[id] = text;
 
@@ -49,6 +54,9 @@ namespace Dalledor.Localization
     public static class Locales
     {
         private static readonly ConcurrentDictionary<Assembly, bool> Loaded = new ConcurrentDictionary<Assembly, bool>();
+
+        /// <summary>The locales that string tables were loaded for; none while no assembly carries tables.</summary>
+        public static IReadOnlyList<ILocale> Known { get; } = new List<ILocale>();
 
         /// <summary>Registers the assembly's string tables once; an assembly without tables adds no strings.</summary>
         public static void LoadFromAssembly(Assembly assembly)
@@ -101,5 +109,15 @@ namespace Dalledor.Localization
         public string GetValueForLocale(ILocale locale) => Value;
 
         public override string ToString() => Value;
+    }
+}
+
+namespace Dalledor.Localization
+{
+    public static class EnumLocalizationExtensions
+    {
+        /// <summary>The localized name of an enum member: the string id "&lt;enum type&gt;.&lt;member&gt;".</summary>
+        public static IStringSource GetDisplayName<T>(this T value) where T : struct =>
+            new LocalizedString(typeof(T).FullName + "." + value);
     }
 }
