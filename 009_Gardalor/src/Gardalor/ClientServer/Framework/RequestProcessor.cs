@@ -130,6 +130,9 @@ namespace Gardalor.ClientServer
         /// <summary>How long a round waits for data before it checks again.</summary>
         private const int WaitTimeoutMs = 100;
 
+        /// <summary>The size of the answer queues of the streamed processors.</summary>
+        protected const int DataQueueSize = 64;
+
         /// <summary>Where the answers come from.</summary>
         protected CommonTools.DataQueue.IQueueReader<TResponse> queueReader;
 

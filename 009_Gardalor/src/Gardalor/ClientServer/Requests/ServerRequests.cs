@@ -133,4 +133,44 @@ namespace Gardalor.ClientServer
 
         public string Msg { get; set; }
     }
+
+    /// <summary>
+    /// Asks for the server's logs as one zip file. The answer is a stream of Status values while the zip is made,
+    /// then Packets of the file, the last one marked IsLast (or a Status Error).
+    /// </summary>
+    [Serializable]
+    public class GetLogsRequest : ServerRequest
+    {
+        public enum Status
+        {
+            Preparing,
+            ReadyToSend,
+            Error,
+        }
+
+        /// <summary>A piece of the zip file at offset; the client reads its public fields.</summary>
+        [Serializable]
+        public class Packet
+        {
+            public long offset;
+            public bool isLast;
+            public byte[] bytes;
+
+            public Packet(long offset, bool isLast, byte[] bytes)
+            {
+                this.offset = offset;
+                this.isLast = isLast;
+                this.bytes = bytes;
+            }
+        }
+
+        /// <param name="offset">Where in the zip file the client wants the answer to begin.</param>
+        public GetLogsRequest(string serverUrl, AuthInfo authInfo, long offset)
+            : base(serverUrl, authInfo)
+        {
+            Offset = offset;
+        }
+
+        public long Offset { get; set; }
+    }
 }
