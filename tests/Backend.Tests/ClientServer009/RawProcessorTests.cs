@@ -49,5 +49,21 @@ namespace Backend.Tests.ClientServer009
                 Assert.Equal(HttpStatusCode.Unauthorized, server.Get("/data/?session=" + Guid.NewGuid(), out body, authorization: wrong));
             }
         }
+
+        [Fact]
+        public void StatusPageTellsConfigurationStateAndVersion()
+        {
+            using (var server = new TestServer())
+            {
+                string body;
+                Assert.Equal(HttpStatusCode.OK, server.Get("/status", out body));
+                Assert.Contains("Test system", body);
+                Assert.Contains(ApplicationInfo.GetVersionInfo().GetFullVersion(), body);
+
+                server.Config = null;
+                Assert.Equal(HttpStatusCode.OK, server.Get("/status", out body));
+                Assert.Contains(Localization.Strings.ServerLib.HtmlServerNotConfigured, body);
+            }
+        }
     }
 }
