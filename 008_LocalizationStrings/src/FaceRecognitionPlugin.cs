@@ -33,6 +33,13 @@ namespace Localization.Strings
 
         public static class Reports
         {
+            public static string FacesForThePast => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.FacesForThePast");
+            public static string FromLower => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.FromLower");
+            public static string ReportNote => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.ReportNote");
+            public static string ToLower => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.ToLower");
+            public static string TotalRec => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.TotalRec");
+            public static string TotalUnk => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.TotalUnk");
+            public static string UnkCntNote => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.UnkCntNote");
             public static string AdditionalInfo => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.AdditionalInfo");
             public static string ExportStarting => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.ExportStarting");
             public static string FromGroup => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.FromGroup");

@@ -8,6 +8,7 @@ namespace Localization.Strings
     {
         public static class AutoSave
         {
+            public static string Time => LocalizationManager.Instance.Translate("Tracker.AutoSave.Time");
             public static string Date => LocalizationManager.Instance.Translate("Tracker.AutoSave.Date");
             public static string In => LocalizationManager.Instance.Translate("Tracker.AutoSave.In");
             public static string Out => LocalizationManager.Instance.Translate("Tracker.AutoSave.Out");

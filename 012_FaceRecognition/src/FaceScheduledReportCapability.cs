@@ -16,8 +16,8 @@ namespace FaceRecognition
                 // A fresh array on each read, so callers cannot change the offered set.
                 return new[]
                 {
-                    ScheduledReportType.FaceRecognition,
-                    ScheduledReportType.Unrecognized,
+                    ScheduledReportType.Table,
+                    ScheduledReportType.Csv,
                 };
             }
         }

@@ -48,7 +48,7 @@ internal static class FaceImageHelper
             out int format,
             out byte[] data,
             out DateTime? frameTimeUTC,
-            ArchiveFrameSearchDirection.Closest);
+            ArchiveFrameSearchDirection.Near);
 
         if (!found)
         {

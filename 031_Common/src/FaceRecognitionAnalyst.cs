@@ -74,13 +74,15 @@ public abstract class FaceRecognitionAnalyst : VideoAnalyst, IScheduledReportGen
 
     protected abstract IFaceEngine CreateFaceSdk();
 
-    public override VAPixelFormat GetPixelFormat()
+    public override VAPixelFormat PixelFormat => GetPixelFormat();
+
+    public VAPixelFormat GetPixelFormat()
     {
         // Before initialization, or without a recognizer, Bgr is reported so the host still has a
         // valid format.
         if (!isInitialized || faceEngine == null)
         {
-            return VAPixelFormat.Bgr;
+            return VAPixelFormat.BGR24;
         }
 
         return faceEngine.GetPixelFormat();
@@ -105,7 +107,7 @@ public abstract class FaceRecognitionAnalyst : VideoAnalyst, IScheduledReportGen
     /// Набор настроек по умолчанию
     /// </param>
 
-    public override PluginSettings MergePluginSettings(
+    public override PluginSettings SetSettings(
         Guid settingsId, ISettingsHost host, PluginSettings configuration)
     {
         // The host's settings are returned unchanged, so no custom settings UI is offered.
@@ -117,7 +119,7 @@ public abstract class FaceRecognitionAnalyst : VideoAnalyst, IScheduledReportGen
     /// на запрос от сервера 
     /// </summary>
     /// <returns></returns>
-    public override object GetDebugInfo()
+    public override object GetAdditionalInfo()
     {
         LogManager.LogDebug("Запрошена дополнительная информация о модуля распознавания лиц.");
 
@@ -277,7 +279,7 @@ public abstract class FaceRecognitionAnalyst : VideoAnalyst, IScheduledReportGen
     /// <param name="background"> 
     /// Текущее состояние фона
     /// </param>
-    public override void ProcessFrame(ImageData data, MotionMap motionMap, BackgroundImage background)
+    public override void Process(ImageData data, MotionMap motionMap, BackgroundImage background)
     {
         try
         {
@@ -358,7 +360,7 @@ public abstract class FaceRecognitionAnalyst : VideoAnalyst, IScheduledReportGen
         return task.Result;
     }
 
-    public override void ReleaseResources()
+    public override void Dispose()
     {
         try
         {
@@ -457,10 +459,9 @@ public abstract class FaceRecognitionAnalyst : VideoAnalyst, IScheduledReportGen
                 ? Microsoft.Win32.RegistryView.Registry64
                 : Microsoft.Win32.RegistryView.Registry32);
 
-        var key = RegistryKeyResolver.GetKeyPath(
+        var key = RegistryPaths.GetCompanyKeyPath(
             @"Face\",
-            RegistryKeyLocation.LTV,
-            RegistryKeyLocationMode.Software);
+            RegistryKeyLocation.Default);
 
         var regKey = baseKey.OpenSubKey(key, false);
         // A missing key or a missing value both fall back to the default folder under Program

@@ -19,7 +19,7 @@ internal sealed class ScheduledReportGenerator
     private readonly FaceReportDataReader _reportDataProvider;
     private readonly HtmlReportBuilder _pdfHtmlReportPresentationBuilder;
     private readonly TextReportBuilder _csvReportPresentationBuilder;
-    public ScheduledReportGenerator(IArchiveEventsReader archiveEventsReader, ISubserverLog log, Guid databaseVersion)
+    public ScheduledReportGenerator(IArchiveEventsReader archiveEventsReader, FaceRecognitionReportSource log, Guid databaseVersion)
     {
         _reportDataProvider = new FaceReportDataReader(archiveEventsReader, log, databaseVersion);
         _pdfHtmlReportPresentationBuilder = new HtmlReportBuilder();
@@ -43,7 +43,7 @@ internal sealed class ScheduledReportGenerator
         token.ThrowIfCancellationRequested();
         switch (type)
         {
-            case ScheduledReportType.Html:
+            case ScheduledReportType.Table:
             {
                 var htmlPresentation = _pdfHtmlReportPresentationBuilder.GetReportPresentation(reportSettings, _notificationEvents);
                 return new HtmlTableReportResult(htmlPresentation, summary);
@@ -104,23 +104,23 @@ internal static class ReportSummaryBuilder
         var titlePeriod = "";
         // If the range maps to none of these three types, titlePeriod stays empty and the summary
         // has no unit word.
-        var measurementMeasure = settings.Period.PeriodLength.PeriodTypeByPeriodRange();
+        var measurementMeasure = PeriodHelper.GetPeriodType(settings.Period.PeriodLength);
         switch (measurementMeasure)
         {
-            case PeriodType.Minutes:
+            case PeriodType.Minute:
                 titlePeriod = Strings.Common.Action.MinutesLower;
                 break;
-            case PeriodType.Hours:
+            case PeriodType.Hour:
                 titlePeriod = Strings.Common.Action.HoursLower;
                 break;
-            case PeriodType.Days:
+            case PeriodType.Day:
                 titlePeriod = Strings.Common.Action.DaysLower;
                 break;
         }
         // One minute is taken off the end for display. For example, a period ending at 12:00 is
         // shown as ending at 11:59.
         var endTime = settings.Period.EndTimeUtc - TimeSpan.FromMinutes(1);
-        var periodValue = settings.Period.PeriodLength.TotalTimeByAvailableFormat();
+        var periodValue = PeriodHelper.GetPeriodCount(settings.Period.PeriodLength);
         return $"<font face=\"Open Sans\" color=\"black\"><b>{Strings.FaceRecognitionPlugin.ModuleName}.</b>\n\n" +
                $"{Strings.FaceRecognitionPlugin.Reports.FacesForThePast} {periodValue} {titlePeriod} " +
                $"{Strings.FaceRecognitionPlugin.Reports.FromLower} {settings.Period.StartTimeUtc.ToLocalTime():g} " +

@@ -32,15 +32,15 @@ namespace FaceRecognition.Common
             {
                 // The value is wrapped in % on both sides, so "ov" matches any last name
                 // containing it.
-                queryOption.AddComparison(2, ArchiveDbDataComparisonTypes.Contains, $"%{lastName}%");
+                queryOption.AddComparison(2, ArchiveDbDataComparisonTypes.Like, $"%{lastName}%");
             }
             if (firstNameIsNotEmpty)
             {
-                queryOption.AddComparison(3, ArchiveDbDataComparisonTypes.Contains, $"%{firstName}%");
+                queryOption.AddComparison(3, ArchiveDbDataComparisonTypes.Like, $"%{firstName}%");
             }
             if (patronymicIsNotEmpty)
             {
-                queryOption.AddComparison(4, ArchiveDbDataComparisonTypes.Contains, $"%{patronymic}%");
+                queryOption.AddComparison(4, ArchiveDbDataComparisonTypes.Like, $"%{patronymic}%");
             }
             
             if (filterMode)

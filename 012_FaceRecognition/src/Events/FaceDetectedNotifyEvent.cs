@@ -10,7 +10,7 @@ namespace FaceRecognition.Events
     [Serializable]
     [Guid("427F1CC3-2C2F-4F50-8865-56AE99C3610D")]
     [EventIsUsedInOnvif("tns1:VideoAnalytics/FaceDetected", "apkbg:Analytics/FaceDetected")]
-    [EventSaveable(EventSaveMode.Allways, "FaceIdentified", EventGenerationFrequency.Rarely)]
+    [EventSaveable(EventSaveMode.SpecialAndUnifiedLog, "FaceIdentified", EventGenerationFrequency.Low)]
     [EventLocalizedName("FaceRecognitionPlugin.EventMainName")]
     [EventIsUsedInHttpApi]
     public class FaceDetectedNotifyEvent : RawEvent
