@@ -17,12 +17,18 @@ namespace Localization.Strings
         public static string Groups => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Groups");
         public static string lastName => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.lastName");
         public static string ModuleName => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.ModuleName");
+        public static string NotExcecuteCommand => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.NotExcecuteCommand");
         public static string patronymic => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.patronymic");
         public static string SelectFace => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.SelectFace");
         public static string Time => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Time");
 
         public static class Catalog
         {
+            public static string AddingRecord => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Catalog.AddingRecord");
+            public static string ErrorAdding => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Catalog.ErrorAdding");
+            public static string ErrorIndexes => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Catalog.ErrorIndexes");
+            public static string RecordEditing => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Catalog.RecordEditing");
+            public static string SureRemoveRecord => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Catalog.SureRemoveRecord");
             public static string DataBase => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Catalog.DataBase");
             public static string DataBaseCognitec => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Catalog.DataBaseCognitec");
             public static string ErrorAddingNoArchive => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Catalog.ErrorAddingNoArchive");
@@ -41,6 +47,7 @@ namespace Localization.Strings
             public static string TotalUnk => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.TotalUnk");
             public static string UnkCntNote => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.UnkCntNote");
             public static string AdditionalInfo => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.AdditionalInfo");
+            public static string ExportHeader => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.ExportHeader");
             public static string ExportStarting => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.ExportStarting");
             public static string FromGroup => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.FromGroup");
             public static string FromGroups => LocalizationManager.Instance.Translate("FaceRecognitionPlugin.Reports.FromGroups");

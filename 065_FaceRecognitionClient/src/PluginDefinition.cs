@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Gardalor;
-using Gardalor.Logging;
 using FaceRecognition.Client.Common;
 using FaceRecognition.Client.Configurator.Cognitec;
 using FaceRecognition.Client.Configurator.ThreeDiVi;

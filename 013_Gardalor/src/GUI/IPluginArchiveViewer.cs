@@ -32,5 +32,8 @@ namespace Gardalor.GUI
         /// <param name="eventTypeId"></param>
         /// <param name="eventTime"></param>
         void VisualizeEvent(Guid eventTypeId, DateTime eventTime);
+
+        /// <summary>True while the frame shown is the one of an event at this time (its drawing stays).</summary>
+        bool IsNeedVisualizeEvent(DateTime eventTime);
     }
 }

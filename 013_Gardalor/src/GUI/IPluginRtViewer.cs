@@ -18,5 +18,8 @@ namespace Gardalor.GUI
         /// </summary>
         /// <param name="channelId"></param>
         void GoToChannel(Guid channelId);
+
+        /// <summary>Shows or hides what the viewer draws over the video (selected objects, zones).</summary>
+        void ShowSelectedElements(bool show);
     }
 }

@@ -56,7 +56,7 @@ namespace FaceRecognition.Client.Common
         /// Unpacks ARGB from high byte to low; for example, 0xFF00FF00 gives A=255, R=0, G=255,
         /// B=0. A set top bit makes the int negative, but the byte cast still yields 255.
         /// </summary>
-        public static Color GetColorFromInt(int color)
+        public static Color GetColorFromInt(this int color)
         {
             return Color.FromArgb((byte)((color >> 24)), (byte)((color >> 16) & 0xFF), (byte)((color >> 8 & 0xFF)), (byte)(color & 255));
         }

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Gardalor;
-using MiraTec.Logger.Release;
 using Localization;
 using Microsoft.Win32;
 

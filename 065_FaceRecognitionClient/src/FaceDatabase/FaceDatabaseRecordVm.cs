@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
 using Gardalor.GUI;
-using MiraTec.Logger.Release;
 using FaceRecognition.Client.Common;
 using FaceRecognition.Common;
 using FaceRecognition.Events;

@@ -7,9 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Gardalor;
 using Gardalor.GUI;
-using Gardalor.GUI.Interaction;
 using Gardalor.GUI.Reports;
-using Gardalor.GUI.WpfHelpers.Extentions;
 using FaceRecognition.Client.Common;
 using FaceRecognition.Client.Report;
 using FaceRecognition.Commands;
@@ -18,7 +16,7 @@ using FaceRecognition.Events;
 using GUISDK;
 using GUISDK.Controls;
 using GUISDK.Helpers;
-using Localization.Strings.FaceRecognitionPlugin;
+using Localization.Strings;
 
 namespace FaceRecognition.Client.FaceDatabase
 {

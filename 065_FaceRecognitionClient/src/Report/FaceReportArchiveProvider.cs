@@ -1,4 +1,5 @@
 using Gardalor.Archiving;
+using Gardalor.Util;
 using Gardalor.GUI;
 using Gardalor.RealTimeFrameProviding;
 using FaceRecognition.Client.Common;
@@ -105,7 +106,7 @@ namespace FaceRecognition.Client.Report
                 // Empty channel ids are dropped before building the strict selection.
                 var selectedChannels = SelectedItemsStrict<Guid>.CreateStrictSelective(_options.SelectedChannels.Items.Where(selectedChannel => selectedChannel != Guid.Empty).ToList());
                 // One extra event is requested beyond count.
-                var result = await _faceContext.PluginToolSet.ArchiveEventsReader.SearchSpecialEventsAsync(new SpecialEventsSearchParams(selectedChannels, EventId, SelectedItems<EventCategories>.CreateAll(), fromTime,
+                var result = await _faceContext.PluginToolSet.ArchiveEventsReader.FindSpecialEventsAsync(new SpecialEventsSearchParams(selectedChannels, EventId, SelectedItems<EventCategories>.CreateAll(), fromTime,
                     toTime, !sortByDesc, 0, count + 1, null, _queryOptions));
 
                 if (result?.Events != null)

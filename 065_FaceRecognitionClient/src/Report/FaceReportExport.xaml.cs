@@ -5,21 +5,11 @@ using System.Windows;
 using System.Windows.Input;
 using Gardalor.Archiving;
 using Gardalor.GUI;
-using Gardalor.Plugins;
-using Gardalor.Types;
-using Gardalor.Types.Unit;
-using Gardalor.Types.Unit.Archer.Storage;
-using Gardalor.Types.Unit.Viewer;
-using Gardalor.Types.Unit.Zone;
 using FaceRecognition.Client.Common;
 using FaceRecognition.Client.Report.Export;
 using GUISDK.Controls;
 using GUISDK.Helpers;
 using Localization.Strings;
-using LtvGorizontSDK;
-using LtvGorizontSDK.ArcherServiceSearch;
-using LtvGorizontSDK.CameraInfo;
-using UnitTreeBuilder;
 
 namespace FaceRecognition.Client.Report
 {

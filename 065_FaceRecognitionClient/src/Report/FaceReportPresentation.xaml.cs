@@ -1,7 +1,4 @@
 using Gardalor.Archiving;
-using Gardalor.Archiving.Log;
-using Gardalor.Plugins.FaceRecognition;
-using FaceRecognition.Client.Annotation;
 using FaceRecognition.Client.Common;
 using GUISDK;
 using GUISDK.Controls;

@@ -8,7 +8,6 @@ using System;
 using System.Linq;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using UserInterface.Tools;
 
 namespace FaceRecognition.Client.Report
 {
@@ -206,7 +205,7 @@ namespace FaceRecognition.Client.Report
             try
             {
                 // The face rectangle from the event selects the crop region within the frame.
-                var featureRect = new UserInterface.Infrastructure.Rect(Event.FaceLeft, Event.FaceTop, Event.FaceWidth, Event.FaceHeight);
+                var featureRect = new CropRect(Event.FaceLeft, Event.FaceTop, Event.FaceWidth, Event.FaceHeight);
                 
                 BitmapFrameWithType actualBitmap;
 

@@ -1,5 +1,4 @@
 using Gardalor.Archiving;
-using Gardalor.Plugins.FaceRecognition;
 
 namespace FaceRecognition.Client.Report
 {

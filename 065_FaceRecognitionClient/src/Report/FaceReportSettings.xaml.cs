@@ -7,16 +7,15 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Win32;
 using Gardalor;
+using Gardalor.Util;
 using Gardalor.Archiving;
 using Gardalor.GUI;
-using Gardalor.Logging;
 using Gardalor.RealTimeFrameProviding;
 using FaceRecognition.Client.Common;
 using FaceRecognition.Client.FaceDatabase;
 using FaceRecognition.Common;
 using GUISDK;
 using GUISDK.Reports;
-using SecurityServiceSdk;
 using Localization;
 
 namespace FaceRecognition.Client.Report

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Controls;
 using Gardalor.GUI;
-using Gardalor.Plugins;
 using FaceRecognition.Client.Common;
 using GUISDK;
 using GUISDK.Controls;

@@ -13,7 +13,6 @@ using FaceRecognition.Common;
 using FaceRecognition.Events;
 using GUISDK;
 using GUISDK.Helpers;
-using GUISDK.Helpers.CustomStyleProperties;
 using Localization;
 
 namespace FaceRecognition.Client.Visualizing
@@ -271,7 +270,7 @@ namespace FaceRecognition.Client.Visualizing
         {
             try
             {
-                var thumbRect = new RectF(Event.FaceLeft, Event.FaceTop, Event.FaceWidth, Event.FaceHeight);
+                var thumbRect = new CropRect(Event.FaceLeft, Event.FaceTop, Event.FaceWidth, Event.FaceHeight);
 
                 var photoAndType = await _faceContext.FindCroppedPhotoAsync(ChannelId, DateTime, thumbRect, false, _itemHeight);
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Gardalor;
+using Gardalor.Util;
 using Gardalor.Archiving;
 using Gardalor.GUI;
 using Gardalor.GUI.Reports;
@@ -300,7 +301,7 @@ namespace FaceRecognition.Client.Visualizing
                 var record = faceCatalogRecords.FirstOrDefault(faceCatalogRecord =>
                     Equals(faceCatalogRecord.Id, recognizedEvent.FaceId));
 
-                bool isMain = archiveEvent.EventCategory == EventCategories.Main;
+                bool isMain = archiveEvent.EventCategory == EventCategories.Alarm;
 
                 var faceViewerPanelVm =
                     new FaceViewerPanelItemVm(recognizedEvent, "", record, _channelId, _faceContext, isMain,

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using Gardalor.GUI;
-using FaceRecognition.Client.Visualizing.ValueConverters;
 using GUISDK.Controls;
 using GUISDK.Helpers;
 

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using Gardalor;
 using Gardalor.GUI;
-using Gardalor.IO;
 using Gardalor.RealTimeFrameProviding;
 using FaceRecognition.Client.Common;
 using FaceRecognition.Events;
@@ -29,7 +28,7 @@ namespace FaceRecognition.Client.Visualizing
 		{
 		}
 
-		public override DrawingVisual NullableDrawingVisual
+		public override DrawingVisual Visual
 		{
 			get { return _faceViewerPhizController?.DrawingVisual; }
 		}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace Gardalor
+{
+    /// <summary>
+    /// The channels of a security object and of all the objects below it.
+    /// </summary>
+    public static class SecObjectDescriptionExtensions
+    {
+        public static List<IChannelDescription> GetAllChildrenChannelDescriptions(this ISecObjectDescription description)
+        {
+            var channels = new List<IChannelDescription>(description.Channels ?? new List<IChannelDescription>());
+            foreach (var child in description.ChildObject ?? new List<ISecObjectDescription>())
+                channels.AddRange(child.GetAllChildrenChannelDescriptions());
+            return channels;
+        }
+    }
+}
