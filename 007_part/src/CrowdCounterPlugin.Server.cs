@@ -10,6 +10,7 @@ using System.Windows;
 using Gardalor.RealTimeFrameProviding;
 using CrowdCounter.Common;
 using Localization;
+using Strings = Localization.Strings;
 using ImageData = Gardalor.ImageData;
 
 /// <summary>
@@ -32,7 +33,7 @@ public class CrowdCounterPlugin : VideoAnalyst
 	private DateTime[] _lastAlertFireTime;
 	private DateTime _lastCommonStatusFireTime;
 
-	public override void PluginInitialise(Guid aPluginId, IPluginAnalystToolSet toolset, PluginEnvironment pluginEnvironment)
+	public override void Initialize(Guid aPluginId, IPluginAnalystToolSet toolset, PluginEnvironment pluginEnvironment)
 	{
 		// Channel settings of another type, or none, fall back to the defaults.
 		var couterSet = pluginEnvironment.pluginSettings.channelSpecificSettings as
@@ -78,7 +79,7 @@ public class CrowdCounterPlugin : VideoAnalyst
 	/// Frames arriving within MinProcessIntervalSeconds of the last processed one are dropped, so
 	/// at most one frame is processed every 3 seconds.
 	/// </summary>
-	public override void ProcessFrame(ImageData frame, MotionMap motionMap, BackgroundImage backgroundImage)
+	public override void Process(ImageData frame, MotionMap motionMap, BackgroundImage backgroundImage)
 	{
 		// Without a motion map no detector can count, so the frame is skipped and the interval
 		// timer is left as it was.
@@ -228,11 +229,11 @@ public class CrowdCounterPlugin : VideoAnalyst
 		}
 	}
 
-	public override void PluginShutdown()
+	public override void Dispose()
 	{
 	}
 
-	public override PluginSettings TuneTime(Guid pluginIdentifier, ISettingsHost settingsHost, PluginSettings settings)
+	public override PluginSettings SetSettings(Guid pluginIdentifier, ISettingsHost settingsHost, PluginSettings settings)
 	{
 		return settings;
 	}
@@ -242,7 +243,7 @@ public class CrowdCounterPlugin : VideoAnalyst
 	/// Converts XML channel settings to the binary form read back in PluginInitialise; a failed
 	/// conversion gives an empty array.
 	/// </summary>
-	public override byte[] SettingsXmlToRaw(string aChannelSettings)
+	public override byte[] SerializeSettingsJsonString(string aChannelSettings)
 	{
 		CrowdCounterSettingsSerialized obj = HostEnvironment.GetSerializer().DeserializeObj<CrowdCounterSettingsSerialized>(aChannelSettings);
 		var settings = SettingsConverter.Server2Common(obj);
