@@ -6,7 +6,7 @@ internal sealed class PeopleCountingPlugin : Gardalor.IPlugin
     /// </summary>
     public System.Guid Id { get { return new System.Guid("81E5BD6E-9B1D-48EF-9A0E-AB1361B06245"); } }
     public string Name { get { return "PeopleCounting3D.Common"; } }
-    public string Vendor { get { return "Example Vendor Co."; } }
+    public string Manufacturer { get { return "Example Vendor Co."; } }
 
     public void Initialize(Gardalor.IPluginHost host)
     {

@@ -3,6 +3,7 @@ using System.Text;
 using Gardalor.ScheduledReports;
 
 using Localization;
+using Strings = Localization.Strings;
 using PeopleCounting.Common;
 
 internal class ChartReportPresenter
@@ -15,14 +16,14 @@ internal class ChartReportPresenter
     private static readonly string InLabel = Strings.Tracker.AutoSave.In;
     private static readonly string TotalLabel = Strings.Plugins.PeopleCounting.GUI.Report.Total;
 
-    public ScheduledReportType ScheduledReportForm => ScheduledReportType.Graphics;
+    public ScheduledReportType ScheduledReportForm => ScheduledReportType.Chart;
 
     /// <summary>
     /// The chart image is always 600 by 400 pixels, whatever the period length.
     /// </summary>
     public Bitmap GetReportPresentation(IScheduledReportSettings settings, ReportData scheduledReportData)
     {
-        ChartRenderer renderer = new ChartRenderer();
+        PeopleCountingReportImageData renderer = new PeopleCountingReportImageData();
         Size size = new Size(ImageWidth, ImageHeight);
         return renderer.CreateBitmap(settings, scheduledReportData, size);
     }

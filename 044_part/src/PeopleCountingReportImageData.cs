@@ -5,6 +5,7 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using Gardalor.ScheduledReports;
 using Localization;
+using Strings = Localization.Strings;
 using PeopleCounting.Common;
 using Color = System.Drawing.Color;
 using Point = System.Drawing.Point;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Gardalor;
+using Gardalor.Archiving;
 
 internal sealed class PeopleCountingReportReader
 {
@@ -89,14 +90,16 @@ internal sealed class PeopleCountingReportReader
     {
         // Asks for at most one event, in the given search direction.
         var searchParams = new Gardalor.Archiving.SpecialEventsSearchParams(
-           channels.ToSelectedItemsStrict(),
+           Gardalor.Util.SelectedItemsStrict<System.Guid>.CreateStrictSelective(channels),
            PeopleCountingEventTypeId,
-           Gardalor.SelectedItems<Gardalor.RealTimeFrameProviding.EventCategories>.CreateAll(),
+           Gardalor.Util.SelectedItems<Gardalor.RealTimeFrameProviding.EventCategories>.CreateAll(),
            startTime,
            endTime,
            fromBeginning,
            0,
-           1
+           1,
+           null,
+           null
        );
 
         var raceR = await ArchiveEventsReader.FindSpecialEventsAsync(searchParams);

@@ -176,7 +176,7 @@ public class PeopleCountingTracker : IDisposable
             _dataProcessor.GetChannelSettings() == null)
         {
             if (!_initForChannelSetup)
-                Logger.WriteLine("People Counter: параметры записи событий в архив не проинициализированы");
+                Logger.LogInfo("People Counter: параметры записи событий в архив не проинициализированы");
 
             return;
         }
@@ -200,7 +200,7 @@ public class PeopleCountingTracker : IDisposable
 
         switch (command.Type)
         {
-            case CommandType.GetTrackerSettings:
+            case CommandType.GetChannelSettings:
                 return _settings;
             default:
                 return null;

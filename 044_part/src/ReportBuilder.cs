@@ -17,19 +17,19 @@ class ReportBuilder
 
     public ScheduledReportType ScheduledReportForm
     {
-        get { return ScheduledReportType.AnalystPeopleCounting; }
+        get { return ScheduledReportType.Table; }
     }
 
     public string GetReportPresentation(IScheduledReportSettings settings, ReportData scheduledReportData)
     {
         var records = scheduledReportData.Samples;
-        var resultFile = GenerateReportAsTxt(records.Select(rec => CountSample.ToRawSample(rec)).ToList(), settings);
+        var resultFile = GenerateReportAsTxt(records.Select(rec => (TimeSlotCounts)rec).ToList(), settings);
         return resultFile;
     }
 
     public string GetDescription(IScheduledReportSettings settings)
     {
-        return ScheduledReportSummary.GetSummary(settings);
+        return ReportSummaryBuilder.GetSummary(settings);
     }
 
     private static string GenerateReportAsTxt(IReadOnlyCollection<TimeSlotCounts> records, IScheduledReportSettings settings)
@@ -70,9 +70,9 @@ class ReportBuilder
         // font tag.
         reportText.Append(string.Format("</font>"));
 
-        reportText.AppendLine(string.Format("<table cellspacing=0 style=\"border-collapse: collapse; border: 3px solid {0}; font-family : Open Sans\">", ReportColors.GetTableBorderColor()));
+        reportText.AppendLine(string.Format("<table cellspacing=0 style=\"border-collapse: collapse; border: 3px solid {0}; font-family : Open Sans\">", ReportColors.TableBorder()));
 
-        reportText.Append(string.Format("<tr bgcolor={0} style=\"color:white\">", ReportColors.GetHeaderBackgroundColor()));
+        reportText.Append(string.Format("<tr bgcolor={0} style=\"color:white\">", ReportColors.TableHeader()));
 
         reportText.AppendLine(string.Format("{0}{1}{2}", _headerCellStyle, Localization.Strings.Tracker.AutoSave.Date, TdClose)
             + string.Format("{0}{1}{2}", _headerCellStyle, _periodFrom, TdClose)
@@ -87,14 +87,14 @@ class ReportBuilder
     /// These fields are static, so the localized labels and colors are read once, when the type is
     /// first used, and do not follow later changes.
     /// </summary>
-    private static readonly string _headerCellStyle = String.Format("<td bgcolor={0} style=\"padding: 4px 12px; border: 2px solid {1}\">", ReportColors.GetHeaderBackgroundColor(), ReportColors.GetCellBorderColor());
+    private static readonly string _headerCellStyle = String.Format("<td bgcolor={0} style=\"padding: 4px 12px; border: 2px solid {1}\">", ReportColors.TableHeader(), ReportColors.TableBorderLine());
     private static readonly string _periodFrom = Localization.Strings.Plugins.PeopleCounting.GUI.Report.FromLower;
     private static readonly string _periodTo = Localization.Strings.Plugins.PeopleCounting.GUI.Report.ToLower;
     /// <summary>
     /// The body cell prefix is left without a closing '&gt;' so that each use can append its own
     /// bgcolor before closing the tag.
     /// </summary>
-    private static readonly string _bodyCellStyle = String.Format("<td style=\"padding: 4px 12px; border: 2px solid {0}\"", ReportColors.GetCellBorderColor());
+    private static readonly string _bodyCellStyle = String.Format("<td style=\"padding: 4px 12px; border: 2px solid {0}\"", ReportColors.TableBorderLine());
 
     private static readonly string _outLabel = Localization.Strings.Tracker.AutoSave.Out;
     private static readonly string _inLabel = Localization.Strings.Tracker.AutoSave.In;
@@ -114,13 +114,13 @@ class ReportBuilder
             {
                 var elem = date.Value[i];
 
-                var cellColor = evenRow ? ReportColors.GetRowColor() : ReportColors.GetAlternateRowColor();
-                var dateColor = ReportColors.GetRowColor();
+                var cellColor = evenRow ? ReportColors.ColorCellWhiteOne() : ReportColors.ColorCellGrayOne();
+                var dateColor = ReportColors.ColorCellWhiteOne();
 
                 // Only the first row of a date carries the date cell, and its rowspan equals the
                 // slot count, so later rows of that group omit the column.
                 var dateCell = i == 0 ? string.Format("<td bgcolor={0} style=\"padding: 4px 12px; vertical-align:top; border: 2px solid {1}\" rowspan=\"{2}\">{3:d}{4}", 
-                    dateColor, ReportColors.GetCellBorderColor(), date.Value.Count, date.Key, TdClose) : "";
+                    dateColor, ReportColors.TableBorderLine(), date.Value.Count, date.Key, TdClose) : "";
 
                 reportText.Append("<tr>" + dateCell);
                 // The slot was already converted to local time in GroupByDate; calling ToLocalTime

@@ -5,6 +5,7 @@ using Gardalor.ScheduledReports;
 using CommonTools.ScheduledReports;
 
 using Localization;
+using Strings = Localization.Strings;
 
 public static class ReportSummaryBuilder
 {
@@ -17,13 +18,13 @@ public static class ReportSummaryBuilder
         PeriodType periodType = PeriodHelper.GetPeriodType(settings.Period.PeriodLength);
         switch (periodType)
         {
-            case PeriodType.Minutes:
+            case PeriodType.Minute:
                 unitName = Strings.Common.Action.MinutesLower;
                 break;
-            case PeriodType.Hours:
+            case PeriodType.Hour:
                 unitName = Strings.Common.Action.HoursLower;
                 break;
-            case PeriodType.Days:
+            case PeriodType.Day:
                 unitName = Strings.Common.Action.DaysLower;
                 break;
             default:

@@ -47,7 +47,7 @@ public sealed class ScheduledReportGenerator
         string summary = ReportSummaryBuilder.GetSummary(reportSettings);
         switch (reportSettings.ScheduledReportType)
         {
-            case ScheduledReportType.Html:
+            case ScheduledReportType.Table:
             {
                 string htmlTable = _htmlBuilder.GetReportPresentation(reportSettings, _reportData);
                 return new HtmlTableReportResult(htmlTable, summary);
@@ -55,7 +55,7 @@ public sealed class ScheduledReportGenerator
             case ScheduledReportType.Csv:
                 string csv = _csvPresenter.GetReportPresentation(reportSettings, _reportData);
                 return new CsvReportResult(csv, summary);
-            case ScheduledReportType.Graphics:
+            case ScheduledReportType.Chart:
             {
                 Bitmap bitmap = _chartPresenter.GetReportPresentation(reportSettings, _reportData);
                 ImageData imageData = ChartImageConverter.ToImageData(bitmap, default(DateTime));

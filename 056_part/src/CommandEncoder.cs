@@ -52,6 +52,10 @@ internal sealed class CommandEncoder {
 		return $"!ed#{cmd}#";
 	}
 
+	public string EncodeEraseCounters() {
+		return "!e#";
+	}
+
 	public string EncodeHeartbeatCommand() {
 		return "!h#";
 	}

@@ -268,7 +268,7 @@ sealed class DeviceClient : IDisposable
 
 	void HandleMessage(IReadOnlyList<String> payload)
 	{
-		ChannelLayout msg = this.serverProtocol.ParseDeviceMessage(payload);
+		ChannelLayout msg = this.serverProtocol.ParseLayout(payload);
 		this.RaiseDeviceMessageReceived(msg);
 	}
 

@@ -11,20 +11,20 @@ using PeopleCounting3D.Common;
 
 [PluginGUIName("Plugins.PeopleCounting3D.Pc3DPerseePluginName")]
 [Guid("19E81851-F745-4F71-AE70-1D4B7BC3900B")]
-internal sealed class PeopleCountingAnalyst : PluginAnalystBase,
+internal sealed partial class PeopleCountingAnalyst : VideoAnalyst,
 	IScheduledReportGenerator {
 	private DeviceClient _deviceClient;
-	private ReportGenerator _reportGenerator;
+	private ScheduledReportGenerator _reportGenerator;
 	private IArchiveEventsReader _archiveEventsReader;
 	private IScheduledReportCapability _capability;
 
-	public IScheduledReportCapability Capability => _capability ?? (_capability = new ScheduledReportCapability());
+	public IScheduledReportCapability Capability => _capability ?? (_capability = new PeopleCountingReportCapability());
 
-	public override void OnStart(Guid channelId, IPluginAnalystToolSet toolSet, PluginEnvironment env) {
-		base.OnStart(channelId, toolSet, env);
+	public override void Initialize(Guid channelId, IPluginAnalystToolSet toolSet, PluginEnvironment env) {
+		Start(channelId, env);
 		_archiveEventsReader = toolSet.ArchiveEventsReader;
 
-		_reportGenerator = new ReportGenerator(
+		_reportGenerator = new ScheduledReportGenerator(
 			_archiveEventsReader, channelId);
 
 		var ip = toolSet.ConfigReader.FindChannel(channelId).IpAndPort;
@@ -43,30 +43,31 @@ internal sealed class PeopleCountingAnalyst : PluginAnalystBase,
 		}
 		DisconnectClient();
 		ConnectClient(ip, password);
+		OnActiveChanged(true);
 	}
 
-	public override void OnStop() {
+	public override void Dispose() {
 		DisconnectClient();
 	}
 
-	public override PluginSettings ApplySettings(Guid channelId, ISettingsHost host,
+	public override PluginSettings SetSettings(Guid channelId, ISettingsHost host,
 		PluginSettings settings) {
 		return settings;
 	}
 
-	public override bool SupportsLiveUpdate() {
+	public bool SupportsLiveUpdate() {
 		return false;
 	}
 
-	protected override void OnActiveChanged(bool isEnabled) {
+	private void OnActiveChanged(bool isEnabled) {
 		_deviceClient.SetBroadcastEnabled(isEnabled);
 	}
 
-	protected override void OnPausedChanged(bool isEnabled) {
+	private void OnPausedChanged(bool isEnabled) {
 		_deviceClient.SetRecordingState(isEnabled);
 	}
 
-	protected override void OnVisibleChanged(bool isEnabled) {
+	private void OnVisibleChanged(bool isEnabled) {
 		IsVisible = isEnabled;
 
 		if (!isEnabled) {
@@ -75,7 +76,7 @@ internal sealed class PeopleCountingAnalyst : PluginAnalystBase,
 	}
 
 	private void ConnectClient(string ipAddress, string password) {
-		_deviceClient = new DeviceClient(ipAddress, GetDevicePort(), password);
+		_deviceClient = new DeviceClient(ipAddress, _channelSettings, password);
 		_deviceClient.OccupancyUpdated += HandleOccupancyUpdated;
 		_deviceClient.TrajectoriesUpdated += HandleTrajectoriesUpdated;
 		_deviceClient.SettingsReceived += HandleSettingsReceived;

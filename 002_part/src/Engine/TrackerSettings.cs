@@ -24,14 +24,61 @@ public class ChannelSettings
     }
 }
 
+/// <summary>What an alert of the tracker watches for.</summary>
+[Serializable]
+public enum AlertType
+{
+    PeopleCounting
+}
+
+/// <summary>How the people are counted: by the flow across the line, by the tracker's objects, or by edges.</summary>
+[Serializable]
+public enum PeopleCountingMethod
+{
+    FlowSmart,
+    IntDet,
+    Edge
+}
+
 [Serializable]
 public class AlertSettings
 {
     public bool UseOpticalFlow;
 
+    public AlertType Type;
+
+    public PeopleCountingMethod PCMethod;
+
+    /// <summary>The counting line's two ends, in fractions of the frame.</summary>
+    public List<System.Windows.Point> Points = new List<System.Windows.Point>();
+
+    /// <summary>A person's box, in fractions of the frame.</summary>
+    public double ObjWidth_PC = 0.1;
+    public double ObjHeight_PC = 0.2;
+
+    /// <summary>Crossing in the line's first direction is entering (else leaving).</summary>
+    public bool IsFirstDirectionEnter_PeopleCounting = true;
+
+    public bool FullFrameOpticalFlow;
+
+    public double OFSensitivity = 0.5;
+
+    public AlertSettings()
+    {
+    }
+
+    /// <summary>A people-counting alert counts by the flow across its line.</summary>
+    public AlertSettings(AlertType type)
+    {
+        Type = type;
+        UseOpticalFlow = type == AlertType.PeopleCounting;
+    }
+
     public AlertSettings Clone()
     {
-        return (AlertSettings)MemberwiseClone();
+        var clone = (AlertSettings)MemberwiseClone();
+        clone.Points = new List<System.Windows.Point>(Points);
+        return clone;
     }
 }
 
