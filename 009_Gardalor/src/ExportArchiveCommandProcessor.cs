@@ -81,11 +81,11 @@ internal class ExportArchiveCommandProcessor
     _multiServerConfigReader = multiServerConfigReader;
     _chunkedResponseWriterFactory =
       platformServicesProvider
-        .GetChunkedResponseWriterFactory();
+        .GetStreamWriterFactory();
   }
 
   public override void
-    Process() {
+    ProcessRequest() {
     Log.LogInfo("ExportArchive");
     ValidateRequest();
     CheckAccess();
@@ -286,7 +286,7 @@ internal class ExportArchiveCommandProcessor
       ChunkedWriter
         binaryWriter =
           _chunkedResponseWriterFactory
-            .CreateWriter(
+            .CreateChunkedWriter(
               GetResponse().OutputStream,
               5,
               0)
