@@ -6,6 +6,7 @@ namespace GUISDK
     /// A zone of a video picture: a grid of cells (Map, one byte per cell, 1 = in the zone) laid
     /// over the whole picture, and the same zone in pixels of a picture of a given size.
     /// </summary>
+    [Serializable]
     public class ZoneBase
     {
         /// <summary>The grid that the zone editors use.</summary>
@@ -37,6 +38,11 @@ namespace GUISDK
         public Guid Id { get; set; } = Guid.NewGuid();
 
         public string Name { get; set; }
+
+        /// <summary>Columns and rows of the grid.</summary>
+        public int MapWidth => Map.GetLength(1);
+
+        public int MapHeight => Map.GetLength(0);
 
         /// <summary>The grid, [row, column].</summary>
         public byte[,] Map { get; set; }
