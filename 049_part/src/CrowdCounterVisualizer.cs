@@ -5,6 +5,7 @@ using CrowdCounter.Common;
 using GUISDK;
 using GUISDK.Themes;
 using Localization;
+using Strings = Localization.Strings;
 using System;
 using System.Globalization;
 using System.Windows;
@@ -21,13 +22,13 @@ class CrowdCounterVisualizer : PluginVisualiser
     CrowdCounterVisualizerParams _params;
     CrowdCountVisEvent _videoEvent;
 
-    public override DrawingVisual GetVisual() => _drawVis;
+    public override DrawingVisual Visual => _drawVis;
 
     public CrowdCounterVisualizer(Guid pluginId)
         : base(pluginId)
     { }
 
-    public override void InitializeVisualizer(Guid trgChannelId, Gardalor.IPluginClientToolSet toolSet, Gardalor.GUI.IPluginVisualizerSet visualizerSet)
+    public override void Initialize(Guid trgChannelId, Gardalor.IPluginClientToolSet toolSet, Gardalor.GUI.IPluginVisualizerSet visualizerSet)
     {
         // The visual must be on the panel before anything is rendered into it.
         visualizerSet.DrawingPanel.AddVisual(_drawVis);
@@ -52,7 +53,7 @@ class CrowdCounterVisualizer : PluginVisualiser
     private void InintContextMenu()
     {
         _showZones = new MenuAction(
-            CommandGroupType.PluginAction,
+            MenuActionGroups.PluginGroup,
             int.MaxValue - 1,
             null)
         {
@@ -252,7 +253,7 @@ class CrowdCounterVisualizer : PluginVisualiser
     /// <summary>
     /// Goes through the same handler as the menu so the params and the drawing follow the checkbox.
     /// </summary>
-    protected override void EnableShowZonesByDefault()
+    protected void EnableShowZonesByDefault()
     {
         _showZones.IsChecked = true;
         IsShowZonesChanged(null);

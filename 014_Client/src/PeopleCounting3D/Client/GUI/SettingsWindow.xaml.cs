@@ -45,9 +45,9 @@ namespace PeopleCounting3D.Client.GUI
             InitializeGeneralSettings(generalSettings);
             InitializeComponent();
             lineEditor.PlayRecording(signalsourceId);
-            lineEditor.Line.SetLinePoints(_linePoint1, _linePoint2);
-            lineEditor.Line.Point1.PropertyChanged += StartPointMoved;
-            lineEditor.Line.Point2.PropertyChanged += EndPointMoved;
+            lineEditor.LineSelector.SetPoints(_linePoint1, _linePoint2);
+            lineEditor.LineSelector.Point1.PropertyChanged += StartPointMoved;
+            lineEditor.LineSelector.Point2.PropertyChanged += EndPointMoved;
 
             InitializeZoneEditor();
             // Setting SelectedValue raises MinHumanHeightValue_OnSelectionChanged, which rewrites
@@ -188,12 +188,12 @@ namespace PeopleCounting3D.Client.GUI
 
         private void StartPointMoved(object sender, PropertyChangedEventArgs e)
         {
-            _linePoint1 = lineEditor.Line.Point1.GetPoint();
+            _linePoint1 = lineEditor.LineSelector.Point1.GetPoint();
         }
 
         private void EndPointMoved(object sender, PropertyChangedEventArgs e)
         {
-            _linePoint2 = lineEditor.Line.Point2.GetPoint();
+            _linePoint2 = lineEditor.LineSelector.Point2.GetPoint();
         }
 
         private void MinHumanHeightValue_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -240,7 +240,7 @@ namespace PeopleCounting3D.Client.GUI
 
         private void ButtonReset_OnClick(object sender, RoutedEventArgs e)
         {
-            lineEditor.Line.Reset();
+            lineEditor.LineSelector.Reset();
         }
 
         private void RadioButtonZone_OnChecked(object sender, RoutedEventArgs e)
