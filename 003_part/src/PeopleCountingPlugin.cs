@@ -15,7 +15,7 @@ using Alrelin.IntDet;
 [Guid("3FD6A594-8795-44F9-B1E1-8D53112E518C")]
 [PluginHasSettings]
 [PluginGUILocalizedName("Tracker.Plugins.PCCountingInternalPluginName")]
-public class PeopleCountingPlugin : TrackerPluginBase2, IScheduledReportGenerator
+public partial class PeopleCountingPlugin : TrackerAnalystBase, IScheduledReportGenerator
 {
 	private PeopleCountingEngine _flowPcSmart;
 	private IArchiveEventsReader _archiveEventsReader;
@@ -29,11 +29,11 @@ public class PeopleCountingPlugin : TrackerPluginBase2, IScheduledReportGenerato
 
 	protected IArchiveEventsReader ArchiveEventsReader => _archiveEventsReader;
 
-	public override bool HasSettingsControl => true;
+	public bool HasSettingsControl => true;
 
-	protected override Gardalor.PluginSettings ApplyDefaultSettings(Gardalor.PluginSettings settings)
+	protected override Gardalor.PluginSettings CloneSettings(Gardalor.PluginSettings settings)
 	{
-		var commSettings = base.ApplyDefaultSettings(settings);
+		var commSettings = base.CloneSettings(settings);
 
 		var chSettings = (ChannelSettings)commSettings.channelSpecificSettings;
 
@@ -69,7 +69,7 @@ public class PeopleCountingPlugin : TrackerPluginBase2, IScheduledReportGenerato
 		}
 	}
 
-	protected override object CreateState()
+	protected object CreateState()
 	{
 		PeopleCountingAnalystStateStore storer = new PeopleCountingAnalystStateStore();
 		storer.Init(ArchiveEventsReader);
@@ -82,7 +82,7 @@ public class PeopleCountingPlugin : TrackerPluginBase2, IScheduledReportGenerato
 		return TrackerType.PeopleCounter;
 	}
 
-	protected override void InitializeEngine(bool onEvent)
+	protected override void OnSettingsApplied(bool onEvent)
 	{
 		// A new engine is built only when the channel needs the flow counter and either an event
 		// forced a rebuild or no engine exists yet.
@@ -98,19 +98,20 @@ public class PeopleCountingPlugin : TrackerPluginBase2, IScheduledReportGenerato
 		}
 	}
 
-	protected override bool IsEngineMissing()
+	protected bool IsEngineMissing()
 	{
 		return _flowPcSmart == null;
 	}
 
-	protected override void OnBeforeStop()
+	protected override void OnStopped()
 	{
-		base.OnBeforeStop();
+		base.OnStopped();
 		if (_configFilesService != null && _configFilesService.IsActive)
 			_configFilesService.Stop();
+		ReleaseEngine();
 	}
 
-	protected override void ReleaseEngine()
+	protected void ReleaseEngine()
 	{
 		// Handlers come off before Dispose so the disposed engine raises nothing back into this
 		// plugin.
@@ -124,7 +125,7 @@ public class PeopleCountingPlugin : TrackerPluginBase2, IScheduledReportGenerato
 		}
 	}
 
-	protected override void ProcessFrame(ImageData image, BackgroundImage background, double fps)
+	protected override void ProcessFrameWithFps(ImageData image, BackgroundImage background, double fps)
 	{
 		if (_flowPcSmart == null)
 			return;
@@ -136,7 +137,7 @@ public class PeopleCountingPlugin : TrackerPluginBase2, IScheduledReportGenerato
 		{
 			// Outside the configurator the FPS check becomes an archive event on every frame,
 			// raised whether or not the rate is low.
-			var fpsEvent = new PeopleCountingCriticalFpsEvent(IsFpsWarning(), fps);
+			var fpsEvent = new PeopleCountingCriticalFpsEvent(IsFrameRateLow(), fps);
 			GenerateEvent(fpsEvent, false);
 			// The engine can ask for its GenerateEvent handler to be added again; each such
 			// request adds one more subscription.
@@ -147,13 +148,13 @@ public class PeopleCountingPlugin : TrackerPluginBase2, IScheduledReportGenerato
 		{
 			// In the configurator the FPS state goes straight to the dialog instead of the
 			// archive.
-			FpsReported?.Invoke(IsFpsWarning(), fps);
+			FpsReported?.Invoke(IsFrameRateLow(), fps);
 		}
 
 		_flowPcSmart.ProcessFrame(image, background);
 	}
 
-	public override bool SupportsPreview => true;
+	public bool SupportsPreview => true;
 
 	public override void Initialize(Guid guid, IPluginAnalystToolSet toolSet, PluginEnvironment environment)
 	{
@@ -176,18 +177,18 @@ public class PeopleCountingPlugin : TrackerPluginBase2, IScheduledReportGenerato
 		}
 		catch (Exception ex)
 		{
-			Logger.Error(ex, "Ошибка при инициализации модуля подсчета посетителей");
+			Logger.LogError(ex, "Ошибка при инициализации модуля подсчета посетителей");
 		}
 	}
 
-	public override object HandleCommand(object command)
+	public override object ProcessCommand(object command)
 	{
 		var cmd = command as Command;
 		if (cmd == null)
 			return null;
 
 		// Base commands take priority; the engine sees a command only when base returns null.
-		var result = base.HandleCommand(command);
+		var result = base.ProcessCommand(command);
 		if (result != null)
 			return result;
 		if (_flowPcSmart != null)

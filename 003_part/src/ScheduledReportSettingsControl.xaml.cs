@@ -23,8 +23,8 @@ internal class IntervalValidator
         TimeSpan aggrPeriod;
         try
         {
-            var aggrPeriodCoef = aggrPeriodType.GetTimeSpanForPeriodType();
-            aggrPeriod = uint.Parse(aggrPeriodCountSt).MaxWithUpperLimit(aggrPeriodCoef);
+            var aggrPeriodCoef = PeriodHelper.GetPeriodLength(aggrPeriodType);
+            aggrPeriod = PeriodHelper.ScaleTimeSpan(uint.Parse(aggrPeriodCountSt), aggrPeriodCoef);
         }
         catch (Exception)
         {
@@ -39,8 +39,8 @@ internal class IntervalValidator
         TimeSpan reportPeriod;
         try
         {
-            var reportPeriodCoef = repPeriodType.GetTimeSpanForPeriodType();
-            reportPeriod = ((uint)(repPeriodCount)).MaxWithUpperLimit(reportPeriodCoef);
+            var reportPeriodCoef = PeriodHelper.GetPeriodLength(repPeriodType);
+            reportPeriod = PeriodHelper.ScaleTimeSpan((uint)(repPeriodCount), reportPeriodCoef);
         }
         catch (Exception)
         {
@@ -103,22 +103,22 @@ public partial class PeopleCountingReportSettingsControl : IScheduledReportSetti
         Capability = new PeopleCountingReportCapability();
         InitializeComponent();
         _viewModel = new IntervalValidator();
-        // Defaults of 99 months and a 1-day interval apply until SetReportPeriod is called.
+        // Defaults of 99 days and a 1-day interval apply until SetReportPeriod is called.
         _reportPeriodCount = 99;
-        _reportPeriodType = PeriodType.Month;
+        _reportPeriodType = PeriodType.Day;
         AggregateTimeSpanCount = 1;
         periodComboBox.SelectedItem = PeriodType.Day;
         var peopleCountingSettings = settings as PeopleCountingScheduledReportSettings;
         if (peopleCountingSettings == null) return;
         // Saved settings replace the defaults only when they belong to this plugin; other settings
         // types keep them.
-        AggregateTimeSpanCount = peopleCountingSettings.AgregatePeriod.GetValueForTimeSpan();
-        periodComboBox.SelectedItem = peopleCountingSettings.AgregatePeriod.GetPeriodTypeForTimeSpan();
+        AggregateTimeSpanCount = PeriodHelper.GetPeriodCount(peopleCountingSettings.AgregatePeriod);
+        periodComboBox.SelectedItem = PeriodHelper.GetPeriodType(peopleCountingSettings.AgregatePeriod);
 
     }
 
     public event Action<IScheduledReportCapability> CapabilityChanged;
-    public event Action ValidationInvalidated;
+    public event Action SettingsChanged;
 
     public IScheduledReportCapability Capability { get; }
 
@@ -128,8 +128,8 @@ public partial class PeopleCountingReportSettingsControl : IScheduledReportSetti
         try
         {
             var cmbIntervalSelectedItem = (PeriodType)periodComboBox.SelectedValue;
-            TimeSpan coef = cmbIntervalSelectedItem.GetTimeSpanForPeriodType();
-            timeSpanCount = AggregateTimeSpanCount.MaxWithUpperLimit(coef);
+            TimeSpan coef = PeriodHelper.GetPeriodLength(cmbIntervalSelectedItem);
+            timeSpanCount = PeriodHelper.ScaleTimeSpan(AggregateTimeSpanCount, coef);
         }
         catch (Exception)
         {
@@ -162,14 +162,14 @@ public partial class PeopleCountingReportSettingsControl : IScheduledReportSetti
     private void OnPropertyChanged(string name)
     {
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
-        // Every property change also raises ValidationInvalidated, so the host re-reads the
+        // Every property change also raises SettingsChanged, so the host re-reads the
         // validation result.
         OnValidationChanged();
     }
 
     private void OnValidationChanged()
     {
-        ValidationInvalidated?.Invoke();
+        SettingsChanged?.Invoke();
     }
 
     public uint AggregateTimeSpanCount

@@ -5,14 +5,15 @@ using Gardalor;
 using Gardalor.Analysis.TrackerNS;
 
 /// <summary>
-/// The attribute GUID and PluginId return the same literal, so change both together.
+/// The attribute GUID and Id return the same literal, so change both together.
 /// </summary>
 [Guid("3b4aacde-6843-37ab-9414-f7af8add3891")]
-public class TrackerCountingPlugin : TrackerPluginBase {
-    public override Guid PluginId() => new Guid("3b4aacde-6843-37ab-9414-f7af8add3891");
-    public override string PluginName() => Localization.Strings.Tracker.Plugins.PCCountingPluginName;
+public class TrackerCountingPlugin : IPlugin {
+    public Guid Id => new Guid("3b4aacde-6843-37ab-9414-f7af8add3891");
+    public string Name => Localization.Strings.Tracker.Plugins.PCCountingPluginName;
+    public string Manufacturer => "Example Vendor Co.";
 
-    public override void Register(IPluginHost h) {
+    public void Initialize(IPluginHost h) {
         h.RegisterAnalyst(typeof(PeopleCountingPlugin));
         h.RegisterAnalystClient(typeof(PeopleCountingSettingsPlugin));
 

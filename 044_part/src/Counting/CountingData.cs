@@ -26,21 +26,26 @@ namespace Analysis.Bricks.TrackerPluginNS
     /// </summary>
     public class CountingDataProcessor
     {
-        private readonly Guid _channelId;
-        private readonly ChannelSettings _settings;
+        public CountingDataProcessor()
+        {
+        }
 
         public CountingDataProcessor(Guid channelId, ChannelSettings settings, IArchiveEventsReader archiveEventsReader)
         {
-            _channelId = channelId;
-            _settings = settings;
+            ChannelId = channelId;
+            Settings = settings;
             ArchiveEventsReader = archiveEventsReader;
         }
 
-        public IArchiveEventsReader ArchiveEventsReader { get; }
+        protected Guid ChannelId { get; set; }
 
-        public Guid GetChannelId() => _channelId;
+        protected ChannelSettings Settings { get; set; }
 
-        public ChannelSettings GetChannelSettings() => _settings;
+        public IArchiveEventsReader ArchiveEventsReader { get; protected set; }
+
+        public Guid GetChannelId() => ChannelId;
+
+        public ChannelSettings GetChannelSettings() => Settings;
     }
 
     /// <summary>
