@@ -114,7 +114,7 @@ namespace Backend.Tests.FaceRecognition031
                 ScheduledReportType = ScheduledReportType.Csv,
             };
 
-            var report = (CsvReportResult)new ScheduledReportGenerator(archive.Object, _tracker, Guid.NewGuid()).GenerateReportAsync(settings, CancellationToken.None).Result;
+            var report = (CsvReportResult)new face031::ScheduledReportGenerator(archive.Object, _tracker, Guid.NewGuid()).GenerateReportAsync(settings, CancellationToken.None).Result;
 
             Assert.EndsWith(";Staff;Petrov Boris ", report.Csv.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)[1]);
         }

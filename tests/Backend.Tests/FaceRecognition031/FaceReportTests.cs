@@ -1,3 +1,4 @@
+extern alias face031;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,7 +62,7 @@ namespace Backend.Tests.FaceRecognition031
         {
             settings.Period = new ReportPeriod(End, TimeSpan.FromDays(2));
             settings.ScheduledReportType = type;
-            var generator = new ScheduledReportGenerator(_archive.Object, new Persons { Records = new List<FaceRecord> { _anna, _boris } }, Guid.NewGuid());
+            var generator = new face031::ScheduledReportGenerator(_archive.Object, new Persons { Records = new List<FaceRecord> { _anna, _boris } }, Guid.NewGuid());
             return generator.GenerateReportAsync(settings, CancellationToken.None).Result;
         }
 

@@ -1,3 +1,4 @@
+extern alias pc044;
 using System;
 using System.Linq;
 using System.Threading;
@@ -29,7 +30,7 @@ namespace Backend.Tests.PeopleCounting044
                 Period = new ReportPeriod(Start + period, period),
                 ScheduledReportType = type
             };
-            return new ScheduledReportGenerator(_archive.Reader, _channel).GenerateReportAsync(settings, CancellationToken.None).Result;
+            return new pc044::ScheduledReportGenerator(_archive.Reader, _channel).GenerateReportAsync(settings, CancellationToken.None).Result;
         }
 
         /// <summary>In and out of each row of the CSV form.</summary>
