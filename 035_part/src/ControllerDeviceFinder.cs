@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Management;
 using System.Threading.Tasks;
 using Gardalor.InputControllers;
+using InputControllers.Microdigital.PelcoD;
 
 
 [System.Runtime.InteropServices.Guid("C15D642E-2494-4063-9C7D-1B9D7150DD15")]
@@ -19,7 +20,7 @@ internal class ControllerDeviceFinder: IInputControllerService
 
     #region Public methods
 
-    public async Task<IEnumerable<IInputController>> FindDevices(bool isRunningOnMainMonitor = true)
+    public async Task<IEnumerable<IInputController>> FindDevicesAsync(bool isRunningOnMainMonitor = true)
     {
         // This should be done only in screen that runs on main monitor
         // in order to avoid multiple searches (e.g. Proxy as well as

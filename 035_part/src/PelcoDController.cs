@@ -58,10 +58,10 @@ public class PelcoDController : ControllerBase, IInputController, IDisposable
 
     public InputControllerAxis GetAxesMask()
     {
-        return  InputControllerAxis.AxisX
-                | InputControllerAxis.AxisY
-                | InputControllerAxis.AxisZ
-                | InputControllerAxis.AxisU;
+        return  InputControllerAxis.X
+                | InputControllerAxis.Y
+                | InputControllerAxis.Z
+                | InputControllerAxis.RX;
     }
 
     public List<KeyValuePair<HotInputCombination, ActionTypeBase>> GetDefaultConfiguration()
@@ -70,14 +70,14 @@ public class PelcoDController : ControllerBase, IInputController, IDisposable
         // is input 70 + n.
         return new List<KeyValuePair<HotInputCombination, ActionTypeBase>>
         {
-            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.AxisX, AxisValueSign.Negative), new MoveLeftActionType()),
-            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.AxisX, AxisValueSign.Positive), new MoveRightActionType()),
-            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.AxisY, AxisValueSign.Positive), new MoveUpActionType()),
-            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.AxisY, AxisValueSign.Negative), new MoveDownActionType()),
-            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.AxisZ, AxisValueSign.Positive), new ZoomInActionType()),
-            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.AxisZ, AxisValueSign.Negative), new ZoomOutActionType()),
-            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.AxisU, AxisValueSign.Negative), new FocusNearActionType()),
-            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.AxisU, AxisValueSign.Positive), new FocusFarActionType()),
+            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.X, AxisValueSign.Negative), new MoveLeftActionType()),
+            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.X, AxisValueSign.Positive), new MoveRightActionType()),
+            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.Y, AxisValueSign.Positive), new MoveUpActionType()),
+            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.Y, AxisValueSign.Negative), new MoveDownActionType()),
+            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.Z, AxisValueSign.Positive), new ZoomInActionType()),
+            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.Z, AxisValueSign.Negative), new ZoomOutActionType()),
+            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.RX, AxisValueSign.Negative), new FocusNearActionType()),
+            new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(InputControllerAxis.RX, AxisValueSign.Positive), new FocusFarActionType()),
             new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(1), new PresetActionType(1)),
             new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(2), new PresetActionType(2)),
             new KeyValuePair<HotInputCombination, ActionTypeBase>(new HotInputCombination(3), new PresetActionType(3)),
@@ -246,25 +246,25 @@ public class PelcoDController : ControllerBase, IInputController, IDisposable
         if (Math.Abs(x - _lastX) > 0.001)
         {
             _lastX = x;
-            axisUpdate.Add(InputControllerAxis.AxisX, _lastX);
+            axisUpdate.Add(InputControllerAxis.X, _lastX);
         }
 
         if (Math.Abs(y - _lastY) > 0.001)
         {
             _lastY = y;
-            axisUpdate.Add(InputControllerAxis.AxisY, _lastY);
+            axisUpdate.Add(InputControllerAxis.Y, _lastY);
         }
 
         if (Math.Abs(z - _lastZ) > 0.001)
         {
             _lastZ = z;
-            axisUpdate.Add(InputControllerAxis.AxisZ, _lastZ);
+            axisUpdate.Add(InputControllerAxis.Z, _lastZ);
         }
 
         if (Math.Abs(u - _lastU) > 0.001)
         {
             _lastU = u;
-            axisUpdate.Add(InputControllerAxis.AxisU, _lastU);
+            axisUpdate.Add(InputControllerAxis.RX, _lastU);
         }
 
 
