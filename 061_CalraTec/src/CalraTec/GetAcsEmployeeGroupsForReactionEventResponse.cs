@@ -1,3 +1,4 @@
+using SyteLin.BeltaNo.DAL.Entities.Entity.ACS.Employees;
 namespace CalraTec {
     using System.Diagnostics;
     using System.Xml.Serialization;

@@ -1,3 +1,4 @@
+using SyteLin.BeltaNo.DAL.Entities.Entity.ISS;
 using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.Xml.Serialization;

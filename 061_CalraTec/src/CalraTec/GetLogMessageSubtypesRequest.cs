@@ -3,18 +3,16 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.ServiceModel;
 using System.Xml.Serialization;
-using SyteLin.BeltaNo.DAL.Entities.DMEntity.AccountCardsATM;
-using LDriverFullInfo = SyteLin.BeltaNo.DAL.Entities.Entity.Driver.LDriverFullInfo;
+using LDriverFullInfo = SyteLin.BeltaNo.DAL.Entities.Entity.LDriverFullInfo;
 using LLastEvent = SyteLin.BeltaNo.DAL.Entities.Entity.Event.LLastEvent;
 using LogData = SyteLin.BeltaNo.DAL.Entities.Entity.Event.LogData;
-using LogMessageSortedColumn = SyteLin.BeltaNo.DAL.Entities.Entity.Event.LogMessageSortedColumn;
+using LogMessageSortedColumn = SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMessageSortedColumn;
 using LogMessageData = SyteLin.BeltaNo.DAL.Entities.Entity.Event.LogMessageData;
 using LogMsgSubType = SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgSubType;
 using LogMsgType = SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgType;
 using LogSubjectType = SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogSubjectType;
 using SortOrder = SyteLin.BeltaNo.DAL.Entities.Entity.Main.SortOrder;
-using LNetworkChanges = SyteLin.BeltaNo.DAL.Entities.Entity.Main.LNetworkChanges;
-using SyteLin.BeltaNo.DAL.DataBase;
+using LNetworkChanges = SyteLin.BeltaNo.Net.Services.Entities.LNetworkChanges;
 
 namespace CalraTec
 {

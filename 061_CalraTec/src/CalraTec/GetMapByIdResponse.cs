@@ -1,3 +1,4 @@
+using SyteLin.BeltaNo.DAL.Entities.Entity.Workplace.MapsWorkplace;
 using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.Xml.Serialization;

@@ -1,3 +1,4 @@
+using SyteLin.BeltaNo.DAL.Entities.Entity.TimeTracking;
 using System.Xml.Serialization;
 using System.Xml;
 using System.Xml.Schema;

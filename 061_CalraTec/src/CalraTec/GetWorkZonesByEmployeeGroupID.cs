@@ -1,3 +1,5 @@
+using SyteLin.BeltaNo.DAL.Entities.Entity.Main;
+using SyteLin.BeltaNo.DAL.Entities.Entity.TimeTracking;
 using System.Xml.Serialization;
 using System.Xml;
 using System.Xml.Schema;

@@ -1,3 +1,7 @@
+using SyteLin.BeltaNo.DAL.Entities.Entity.ACS.Employees;
+using SyteLin.BeltaNo.DAL.Entities.Entity.Mifare;
+using SyteLin.BeltaNo.DAL.Entities.Entity.Photo;
+using SyteLin.BeltaNo.DAL.Entities.Entity.ScreenLayout;
 namespace CalraTec {
     using System;
     

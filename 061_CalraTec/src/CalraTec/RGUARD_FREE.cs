@@ -178,13 +178,13 @@ namespace CalraTec
         public int photoNumber;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.beltanosecurity.ru", Order=2)]
-        public CalraTec.EmployeeImageType imageType;
+        public SyteLin.BeltaNo.DAL.Entities.Entity.ACS.Employees.EmployeeImageType imageType;
         
         public GetAcsEmployeePhotoByTypeRequest()
         {
         }
         
-        public GetAcsEmployeePhotoByTypeRequest(string employeeId, int photoNumber, CalraTec.EmployeeImageType imageType)
+        public GetAcsEmployeePhotoByTypeRequest(string employeeId, int photoNumber, SyteLin.BeltaNo.DAL.Entities.Entity.ACS.Employees.EmployeeImageType imageType)
         {
             this.employeeId = employeeId;
             this.photoNumber = photoNumber;
@@ -292,13 +292,13 @@ namespace CalraTec
         [System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
         [System.Xml.Serialization.XmlArrayItemAttribute(Namespace="http://schemas.datacontract.org/2004/07/SyteLin.BeltaNo.DAL.Entities.En" +
             "tity.ACS.AcsKeys")]
-        public CalraTec.AcsKeyInfo[] GetAcsKeysForEmployeeResult;
+        public SyteLin.BeltaNo.DAL.Entities.Entity.ACS.AcsKeys.AcsKeyInfo[] GetAcsKeysForEmployeeResult;
         
         public GetAcsKeysForEmployeeResponse()
         {
         }
         
-        public GetAcsKeysForEmployeeResponse(CalraTec.AcsKeyInfo[] GetAcsKeysForEmployeeResult)
+        public GetAcsKeysForEmployeeResponse(SyteLin.BeltaNo.DAL.Entities.Entity.ACS.AcsKeys.AcsKeyInfo[] GetAcsKeysForEmployeeResult)
         {
             this.GetAcsKeysForEmployeeResult = GetAcsKeysForEmployeeResult;
         }
@@ -335,13 +335,13 @@ namespace CalraTec
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.beltanosecurity.ru", Order=0)]
         [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
-        public CalraTec.AcsKeyInfo GetAssignedAcsKeyByKeyNumberResult;
+        public SyteLin.BeltaNo.DAL.Entities.Entity.ACS.AcsKeys.AcsKeyInfo GetAssignedAcsKeyByKeyNumberResult;
         
         public GetAssignedAcsKeyByKeyNumberResponse()
         {
         }
         
-        public GetAssignedAcsKeyByKeyNumberResponse(CalraTec.AcsKeyInfo GetAssignedAcsKeyByKeyNumberResult)
+        public GetAssignedAcsKeyByKeyNumberResponse(SyteLin.BeltaNo.DAL.Entities.Entity.ACS.AcsKeys.AcsKeyInfo GetAssignedAcsKeyByKeyNumberResult)
         {
             this.GetAssignedAcsKeyByKeyNumberResult = GetAssignedAcsKeyByKeyNumberResult;
         }
@@ -470,13 +470,13 @@ namespace CalraTec
         [System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
         [System.Xml.Serialization.XmlArrayItemAttribute(Namespace="http://schemas.datacontract.org/2004/07/SyteLin.BeltaNo.DAL.Entities.En" +
             "tity.TimeTracking")]
-        public CalraTec.WorkZoneSlimInfo[] GetWorkZonesSlimInfoResult;
+        public SyteLin.BeltaNo.DAL.Entities.Entity.TimeTracking.WorkZoneSlimInfo[] GetWorkZonesSlimInfoResult;
         
         public GetWorkZonesSlimInfoResponse()
         {
         }
         
-        public GetWorkZonesSlimInfoResponse(CalraTec.WorkZoneSlimInfo[] GetWorkZonesSlimInfoResult)
+        public GetWorkZonesSlimInfoResponse(SyteLin.BeltaNo.DAL.Entities.Entity.TimeTracking.WorkZoneSlimInfo[] GetWorkZonesSlimInfoResult)
         {
             this.GetWorkZonesSlimInfoResult = GetWorkZonesSlimInfoResult;
         }

@@ -12,13 +12,13 @@ namespace CalraTec
     [System.Xml.Serialization.XmlArrayItemAttribute(Namespace="http://schemas.datacontract.org/2004/07/SyteLin.BeltaNo.DAL.Entities.Entity.Lo" +
       "g", IsNullable=false)]
     [System.ServiceModel.MessageBodyMemberAttribute(Name="msgTypes", Namespace="http://www.beltanosecurity.ru", Order=0)]
-    public CalraTec.LogMsgType[] msgTypes;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgType[] msgTypes;
 
     [System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
     [System.Xml.Serialization.XmlArrayItemAttribute(Namespace="http://schemas.datacontract.org/2004/07/SyteLin.BeltaNo.DAL.Entities.Entity.Lo" +
       "g", IsNullable=false)]
     [System.ServiceModel.MessageBodyMemberAttribute(Name="msgSubTypes", Namespace="http://www.beltanosecurity.ru", Order=1)]
-    public CalraTec.LogMsgSubType[] msgSubTypes;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgSubType[] msgSubTypes;
 
     [System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
     [System.Xml.Serialization.XmlArrayItemAttribute("guid", Namespace="http://schemas.microsoft.com/2003/10/Serialization/Arrays", IsNullable=false)]
@@ -31,13 +31,13 @@ namespace CalraTec
     public string[] subjectIDs;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="subjectType", Namespace="http://www.beltanosecurity.ru", Order=4)]
-    public CalraTec.LogSubjectType subjectType;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogSubjectType subjectType;
 
     public GetLastEventByDeviceIDsRequest()
     {
     }
     
-    public GetLastEventByDeviceIDsRequest(CalraTec.LogMsgType[] msgTypes, CalraTec.LogMsgSubType[] msgSubTypes, string[] deviceIDs, string[] subjectIDs, CalraTec.LogSubjectType subjectType)
+    public GetLastEventByDeviceIDsRequest(SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgType[] msgTypes, SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgSubType[] msgSubTypes, string[] deviceIDs, string[] subjectIDs, SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogSubjectType subjectType)
     {
       this.msgTypes = msgTypes;
       this.msgSubTypes = msgSubTypes;
@@ -55,13 +55,13 @@ namespace CalraTec
   {
     [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
     [System.ServiceModel.MessageBodyMemberAttribute(Name="GetLastEventByDeviceIDsResult", Namespace="http://www.beltanosecurity.ru", Order=0)]
-    public CalraTec.LogData GetLastEventByDeviceIDsResult;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Event.LogData GetLastEventByDeviceIDsResult;
     
     public GetLastEventByDeviceIDsResponse()
     {
     }
     
-    public GetLastEventByDeviceIDsResponse(CalraTec.LogData GetLastEventByDeviceIDsResult)
+    public GetLastEventByDeviceIDsResponse(SyteLin.BeltaNo.DAL.Entities.Entity.Event.LogData GetLastEventByDeviceIDsResult)
     {
       this.GetLastEventByDeviceIDsResult = GetLastEventByDeviceIDsResult;
     }
@@ -86,13 +86,13 @@ namespace CalraTec
     [System.Xml.Serialization.XmlArrayItemAttribute(Namespace="http://schemas.datacontract.org/2004/07/SyteLin.BeltaNo.DAL.Entities.Entity.Lo" +
       "g", IsNullable=false)]
     [System.ServiceModel.MessageBodyMemberAttribute(Name="msgTypes", Namespace="http://www.beltanosecurity.ru", Order=3)]
-    public CalraTec.LogMsgType[] msgTypes;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgType[] msgTypes;
 
     [System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
     [System.Xml.Serialization.XmlArrayItemAttribute(Namespace="http://schemas.datacontract.org/2004/07/SyteLin.BeltaNo.DAL.Entities.Entity.Lo" +
       "g", IsNullable=false)]
     [System.ServiceModel.MessageBodyMemberAttribute(Name="msgSubTypes", Namespace="http://www.beltanosecurity.ru", Order=4)]
-    public CalraTec.LogMsgSubType[] msgSubTypes;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgSubType[] msgSubTypes;
 
     [System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
     [System.Xml.Serialization.XmlArrayItemAttribute(Namespace="http://schemas.microsoft.com/2003/10/Serialization/Arrays")]
@@ -105,7 +105,7 @@ namespace CalraTec
     public string[] subjectIDs;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="subjectType", Namespace="http://www.beltanosecurity.ru", Order=7)]
-    public CalraTec.LogSubjectType subjectType;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogSubjectType subjectType;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="pageNumber", Namespace="http://www.beltanosecurity.ru", Order=8)]
     public int pageNumber;
@@ -114,16 +114,16 @@ namespace CalraTec
     public int pageSize;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="sortedColumn", Namespace="http://www.beltanosecurity.ru", Order=10)]
-    public CalraTec.LogMessageSortedColumn sortedColumn;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMessageSortedColumn sortedColumn;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="sortOrder", Namespace="http://www.beltanosecurity.ru", Order=11)]
-    public CalraTec.SortOrder sortOrder;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Main.SortOrder sortOrder;
     
     public GetEventsByDeviceTypesRequest()
     {
     }
     
-    public GetEventsByDeviceTypesRequest(long fromMessageId, System.DateTime fromDateTime, System.DateTime toDateTime, CalraTec.LogMsgType[] msgTypes, CalraTec.LogMsgSubType[] msgSubTypes, string[] deviceTypes, string[] subjectIDs, CalraTec.LogSubjectType subjectType, int pageNumber, int pageSize, CalraTec.LogMessageSortedColumn sortedColumn, CalraTec.SortOrder sortOrder)
+    public GetEventsByDeviceTypesRequest(long fromMessageId, System.DateTime fromDateTime, System.DateTime toDateTime, SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgType[] msgTypes, SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgSubType[] msgSubTypes, string[] deviceTypes, string[] subjectIDs, SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogSubjectType subjectType, int pageNumber, int pageSize, SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMessageSortedColumn sortedColumn, SyteLin.BeltaNo.DAL.Entities.Entity.Main.SortOrder sortOrder)
     {
       this.fromMessageId = fromMessageId;
       this.fromDateTime = fromDateTime;
@@ -148,13 +148,13 @@ namespace CalraTec
   {
     [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
     [System.ServiceModel.MessageBodyMemberAttribute(Name="GetEventsByDeviceTypesResult", Namespace="http://www.beltanosecurity.ru", Order=0)]
-    public CalraTec.LogData GetEventsByDeviceTypesResult;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Event.LogData GetEventsByDeviceTypesResult;
     
     public GetEventsByDeviceTypesResponse()
     {
     }
     
-    public GetEventsByDeviceTypesResponse(CalraTec.LogData GetEventsByDeviceTypesResult)
+    public GetEventsByDeviceTypesResponse(SyteLin.BeltaNo.DAL.Entities.Entity.Event.LogData GetEventsByDeviceTypesResult)
     {
       this.GetEventsByDeviceTypesResult = GetEventsByDeviceTypesResult;
     }
@@ -170,13 +170,13 @@ namespace CalraTec
     [System.Xml.Serialization.XmlArrayItemAttribute(Namespace="http://schemas.datacontract.org/2004/07/SyteLin.BeltaNo.DAL.Entities.Entity.Lo" +
       "g", IsNullable=false)]
     [System.ServiceModel.MessageBodyMemberAttribute(Name="msgTypes", Namespace="http://www.beltanosecurity.ru", Order=0)]
-    public CalraTec.LogMsgType[] msgTypes;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgType[] msgTypes;
 
     [System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
     [System.Xml.Serialization.XmlArrayItemAttribute(Namespace="http://schemas.datacontract.org/2004/07/SyteLin.BeltaNo.DAL.Entities.Entity.Lo" +
       "g", IsNullable=false)]
     [System.ServiceModel.MessageBodyMemberAttribute(Name="msgSubTypes", Namespace="http://www.beltanosecurity.ru", Order=1)]
-    public CalraTec.LogMsgSubType[] msgSubTypes;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgSubType[] msgSubTypes;
 
     [System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
     [System.Xml.Serialization.XmlArrayItemAttribute(Namespace="http://schemas.microsoft.com/2003/10/Serialization/Arrays")]
@@ -189,13 +189,13 @@ namespace CalraTec
     public string[] subjectIDs;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="subjectType", Namespace="http://www.beltanosecurity.ru", Order=4)]
-    public CalraTec.LogSubjectType subjectType;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogSubjectType subjectType;
     
     public GetLastEventByDeviceTypesRequest()
     {
     }
     
-    public GetLastEventByDeviceTypesRequest(CalraTec.LogMsgType[] msgTypes, CalraTec.LogMsgSubType[] msgSubTypes, string[] deviceTypes, string[] subjectIDs, CalraTec.LogSubjectType subjectType)
+    public GetLastEventByDeviceTypesRequest(SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgType[] msgTypes, SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgSubType[] msgSubTypes, string[] deviceTypes, string[] subjectIDs, SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogSubjectType subjectType)
     {
       this.msgTypes = msgTypes;
       this.msgSubTypes = msgSubTypes;
@@ -278,16 +278,16 @@ namespace CalraTec
     public int pageSize;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="sortedColumn", Namespace="http://www.beltanosecurity.ru", Order=2)]
-    public CalraTec.UserSortedColumn sortedColumn;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Security.UserSortedColumn sortedColumn;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="sortOrder", Namespace="http://www.beltanosecurity.ru", Order=3)]
-    public CalraTec.SortOrder sortOrder;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Main.SortOrder sortOrder;
 
     public GetUsersRequest()
     {
     }
 
-    public GetUsersRequest(int pageNumber, int pageSize, CalraTec.UserSortedColumn sortedColumn, CalraTec.SortOrder sortOrder)
+    public GetUsersRequest(int pageNumber, int pageSize, SyteLin.BeltaNo.DAL.Entities.Entity.Security.UserSortedColumn sortedColumn, SyteLin.BeltaNo.DAL.Entities.Entity.Main.SortOrder sortOrder)
     {
       this.pageNumber = pageNumber;
       this.pageSize = pageSize;
@@ -348,16 +348,16 @@ namespace CalraTec
     public int pageSize;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="sortedColumn", Namespace="http://www.beltanosecurity.ru", Order=2)]
-    public CalraTec.UserGroupSortedColumn sortedColumn;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Security.UserGroupSortedColumn sortedColumn;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="sortOrder", Namespace="http://www.beltanosecurity.ru", Order=3)]
-    public CalraTec.SortOrder sortOrder;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Main.SortOrder sortOrder;
 
     public GetUserGroupsRequest()
     {
     }
 
-    public GetUserGroupsRequest(int pageNumber, int pageSize, CalraTec.UserGroupSortedColumn sortedColumn, CalraTec.SortOrder sortOrder)
+    public GetUserGroupsRequest(int pageNumber, int pageSize, SyteLin.BeltaNo.DAL.Entities.Entity.Security.UserGroupSortedColumn sortedColumn, SyteLin.BeltaNo.DAL.Entities.Entity.Main.SortOrder sortOrder)
     {
       this.pageNumber = pageNumber;
       this.pageSize = pageSize;
@@ -402,16 +402,16 @@ namespace CalraTec
     public int pageSize;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="sortedColumn", Namespace="http://www.beltanosecurity.ru", Order=3)]
-    public CalraTec.UserGroupSortedColumn sortedColumn;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Security.UserGroupSortedColumn sortedColumn;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="sortOrder", Namespace="http://www.beltanosecurity.ru", Order=4)]
-    public CalraTec.SortOrder sortOrder;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Main.SortOrder sortOrder;
 
     public GetUserGroupsByUserIDRequest()
     {
     }
 
-    public GetUserGroupsByUserIDRequest(string userID, int pageNumber, int pageSize, CalraTec.UserGroupSortedColumn sortedColumn, CalraTec.SortOrder sortOrder)
+    public GetUserGroupsByUserIDRequest(string userID, int pageNumber, int pageSize, SyteLin.BeltaNo.DAL.Entities.Entity.Security.UserGroupSortedColumn sortedColumn, SyteLin.BeltaNo.DAL.Entities.Entity.Main.SortOrder sortOrder)
     {
       this.userID = userID;
       this.pageNumber = pageNumber;
@@ -457,16 +457,16 @@ namespace CalraTec
     public int pageSize;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="sortedColumn", Namespace="http://www.beltanosecurity.ru", Order=3)]
-    public CalraTec.UserSortedColumn sortedColumn;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Security.UserSortedColumn sortedColumn;
 
     [System.ServiceModel.MessageBodyMemberAttribute(Name="sortOrder", Namespace="http://www.beltanosecurity.ru", Order=4)]
-    public CalraTec.SortOrder sortOrder;
+    public SyteLin.BeltaNo.DAL.Entities.Entity.Main.SortOrder sortOrder;
 
     public GetUsersByUserGroupIDRequest()
     {
     }
 
-    public GetUsersByUserGroupIDRequest(string userGroupID, int pageNumber, int pageSize, CalraTec.UserSortedColumn sortedColumn, CalraTec.SortOrder sortOrder)
+    public GetUsersByUserGroupIDRequest(string userGroupID, int pageNumber, int pageSize, SyteLin.BeltaNo.DAL.Entities.Entity.Security.UserSortedColumn sortedColumn, SyteLin.BeltaNo.DAL.Entities.Entity.Main.SortOrder sortOrder)
     {
       this.userGroupID = userGroupID;
       this.pageNumber = pageNumber;

@@ -1,3 +1,4 @@
+using ILSubnetworkSubscribeService = ISubnetworkSubscribeService;
 namespace Device.Services {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerStepThroughAttribute()]

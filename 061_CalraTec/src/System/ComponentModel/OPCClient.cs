@@ -1,3 +1,4 @@
+using SyteLin.BeltaNo.DAL.Entities.Entity;
 namespace System.ComponentModel {
     [Serializable]
     [System.Runtime.Serialization.KnownTypeAttribute(typeof(System.Net.Sockets.SocketException))]
