@@ -1,5 +1,6 @@
 using Gardalor;
 using Gardalor.Archiving;
+using Gardalor.Util;
 using Gardalor.RealTimeFrameProviding;
 using ActivityMonitoring.Common;
 using System;
@@ -37,15 +38,16 @@ class ActivityReportBuilder
             do
             {
                 SpecialEventsSearchParams epars = new SpecialEventsSearchParams(
-                    selectedDevices: selectedDevices,
-                    typeGuid: typeof(ActivityMonitoringReportEvent).GUID,
-                    categories: SelectedItems<EventCategories>.CreateAll(),
+                    selectedChannels: selectedDevices,
+                    selectedEventTypeId: typeof(ActivityMonitoringReportEvent).GUID,
+                    selectedCategories: SelectedItems<EventCategories>.CreateAll(),
                     startTime: dtTmp,
-                    endTime: dateTimeTo,
-                    isStrict: true,
-                    startIndex: 0,
-                    count: 1000,
-                    filter: null);
+                    finishTime: dateTimeTo,
+                    isSearchFromBegin: true,
+                    offset: 0,
+                    limit: 1000,
+                    comment: null,
+                    queryOptions: null);
 
                 // Cancellation is checked before each archive page request.
                 reportBuildingContext.ThrowIfCancellationRequested();
@@ -134,8 +136,10 @@ class ActivityReportBuilder
                 // Shifts of 1, 2 and 3 s make each edge a steep ramp with distinct, ordered
                 // timestamps.
                 ld.GraphPoints.Add(new KeyValuePair<DateTime, int>(ia.Start + new TimeSpan(0, 0, 0, 1), 1 + index * 2));
-                ld.GraphPoints.Add(new KeyValuePair<DateTime, int>(ia.End + new TimeSpan(0, 0, 0, 2), 1 + index * 2));
-                ld.GraphPoints.Add(new KeyValuePair<DateTime, int>(ia.End + new TimeSpan(0, 0, 0, 3), index * 2));
+                // An interval still open (End == DateTime.MaxValue) is drawn up to the end of the range.
+                DateTime end = ia.End == DateTime.MaxValue ? dateTimeTo : ia.End;
+                ld.GraphPoints.Add(new KeyValuePair<DateTime, int>(end + new TimeSpan(0, 0, 0, 2), 1 + index * 2));
+                ld.GraphPoints.Add(new KeyValuePair<DateTime, int>(end + new TimeSpan(0, 0, 0, 3), index * 2));
             }
 
             index++;

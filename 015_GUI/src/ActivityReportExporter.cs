@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 using OfficeOpenXml;
-using GUISDK.Resources;
 using System.IO;
 using System.Drawing;
 using Localization;
+using Strings = Localization.Strings;
 
 
 /// <summary>

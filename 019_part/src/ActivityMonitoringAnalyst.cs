@@ -25,7 +25,7 @@ public class ActivityMonitoringAnalyst : VideoAnalyst
     // Список мониторингованных зон
     private List<MonitoringZone> _monitoringZone;
     /// <summary>
-    /// Both stay zero until the first non-null motion map arrives; AnalyzeFrame uses a zero width
+    /// Both stay zero until the first non-null motion map arrives; Process uses a zero width
     /// to mean no map has been seen yet.
     /// </summary>
     private int _widthOfMotionMap;      // Ширина маски движения
@@ -73,7 +73,7 @@ public class ActivityMonitoringAnalyst : VideoAnalyst
     /// </summary>
     /// <param name="imageData">Изображение без оверлеев</param>
     /// <param name="motionMap">Маска движения</param>
-    public override void AnalyzeFrame(ImageData imageData, MotionMap motionMap, BackgroundImage backgroundImage)
+    public override void Process(ImageData imageData, MotionMap motionMap, BackgroundImage backgroundImage)
     {
         // Обновление зон
         if (motionMap != null)      // Если в объекте передали маску движения
@@ -172,7 +172,7 @@ public class ActivityMonitoringAnalyst : VideoAnalyst
     /// <summary>
     /// Вызывается при выгрузке плагина
     /// </summary>
-    public override void Shutdown()
+    public override void Dispose()
     {
         // Не обрабатывается
     }
@@ -182,7 +182,7 @@ public class ActivityMonitoringAnalyst : VideoAnalyst
     /// </summary>
     /// <param name="cameraId">Идентификатор камеры</param>
     /// <returns>Объект настроек</returns>
-    public override PluginSettings ApplySettings(Guid cameraId, ISettingsHost host, PluginSettings settingsSnapshot)
+    public override PluginSettings SetSettings(Guid cameraId, ISettingsHost host, PluginSettings settingsSnapshot)
     {
         return settingsSnapshot;
     }
@@ -190,9 +190,9 @@ public class ActivityMonitoringAnalyst : VideoAnalyst
     /// <summary>
     /// Признак потокобезопасности анализатора
     /// </summary>
-    public override bool IsThreadSafe
+    public bool IsThreadSafe
     {
-        // This is true even though AnalyzeFrame changes shared fields and zone state without any
+        // This is true even though Process changes shared fields and zone state without any
         // locking.
         get { return true; }
     }
@@ -201,7 +201,7 @@ public class ActivityMonitoringAnalyst : VideoAnalyst
     /// Возвращает список зон для отображения в мониторинге
     /// </summary>
     /// <returns>Список зон активности</returns>
-    public override List<VideoAnalystZone> GetVideoAnalystZones(object xmlSettings)
+    public override List<VideoAnalystZone> GetZones(object xmlSettings)
     {
         var zList = new List<VideoAnalystZone>();
 

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Gardalor;
 using Localization;
+using Strings = Localization.Strings;
 
 /// <summary>
 /// Предназначен для регистрации плагина в системе.
@@ -20,7 +21,7 @@ public class ActivityMonitoringPlugin : IPlugin
         get { return Strings.Plugins.ActivityMonitoring.PluginName; }
     }
 
-    public string HostSdkName
+    public string Manufacturer
     {
         get { return "LtvGorizont SDK"; }
     }

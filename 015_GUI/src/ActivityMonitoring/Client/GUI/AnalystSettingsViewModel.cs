@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using Localization;
+using Strings = Localization.Strings;
 using GUISDK;
 using System.Collections.ObjectModel;
 
@@ -44,7 +45,7 @@ namespace ActivityMonitoring.Client.GUI
             {
                 Id = newZoneBase.Id,
                 InactiveTime = ts,
-                Name = Strings.LtvGorizontSDK.ZoneDefaultName + " " + (_settings.MonitoringZones.Count + 1).ToString(CultureInfo.InvariantCulture)
+                Name = Strings.CallevelGorizontSDK.ZoneDefaultName + " " + (_settings.MonitoringZones.Count + 1).ToString(CultureInfo.InvariantCulture)
             };
 
             _settings.MonitoringZones.Add(newMonitoringZone);
