@@ -95,9 +95,9 @@ namespace OrionPlugin
             
             try
             {
-                if (FileTransactionManager.TransactionManager.FileExists(FileName))
+                if (FileTransactionManager.TransactionManager.IsFileExists(FileName))
                 {
-                    using (MemoryStream memoryString = new MemoryStream(FileTransactionManager.TransactionManager.ReadFile(FileName)))
+                    using (MemoryStream memoryString = new MemoryStream(FileTransactionManager.TransactionManager.ReadWithTransaction(FileName)))
                     using (BinaryReader reader = new BinaryReader(memoryString))
                     {
                         OrionEvents orionEvents = new OrionEvents();
@@ -136,7 +136,7 @@ namespace OrionPlugin
                         writer.Write(pair.Value.ToBinary());
                     }
                     writer.Flush();
-                    FileTransactionManager.TransactionManager.SaveFile(FileName, memoryString.ToArray());
+                    FileTransactionManager.TransactionManager.WriteWithTransaction(FileName, memoryString.ToArray());
                 }
             }
             catch (Exception e)

@@ -15,7 +15,7 @@ namespace OrionPlugin
     [EventLocalizedName("OrionPlugin.Event")]
     [Guid("17EE3457-8FC2-4C0F-B133-EF11D0C4F38C")]
     [EventIsUsedInHttpApi]
-    [EventSaveable(EventSaveMode.SaveToDBAlways, "orionproevents")]
+    [EventSaveable(EventSaveMode.Special, "orionproevents")]
     [EventTreePath("EventTree.Server", "EventTree.ServerEvents")]
     public class OrionRecognizedEvent : RawEvent
     {
@@ -26,7 +26,7 @@ namespace OrionPlugin
         /// </summary>
         [EventFieldLocalizedName("OrionPlugin.ID")]
         [EventEnumDescriptionForIntField(typeof(OrionEventIDs))]
-        [EventFieldSaveableOrScenariesUsable(0)]
+        [EventFieldSaveableOrScenariesUsable(0, false)]
         [EventFieldIsUsedInHttpApi]
         public int ID;
         
@@ -35,62 +35,62 @@ namespace OrionPlugin
         /// see FromBDToInt.
         /// </summary>
         [EventFieldLocalizedName("OrionPlugin.Zone")]
-        [EventFieldSaveableOrScenariesUsable(1)]
+        [EventFieldSaveableOrScenariesUsable(1, false)]
         [EventFieldIsUsedInHttpApi]
         public int Zone;
         
-        [EventFieldSaveableOrScenariesUsable(2)]
+        [EventFieldSaveableOrScenariesUsable(2, false)]
         [EventFieldLocalizedName("OrionPlugin.Par1")]
         [EventFieldIsUsedInHttpApi]
         public int Par1;
         
         [EventFieldLocalizedName("OrionPlugin.IDComp")]
         [EventFieldIsUsedInHttpApi]
-        [EventFieldSaveableOrScenariesUsable(3)]
+        [EventFieldSaveableOrScenariesUsable(3, false)]
         public int IDComp;
         
-        [EventFieldSaveableOrScenariesUsable(4)]
+        [EventFieldSaveableOrScenariesUsable(4, false)]
         [EventFieldLocalizedName("OrionPlugin.DoorIndex")]
         [EventFieldIsUsedInHttpApi]
         public int DoorIndex;
         
         [EventFieldIsUsedInHttpApi]
         [EventFieldLocalizedName("OrionPlugin.RazdIndex")]
-        [EventFieldSaveableOrScenariesUsable(5)]
+        [EventFieldSaveableOrScenariesUsable(5, false)]
         public int RazdIndex;
         
         [EventFieldLocalizedName("OrionPlugin.HozOrgan")]
         [EventFieldIsUsedInHttpApi]
-        [EventFieldSaveableOrScenariesUsable(6)]
+        [EventFieldSaveableOrScenariesUsable(6, false)]
         public int HozOrgan;
         
-        [EventFieldSaveableOrScenariesUsable(7)]
+        [EventFieldSaveableOrScenariesUsable(7, false)]
         [EventFieldIsUsedInHttpApi]
         [EventFieldLocalizedName("OrionPlugin.HozGuest")]
         public int HozGuest;
         
         [EventFieldLocalizedName("OrionPlugin.Par2")]
-        [EventFieldSaveableOrScenariesUsable(8)]
+        [EventFieldSaveableOrScenariesUsable(8, false)]
         [EventFieldIsUsedInHttpApi]
         public int Par2;
         
-        [EventFieldSaveableOrScenariesUsable(9)]
+        [EventFieldSaveableOrScenariesUsable(9, false)]
         [EventFieldLocalizedName("OrionPlugin.Par3")]
         [EventFieldIsUsedInHttpApi]
         public int Par3;
 
         [EventFieldIsUsedInHttpApi]
-        [EventFieldSaveableOrScenariesUsable(10)]
+        [EventFieldSaveableOrScenariesUsable(10, false)]
         [EventFieldLocalizedName("OrionPlugin.Par4")]
         public int Par4;
         
-        [EventFieldSaveableOrScenariesUsable(11)]
+        [EventFieldSaveableOrScenariesUsable(11, false)]
         [EventFieldLocalizedName("OrionPlugin.Mode")]
         [EventFieldIsUsedInHttpApi]
         public int Mode;
         
         [EventFieldLocalizedName("OrionPlugin.ReaderIndex")]
-        [EventFieldSaveableOrScenariesUsable(12)]
+        [EventFieldSaveableOrScenariesUsable(12, false)]
         [EventFieldIsUsedInHttpApi]
         public int ReaderIndex;
 
@@ -122,7 +122,7 @@ namespace OrionPlugin
         /// </summary>
         public override EventTextDescription GetDescription(IToStringConverter converter)
         {
-            var eventIdInfo = EnumDescriptionUtils.GetEnumDescriptionFromIntValue(typeof(OrionEventIDs), this.ID, converter.GetLocalizationManager());
+            var eventIdInfo = EnumDescriptionUtils.GetEnumDescriptionFromIntValue(typeof(OrionEventIDs), this.ID, Localization.LocalizationManager.Instance);
 
             string infoText = string.Format(Localization.Strings.UnifiedLog.EventDescriptions.OrionRecognizedDescription, this.ID);
             if (eventIdInfo.Description != string.Empty)

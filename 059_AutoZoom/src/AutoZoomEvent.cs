@@ -1,11 +1,13 @@
-using LtvGorizont.Client.Plugins.Interfaces;
+using System;
+using Gardalor.RealTimeFrameProviding;
 
 namespace AutoZoom
 {
     /// <summary>
     /// Carries no data; the event is registered with the host only by its type.
     /// </summary>
-    public class AutoZoomEvent : ExternalEvent
+    [Serializable]
+    public class AutoZoomEvent : RawEvent
     {
 
     }

@@ -21,7 +21,7 @@ namespace AutoZoom
             }
         }
 
-        public string ProductName
+        public string Manufacturer
         {
             get { return "LtvGorizont"; }
         }
