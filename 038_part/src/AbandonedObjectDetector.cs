@@ -3,6 +3,7 @@ using AbandonedObject.Common;
 using Gardalor;
 using Gardalor.RealTimeFrameProviding;
 using Gardalor.Analysis;
+using Gardalor.Analysis.AbandonedObjectDetector;
 using Gardalor.Services;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -24,7 +25,7 @@ public class AbandonedObjectDetector : VideoAnalyst
         _info = new AnalysisParamsFactory();
     }
 
-    public override TimeSpan TimeBeforeFrame => PreviousFrameTime;
+    public override TimeSpan MinTimeBetweenFrames => PreviousFrameTime;
 
     public override void Initialize(Guid tag, IPluginAnalystToolSet analystTools, PluginEnvironment environment)
     {
@@ -35,25 +36,25 @@ public class AbandonedObjectDetector : VideoAnalyst
         _imgResizer = analystTools.ImageResizer;
     }
 
-    public override void ProcessNextFrame( ImageData currentImage,MotionMap mmap,BackgroundImage backgroundImage)
+    public override void Process( ImageData currentImage,MotionMap mmap,BackgroundImage backgroundImage)
     {
         // Expiry runs before matching, so stale entries can neither block nor be deleted by this
         // frame's detections.
         DeleteOldObjects(currentImage.Timestamp);
 
         // Detection always runs on a 320x240 copy, whatever the source frame size.
-        var newImage = _imgResizer.ScaleImage(currentImage, new System.Drawing.Size(320, 240), ScaleQuality.HighSpeed);
+        var newImage = _imgResizer.ScaleImage(currentImage, new System.Drawing.Size(320, 240), ScaleQuality.Low);
 
         var objects = _processor.FindObject(newImage);
 
         ProgressObjects(objects, currentImage.Timestamp);
     }
-    public override PluginSettings ValidateSettings(Guid tag, ISettingsHost host, PluginSettings pluginSettings)
+    public override PluginSettings SetSettings(Guid tag, ISettingsHost host, PluginSettings pluginSettings)
     {
         return pluginSettings;// не используется
     }
 
-    public override void Shutdown()
+    public override void Dispose()
     {
         // не используется
     }

@@ -11,7 +11,7 @@ public class AbandonedObjectPlugin : IPlugin
     /// </summary>
     public Guid Id => new Guid("FE9E559D-B9A8-496E-AA15-86715C864B11");
     public string Name => "AbandonedObject.Server";
-    public string Vendor => "MelneDor";
+    public string Manufacturer => "MelneDor";
     /// <summary>
     /// The plugin only registers the detector type; the host creates the analyst.
     /// </summary>

@@ -25,7 +25,7 @@ internal class CountingUpdateStrategy : UpdateStrategy
         var backgroundSafeData1 = new SafeBackgroundData(currentImage);
         backgroundFixed.Update(backgroundSafeData1);
 
-        var updatedFixed = backgroundFixed.GetState() == UpdateState.DataIsReady;
+        var updatedFixed = backgroundFixed.GetState() == UpdateState.Ready;
 
         updateInfo.IsUpdatedFixed = updatedFixed;
 
@@ -38,7 +38,7 @@ internal class CountingUpdateStrategy : UpdateStrategy
         
         var backgroundSafeData2 = new SafeBackgroundData(result0.Background);
         backgroundWithLoweringPercent.Update(backgroundSafeData2);
-        var updatedWithLower = backgroundWithLoweringPercent.GetState() == UpdateState.DataIsReady;
+        var updatedWithLower = backgroundWithLoweringPercent.GetState() == UpdateState.Ready;
         updateInfo.IsUpdatedWithLowering = updatedWithLower;
 
         // Every multiple of 4 is even, so reaching this stage means the lowering model also
@@ -51,7 +51,7 @@ internal class CountingUpdateStrategy : UpdateStrategy
 
         var backgroundSafeData3 = new SafeBackgroundData(result1.Background);
         backgroundWithIncreasedPercent.Update(backgroundSafeData3);
-        var updatedWithHigherPercentage = backgroundWithIncreasedPercent.GetState() == UpdateState.DataIsReady;
+        var updatedWithHigherPercentage = backgroundWithIncreasedPercent.GetState() == UpdateState.Ready;
         var result2 = (SafeBackgroundResult)backgroundWithIncreasedPercent.GetResult();
         updateInfo.IsUpdatedWithIncreased = updatedWithHigherPercentage;
         updateInfo.Fixed = result2;

@@ -23,16 +23,16 @@ class WithoutDelays : UpdateStrategy
         var data1 = new SafeBackgroundData(img);
         bk.Update(data1);
 
-        var updateFixed = bk.GetState() == UpdateState.DataIsReady;
+        var updateFixed = bk.GetState() == UpdateState.Ready;
         var res0 = (SafeBackgroundResult)bk.GetResult();
         var data2 = new SafeBackgroundData(res0.Background);
         bkl.Update(data2);
 
-        var updateWithLowering = bkl.GetState() == UpdateState.DataIsReady;
+        var updateWithLowering = bkl.GetState() == UpdateState.Ready;
         var res1 = (SafeBackgroundResult)bkl.GetResult();
         var data3 = new SafeBackgroundData(res1.Background);
         bkh.Update(data3);
-        var updatedWithHighPercentage = bkh.GetState() == UpdateState.DataIsReady;
+        var updatedWithHighPercentage = bkh.GetState() == UpdateState.Ready;
         var res2 = (SafeBackgroundResult)bkh.GetResult();
         // The mapping is res0 to WithLowering, res1 to WithIncreased and res2 to Fixed. Consumers
         // read the results by these property names.
@@ -58,17 +58,17 @@ class AlternateUpdateStrategy : UpdateStrategy
     {
         var fixedData = new SafeBackgroundData(img);
         bk.Update(fixedData);
-        var updateFixed = bk.GetState() == UpdateState.DataIsReady;
+        var updateFixed = bk.GetState() == UpdateState.Ready;
         var fixedResult = (SafeBackgroundResult)bk.GetResult();
 
         var loweringData = new SafeBackgroundData(img);
         bkl.Update(loweringData);
-        var updateWithLowering = bkl.GetState() == UpdateState.DataIsReady;
+        var updateWithLowering = bkl.GetState() == UpdateState.Ready;
         var loweringResult = (SafeBackgroundResult)bkl.GetResult();
 
         var increasingData = new SafeBackgroundData(img);
         bkh.Update(increasingData);
-        var updateWithIncreasing = bkh.GetState() == UpdateState.DataIsReady;
+        var updateWithIncreasing = bkh.GetState() == UpdateState.Ready;
         var increasingResult = (SafeBackgroundResult)bkh.GetResult();
 
         return new StrategyResult
@@ -91,11 +91,11 @@ static class DetectionImageWriter
     /// are multiplied by width and height to get pixels. j gives the five-digit file number, so 7
     /// becomes 00007fr.png.
     /// </summary>
-    public static void DrawDetections(ImageData input, int[] names, List<ObjectRegion> objectShapeList, int j)
+    public static void DrawDetections(ImageData input, int[] names, List<ObjectRegion> objectShapeList, int j, string folder)
     {
         var width = input.Width;
         var height = input.Height;
-        var img = ImageFactory.MakeBitMap(width, height, input.Data);
+        var img = BitmapFactory.CreateBitmap(width, height, input.Data);
         for (var i = 0; i < height; i++)
         {
             for (var k = 0; k < width; k++)
@@ -114,6 +114,6 @@ static class DetectionImageWriter
         {
             gr.DrawRectangle(new Pen(Color.BlueViolet), new Rectangle((int)(shape.Location.X * width), (int)(shape.Location.Y * height), (int)(shape.Size.Width * width), (int)(shape.Size.Height * height)));
         }
-        img.Save($@"c:\temp\1\{j:D5}fr.png");
+        img.Save(System.IO.Path.Combine(folder, $"{j:D5}fr.png"));
     }
 }

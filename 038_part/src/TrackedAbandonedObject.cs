@@ -21,7 +21,7 @@ class TrackedAbandonedObject
     public ObjectAnalyzer Analyzer;
 
     readonly AbandonedObjectPositionData _data;
-    DetectionZone[] _zones;
+    ZoneBase[] _zones;
     DateTime _firstSeen;
 
     double _scaleX;
@@ -41,7 +41,7 @@ class TrackedAbandonedObject
         get => _data.State;
         set => _data.State = value;
     }
-    public DetectionZone[] Zones
+    public ZoneBase[] Zones
     {
         get => _zones;
         set => _zones = value;
@@ -117,6 +117,6 @@ class TrackedAbandonedObject
     /// </summary>
     public bool CanRaiseAlarm()
     {
-        return Analyzer.GetState() == Analysis.Bricks.UpdateState.Complete && Analyzer.UpdateBackground();
+        return Analyzer.GetState() == Analysis.Bricks.UpdateState.Ready && Analyzer.UpdateBackground();
     }
 }

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Builds GDI+ bitmaps from BGR24 frame bytes.
 /// </summary>
-internal static class BitmapFactory
+public static class BitmapFactory
 {
 	/// <summary>
 	/// The row length of the source is taken as data.Length / height, so padded frames copy too.

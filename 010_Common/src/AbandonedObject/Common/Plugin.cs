@@ -27,7 +27,7 @@ namespace AbandonedObject.Common
             }
         }
 
-        public string Company
+        public string Manufacturer
         {
             get
             {

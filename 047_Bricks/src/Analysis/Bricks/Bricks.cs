@@ -16,7 +16,8 @@ namespace Analysis.Bricks
         APPROX_SIMPLE,
         APPROX_TC89_L1,
         APPROX_TC89_KCOS,
-        RUNS
+        RUNS,
+        Linear
     }
 
     /// <summary>
@@ -31,7 +32,8 @@ namespace Analysis.Bricks
         Correll,
         ChiSqr,
         Intersect,
-        Bhattacharyya
+        Bhattacharyya,
+        CosDistOfAvgChannelVals
     }
 
     /// <summary>
@@ -84,7 +86,8 @@ namespace Analysis.Bricks
         /// </summary>
         NoAnalyse,
         Always,
-        ByDetectionTime
+        ByDetectionTime,
+        MaximumBackgroundUpdate
     }
 
     /// <summary>
@@ -97,7 +100,8 @@ namespace Analysis.Bricks
         /// </summary>
         ContoursMatchI1 = 1,
         ContoursMatchI2 = 2,
-        ContoursMatchI3 = 3
+        ContoursMatchI3 = 3,
+        TmCcorrNormed = 4
     }
 
     /// <summary>

@@ -25,6 +25,9 @@ namespace Analysis.Bricks
 		internal SafeBackgroundResult(HandlePointer result) { Target = result; }
 
 		public unsafe SafeImage Background { get { return new SafeImage(*Target.Body); } }
+
+		/// <summary>A byte of the background image.</summary>
+		public unsafe byte this[int index] { get { return Target.Body->Data[index]; } }
 	}
 
 	public class SafeRectExtractorResult : SafeData<ElementLink>

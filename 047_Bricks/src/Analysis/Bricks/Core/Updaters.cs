@@ -6,6 +6,24 @@ namespace Analysis.Bricks
 	/// </summary>
 	public abstract class Background : Processor<BackgroundSettings, PairRecord, HandlePointer>
 	{
+		private SafeData<HandlePointer> _result;
+
+		/// <summary>
+		/// Processes a frame and keeps its result for GetResult; the previous result is freed.
+		/// </summary>
+		public void Update(SafeData<PairRecord> data)
+		{
+			var result = Process(data);
+			DisposeResult(_result);
+			_result = result;
+		}
+
+		/// <summary>The result of the last Update; valid until the next one.</summary>
+		public SafeData<HandlePointer> GetResult()
+		{
+			return _result;
+		}
+
 		protected unsafe override SafeData<HandlePointer> ConvertResult(HandleWrapper* resptr)
 		{
 			return new SafeBackgroundResult(*(HandlePointer*)resptr);
