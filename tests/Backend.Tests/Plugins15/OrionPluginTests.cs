@@ -83,13 +83,6 @@ namespace Backend.Tests.Plugins15
             return processor;
         }
 
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 300 && !condition(); i++)
-                Thread.Sleep(50);
-            Assert.True(condition());
-        }
-
         [Fact]
         public void NewRowsOfTheLastFiveMinutesBecomeEventsOnceEvenAfterARestart()
         {
@@ -103,7 +96,7 @@ namespace Backend.Tests.Plugins15
                 database.Add(1, now.AddMinutes(-10), Guid.NewGuid(), "1");
 
                 var processor = Start(database, factory, events);
-                WaitFor(() => { lock (events) return events.Count >= 2; });
+                Waiting.For(() => { lock (events) return events.Count >= 2; });
                 processor.Dispose();
 
                 var first = (OrionRecognizedEvent)events[0];
@@ -120,7 +113,7 @@ namespace Backend.Tests.Plugins15
                 events.Clear();
                 database.Add(17, DateTime.Now, Guid.NewGuid(), "4");
                 processor = Start(database, factory, events);
-                WaitFor(() => { lock (events) return events.Count >= 1; });
+                Waiting.For(() => { lock (events) return events.Count >= 1; });
                 Thread.Sleep(500);
                 processor.Dispose();
                 Assert.Equal(17, ((OrionRecognizedEvent)events.Single()).ID);

@@ -57,13 +57,6 @@ namespace Backend.Tests.Plugins15
             return controller;
         }
 
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 100 && !condition(); i++)
-                Thread.Sleep(20);
-            Assert.True(condition());
-        }
-
         [Fact]
         public void KeyboardFramesBecomeAxisChangesAndKeys()
         {
@@ -78,19 +71,19 @@ namespace Backend.Tests.Plugins15
                 controller.ButtonDown += (s, e) => { lock (keys) keys.Add(e.Code); };
 
                 keyboard.Type("left 63");
-                WaitFor(() => axes.Count == 1);
+                Waiting.For(() => axes.Count == 1);
                 Assert.Equal(-1.0, axes[0][InputControllerAxis.X], 3);
                 Assert.Single(axes[0]);
 
                 // The same frame again changes nothing; a release stops the moving axis alone.
                 keyboard.Type("left 63");
                 keyboard.Type("stop");
-                WaitFor(() => axes.Count == 2);
+                Waiting.For(() => axes.Count == 2);
                 Assert.Equal(0.0, axes[1][InputControllerAxis.X]);
                 Assert.Single(axes[1]);
 
                 keyboard.Type("camera 5");
-                WaitFor(() => keys.Count == 1);
+                Waiting.For(() => keys.Count == 1);
                 Assert.Equal(5, keys[0]);
                 Assert.Equal(5, controller.CameraIndex);
             }
@@ -107,11 +100,11 @@ namespace Backend.Tests.Plugins15
                 controller.AxisStateChanged += (s, e) => { lock (axes) axes.Add(e.AxisValueMap); };
                 keyboard.Type("raw FE 01 00 04 3F 00 44");
                 keyboard.Type("raw FF 01 01 A0 00 00 A2");
-                WaitFor(() => axes.Count == 1);
+                Waiting.For(() => axes.Count == 1);
                 Assert.True(axes[0][InputControllerAxis.RX] < 0);
                 Assert.True(axes[0][InputControllerAxis.Z] > 0);
                 Assert.False(axes[0].ContainsKey(InputControllerAxis.X));
-                WaitFor(() => host.Logs.Lines.Any(l => l.Contains("FE")));
+                Waiting.For(() => host.Logs.Lines.Any(l => l.Contains("FE")));
             }
         }
     }

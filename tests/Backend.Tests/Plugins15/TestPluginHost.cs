@@ -53,6 +53,17 @@ namespace Backend.Tests.Plugins15
         public void RegisterAnalystClient(Type analystClient) { Add("AnalystClient", analystClient); }
     }
 
+    public static class Waiting
+    {
+        /// <summary>Waits up to 15 s for the condition, then asserts it.</summary>
+        public static void For(Func<bool> condition)
+        {
+            for (int i = 0; i < 300 && !condition(); i++)
+                System.Threading.Thread.Sleep(50);
+            Xunit.Assert.True(condition());
+        }
+    }
+
     /// <summary>One log manager whose loggers all write into Lines.</summary>
     public class TestLogManager : IMcLogMgr, IMcLogger
     {
