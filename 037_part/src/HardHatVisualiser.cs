@@ -66,10 +66,10 @@ internal class HardHatVisualiser : Gardalor.GUI.PluginVisualiser
         // Warnings only set text; they never clear, so a later normal event leaves the last
         // warning showing.
         if (channelEvent is ModuleNotInstalled)
-            _hardHatUserControl.WarningText = string.Format("{0}", Strings.Plugins.NeuroLibFull);
+            _hardHatUserControl.WarningText = string.Format("{0}", Strings.Plugins.General.NeuroLibFull);
 
         if (channelEvent is NnEngineNotInitializedEvent)
-            _hardHatUserControl.WarningText = $"{Strings.Plugins.TFMemoryOverflow} {Strings.Plugins.HardHatDetection.DetectorTitle.ToLowerInvariant()}.";
+            _hardHatUserControl.WarningText = $"{Strings.Plugins.General.TFMemoryOverflow} {Strings.Plugins.HardHatDetection.DetectorTitle.ToLowerInvariant()}.";
     }
 
     public override void Clear()

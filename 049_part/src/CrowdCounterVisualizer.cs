@@ -253,7 +253,7 @@ class CrowdCounterVisualizer : PluginVisualiser
     /// <summary>
     /// Goes through the same handler as the menu so the params and the drawing follow the checkbox.
     /// </summary>
-    protected void EnableShowZonesByDefault()
+    protected override void ShowEvents()
     {
         _showZones.IsChecked = true;
         IsShowZonesChanged(null);

@@ -49,6 +49,9 @@ public class PluginManager : IPluginHost
     public IPluginHostFactory HostFactory { get; set; }
     public IPluginAppInfo AppInfo { get; set; }
 
+    /// <summary>The client's tool set that its viewers hand the plug-ins' visualisers (set by the client at start).</summary>
+    public IPluginClientToolSet ClientToolSet { get; set; }
+
     /// <summary>The loaded plug-ins by their id.</summary>
     public Dictionary<Guid, IPlugin> Plugins { get; } = new Dictionary<Guid, IPlugin>();
 

@@ -20,6 +20,9 @@ namespace Gardalor.GUI
 
         public Guid AnalystPluginId { get; }
 
+        /// <summary>Set by an archive viewer: the events come with the archive frame shown, not live.</summary>
+        public bool ArchiveMode { get; set; }
+
         /// <summary>The channel that the viewer shows.</summary>
         protected Guid ChannelId { get; private set; }
 

@@ -55,6 +55,12 @@ namespace GUISDK
                 node.IsExpanded = true;
         }
 
+        /// <summary>Opens (or closes) every node of the tree.</summary>
+        public void ExpandAllTree(bool isExpanded)
+        {
+            _root.SetExpandRecursiveFromParent(isExpanded);
+        }
+
         /// <summary>Selects the node and opens the nodes above it.</summary>
         public void SetSelectedNode(TreeViewModel node)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -94,9 +95,10 @@ namespace GUISDK
             IsReadOnly = true;
         }
 
-        public void SetText(string text)
+        /// <summary>Shows the titles of the ticked lines, comma-separated.</summary>
+        public void SetText()
         {
-            Text = text;
+            Text = string.Join(", ", Items.OfType<ComboWithCheckBoxesItem>().Where(i => i.IsSelected).Select(i => i.Title));
         }
     }
 
@@ -118,7 +120,7 @@ namespace GUISDK
                 var button = new Button { Width = 20, Height = 20, Margin = new Thickness(1), Background = new SolidColorBrush(color) };
                 button.Click += (s, e) =>
                 {
-                    CurrentColor = chosen;
+                    CurrentColor = new SolidColorBrush(chosen);
                     CurrentColorSet?.Invoke(this, EventArgs.Empty);
                 };
                 panel.Children.Add(button);
@@ -126,7 +128,7 @@ namespace GUISDK
             Content = panel;
         }
 
-        public Color CurrentColor { get; set; }
+        public SolidColorBrush CurrentColor { get; set; }
 
         public event EventHandler CurrentColorSet;
     }

@@ -48,6 +48,26 @@ namespace GUISDK
         public byte[,] Map { get; set; }
 
         /// <summary>
+        /// A stroke of the zone editor's brush at a point of the picture (fractions of its width and height): the cell under
+        /// it and those within <paramref name="radius"/> cells around take the value (1 in the zone, 0 out). True when a
+        /// cell changed; a point off the picture changes nothing.
+        /// </summary>
+        public bool Paint(double xFraction, double yFraction, int radius, byte value)
+        {
+            if (xFraction < 0 || xFraction > 1 || yFraction < 0 || yFraction > 1)
+                return false;
+            int cx = Math.Min((int)(xFraction * MapWidth), MapWidth - 1), cy = Math.Min((int)(yFraction * MapHeight), MapHeight - 1);
+            bool changed = false;
+            for (int y = Math.Max(0, cy - radius); y <= Math.Min(MapHeight - 1, cy + radius); y++)
+                for (int x = Math.Max(0, cx - radius); x <= Math.Min(MapWidth - 1, cx + radius); x++)
+                {
+                    changed |= Map[y, x] != value;
+                    Map[y, x] = value;
+                }
+            return changed;
+        }
+
+        /// <summary>
         /// Lays the grid over a picture of that size: each cell of the zone covers its share of the
         /// pixels, the start rounded down and the end rounded up, so no pixel falls between cells.
         /// </summary>

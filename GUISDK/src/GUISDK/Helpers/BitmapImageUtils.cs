@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using System.Windows.Media;
+
+namespace GUISDK.Helpers
+{
+    /// <summary>Pictures for the client's views.</summary>
+    public static class BitmapImageUtils
+    {
+        /// <summary>
+        /// Reads the named figure from a vector-picture file: one figure a line, "Name=path markup" (WPF's path
+        /// mini-language), such as the client's Resources\vectorpicts.dat.
+        /// </summary>
+        public static StreamGeometry GetStreamGeomFromFile(string path, string name)
+        {
+            foreach (var line in File.ReadAllLines(path))
+            {
+                var separator = line.IndexOf('=');
+                if (separator > 0 && line.Substring(0, separator).Trim() == name)
+                {
+                    var geometry = (StreamGeometry)Geometry.Parse(line.Substring(separator + 1).Trim());
+                    geometry.Freeze();
+                    return geometry;
+                }
+            }
+            throw new InvalidDataException($"No figure '{name}' in {path}.");
+        }
+    }
+}
