@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using Gardalor.IpDevices;
+
+namespace Gardalor.RealTimeFrameProviding
+{
+    /// <summary>
+    /// The state of a live channel: the state of each of its streams, whether its archive records, whether its
+    /// analog camera is connected. The channel keeps the stream states; the server sets the rest.
+    /// </summary>
+    public class RtChannelState
+    {
+        private readonly object _sync = new object();
+        private readonly Dictionary<ChannelStreamTypes, StreamState> _streams = new Dictionary<ChannelStreamTypes, StreamState>();
+
+        public bool ArchiveRec { get; set; }
+
+        public bool IsAnalogCameraConnected { get; set; }
+
+        /// <summary>The state of the stream; Stopped for a stream that never ran.</summary>
+        public StreamState GetStreamState(ChannelStreamTypes streamType)
+        {
+            lock (_sync)
+            {
+                StreamState state;
+                return _streams.TryGetValue(streamType, out state) ? state : StreamState.Stopped;
+            }
+        }
+
+        public void SetStreamState(ChannelStreamTypes streamType, StreamState state)
+        {
+            lock (_sync)
+                _streams[streamType] = state;
+        }
+
+        public Dictionary<ChannelStreamTypes, StreamState> GetStreamStateCopy()
+        {
+            lock (_sync)
+                return new Dictionary<ChannelStreamTypes, StreamState>(_streams);
+        }
+
+        /// <summary>A copy that later changes of the channel do not touch (an event carries it).</summary>
+        public RtChannelState Clone()
+        {
+            var copy = new RtChannelState { ArchiveRec = ArchiveRec, IsAnalogCameraConnected = IsAnalogCameraConnected };
+            lock (_sync)
+            {
+                foreach (var pair in _streams)
+                    copy._streams[pair.Key] = pair.Value;
+            }
+            return copy;
+        }
+    }
+}
