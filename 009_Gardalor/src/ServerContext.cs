@@ -2,6 +2,7 @@ using System;
 using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Config;
+using Gardalor.RealTimeFrameProviding;
 
 /// <summary>
 /// The running server as its request processors see it: its id, settings, state and start time. The server's
@@ -81,6 +82,41 @@ public static class ServerContext
     public static void SetNewServerSettings(ServerSettings settings)
     {
         ServerSettings = settings;
+    }
+
+    /// <summary>The server's live channels (its channel manager); set by the host at start.</summary>
+    public static IRtChannelsProvider RtChannels { get; set; }
+
+    /// <summary>The live channel of the camera on this server, or null.</summary>
+    public static RealTimeCameraChannel GetServerRealTimeCameraChannel(Guid channelId)
+    {
+        var channels = RtChannels;
+        return channels == null ? null : channels.GetRealTimeCameraChannel(channelId);
+    }
+
+    /// <summary>Whether this server runs a live channel of the camera.</summary>
+    public static bool HasChannel(Guid channelId)
+    {
+        var channels = RtChannels;
+        return channels != null && channels.IsRealTimeCameraChannelExist(channelId);
+    }
+
+    /// <summary>What sends the server's live streams to multicast groups (a MulticastManager), or null.</summary>
+    public static object MulticastProvider { get; set; }
+
+    public static object GetMulticastProvider()
+    {
+        return MulticastProvider;
+    }
+
+    /// <summary>Raised with each event that the server's parts hand on (the server's event distribution listens).</summary>
+    public static event Action<CoreEvent> CoreEventDistributed;
+
+    public static void DistributeCoreEvent(CoreEvent coreEvent)
+    {
+        var handler = CoreEventDistributed;
+        if (handler != null)
+            handler(coreEvent);
     }
 }
 

@@ -11,7 +11,7 @@ internal class SoundTranscoder : IDisposable
 {
 	readonly private object _locker = new object();
     readonly private Guid _soundEncodeStream = Guid.NewGuid();
-    readonly private SoundConverter _encoder;
+    readonly private SoundFrameConverter _encoder;
     readonly private Gardalor.FrameEncodingFormats _outputEncodingFormats;
 
 	int _numInStream;
@@ -26,12 +26,12 @@ internal class SoundTranscoder : IDisposable
         // Only sound formats are accepted.
         if (FrameFormatChecks.IsVideoFormat(desiredFormat)
             || FrameFormatChecks.IsPictureFormat(desiredFormat)
-            || desiredFormat == Gardalor.FrameEncodingFormats.Nothing)
+            || desiredFormat == Gardalor.FrameEncodingFormats.Undefined)
 		{
 			throw new ArgumentOutOfRangeException("outputEncodingFormats");
 		}
 
-		_encoder = frameDecodingService.CreateSoundConverter();
+		_encoder = frameDecodingService.CreateSoundFrameConverter();
 		_outputEncodingFormats = desiredFormat;
 	}
 

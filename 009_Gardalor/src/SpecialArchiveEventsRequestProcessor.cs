@@ -166,7 +166,7 @@ class SpecialArchiveEventsRequestProcessor : AuthorizedRequestProcessor
 
 			EventDescription eventDescription = AnalyticsRegistry.GetEventCatalog().EventDescriptions[ev.RawEvent.GetType().GUID];
 			EventEnvelope convertResult = new EventEnvelope(ev.RawEvent, ev.ChannelId, ev.EventCategory, null, eventDescription);
-			string row = _eventConverter.ConvertToString(convertResult);
+			string row = _eventConverter.SerializeEvent(convertResult);
 			// Rows are appended in result order with nothing added between them.
 			outString += row;
 		}

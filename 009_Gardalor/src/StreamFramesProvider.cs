@@ -41,8 +41,8 @@ public class StreamFramesProvider : IDisposable, ChannelStreamTask
         // Video and, when enabled, sound go into the same client queue.
         _channel.AttachFrameQueue(
             framesProviderParams.StreamType == Gardalor.StreamTypes.Main
-            ? Gardalor.IpDevices.ChannelStreamTypes.HighPriority
-            : Gardalor.IpDevices.ChannelStreamTypes.Alternal
+            ? Gardalor.IpDevices.ChannelStreamTypes.MainVideo
+            : Gardalor.IpDevices.ChannelStreamTypes.AlternativeVideo
             ,
             _queue_key, queue);
 
@@ -50,8 +50,8 @@ public class StreamFramesProvider : IDisposable, ChannelStreamTask
         {
             _channel.AttachFrameQueue(
                 framesProviderParams.StreamType == Gardalor.StreamTypes.Main
-                ? Gardalor.IpDevices.ChannelStreamTypes.HighPrioritySound
-                : Gardalor.IpDevices.ChannelStreamTypes.AlternalSound,
+                ? Gardalor.IpDevices.ChannelStreamTypes.MainSound
+                : Gardalor.IpDevices.ChannelStreamTypes.AlternativeSound,
                 _q_sound_key, queue);
         }
     }
@@ -73,15 +73,15 @@ public class StreamFramesProvider : IDisposable, ChannelStreamTask
         {
             // The stream choice mirrors the constructor and relies on _qConfig not changing.
             _channel.DetachFrameQueue(_qConfig.StreamType == Gardalor.StreamTypes.Main
-                                    ? Gardalor.IpDevices.ChannelStreamTypes.HighPriority
-                                    : Gardalor.IpDevices.ChannelStreamTypes.Alternal,
+                                    ? Gardalor.IpDevices.ChannelStreamTypes.MainVideo
+                                    : Gardalor.IpDevices.ChannelStreamTypes.AlternativeVideo,
                                      _queue_key);
 
             if (_qConfig.IsSoundOn)
             {
                 _channel.DetachFrameQueue(_qConfig.StreamType == Gardalor.StreamTypes.Main
-                                            ? Gardalor.IpDevices.ChannelStreamTypes.HighPrioritySound
-                                            : Gardalor.IpDevices.ChannelStreamTypes.AlternalSound,
+                                            ? Gardalor.IpDevices.ChannelStreamTypes.MainSound
+                                            : Gardalor.IpDevices.ChannelStreamTypes.AlternativeSound,
                                             _q_sound_key);
             }
 

@@ -20,6 +20,12 @@ namespace Gardalor
         {
         }
 
+        /// <summary>A reference to the data of a reusable array; the array loses its consumer when the last reference goes.</summary>
+        public ReferencedBytes(ReusableArray<byte> array)
+            : this(array.Data, array.Offset, array.Length, b => array.DelConsumers(1))
+        {
+        }
+
         internal ReferencedBytes(byte[] buffer, int offset, int length, Action<byte[]> release)
             : this(buffer, offset, length, new Counter(buffer, release))
         {

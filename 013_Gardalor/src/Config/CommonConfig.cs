@@ -153,6 +153,14 @@ namespace Gardalor.Config
         public string Login { get; set; }
 
         public string Password { get; set; }
+
+        /// <summary>What a camera driver needs to connect to the channel's camera.</summary>
+        public Gardalor.RealTimeFrameProviding.ConnectionParameters ExtractConnectionParameters()
+        {
+            return new Gardalor.RealTimeFrameProviding.ConnectionParameters(Id, Ip, 0, DevTypeId, false, false, IsSoundOn,
+                IsTransmitSoundOn, Login, Password, false, IsPTZ, false, false, null, default(Gardalor.RealTimeFrameProviding.PanoramicMode),
+                null, null, false, false, false);
+        }
     }
 
     /// <summary>The user groups that are refused a channel's live video or its archive.</summary>

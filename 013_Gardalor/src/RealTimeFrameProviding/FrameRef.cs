@@ -35,6 +35,7 @@ namespace Gardalor.RealTimeFrameProviding
         public IReferencedBytes UndecodedRefData
         {
             get { return Frame.UndecodedRefData; }
+            set { Frame.UndecodedRefData = value; }
         }
 
         public FrameEncodingFormats EncodingFormat

@@ -36,7 +36,7 @@ namespace Gardalor.ClientServer
 			try
 			{
 				using (var stream = new MemoryStream(command.ObjectBytes))
-					_commandObject = ObjectSerializer.DeserializeObject<object>(stream);
+					_commandObject = SerializationHelper.Deserialize(stream);
 			}
 			catch (Exception ex)
 			{
@@ -112,7 +112,7 @@ namespace Gardalor.ClientServer
 			object commandObject;
 			try
 			{
-				commandObject = ObjectSerializer.DeserializeObject<object>(new MemoryStream(command.ObjectBytes));
+				commandObject = SerializationHelper.Deserialize(new MemoryStream(command.ObjectBytes));
 			}
 			catch (Exception ex)
 			{

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Gardalor.Codecs.Video;
 using Gardalor.IpDevices;
 using Gardalor.Queues;
 using Gardalor.RealTimeFrameProviding;
@@ -64,7 +63,7 @@ namespace Gardalor.ClientServer
 				if (_requestValidator.CanReceiveSound(_proxyRequest, ClientData) && _soundRequestCount <= 0)
 				{
 					channel.AttachFrameQueue(
-						_proxyRequest.IsAlternativeStream ? ChannelStreamTypes.AltSound : ChannelStreamTypes.Sound, _id, queue);
+						_proxyRequest.IsAlternativeStream ? ChannelStreamTypes.AlternativeSound : ChannelStreamTypes.MainSound, _id, queue);
 				}
 				++_soundRequestCount;
 			}
@@ -81,7 +80,7 @@ namespace Gardalor.ClientServer
 				{
 					if (--_soundRequestCount <= 0)
 					{
-						channel.DetachFrameQueue(_proxyRequest.IsAlternativeStream ? ChannelStreamTypes.AltSound : ChannelStreamTypes.Sound, _id);
+						channel.DetachFrameQueue(_proxyRequest.IsAlternativeStream ? ChannelStreamTypes.AlternativeSound : ChannelStreamTypes.MainSound, _id);
 						_soundRequestCount = 0;
 					}
 				}
@@ -106,7 +105,7 @@ namespace Gardalor.ClientServer
 			if (request.IsVideo)
 			{
 				ServerContext.GetServerRealTimeCameraChannel(request.ChannelId)
-					.AttachFrameQueue(request.IsAlternativeStream ? ChannelStreamTypes.AltVideo : ChannelStreamTypes.Video, _id, _commonQueue);
+					.AttachFrameQueue(request.IsAlternativeStream ? ChannelStreamTypes.AlternativeVideo : ChannelStreamTypes.MainVideo, _id, _commonQueue);
 
 				var gp = GetPairedRequestProcessor(ProxySoundProcessors);
 				if (ReferenceEquals(gp, null))
@@ -139,7 +138,7 @@ namespace Gardalor.ClientServer
 
 			if (!_commonQueue.HasData && !_isSendingSound && RateLimiter.WaitTimeout(ref _lastSentDummySoundTick, SendDummySoundTimeout))
 			{
-				_commonQueue.Enqueue(new FrameRef(RawFrameWrapper.CreateFromRawFrame(new RawMJPEGFrame { UndecodedRefData = new byte[] { } }), _proxyRequest.ChannelId));
+				_commonQueue.Enqueue(new FrameRef(RawFrameWrapper.CreateFromRawFrame(new RawMJPEGFrame { UndecodedRefData = new ReferencedBytes(new byte[] { }) }), _proxyRequest.ChannelId));
 			}
 		}
 

@@ -15,7 +15,7 @@ namespace Gardalor.ClientServer
 			var m = CoreEvent.CreateSystemEvent
 			(
 				new ShowInAlarmMonitorEvent( request.ChId, request.Msg ),
-				RequestProcessorEventInitiatorUtil.GetInitiator( SystemInitiatorTypes.AlarmMonitor ),
+				EventInitiatorFactory.GetInitiator( SystemInitiatorTypes.AlarmMonitor ),
 				EventCategories.Configuration
 			);
 			ServerContext.DistributeCoreEvent( m );

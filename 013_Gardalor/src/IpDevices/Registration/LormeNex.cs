@@ -140,6 +140,7 @@ namespace Gardalor.RealTimeFrameProviding
 		Info,
 		Alarm,
 		Error,
+		Configuration,
 	}
 
 	/// <summary>
