@@ -1,5 +1,6 @@
 using System;
 using Gardalor;
+using Gardalor.Archiving;
 using Gardalor.NewArchive;
 using Gardalor.RealTimeFrameProviding;
 
@@ -43,7 +44,7 @@ public class ArchiveFramesProvider : IDisposable, ChannelStreamTask
     }
 
     public ArchiveFramesProvider(
-        ArchiveFramesReceiverFactory archiveFramesReceiverFabric, 
+        IArchiveFramesReceiverFabric archiveFramesReceiverFabric, 
         ArchiveFramesParams framesProviderParams, 
         IQueueWriter<FrameRef> queue)
     {

@@ -94,7 +94,7 @@ public static class CameraStatisticFactory
         if (archiveReader != null)
         {
             // Passed on without the Mbit conversion that the live rates get.
-            recBps = archiveReader.GetChannelsStructureReader().GetIntervalBps(secChannelId, MediaTypes.Main);
+            recBps = archiveReader.GetChannelsStructureReader().GetIntervalBps(secChannelId, Gardalor.NewArchive.MediaTypes.Main);
         }
 
         // Bytes per second to Mbit, e.g. 1,310,720 * 8 / 1024 / 1024 = 10.

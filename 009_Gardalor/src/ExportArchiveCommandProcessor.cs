@@ -237,7 +237,7 @@ internal class ExportArchiveCommandProcessor
         idx.Id,
         idx.Name,
         useDeviceTime,
-        RotationModes.Disabled,
+        RotationModes.None,
         idx.DevTypeId,
         addSound);
     using (

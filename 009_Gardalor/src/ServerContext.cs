@@ -101,6 +101,14 @@ public static class ServerContext
         return channels != null && channels.IsRealTimeCameraChannelExist(channelId);
     }
 
+    /// <summary>The server's archive (its statistics and readers); set by the host when the archive has started.</summary>
+    public static ArchiveReader Archive { get; set; }
+
+    public static ArchiveReader GetArchiveStatistics()
+    {
+        return Archive;
+    }
+
     /// <summary>What sends the server's live streams to multicast groups (a MulticastManager), or null.</summary>
     public static object MulticastProvider { get; set; }
 

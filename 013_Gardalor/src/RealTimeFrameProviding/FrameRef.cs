@@ -101,11 +101,38 @@ namespace Gardalor.RealTimeFrameProviding
 
     /// <summary>
     /// A reference to a frame of a source (channel): copies share the frame's bytes, and the bytes go back to
-    /// their pool when the last reference is disposed.
+    /// their pool when the last reference is disposed. Serialized (to a client) with a copy of its bytes.
     /// </summary>
-    public class FrameRef : IDisposable
+    [Serializable]
+    public class FrameRef : IDisposable, System.Runtime.Serialization.ISerializable
     {
         private bool _disposed;
+
+        protected FrameRef(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            var frame = (RawFrame)info.GetValue("Frame", typeof(RawFrame));
+            var bytes = (byte[])info.GetValue("Bytes", typeof(byte[]));
+            if (bytes != null)
+                frame.UndecodedRefData = new ReferencedBytes(bytes);
+            FrameWrapper = RawFrameWrapper.CreateFromRawFrame(frame);
+            FrameWrapper.Id = (FrameId)info.GetValue("Id", typeof(FrameId));
+            SrcId = (Guid)info.GetValue("SrcId", typeof(Guid));
+        }
+
+        public virtual void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            var data = FrameWrapper.UndecodedRefData;
+            byte[] bytes = null;
+            if (data != null)
+            {
+                bytes = new byte[data.Length];
+                Buffer.BlockCopy(data.Buffer, data.Offset, bytes, 0, data.Length);
+            }
+            info.AddValue("Frame", FrameWrapper.Frame);
+            info.AddValue("Bytes", bytes);
+            info.AddValue("Id", FrameWrapper.Id);
+            info.AddValue("SrcId", SrcId);
+        }
 
         public FrameRef(RawFrameWrapper frameWrapper, Guid srcId)
         {

@@ -99,7 +99,7 @@ namespace Gardalor.ClientServer
             }
 
             // With no fragments found, correction stays true.
-            if(correction && ((global::IArchiveBounds)ctrlr).IsDevToolsEnabled() && request.ArchiveType == ArchiveTypes.Video)
+            if(correction && ((global::IArchiveBounds)ctrlr).IsDevToolsEnabled() && request.ArchiveType == ArchiveTypes.Main)
             {
                 // The placeholder always ends at the last frame time. It starts one day before
                 // that time when the query is at or after it, otherwise one day before the query.
@@ -133,7 +133,7 @@ namespace Gardalor.ClientServer
         private void CorrectFragments(List<VideoFragment> videoFragments, GetFragmentsRudeRequest request)
         {
             // Only the common video archive is corrected. An empty list is left as is.
-            if(request.ArchiveType != ArchiveTypes.CommonVideo ||
+            if(request.ArchiveType != ArchiveTypes.Main ||
                !videoFragments.Any())
             {
                 return;
