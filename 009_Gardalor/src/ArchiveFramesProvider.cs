@@ -1,6 +1,7 @@
 using System;
 using Gardalor;
 using Gardalor.Archiving;
+using Gardalor.ClientServer;
 using Gardalor.NewArchive;
 using Gardalor.RealTimeFrameProviding;
 

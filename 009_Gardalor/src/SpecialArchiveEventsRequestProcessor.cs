@@ -7,6 +7,7 @@ using Gardalor.Archiving;
 using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.RealTimeFrameProviding;
+using Gardalor.Util;
 
 [RawRequestProcessorRegInfo(NeedAuth = true, RequestName = "specialarchiveevents", RequestProcessorType = typeof(SpecialArchiveEventsRequestProcessor))]
 

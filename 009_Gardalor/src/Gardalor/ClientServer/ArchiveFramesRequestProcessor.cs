@@ -82,7 +82,7 @@ namespace Gardalor.ClientServer
 		/// </summary>
 		protected override void _Release()
 		{
-			((DataQueueBase<object>)_queue)?.Clear();
+			_queue?.Clear();
 			_archiveReadFramesSyncManager?.StopWork();
 		}
 
