@@ -34,6 +34,7 @@ internal interface IBytesPool
 	void Return(IReferencedBytes bytes);
 	int GetAvailableCount();
 	void Clear();
+	string RemoteAddress { get; }
 }
 
 internal interface IPayloadInfo

@@ -1,6 +1,5 @@
 using System;
 using Gardalor;
-using Gardalor.Dispose;
 using Gardalor.ClientServer.Rtsp.MediaSources;
 
 class RtpPackedFramesWrapper : IDisposable, IReferencedData

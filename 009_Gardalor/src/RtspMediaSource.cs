@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using Gardalor;
-using Gardalor.Attributes;
 using Gardalor.ClientServer.Rtsp.Exceptions;
 using Gardalor.ClientServer.Rtsp.MediaSources;
 using Gardalor.Config;
@@ -26,7 +25,7 @@ class RtspMediaSource : IDisposable, IPayloadInfo
     DateTime? lastFrameTime;
 	public DateTime? LastFrameTime { get { return lastFrameTime; } private set { lastFrameTime = value; } }
 
-    Action<RtpPacketBatch> rtpPacketBatchReceived;
+    Action<RtpPackedFramesWrapper> rtpPacketBatchReceived;
 
     void ReceiveFrames(DependentAndSoundFrameQueue queue) {
         using(var soundTranscoder = new SoundTranscoder(FrameEncodingFormats.G711U, decodingService)) {
@@ -60,7 +59,7 @@ class RtspMediaSource : IDisposable, IPayloadInfo
                                     continue;
                                 // The batch is disposed as soon as the handlers return, so
                                 // handlers must not keep it.
-                                using(var batch = new RtpPacketBatch(DetermineRtpFrameTypes(convertedFrame), packets))
+                                using(var batch = new RtpPackedFramesWrapper(DetermineRtpFrameTypes(convertedFrame), packets))
                                     rtpPacketBatchReceived?.Invoke(batch);
                             }
                         }
@@ -169,7 +168,7 @@ class RtspMediaSource : IDisposable, IPayloadInfo
         // Receives the payload byte count; for G.711 one byte is one sample.
         var timestamp = audioTimestampGenerator.NextCSeq(data.Length);
         using(var frames = new ReferencedList<RtpPacket>()) {
-            foreach(var packet in FramePacketSplitter.Split(data, ref g711USequenceNumber, timestamp, 1440))
+            foreach(var packet in FramePacketSplitter.CreateRtpPackets(data, ref g711USequenceNumber, timestamp, 1440))
                 frames.Add(packet);
             return frames.CreateReferencedListCopy();
         }
@@ -238,23 +237,23 @@ class RtspMediaSource : IDisposable, IPayloadInfo
     /// Lock-free add: retries when another thread swapped the delegate between the read and the
     /// exchange.
     /// </summary>
-    public void AddRtpPacketBatchHandler(Action<RtpPacketBatch> handler) {
-        Action<RtpPacketBatch> current = rtpPacketBatchReceived;
-        Action<RtpPacketBatch> previous;
+    public void AddRtpPacketBatchHandler(Action<RtpPackedFramesWrapper> handler) {
+        Action<RtpPackedFramesWrapper> current = rtpPacketBatchReceived;
+        Action<RtpPackedFramesWrapper> previous;
         do {
             previous = current;
-            Action<RtpPacketBatch> combined = (Action<RtpPacketBatch>)System.Delegate.Combine(previous, handler);
-            current = System.Threading.Interlocked.CompareExchange<Action<RtpPacketBatch>>(ref rtpPacketBatchReceived, combined, previous);
+            Action<RtpPackedFramesWrapper> combined = (Action<RtpPackedFramesWrapper>)System.Delegate.Combine(previous, handler);
+            current = System.Threading.Interlocked.CompareExchange<Action<RtpPackedFramesWrapper>>(ref rtpPacketBatchReceived, combined, previous);
         } while((object)current != (object)previous);
     }
 
-    public void RemoveRtpPacketBatchHandler(Action<RtpPacketBatch> handler) {
-        Action<RtpPacketBatch> current = rtpPacketBatchReceived;
-        Action<RtpPacketBatch> previous;
+    public void RemoveRtpPacketBatchHandler(Action<RtpPackedFramesWrapper> handler) {
+        Action<RtpPackedFramesWrapper> current = rtpPacketBatchReceived;
+        Action<RtpPackedFramesWrapper> previous;
         do {
             previous = current;
-            Action<RtpPacketBatch> remaining = (Action<RtpPacketBatch>)System.Delegate.Remove(previous, handler);
-            current = System.Threading.Interlocked.CompareExchange<Action<RtpPacketBatch>>(ref rtpPacketBatchReceived, remaining, previous);
+            Action<RtpPackedFramesWrapper> remaining = (Action<RtpPackedFramesWrapper>)System.Delegate.Remove(previous, handler);
+            current = System.Threading.Interlocked.CompareExchange<Action<RtpPackedFramesWrapper>>(ref rtpPacketBatchReceived, remaining, previous);
         } while((object)current != (object)previous);
     }
 
@@ -336,7 +335,7 @@ class RtspMediaSource : IDisposable, IPayloadInfo
             try {
                 ChannelStreamTask framesProvider;
                 var queue = new DependentAndSoundFrameQueue(150, 30);
-                var channel = RtspRequestAuthorizer.TryGetChannel(parameters, channelAccessController);
+                var channel = RtspRequestAuthorizer.FindChannel(parameters, channelAccessController);
                 if (channel == null) {
                     throw new RtspException("RtspSource->Not found Channel.");
                 }
@@ -355,7 +354,7 @@ class RtspMediaSource : IDisposable, IPayloadInfo
                         throw new RtspException("RtspSource->Not found user.");
                     }
                     // With no start time, the archive is searched from DateTime.MinValue.
-                    var archiveParams = new ArchiveFramesParams(channelId, parameters.StartTime ?? DateTime.MinValue, user, parameters.Speed, parameters.IsForward, soundOn, SearchTypes.Time);
+                    var archiveParams = new ArchiveFramesParams(channelId, parameters.StartTime ?? DateTime.MinValue, user, parameters.Speed, parameters.IsForward, soundOn, SearchTypes.FULL);
                     framesProvider = new ArchiveFramesProvider(archiveReceiverFactory, archiveParams, queue);
                     var authInfo = user.GetAuthInfo();
                     archiveStartTime = archiveReceiverFactory.GetArchiveActualStartTime(channel.Id, authInfo);
@@ -366,12 +365,12 @@ class RtspMediaSource : IDisposable, IPayloadInfo
                     session = new RtspStreamState {
                         ChannelId = channelId,
                         IsArchive = parameters.IsArchiveMode,
-                        Speed = parameters.Speed,
+                        FrameTimeDivider = parameters.Speed,
                         IsSoundOn = soundOn,
                         IsVideoEnabled = parameters.IsForward,
                         StreamType = parameters.StreamType,
                         ArchiveStartTime = archiveStartTime,
-                        StartTime = parameters.StartTime
+                        FirstFrameTime = parameters.StartTime
                     };
                 using(framesProvider)
                     ReceiveFrames(queue);

@@ -215,7 +215,7 @@ internal class RtspSession : IDisposable
 		}
 		using (IMessageChannel channel = factory.OpenNamedChannel(_netClient, _bytesMemoryManager, postRequest.SessionCookie))
 		{
-			string content = postRequest.Base64Content;
+			string content = postRequest.Base64Data;
 			if (string.IsNullOrEmpty(content))
 			{
 				RtspLog.WriteDebug("Base64 Request before");

@@ -98,8 +98,8 @@ class RtspSource : IDisposable
         if (!readParams.IsArchiveMode) return false;
         if (currentParams.IsStalled) return false;
         if (secObj.IsSoundOn && secObj.IsSoundRecOn && currentParams.IsSoundOn != readParams.IsSoundOn) return false;
-        if (Math.Abs(currentParams.FrameTimeDivider - readParams.FrameTimeDivider) > 0.001 ||
-            (currentParams.StartTime != readParams.StartTime) ||
+        if (Math.Abs(currentParams.FrameTimeDivider - readParams.Speed) > 0.001 ||
+            (currentParams.FirstFrameTime != readParams.StartTime) ||
             (currentParams.IsVideoEnabled != readParams.IsForward)) return false;
 
         currentParams.SkippedFrameCount++;

@@ -90,7 +90,7 @@ internal class RtspSourceStorage : IDisposable, ICredentialSessionFactory, ILast
                 return null;
             }
 
-            source = _dictionarySource.Keys.FirstOrDefault(f => f.IsApplicable(rtspParams));
+            source = _dictionarySource.Keys.FirstOrDefault(f => f.IsSuitableFor(rtspParams));
             if (source == null)
             {
                 return null;
@@ -98,7 +98,7 @@ internal class RtspSourceStorage : IDisposable, ICredentialSessionFactory, ILast
         }
 
         // Runs after the lock is released, as in OpenSessionStream.
-        source.IncreaseCounter(_timeoutMs);
+        source.WaitForFrame(_timeoutMs);
         return source.LastFrameTime;
     }
 
@@ -108,7 +108,7 @@ internal class RtspSourceStorage : IDisposable, ICredentialSessionFactory, ILast
         {
             var provider = new MediaSourcesProvider(this);
             // Disposing the session triggers its removal from every source's session list.
-            provider.AddDisposedHandler(OnStorageNeedToDispose);
+            provider.Disposed += OnStorageNeedToDispose;
             return provider;
         }
     }
@@ -127,7 +127,7 @@ internal class RtspSourceStorage : IDisposable, ICredentialSessionFactory, ILast
 
             // The first applicable source is reused. Otherwise a new one is registered with an
             // empty session list.
-            tmpKey = _dictionarySource.Keys.FirstOrDefault(f => f.IsApplicable(rtspParams));
+            tmpKey = _dictionarySource.Keys.FirstOrDefault(f => f.IsSuitableFor(rtspParams));
             if (tmpKey == null)
             {
                 tmpKey = new RtspSource(rtspParams, _rtspServerConfigsProvider, bytesMemoryManager, _archiveFramesReceiverFabric,
@@ -144,7 +144,7 @@ internal class RtspSourceStorage : IDisposable, ICredentialSessionFactory, ILast
             }
         }
 
-        tmpKey.IncreaseCounter(_timeoutMs);
+        tmpKey.WaitForFrame(_timeoutMs);
         return tmpKey.StreamState;
     }
 
@@ -160,7 +160,7 @@ internal class RtspSourceStorage : IDisposable, ICredentialSessionFactory, ILast
                 throw new ArgumentOutOfRangeException("mediaSourceInfo");
             }
 
-            return pair.WriteBatch(refElems, bytesMemoryManager);
+            return pair.CreateConnection(refElems, bytesMemoryManager);
         }
     }
 

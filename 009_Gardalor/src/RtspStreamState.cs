@@ -29,4 +29,5 @@ class RtspStreamState : MediaSource
 
     public DateTime? FirstFrameTime { get; set; }
     public DateTime? LastFrameTime { get; set; }
+    public DateTime? ArchiveStartTime { get; set; }
 }

@@ -9,9 +9,9 @@ internal class TcpNetClient : IBytesPool
   private readonly TcpClient _tcpClient;
   private readonly int _readBufferSize;
 
-  public string RemoteAddress()
+  public string RemoteAddress
   {
-    return _tcpClient.Client.RemoteEndPoint.ToString();
+    get { return _tcpClient.Client.RemoteEndPoint.ToString(); }
   }
 
   /// <summary>
