@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Gardalor;
-using Gardalor.ChannelBase;
 using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.ClientServer.Rest.Exceptions;

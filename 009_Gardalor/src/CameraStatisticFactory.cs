@@ -36,24 +36,24 @@ public static class CameraStatisticFactory
             var channelStatistics = realTimeCameraChannel.GetStreamsStatistics();
             StreamStatistics mainStreamStatistics;
             // A missing stream leaves its rate at 0.
-            if (channelStatistics.TryGetStreamStatistics(ChannelStreamTypes.Main, out mainStreamStatistics))
+            if (channelStatistics.TryGetStreamStatistics(ChannelStreamTypes.MainVideo, out mainStreamStatistics))
             { 
                 mainStreamStatistics.TryGetAvgFrameBitrate5Sec(out mainBps);
             }
             StreamStatistics alternalStreamStatistics;
-            if (channelStatistics.TryGetStreamStatistics(ChannelStreamTypes.Alternal, out alternalStreamStatistics))
+            if (channelStatistics.TryGetStreamStatistics(ChannelStreamTypes.AlternativeVideo, out alternalStreamStatistics))
             {
                 alternalStreamStatistics.TryGetAvgFrameBitrate5Sec(out alternalBps);
             }
             StreamStatistics soundStreamStatistics;
-            if (channelStatistics.TryGetStreamStatistics(ChannelStreamTypes.Sound, out soundStreamStatistics))
+            if (channelStatistics.TryGetStreamStatistics(ChannelStreamTypes.MainSound, out soundStreamStatistics))
             {
                 soundStreamStatistics.TryGetAvgFrameBitrate5Sec(out soundBps);
             }
 
-            var mainSubscriberExist = realTimeCameraChannel.AnyLongLivedSubscriber(ChannelStreamTypes.Main, _allowableChannelStopSeconds);
-            var alternalSubscriberExist = realTimeCameraChannel.AnyLongLivedSubscriber(ChannelStreamTypes.Alternal, _allowableChannelStopSeconds);
-            var soundSubscriberExist = realTimeCameraChannel.AnyLongLivedSubscriber(ChannelStreamTypes.Sound, _allowableChannelStopSeconds);
+            var mainSubscriberExist = realTimeCameraChannel.AnyLongLivedSubscriber(ChannelStreamTypes.MainVideo, _allowableChannelStopSeconds);
+            var alternalSubscriberExist = realTimeCameraChannel.AnyLongLivedSubscriber(ChannelStreamTypes.AlternativeVideo, _allowableChannelStopSeconds);
+            var soundSubscriberExist = realTimeCameraChannel.AnyLongLivedSubscriber(ChannelStreamTypes.MainSound, _allowableChannelStopSeconds);
             // A stream counts as stalled only when it has a long-lived subscriber and its rate is
             // below 100 (see IsZeroBandWidth).
             var mainSubscriberException = mainSubscriberExist && IsZeroBandWidth(mainBps);

@@ -109,6 +109,60 @@ public static class ServerContext
         return Archive;
     }
 
+    /// <summary>The server's own state for its information (reserve, replication, problems, drives); set by the host at start.</summary>
+    public static IServerStatusSource StatusSource { get; set; }
+
+    /// <summary>What the server's licence allows; null while the server has no licence (its licence check sets it).</summary>
+    public static LicParams LicenseParameters { get; set; }
+
+    public static bool IsReplicationServer()
+    {
+        var source = StatusSource;
+        return source != null && source.IsReplicationServer;
+    }
+
+    public static bool IsManualReplicationEnabled()
+    {
+        var source = StatusSource;
+        return source != null && source.IsManualReplicationEnabled;
+    }
+
+    public static string GetServerArchiveProblemsDescription()
+    {
+        var source = StatusSource;
+        return source == null ? string.Empty : source.ArchiveProblemsDescription;
+    }
+
+    public static string GetServerStateDescription()
+    {
+        var source = StatusSource;
+        return source == null ? string.Empty : source.StateDescription;
+    }
+
+    public static string GetIncorrectConfigProblem()
+    {
+        var source = StatusSource;
+        return source == null ? string.Empty : source.IncorrectConfigProblem;
+    }
+
+    public static ServerProblems GetServerProblem()
+    {
+        var source = StatusSource;
+        return source == null ? ServerProblems.None : source.ServerProblem;
+    }
+
+    public static ServerSubSystemStates GetSubSystemStates()
+    {
+        var source = StatusSource;
+        return source == null || source.SubSystemStates == null ? new ServerSubSystemStates() : source.SubSystemStates;
+    }
+
+    public static System.Collections.Generic.List<HardDriveSmartInfo> GetHardDrivesSmart()
+    {
+        var source = StatusSource;
+        return source == null ? null : source.HardDrivesSmart;
+    }
+
     /// <summary>What sends the server's live streams to multicast groups (a MulticastManager), or null.</summary>
     public static object MulticastProvider { get; set; }
 

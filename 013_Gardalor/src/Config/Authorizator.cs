@@ -36,6 +36,21 @@ namespace Gardalor.Config
             get { return Config == null ? string.Empty : Config.Name; }
         }
 
+        public Guid Id
+        {
+            get { return Config == null ? Guid.Empty : Config.Id; }
+        }
+
+        public Guid RevId
+        {
+            get { return Config == null ? Guid.Empty : Config.RevId; }
+        }
+
+        public DateTime TimeStamp
+        {
+            get { return Config == null ? DateTime.MinValue : Config.TimeStamp; }
+        }
+
         public bool AuthenticateSuperUser(AuthInfo authInfo)
         {
             var config = Config;

@@ -50,6 +50,11 @@ namespace Gardalor.Config
         {
             return Servers.FirstOrDefault(s => s.Id == serverId);
         }
+
+        public bool HasServer(Guid serverId)
+        {
+            return Servers.Any(s => s.Id == serverId);
+        }
     }
 
     /// <summary>A server of the system.</summary>
@@ -72,9 +77,13 @@ namespace Gardalor.Config
         public ChannelsConfig()
         {
             SecChannels = new List<SecChannel>();
+            RootSecObject = new SecObject();
         }
 
         public List<SecChannel> SecChannels { get; set; }
+
+        /// <summary>The root of the tree of security objects (folders of channels).</summary>
+        public SecObject RootSecObject { get; set; }
 
         public SecChannel GetChannel(Guid channelId)
         {
@@ -172,6 +181,15 @@ namespace Gardalor.Config
             RealTimeForbiddenGroups = new List<Guid>();
             ArchiveForbiddenGroups = new List<Guid>();
         }
+
+        /// <summary>The server that runs the channel.</summary>
+        public Guid ServerId { get; set; }
+
+        /// <summary>The server that runs the channel while its own server is down.</summary>
+        public Guid ReservedServerId { get; set; }
+
+        /// <summary>The server that the channel's archive is replicated to.</summary>
+        public Guid ReplicationServerId { get; set; }
 
         public List<Guid> RealTimeForbiddenGroups { get; set; }
 

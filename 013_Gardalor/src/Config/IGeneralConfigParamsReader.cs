@@ -8,5 +8,12 @@ namespace Gardalor.Config
 
         /// <summary>The configuration's name.</summary>
         string Name { get; }
+
+        System.Guid Id { get; }
+
+        /// <summary>The revision of the configuration.</summary>
+        System.Guid RevId { get; }
+
+        System.DateTime TimeStamp { get; }
     }
 }

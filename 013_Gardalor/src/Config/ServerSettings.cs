@@ -26,6 +26,8 @@ namespace Gardalor.Config
             };
             IsServerRunNotAsSystem = source.IsServerRunNotAsSystem;
             LtvGorizontEdition = source.LtvGorizontEdition;
+            IsClientAutoUpdateEnabled = source.IsClientAutoUpdateEnabled;
+            archiveDrivesList = new System.Collections.Generic.List<ArchiveDriveSettings>(source.archiveDrivesList);
         }
 
         /// <summary>Changes with each saved revision of the settings.</summary>
@@ -41,5 +43,11 @@ namespace Gardalor.Config
 
         /// <summary>The edition that the server ran as when the settings were saved.</summary>
         public LtvGorizontEdition LtvGorizontEdition { get; set; }
+
+        /// <summary>Whether the clients update themselves from the server's client package.</summary>
+        public bool IsClientAutoUpdateEnabled { get; set; }
+
+        /// <summary>The drives that the archive is kept on.</summary>
+        public System.Collections.Generic.List<ArchiveDriveSettings> archiveDrivesList { get; set; } = new System.Collections.Generic.List<ArchiveDriveSettings>();
     }
 }

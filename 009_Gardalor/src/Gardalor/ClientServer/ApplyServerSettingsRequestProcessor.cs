@@ -66,7 +66,7 @@ namespace Gardalor.ClientServer
 
             if (_settings == null)
             {
-                return new ServerRequestErrorException(Strings.ServerLib.ConfigIsNotSet);
+                return new ServerRequestErrorException(Localization.Strings.ServerLib.ConfigIsNotSet);
             }
 
             bool auth = _authorizator.CanConfigure(request.AuthInfo) ||
@@ -75,7 +75,7 @@ namespace Gardalor.ClientServer
             if (String.IsNullOrEmpty(request.Login) || !auth)
             {
                 ProcessLogger.Logger.LogInfo("Применение серверных настроек: ошибка авторизации.");
-                return new ServerRequestErrorException(Strings.Common.MsgWrongAuthentificate);
+                return new ServerRequestErrorException(Localization.Strings.Common.MsgWrongAuthentificate);
             }
 
             foreach (var drive in _settings.archiveDrivesList)
@@ -84,7 +84,7 @@ namespace Gardalor.ClientServer
                 {
                     ProcessLogger.Logger.LogInfo("Применение серверных настроек: " + 
                         string.Format("Некорректно задан максимальный размер архива для диска {0}. Размер не должен быть меньше {1} Мб.", drive.DriveName, ArcMinMaxSize));
-                    return new ServerRequestErrorException(String.Format(Strings.ServerLib.IncorrectMaxArchiveSize1,
+                    return new ServerRequestErrorException(String.Format(Localization.Strings.ServerLib.IncorrectMaxArchiveSize1,
                                                                          drive.DriveName, ArcMinMaxSize));
                 }
 
@@ -92,7 +92,7 @@ namespace Gardalor.ClientServer
                 {
                     ProcessLogger.Logger.LogInfo("Применение серверных настроек: " + 
                         string.Format("Некорректно задан минимальный размер свободного места на диске {0}. Размер не должен быть меньше {1} Мб.", drive.DriveName, MinDriveFreeSpace));
-                    return new ServerRequestErrorException(String.Format(Strings.ServerLib.IncorrectMinArchiveSize1,
+                    return new ServerRequestErrorException(String.Format(Localization.Strings.ServerLib.IncorrectMinArchiveSize1,
                                                                          drive.DriveName, MinDriveFreeSpace));
                 }
 
@@ -108,7 +108,7 @@ namespace Gardalor.ClientServer
                                     "возникли проблемы с архивным диском({0}), диск недоступен.",
                                     drive.DriveName));
                         return
-                            new ServerRequestErrorException(Strings.ServerLib.UnavailableArchiveDrive + " " +
+                            new ServerRequestErrorException(Localization.Strings.ServerLib.UnavailableArchiveDrive + " " +
                                                             drive.DriveName);
                     }
 
@@ -123,14 +123,14 @@ namespace Gardalor.ClientServer
                     {
                         ProcessLogger.Logger.LogInfo("Применение серверных настроек:" + 
                             string.Format("Некорректно задан максимальный размер архива для диска {0}. Размер не должен быть больше {1} Мб.", drive.DriveName, driveCapacityMb));
-                        return new ServerRequestErrorException(String.Format(Strings.ServerLib.IncorrectMaxArchiveSize2,
+                        return new ServerRequestErrorException(String.Format(Localization.Strings.ServerLib.IncorrectMaxArchiveSize2,
                                                                              drive.DriveName, driveCapacityMb));
                     }
                     if (drive.MinFreeSpace > driveCapacityMb && driveCapacityMb > 0)
                     {
                         ProcessLogger.Logger.LogInfo("Применение серверных настроек:" + 
                             string.Format("Некорректно задан минимальный размер свободного места на диске {0}. Размер не должен быть больше {1} Мб.", drive.DriveName, driveCapacityMb));
-                        return new ServerRequestErrorException(String.Format(Strings.ServerLib.IncorrectMinArchiveSize2,
+                        return new ServerRequestErrorException(String.Format(Localization.Strings.ServerLib.IncorrectMinArchiveSize2,
                                                                              drive.DriveName, driveCapacityMb));
                     }
                 }
@@ -143,13 +143,13 @@ namespace Gardalor.ClientServer
                 serverSettings.VersionId != request.ServerSettings.VersionId)
             {
                 ProcessLogger.Logger.LogInfo("Применение серверных настроек:" + "Несовпадение версий, попытка применить устаревшую конфигурацию.");
-                return new ServerRequestErrorException(Strings.ServerLib.NewServerConfigIsVersionProblem);
+                return new ServerRequestErrorException(Localization.Strings.ServerLib.NewServerConfigIsVersionProblem);
             }
 
             if (request.ServerSettingsSchemaVersion < SchemaVersionProvider.GetSchemaVersion(typeof(ServerSettings)))
             {
                 ProcessLogger.Logger.LogInfo("Применение серверных настроек:" + "Несовпадение версий схемы, попытка применить конфигурацию с устаревшей схемой. Необходимо проверить версию конфигуратора.");
-                return new ServerRequestErrorException(Strings.ServerLib.WrongServerSettingsSchema);
+                return new ServerRequestErrorException(Localization.Strings.ServerLib.WrongServerSettingsSchema);
             }
 
             ProcessLogger.Logger.LogInfo("Применение серверных настроек: инициализация успешно завершена.");
@@ -159,7 +159,7 @@ namespace Gardalor.ClientServer
 
         protected override void ProcessRequestInternal(ApplyServerSettingsRequest request)
         {
-            if (_serverStatesManager.GetServerState() == ServerStates.Blocked)
+            if (_serverStatesManager.GetState() == ServerStates.Blocked)
             {
                 ProcessLogger.Logger.LogInfo("Разблокировка сервера перед применением серверных настроек");
                 ServerContext.UnblockServer();
@@ -168,7 +168,7 @@ namespace Gardalor.ClientServer
                 this, "Примененяются новые настройки сервера.");
             ProcessLogger.Logger.LogInfo("Применение серверных настроек: запущено.");
             ServerContext.DistributeCoreEvent(CoreEvent.CreateSystemEvent(new ServerConfigApplyEvent(ClientData.ClientIp), 
-                Initiator.GetInitiator(SystemInitiatorTypes.SystemApp)));
+                EventInitiatorFactory.GetInitiator(SystemInitiatorTypes.SystemApp)));
 
             ServerContext.SetNewServerSettings(_settings);
         }

@@ -73,9 +73,9 @@ namespace Gardalor.RealTimeFrameProviding
     [Serializable]
     public class ServerConfigApplyEvent : RawEvent
     {
-        public ServerConfigApplyEvent(string clientIp)
+        public ServerConfigApplyEvent(System.Net.IPAddress clientIp)
         {
-            ClientIp = clientIp;
+            ClientIp = clientIp == null ? null : clientIp.ToString();
         }
 
         [EventFieldIsUsedInHttpApi]

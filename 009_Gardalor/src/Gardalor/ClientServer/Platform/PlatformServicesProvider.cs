@@ -32,6 +32,21 @@ namespace Gardalor.ClientServer
         {
             return new SystemControlService();
         }
+
+        public Gardalor.PlatformDependent.PerfomanceCounters.PerformanceInfo GetPerformanceInfo()
+        {
+            return new Gardalor.PlatformDependent.PerfomanceCounters.PerformanceInfo();
+        }
+
+        public Gardalor.PlatformDependent.PerfomanceCounters.PerformCountersInfo GetPerformCountersInfo()
+        {
+            return new Gardalor.PlatformDependent.PerfomanceCounters.PerformCountersInfo();
+        }
+
+        public Gardalor.PlatformDependent.SystemDeviceInfo.SystemServices GetServices()
+        {
+            return new Gardalor.PlatformDependent.SystemDeviceInfo.SystemServices();
+        }
     }
 
     /// <summary>Makes the writers of long answers (see ChunkedWriter).</summary>
