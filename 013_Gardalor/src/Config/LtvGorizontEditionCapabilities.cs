@@ -48,6 +48,12 @@ namespace Gardalor.Config
         {
             return true;
         }
+
+        /// <summary>The server sets the machine's network adapters (the NVR only).</summary>
+        public static bool IsSupportNetworkInterfaces(LtvGorizontEdition edition)
+        {
+            return edition == LtvGorizontEdition.Nvr;
+        }
     }
 
     /// <summary>The settings that a new server starts with.</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 
-using Gardalor.EngineProvider;
 using Gardalor.Queues;
 using Gardalor.Util;
 

@@ -39,7 +39,7 @@ namespace Gardalor.ClientServer
             return "DriveHardwareRequestProcessor";
         }
 
-        public DriveHardwareRequestProcessor(global::PlatformServicesProvider platformServicesProvider, IAuthorizator authorizator)
+        public DriveHardwareRequestProcessor(PlatformServicesProvider platformServicesProvider, IAuthorizator authorizator)
         {
             _hardwareDiskDrivesService = platformServicesProvider.GetDiskDriveService();
             _authorizator = authorizator;

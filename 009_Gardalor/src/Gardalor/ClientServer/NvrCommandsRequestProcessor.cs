@@ -140,7 +140,7 @@ namespace Gardalor.ClientServer
                             {
                                 Logger.LogException(exc, "nvrfsddodfo");
                             }
-                        }, "Licence Update Thread", request.Bytes);
+                        }, request.Bytes, "Licence Update Thread");
                 }
             }
         }

@@ -26,7 +26,7 @@ namespace Gardalor.ClientServer
 
 		protected override Exception _ValidateRequestSafe( SetNetworkAdapterRequest request )
 		{
-			if ( !Config.CallevelGorizontEditionCapabilities.IsSupportNetworkInterfaces( Config.CallevelGorizontEditionCapabilities.GetCurrentServerEdition() ))
+			if ( !Config.LtvGorizontEditionCapabilities.IsSupportNetworkInterfaces( Config.LtvGorizontEditionCapabilities.GetCurrentServerEdition() ))
 			{
 				return new Exception( "Изменение настроек сетевого адаптера не поддерживается." );
 			}

@@ -43,6 +43,16 @@ namespace Gardalor.ClientServer
             return new Gardalor.PlatformDependent.PerfomanceCounters.PerformCountersInfo();
         }
 
+        public global::DiskDriveService GetDiskDriveService()
+        {
+            return new global::DiskDriveService();
+        }
+
+        public SystemConfigurationService OpenSystemConfigurationService()
+        {
+            return new SystemConfigurationService();
+        }
+
         public Gardalor.PlatformDependent.SystemDeviceInfo.SystemServices GetServices()
         {
             return new Gardalor.PlatformDependent.SystemDeviceInfo.SystemServices();

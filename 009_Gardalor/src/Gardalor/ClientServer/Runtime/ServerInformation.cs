@@ -249,6 +249,33 @@ public static class FramesShrinkingState
 /// <summary>The version of the client update package on the server (registered in the registry by the updater); 0.0 when there is none.</summary>
 internal static class ClientVersionSource
 {
+    /// <summary>The installer of the program in the client update package folder (registered by the updater), or null.</summary>
+    public static string GetProgramPath(UpdateType updateType)
+    {
+        try
+        {
+            string folder = ReadValue("Path");
+            if (string.IsNullOrEmpty(folder) || !System.IO.Directory.Exists(folder))
+                return null;
+            string pattern = updateType == UpdateType.Player ? "*player installer*.exe" : "*client *installer*.exe";
+            return System.Linq.Enumerable.FirstOrDefault(System.IO.Directory.GetFiles(folder, pattern));
+        }
+        catch (Exception ex)
+        {
+            Logger.LogException(ex, "Client update package");
+            return null;
+        }
+    }
+
+    private static string ReadValue(string name)
+    {
+        string keyPath = CommonTools.RegistryKey.RegistryKeyUtil.GetComplexBrandKey("ClientUpdate",
+            CommonTools.RegistryKey.RegistryKeyLocation.Default, CommonTools.RegistryKey.RegistryKeyLocationMode.Software);
+        using (var root = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32))
+        using (var key = root.OpenSubKey(keyPath))
+            return key == null ? null : key.GetValue(name) as string;
+    }
+
     public static Version GetUpdateVersion()
     {
         try
