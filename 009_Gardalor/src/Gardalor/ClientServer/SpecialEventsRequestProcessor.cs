@@ -4,6 +4,7 @@ using System.Linq;
 using Gardalor.Archiving;
 using Gardalor.Config;
 using Gardalor.RealTimeFrameProviding;
+using Gardalor.Util;
 
 namespace Gardalor.ClientServer
 {
