@@ -2,6 +2,7 @@ using System;
 using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Config;
+using Gardalor.RealTimeFrameProviding;
 
 /// <summary>
 /// The running server as its request processors see it: its id, settings, state and start time. The server's
@@ -81,6 +82,103 @@ public static class ServerContext
     public static void SetNewServerSettings(ServerSettings settings)
     {
         ServerSettings = settings;
+    }
+
+    /// <summary>The server's live channels (its channel manager); set by the host at start.</summary>
+    public static IRtChannelsProvider RtChannels { get; set; }
+
+    /// <summary>The live channel of the camera on this server, or null.</summary>
+    public static RealTimeCameraChannel GetServerRealTimeCameraChannel(Guid channelId)
+    {
+        var channels = RtChannels;
+        return channels == null ? null : channels.GetRealTimeCameraChannel(channelId);
+    }
+
+    /// <summary>Whether this server runs a live channel of the camera.</summary>
+    public static bool HasChannel(Guid channelId)
+    {
+        var channels = RtChannels;
+        return channels != null && channels.IsRealTimeCameraChannelExist(channelId);
+    }
+
+    /// <summary>The server's archive (its statistics and readers); set by the host when the archive has started.</summary>
+    public static ArchiveReader Archive { get; set; }
+
+    public static ArchiveReader GetArchiveStatistics()
+    {
+        return Archive;
+    }
+
+    /// <summary>The server's own state for its information (reserve, replication, problems, drives); set by the host at start.</summary>
+    public static IServerStatusSource StatusSource { get; set; }
+
+    /// <summary>What the server's licence allows; null while the server has no licence (its licence check sets it).</summary>
+    public static LicParams LicenseParameters { get; set; }
+
+    public static bool IsReplicationServer()
+    {
+        var source = StatusSource;
+        return source != null && source.IsReplicationServer;
+    }
+
+    public static bool IsManualReplicationEnabled()
+    {
+        var source = StatusSource;
+        return source != null && source.IsManualReplicationEnabled;
+    }
+
+    public static string GetServerArchiveProblemsDescription()
+    {
+        var source = StatusSource;
+        return source == null ? string.Empty : source.ArchiveProblemsDescription;
+    }
+
+    public static string GetServerStateDescription()
+    {
+        var source = StatusSource;
+        return source == null ? string.Empty : source.StateDescription;
+    }
+
+    public static string GetIncorrectConfigProblem()
+    {
+        var source = StatusSource;
+        return source == null ? string.Empty : source.IncorrectConfigProblem;
+    }
+
+    public static ServerProblems GetServerProblem()
+    {
+        var source = StatusSource;
+        return source == null ? ServerProblems.None : source.ServerProblem;
+    }
+
+    public static ServerSubSystemStates GetSubSystemStates()
+    {
+        var source = StatusSource;
+        return source == null || source.SubSystemStates == null ? new ServerSubSystemStates() : source.SubSystemStates;
+    }
+
+    public static System.Collections.Generic.List<HardDriveSmartInfo> GetHardDrivesSmart()
+    {
+        var source = StatusSource;
+        return source == null ? null : source.HardDrivesSmart;
+    }
+
+    /// <summary>What sends the server's live streams to multicast groups (a MulticastManager), or null.</summary>
+    public static object MulticastProvider { get; set; }
+
+    public static object GetMulticastProvider()
+    {
+        return MulticastProvider;
+    }
+
+    /// <summary>Raised with each event that the server's parts hand on (the server's event distribution listens).</summary>
+    public static event Action<CoreEvent> CoreEventDistributed;
+
+    public static void DistributeCoreEvent(CoreEvent coreEvent)
+    {
+        var handler = CoreEventDistributed;
+        if (handler != null)
+            handler(coreEvent);
     }
 }
 

@@ -32,6 +32,31 @@ namespace Gardalor.ClientServer
         {
             return new SystemControlService();
         }
+
+        public Gardalor.PlatformDependent.PerfomanceCounters.PerformanceInfo GetPerformanceInfo()
+        {
+            return new Gardalor.PlatformDependent.PerfomanceCounters.PerformanceInfo();
+        }
+
+        public Gardalor.PlatformDependent.PerfomanceCounters.PerformCountersInfo GetPerformCountersInfo()
+        {
+            return new Gardalor.PlatformDependent.PerfomanceCounters.PerformCountersInfo();
+        }
+
+        public global::DiskDriveService GetDiskDriveService()
+        {
+            return new global::DiskDriveService();
+        }
+
+        public SystemConfigurationService OpenSystemConfigurationService()
+        {
+            return new SystemConfigurationService();
+        }
+
+        public Gardalor.PlatformDependent.SystemDeviceInfo.SystemServices GetServices()
+        {
+            return new Gardalor.PlatformDependent.SystemDeviceInfo.SystemServices();
+        }
     }
 
     /// <summary>Makes the writers of long answers (see ChunkedWriter).</summary>
