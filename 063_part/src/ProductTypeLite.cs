@@ -1,34 +1,29 @@
 using Gardalor;
-using Gardalor.UI;
-using Common;
-using Common.Repository;
-using Common.Types;
-using AlbetecSDKClient;
 
 public class UpdateRegistryConfig : ClientExecute, Gardalor.IService
 {
     public string RegistryKeyPath => @"SOFTWARE\Callevel-Albetec\CallevelAlbetecClientUpdate";
 }
 
-class ServiceRegistrar : ServiceRegistrarBase
+class ServiceRegistrar : ProductSubmodule
 { 
     /// <summary>
-    /// Unload releases nothing because registration keeps no state of its own.
+    /// Adds no sub-modules: registration keeps no state of its own.
     /// </summary>
-    public override void Unload(UnloadContext a, OperationState b)
+    public override void RegisterSubModules(IModuleRegistrator a, IEnvironment b)
     {
     }
 
-	public override void RegisterServices(ServiceContainer a, OperationState b)
+	public override void RegisterServices(IServiceRegistrator a, IEnvironment b)
 	{
         // Each registration maps a service interface to the concrete type the container will
         // create for it, so changing these type pairs changes what the host receives when it
         // resolves the interface.
-        a.Register<ClientExecute, UpdateRegistryConfig>();
+        a.RegisterType<ClientExecute, UpdateRegistryConfig>();
         // The toggle values are fixed by get-only initializers, so every update feature is always
         // reported as enabled.
-        a.Register<IFeatureToggles, FeatureToggles>();
-        a.Register<IVersionInfo, VersionInfo>();
+        a.RegisterType<IFeatureToggles, FeatureToggles>();
+        a.RegisterType<IVersionInfo, VersionInfo>();
     }
 }
 
