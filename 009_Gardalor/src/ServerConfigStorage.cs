@@ -11,7 +11,7 @@ using Gardalor.Config;
 /// Keeps three separate rotating files: shared config, this server's identifier, and this server's
 /// own settings.
 /// </summary>
-internal class ServerConfigStorage : IService, IServerSettingsCache, ISingleServerConfigReader, IServerConfigWriter
+public class ServerConfigStorage : IService, IServerSettingsCache, ISingleServerConfigReader, IServerConfigWriter
 {
     private readonly CycledFileKeeper<CommonConfig> _commonConfigKeeper;
     private readonly CycledFileKeeper<string> _serverIdKeeper;

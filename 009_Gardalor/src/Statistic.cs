@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>How often each server method was called since the server started.</summary>
-internal static class Statistic
+public static class Statistic
 {
     private static readonly Dictionary<string, long> Calls = new Dictionary<string, long>();
 

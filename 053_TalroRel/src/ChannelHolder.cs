@@ -71,7 +71,7 @@ namespace TalroRel
             }
             catch (Exception e)
             {
-                Log.Exception(e,
+                Logger.LogException(e,
                     $"Не смогли получить канал из хранилища из-за ошибки. ChannelId = {channelId}, User = {user.Name}");
             }
 
@@ -95,7 +95,7 @@ namespace TalroRel
                 }
                 catch (Exception e)
                 {
-                    Log.Exception(e,
+                    Logger.LogException(e,
                         $"Не смогли добавить канал в хранилища из-за ошибки. ChannelId = {rtChannel.ChannelId}, User = {user.Name}");
                 }
             }
@@ -172,7 +172,7 @@ namespace TalroRel
         {
             var adUser = user as ActiveDirectoryUser;
 
-            return adUser != null ? adUser.DomainPassword : user.PassHash;
+            return adUser != null ? adUser.DomainPassword : user.Password;
         }
 
         protected virtual void RaisePasswordMismatch(Guid userId)

@@ -39,7 +39,7 @@ namespace TalroRel
 				}
 				catch (Exception e)
 				{
-					Log.Exception(e, $"Некорректные параметры коммандной строки: {Environment.CommandLine}");
+					Logger.LogException(e, $"Некорректные параметры коммандной строки: {Environment.CommandLine}");
 					GatewayProcess.Exit(0);
 				}
 			}

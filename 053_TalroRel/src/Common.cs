@@ -62,7 +62,7 @@ namespace TalroRel
 			}
 			catch (Exception E)
 			{
-				Log.Exception(E, "ParseStreamName");
+				Logger.LogException(E, "ParseStreamName");
 			}
 			return pairs;
 		}

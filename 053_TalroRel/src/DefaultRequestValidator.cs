@@ -118,7 +118,7 @@ namespace TalroRel
 			}
 			catch (Exception e)
 			{
-				Log.Error(e.ToString());
+				Logger.LogError(e.ToString());
 				return e;
 			}
 		}
@@ -144,7 +144,7 @@ namespace TalroRel
 			}
 			catch (Exception e)
 			{
-				Log.Error(e.ToString());
+				Logger.LogError(e.ToString());
 				return e;
 			}
 		}
@@ -184,7 +184,7 @@ namespace TalroRel
 			}
 			catch (Exception e)
 			{
-				Log.Error(e.ToString());
+				Logger.LogError(e.ToString());
 				return e;
 			}
 		}
@@ -210,7 +210,7 @@ namespace TalroRel
 			}
 			catch (Exception e)
 			{
-				Log.Error(e.ToString());
+				Logger.LogError(e.ToString());
 				return e;
 			}
 		}
@@ -231,7 +231,7 @@ namespace TalroRel
 			}
 			catch (Exception e)
 			{
-				Log.Error(e.ToString());
+				Logger.LogError(e.ToString());
 				return false;
 			}
 		}

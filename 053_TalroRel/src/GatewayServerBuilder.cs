@@ -97,7 +97,7 @@ namespace TalroRel
                 }
                 catch (SocketException exception)
                 {
-                    Logger.MCLogger().LogExceptionError(exception, "Не удалось установить инфоканал к серверу");
+                    Logger.MCLogger().LogException(exception, "Не удалось установить инфоканал к серверу");
                 }
             }
 
@@ -125,7 +125,7 @@ namespace TalroRel
             }
             catch (Exception exception)
             {
-                Logger.MCLogger().LogExceptionError(exception, string.Empty);
+                Logger.MCLogger().LogException(exception, string.Empty);
                 appTerminator.TerminateApplication(1);
             }
             try
@@ -134,7 +134,7 @@ namespace TalroRel
             }
             catch (Exception exception)
             {
-                Logger.MCLogger().LogExceptionError(exception, "Не удалось установить приоритет");
+                Logger.MCLogger().LogException(exception, "Не удалось установить приоритет");
             }
             _cpuUsageLimit = Settings.CpuUsageLimit ?? default(int);
             IArchiveInfoRequestCreator archiveInfoRequestCreator =
@@ -151,7 +151,7 @@ namespace TalroRel
             }
             catch (Exception exception)
             {
-                Logger.MCLogger().LogExceptionError(exception, string.Empty);
+                Logger.MCLogger().LogException(exception, string.Empty);
                 appTerminator.TerminateApplication(1);
             }
         }
@@ -257,7 +257,7 @@ namespace TalroRel
             }
             catch (Exception exception)
             {
-                Logger.MCLogger().LogExceptionError(exception, "Ошибка при сравнении объектов. sdh42543lj");
+                Logger.MCLogger().LogException(exception, "Ошибка при сравнении объектов. sdh42543lj");
                 throw;
             }
         }
@@ -271,7 +271,7 @@ namespace TalroRel
             }
             catch (ConfigProviderException exception)
             {
-                Logger.MCLogger().LogExceptionError(exception, "Ошибка при обновлении общей конфигурации.");
+                Logger.MCLogger().LogException(exception, "Ошибка при обновлении общей конфигурации.");
                 throw;
             }
             lock (_configChangedLock)

@@ -1,6 +1,7 @@
 using Gardalor;
 using Gardalor.Config;
 using Gardalor.Config.ConfigProviding;
+using Gardalor.ConfigProviding;
 using Gardalor.RealTimeFrameProviding;
 using MelneDorSDK.CaptureDevice;
 
@@ -21,7 +22,7 @@ namespace TalroRel
         public override void RegisterServices(IServiceRegistrator serviceRegistrator, IEnvironment environment)
         {
             serviceRegistrator.RegisterType<IRequestValidator, DefaultRequestValidator>();
-            var singleServerConfigReader = new SingleServerConfigReader();
+            var singleServerConfigReader = new ServerConfigStorage();
             serviceRegistrator.RegisterInstance<ISingleServerConfigReader>(singleServerConfigReader);
 
             serviceRegistrator.RegisterType<IRtChannelsProvider, GatewayRtChannelProvider>();

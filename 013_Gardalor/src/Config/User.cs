@@ -34,5 +34,15 @@ namespace Gardalor.Config
         public bool CanConfigure { get; set; }
 
         public bool CanReceiveSound { get; set; }
+
+        /// <summary>The group's users may receive a channel's main stream (else its alternative one).</summary>
+        public bool CanReceiveMainStream { get; set; }
+
+        /// <summary>The group's users may receive video from the mobile gateway.</summary>
+        public bool CanGetTranscodedVideoFromMobileServer { get; set; }
+
+        public bool CanManageRec { get; set; }
+
+        public bool CanPTZ { get; set; }
     }
 }

@@ -87,7 +87,7 @@ namespace TalroRel.RequestProcessors
 
         public override void ProcessRequest()
         {
-            Sounder.LogIt("ArchiveFragments");
+            Statistic.MethodCalled("ArchiveFragments");
             // The request body is not used, so the input stream is closed before any work.
             Request.InputStream.Close();
             try
@@ -106,7 +106,7 @@ namespace TalroRel.RequestProcessors
             var xmlFragmentsList = GetFragmentsList(_archiveFragmentsParameters.FromTime, _archiveFragmentsParameters.ToTime);
             // The serializer choice comes from the query and headers, so the output may not be XML
             // despite the defaults.
-            var seriailzeHelper = ResponseSerializationHelper.CreateSerialializeHelper(ParsedQueryParams, Request.Headers, true);
+            var seriailzeHelper = ResponseSerializer.Create(ParsedQueryParams, Request.Headers, true);
             var bytesResponse = SerializeXml(xmlFragmentsList, seriailzeHelper);
             ResponseStream.ContentType = seriailzeHelper.ContentType;
             // Length is set before writing so the response is sent with a fixed Content-Length,

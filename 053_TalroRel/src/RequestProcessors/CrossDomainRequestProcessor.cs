@@ -7,7 +7,7 @@ namespace TalroRel.RequestProcessors
     /// crossdomain.xml.
     /// </summary>
     [RawRequestProcessorRegInfo(NeedAuth = false, RequestName = "crossdomain.xml", RequestProcessorType = typeof(CrossDomainRequestProcessor))]
-    internal class CrossDomainRequestProcessor : CrossDomainRequestProcessorBase
+    internal class CrossDomainRequestProcessor : CrossDomainPolicyProcessor
     {
     }
 }

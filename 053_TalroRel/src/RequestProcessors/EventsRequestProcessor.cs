@@ -17,7 +17,7 @@ namespace TalroRel.RequestProcessors
         private readonly GatewayRtChannelProvider _gatewayRtChannelProvider;
 
         private RealTimeCameraChannel _rtChannel;
-        private ResponseSerializationHelper _responseSerializationHelper;
+        private ResponseSerializer _responseSerializationHelper;
 
         public EventsRequestProcessor(RequestValidator requestValidator, IAuthorizator authorizator, IChannelsConfigReader channelsConfigReader, GatewayRtChannelProvider gatewayRtChannelProvider) : base(requestValidator, authorizator, channelsConfigReader)
         {
@@ -69,7 +69,7 @@ namespace TalroRel.RequestProcessors
                     return;
                 }
 
-                _responseSerializationHelper = ResponseSerializationHelper.CreateSerialializeHelper(ParsedQueryParams, Request.Headers, true);
+                _responseSerializationHelper = ResponseSerializer.Create(ParsedQueryParams, Request.Headers, true);
                 Initialize();
                 using (var multipartStream = MultipartContentHelper.GetResposeMultipartStreamHandler(ResponseStream.OutputStream, 5, 0))
                 {
@@ -107,7 +107,7 @@ namespace TalroRel.RequestProcessors
             }
             catch (Exception ex)
             {
-                FmtE.LogException(ex, "Error in receiving events");
+                Logger.LogException(ex, "Error in receiving events");
             }
             finally
             {

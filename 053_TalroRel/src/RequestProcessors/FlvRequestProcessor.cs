@@ -295,7 +295,7 @@ namespace TalroRel.RequestProcessors
                 }
                 catch (Exception e)
                 {
-                    GardalorLogger.log.Error("Exception in FLV Request Processor", e);
+                    Logger.LogException(e, "Exception in FLV Request Processor");
                     _isFinished = true;
                 }
                 finally

@@ -70,7 +70,7 @@ namespace TalroRel.RequestProcessors
                 }
             };
 
-        public HlsRequestProcessor(IHttpRequestValidator requestValidator, IAuthorizator authorizator,
+        public HlsRequestProcessor(IRequestValidator requestValidator, IAuthorizator authorizator,
             IArchiveFramesReceiverFabric archiveFramesReceiverFabric,
             IChannelsConfigReader channelsConfigReader,
             GatewayRtChannelProvider gatewayRtChannelProvider) : base(requestValidator, authorizator,

@@ -25,7 +25,7 @@ namespace TalroRel.RequestProcessors
         private readonly GatewayRtChannelProvider _gatewayRtChannelProvider;
 
         public HttpChannelStatusOnGatewayRequestProcessor(
-            IHttpRequestValidator requestValidator,
+            IRequestValidator requestValidator,
             IAuthorizator authorizator,
             IChannelsConfigReader channelsConfigReader, 
             GatewayRtChannelProvider gatewayRtChannelProvider)
@@ -97,7 +97,7 @@ namespace TalroRel.RequestProcessors
         {
             // The serialisation format is chosen from the query values and headers, so the same
             // data can be sent in different content types.
-            var format = ResponseFormat.Create(ParseValues, Request.Headers, false);
+            var format = ResponseSerializer.Create(ParseValues, Request.Headers, false);
             var str = format.Serialize(result);
             var bytes = System.Text.Encoding.UTF8.GetBytes(str);
             Response.ContentType = format.ContentType;

@@ -107,7 +107,7 @@ namespace TalroRel.RequestProcessors
                 }
                 catch
                 {
-                    Util.Log("Parsing \"withcontenttype\" parameter is failed");
+                    Log("Parsing \"withcontenttype\" parameter is failed");
                 }
             }
             if (_withContentType)
@@ -249,7 +249,7 @@ namespace TalroRel.RequestProcessors
             }
             catch (Exception ex)
             {
-                Util.Log(ex,"Error in recieving frames from archive");
+                Log(ex,"Error in recieving frames from archive");
             }
         }
 
@@ -463,7 +463,7 @@ namespace TalroRel.RequestProcessors
                 if (!resolutionToEncoderMap.TryGetValue(gatewayResolutionType, out frameEncoder))
                 {
                     Console.WriteLine(DateTime.Now.ToLongTimeString() + "Не нашли енкодер!!!");
-                    Util.Log("Не нашли енкодер!!!");
+                    Log("Не нашли енкодер!!!");
                     return;
                 }
 
@@ -557,7 +557,7 @@ namespace TalroRel.RequestProcessors
             }
             catch (Exception ex)
             {
-                Util.Log(ex, string.Empty);
+                Log(ex, string.Empty);
             }
         }
 
@@ -782,15 +782,15 @@ namespace TalroRel.RequestProcessors
             }
             catch (HttpListenerException)
             {
-                Util.Log("BeginWrite HttpListenerException.");
+                Log("BeginWrite HttpListenerException.");
             }
             catch (NullReferenceException)
             {
-                Util.Log("BeginWrite NullReferenceException.");
+                Log("BeginWrite NullReferenceException.");
             }
             catch (Exception ex)
             {
-                Util.Log(ex.ToString());
+                Log(ex.ToString());
             }
             finally
             {

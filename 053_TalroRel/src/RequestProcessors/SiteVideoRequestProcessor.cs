@@ -103,7 +103,7 @@ namespace TalroRel.RequestProcessors
         /// </summary>
         protected void Initialize()
         {
-            RequestTracer.Trace("SiteVideo");
+            Statistic.MethodCalled("SiteVideo");
 
             DelayedOperation previousDelayedOperation = null;
 
@@ -309,7 +309,7 @@ namespace TalroRel.RequestProcessors
                                 { }
                                 catch (Exception ex)
                                 {
-                                   SysLog.LogException(ex, string.Empty);
+                                   Logger.LogException(ex, string.Empty);
                                 }
                             });
 
@@ -381,7 +381,7 @@ namespace TalroRel.RequestProcessors
                                 }
                                 catch (Exception ex)
                                 {
-                                    SysLog.LogException(ex, string.Empty);
+                                    Logger.LogException(ex, string.Empty);
                                 }
                             });
 
@@ -618,11 +618,11 @@ namespace TalroRel.RequestProcessors
             }
             catch (HttpListenerException)
             {
-               SysLog.LogInfo("Write HttpListenerException.");
+               Logger.LogInfo("Write HttpListenerException.");
             }
             catch (NullReferenceException)
             {
-                SysLog.LogInfo("Write NullReferenceException.");
+                Logger.LogInfo("Write NullReferenceException.");
             }
             finally
             {
@@ -714,7 +714,7 @@ namespace TalroRel.RequestProcessors
             }
             catch (Exception ex)
             {
-                SysLog.LogException(ex, "Error in recieving frames from archive");
+                Logger.LogException(ex, "Error in recieving frames from archive");
             }
         }
 

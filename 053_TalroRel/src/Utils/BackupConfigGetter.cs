@@ -12,7 +12,7 @@ namespace TalroRel.Utils
         /// </summary>
         private static readonly string FilePath = Path.Combine(Path.Combine(CommonPaths.ConfigStorageDir, "ConfigStorageBackup"), "BackupConfig.CmnConf");
 
-        private static readonly IMcLogger Logger = LogAggregator.GetLogger("Local_Backup_Getter");
+        private static readonly IMcLogger Logger = global::Logger.CreateLogger("Local_Backup_Getter");
 
         private static readonly CycledFileKeeper<CommonConfig> CommonConfigKeeper = new CycledFileKeeper<CommonConfig>(FilePath, Logger);
 

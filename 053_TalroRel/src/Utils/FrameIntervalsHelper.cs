@@ -57,7 +57,7 @@ namespace TalroRel.Utils
             }
             catch (Exception ex)
             {
-                FmtE.LogException(ex, "channel avg frame interval statistics from server");
+                Logger.LogException(ex, "channel avg frame interval statistics from server");
             }
 
             return false;

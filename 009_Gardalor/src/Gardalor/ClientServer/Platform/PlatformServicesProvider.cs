@@ -9,9 +9,21 @@ namespace Gardalor.ClientServer
     /// The services of the machine that the server's processors use: writers for long answers, the system clock,
     /// restart and shutdown of the machine. One instance serves the whole server.
     /// </summary>
-    public class PlatformServicesProvider : IService
+    public class PlatformServicesProvider : IService, IPlatformServicesProvider
     {
         private readonly ChunkedResponseWriterFactory _writerFactory = new ChunkedResponseWriterFactory();
+        private readonly PerformanceCountersHandler _performanceCountersHandler = new PerformanceCountersHandler();
+        private readonly TcpRangesService _tcpRangesService = new TcpRangesService();
+
+        public PerformanceCountersHandler PerformanceCountersHandler
+        {
+            get { return _performanceCountersHandler; }
+        }
+
+        public TcpRangesService TcpRangesService
+        {
+            get { return _tcpRangesService; }
+        }
 
         public ChunkedResponseWriterFactory GetStreamWriterFactory()
         {
