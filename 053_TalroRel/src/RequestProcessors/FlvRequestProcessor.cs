@@ -183,7 +183,7 @@ namespace TalroRel.RequestProcessors
 
             // The window arguments 1 and 0 are passed as they stand. The header and metadata
             // writes below may block until the client accepts them.
-            using (var windowedStreamWriter = WindowedHttpResponseStreamFactory.Create(Response.OutputStream, 1, 0))
+            using (var windowedStreamWriter = new ChunkedWriter(Response.OutputStream, 1, 0))
             {
                 try
                 {
@@ -202,10 +202,10 @@ namespace TalroRel.RequestProcessors
                     // Header and metadata go out before any frame, as an FLV stream requires. They
                     // come from static methods, so they do not depend on the channel.
                     byte[] flvHeaderBytes = McFlvWriter.GetFlvHeaderBytes();
-                    windowedStreamWriter.Write(flvHeaderBytes, 0, flvHeaderBytes.Length); //allow blocking
+                    windowedStreamWriter.Write(flvHeaderBytes, 0, flvHeaderBytes.Length, false); //allow blocking
 
                     byte[] metaBytes = McFlvWriter.GetMetaBytes();
-                    windowedStreamWriter.Write(metaBytes, 0, metaBytes.Length); //allow blocking
+                    windowedStreamWriter.Write(metaBytes, 0, metaBytes.Length, false); //allow blocking
 
                     while (!_isFinished)
                     {
@@ -230,7 +230,7 @@ namespace TalroRel.RequestProcessors
                                     if (_archiveFramesProvider.IsRunned && _lastFrameTimestamp == DateTime.MinValue)
                                     {
                                         byte[] nftBytes = mcFlvWriter.GetNoFramesTagBytes(DateTime.UtcNow);
-                                        windowedStreamWriter.Write(nftBytes, 0, nftBytes.Length);
+                                        windowedStreamWriter.Write(nftBytes, 0, nftBytes.Length, false);
                                         _isFinished = true;
                                         break;
                                     }
@@ -241,7 +241,7 @@ namespace TalroRel.RequestProcessors
                                     if (_archiveFramesProvider.IsRunned && !_queue.HasData)
                                     {
                                         byte[] lastBytes = mcFlvWriter.GetMelneDorEndOfArchiveTagBytes(DateTime.UtcNow);
-                                        windowedStreamWriter.Write(lastBytes, 0, lastBytes.Length);
+                                        windowedStreamWriter.Write(lastBytes, 0, lastBytes.Length, false);
 
                                         _isFinished = true;
                                         break;
@@ -275,7 +275,7 @@ namespace TalroRel.RequestProcessors
                                 _gotDecoderInfo = true;
                                 var rawH264IFrame = (RawH264IFrame)frame.FrameWrapper.Frame;
                                 byte[] decoderParamsBytes = McFlvWriter.GetAvcDecoderConfigurationRecord(rawH264IFrame.SpecInitData);
-                                windowedStreamWriter.Write(decoderParamsBytes, 0, decoderParamsBytes.Length);
+                                windowedStreamWriter.Write(decoderParamsBytes, 0, decoderParamsBytes.Length, false);
                             }
 
                             DateTime timestamp = frame.FrameWrapper.TimeStamp;
@@ -305,7 +305,7 @@ namespace TalroRel.RequestProcessors
             }
         }
 
-        private bool TryWriteSoundFrame(IWindowedStreamWriter windowedStreamWriter, McFlvWriter mcFlvWriter,
+        private bool TryWriteSoundFrame(ChunkedWriter windowedStreamWriter, McFlvWriter mcFlvWriter,
             FrameRef frame, DateTime frameTimestamp)
         {
             using (IReferencedBytes rawSoundFrame = _soundFrameConverter.GetSoundFragment(frame))
@@ -329,7 +329,7 @@ namespace TalroRel.RequestProcessors
             return true;
         }
 
-        private bool TrySliceAndWriteSoundFrame(IWindowedStreamWriter windowedStreamWriter, McFlvWriter mcFlvWriter,
+        private bool TrySliceAndWriteSoundFrame(ChunkedWriter windowedStreamWriter, McFlvWriter mcFlvWriter,
                                                 IReferencedBytes fragment, DateTime frameTimestamp)
         {
             // Pieces are sized evenly instead of cutting full _soundFragmentLength chunks plus a
@@ -382,29 +382,29 @@ namespace TalroRel.RequestProcessors
             return desiredPieceLengthInBytes + additional;
         }
 
-        private static bool TryWriteSoundFragment(IWindowedStreamWriter windowedStreamWriter, McFlvWriter mcFlvWriter,
+        private static bool TryWriteSoundFragment(ChunkedWriter windowedStreamWriter, McFlvWriter mcFlvWriter,
                                                   IReferencedBytes fragment, DateTime frameTimestamp)
         {
             byte[] pessBytes = mcFlvWriter.GetSoundTagBytes(fragment, frameTimestamp);
             // A false result from Write stops the stream. Callers propagate false, and the main
             // loop breaks out of it.
-            if (!windowedStreamWriter.Write(pessBytes, 0, pessBytes.Length))
+            if (!windowedStreamWriter.Write(pessBytes, 0, pessBytes.Length, false))
                 return false;
             return true;
         }
 
-        private static bool TryWriteVideoFrameWithTimestamp(IWindowedStreamWriter windowedStreamWriter,
+        private static bool TryWriteVideoFrameWithTimestamp(ChunkedWriter windowedStreamWriter,
                                                             McFlvWriter mcFlvWriter, FrameRef frame, DateTime frameTimestamp)
         {
             // Every video tag is preceded by a timestamp tag carrying the same frame time.
             byte[] tsBytes = mcFlvWriter.GetMelneDorTimestampTagBytes(frameTimestamp);
-            if (!windowedStreamWriter.Write(tsBytes, 0, tsBytes.Length))
+            if (!windowedStreamWriter.Write(tsBytes, 0, tsBytes.Length, false))
                 return false;
 
             IReferencedBytes rawFrame = frame.FrameWrapper.UndecodedRefData;
             bool isIFrame = frame.FrameWrapper.IsIFrame();
             byte[] frameBytes = mcFlvWriter.GetVideoTagBytes(rawFrame, isIFrame, frameTimestamp);
-            if (!windowedStreamWriter.Write(frameBytes, 0, frameBytes.Length))
+            if (!windowedStreamWriter.Write(frameBytes, 0, frameBytes.Length, false))
                 return false;
             return true;
         }

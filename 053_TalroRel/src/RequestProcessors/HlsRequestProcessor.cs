@@ -137,7 +137,7 @@ namespace TalroRel.RequestProcessors
 
             var hlsWorkerParameters = new HlsWorkerParameters(playListName, RequestProcessorPrefix, CurrentUser,
                 _streamType,
-                _isArchiveMode, _isForward, _archiveSpeed, _archiveStartTime, false);
+                _isArchiveMode, _isForward, _archiveSpeed, _archiveStartTime, false) { ChannelId = ChannelId };
 
             _hlsLogger.LogInfo("Create new worker with params {0}", hlsWorkerParameters.GetDebugStr());
             HlsWorkersCache.CrateHlsWorker(_archiveFramesReceiverFabric, _gatewayRtChannelProvider,

@@ -719,7 +719,7 @@ namespace TalroRel.RequestProcessors
                 Initialize();
 
                 // Local requests pass 1 and remote requests pass 3 to the stream wrapper.
-                using (var responseStream = Response.OutputStream.GetClientStreamWrapper(IsLocalRequest ? 1 : 3, 0))
+                using (var responseStream = new ChunkedWriter(Response.OutputStream, IsLocalRequest ? 1 : 3, 0))
                 {
                     var newFrameEvent = _queue.GetWaitHandle();
                     int attempt = 0;

@@ -179,7 +179,7 @@ namespace TalroRel.RequestProcessors
 
             using (
                 var sendTask =
-                    LowlevelAsync.Instance.GetWriter().Write(Ctxt.OutputStream, IsLocalRequest ? AsyncPriority.Hight : AsyncPriority.Nornal, WaitAllTimeout))
+                    new ChunkedWriter(Ctxt.OutputStream, IsLocalRequest ? 1 : 3, WaitAllTimeout))
             {
                 try
                 {

@@ -596,7 +596,7 @@ namespace TalroRel.RequestProcessors
                         {
                             GetResponse().AddHeader("SessionId", _sessionId.ToString());
                         }
-                        using (SocketStateContext socketContext = SocketContextProvider.GetInstance().GetFactory().CreateContext(GetResponse().OutputStream, 1, WaitAllTimeout))
+                        using (ChunkedWriter socketContext = new ChunkedWriter(GetResponse().OutputStream, 1, WaitAllTimeout))
                         {
                             socketContext.Write(frame.FrameWrapper.UndecodedRefData.Buffer, frame.FrameWrapper.UndecodedRefData.Offset, frame.FrameWrapper.UndecodedRefData.Length, false);
                         }

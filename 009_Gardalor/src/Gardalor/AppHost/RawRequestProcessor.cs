@@ -304,6 +304,30 @@ namespace Gardalor.ClientServer
             return ParseChannel();
         }
 
+        protected bool ParseChannelId()
+        {
+            return ParseChannel();
+        }
+
+        /// <summary>The group of channels that the request belongs to (channelgroupid, optional); false, with an error answer, when malformed.</summary>
+        protected bool ParseChannelGroupId()
+        {
+            string text;
+            if (!Params.TryGetValue("channelgroupid", out text) || string.IsNullOrEmpty(text))
+                return true;
+            Guid groupId;
+            if (!Guid.TryParse(text, out groupId))
+            {
+                SendHttpError("Parsing \"ChannelGroupId\" parameter is failed");
+                return false;
+            }
+            ChannelGroupId = groupId;
+            return true;
+        }
+
+        /// <summary>The group of channels given with the request (Guid.Empty when none).</summary>
+        protected Guid ChannelGroupId { get; private set; }
+
         protected bool ParseDeviceName()
         {
             string name;
