@@ -36,7 +36,7 @@ namespace TalroRel
 
 			if (user == null)
 			{
-				return new IncorrectLoginOrPasswordException(Strings.Common.MsgWrongAuthentificate);
+				return new ServerNotAuthentificatedException(Strings.Common.MsgWrongAuthentificate);
 			}
 
 			// Only manual-recording and PTZ commands need a group right; every other command
@@ -61,7 +61,7 @@ namespace TalroRel
 
 			if (user == null)
 			{
-				return new IncorrectLoginOrPasswordException(Strings.Common.MsgWrongAuthentificate);
+				return new ServerNotAuthentificatedException(Strings.Common.MsgWrongAuthentificate);
 			}
 
 			ChannelFullConfig channelConfig = _channelsConfigReader.FindChannelConfig(channelId);
@@ -104,7 +104,7 @@ namespace TalroRel
 
 				if (user == null)
 				{
-					return new IncorrectLoginOrPasswordException(Strings.Common.MsgWrongAuthentificate);
+					return new ServerNotAuthentificatedException(Strings.Common.MsgWrongAuthentificate);
 				}
 
 				ChannelFullConfig channelConfig = _channelsConfigReader.FindChannelConfig(channelId);

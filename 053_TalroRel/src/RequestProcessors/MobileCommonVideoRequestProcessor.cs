@@ -576,7 +576,7 @@ namespace TalroRel.RequestProcessors
 
             if (RequestParams.ContainsKey("sound"))
             {
-                _soundFormat=FrameEncodingFormats.G711Mu;
+                _soundFormat=FrameEncodingFormats.G711U;
                 if (RequestParams.ContainsKey("soundformat"))
                 {
                     string soundformat=RequestParams["soundformat"];
@@ -586,7 +586,7 @@ namespace TalroRel.RequestProcessors
                     }
                     else if(soundformat.ToLowerInvariant() == "g711u")
                     {
-                        _soundFormat = FrameEncodingFormats.G711Mu;
+                        _soundFormat = FrameEncodingFormats.G711U;
                     }
                     else if (soundformat.ToLowerInvariant() == "g711a")
                     {
@@ -809,7 +809,7 @@ namespace TalroRel.RequestProcessors
                 frameData = _soundFrameConverter.ConvertSoundFragment(frame, _soundFormat);
                 // When _soundFormat is None, the MIME subtype comes from the frame's own encoding.
                 // Otherwise it comes from the converted format.
-                string mimeType = _soundFormat == FrameEncodingFormats.None ? frame.FrameWrapper.EncodingFormat.ToString().ToUpper() : _soundFormat.ToString().ToUpper();
+                string mimeType = _soundFormat == FrameEncodingFormats.Undefined ? frame.FrameWrapper.EncodingFormat.ToString().ToUpper() : _soundFormat.ToString().ToUpper();
                 byte[] dataHeader = MimeHelper.GetMimeHeader("audio, " + mimeType, frameData.Length, frame.FrameWrapper.TimeStamp);
                 byte[] dataWithHeader = new byte[dataHeader.Length + frameData.Length];
                 Buffer.BlockCopy(dataHeader, 0, dataWithHeader, 0, dataHeader.Length);
