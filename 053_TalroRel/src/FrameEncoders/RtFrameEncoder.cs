@@ -36,7 +36,7 @@ namespace TalroRel.FrameEncoders
 
         #region [ Ctor ]
 
-        public RtFrameEncoder(FrameDecodingService frameDecodingService, RealTimeCameraChannel rtChannel,
+        public RtFrameEncoder(IFrameDecodingService frameDecodingService, RealTimeCameraChannel rtChannel,
             int resolutionX, int resolutionY, int globalFpsLimit, bool usePFrames, bool allowOriginalMjpeg,
             RotationModes rotationMode, bool minQueueSize = false, bool forceUseMainVideoStream = false)
             : base(frameDecodingService, resolutionX, resolutionY, globalFpsLimit, usePFrames,
