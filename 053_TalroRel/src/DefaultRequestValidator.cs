@@ -4,7 +4,6 @@ using Gardalor.Analysis.CrossCameraTracking;
 using Gardalor.Archiving.InteractiveSearch;
 using Gardalor.Config;
 using Gardalor.ClientServer; 
-using Gardalor.IpDevices.Commands;
 using Gardalor.RealTimeFrameProviding; 
 using Localization;
 
@@ -30,7 +29,7 @@ namespace TalroRel
 			return ValidateProxyServerRealTimeRequest(request.AuthInfo, request.ChannelId, clientData);
 		}
 
-		public Exception ValidateChannelCommandRequest(AuthInfo authInfo, ChannelCommand channelCommand, ClientData clientData)
+		public Exception ValidateChannelCommandRequest(AuthInfo authInfo, RawChannelCommand channelCommand, ClientData clientData)
 		{
 			User user = _authorizator.TryGetAuthenticatedUser(authInfo);
 
@@ -41,8 +40,8 @@ namespace TalroRel
 
 			// Only manual-recording and PTZ commands need a group right; every other command
 			// passes for any authenticated user.
-			if ((channelCommand is SwitchManualRecCommand && !user.Group.CanManageRec) ||
-				(channelCommand is PtzCommand && !user.Group.CanPTZ))
+			if ((channelCommand is RawSwitchManualRecCommand && !user.Group.CanManageRec) ||
+				(channelCommand is RawPtzCommand && !user.Group.CanPTZ))
 			{
 				return new ServerRequestErrorException(Strings.Common.MsgNotAuthorizated);
 			}
