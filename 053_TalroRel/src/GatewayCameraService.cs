@@ -32,6 +32,7 @@ namespace TalroRel
         private readonly AuthInfo _authInfo;
         private readonly Dictionary<ChannelStreamTypes, StreamWorker> _streams = new Dictionary<ChannelStreamTypes, StreamWorker>();
         private readonly IMcLogger _logger = Logger.CreateLogger("GatewayCameraService");
+        private readonly Guid _requesterId = Guid.NewGuid();
 
         public GatewayCameraService(IServerForChannelResolver serverForChannelResolver, IMultiServerConfigReader multiServerConfigReader,
             ConnectionParameters connectionParameters, SubStreamParameters subStreamParameters, AuthInfo authInfo)
@@ -165,7 +166,7 @@ namespace TalroRel
                         var url = ServicesProvider.GetServerConfigUpdateServiceUrl(server.Ip, server.Port);
                         bool isVideo = _streamType == ChannelStreamTypes.MainVideo || _streamType == ChannelStreamTypes.AlternativeVideo;
                         bool isAlternative = _streamType == ChannelStreamTypes.AlternativeVideo || _streamType == ChannelStreamTypes.AlternativeSound;
-                        var request = new ProxyServerStreamedRequest(url, new ProxyRequest(url, channelId, _owner._authInfo, isVideo, isAlternative));
+                        var request = new ProxyServerStreamedRequest(url, new ProxyRequest(url, channelId, _owner._authInfo, _owner._requesterId, isVideo, isAlternative));
                         using (_client = new ServerRequestClient(request))
                         {
                             foreach (var answer in _client.ReadAnswers())

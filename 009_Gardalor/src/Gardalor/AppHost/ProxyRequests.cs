@@ -4,22 +4,6 @@ using Gardalor.ClientServer;
 
 namespace Gardalor.ClientServer
 {
-    /// <summary>A channel's live stream as a program that proxies the channel asks its server for it (video or sound, main or alternative).</summary>
-    [Serializable]
-    public class ProxyRequest : ServerRequest
-    {
-        public ProxyRequest(string serverUrl, Guid channelId, AuthInfo authInfo, bool isVideo, bool isAlternativeStream)
-            : base(serverUrl, channelId, authInfo)
-        {
-            IsVideo = isVideo;
-            IsAlternativeStream = isAlternativeStream;
-        }
-
-        public bool IsVideo { get; set; }
-
-        public bool IsAlternativeStream { get; set; }
-    }
-
     /// <summary>A proxied request streamed by the server: it answers with the frames of the sub-request's stream.</summary>
     [Serializable]
     public class ProxyServerStreamedRequest : ServerRequest
