@@ -24,7 +24,7 @@ namespace TalroRel
 			_channelsConfigReader = channelsConfigReader;
 		}
 
-		public Exception ValidateProxyRequest(ProxyRequest request, ClientData clientData)
+		public Exception ValidateProxyRequest(ServerRequest request, ClientData clientData)
 		{
 			return ValidateProxyServerRealTimeRequest(request.AuthInfo, request.ChannelId, clientData);
 		}

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using SerializableAlarms;
 using Gardalor;
 using Gardalor.Config;
 using Gardalor.ConfigAcquiring;
@@ -118,10 +117,6 @@ namespace TalroRel
                     new ChannelsConfigReader(_commonConfigReader))
             };
 
-            rtCameraChannel.DisableStreamType(ChannelStreamTypes.MobileSub);
-            rtCameraChannel.DisableStreamType(ChannelStreamTypes.SubStream);
-            rtCameraChannel.DisableStreamType(ChannelStreamTypes.ThirdStream);
-
             rtCameraChannel.EventReceiver.
                 ApplyChannelEventTypes(ChannelEventTypes.All ^ ChannelEventTypes.ConnectToSourceLost);
 
@@ -132,8 +127,8 @@ namespace TalroRel
 
             if (!mainChannelDef.IsSoundOn)
             {
-                rtCameraChannel.DisableStreamType(ChannelStreamTypes.SubStreamSound);
-                rtCameraChannel.DisableStreamType(ChannelStreamTypes.ThirdStreamSound);
+                rtCameraChannel.DisableStreamType(ChannelStreamTypes.MainSound);
+                rtCameraChannel.DisableStreamType(ChannelStreamTypes.AlternativeSound);
             }
 
             return rtCameraChannel;

@@ -6,7 +6,6 @@ using System.Threading;
 using Gardalor;
 using Gardalor.Archiving;
 using Gardalor.ClientServer;
-using MelneDorSDK.IpDevices.Requests.ChannelRequests;
 using Gardalor.Config;
 using Gardalor.Config.ConfigProviding;
 using Gardalor.ConfigProviding.Requests.Server.ArchiveInfo;

@@ -68,7 +68,7 @@ namespace TalroRel.FrameEncoders
         private readonly bool _allowOriginalMjpeg;
         private readonly Dictionary<Guid, Subscriber> _subscribers = new Dictionary<Guid, Subscriber>();
         private readonly H264Decoder _h264Decoder = new H264Decoder();
-        private readonly OnlyCompleteFramesQueue _videoQueue;
+        private readonly DependentFrameQueue _videoQueue;
         private Thread _thread;
         private volatile bool _disposed;
         private DateTime _lastEncodedUtc = DateTime.MinValue;
@@ -86,7 +86,7 @@ namespace TalroRel.FrameEncoders
             OnlyIFrames = !usePFrames;
             WaitForIFrame = true;
             Id = Guid.NewGuid();
-            _videoQueue = new OnlyCompleteFramesQueue(minQueueSize ? 1 : 25, 5000, false);
+            _videoQueue = new DependentFrameQueue(minQueueSize ? 1 : 25, 5000, false);
         }
 
         public Guid Id { get; private set; }
@@ -117,7 +117,7 @@ namespace TalroRel.FrameEncoders
         }
 
         /// <summary>The frames to encode, as the subclass's source fills them.</summary>
-        protected OnlyCompleteFramesQueue VideoQueue
+        protected DependentFrameQueue VideoQueue
         {
             get { return _videoQueue; }
         }
@@ -336,7 +336,7 @@ namespace TalroRel.FrameEncoders
         {
         }
 
-        public OnlyCompleteFramesQueue VideoSourceQueue
+        public DependentFrameQueue VideoSourceQueue
         {
             get { return VideoQueue; }
         }

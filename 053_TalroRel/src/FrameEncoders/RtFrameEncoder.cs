@@ -2,6 +2,7 @@ using System;
 using Gardalor;
 using Gardalor.Config;
 using Gardalor.IpDevices;
+using Gardalor.Queues;
 using Gardalor.RealTimeFrameProviding;
 
 namespace TalroRel.FrameEncoders
@@ -19,8 +20,8 @@ namespace TalroRel.FrameEncoders
 
         private readonly RealTimeCameraChannel _rtChannel;
         private readonly Guid _advancedQueueId = Guid.NewGuid();
-        private OnlyCompleteFramesQueue _activeVideoQueue;
-        private readonly OnlyCompleteFramesQueue _advancedVideoQueue = new OnlyCompleteFramesQueue(1, 5000, false);
+        private DependentFrameQueue _activeVideoQueue;
+        private readonly DependentFrameQueue _advancedVideoQueue = new DependentFrameQueue(1, 5000, false);
 
         private readonly bool _forceUseMainVideoStream;
 
@@ -62,8 +63,8 @@ namespace TalroRel.FrameEncoders
             // The main stream is used when forced or when the channel does not ask for the
             // secondary one.
             var chType = _forceUseMainVideoStream || !_rtChannel.ChDef.UseAlternativeStream
-                ? ChannelStreamTypes.MainVideoStream
-                : ChannelStreamTypes.AlternativeStream;
+                ? ChannelStreamTypes.MainVideo
+                : ChannelStreamTypes.AlternativeVideo;
 
             _rtChannel.AttachFrameQueue(chType, Id, VideoQueue);
         }
@@ -108,7 +109,7 @@ namespace TalroRel.FrameEncoders
 
             if (_switchedToMainStream)
             {
-                _rtChannel.AttachFrameQueue(ChannelStreamTypes.MainVideoStream, _advancedQueueId,
+                _rtChannel.AttachFrameQueue(ChannelStreamTypes.MainVideo, _advancedQueueId,
                     _advancedVideoQueue);
                 // The current OnlyIFrames setting is saved so switching back restores it; the main
                 // stream is reduced to keyframes only while it stands in.

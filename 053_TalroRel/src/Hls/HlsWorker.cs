@@ -97,7 +97,7 @@ namespace TalroRel.Hls
     /// five; the outputs are kept in memory for the session's requests, a segment for 30 s after it was made or
     /// last delivered.
     /// </summary>
-    public class HlsWorker : IHlsResultCallback, IArchiveFramesDistributor, IDisposable
+    internal class HlsWorker : IHlsResultCallback, IArchiveFramesDistributor, IDisposable
     {
         public enum HlsTypes
         {
@@ -282,7 +282,7 @@ namespace TalroRel.Hls
     }
 
     /// <summary>The HLS sessions of the gateway; a session that no request asked for in a minute is closed.</summary>
-    public static class HlsWorkersCache
+    internal static class HlsWorkersCache
     {
         private static readonly TimeSpan IdleTime = TimeSpan.FromMinutes(1);
         private static readonly Dictionary<Guid, HlsWorker> Workers = new Dictionary<Guid, HlsWorker>();

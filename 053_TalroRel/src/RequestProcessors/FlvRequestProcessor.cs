@@ -3,7 +3,7 @@ using System.Text;
 using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Common;
-using Gardalor.Common.Extensions;
+using Gardalor.Archiving;
 using Gardalor.Config;
 using Gardalor.Frames.Video;
 using Gardalor.IpDevices;
@@ -28,7 +28,7 @@ namespace TalroRel.RequestProcessors
         private bool _gotDecoderInfo;
         readonly DependentAndSoundFrameQueue _queue = new DependentAndSoundFrameQueue(300, 20);
         private readonly ISoundFrameConverter _soundFrameConverter;
-        private IArchiveFramesProvider _archiveFramesProvider;
+        private ArchiveFramesProvider _archiveFramesProvider;
         private DateTime _lastFrameTimestamp = DateTime.MinValue;
         private ChannelStreamTypes _streamType;
         public ChannelStreamTypes? ChannelStreamType;
@@ -44,7 +44,7 @@ namespace TalroRel.RequestProcessors
         {
             _archiveFramesReceiverFabric = archiveFramesReceiverFabric;
             _gatewayRtChannelProvider = gatewayRtChannelProvider;
-            _soundFrameConverter = frameDecodingService.GetSoundFrameConverter();
+            _soundFrameConverter = frameDecodingService.CreateSoundFrameConverter();
         }
 
         protected override void AfterConstruct()
@@ -116,19 +116,19 @@ namespace TalroRel.RequestProcessors
                 {
                     // Sound goes into the same queue as video, taken from the audio stream paired
                     // with the chosen video stream, so the loop receives both interleaved.
-                    ChannelStreamTypes sndChStreamtype = _streamType == ChannelStreamTypes.MainVideo ? ChannelStreamTypes.MainAudio : ChannelStreamTypes.AlternativeAudio;
+                    ChannelStreamTypes sndChStreamtype = _streamType == ChannelStreamTypes.MainVideo ? ChannelStreamTypes.MainSound : ChannelStreamTypes.AlternativeSound;
                     rtChannel.AttachFrameQueue(sndChStreamtype, FramesQueueId, _queue);
                 }
             }
             else
             {
-                var provider = new ArchiveFramesProviderParams(
+                var provider = new ArchiveFramesParams(
                     channelId: _channelId, 
-                    start: _archiveStartTime,
-                    user: CurrentUser,
-                    speed: _archiveSpeed,
-                    isForvard: _isForward,
-                    needPlaySound: NeedPlaySound);
+                    earliestAvailableArchiveStartTime: _archiveStartTime,
+                    currentUser: CurrentUser,
+                    archiveSpeed: _archiveSpeed,
+                    isForward: _isForward,
+                    isSoundOn: NeedPlaySound);
 
                 _archiveFramesProvider = new ArchiveFramesProvider(_archiveFramesReceiverFabric, provider, _queue);
             }
@@ -227,7 +227,7 @@ namespace TalroRel.RequestProcessors
                                     // The archive is running but nothing has come out of it within
                                     // a dequeue timeout. The client gets a no-frames tag and the
                                     // stream ends.
-                                    if (_archiveFramesProvider.IsRunned && _lastFrameTimestamp == DateTime.MinValue)
+                                    if (_archiveFramesProvider.EndOfArchive && _lastFrameTimestamp == DateTime.MinValue)
                                     {
                                         byte[] nftBytes = mcFlvWriter.GetNoFramesTagBytes(DateTime.UtcNow);
                                         windowedStreamWriter.Write(nftBytes, 0, nftBytes.Length, false);
@@ -238,7 +238,7 @@ namespace TalroRel.RequestProcessors
                                     // Frames were received earlier, and the queue is now empty
                                     // while the provider runs. This is treated as the end of the
                                     // archive.
-                                    if (_archiveFramesProvider.IsRunned && !_queue.HasData)
+                                    if (_archiveFramesProvider.EndOfArchive && !_queue.HasData)
                                     {
                                         byte[] lastBytes = mcFlvWriter.GetMelneDorEndOfArchiveTagBytes(DateTime.UtcNow);
                                         windowedStreamWriter.Write(lastBytes, 0, lastBytes.Length, false);

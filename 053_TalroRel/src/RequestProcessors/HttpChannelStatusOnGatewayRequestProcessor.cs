@@ -81,11 +81,11 @@ namespace TalroRel.RequestProcessors
                 var state = channel.State;
                 // Busy when one stream is Ok and the other is not in Error; for example Primary Ok
                 // with Alternative Error is not busy.
-                var isBusy = state.GetStreamState(ChannelStreamTypes.Primary) == StreamState.Ok &&
-                             state.GetStreamState(ChannelStreamTypes.Alternative) != StreamState.Error
+                var isBusy = state.GetStreamState(ChannelStreamTypes.MainVideo) == StreamState.Active &&
+                             state.GetStreamState(ChannelStreamTypes.AlternativeVideo) != StreamState.NoConnection
                              ||
-                             state.GetStreamState(ChannelStreamTypes.Alternative) == StreamState.Ok &&
-                             state.GetStreamState(ChannelStreamTypes.Primary) != StreamState.Error;
+                             state.GetStreamState(ChannelStreamTypes.AlternativeVideo) == StreamState.Active &&
+                             state.GetStreamState(ChannelStreamTypes.MainVideo) != StreamState.NoConnection;
                 statuses.Add(new ChannelStatus(id,
                     channel.State.ArchiveRec, isBusy, true));
             }

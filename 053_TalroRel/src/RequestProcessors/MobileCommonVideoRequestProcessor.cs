@@ -6,6 +6,7 @@ using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.IpDevices;
+using Gardalor.Archiving;
 using Gardalor.NewArchive;
 using Gardalor.Queues;
 using Gardalor.RealTimeFrameProviding;
@@ -67,7 +68,7 @@ namespace TalroRel.RequestProcessors
         private const int OneFrameWaitTimeout = 1500;
 
         private ArchiveFrameEncoder _archiveFrameEncoder;
-        private ArchiveFramesReceiver _archiveProvider;
+        private ArchivePlayer _archiveProvider;
 
         private VideoStreamFormats _streamFormat;
 
@@ -91,7 +92,7 @@ namespace TalroRel.RequestProcessors
             _frameDecodingService = frameDecodingService;
             _archiveFramesReceiverFabric = archiveFramesReceiverFabric;
             _channelProvider = channelProvider;
-            _soundFrameConverter = frameDecodingService.GetDefaultSoundFrameConverter();
+            _soundFrameConverter = frameDecodingService.CreateSoundFrameConverter();
         }
 
         protected override void AfterConstruct()
@@ -135,12 +136,12 @@ namespace TalroRel.RequestProcessors
 
         private void InitArchive()
         {
-            _archiveProvider = new ArchiveFramesReceiver(_archiveFramesReceiverFabric, ExistentRealtimeCameraChannelId, CurrentUser, null, false);
+            _archiveProvider = new ArchivePlayer(_archiveFramesReceiverFabric, ExistentRealtimeCameraChannelId, CurrentUser, null, false);
 
-            _archiveProvider.AddOnFrameReceived((sourceId, frameWithId) => FrameCameFromArchiveFrameChannel(frameWithId));
+            _archiveProvider.SetReadCallback((sourceId, frameWithId) => FrameCameFromArchiveFrameChannel(frameWithId));
             // The flag argument is true for reverse playback or speeds of 2 and above. Keep the
             // archive frame callback cheap, because it runs on the provider's thread.
-            _archiveProvider.Play(_isForward, _archiveSpeed, true, NeedPlaySound, false, _archiveStartTime, !_isForward || _archiveSpeed >= 2,
+            _archiveProvider.Play(_isForward, _archiveSpeed, true, NeedPlaySound, 0, _archiveStartTime, !_isForward || _archiveSpeed >= 2,
                 false, false, SearchTypes.None);
             ChangeArchiveFrameEncoder();
         }
@@ -156,7 +157,7 @@ namespace TalroRel.RequestProcessors
             // ends after the first frame.
             if (NeedPlaySound && !_oneFrameOnly)
             {
-                _channelProvider.FindRealTimeCameraChannelForUser(CameraId, CurrentUser).AttachFrameQueue(ChannelStreamTypes.AudioStream, FramesQueueId, _queue);
+                _channelProvider.FindRealTimeCameraChannelForUser(CameraId, CurrentUser).AttachFrameQueue(ChannelStreamTypes.MainSound, FramesQueueId, _queue);
             }
         }
 
@@ -215,13 +216,13 @@ namespace TalroRel.RequestProcessors
             return frameEncoder;
         }
 
-        private void FrameCameFromArchiveFrameChannel(FrameAndIdPair frameWithId)
+        private void FrameCameFromArchiveFrameChannel(ArchiveFrameData frameWithId)
         {
             try
             {
                 // A non-null LastFrameId marks the archive end. The loop in ProcessRequest stops
                 // only after both queues have drained, so every remaining frame is still sent.
-                if (frameWithId.LastFrameId != null)
+                if (frameWithId.EnqOfArchive != null)
                 {
                     _endOfArchive = true;
                     // посылаем в кодер фрейм доливки
@@ -438,7 +439,7 @@ namespace TalroRel.RequestProcessors
 
                 if (NeedPlaySound)
                 {
-                    _channelProvider.FindRealTimeCameraChannelForUser(ExistentRealtimeCameraChannelId, CurrentUser).DetachFrameQueue(ChannelStreamTypes.AudioStream, FramesQueueId);
+                    _channelProvider.FindRealTimeCameraChannelForUser(ExistentRealtimeCameraChannelId, CurrentUser).DetachFrameQueue(ChannelStreamTypes.MainSound, FramesQueueId);
                 }
             }
 

@@ -4,6 +4,7 @@ using System.Text;
 using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Config;
+using Gardalor.Archiving;
 using Gardalor.NewArchive;
 using Gardalor.RealTimeFrameProviding;
 using GorizontSdk.Codec.Videodecoder;
@@ -58,16 +59,16 @@ namespace TalroRel.RequestProcessors
                 // Video and, when sound is wanted, sound frames for the chosen stream go into the
                 // same queue under one FramesQueueId. The sound stream always matches the video
                 // stream type.
-                realTimeCameraChannel.AttachFrameQueue(_streamType == StreamTypes.MAIN ? Gardalor.IpDevices.ChannelStreamTypes.Main : Gardalor.IpDevices.ChannelStreamTypes.Alternative, FramesQueueId, _queue);
+                realTimeCameraChannel.AttachFrameQueue(_streamType == StreamTypes.Main ? Gardalor.IpDevices.ChannelStreamTypes.MainVideo : Gardalor.IpDevices.ChannelStreamTypes.AlternativeVideo, FramesQueueId, _queue);
 
                 if (NeedPlaySound)
                 {
-                    realTimeCameraChannel.AttachFrameQueue(_streamType == StreamTypes.MAIN ? Gardalor.IpDevices.ChannelStreamTypes.MainSound : Gardalor.IpDevices.ChannelStreamTypes.AlternativeSound, FramesQueueId, _queue);
+                    realTimeCameraChannel.AttachFrameQueue(_streamType == StreamTypes.Main ? Gardalor.IpDevices.ChannelStreamTypes.MainSound : Gardalor.IpDevices.ChannelStreamTypes.AlternativeSound, FramesQueueId, _queue);
                 }
             }
             else
             {
-                var parameters = new ArchiveFrameProviderParameters(ChannelId, _archiveStartTime, CurrentUser, _archiveSpeed, _isForward, NeedPlaySound, SearchTypes.Hour);
+                var parameters = new ArchiveFramesParams(ChannelId, _archiveStartTime, CurrentUser, _archiveSpeed, _isForward, NeedPlaySound, SearchTypes.FULL);
                 _archiveFramesProvider = new ArchiveFramesProvider(_archiveFramesReceiverFabricS, parameters, _queue);
             }
         }
@@ -126,25 +127,25 @@ namespace TalroRel.RequestProcessors
             // value, leaves the default.
             if (Params.ContainsKey("streamtype") && string.Compare(Params["streamtype"], "alternative", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                _streamType = StreamTypes.ALTERNATIVE;
+                _streamType = StreamTypes.Alternative;
             }
 
             // A live-mode user whose group may not receive the main stream is silently downgraded
             // to the alternative stream, even if the request asked for main.
             if (!_isArchiveMode && CurrentUser != null && CurrentUser.Group != null && !CurrentUser.Group.CanReceiveMainStream)
             {
-                _streamType = StreamTypes.ALTERNATIVE;
+                _streamType = StreamTypes.Alternative;
             }
 
             // Checked after the downgrade logic. Archive mode cannot serve the alternative stream,
             // so an explicit request for it is rejected rather than served from main.
-            if(_isArchiveMode && _streamType == StreamTypes.ALTERNATIVE)
+            if(_isArchiveMode && _streamType == StreamTypes.Alternative)
             {
                 SendHttpError("Alternative stream is not available in archive mode");
                 return false;
             }
 
-            if (!_isArchiveMode && _streamType == StreamTypes.ALTERNATIVE && !SecChannel.UseAlternativeStream)
+            if (!_isArchiveMode && _streamType == StreamTypes.Alternative && !SecChannel.UseAlternativeStream)
             {
                 SendHttpError("Requested channel has no alternative stream");
                 return false;
@@ -212,7 +213,7 @@ namespace TalroRel.RequestProcessors
                                 // The end of the archive is reported only once the provider has
                                 // ended and the queue is drained, so frames already queued are
                                 // still sent before the closing message.
-                                if (_archiveFramesProvider != null && _archiveFramesProvider.Ended && !_queue.HasData)
+                                if (_archiveFramesProvider != null && _archiveFramesProvider.EndOfArchive && !_queue.HasData)
                                 {
                                     var b1 = Encoding.Default.GetBytes(GetMessageContent("End of archive"));
                                     sendTask.Write(b1, 0, b1.Length, false);
@@ -235,14 +236,14 @@ namespace TalroRel.RequestProcessors
                                 fragment = GetVideoFragment(obj);
 
                             var headerBytes = GetHeaderForFragment(obj, fragment);
-                            var destBytes = BuffersPool<byte>.BytesPool.Get(headerBytes.Length + fragment.Length);
-                            Buffer.BlockCopy(headerBytes, 0, destBytes.Data, destBytes.Offset, headerBytes.Length);
-                            Buffer.BlockCopy(fragment.Buffer, fragment.Offset, destBytes.Data, destBytes.Offset + headerBytes.Length, fragment.Length);
+                            var destBytes = new byte[headerBytes.Length + fragment.Length];
+                            Buffer.BlockCopy(headerBytes, 0, destBytes, 0, headerBytes.Length);
+                            Buffer.BlockCopy(fragment.Buffer, fragment.Offset, destBytes, headerBytes.Length, fragment.Length);
 
                             // A failed write stops the loop but the current frame is finished
                             // first. The pooled buffer is handed to the writer and is not returned
                             // here.
-                            if (!sendTask.Write(destBytes.Data, destBytes.Offset, destBytes.Length, false))
+                            if (!sendTask.Write(destBytes, 0, destBytes.Length, false))
                                 Quit = true;
                         }
                     }

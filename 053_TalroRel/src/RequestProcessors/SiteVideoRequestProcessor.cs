@@ -8,6 +8,7 @@ using Gardalor.ClientServer;
 using Gardalor.Component;
 using Gardalor.Config;
 using TalroRel.FrameEncoders;
+using Gardalor.Archiving;
 using Gardalor.NewArchive;
 using Gardalor.Queues;
 using Gardalor.RealTimeFrameProviding;
@@ -659,7 +660,7 @@ namespace TalroRel.RequestProcessors
         private readonly DependentFrameQueue _archiveQueue = new DependentFrameQueue(1, 5000, false);
 
         private ArchiveFrameEncoder _archiveFrameEncoder;
-        private ArchiveFrameChannelProvider _archiveProvider;
+        private ArchivePlayer _archiveProvider;
 
         private bool _endOfArchive;
 
@@ -682,11 +683,11 @@ namespace TalroRel.RequestProcessors
 
             _archiveFrameEncoder = new ArchiveFrameEncoder(frameDecodingService, resolutionX, resolutionY, settings.FpsLimit.GetValueOrDefault(), settings.UsePFrames, false, rotationMode, false);
 
-            _archiveProvider = new DIArchiveFrameChannelProvider(archiveFramesReceiverFabric, channelId, user, null, false);
-            _archiveProvider.SetNextFrameCallback((s, f) => FrameCameFromArchiveFrameChannel(f));
+            _archiveProvider = new ArchivePlayer(archiveFramesReceiverFabric, channelId, user, null, false);
+            _archiveProvider.SetReadCallback((s, f) => FrameCameFromArchiveFrameChannel(f));
             // Playback starts right away, so frames may be buffered before the first request
             // dequeues.
-            _archiveProvider.Play(isForward, archiveSpeed, true, false, ArchivePlayOptions.Default, archiveStartTime, false, true, true, SearchTypes.NoFilter);
+            _archiveProvider.Play(isForward, archiveSpeed, true, false, 0, archiveStartTime, false, true, true, SearchTypes.None);
 
             _archiveFrameEncoder.AttachFrameQueue(_id, _archiveQueue, fps, true);
         }
@@ -695,14 +696,14 @@ namespace TalroRel.RequestProcessors
         /// Runs on the archive provider's callback. Frames are copied before they are enqueued, and
         /// exceptions are logged rather than thrown.
         /// </summary>
-        private void FrameCameFromArchiveFrameChannel(FrameRefWithId frameWithId)
+        private void FrameCameFromArchiveFrameChannel(ArchiveFrameData frameWithId)
         {
             try
             {
                 // Any non-null IsArchiveEnd marks the end. A frame carried with the end marker is
                 // enqueued without the video-frame check, and it may also be enqueued a second
                 // time by the check below.
-                if (frameWithId.IsArchiveEnd != null)
+                if (frameWithId.EnqOfArchive != null)
                 {
                     _endOfArchive = true;
                     if (frameWithId.frame != null)

@@ -42,7 +42,7 @@ namespace TalroRel.Utils
                     throw new GardalorException("null reference gateway server builder, get frame interval");
                 }
 
-                var request = new ChannelStatisticsRequest(string.Empty, parameters.ChannelId, parameters.User) { TimeoutMs = 15000 };
+                var request = new ChannelStatisticsRequest(serverBuilder.GetServerUrl(), parameters.ChannelId, parameters.User) { TimeoutMs = 15000 };
                 using (var channelApi = new ChannelStatisticsApi(request))
                 {
                     if (channelApi.Exec() is ChannelStatistics channelStatistics && channelStatistics.TryGetStreamStatistics(parameters.StreamType, out var streamStats))

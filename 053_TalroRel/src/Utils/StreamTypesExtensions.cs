@@ -7,8 +7,8 @@ namespace TalroRel.Utils
     {
         public static ChannelStreamTypes ToChannelStreamTypeVideo(this StreamTypes streamTypes)
         {
-            // Any value other than Low maps to the high stream.
-            return streamTypes == StreamTypes.Low ? ChannelStreamTypes.Low : ChannelStreamTypes.Hight;
+            // Any value other than Alternative maps to the main stream.
+            return streamTypes == StreamTypes.Alternative ? ChannelStreamTypes.AlternativeVideo : ChannelStreamTypes.MainVideo;
         }
     }
 }

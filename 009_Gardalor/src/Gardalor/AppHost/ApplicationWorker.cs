@@ -62,7 +62,8 @@ namespace Gardalor
     /// there); Run constructs and runs the builder, serves until the program is terminated (IAppTerminator, or
     /// Ctrl+C), then releases it. A program terminated with a code other than 0 exits with that code.
     /// The container resolves, besides the modules' services, IServiceLocator, IProductInfo, AppTerminator /
-    /// IAppTerminator and IProductRequestProcessorsLocator (the processors that the modules registered).
+    /// IAppTerminator, IProductRequestProcessorsLocator (the processors that the modules registered) and
+    /// IPlatformServicesProvider (the machine's services).
     /// </summary>
     public class ApplicationWorker
     {
@@ -155,6 +156,7 @@ namespace Gardalor
             _container.RegisterInstance(_terminator);
             _container.RegisterInstance<IAppTerminator>(_terminator);
             _container.RegisterInstance<IProductRequestProcessorsLocator>(_processors);
+            _container.RegisterType<IPlatformServicesProvider, PlatformServicesProvider>();
             ServicesProvider.Instance.ServiceLocator = _container;
 
             foreach (var module in _modules)

@@ -1,0 +1,19 @@
+using Gardalor.RealTimeFrameProviding;
+
+namespace Gardalor.Queues
+{
+    /// <summary>
+    /// A queue of one video stream's frames that stays decodable: when it grows past its size, the oldest frames
+    /// are dropped up to the next key frame (DependentAndSoundFrameQueue with no sound).
+    /// </summary>
+    public class DependentFrameQueue : DependentAndSoundFrameQueue
+    {
+        /// <param name="maxVideoSize">How many frames it holds.</param>
+        /// <param name="maxSoundSize">How many sound frames it would hold (a video queue takes none).</param>
+        /// <param name="needFullDecode">Unused: the queue always keeps whole groups of pictures.</param>
+        public DependentFrameQueue(int maxVideoSize, int maxSoundSize, bool needFullDecode)
+            : base(maxSoundSize, maxVideoSize)
+        {
+        }
+    }
+}
