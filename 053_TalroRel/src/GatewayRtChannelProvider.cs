@@ -5,6 +5,7 @@ using System.Linq;
 using Gardalor;
 using Gardalor.Config;
 using Gardalor.ConfigAcquiring;
+using Gardalor.IpDevices;
 using Gardalor.RealTimeFrameProviding;
 using Gardalor.Config.ConfigProviding;
 

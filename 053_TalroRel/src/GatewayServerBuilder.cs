@@ -218,7 +218,7 @@ namespace TalroRel
             var port = 8080;
             if (_serverId != Guid.Empty)
             {
-                var server = _config.GetServerOrNull(_serverId);
+                var server = _config.GetServer(_serverId);
                 if (server != null)
                 {
                     ip = server.Ip;

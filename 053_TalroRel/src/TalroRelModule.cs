@@ -1,4 +1,5 @@
 using Gardalor;
+using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.Config.ConfigProviding;
 using Gardalor.ConfigProviding;

@@ -90,6 +90,20 @@ namespace Gardalor.Config
         {
             AttachedAnalysts = new List<Guid>();
             ArchiveEnabled = true;
+            MainStreamSettings = new Gardalor.RealTimeFrameProviding.SubStreamParameters(StreamTypes.Main);
+            AlternativeStreamSettings = new Gardalor.RealTimeFrameProviding.SubStreamParameters(StreamTypes.Alternative);
+        }
+
+        /// <summary>The settings of the channel's main stream (format, frame rate, resolution ...).</summary>
+        public Gardalor.RealTimeFrameProviding.SubStreamParameters MainStreamSettings { get; set; }
+
+        /// <summary>The settings of the channel's alternative stream.</summary>
+        public Gardalor.RealTimeFrameProviding.SubStreamParameters AlternativeStreamSettings { get; set; }
+
+        /// <summary>The settings of the sub (alternative) stream, as a camera service takes them.</summary>
+        public Gardalor.RealTimeFrameProviding.SubStreamParameters ExtractSubStreamParameters()
+        {
+            return AlternativeStreamSettings;
         }
 
         public Guid Id { get; set; }

@@ -86,6 +86,21 @@ namespace Gardalor.RealTimeFrameProviding
             return Frame is RawMJPEGFrame;
         }
 
+        public bool IsHevc()
+        {
+            return Frame is RawHevcFrame;
+        }
+
+        public bool IsMpeg4()
+        {
+            return Frame is RawMPEG4Frame;
+        }
+
+        public bool IsMxPeg()
+        {
+            return Frame is RawMxPegFrame;
+        }
+
         /// <summary>The decoder setup that a key frame carries (H.264 SPS and PPS), or null.</summary>
         public byte[] GetAdditionalData()
         {

@@ -317,7 +317,7 @@ namespace TalroRel.RequestProcessors
                     _gatewayResolution = Common.GetNearestGatewayResolution(_requestedResolutionX,
                         _requestedResolutionY, originalResolution.Item1, originalResolution.Item2, _fullscreenMode,
                         _streamFormat);
-                    var streamType = _isForceUseMainStreamType ? StreamTypes.Main : StreamTypes.Alt;
+                    var streamType = _isForceUseMainStreamType ? StreamTypes.Main : StreamTypes.Alternative;
                     // A new encoder is needed only when the resolution type or stream type
                     // changes. A different size within the same type keeps the current encoder.
                     if (_gatewayEncoderSettings.ResolutionType != _gatewayResolution.Type // если изменилось что-то такое, что требует пересоздать кодер то пересоздаем
@@ -694,7 +694,7 @@ namespace TalroRel.RequestProcessors
             _gatewayResolution = Common.GetNearestGatewayResolution(_requestedResolutionX, _requestedResolutionY,
                 encoderResolution.Item1, encoderResolution.Item2, _fullscreenMode, _streamFormat);
             
-            var streamType = _isForceUseMainStreamType ? StreamTypes.Main : StreamTypes.Alt;
+            var streamType = _isForceUseMainStreamType ? StreamTypes.Main : StreamTypes.Alternative;
             _gatewayEncoderSettings = new EncoderSettings(_gatewayResolution.Type, streamType);
             
             ParseIsLocalRequest();

@@ -56,6 +56,11 @@ namespace Gardalor.RtInfoProviding
             Logger.LogInfo(string.Format("Info channel to {0}:{1} for {2} channels as {3}", ip, port, config.ChannelsConfig.SecChannels.Count, authInfo.UserName));
         }
     }
+}
+
+namespace Gardalor
+{
+    using Gardalor.ClientServer;
 
     /// <summary>The memory that the program uses, against which the gateway refuses new video requests.</summary>
     public class ResourceUsageHolder

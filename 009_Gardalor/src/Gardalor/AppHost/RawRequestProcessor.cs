@@ -138,6 +138,20 @@ namespace Gardalor.ClientServer
             TrySetResult(HttpStatusCode.BadRequest, message);
         }
 
+        /// <summary>Logs the failure and answers 400 unless the answer has begun (an earlier error answer, say).</summary>
+        protected void SetErrorStatus(string message)
+        {
+            Log(message);
+            try
+            {
+                Response.StatusCode = (int)HttpStatusCode.BadRequest;
+            }
+            catch (InvalidOperationException)
+            {
+                // The answer has begun.
+            }
+        }
+
         protected void SendBadResponseAndFinish(string message)
         {
             SendHttpError(message);

@@ -21,7 +21,7 @@ namespace Gardalor.Queues
 
         public int MaxSoundSize { get; private set; }
 
-        public int MaxVideoSize { get; private set; }
+        public int MaxVideoSize { get; set; }
 
         public int VideoFramesCount { get; private set; }
 
