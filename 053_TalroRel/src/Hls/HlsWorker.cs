@@ -146,7 +146,7 @@ namespace TalroRel.Hls
             if (_parameters.IsArchiveMode)
             {
                 var receiverParams = new ArchiveFramesReceiverParams(Guid.NewGuid(), _parameters.ChannelId,
-                    new FrameLink(_parameters.ArchiveStartTime.ToUniversalTime()), null, Guid.NewGuid(),
+                    new FrameLink(_parameters.ChannelId, _parameters.ArchiveStartTime.ToUniversalTime(), null), null, Guid.NewGuid(),
                     _parameters.ArchiveIsForward, _parameters.ArchiveSpeed, true, false, false, false, Gardalor.NewArchive.SearchTypes.None, false);
                 _archiveReceiver = _archiveFramesReceiverFabric.GetFramesReceiver(receiverParams, this, 100, _parameters.User);
                 _archiveReceiver.Start();

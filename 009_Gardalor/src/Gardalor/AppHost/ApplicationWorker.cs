@@ -82,8 +82,13 @@ namespace Gardalor
 
         public static ApplicationWorker Create<TModule>(ProductServerBuilder builder) where TModule : ProductSubmodule, new()
         {
+            return Create(new TModule(), builder, LoadEditionModules(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ModulesFolderName)));
+        }
+
+        internal static ApplicationWorker Create(ProductSubmodule module, ProductServerBuilder builder, IEnumerable<ProductSubmodule> editionModules)
+        {
             var worker = new ApplicationWorker(builder);
-            worker.RegisterModules(new TModule(), LoadEditionModules(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ModulesFolderName)));
+            worker.RegisterModules(module, editionModules);
             return worker;
         }
 
