@@ -8,8 +8,8 @@ using System.Threading.Tasks;
 using Dalledor.Imaging;
 using Dalledor.Imaging.GdiPlus;
 using Dalledor.IPL;
+using Dalledor.IPL.Primitives;
 using Dalledor.Verify;
-using Dalledor.Verify.MultiThreading;
 using Recar2.Algorithms;
 using Recar2.Internals;
 

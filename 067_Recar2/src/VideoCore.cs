@@ -170,7 +170,7 @@ namespace Recar2
                 var providers = LookupVideoSourceProviders();
 
                 foreach (var provider in providers)
-                    _kernel.VideoManager.RegisterVideoSourceProvider(provider);
+                    _kernel.VideoManager.RegisterVideoSourceProvider(provider, metadata: null);
             }
 
             base.Initialize();

@@ -3,6 +3,7 @@ using System.Drawing;
 using Dalledor;
 using Verify = Dalledor.Verify;
 using Dalledor.Imaging;
+using Dalledor.IPL.Primitives;
 using Dalledor.Imaging.GdiPlus;
 using Dalledor.Primitives;
 using Dalledor.Video;

@@ -9,6 +9,7 @@ using JetBrains.Annotations;
 using Dalledor;
 using Verify = Dalledor.Verify;
 using Dalledor.Imaging;
+using Dalledor.IPL.Primitives;
 using Dalledor.Video;
 
 using Recar2.Core.FramePresets;

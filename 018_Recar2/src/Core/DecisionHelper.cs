@@ -356,7 +356,7 @@ namespace Recar2.Core
         {
             // None matches any direction, so only two known and different directions count as a
             // mismatch.
-            return direction1 != MovementDirection.None && direction2 != MovementDirection.None &&
+            return direction1 != MovementDirection.Undefined && direction2 != MovementDirection.Undefined &&
                    direction1 != direction2;
         }
 

@@ -1,5 +1,4 @@
 using Recar2.Algorithms;
-using Dalledor.Math;
 using Dalledor.Setup.Settings;
 using Dalledor.AppServices;
 using Dalledor.Storage;

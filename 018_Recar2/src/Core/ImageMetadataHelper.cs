@@ -1,14 +1,10 @@
 using Dalledor;
-using Dalledor.ComponentModel;
-using Dalledor.Collections;
-using Dalledor.Net;
 using Dalledor.Imaging;
+using Dalledor.IPL.Primitives;
 using Dalledor.Imaging.GdiPlus;
 using Recar2.Algorithms;
 using System;
 using System.Drawing;
-using Dalledor.Imaging.Codecs;
-using Dalledor.Text;
 using Dalledor.Verify;
 
 namespace Recar2.Core

@@ -76,7 +76,7 @@ namespace Recar2.Core
                     // Low-priority args are rejected once the queue is over 70% full, which leaves
                     // room for normal ones; e.g. capacity 10 takes low ones only while 7 or fewer
                     // are waiting.
-                    if (argPriority == EventArgPriority.Low && _queue.Count > 0.7 * _maxCapacity)
+                    if (argPriority == EventArgPriority.LowPriority && _queue.Count > 0.7 * _maxCapacity)
                         return false;
 
                     _queue.Enqueue(eventArgs);

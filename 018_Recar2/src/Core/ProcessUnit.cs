@@ -8,11 +8,8 @@ using System.Threading;
 
 using Recar2.Algorithms;
 using Recar2.Convenient;
-using Recar2.CropStencil;
 using Recar2.DecisionBlocker;
-using Recar2.Models.Loader;
 using Recar2.ProcessUnit;
-using Recar2.Validation;
 
 using Dalledor.Diagnostics.Logs;
 using Dalledor.IPL.Collections;
@@ -20,8 +17,6 @@ using Dalledor.IPL.Primitives;
 using Dalledor.Imaging;
 using Dalledor.Verify;
 
-using Range = Dalledor.IPL.Primitives.Range;
-using Color = Recar2.Algorithms.Color;
 
 
 #endregion

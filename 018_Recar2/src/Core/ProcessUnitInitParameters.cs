@@ -1,4 +1,3 @@
-using Dalledor.ComponentModel;
 using Dalledor.Verify;
 using Recar2.Algorithms;
 

@@ -1,6 +1,6 @@
 using Dalledor;
 using Verify = Dalledor.Verify;
-using Dalledor.ComponentModel;
+using Dalledor.Verify;
 using Dalledor.Storage;
 using Dalledor.Diagnostics.Logs;
 using Dalledor.Video;

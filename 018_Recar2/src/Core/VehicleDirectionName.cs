@@ -99,8 +99,8 @@ namespace Recar2.Core
                 // ArgumentException on both read and write.
                 switch (movementDirection)
                 {
-                    case MovementDirection.Up: return Up;
-                    case MovementDirection.Down: return Down;
+                    case MovementDirection.BottomUp: return Up;
+                    case MovementDirection.TopDown: return Down;
                     case MovementDirection.Undefined: return Undefined;
                     default: throw new System.ArgumentException("Invalid movement direction.", nameof(movementDirection));
                 }
@@ -109,10 +109,10 @@ namespace Recar2.Core
             {
                 switch (movementDirection)
                 {
-                    case MovementDirection.Up:
+                    case MovementDirection.BottomUp:
                         Up = value;
                         break;
-                    case MovementDirection.Down:
+                    case MovementDirection.TopDown:
                         Down = value;
                         break;
                     case MovementDirection.Undefined:

@@ -36,14 +36,14 @@ namespace Recar2.Core
 		/// <returns>Конфигурация транспортного средства, соответствующая заданному направлению движения.</returns>
 		public VehicleDirection this[MovementDirection movementDirection]
 		{
-			// UD maps to Up and DU to Down. Any other value, including one cast from an undefined
+			// BottomUp maps to Up and TopDown to Down. Any other value, including one cast from an undefined
 			// integer, throws ArgumentException rather than falling back to Undefined.
 			get
 			{
 				switch (movementDirection)
 				{
-					case MovementDirection.UD: return Up;
-					case MovementDirection.DU: return Down;
+					case MovementDirection.BottomUp: return Up;
+					case MovementDirection.TopDown: return Down;
 					case MovementDirection.Undefined: return Undefined;
 					default: throw new ArgumentException("Invalid movement direction.", "movementDirection");
 				}
@@ -54,8 +54,8 @@ namespace Recar2.Core
 			{
 				switch (movementDirection)
 				{
-					case MovementDirection.UD: Up = value; break;
-					case MovementDirection.DU: Down = value; break;
+					case MovementDirection.BottomUp: Up = value; break;
+					case MovementDirection.TopDown: Down = value; break;
 					case MovementDirection.Undefined: Undefined = value; break;
 					default: throw new ArgumentException("Invalid movement direction.", "movementDirection");
 				}

@@ -7,16 +7,14 @@ using Dalledor;
 using Verify = Dalledor.Verify;
 using Dalledor.Diagnostics.Logs;
 using Dalledor.Imaging;
+using ColorMatrix = Dalledor.Imaging.ColorMatrix;
 using Dalledor.Imaging.GdiPlus;
 using Dalledor.IPL;
-using Dalledor.IPL.Settings;
-using Dalledor.IPL.UI.Video;
+using Dalledor.IPL.Primitives;
 using Dalledor.Localization;
-using Dalledor.Reflection;
 using Dalledor.Setup;
 using Dalledor.Storage;
 using Dalledor.Video;
-using Dalledor.Video.CaptureCard;
 using Recar2.Algorithms;
 using Recar2.Core.FramePresets;
 
@@ -469,6 +467,7 @@ namespace Recar2.Core
         private string _channelName;
         private VideoChannelGroup _group;
         private VideoSourceInfo _videoSourceInfo;
+        private IVideoSource _videoSource;
         private FpsLimiter _fpsLimiter;
         private double? _processingFpsLimit;
         private readonly IVideoChannelContext _videoChannelContext;

@@ -3,6 +3,7 @@ using Dalledor;
 using Verify = Dalledor.Verify;
 using Dalledor.Diagnostics.Logs;
 using Dalledor.Imaging;
+using Dalledor.IPL.Primitives;
 using Dalledor.Video;
 
 namespace Recar2.Core

@@ -26,6 +26,7 @@ namespace Recar2.Core
         internal IVideoChannelContainer Kernel { get; }
 
         public int Id { get; }
+        private string _name;
 
         public string Name
         {

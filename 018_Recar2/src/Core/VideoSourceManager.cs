@@ -4,12 +4,10 @@ using System.Linq;
 
 using Dalledor;
 using Verify = Dalledor.Verify;
-using Dalledor.ApplicationUtility;
 using Dalledor.Diagnostics.Logs;
 using Dalledor.Localization;
 using Dalledor.Storage;
 using Dalledor.Video;
-using Dalledor.Video.IPConf;
 
 using Recar2.Algorithms;
 using Recar2.Core.Properties;

@@ -71,12 +71,68 @@ namespace Dalledor.AppServices
             writer.EndChildObject(node);
         }
 
+        public void SetDefaults() => Parameters = Defaults;
+
+        /// <summary>
+        /// Starts a change of single parameters; Dispose applies it as new parameters, built through the constructor
+        /// whose parameter names are the properties' names.
+        /// </summary>
+        public ParametersModification<T> Modify() => new ParametersModification<T>(this);
+
         /// <summary>A storage without this configuration's node leaves the parameters as they are.</summary>
         public void Load(IObjectStorageReader reader)
         {
             var node = reader.TryGetChildStorage(Name.Name);
             if (node != null)
                 Parameters = Serializer.Load(node);
+        }
+    }
+
+    public sealed class ParametersModification<T> : IDisposable where T : class
+    {
+        private readonly SerializableConfiguration<T> _configuration;
+        private readonly System.Collections.Generic.Dictionary<string, object> _values =
+            new System.Collections.Generic.Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+        internal ParametersModification(SerializableConfiguration<T> configuration)
+        {
+            _configuration = configuration;
+        }
+
+        public void SetValue<TValue>(System.Linq.Expressions.Expression<Func<T, TValue>> property, TValue value)
+        {
+            _values[((System.Linq.Expressions.MemberExpression)property.Body).Member.Name] = value;
+        }
+
+        public void Dispose()
+        {
+            if (_values.Count == 0)
+                return;
+            var current = _configuration.Parameters;
+            foreach (var ctor in typeof(T).GetConstructors())
+            {
+                var parameters = ctor.GetParameters();
+                var args = new object[parameters.Length];
+                var complete = true;
+                for (int i = 0; i < parameters.Length && complete; i++)
+                {
+                    if (_values.TryGetValue(parameters[i].Name, out var value))
+                        args[i] = value;
+                    else
+                    {
+                        var property = typeof(T).GetProperty(parameters[i].Name,
+                            System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
+                        complete = property != null;
+                        args[i] = property?.GetValue(current);
+                    }
+                }
+                if (complete)
+                {
+                    _configuration.Parameters = (T)ctor.Invoke(args);
+                    return;
+                }
+            }
+            throw new InvalidOperationException($"{typeof(T).Name} has no constructor over its properties.");
         }
     }
 }

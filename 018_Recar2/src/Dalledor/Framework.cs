@@ -41,21 +41,22 @@ namespace Dalledor.Framework
         }
     }
 
+}
+
+namespace Dalledor.Diagnostics
+{
     public static class DirectoryNameGenerator
     {
         /// <summary>The folder of the assembly's file (of this library when none is given).</summary>
         public static string FromAssemblyLocation(Assembly assembly = null) =>
             Path.GetDirectoryName((assembly ?? typeof(DirectoryNameGenerator).Assembly).Location);
     }
-}
 
-namespace Dalledor.Diagnostics
-{
     public static class FileNameGenerator
     {
         /// <summary>A relative file name rooted at the folder of this library; a rooted one is kept.</summary>
         public static string FromAssemblyLocation(string fileName) =>
-            Path.IsPathRooted(fileName) ? fileName : Path.Combine(Framework.DirectoryNameGenerator.FromAssemblyLocation(), fileName);
+            Path.IsPathRooted(fileName) ? fileName : Path.Combine(DirectoryNameGenerator.FromAssemblyLocation(), fileName);
 
         public static string FromAssemblyLocation(Assembly assembly) => assembly.Location;
     }

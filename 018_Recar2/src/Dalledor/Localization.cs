@@ -22,6 +22,9 @@ namespace Dalledor.Localization
     public interface IStringSource
     {
         string GetValueForLocale(ILocale locale);
+
+        /// <summary>The value in the current locale.</summary>
+        string Value { get; }
     }
 
     public sealed class Locale : ILocale
@@ -93,6 +96,8 @@ namespace Dalledor.Localization
         public string Fallback { get; }
 
         public string GetValueForLocale(ILocale locale) => (locale ?? Locale.Current).GetString(Id, Fallback);
+
+        public string Value => GetValueForLocale(null);
 
         public override string ToString() => GetValueForLocale(null);
     }

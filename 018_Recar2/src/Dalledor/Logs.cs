@@ -89,3 +89,60 @@ namespace Dalledor.Diagnostics.Logs
         void Write(string message);
     }
 }
+
+namespace Dalledor.Diagnostics.Logs
+{
+    /// <summary>The application's own log files: while the token lives, the logs also go to a file in the folder.</summary>
+    public static class LogSubsystem
+    {
+        public static IDisposable Initialize(Framework.AssemblyInfo application, string logDirectory)
+        {
+            if (string.IsNullOrWhiteSpace(logDirectory))
+                return new Token(null);
+            System.IO.Directory.CreateDirectory(logDirectory);
+            var name = System.IO.Path.GetFileNameWithoutExtension(application?.Assembly.Location ?? "recar2");
+            var listener = new System.Diagnostics.TextWriterTraceListener(System.IO.Path.Combine(logDirectory, name + ".log"));
+            System.Diagnostics.Trace.Listeners.Add(listener);
+            return new Token(listener);
+        }
+
+        private sealed class Token : IDisposable
+        {
+            private System.Diagnostics.TraceListener _listener;
+
+            public Token(System.Diagnostics.TraceListener listener)
+            {
+                _listener = listener;
+            }
+
+            public void Dispose()
+            {
+                if (_listener == null)
+                    return;
+                System.Diagnostics.Trace.Listeners.Remove(_listener);
+                _listener.Dispose();
+                _listener = null;
+            }
+        }
+    }
+}
+
+namespace Dalledor.AppUtility.Software
+{
+    /// <summary>The machine the program runs on, for the log.</summary>
+    public static class Hardware
+    {
+        public static string Processor => $"{Environment.ProcessorCount} x {Environment.GetEnvironmentVariable("PROCESSOR_IDENTIFIER") ?? "cpu"}";
+
+        public static string Memory => $"{GC.GetTotalMemory(false) / (1024 * 1024)} MB used";
+    }
+}
+
+namespace Dalledor.IPL.Collections
+{
+    /// <summary>Shared empty arrays.</summary>
+    public static class Preallocated<T>
+    {
+        public static readonly T[] EmptyArray = new T[0];
+    }
+}

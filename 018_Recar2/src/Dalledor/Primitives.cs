@@ -162,5 +162,7 @@ namespace Dalledor.Primitives
         public double Width { get; set; }
 
         public double Height { get; set; }
+
+        public SizeD Size => new SizeD(Width, Height);
     }
 }

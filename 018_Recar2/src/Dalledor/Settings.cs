@@ -113,10 +113,15 @@ namespace Dalledor.Setup.Settings
         IReadOnlyList<T> AllowedValues { get; }
     }
 
-    /// <summary>The algorithm's settings over its parameters of type T.</summary>
-    public interface IAlgorithmSettings<T> where T : class
+    /// <summary>An algorithm's settings.</summary>
+    public interface IAlgorithmSettings
     {
         IReadOnlyList<IGeneralSetting> Settings { get; }
+    }
+
+    /// <summary>The algorithm's settings over its parameters of type T.</summary>
+    public interface IAlgorithmSettings<T> : IAlgorithmSettings where T : class
+    {
 
         void SetDefaults();
 
@@ -255,10 +260,13 @@ namespace Dalledor.Setup.Settings
 
         protected virtual SettingControlOptions CreateDefaultSettingControlOptions() => new SettingControlOptions(null);
 
+        /// <summary>A read-only setting's value is not to be changed by its editors.</summary>
+        public bool ReadOnly { get; set; }
+
         public override string ToString() => $"{Name}={Value}";
     }
 
-    public class BooleanSetting : BaseSetting<bool>
+    public class BooleanSetting : BaseSetting<bool>, IRestrictedSetting<bool>
     {
         public BooleanSetting(string name, string displayName, bool def)
             : base(name, displayName, null, false, def)
@@ -276,6 +284,8 @@ namespace Dalledor.Setup.Settings
         }
 
         public override bool ValidateValue(bool value) => true;
+
+        public IReadOnlyList<bool> AllowedValues { get; } = new[] { false, true };
     }
 
     /// <summary>A setting whose value must lie between a minimum and a maximum.</summary>
@@ -330,6 +340,12 @@ namespace Dalledor.Setup.Settings
         public IntegerSetting(ISettingValueStorage<int> storage, string name, string displayName, SettingCategory category, bool advanced, string format,
             int minimum, int maximum, int def)
             : base(storage, name, displayName, category, advanced, format, minimum, maximum, 1, def, false)
+        {
+        }
+
+        public IntegerSetting(ISettingValueStorage<int> storage, string name, string displayName, SettingCategory category, bool advanced, string format,
+            int minimum, int maximum, int step, int def)
+            : base(storage, name, displayName, category, advanced, format, minimum, maximum, step, def, false)
         {
         }
 
@@ -423,5 +439,59 @@ namespace Dalledor.Setup.Settings
     public interface ISettingControlProvider
     {
         Dalledor.Setup.Controls.BaseSettingControl CreateSettingControl(INamedParameter parameter, SettingControlOptions options);
+    }
+}
+
+namespace Dalledor.Setup.Settings
+{
+    /// <summary>Settings by namespace and name.</summary>
+    public sealed class SettingRepository
+    {
+        private readonly Dictionary<string, Dictionary<string, IGeneralSetting>> _settings =
+            new Dictionary<string, Dictionary<string, IGeneralSetting>>(StringComparer.Ordinal);
+
+        /// <exception cref="KeyNotFoundException">No setting of that name in that namespace.</exception>
+        public object this[string nameSpace, string name] => _settings[nameSpace][name];
+
+        public IEnumerable<string> NameSpaces => _settings.Keys;
+
+        public IEnumerable<IGeneralSetting> GetParameters(string nameSpace) =>
+            _settings.TryGetValue(nameSpace, out var settings) ? settings.Values : Enumerable.Empty<IGeneralSetting>();
+
+        /// <summary>Registers the setting under its name; a setting of the same name is replaced.</summary>
+        public void RegisterParameter(string nameSpace, IGeneralSetting setting)
+        {
+            if (setting == null)
+                throw new ArgumentNullException(nameof(setting));
+            if (!_settings.TryGetValue(nameSpace, out var settings))
+                _settings.Add(nameSpace, settings = new Dictionary<string, IGeneralSetting>(StringComparer.Ordinal));
+            settings[setting.Name] = setting;
+        }
+
+        public void UnregisterParameter(string nameSpace, IGeneralSetting setting)
+        {
+            if (setting != null && _settings.TryGetValue(nameSpace, out var settings)
+                && settings.TryGetValue(setting.Name, out var registered) && ReferenceEquals(registered, setting))
+                settings.Remove(setting.Name);
+        }
+
+        public void UnregisterParameters(string nameSpace) => _settings.Remove(nameSpace);
+    }
+
+    public static class GeneralSettingExtensions
+    {
+        public static object GetValue(this IGeneralSetting setting) => setting.ValueObject;
+
+        public static void SetValue(this IGeneralSetting setting, object value) => setting.ValueObject = value;
+    }
+}
+
+namespace Dalledor.Setup.Settings
+{
+    /// <summary>Marks a property that a setting is made of; the attribute makes the setting.</summary>
+    [AttributeUsage(AttributeTargets.Property, Inherited = true)]
+    public abstract class SettingAttribute : Attribute
+    {
+        public abstract IGeneralSetting CreateSetting(object instance, System.Reflection.PropertyInfo property);
     }
 }

@@ -58,10 +58,23 @@ namespace Dalledor.Verify
                 throw new ArgumentOutOfRangeException(name, value, $"Value must be in [{minimum}; {maximum}].");
         }
 
+        /// <summary>Throws unless the condition (that a value is in its range) holds.</summary>
+        public static void IsInRange(bool condition, string name, string message)
+        {
+            if (!condition)
+                throw new ArgumentOutOfRangeException(name, message);
+        }
+
         public static void IsOfType<T>(object value, string name)
         {
             if (!(value is T))
                 throw new ArgumentException($"Value must be of type {typeof(T).Name}.", name);
+        }
+
+        public static void IsOfType(object value, Type type, string name)
+        {
+            if (value == null || !type.IsInstanceOfType(value))
+                throw new ArgumentException($"Value must be of type {type.Name}.", name);
         }
     }
 

@@ -1,5 +1,6 @@
 using Recar2;
 using Recar2.Algorithms;
+using ProcessingStrategy = Recar2.ProcessingStrategy;
 using System;
 
 namespace Internals
