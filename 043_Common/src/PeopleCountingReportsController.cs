@@ -41,7 +41,7 @@ internal static class ReportSummaryHelper
         // ending at 09:59.
         var toTime = settings.Period.EndTimeUtc - TimeSpan.FromMinutes(1);
         var periodFrom = PeriodLengthUtils.GetPeriodLengthInPeriodType(settings.Period.PeriodLength);
-        return $"<font face=\"Open Sans\" color=\"black\"><b>{Localization.Strings.AutoVPRSPlugin.Name}.</b>\n" +
+        return $"<font face=\"Open Sans\" color=\"black\"><b>{Localization.Strings.AutoVPRSPlugin.Plugin.Name}.</b>\n" +
                $"{Localization.Strings.AutoVPRSPlugin.Reports.AutoVPRSForTheLast} {periodFrom} {periodFromName} " +
                $"{Localization.Strings.Plugins.PeopleCounting.GUI.Report.FromLower} {settings.Period.StartTimeUtc.ToLocalTime():g} {Localization.Strings.Plugins.PeopleCounting.GUI.Report.ToLower} {toTime.ToLocalTime():g}</font>\n";
     }

@@ -139,7 +139,7 @@ internal class AutoVprsAnalyst : AnalystBase
     {
         if (_channelSettings.PluginUseDirection)
         {
-            if (movement == Recar2.MovementDirection.UnknownDirection)
+            if (movement == Recar2.MovementDirection.Undefined)
             {
                 return 0;
             }
@@ -162,7 +162,7 @@ internal class AutoVprsAnalyst : AnalystBase
         return 0;
     }
 
-    public override void ProcessFrame(Gardalor.ImageData image, Gardalor.Analysis.MotionMap motionMap, Gardalor.Analysis.BackgroundImage background)
+    public override void Process(Gardalor.ImageData image, Gardalor.Analysis.MotionMap motionMap, Gardalor.Analysis.BackgroundImage background)
     {
         try
         {
@@ -176,33 +176,33 @@ internal class AutoVprsAnalyst : AnalystBase
         }
     }
 
-    public override void Release()
+    public override void Dispose()
     {
         // Unsubscribe before removing the channel so no late event reaches a released analyst.
         _recognizer.NumberRecognized -= OnNumberRecognized;
         _recognizer.RemoveChannel(_channelId);
-        base.Release();
+        base.Dispose();
     }
 
-    public override Gardalor.PluginSettings ApplySettings(Guid channelId, Gardalor.Analysis.ISettingsHost settingsHost, Gardalor.PluginSettings settings)
+    public override Gardalor.PluginSettings SetSettings(Guid channelId, Gardalor.Analysis.ISettingsHost settingsHost, Gardalor.PluginSettings settings)
     {
         return settings;
     }
 
-    public override object GetState()
+    public override object GetAdditionalInfo()
     {
         return _recognizer.GetState();
     }
 
-    public override Gardalor.Analysis.VAPixelFormat PixelFormat()
+    public override Gardalor.Analysis.VAPixelFormat PixelFormat
     {
-        return (Gardalor.Analysis.VAPixelFormat)4;
+        get { return (Gardalor.Analysis.VAPixelFormat)4; }
     }
 
-    public override TimeSpan FrameInterval()
+    public override TimeSpan MinTimeBetweenFrames
     {
         // Frames are requested at most every 80 ms, about 12.5 per second.
-        return TimeSpan.FromMilliseconds(80.0);
+        get { return TimeSpan.FromMilliseconds(80.0); }
     }
 }
 internal class AutoVprsException : Exception
@@ -237,11 +237,11 @@ internal class AutoVprsPlugin : Gardalor.IPlugin
 	{
 		get
 		{
-            return $"{Localization.Strings.AutoVPRSPlugin.Name}. {Localization.Strings.AutoVPRSPlugin.AutomarshalPluginName}.";
+            return $"{Localization.Strings.AutoVPRSPlugin.Plugin.Name}. {Localization.Strings.AutoVPRSPlugin.Plugin.AutomarshalPluginName}.";
 		}
 	}
 
-	public string VendorName
+	public string Manufacturer
 	{
 		get
 		{

@@ -17,7 +17,7 @@ class CalvaraPluginEntry : IPlugin
     {
         get
         {
-            return Localization.Strings.AutoVPRSPlugin.Name + ". " + Localization.Strings.AutoVPRSPlugin.CalvaraPluginName + ".";
+            return Localization.Strings.AutoVPRSPlugin.Plugin.Name + ". " + Localization.Strings.AutoVPRSPlugin.Plugin.CalvaraPluginName + ".";
         }
     }
 

@@ -21,6 +21,11 @@ namespace Recar2
         /// <summary>
         /// Сверху вниз.
         /// </summary>
-        TopDown = 2
+        TopDown = 2,
+
+        // Names of the AutoMarshal Light analyst (046), written against another version of this enum: what they
+        // meant is not known here, so the engine reports neither.
+        Increase,
+        Decrese
     }
 }

@@ -71,7 +71,12 @@ namespace AutoVPRSPlugin.Util
         /// <summary>
         /// Общее количество типов определенных для <see cref="VodiMotiondir"/>
         /// </summary>
-        VodiK_QWERTY_MDIR = 11
+        VodiK_QWERTY_MDIR = 11,
+
+        // Names of the AutoMarshal Light analyst (046), written against another version of this enum: what they
+        // meant is not known here, so no setting of the client takes them.
+        IfteIbeh,
+        UtryIaih
     }
     #endregion
 }

@@ -134,7 +134,7 @@ namespace PlateRecognition.Export
             SpecialEventsSearchParams searchParams = new SpecialEventsSearchParams(channelId, PlateRecognitionEventGuid,
                 SelectedItems<EventCategories>.CreateAll(), startTime, finishTime, true, startOffset, limit, null, options);
 
-            FindSpecialEventsResult plateResults = await reader.FindSpecialEventsAsync(searchParams);
+            FindSpecialEventsResult plateResults = await Task.Run(() => reader.FindSpecialEvents(searchParams));
 
             if (plateResults.Events != null && plateResults.Events.Length > 0)
             {
@@ -146,7 +146,7 @@ namespace PlateRecognition.Export
                         string channelName = "";
                         // Reads the channel list again for every event. If no channel matches, the
                         // name stays empty; if several match, the last one wins.
-                        foreach (RawChannelInfo channelInfo in reader.GetChannels())
+                        foreach (RawChannelInfo channelInfo in reader.GetChannels(null))
                         {
                             if (channelInfo.Id == recogEvent.ChannelId)
                                 channelName = channelInfo.Name;
