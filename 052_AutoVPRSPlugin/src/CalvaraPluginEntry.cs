@@ -21,7 +21,7 @@ class CalvaraPluginEntry : IPlugin
         }
     }
 
-    public string ProductKey
+    public string Manufacturer
     {
         get
         {

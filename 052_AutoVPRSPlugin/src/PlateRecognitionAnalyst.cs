@@ -58,9 +58,9 @@ class PlateRecognitionAnalyst : PlateAnalystBase
 
 #region Methods
     /// <inheritdoc/>
-    public override void InitializeAnalyst(Guid pluginInstId, IPluginAnalystToolSet toolset, PluginEnvironment product)
+    public override void Initialize(Guid pluginInstId, IPluginAnalystToolSet toolset, PluginEnvironment product)
     {
-        base.InitializeAnalyst(pluginInstId, toolset, product);
+        base.Initialize(pluginInstId, toolset, product);
 
         try
         {
@@ -91,7 +91,7 @@ class PlateRecognitionAnalyst : PlateAnalystBase
     }
 
     /// <inheritdoc/>
-    public override void EnqueueImage(ImageData frame, MotionMap movings, BackgroundImage background)
+    public override void Process(ImageData frame, MotionMap movings, BackgroundImage background)
     {
         try
         {
@@ -139,7 +139,7 @@ class PlateRecognitionAnalyst : PlateAnalystBase
     }
 
     /// <inheritdoc/>
-    public override void StopProcessing()
+    public override void Dispose()
     {
         try
         {
@@ -175,20 +175,20 @@ class PlateRecognitionAnalyst : PlateAnalystBase
             GC.SuppressFinalize(this);
             GC.Collect();
         }
-        base.StopProcessing();
+        base.Dispose();
     }
 
     /// <inheritdoc/>
-    public override VAPixelFormat RequiredPixelFormat
+    public override VAPixelFormat PixelFormat
     {
         get
         {
-            return VAPixelFormat.Bgr24;
+            return VAPixelFormat.BGR24;
         }
     }
 
     /// <inheritdoc/>
-    public override TimeSpan FrameInterval
+    public override TimeSpan MinTimeBetweenFrames
     {
         get
         {
@@ -197,7 +197,7 @@ class PlateRecognitionAnalyst : PlateAnalystBase
     }
 
     /// <inheritdoc/>
-    public override PluginSettings EditSettings(Guid pluginInstId, ISettingsHost settingsHost, PluginSettings settings)
+    public override PluginSettings SetSettings(Guid pluginInstId, ISettingsHost settingsHost, PluginSettings settings)
     {
         return settings;
     }
@@ -315,13 +315,13 @@ class PlateRecognitionAnalyst : PlateAnalystBase
     }
 
     /// <inheritdoc/>
-    public override object GetSettings()
+    public override object GetAdditionalInfo()
     {
         return BuildSettingsWithCountries() as SettingsWithAllowedCountries;
     }
 
     /// <inheritdoc/>
-    public override void InitializeModuleFromBytes(byte[] byteArray)
+    public override void SetSettings(byte[] byteArray)
     {
         using (var stream = new MemoryStream(byteArray))
         {
@@ -334,7 +334,7 @@ class PlateRecognitionAnalyst : PlateAnalystBase
         }
     }
 
-    public override byte[] SaveSettings()
+    public override byte[] GetBinarySettings()
     {
         using (var stream = new MemoryStream())
         {
