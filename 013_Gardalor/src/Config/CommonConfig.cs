@@ -19,6 +19,7 @@ namespace Gardalor.Config
             UserGroups = new List<UserGroup>();
             ChannelsConfig = new ChannelsConfig();
             ChannelsBindings = new Dictionary<Guid, ChannelBindings>();
+            MonitoringInfo = new MonitoringInfo();
         }
 
         public Guid Id { get; set; }
@@ -45,6 +46,8 @@ namespace Gardalor.Config
 
         /// <summary>What each user group may do with each channel, by channel id.</summary>
         public Dictionary<Guid, ChannelBindings> ChannelsBindings { get; set; }
+
+        public MonitoringInfo MonitoringInfo { get; set; }
 
         public SecServer GetServer(Guid serverId)
         {
