@@ -46,7 +46,7 @@ public class ArchiveController : IDeviceArchiveController
                     }
                     catch (Exception ex)
                     {
-                        Logger.error(ex, "Ошибка при получении или обработке фрагментов");
+                        Logger.LogException(ex, "Ошибка при получении или обработке фрагментов");
                     }
                 }
 
@@ -54,7 +54,7 @@ public class ArchiveController : IDeviceArchiveController
             }
             catch (Exception ex)
             {
-                Logger.error(ex, "Ошибка при обработке фрагментов");
+                Logger.LogException(ex, "Ошибка при обработке фрагментов");
             }
             finally
             {

@@ -129,7 +129,7 @@ public abstract class FilesDownloader
             }
             catch (FileUnavailableException ex)
             {
-                Logger.Error(ex, string.Format("Произошла ошибка при скачивании файла: {0} - файл недоступен", file.Path));
+                Logger.LogException(ex, string.Format("Произошла ошибка при скачивании файла: {0} - файл недоступен", file.Path));
                 continue;
             }
 
@@ -174,7 +174,7 @@ public abstract class FilesDownloader
             if (_memory == null)
             {
                 int maxDataManagerSize = CalculateMaxMemoryManagerSize();
-                _memory = MemoryManagerFactory.Instance.CreateBytesMemoryManager(maxDataManagerSize * 4, maxDataManagerSize);
+                _memory = MemoryManagerFactory.GetMemoryManager(maxDataManagerSize * 4, maxDataManagerSize);
                 _fileReceiverStream = new ChunkBuffer(maxDataManagerSize);
             }
 
@@ -210,7 +210,7 @@ public abstract class FilesDownloader
                 _isDownloadStoped = true;
                 _exitDownloadingEvent.Set();
             }
-            Logger.Error(ex, "Произошла ошибка в потоке скачивания файлов");
+            Logger.LogException(ex, "Произошла ошибка в потоке скачивания файлов");
         }
     }
 

@@ -52,7 +52,7 @@ public class FrameGrabberBase : IFrameGrabber
         }
         catch (Exception exception)
         {
-            Logger.ProcessError(exception, "Ошибка при подключении или получнеии кадров");
+            Logger.LogException(exception, "Ошибка при подключении или получнеии кадров");
         }
     }
 

@@ -4,5 +4,5 @@ using System.IO;
 /// </summary>
 public interface HttpRequest
 {
-	Stream GetStream();
+	Stream GetResponseStream();
 }

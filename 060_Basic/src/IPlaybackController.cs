@@ -1,4 +1,3 @@
-using Gardalor.LgGorizont;
 /// <summary>
 /// Controls a playback session. IsRunning reports whether it is active.
 /// </summary>

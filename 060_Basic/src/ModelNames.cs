@@ -24,7 +24,7 @@ public static class ModelNames
         }
         catch (Exception ex)
         {
-            Logger.warn(ex, "Ошибка получения названия модели по Id");
+            Logger.LogException(ex, "Ошибка получения названия модели по Id");
             return string.Empty;
         }
     }
@@ -45,7 +45,7 @@ public static class ModelNames
         }
         catch (Exception ex)
         {
-            Logger.error(ex, "Ошибка при добавлении соответствия Guid'a и названия модели");
+            Logger.LogException(ex, "Ошибка при добавлении соответствия Guid'a и названия модели");
         }
     }
 }

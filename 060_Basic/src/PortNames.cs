@@ -1,4 +1,3 @@
-using Basic.Parsing.TransportLevel.Custom;
 /// <summary>
 /// The values are keys. Changing the text breaks existing keys even if the identifier stays the
 /// same.

@@ -128,6 +128,10 @@ namespace Gardalor.RealTimeFrameProviding
 		/// Найти первый кадр больше или равный указанному
 		/// </summary>
 		Greater,
+		/// <summary>
+		/// The latest recording (what a device archive plays when no parameters were set)
+		/// </summary>
+		Last,
 	}
 
 	/// <summary>

@@ -96,7 +96,7 @@ namespace Basic.Device.CameraService
             }
             catch (Exception ex)
             {
-                Logger.error(ex, "Ошибка при реинициализации контроллера", "{09238BD3-CFF5-433B-93EF-D215E303F94C}");
+                Logger.LogException(ex, "Ошибка при реинициализации контроллера {09238BD3-CFF5-433B-93EF-D215E303F94C}");
             }
         }
 
@@ -115,7 +115,7 @@ namespace Basic.Device.CameraService
             }
             catch (Exception ex)
             {
-                Logger.error(ex, "Ошибка при освобождении ресурсов контроллера", "{6BFED4B3-2FAE-4ECA-A660-C198C92A82B4}");
+                Logger.LogException(ex, "Ошибка при освобождении ресурсов контроллера {6BFED4B3-2FAE-4ECA-A660-C198C92A82B4}");
             }
         }
 

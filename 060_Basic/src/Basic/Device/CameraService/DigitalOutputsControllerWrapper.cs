@@ -7,7 +7,7 @@ namespace Basic.Device.CameraService
     /// Forwards every IDigitalOutputsController call to the controller built from the connected
     /// substream's factory.
     /// </summary>
-    internal class DigitalOutputsControllerWrapper : ControllerWrapperBase<DigitalOutputsControllerFactory>, IDigitalOutputsController
+    internal class DigitalOutputsControllerWrapper : ControllerWrapperBase<IDigitalOutputsControllerFactory>, IDigitalOutputsController
     {
         /// <summary>
         /// Null until the first successful connect; any call made before then throws
@@ -19,7 +19,7 @@ namespace Basic.Device.CameraService
         {
         }
 
-        protected override void CreateController(DigitalOutputsControllerFactory controllerFactory)
+        protected override void CreateController(IDigitalOutputsControllerFactory controllerFactory)
         {
             _controller = controllerFactory.CreateDigitalOutputsController();
         }

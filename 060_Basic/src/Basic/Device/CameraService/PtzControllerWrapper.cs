@@ -8,7 +8,7 @@ namespace Basic.Device.CameraService
     /// factory. Calls are not serialised with a reconnect, so a call made during one may reach
     /// either the old controller or the new one.
     /// </summary>
-    internal class PtzControllerWrapper : ControllerWrapperBase<PtzControllerFactory>, IPtzController
+    internal class PtzControllerWrapper : ControllerWrapperBase<IPtzControllerFactory>, IPtzController
     {
         /// <summary>
         /// Null until the first successful connect; any call made before then throws
@@ -20,7 +20,7 @@ namespace Basic.Device.CameraService
         {
         }
 
-        protected override void CreateController(PtzControllerFactory controllerFactory)
+        protected override void CreateController(IPtzControllerFactory controllerFactory)
         {
             _controller = controllerFactory.CreatePtzController();
         }

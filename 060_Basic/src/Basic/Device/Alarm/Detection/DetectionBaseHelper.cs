@@ -82,7 +82,7 @@ namespace Basic.Device.Alarm.Detection
 			}
 			catch (System.Exception ex)
 			{
-				Logger.Error(ex, "Произошла ошибка при осовобождении ресурсов");
+				Logger.LogException(ex, "Произошла ошибка при осовобождении ресурсов");
 			}
 		}
 
@@ -106,7 +106,7 @@ namespace Basic.Device.Alarm.Detection
 			}
 			catch (System.Exception ex)
 			{
-				Logger.Error(ex, "Произошла ошибка при обновлении зон");
+				Logger.LogException(ex, "Произошла ошибка при обновлении зон");
 			}
 		}
 
@@ -128,7 +128,7 @@ namespace Basic.Device.Alarm.Detection
 			}
 			catch (System.Exception ex)
 			{
-				Logger.Error(ex, "Произошла ошибка при установке зоны по умолчанию");
+				Logger.LogException(ex, "Произошла ошибка при установке зоны по умолчанию");
 			}
 		}
 
@@ -146,7 +146,7 @@ namespace Basic.Device.Alarm.Detection
 			}
 			catch (System.Exception ex)
 			{
-				Logger.Error(ex, "Произошла ошибка при обновлении зон");
+				Logger.LogException(ex, "Произошла ошибка при обновлении зон");
 			}
 		}
 
@@ -175,7 +175,7 @@ namespace Basic.Device.Alarm.Detection
 				catch (System.Exception ex)
 				{
 					flag2 = new bool?(false);
-					Logger.Error(ex, "Произошла ошибка при обработке данных детекции");
+					Logger.LogException(ex, "Произошла ошибка при обработке данных детекции");
 				}
 				if (flag2.HasValue)
 				{

@@ -51,7 +51,7 @@ namespace Basic.Device.Storage.Archive
             }
             else
             {
-                if (_archiveSubParams.DvrSearchMode == DvrSearchMode.GreaterTime)
+                if (_archiveSubParams.DvrSearchMode == DvrSearchMode.Greater)
                 {
                     SetGreaterPlayTime();
                 }
