@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Gardalor;
+using QueueCounter.Common;
 
 internal sealed class ImageMasker
 {
@@ -278,6 +279,7 @@ internal static class DetectionPostProcessor
 internal static class DetectorConstants
 {
     public static string ImageSequenceLocation;
+    public static string ModuleFolder;
     public const int RetryCount = 10;
     public const int MaxFrameAgeSeconds = 120;
     public const double NmsIoUThreshold = 0.4d;
@@ -346,7 +348,7 @@ internal static class DetectionLogger
     private static void DrawDebugImage(ChannelFrame inputFrame,
         IEnumerable<Detection> detectedBounds, string message1, string outputPath)
     {
-        var img = BitmapConverter.ToBitmap(inputFrame.Image);
+        var img = ImageDataProcessor.ToBitmap(inputFrame.Image);
         var graphics = Graphics.FromImage(img);
         var w = inputFrame.Image.Width;
         var h = inputFrame.Image.Height;

@@ -1,9 +1,12 @@
+extern alias Part062;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using TensorFlow;
+using QueueCounter.Common;
+using TensorFlowLoader = Part062::TensorFlowLoader;
 
 internal sealed class QueueCounter2 : IDisposable
 {
@@ -31,7 +34,7 @@ internal sealed class QueueCounter2 : IDisposable
         // The flag starts as true and only a failed warm-up sets it to false, so it can read true
         // before the warm-up has finished.
         IsReady = true;
-        ModuleRegistry.EnsureInitialized();
+        TensorFlowLoader.LoadTensorFlow();
 
         var buffer = new TFBuffer(modelData);
         _graph = BuildGraph(buffer);

@@ -1,3 +1,4 @@
+extern alias Part062;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,6 +8,7 @@ using Gardalor.Analysis;
 using Localization;
 using QueueCounter.Common;
 using QueueCounter.Common.Events;
+using TensorFlowLoader = Part062::TensorFlowLoader;
 
 [Guid("35FC4843-AE5F-4954-8C38-B899224ED576")]
 [PluginGUILocalizedName("Plugins.QueueCounter.QueueCounterPluginName")]
@@ -19,7 +21,7 @@ internal sealed class QueueCounterAnalyst : VideoAnalyst
     private static readonly Guid ModuleId = Guid.Parse("35FC4843-AE5F-4954-8C38-B899224ED576");
     private readonly bool _debugVisualization;
     /// <summary>
-    /// Set once here; when true, Configure does nothing and every ProcessFrame only reports the
+    /// Set once here; when true, Initialize does nothing and every Process only reports the
     /// module as not installed.
     /// </summary>
     private readonly bool _moduleMissing;
@@ -37,7 +39,7 @@ internal sealed class QueueCounterAnalyst : VideoAnalyst
     public QueueCounterAnalyst()
     {
         string moduleFolder;
-        if (ModuleRegistry.GetInstalledModules().TryGetValue(ModuleId, out moduleFolder))
+        if (TensorFlowLoader.Modules.TryGetValue(ModuleId, out moduleFolder))
         {
             DetectorConstants.ModuleFolder = moduleFolder;
             _moduleMissing = false;
@@ -55,13 +57,13 @@ internal sealed class QueueCounterAnalyst : VideoAnalyst
         _debugVisualization = DetectionLogger.ReadDebugConfig().Item1;
     }
 
-    public override TimeSpan GetProcessInterval()
+    public override TimeSpan MinTimeBetweenFrames
     {
-        return TimeSpan.FromMilliseconds(500);
+        get { return TimeSpan.FromMilliseconds(500); }
     }
 
     public override void
-        Configure(Guid channelId, IPluginAnalystToolSet toolSet, PluginEnvironment pluginEnvironment)
+        Initialize(Guid channelId, IPluginAnalystToolSet toolSet, PluginEnvironment pluginEnvironment)
     {
         if (_moduleMissing)
             return;
@@ -70,7 +72,7 @@ internal sealed class QueueCounterAnalyst : VideoAnalyst
         _settings = channelSettings ?? ChannelSpecificSettings.GetDefaultSettings();
         _engine = QueueDetectionEngine.Instance;
 
-        // Without an initialized engine no handler or zones are registered; ProcessFrame then
+        // Without an initialized engine no handler or zones are registered; Process then
         // reports the engine state instead of using the empty lists.
         if (!_engine.IsInitialized)
             return;
@@ -97,7 +99,7 @@ internal sealed class QueueCounterAnalyst : VideoAnalyst
     }
 
     public override void
-        ProcessFrame(ImageData imageData, MotionMap motionMap, BackgroundImage backgroundImage)
+        Process(ImageData imageData, MotionMap motionMap, BackgroundImage backgroundImage)
     {
         if (_moduleMissing)
         {
@@ -116,7 +118,7 @@ internal sealed class QueueCounterAnalyst : VideoAnalyst
         foreach (var region in _maskRegions.Where(_ => _ != null))
         {
             var maskedImage =
-                ImageMasker.ApplyMask(imageData, region);
+                ImageMasker.CropToRegion(imageData, region);
             var channelFrame = new
                 ChannelFrame(_channelName,
                     region.Id, maskedImage,
@@ -125,13 +127,13 @@ internal sealed class QueueCounterAnalyst : VideoAnalyst
         }
     }
 
-    public override PluginSettings ApplySettings(Guid channelId, ISettingsHost settingsHost,
+    public override PluginSettings SetSettings(Guid channelId, ISettingsHost settingsHost,
         PluginSettings settings)
     {
         return settings;
     }
 
-    public override void Shutdown()
+    public override void Dispose()
     {
         if (_engine == null)
             return;
@@ -141,9 +143,9 @@ internal sealed class QueueCounterAnalyst : VideoAnalyst
             _engine.RemoveZone(zone.Id);
     }
 
-    public override object IsModuleInstalled()
+    public override object GetAdditionalInfo()
     {
-        return (bool?)ModuleRegistry.GetInstalledModules().ContainsKey(ModuleId);
+        return (bool?)TensorFlowLoader.Modules.ContainsKey(ModuleId);
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using Gardalor;
 using Gardalor.Analysis;
 using Localization;
+using Strings = Localization.Strings;
 using QueueCounter.Common;
 using QueueCounter.Common.Events;
 
@@ -23,7 +24,7 @@ internal class QueueCounterPlugin : IPlugin
         get { return Strings.Plugins.CrowdCounter.CrowdCounterPluginName; }
     }
 
-    public string ModuleKey
+    public string Manufacturer
     {
         get => "LtvGorizont";
     }

@@ -274,11 +274,11 @@ internal sealed class QueueDetectionEngine
     {
         try
         {
-            // Passed by ref so the queue can write the next id into it.
+            // Passed as out so the queue can write the next id into it.
             var zoneId = Guid.Empty;
             while (!ct.IsCancellationRequested)
             {
-                if (!_detectionQueue.TryGetNextItem(ref zoneId))
+                if (!_detectionQueue.TryGetNextItem(out zoneId))
                 {
                     await Task.Delay(100, ct);
                     continue;

@@ -1,11 +1,13 @@
 // Stand-in for TensorFlowSharp, the .NET binding of TensorFlow, and its native engine (neither is to be had here).
-// It holds the members that 028_Server calls and computes them in managed code: the operations that the program
-// builds itself (Const, Placeholder, Reshape, Cast, ExpandDims, Reverse, Div) run for real on their inputs, and a
-// session evaluates the fetched outputs from the fed inputs. A model imported with ImportGraphDef is not a TensorFlow
+// It holds the members that 028_Server and 042_part call and computes them in managed code: the operations that the
+// programs build themselves (Const, Placeholder, Reshape, Cast, ExpandDims, Reverse, Div, Sub, Maximum, Round, Shape,
+// Slice, ConcatV2, Stack, Pad, ResizeBilinear) run for real on their inputs, and a session evaluates the fetched
+// outputs from the fed inputs; its one device is the CPU. A model imported with ImportGraphDef is not a TensorFlow
 // GraphDef (those are refused with a TFException): the stand-in reads a single dense layer in its own format,
 // little-endian: "TFSD", the output node's name (int32 byte count, UTF-8), int32 input count, int32 output count,
 // float32 weights (output by output, one per input) and float32 biases. Its input is the tensor mapped in with
-// AddInputMapping; its output is a Float tensor of shape [1, outputs].
+// AddInputMapping; its output is a Float tensor of shape [1, outputs]. A model that starts "TFSR" instead gives its
+// output's shape after the name (int32 rank, then int32 dimensions whose product is the output count).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +24,29 @@ namespace TensorFlow
         UInt8 = 4,
         Int64 = 9,
         Bool = 10
+    }
+
+    public enum DeviceType
+    {
+        CPU,
+        GPU,
+        TPU
+    }
+
+    public class DeviceAttributes
+    {
+        internal DeviceAttributes(string name, DeviceType deviceType, long memoryLimitBytes)
+        {
+            Name = name;
+            DeviceType = deviceType;
+            MemoryLimitBytes = memoryLimitBytes;
+        }
+
+        public string Name { get; }
+
+        public DeviceType DeviceType { get; }
+
+        public long MemoryLimitBytes { get; }
     }
 
     public class TFException : Exception
@@ -46,12 +71,17 @@ namespace TensorFlow
     public class TFTensor : IDisposable
     {
         internal readonly TFDataType Type;
-        internal readonly long[] Shape;
+        public readonly long[] Shape;
         internal readonly double[] Values;
         private IntPtr data;
 
         /// <summary>A one-dimensional UInt8 tensor of the bytes.</summary>
         public TFTensor(byte[] bytes) : this(TFDataType.UInt8, new long[] { bytes.Length }, bytes.Select(b => (double)b).ToArray())
+        {
+        }
+
+        /// <summary>A one-dimensional Int32 tensor of the values.</summary>
+        public TFTensor(int[] values) : this(TFDataType.Int32, new long[] { values.Length }, values.Select(v => (double)v).ToArray())
         {
         }
 
@@ -230,7 +260,7 @@ namespace TensorFlow
         }
 
         /// <summary>A constant: a number or a one-dimensional array of bool, int, long or float.</summary>
-        public TFOutput Const(object value, string operName = null)
+        private static TFTensor ConstTensor(object value)
         {
             TFTensor tensor;
             switch (value)
@@ -244,6 +274,12 @@ namespace TensorFlow
                 case float f: tensor = new TFTensor(TFDataType.Float, new long[0], new double[] { f }); break;
                 default: throw new TFException("Unsupported constant " + value);
             }
+            return tensor;
+        }
+
+        public TFOutput Const(object value, string operName = null)
+        {
+            var tensor = ConstTensor(value);
             return Add("Const", operName, run => tensor);
         }
 
@@ -327,16 +363,212 @@ namespace TensorFlow
             });
         }
 
-        /// <summary>Element by element; a scalar y divides every element.</summary>
-        public TFOutput Div(TFOutput x, TFOutput y, string operName = null)
+        /// <summary>Element by element, a one-element side applied to every element of the other; x's type.</summary>
+        private TFOutput Elementwise(string type, TFOutput x, TFOutput y, string operName, Func<double, double, double> f)
         {
-            return Add("Div", operName, run =>
+            return Add(type, operName, run =>
             {
                 var a = run(x);
                 var b = run(y);
-                if (b.Values.Length != 1 && b.Values.Length != a.Values.Length)
-                    throw new TFException("Incompatible shapes for Div");
-                return new TFTensor(a.Type, a.Shape, a.Values.Select((v, i) => v / b.Values[b.Values.Length == 1 ? 0 : i]).ToArray());
+                if (a.Values.Length != b.Values.Length && a.Values.Length != 1 && b.Values.Length != 1)
+                    throw new TFException($"Incompatible shapes for {type}");
+                var shape = b.Values.Length > a.Values.Length || (b.Values.Length == a.Values.Length && b.Shape.Length > a.Shape.Length) ? b.Shape : a.Shape;
+                int n = Math.Max(a.Values.Length, b.Values.Length);
+                var result = new double[n];
+                for (int i = 0; i < n; i++)
+                    result[i] = f(a.Values[a.Values.Length == 1 ? 0 : i], b.Values[b.Values.Length == 1 ? 0 : i]);
+                return new TFTensor(a.Type, shape, result);
+            });
+        }
+
+        public TFOutput Div(TFOutput x, TFOutput y, string operName = null)
+        {
+            return Elementwise("Div", x, y, operName, (a, b) => a / b);
+        }
+
+        public TFOutput Sub(TFOutput x, TFOutput y, string operName = null)
+        {
+            return Elementwise("Sub", x, y, operName, (a, b) => a - b);
+        }
+
+        public TFOutput Maximum(TFOutput x, TFOutput y, string operName = null)
+        {
+            return Elementwise("Maximum", x, y, operName, Math.Max);
+        }
+
+        /// <summary>To the nearest whole number, halves to the even one.</summary>
+        public TFOutput Round(TFOutput x, string operName = null)
+        {
+            return Add("Round", operName, run =>
+            {
+                var t = run(x);
+                return new TFTensor(t.Type, t.Shape, t.Values.Select(v => Math.Round(v, MidpointRounding.ToEven)).ToArray());
+            });
+        }
+
+        /// <summary>A constant of the given type.</summary>
+        public TFOutput Const(object value, TFDataType dtype, string operName = null)
+        {
+            var t = ConstTensor(value);
+            return Add("Const", operName, run => new TFTensor(dtype, t.Shape, t.Values));
+        }
+
+        /// <summary>The dimensions of the input, as a one-dimensional Int32 tensor.</summary>
+        public TFOutput Shape(TFOutput input, TFDataType out_type = TFDataType.Int32, string operName = null)
+        {
+            return Add("Shape", operName, run =>
+            {
+                var t = run(input);
+                return new TFTensor(out_type, new long[] { t.Shape.Length }, t.Shape.Select(d => (double)d).ToArray());
+            });
+        }
+
+        private static long[] Strides(long[] shape)
+        {
+            var strides = new long[shape.Length];
+            long stride = 1;
+            for (int d = shape.Length - 1; d >= 0; d--)
+            {
+                strides[d] = stride;
+                stride *= shape[d];
+            }
+            return strides;
+        }
+
+        /// <summary>The block that starts at begin and has size (-1: to the end) in each dimension.</summary>
+        public TFOutput Slice(TFOutput input, TFOutput begin, TFOutput size, string operName = null)
+        {
+            return Add("Slice", operName, run =>
+            {
+                var t = run(input);
+                var start = run(begin).Values.Select(v => (long)v).ToArray();
+                var sizes = run(size).Values.Select(v => (long)v).ToArray();
+                if (start.Length != t.Shape.Length || sizes.Length != t.Shape.Length)
+                    throw new TFException("Expected begin and size to have one value per dimension of the input");
+                var shape = new long[t.Shape.Length];
+                for (int d = 0; d < shape.Length; d++)
+                {
+                    shape[d] = sizes[d] < 0 ? t.Shape[d] - start[d] : sizes[d];
+                    if (start[d] < 0 || shape[d] < 0 || start[d] + shape[d] > t.Shape[d])
+                        throw new TFException($"Expected size[{d}] in [0, {t.Shape[d] - start[d]}]");
+                }
+                var strides = Strides(t.Shape);
+                var outStrides = Strides(shape);
+                var result = new double[shape.Aggregate(1L, (a, d) => a * d)];
+                for (long i = 0; i < result.Length; i++)
+                {
+                    long source = 0;
+                    for (int d = 0; d < shape.Length; d++)
+                        source += (start[d] + i / outStrides[d] % shape[d]) * strides[d];
+                    result[i] = t.Values[source];
+                }
+                return new TFTensor(t.Type, shape, result);
+            });
+        }
+
+        /// <summary>Joins tensors of the same shape but at the axis, along it; stacked adds the axis first.</summary>
+        private TFOutput Join(string type, TFOutput[] values, Func<Func<TFOutput, TFTensor>, int> axisOf, bool stacked, string operName)
+        {
+            return Add(type, operName, run =>
+            {
+                var parts = values.Select(run).ToArray();
+                int axis = axisOf(run);
+                var shapes = parts.Select(p => stacked ? p.Shape.Take(axis).Concat(new long[] { 1 }).Concat(p.Shape.Skip(axis)).ToArray() : p.Shape).ToArray();
+                if (axis < 0 || axis >= shapes[0].Length)
+                    throw new TFException($"Axis {axis} out of range");
+                for (int i = 1; i < shapes.Length; i++)
+                    if (shapes[i].Length != shapes[0].Length || Enumerable.Range(0, shapes[0].Length).Any(d => d != axis && shapes[i][d] != shapes[0][d]))
+                        throw new TFException($"{type}: the shapes of the inputs do not match");
+                long outer = shapes[0].Take(axis).Aggregate(1L, (a, d) => a * d);
+                var result = new List<double>();
+                for (long o = 0; o < outer; o++)
+                    for (int i = 0; i < parts.Length; i++)
+                    {
+                        long chunk = shapes[i].Skip(axis).Aggregate(1L, (a, d) => a * d);
+                        for (long k = 0; k < chunk; k++)
+                            result.Add(parts[i].Values[o * chunk + k]);
+                    }
+                var shape = (long[])shapes[0].Clone();
+                shape[axis] = shapes.Sum(s => s[axis]);
+                return new TFTensor(parts[0].Type, shape, result.ToArray());
+            });
+        }
+
+        public TFOutput ConcatV2(TFOutput[] values, TFOutput axis, string operName = null)
+        {
+            return Join("ConcatV2", values, run => (int)run(axis).Values[0], false, operName);
+        }
+
+        public TFOutput Stack(TFOutput[] values, long? axis = 0, string operName = null)
+        {
+            return Join("Stack", values, run => (int)(axis ?? 0), true, operName);
+        }
+
+        /// <summary>Pads each dimension with zeros: paddings is [rank, 2], the count before and after.</summary>
+        public TFOutput Pad(TFOutput input, TFOutput paddings, string operName = null)
+        {
+            return Add("Pad", operName, run =>
+            {
+                var t = run(input);
+                var p = run(paddings);
+                if (p.Values.Length != 2 * t.Shape.Length)
+                    throw new TFException("The first dimension of paddings must be the rank of inputs");
+                var before = Enumerable.Range(0, t.Shape.Length).Select(d => (long)p.Values[2 * d]).ToArray();
+                var shape = Enumerable.Range(0, t.Shape.Length).Select(d => t.Shape[d] + before[d] + (long)p.Values[2 * d + 1]).ToArray();
+                if (before.Any(b => b < 0) || shape.Where((d, i) => d < t.Shape[i]).Any())
+                    throw new TFException("Paddings must be non-negative");
+                var strides = Strides(t.Shape);
+                var outStrides = Strides(shape);
+                var result = new double[shape.Aggregate(1L, (a, d) => a * d)];
+                for (long i = 0; i < t.Values.Length; i++)
+                {
+                    long target = 0;
+                    for (int d = 0; d < shape.Length; d++)
+                        target += (i / strides[d] % t.Shape[d] + before[d]) * outStrides[d];
+                    result[target] = t.Values[i];
+                }
+                return new TFTensor(t.Type, shape, result);
+            });
+        }
+
+        /// <summary>
+        /// Resizes [batch, height, width, channels] images to size (new height, new width) by bilinear interpolation
+        /// (a target pixel y samples the source at y * height / new height); the result is Float.
+        /// </summary>
+        public TFOutput ResizeBilinear(TFOutput images, TFOutput size, bool? align_corners = null, string operName = null)
+        {
+            return Add("ResizeBilinear", operName, run =>
+            {
+                var t = run(images);
+                var newSize = run(size).Values.Select(v => (int)v).ToArray();
+                if (t.Shape.Length != 4 || newSize.Length != 2 || newSize[0] <= 0 || newSize[1] <= 0)
+                    throw new TFException("ResizeBilinear takes a 4-D input and a positive size (height, width)");
+                long batch = t.Shape[0], height = t.Shape[1], width = t.Shape[2], channels = t.Shape[3];
+                int outHeight = newSize[0], outWidth = newSize[1];
+                double scaleY = (double)height / outHeight, scaleX = (double)width / outWidth;
+                var result = new double[batch * outHeight * outWidth * channels];
+                long o = 0;
+                for (long b = 0; b < batch; b++)
+                    for (int y = 0; y < outHeight; y++)
+                    {
+                        double sy = y * scaleY;
+                        long y0 = (long)sy, y1 = Math.Min(y0 + 1, height - 1);
+                        double fy = sy - y0;
+                        for (int x = 0; x < outWidth; x++)
+                        {
+                            double sx = x * scaleX;
+                            long x0 = (long)sx, x1 = Math.Min(x0 + 1, width - 1);
+                            double fx = sx - x0;
+                            for (long c = 0; c < channels; c++)
+                            {
+                                double V(long yy, long xx) => t.Values[((b * height + yy) * width + xx) * channels + c];
+                                double top = V(y0, x0) + (V(y0, x1) - V(y0, x0)) * fx;
+                                double bottom = V(y1, x0) + (V(y1, x1) - V(y1, x0)) * fx;
+                                result[o++] = (float)(top + (bottom - top) * fy);
+                            }
+                        }
+                    }
+                return new TFTensor(TFDataType.Float, new long[] { batch, outHeight, outWidth, channels }, result);
             });
         }
 
@@ -344,7 +576,8 @@ namespace TensorFlow
         public void ImportGraphDef(TFBuffer graphDef, TFImportGraphDefOptions options, string prefix = "")
         {
             var bytes = graphDef.Bytes;
-            if (bytes.Length < 16 || Encoding.ASCII.GetString(bytes, 0, 4) != "TFSD")
+            string magic = bytes.Length < 16 ? null : Encoding.ASCII.GetString(bytes, 0, 4);
+            if (magic != "TFSD" && magic != "TFSR")
                 throw new TFException("Invalid GraphDef");
             if (options == null || options.InputMappings.Count != 1)
                 throw new TFException("The model's input must be mapped to one tensor of this graph");
@@ -352,8 +585,17 @@ namespace TensorFlow
             using (var reader = new BinaryReader(new MemoryStream(bytes, 4, bytes.Length - 4)))
             {
                 string name = Encoding.UTF8.GetString(reader.ReadBytes(reader.ReadInt32()));
+                long[] shape = null;
+                if (magic == "TFSR")
+                {
+                    shape = new long[reader.ReadInt32()];
+                    for (int d = 0; d < shape.Length; d++)
+                        shape[d] = reader.ReadInt32();
+                }
                 int inputs = reader.ReadInt32();
                 int outputs = reader.ReadInt32();
+                if (shape != null && shape.Aggregate(1L, (a, d) => a * d) != outputs)
+                    throw new TFException("Invalid GraphDef");
                 if (inputs <= 0 || outputs <= 0 || reader.BaseStream.Length - reader.BaseStream.Position != 4L * outputs * (inputs + 1))
                     throw new TFException("Invalid GraphDef");
                 var weights = new float[outputs * inputs];
@@ -375,7 +617,7 @@ namespace TensorFlow
                             sum += weights[o * inputs + i] * x.Values[i];
                         y[o] = (float)sum;
                     }
-                    return new TFTensor(TFDataType.Float, new long[] { 1, outputs }, y);
+                    return new TFTensor(TFDataType.Float, shape ?? new long[] { 1, outputs }, y);
                 });
             }
         }
@@ -395,6 +637,12 @@ namespace TensorFlow
         public Runner GetRunner()
         {
             return new Runner();
+        }
+
+        /// <summary>The devices the session runs on: the CPU (with TensorFlow's default memory limit for it).</summary>
+        public DeviceAttributes[] ListDevices(object status = null)
+        {
+            return new[] { new DeviceAttributes("/job:localhost/replica:0/task:0/device:CPU:0", DeviceType.CPU, 268435456) };
         }
 
         public void Dispose() { }
