@@ -63,8 +63,8 @@ public abstract class FilesDownloader
     /// Starts with a limit of one item. The real limit is set from the size of the first file
     /// downloaded after Start.
     /// </summary>
-    private readonly DataQueue<DownloadedFile> _bufferToParse =
-        new DataQueue<DownloadedFile>(1, false, false);
+    private readonly Basic.Queues.DataQueue<DownloadedFile> _bufferToParse =
+        new Basic.Queues.DataQueue<DownloadedFile>(1, false, false);
 
     private readonly ManualResetEvent _parseBuffersReaderEvent = 
         new ManualResetEvent(false);
