@@ -22,12 +22,39 @@ namespace Gardalor.Util
         public static object Deserialize(byte[] bytes)
         {
             using (var stream = new MemoryStream(bytes))
-                return new BinaryFormatter().Deserialize(stream);
+                return Deserialize(stream);
         }
 
         public static object Deserialize(Stream stream)
         {
-            return new BinaryFormatter().Deserialize(stream);
+            return new BinaryFormatter { Binder = new ForwardedTypesBinder() }.Deserialize(stream);
+        }
+
+        /// <summary>
+        /// Finds the types that a stream names in an assembly that they were forwarded from ([TypeForwardedFrom], e.g.
+        /// "Common") among the loaded assemblies.
+        /// </summary>
+        private sealed class ForwardedTypesBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                try
+                {
+                    var type = Type.GetType(typeName + ", " + assemblyName);
+                    if (type != null)
+                        return type;
+                }
+                catch (IOException)
+                {
+                }
+                foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    var type = assembly.GetType(typeName);
+                    if (type != null)
+                        return type;
+                }
+                return null;
+            }
         }
 
         public static byte[] TrySerialize(object obj)

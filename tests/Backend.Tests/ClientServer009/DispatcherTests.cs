@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Backend.Tests.ClientServer009
 {
+    [Collection("ServerContext009")]
     public class DispatcherTests
     {
         [Fact]

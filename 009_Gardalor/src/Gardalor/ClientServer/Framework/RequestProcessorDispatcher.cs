@@ -226,7 +226,11 @@ namespace Gardalor.ClientServer
             if (authorizator == null)
                 return false;
             if (authorizator.AuthenticateSuperUser(authInfo))
+            {
+                // The super user is no user of the configuration: the processors see it as a user with its credentials.
+                user = new User { Name = authInfo.UserName, Password = authInfo.Password };
                 return true;
+            }
             user = authorizator.TryGetAuthenticatedUser(authInfo);
             return user != null;
         }
