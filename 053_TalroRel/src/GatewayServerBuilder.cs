@@ -6,7 +6,6 @@ using System.Threading;
 using Gardalor;
 using Gardalor.Archiving;
 using Gardalor.ClientServer;
-using MelneDorSDK.IpDevices.Requests.ChannelRequests;
 using Gardalor.Config;
 using Gardalor.Config.ConfigProviding;
 using Gardalor.ConfigProviding.Requests.Server.ArchiveInfo;
@@ -97,7 +96,7 @@ namespace TalroRel
                 }
                 catch (SocketException exception)
                 {
-                    Logger.MCLogger().LogExceptionError(exception, "Не удалось установить инфоканал к серверу");
+                    Logger.MCLogger().LogException(exception, "Не удалось установить инфоканал к серверу");
                 }
             }
 
@@ -125,7 +124,7 @@ namespace TalroRel
             }
             catch (Exception exception)
             {
-                Logger.MCLogger().LogExceptionError(exception, string.Empty);
+                Logger.MCLogger().LogException(exception, string.Empty);
                 appTerminator.TerminateApplication(1);
             }
             try
@@ -134,7 +133,7 @@ namespace TalroRel
             }
             catch (Exception exception)
             {
-                Logger.MCLogger().LogExceptionError(exception, "Не удалось установить приоритет");
+                Logger.MCLogger().LogException(exception, "Не удалось установить приоритет");
             }
             _cpuUsageLimit = Settings.CpuUsageLimit ?? default(int);
             IArchiveInfoRequestCreator archiveInfoRequestCreator =
@@ -151,7 +150,7 @@ namespace TalroRel
             }
             catch (Exception exception)
             {
-                Logger.MCLogger().LogExceptionError(exception, string.Empty);
+                Logger.MCLogger().LogException(exception, string.Empty);
                 appTerminator.TerminateApplication(1);
             }
         }
@@ -219,7 +218,7 @@ namespace TalroRel
             var port = 8080;
             if (_serverId != Guid.Empty)
             {
-                var server = _config.GetServerOrNull(_serverId);
+                var server = _config.GetServer(_serverId);
                 if (server != null)
                 {
                     ip = server.Ip;
@@ -257,7 +256,7 @@ namespace TalroRel
             }
             catch (Exception exception)
             {
-                Logger.MCLogger().LogExceptionError(exception, "Ошибка при сравнении объектов. sdh42543lj");
+                Logger.MCLogger().LogException(exception, "Ошибка при сравнении объектов. sdh42543lj");
                 throw;
             }
         }
@@ -271,7 +270,7 @@ namespace TalroRel
             }
             catch (ConfigProviderException exception)
             {
-                Logger.MCLogger().LogExceptionError(exception, "Ошибка при обновлении общей конфигурации.");
+                Logger.MCLogger().LogException(exception, "Ошибка при обновлении общей конфигурации.");
                 throw;
             }
             lock (_configChangedLock)

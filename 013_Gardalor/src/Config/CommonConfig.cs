@@ -19,6 +19,7 @@ namespace Gardalor.Config
             UserGroups = new List<UserGroup>();
             ChannelsConfig = new ChannelsConfig();
             ChannelsBindings = new Dictionary<Guid, ChannelBindings>();
+            MonitoringInfo = new MonitoringInfo();
         }
 
         public Guid Id { get; set; }
@@ -45,6 +46,8 @@ namespace Gardalor.Config
 
         /// <summary>What each user group may do with each channel, by channel id.</summary>
         public Dictionary<Guid, ChannelBindings> ChannelsBindings { get; set; }
+
+        public MonitoringInfo MonitoringInfo { get; set; }
 
         public SecServer GetServer(Guid serverId)
         {
@@ -99,6 +102,20 @@ namespace Gardalor.Config
         {
             AttachedAnalysts = new List<Guid>();
             ArchiveEnabled = true;
+            MainStreamSettings = new Gardalor.RealTimeFrameProviding.SubStreamParameters(StreamTypes.Main);
+            AlternativeStreamSettings = new Gardalor.RealTimeFrameProviding.SubStreamParameters(StreamTypes.Alternative);
+        }
+
+        /// <summary>The settings of the channel's main stream (format, frame rate, resolution ...).</summary>
+        public Gardalor.RealTimeFrameProviding.SubStreamParameters MainStreamSettings { get; set; }
+
+        /// <summary>The settings of the channel's alternative stream.</summary>
+        public Gardalor.RealTimeFrameProviding.SubStreamParameters AlternativeStreamSettings { get; set; }
+
+        /// <summary>The settings of the sub (alternative) stream, as a camera service takes them.</summary>
+        public Gardalor.RealTimeFrameProviding.SubStreamParameters ExtractSubStreamParameters()
+        {
+            return AlternativeStreamSettings;
         }
 
         public Guid Id { get; set; }
