@@ -6,6 +6,7 @@ namespace MiteNo
     using GUISDK;
     using GUISDK.Helpers;
     using Localization;
+    using Strings = Localization.Strings;
     using CalraTec;
     using System;
     using System.Collections.Generic;
@@ -17,6 +18,9 @@ namespace MiteNo
     using System.Text;
     using System.Threading.Tasks;
     using System.Windows;
+    using SyteLin.BeltaNo.DAL.Entities.Entity.Log;
+    using BeltaNoEventType = SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgType;
+    using BeltaNoEventSubType = SyteLin.BeltaNo.DAL.Entities.Entity.Log.LogMsgSubType;
 
     /// <summary>
     /// Plugin entry point. Initialize registers the event type and its processor with the host and
@@ -69,7 +73,7 @@ namespace MiteNo
     /// </summary>
     [Guid("9D2FCE03-04AD-4BC4-B267-7B88ADBD175A")]
     [Serializable]
-    [EventSaveable(EventSaveMode.Save, "beltanoevents", EventGenerationFrequency.Low)]
+    [EventSaveable(EventSaveMode.Special, "beltanoevents", EventGenerationFrequency.Low)]
     [EventLocalizedName("Plugins.Integration.BeltaNo.Event.EventName")]
     [EventTreePath("EventTree.Server", "EventTree.ServerEvents")]
     class BeltaNoEvent : RawEvent

@@ -46,12 +46,7 @@ namespace Backend.Tests.Plugins15
             public Database()
             {
                 File.WriteAllText(Table, "Event\tRemark\tTimeVal\tGUID\tZoneIndex\tIDComp\tPar1\tPar2\tPar3\tPar4\tDoorIndex\tRazdIndex\tHozOrgan\tHozGuest\tMode\tReaderIndex\n");
-                var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (!Directory.Exists(Path.Combine(dir.FullName, "stubs")))
-                    dir = dir.Parent;
-                var config = AppDomain.CurrentDomain.BaseDirectory.Contains("Release") ? "Release" : "Debug";
-                var exe = Path.Combine(dir.FullName, "stubs", "OrionDatabase", "bin", config, "net48", "OrionDatabase.exe");
-                _process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" \"" + Table + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
+                _process = StandIn.Start("OrionDatabase", "\"" + Table + "\" 0");
                 Port = int.Parse(_process.StandardOutput.ReadLine().Split(' ')[1]);
             }
 

@@ -64,6 +64,20 @@ namespace Backend.Tests.Plugins15
         }
     }
 
+    public static class StandIn
+    {
+        /// <summary>Starts the stand-in program stubs/name (built beside the tests' configuration) under mono, its output read by the caller.</summary>
+        public static System.Diagnostics.Process Start(string name, string arguments)
+        {
+            var dir = new System.IO.DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!System.IO.Directory.Exists(System.IO.Path.Combine(dir.FullName, "stubs")))
+                dir = dir.Parent;
+            var config = AppDomain.CurrentDomain.BaseDirectory.Contains("Release") ? "Release" : "Debug";
+            var exe = System.IO.Path.Combine(dir.FullName, "stubs", name, "bin", config, "net48", name + ".exe");
+            return System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\" " + arguments) { UseShellExecute = false, RedirectStandardOutput = true });
+        }
+    }
+
     /// <summary>One log manager whose loggers all write into Lines.</summary>
     public class TestLogManager : IMcLogMgr, IMcLogger
     {
