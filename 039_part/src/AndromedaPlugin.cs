@@ -16,7 +16,7 @@ public class AndromedaPlugin : Gardalor.IPlugin
 			return "AndromedaPlugin";
 		}
 	}
-	public string SdkName
+	public string Manufacturer
 	{
 		get
 		{
