@@ -3,7 +3,7 @@ using System.Text;
 using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Common;
-using Gardalor.Common.Extensions;
+using Gardalor.Archiving;
 using Gardalor.Config;
 using Gardalor.Frames.Video;
 using Gardalor.IpDevices;
@@ -28,7 +28,7 @@ namespace TalroRel.RequestProcessors
         private bool _gotDecoderInfo;
         readonly DependentAndSoundFrameQueue _queue = new DependentAndSoundFrameQueue(300, 20);
         private readonly ISoundFrameConverter _soundFrameConverter;
-        private IArchiveFramesProvider _archiveFramesProvider;
+        private ArchiveFramesProvider _archiveFramesProvider;
         private DateTime _lastFrameTimestamp = DateTime.MinValue;
         private ChannelStreamTypes _streamType;
         public ChannelStreamTypes? ChannelStreamType;
@@ -44,7 +44,7 @@ namespace TalroRel.RequestProcessors
         {
             _archiveFramesReceiverFabric = archiveFramesReceiverFabric;
             _gatewayRtChannelProvider = gatewayRtChannelProvider;
-            _soundFrameConverter = frameDecodingService.GetSoundFrameConverter();
+            _soundFrameConverter = frameDecodingService.CreateSoundFrameConverter();
         }
 
         protected override void AfterConstruct()
@@ -116,19 +116,19 @@ namespace TalroRel.RequestProcessors
                 {
                     // Sound goes into the same queue as video, taken from the audio stream paired
                     // with the chosen video stream, so the loop receives both interleaved.
-                    ChannelStreamTypes sndChStreamtype = _streamType == ChannelStreamTypes.MainVideo ? ChannelStreamTypes.MainAudio : ChannelStreamTypes.AlternativeAudio;
+                    ChannelStreamTypes sndChStreamtype = _streamType == ChannelStreamTypes.MainVideo ? ChannelStreamTypes.MainSound : ChannelStreamTypes.AlternativeSound;
                     rtChannel.AttachFrameQueue(sndChStreamtype, FramesQueueId, _queue);
                 }
             }
             else
             {
-                var provider = new ArchiveFramesProviderParams(
+                var provider = new ArchiveFramesParams(
                     channelId: _channelId, 
-                    start: _archiveStartTime,
-                    user: CurrentUser,
-                    speed: _archiveSpeed,
-                    isForvard: _isForward,
-                    needPlaySound: NeedPlaySound);
+                    earliestAvailableArchiveStartTime: _archiveStartTime,
+                    currentUser: CurrentUser,
+                    archiveSpeed: _archiveSpeed,
+                    isForward: _isForward,
+                    isSoundOn: NeedPlaySound);
 
                 _archiveFramesProvider = new ArchiveFramesProvider(_archiveFramesReceiverFabric, provider, _queue);
             }
@@ -183,7 +183,7 @@ namespace TalroRel.RequestProcessors
 
             // The window arguments 1 and 0 are passed as they stand. The header and metadata
             // writes below may block until the client accepts them.
-            using (var windowedStreamWriter = WindowedHttpResponseStreamFactory.Create(Response.OutputStream, 1, 0))
+            using (var windowedStreamWriter = new ChunkedWriter(Response.OutputStream, 1, 0))
             {
                 try
                 {
@@ -202,10 +202,10 @@ namespace TalroRel.RequestProcessors
                     // Header and metadata go out before any frame, as an FLV stream requires. They
                     // come from static methods, so they do not depend on the channel.
                     byte[] flvHeaderBytes = McFlvWriter.GetFlvHeaderBytes();
-                    windowedStreamWriter.Write(flvHeaderBytes, 0, flvHeaderBytes.Length); //allow blocking
+                    windowedStreamWriter.Write(flvHeaderBytes, 0, flvHeaderBytes.Length, false); //allow blocking
 
                     byte[] metaBytes = McFlvWriter.GetMetaBytes();
-                    windowedStreamWriter.Write(metaBytes, 0, metaBytes.Length); //allow blocking
+                    windowedStreamWriter.Write(metaBytes, 0, metaBytes.Length, false); //allow blocking
 
                     while (!_isFinished)
                     {
@@ -227,10 +227,10 @@ namespace TalroRel.RequestProcessors
                                     // The archive is running but nothing has come out of it within
                                     // a dequeue timeout. The client gets a no-frames tag and the
                                     // stream ends.
-                                    if (_archiveFramesProvider.IsRunned && _lastFrameTimestamp == DateTime.MinValue)
+                                    if (_archiveFramesProvider.EndOfArchive && _lastFrameTimestamp == DateTime.MinValue)
                                     {
                                         byte[] nftBytes = mcFlvWriter.GetNoFramesTagBytes(DateTime.UtcNow);
-                                        windowedStreamWriter.Write(nftBytes, 0, nftBytes.Length);
+                                        windowedStreamWriter.Write(nftBytes, 0, nftBytes.Length, false);
                                         _isFinished = true;
                                         break;
                                     }
@@ -238,10 +238,10 @@ namespace TalroRel.RequestProcessors
                                     // Frames were received earlier, and the queue is now empty
                                     // while the provider runs. This is treated as the end of the
                                     // archive.
-                                    if (_archiveFramesProvider.IsRunned && !_queue.HasData)
+                                    if (_archiveFramesProvider.EndOfArchive && !_queue.HasData)
                                     {
                                         byte[] lastBytes = mcFlvWriter.GetMelneDorEndOfArchiveTagBytes(DateTime.UtcNow);
-                                        windowedStreamWriter.Write(lastBytes, 0, lastBytes.Length);
+                                        windowedStreamWriter.Write(lastBytes, 0, lastBytes.Length, false);
 
                                         _isFinished = true;
                                         break;
@@ -275,7 +275,7 @@ namespace TalroRel.RequestProcessors
                                 _gotDecoderInfo = true;
                                 var rawH264IFrame = (RawH264IFrame)frame.FrameWrapper.Frame;
                                 byte[] decoderParamsBytes = McFlvWriter.GetAvcDecoderConfigurationRecord(rawH264IFrame.SpecInitData);
-                                windowedStreamWriter.Write(decoderParamsBytes, 0, decoderParamsBytes.Length);
+                                windowedStreamWriter.Write(decoderParamsBytes, 0, decoderParamsBytes.Length, false);
                             }
 
                             DateTime timestamp = frame.FrameWrapper.TimeStamp;
@@ -295,7 +295,7 @@ namespace TalroRel.RequestProcessors
                 }
                 catch (Exception e)
                 {
-                    GardalorLogger.log.Error("Exception in FLV Request Processor", e);
+                    Logger.LogException(e, "Exception in FLV Request Processor");
                     _isFinished = true;
                 }
                 finally
@@ -305,7 +305,7 @@ namespace TalroRel.RequestProcessors
             }
         }
 
-        private bool TryWriteSoundFrame(IWindowedStreamWriter windowedStreamWriter, McFlvWriter mcFlvWriter,
+        private bool TryWriteSoundFrame(ChunkedWriter windowedStreamWriter, McFlvWriter mcFlvWriter,
             FrameRef frame, DateTime frameTimestamp)
         {
             using (IReferencedBytes rawSoundFrame = _soundFrameConverter.GetSoundFragment(frame))
@@ -329,7 +329,7 @@ namespace TalroRel.RequestProcessors
             return true;
         }
 
-        private bool TrySliceAndWriteSoundFrame(IWindowedStreamWriter windowedStreamWriter, McFlvWriter mcFlvWriter,
+        private bool TrySliceAndWriteSoundFrame(ChunkedWriter windowedStreamWriter, McFlvWriter mcFlvWriter,
                                                 IReferencedBytes fragment, DateTime frameTimestamp)
         {
             // Pieces are sized evenly instead of cutting full _soundFragmentLength chunks plus a
@@ -382,29 +382,29 @@ namespace TalroRel.RequestProcessors
             return desiredPieceLengthInBytes + additional;
         }
 
-        private static bool TryWriteSoundFragment(IWindowedStreamWriter windowedStreamWriter, McFlvWriter mcFlvWriter,
+        private static bool TryWriteSoundFragment(ChunkedWriter windowedStreamWriter, McFlvWriter mcFlvWriter,
                                                   IReferencedBytes fragment, DateTime frameTimestamp)
         {
             byte[] pessBytes = mcFlvWriter.GetSoundTagBytes(fragment, frameTimestamp);
             // A false result from Write stops the stream. Callers propagate false, and the main
             // loop breaks out of it.
-            if (!windowedStreamWriter.Write(pessBytes, 0, pessBytes.Length))
+            if (!windowedStreamWriter.Write(pessBytes, 0, pessBytes.Length, false))
                 return false;
             return true;
         }
 
-        private static bool TryWriteVideoFrameWithTimestamp(IWindowedStreamWriter windowedStreamWriter,
+        private static bool TryWriteVideoFrameWithTimestamp(ChunkedWriter windowedStreamWriter,
                                                             McFlvWriter mcFlvWriter, FrameRef frame, DateTime frameTimestamp)
         {
             // Every video tag is preceded by a timestamp tag carrying the same frame time.
             byte[] tsBytes = mcFlvWriter.GetMelneDorTimestampTagBytes(frameTimestamp);
-            if (!windowedStreamWriter.Write(tsBytes, 0, tsBytes.Length))
+            if (!windowedStreamWriter.Write(tsBytes, 0, tsBytes.Length, false))
                 return false;
 
             IReferencedBytes rawFrame = frame.FrameWrapper.UndecodedRefData;
             bool isIFrame = frame.FrameWrapper.IsIFrame();
             byte[] frameBytes = mcFlvWriter.GetVideoTagBytes(rawFrame, isIFrame, frameTimestamp);
-            if (!windowedStreamWriter.Write(frameBytes, 0, frameBytes.Length))
+            if (!windowedStreamWriter.Write(frameBytes, 0, frameBytes.Length, false))
                 return false;
             return true;
         }

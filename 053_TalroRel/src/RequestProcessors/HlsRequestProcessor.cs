@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Gardalor;
+using Gardalor.Archiving;
 using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.RealTimeFrameProviding;
@@ -70,7 +71,7 @@ namespace TalroRel.RequestProcessors
                 }
             };
 
-        public HlsRequestProcessor(IHttpRequestValidator requestValidator, IAuthorizator authorizator,
+        public HlsRequestProcessor(IRequestValidator requestValidator, IAuthorizator authorizator,
             IArchiveFramesReceiverFabric archiveFramesReceiverFabric,
             IChannelsConfigReader channelsConfigReader,
             GatewayRtChannelProvider gatewayRtChannelProvider) : base(requestValidator, authorizator,
@@ -137,7 +138,7 @@ namespace TalroRel.RequestProcessors
 
             var hlsWorkerParameters = new HlsWorkerParameters(playListName, RequestProcessorPrefix, CurrentUser,
                 _streamType,
-                _isArchiveMode, _isForward, _archiveSpeed, _archiveStartTime, false);
+                _isArchiveMode, _isForward, _archiveSpeed, _archiveStartTime, false) { ChannelId = ChannelId };
 
             _hlsLogger.LogInfo("Create new worker with params {0}", hlsWorkerParameters.GetDebugStr());
             HlsWorkersCache.CrateHlsWorker(_archiveFramesReceiverFabric, _gatewayRtChannelProvider,
