@@ -59,14 +59,14 @@ internal class OnvifMediaService : IMedia
         foreach (var secChannel in this._channelProvider.GetOnvifCompatibleSecChannels())
         {
             var resolutionMain = _streamStatisticsUpdater.GetResolution(secChannel.Id, ChannelStreamTypes.Main);
-            var resolutionSub = _streamStatisticsUpdater.GetResolution(secChannel.Id, ChannelStreamTypes.Sub);
+            var resolutionSub = _streamStatisticsUpdater.GetResolution(secChannel.Id, ChannelStreamTypes.Alternative);
             var square = resolutionMain.GetSquare();
             var squareSub = resolutionSub.GetSquare();
             // The comparison is strict, so equal GetSquare values, including both zero before
             // statistics arrive, report the Sub stream. For example, values 12 and 3 pick Main,
             // while 3 and 3 pick Sub.
             var isMainStream = square > squareSub;
-            var streamType = isMainStream ? ChannelStreamTypes.Main : ChannelStreamTypes.Sub;
+            var streamType = isMainStream ? ChannelStreamTypes.Main : ChannelStreamTypes.Alternative;
             var resolutionLag = isMainStream ? resolutionMain : resolutionSub;
             // The frame rate comes from the same stream whose resolution is reported, so both
             // fields always describe one stream.
@@ -135,14 +135,14 @@ internal class OnvifMediaService : IMedia
                 var profile = this._profileGenerator.GenerateProfile(secChannel, profileKey);
                 profiles.Add(profile);
             }
-            // The alternative stream is exposed under StreamTypes.Sub. Its settings are not read
+            // The alternative stream is exposed under StreamTypes.Alternative. Its settings are not read
             // unless UseAlternativeStream is set.
             if (secChannel.UseAlternativeStream)
             {
                 var altStreamFormat = secChannel.AlternativeStreamSettings.StreamFormat;
                 if (this._channelProvider.IsVideoStreamFormatDistributionSupported(altStreamFormat))
                 {
-                    var profileKey = new StreamToken(secChannel.Id, StreamTypes.Sub);
+                    var profileKey = new StreamToken(secChannel.Id, StreamTypes.Alternative);
                     var profile = this._profileGenerator.GenerateProfile(secChannel, profileKey);
                     profiles.Add(profile);
                 }

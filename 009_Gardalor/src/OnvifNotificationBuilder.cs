@@ -30,7 +30,7 @@ internal class OnvifNotificationBuilder
 		_channelsConfigReader = channelsConfigReader;
 	}
 
-	public Notify CreateNotificationMessage(IArchiveEvent onvifCompatibleEvent, string[] onvifEventTopics)
+	public Notify CreateNotificationMessage(CoreEvent onvifCompatibleEvent, string[] onvifEventTopics)
 	{
 		NotificationMessageModel model = GetNotificationMessageModel(onvifCompatibleEvent);
 		// Several topics go into one ConcreteSet expression: {"a", "b"} becomes "a|b".
@@ -109,7 +109,7 @@ internal class OnvifNotificationBuilder
 		return value.ToString();
 	}
 
-	private NotificationMessageModel GetNotificationMessageModel(IArchiveEvent coreEvent)
+	private NotificationMessageModel GetNotificationMessageModel(CoreEvent coreEvent)
 	{
 		Dictionary<string, string> sourceProperties = GetSourceProperties(coreEvent.ChannelId);
 		Dictionary<string, string> dataProperties = ExtractOnvifEventFieldsWithValues(coreEvent.RawEvent);
@@ -121,9 +121,9 @@ internal class OnvifNotificationBuilder
 		ChannelFullConfig config = _channelsConfigReader.FindChannelConfig(channelId);
 		// An unknown channel still produces a message, with camera name "NotAvailable" and an
 		// empty-Guid token.
-		string cameraName = config?.Name ?? "NotAvailable";
+		string cameraName = config?.ChDef.Name ?? "NotAvailable";
 
-		Guid sourceToken = config?.Id ?? Guid.Empty;
+		Guid sourceToken = config?.ChDef.Id ?? Guid.Empty;
 
 		return new Dictionary<string, string>
 		{

@@ -11,7 +11,7 @@ internal class OnvifServiceHostFactory
     /// using username token over <paramref name="ov"/> message version, having endpoints with <paramref name="httpPath"/>
     /// and <paramref name="httpsPath"/>.
     /// </summary>
-    public static ServiceHost CreateHttpAndHttpsServiceHost(object si, Type sc, string httpPath, string httpsPath,
+    public static ServiceHost CreateHost(object si, Type sc, string httpPath, string httpsPath,
         string wsSecurityUsername, MessageVersion ov)
     {
         ServiceHost sh = CreateBaseServiceHost(si, true);

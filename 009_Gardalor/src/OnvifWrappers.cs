@@ -85,9 +85,9 @@ class OnvifChannelProvider
 
 	public bool IsVideoStreamFormatDistributionSupported(VideoStreamFormats videoStreamFormat) {
 		return  // MPEG4 (H.264) on priority
-			videoStreamFormat == VideoStreamFormats.MPEG4 ||
+			videoStreamFormat == VideoStreamFormats.H264 ||
 			// JPEG (MJPEG) is supported if IsMjpegEnabled flag is set
-			(_rtspServerSettings.IsMjpegEnabled && videoStreamFormat == VideoStreamFormats.JPEG);
+			(_rtspServerSettings.IsMjpegEnabled && videoStreamFormat == VideoStreamFormats.MJPEG);
 	}
 
 	/// <summary>
@@ -234,7 +234,7 @@ class OnvifProfileGenerator
 		ChannelStreamTypes streamType = token.StreamType == StreamTypes.Alternative ? ChannelStreamTypes.Alternative
 			: ChannelStreamTypes.Main;
 
-		Resolution resolution = _streamTypeResolver.GetVideoChannelResolution(channelDefinition.Id, streamType);
+		Resolution resolution = _streamTypeResolver.GetResolution(channelDefinition.Id, streamType);
 		var imageSize = new IntRectangle()
 		{
 			height = resolution.Height,
@@ -261,7 +261,7 @@ class OnvifProfileGenerator
 		bool alternative = token.StreamType == StreamTypes.Alternative;
 
 		ChannelStreamTypes streamType = alternative == true ? ChannelStreamTypes.Alternative : ChannelStreamTypes.Main;
-		Resolution resolution = _streamTypeResolver.GetVideoChannelResolution(channelDefinition.Id, streamType);
+		Resolution resolution = _streamTypeResolver.GetResolution(channelDefinition.Id, streamType);
 
 		int videoMaxBitrate = _streamTypeResolver.GetBitrate(channelDefinition.Id, streamType);
 		int gopLegth = _streamTypeResolver.GetGovLength(channelDefinition.Id, streamType);
@@ -285,7 +285,7 @@ class OnvifProfileGenerator
 
 		var name = GenerateObjectName(channelDefinition.Name, token);
 		VideoStreamFormats format = (alternative ? channelDefinition.AlternativeStreamSettings : channelDefinition.MainStreamSettings).StreamFormat;
-		var encoding = format == VideoStreamFormats.JPEG ? VideoEncoding.JPEG : VideoEncoding.H264;
+		var encoding = format == VideoStreamFormats.MJPEG ? VideoEncoding.JPEG : VideoEncoding.H264;
 		var config = new VideoEncoderConfiguration()
 		{
 			token = token.ToString(),

@@ -175,6 +175,9 @@ namespace Gardalor.Config
 
         public StreamTypes ArchiveStreamType { get; set; }
 
+        /// <summary>The stream that the channel's analytics (detectors, analysts) work on.</summary>
+        public StreamTypes AnalyseStreamType { get; set; }
+
         /// <summary>The camera's login and password.</summary>
         public string Login { get; set; }
 

@@ -72,6 +72,8 @@ namespace Gardalor.IpDevices
         ArchiveVideo = 128,
         [System.ComponentModel.Description("LormeNex.IpDevices.ChannelStreamTypes.ArchiveSound")]
         ArchiveSound = 256,
+        /// <summary>The main video stream under the name the channel users give it.</summary>
+        Main = MainVideo,
         /// <summary>The alternative video stream under the name the device drivers use.</summary>
         Alternative = AlternativeVideo,
         /// <summary>The stream of a camera's own analytics scenarios (it carries the control port on such cameras).</summary>

@@ -50,6 +50,16 @@ namespace Gardalor.RealTimeFrameProviding.Statistics
             return TryGetMeanInterval(_samples.Where(s => s.IsKeyFrame).ToArray(), out intervalMs);
         }
 
+        /// <summary>
+        /// The frame size of the stream. The live frames of this server carry no picture size (it is known only once a
+        /// frame is decoded), so the statistics hold none and this is false: callers keep their default size.
+        /// </summary>
+        public bool TryGetStreamSize(out StreamSizeStatistic streamSize)
+        {
+            streamSize = null;
+            return false;
+        }
+
         private static bool TryGetMeanInterval(Sample[] samples, out double intervalMs)
         {
             intervalMs = 0;
@@ -58,6 +68,17 @@ namespace Gardalor.RealTimeFrameProviding.Statistics
             intervalMs = (samples[samples.Length - 1].ArrivalUtc - samples[0].ArrivalUtc).TotalMilliseconds / (samples.Length - 1);
             return true;
         }
+    }
+
+    /// <summary>The picture size of a stream's frames.</summary>
+    public class StreamSizeStatistic
+    {
+        public StreamSizeStatistic(Int32Size size)
+        {
+            Size = size;
+        }
+
+        public Int32Size Size { get; private set; }
     }
 
     /// <summary>The statistics of the streams of a live channel, by stream type.</summary>

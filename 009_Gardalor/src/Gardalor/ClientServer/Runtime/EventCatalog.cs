@@ -17,6 +17,19 @@ public class EventCatalog
 
     /// <summary>The events by the GUID of their type; the server's plug-in loading fills it.</summary>
     public Dictionary<Guid, EventDescription> EventDescriptions { get; private set; } = new Dictionary<Guid, EventDescription>();
+
+    /// <summary>The analysers (analyst plug-ins) by id with the attribute that names them; the server's plug-in loading fills it.</summary>
+    public Dictionary<Guid, AnalyserConfigAttribute> AnalysersConfigAttributes { get; private set; } = new Dictionary<Guid, AnalyserConfigAttribute>();
+
+    /// <summary>The complex analysers (built of several analysers) by id, the same way.</summary>
+    public Dictionary<Guid, AnalyserConfigAttribute> ComplexAnalysersConfigAttributes { get; private set; } = new Dictionary<Guid, AnalyserConfigAttribute>();
+}
+
+/// <summary>Describes an analyser's configuration: the short name that lists and ONVIF show for it.</summary>
+[AttributeUsage(AttributeTargets.Class)]
+public class AnalyserConfigAttribute : Attribute
+{
+    public string ShortName { get; set; }
 }
 
 /// <summary>The server's catalog of device types and events.</summary>

@@ -24,7 +24,7 @@ namespace Gardalor.ClientServer.Onvif.ServiceReferences.DeviceManagement
             [System.ServiceModel.XmlSerializerFormat]
             [System.ServiceModel.OperationContractAttribute(Action="http://www.onvif.org/ver10/device/wsdl/SetSystemDateAndTime")]
             [System.ServiceModel.ServiceKnownType(typeof(DeviceEntity))]
-            void SetSystemDateAndTime(Gardalor.ClientServer.Onvif.ServiceReferences.DeviceManagement.SetDateTimeType DateTimeType, bool DaylightSavings, Gardalor.ClientServer.Onvif.ServiceReferences.DeviceManagement.TimeZone TimeZone, System.DateTime UTCDateTime);
+            void SetSystemDateAndTime(Gardalor.ClientServer.Onvif.ServiceReferences.DeviceManagement.SetDateTimeType DateTimeType, bool DaylightSavings, Gardalor.ClientServer.Onvif.ServiceReferences.DeviceManagement.TimeZone TimeZone, Gardalor.ClientServer.Onvif.ServiceReferences.DeviceManagement.DateTime UTCDateTime);
             
             [System.ServiceModel.ServiceKnownType(typeof(DeviceEntity))]
             [System.ServiceModel.XmlSerializerFormat]
