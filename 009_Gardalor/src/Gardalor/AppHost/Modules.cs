@@ -1,5 +1,6 @@
 using System;
 using Gardalor.ClientServer;
+using Gardalor.Config;
 
 namespace Gardalor.Config
 {
@@ -30,5 +31,55 @@ namespace Gardalor.Config.ConfigProviding
             : base(serverUrl)
         {
         }
+    }
+}
+
+namespace Gardalor
+{
+    /// <summary>The IP devices of a program that drives cameras itself; a program that takes its video from servers (the gateway) registers none.</summary>
+    public class LightIpDevicesModule : ProductSubmodule
+    {
+    }
+
+    /// <summary>The archive services of a program: the state of the system's archives.</summary>
+    public class StorageModule : ProductSubmodule
+    {
+        public override void RegisterServices(IServiceRegistrator serviceRegistrator, IEnvironment environment)
+        {
+            serviceRegistrator.RegisterType<Gardalor.ConfigProviding.Requests.Server.ArchiveInfo.IArchiveInfoService,
+                Gardalor.ConfigProviding.Requests.Server.ArchiveInfo.ArchiveInfoService>();
+        }
+    }
+
+    /// <summary>Access to video kept by servers: frame decoding, the servers' archives, the request validator.</summary>
+    public class VideoAccessModule : ProductSubmodule
+    {
+        public override void RegisterServices(IServiceRegistrator serviceRegistrator, IEnvironment environment)
+        {
+            serviceRegistrator.RegisterType<IFrameDecodingService, FrameDecodingService>();
+            serviceRegistrator.RegisterType<Gardalor.Archiving.IArchiveFramesReceiverFabric, Gardalor.Archiving.ArchiveFramesReceiverFabric>();
+            serviceRegistrator.RegisterType<Gardalor.Archiving.IArchiveFramesReceiverFabricS, Gardalor.Archiving.ArchiveFramesReceiverFabric>();
+            serviceRegistrator.RegisterType<IRequestValidator, RequestValidator>();
+        }
+    }
+
+    /// <summary>The system of several servers: which server serves a channel, the servers of the configuration.</summary>
+    public class EnterpriseModule : ProductSubmodule
+    {
+        public override void RegisterServices(IServiceRegistrator serviceRegistrator, IEnvironment environment)
+        {
+            serviceRegistrator.RegisterType<Gardalor.Config.ConfigProviding.IServerForChannelResolver, Gardalor.ConfigAcquiring.ChannelsConfigReader>();
+            serviceRegistrator.RegisterType<IMultiServerConfigReader, MultiServerConfigReader>();
+        }
+    }
+}
+
+namespace MelneDorSDK.CaptureDevice
+{
+    using Gardalor;
+
+    /// <summary>The capture boards of a program that records analog video itself; a program that takes its video from servers registers none.</summary>
+    public class VideoCaptureDevicesModule : ProductSubmodule
+    {
     }
 }
