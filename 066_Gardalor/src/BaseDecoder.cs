@@ -29,11 +29,11 @@ public interface IDecoderService : IService
     /// </summary>
     /// <param name="frame">Фрейм со звуком.</param>
     /// <returns>Декодер звука.</returns>
-    Gardalor.Sound.SoundDecoder CreateSoundDecoderFromFrame(Gardalor.Sound.SoundFrame frame);
+    Gardalor.Sound.SoundDecoder CreateSoundDecoderFromFrame(Gardalor.Frames.Sound.RawSoundFrame frame);
     /// <summary>
     /// Takes an existing decoder together with the frame, unlike CreateSoundDecoderFromFrame.
     /// </summary>
-    Gardalor.Sound.SoundDecoder CreateSoundDecoderFromFrameEx(Gardalor.Sound.SoundDecoder decoder, Gardalor.Sound.SoundFrame frame);
+    Gardalor.Sound.SoundDecoder CreateSoundDecoderFromFrameEx(Gardalor.Sound.SoundDecoder decoder, Gardalor.Frames.Sound.RawSoundFrame frame);
 } //IDecoderService
 
 /// <summary>Базовый класс управляемых декодеров.</summary>

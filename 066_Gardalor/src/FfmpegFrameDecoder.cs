@@ -25,7 +25,7 @@ internal class FfmpegFrameDecoder: VideoDecoderBase, IDisposable {
       }
    }
    public override Int32 InitializeWithSpec(Byte[] buf) {
-      return 0;
+      return _decoder.InitializeWithSpec(buf);
    }
    /// <summary>
    /// Декодирование сжатных байт в массив байтов указанного пиксельного формата

@@ -37,7 +37,7 @@ public unsafe static class FrameConversion {
       Int32 dstStride = BitMath.GetStride(dstW, PixelFormatInfo.GetBitsPerPixel(decodedImage.PixelFormat));
 
       ImageScaler.CopyWithPadding(
-         imageInformation.Data,
+         imageInformation.ImageData,
          decodedImage.Data,
          0,
          srcW, srcH,

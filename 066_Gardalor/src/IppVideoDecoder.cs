@@ -89,7 +89,7 @@ internal class IppVideoDecoder : IDisposable
             GCHandle gcOption = GCHandle.Alloc(SpecInitData, GCHandleType.Pinned);
             try
             {
-                res = IppDecoderNative.InitDecoder(ref instance, codecID);
+                res = IppDecoderNative.CreateEx(ref instance, codecID);
                 // This result overwrites the InitDecoder result, so only the extradata call's
                 // return code decides success.
                 res = IppDecoderNative.SetExtradataBuffer(ref instance, gcOption.AddrOfPinnedObject(), (uint)SpecInitData.Length);

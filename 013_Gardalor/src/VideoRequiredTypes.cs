@@ -1,0 +1,15 @@
+using System;
+
+namespace Gardalor
+{
+    /// <summary>What a video decoder is asked to give for a frame (and, after decoding, what it gave).</summary>
+    [Flags]
+    public enum VideoRequiredTypes
+    {
+        /// <summary>The decoded picture in the decoder's output format (DecodedFrame2.ImageData).</summary>
+        RawImageData = 1,
+
+        /// <summary>The picture converted for display (ConvertedFrame).</summary>
+        Image = 2
+    }
+}
