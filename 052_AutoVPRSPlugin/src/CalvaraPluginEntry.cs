@@ -17,11 +17,11 @@ class CalvaraPluginEntry : IPlugin
     {
         get
         {
-            return Localization.Strings.AutoVPRSPlugin.Name + ". " + Localization.Strings.AutoVPRSPlugin.CalvaraPluginName + ".";
+            return Localization.Strings.AutoVPRSPlugin.Plugin.Name + ". " + Localization.Strings.AutoVPRSPlugin.Plugin.CalvaraPluginName + ".";
         }
     }
 
-    public string ProductKey
+    public string Manufacturer
     {
         get
         {

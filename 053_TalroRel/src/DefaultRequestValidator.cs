@@ -4,7 +4,6 @@ using Gardalor.Analysis.CrossCameraTracking;
 using Gardalor.Archiving.InteractiveSearch;
 using Gardalor.Config;
 using Gardalor.ClientServer; 
-using Gardalor.IpDevices.Commands;
 using Gardalor.RealTimeFrameProviding; 
 using Localization;
 
@@ -25,24 +24,24 @@ namespace TalroRel
 			_channelsConfigReader = channelsConfigReader;
 		}
 
-		public Exception ValidateProxyRequest(ProxyRequest request, ClientData clientData)
+		public Exception ValidateProxyRequest(ServerRequest request, ClientData clientData)
 		{
 			return ValidateProxyServerRealTimeRequest(request.AuthInfo, request.ChannelId, clientData);
 		}
 
-		public Exception ValidateChannelCommandRequest(AuthInfo authInfo, ChannelCommand channelCommand, ClientData clientData)
+		public Exception ValidateChannelCommandRequest(AuthInfo authInfo, RawChannelCommand channelCommand, ClientData clientData)
 		{
 			User user = _authorizator.TryGetAuthenticatedUser(authInfo);
 
 			if (user == null)
 			{
-				return new IncorrectLoginOrPasswordException(Strings.Common.MsgWrongAuthentificate);
+				return new ServerNotAuthentificatedException(Strings.Common.MsgWrongAuthentificate);
 			}
 
 			// Only manual-recording and PTZ commands need a group right; every other command
 			// passes for any authenticated user.
-			if ((channelCommand is SwitchManualRecCommand && !user.Group.CanManageRec) ||
-				(channelCommand is PtzCommand && !user.Group.CanPTZ))
+			if ((channelCommand is RawSwitchManualRecCommand && !user.Group.CanManageRec) ||
+				(channelCommand is RawPtzCommand && !user.Group.CanPTZ))
 			{
 				return new ServerRequestErrorException(Strings.Common.MsgNotAuthorizated);
 			}
@@ -61,7 +60,7 @@ namespace TalroRel
 
 			if (user == null)
 			{
-				return new IncorrectLoginOrPasswordException(Strings.Common.MsgWrongAuthentificate);
+				return new ServerNotAuthentificatedException(Strings.Common.MsgWrongAuthentificate);
 			}
 
 			ChannelFullConfig channelConfig = _channelsConfigReader.FindChannelConfig(channelId);
@@ -104,7 +103,7 @@ namespace TalroRel
 
 				if (user == null)
 				{
-					return new IncorrectLoginOrPasswordException(Strings.Common.MsgWrongAuthentificate);
+					return new ServerNotAuthentificatedException(Strings.Common.MsgWrongAuthentificate);
 				}
 
 				ChannelFullConfig channelConfig = _channelsConfigReader.FindChannelConfig(channelId);
@@ -118,7 +117,7 @@ namespace TalroRel
 			}
 			catch (Exception e)
 			{
-				Log.Error(e.ToString());
+				Logger.LogError(e.ToString());
 				return e;
 			}
 		}
@@ -144,7 +143,7 @@ namespace TalroRel
 			}
 			catch (Exception e)
 			{
-				Log.Error(e.ToString());
+				Logger.LogError(e.ToString());
 				return e;
 			}
 		}
@@ -184,7 +183,7 @@ namespace TalroRel
 			}
 			catch (Exception e)
 			{
-				Log.Error(e.ToString());
+				Logger.LogError(e.ToString());
 				return e;
 			}
 		}
@@ -210,7 +209,7 @@ namespace TalroRel
 			}
 			catch (Exception e)
 			{
-				Log.Error(e.ToString());
+				Logger.LogError(e.ToString());
 				return e;
 			}
 		}
@@ -231,7 +230,7 @@ namespace TalroRel
 			}
 			catch (Exception e)
 			{
-				Log.Error(e.ToString());
+				Logger.LogError(e.ToString());
 				return false;
 			}
 		}

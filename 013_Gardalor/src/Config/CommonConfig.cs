@@ -53,6 +53,11 @@ namespace Gardalor.Config
         {
             return Servers.FirstOrDefault(s => s.Id == serverId);
         }
+
+        public bool HasServer(Guid serverId)
+        {
+            return Servers.Any(s => s.Id == serverId);
+        }
     }
 
     /// <summary>A server of the system.</summary>
@@ -75,9 +80,13 @@ namespace Gardalor.Config
         public ChannelsConfig()
         {
             SecChannels = new List<SecChannel>();
+            RootSecObject = new SecObject();
         }
 
         public List<SecChannel> SecChannels { get; set; }
+
+        /// <summary>The root of the tree of security objects (folders of channels).</summary>
+        public SecObject RootSecObject { get; set; }
 
         public SecChannel GetChannel(Guid channelId)
         {
@@ -93,6 +102,20 @@ namespace Gardalor.Config
         {
             AttachedAnalysts = new List<Guid>();
             ArchiveEnabled = true;
+            MainStreamSettings = new Gardalor.RealTimeFrameProviding.SubStreamParameters(StreamTypes.Main);
+            AlternativeStreamSettings = new Gardalor.RealTimeFrameProviding.SubStreamParameters(StreamTypes.Alternative);
+        }
+
+        /// <summary>The settings of the channel's main stream (format, frame rate, resolution ...).</summary>
+        public Gardalor.RealTimeFrameProviding.SubStreamParameters MainStreamSettings { get; set; }
+
+        /// <summary>The settings of the channel's alternative stream.</summary>
+        public Gardalor.RealTimeFrameProviding.SubStreamParameters AlternativeStreamSettings { get; set; }
+
+        /// <summary>The settings of the sub (alternative) stream, as a camera service takes them.</summary>
+        public Gardalor.RealTimeFrameProviding.SubStreamParameters ExtractSubStreamParameters()
+        {
+            return AlternativeStreamSettings;
         }
 
         public Guid Id { get; set; }
@@ -156,6 +179,14 @@ namespace Gardalor.Config
         public string Login { get; set; }
 
         public string Password { get; set; }
+
+        /// <summary>What a camera driver needs to connect to the channel's camera.</summary>
+        public Gardalor.RealTimeFrameProviding.ConnectionParameters ExtractConnectionParameters()
+        {
+            return new Gardalor.RealTimeFrameProviding.ConnectionParameters(Id, Ip, 0, DevTypeId, false, false, IsSoundOn,
+                IsTransmitSoundOn, Login, Password, false, IsPTZ, false, false, null, default(Gardalor.RealTimeFrameProviding.PanoramicMode),
+                null, null, false, false, false);
+        }
     }
 
     /// <summary>The user groups that are refused a channel's live video or its archive.</summary>
@@ -167,6 +198,15 @@ namespace Gardalor.Config
             RealTimeForbiddenGroups = new List<Guid>();
             ArchiveForbiddenGroups = new List<Guid>();
         }
+
+        /// <summary>The server that runs the channel.</summary>
+        public Guid ServerId { get; set; }
+
+        /// <summary>The server that runs the channel while its own server is down.</summary>
+        public Guid ReservedServerId { get; set; }
+
+        /// <summary>The server that the channel's archive is replicated to.</summary>
+        public Guid ReplicationServerId { get; set; }
 
         public List<Guid> RealTimeForbiddenGroups { get; set; }
 

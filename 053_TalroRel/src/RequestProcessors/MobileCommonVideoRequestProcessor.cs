@@ -6,6 +6,7 @@ using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.IpDevices;
+using Gardalor.Archiving;
 using Gardalor.NewArchive;
 using Gardalor.Queues;
 using Gardalor.RealTimeFrameProviding;
@@ -67,7 +68,7 @@ namespace TalroRel.RequestProcessors
         private const int OneFrameWaitTimeout = 1500;
 
         private ArchiveFrameEncoder _archiveFrameEncoder;
-        private ArchiveFramesReceiver _archiveProvider;
+        private ArchivePlayer _archiveProvider;
 
         private VideoStreamFormats _streamFormat;
 
@@ -91,7 +92,7 @@ namespace TalroRel.RequestProcessors
             _frameDecodingService = frameDecodingService;
             _archiveFramesReceiverFabric = archiveFramesReceiverFabric;
             _channelProvider = channelProvider;
-            _soundFrameConverter = frameDecodingService.GetDefaultSoundFrameConverter();
+            _soundFrameConverter = frameDecodingService.CreateSoundFrameConverter();
         }
 
         protected override void AfterConstruct()
@@ -107,7 +108,7 @@ namespace TalroRel.RequestProcessors
                 }
                 catch
                 {
-                    Util.Log("Parsing \"withcontenttype\" parameter is failed");
+                    Log("Parsing \"withcontenttype\" parameter is failed");
                 }
             }
             if (_withContentType)
@@ -135,12 +136,12 @@ namespace TalroRel.RequestProcessors
 
         private void InitArchive()
         {
-            _archiveProvider = new ArchiveFramesReceiver(_archiveFramesReceiverFabric, ExistentRealtimeCameraChannelId, CurrentUser, null, false);
+            _archiveProvider = new ArchivePlayer(_archiveFramesReceiverFabric, ExistentRealtimeCameraChannelId, CurrentUser, null, false);
 
-            _archiveProvider.AddOnFrameReceived((sourceId, frameWithId) => FrameCameFromArchiveFrameChannel(frameWithId));
+            _archiveProvider.SetReadCallback((sourceId, frameWithId) => FrameCameFromArchiveFrameChannel(frameWithId));
             // The flag argument is true for reverse playback or speeds of 2 and above. Keep the
             // archive frame callback cheap, because it runs on the provider's thread.
-            _archiveProvider.Play(_isForward, _archiveSpeed, true, NeedPlaySound, false, _archiveStartTime, !_isForward || _archiveSpeed >= 2,
+            _archiveProvider.Play(_isForward, _archiveSpeed, true, NeedPlaySound, 0, _archiveStartTime, !_isForward || _archiveSpeed >= 2,
                 false, false, SearchTypes.None);
             ChangeArchiveFrameEncoder();
         }
@@ -156,7 +157,7 @@ namespace TalroRel.RequestProcessors
             // ends after the first frame.
             if (NeedPlaySound && !_oneFrameOnly)
             {
-                _channelProvider.FindRealTimeCameraChannelForUser(CameraId, CurrentUser).AttachFrameQueue(ChannelStreamTypes.AudioStream, FramesQueueId, _queue);
+                _channelProvider.FindRealTimeCameraChannelForUser(CameraId, CurrentUser).AttachFrameQueue(ChannelStreamTypes.MainSound, FramesQueueId, _queue);
             }
         }
 
@@ -215,13 +216,13 @@ namespace TalroRel.RequestProcessors
             return frameEncoder;
         }
 
-        private void FrameCameFromArchiveFrameChannel(FrameAndIdPair frameWithId)
+        private void FrameCameFromArchiveFrameChannel(ArchiveFrameData frameWithId)
         {
             try
             {
                 // A non-null LastFrameId marks the archive end. The loop in ProcessRequest stops
                 // only after both queues have drained, so every remaining frame is still sent.
-                if (frameWithId.LastFrameId != null)
+                if (frameWithId.EnqOfArchive != null)
                 {
                     _endOfArchive = true;
                     // посылаем в кодер фрейм доливки
@@ -249,7 +250,7 @@ namespace TalroRel.RequestProcessors
             }
             catch (Exception ex)
             {
-                Util.Log(ex,"Error in recieving frames from archive");
+                Log(ex,"Error in recieving frames from archive");
             }
         }
 
@@ -316,7 +317,7 @@ namespace TalroRel.RequestProcessors
                     _gatewayResolution = Common.GetNearestGatewayResolution(_requestedResolutionX,
                         _requestedResolutionY, originalResolution.Item1, originalResolution.Item2, _fullscreenMode,
                         _streamFormat);
-                    var streamType = _isForceUseMainStreamType ? StreamTypes.Main : StreamTypes.Alt;
+                    var streamType = _isForceUseMainStreamType ? StreamTypes.Main : StreamTypes.Alternative;
                     // A new encoder is needed only when the resolution type or stream type
                     // changes. A different size within the same type keeps the current encoder.
                     if (_gatewayEncoderSettings.ResolutionType != _gatewayResolution.Type // если изменилось что-то такое, что требует пересоздать кодер то пересоздаем
@@ -438,7 +439,7 @@ namespace TalroRel.RequestProcessors
 
                 if (NeedPlaySound)
                 {
-                    _channelProvider.FindRealTimeCameraChannelForUser(ExistentRealtimeCameraChannelId, CurrentUser).DetachFrameQueue(ChannelStreamTypes.AudioStream, FramesQueueId);
+                    _channelProvider.FindRealTimeCameraChannelForUser(ExistentRealtimeCameraChannelId, CurrentUser).DetachFrameQueue(ChannelStreamTypes.MainSound, FramesQueueId);
                 }
             }
 
@@ -463,7 +464,7 @@ namespace TalroRel.RequestProcessors
                 if (!resolutionToEncoderMap.TryGetValue(gatewayResolutionType, out frameEncoder))
                 {
                     Console.WriteLine(DateTime.Now.ToLongTimeString() + "Не нашли енкодер!!!");
-                    Util.Log("Не нашли енкодер!!!");
+                    Log("Не нашли енкодер!!!");
                     return;
                 }
 
@@ -557,7 +558,7 @@ namespace TalroRel.RequestProcessors
             }
             catch (Exception ex)
             {
-                Util.Log(ex, string.Empty);
+                Log(ex, string.Empty);
             }
         }
 
@@ -576,7 +577,7 @@ namespace TalroRel.RequestProcessors
 
             if (RequestParams.ContainsKey("sound"))
             {
-                _soundFormat=FrameEncodingFormats.G711Mu;
+                _soundFormat=FrameEncodingFormats.G711U;
                 if (RequestParams.ContainsKey("soundformat"))
                 {
                     string soundformat=RequestParams["soundformat"];
@@ -586,7 +587,7 @@ namespace TalroRel.RequestProcessors
                     }
                     else if(soundformat.ToLowerInvariant() == "g711u")
                     {
-                        _soundFormat = FrameEncodingFormats.G711Mu;
+                        _soundFormat = FrameEncodingFormats.G711U;
                     }
                     else if (soundformat.ToLowerInvariant() == "g711a")
                     {
@@ -693,7 +694,7 @@ namespace TalroRel.RequestProcessors
             _gatewayResolution = Common.GetNearestGatewayResolution(_requestedResolutionX, _requestedResolutionY,
                 encoderResolution.Item1, encoderResolution.Item2, _fullscreenMode, _streamFormat);
             
-            var streamType = _isForceUseMainStreamType ? StreamTypes.Main : StreamTypes.Alt;
+            var streamType = _isForceUseMainStreamType ? StreamTypes.Main : StreamTypes.Alternative;
             _gatewayEncoderSettings = new EncoderSettings(_gatewayResolution.Type, streamType);
             
             ParseIsLocalRequest();
@@ -719,7 +720,7 @@ namespace TalroRel.RequestProcessors
                 Initialize();
 
                 // Local requests pass 1 and remote requests pass 3 to the stream wrapper.
-                using (var responseStream = Response.OutputStream.GetClientStreamWrapper(IsLocalRequest ? 1 : 3, 0))
+                using (var responseStream = new ChunkedWriter(Response.OutputStream, IsLocalRequest ? 1 : 3, 0))
                 {
                     var newFrameEvent = _queue.GetWaitHandle();
                     int attempt = 0;
@@ -782,15 +783,15 @@ namespace TalroRel.RequestProcessors
             }
             catch (HttpListenerException)
             {
-                Util.Log("BeginWrite HttpListenerException.");
+                Log("BeginWrite HttpListenerException.");
             }
             catch (NullReferenceException)
             {
-                Util.Log("BeginWrite NullReferenceException.");
+                Log("BeginWrite NullReferenceException.");
             }
             catch (Exception ex)
             {
-                Util.Log(ex.ToString());
+                Log(ex.ToString());
             }
             finally
             {
@@ -809,7 +810,7 @@ namespace TalroRel.RequestProcessors
                 frameData = _soundFrameConverter.ConvertSoundFragment(frame, _soundFormat);
                 // When _soundFormat is None, the MIME subtype comes from the frame's own encoding.
                 // Otherwise it comes from the converted format.
-                string mimeType = _soundFormat == FrameEncodingFormats.None ? frame.FrameWrapper.EncodingFormat.ToString().ToUpper() : _soundFormat.ToString().ToUpper();
+                string mimeType = _soundFormat == FrameEncodingFormats.Undefined ? frame.FrameWrapper.EncodingFormat.ToString().ToUpper() : _soundFormat.ToString().ToUpper();
                 byte[] dataHeader = MimeHelper.GetMimeHeader("audio, " + mimeType, frameData.Length, frame.FrameWrapper.TimeStamp);
                 byte[] dataWithHeader = new byte[dataHeader.Length + frameData.Length];
                 Buffer.BlockCopy(dataHeader, 0, dataWithHeader, 0, dataHeader.Length);

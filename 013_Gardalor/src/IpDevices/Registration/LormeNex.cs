@@ -144,6 +144,7 @@ namespace Gardalor.RealTimeFrameProviding
 		Info,
 		Alarm,
 		Error,
+		Configuration,
 	}
 
 	/// <summary>
