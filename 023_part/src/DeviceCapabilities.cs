@@ -111,7 +111,7 @@ public class DeviceCapabilities : DeviceCapabilityBase {
         return _streamCapabilityChecker.HasOutputSoundStream(devTypeId);
     }
     public bool WasherIsSupported(Guid devTypeId) {
-        return _streamCapabilityChecker.IsWasherSupported(devTypeId);
+        return _streamCapabilityChecker.HasCapabilityBit32768(devTypeId);
     }
     public bool PtzIsSupported(Guid devTypeId) {
         return _streamCapabilityChecker.HasCapabilityBit8192(devTypeId);

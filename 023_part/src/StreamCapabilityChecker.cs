@@ -1,4 +1,5 @@
 using System;
+using Gardalor.Config;
 using Gardalor.IpDevices.Registration;
 using Gardalor.RealTimeFrameProviding;
 
@@ -30,7 +31,7 @@ internal class StreamCapabilityChecker
         // returning false.
         foreach (var mediaStreamRegInfo in _deviceRegistry.RtfrReferences[devTypeId].Values)
         {
-            if ((mediaStreamRegInfo.Capabilities.SupportedStreamTypes & MediaStream_SupportedStreamTypes.Archive2Way) != 0)
+            if ((mediaStreamRegInfo.Capabilities.SupportedStreamTypes & Gardalor.IpDevices.ChannelStreamTypes.MotionDetection) != 0)
             {
                 return true;
             }
@@ -45,7 +46,7 @@ internal class StreamCapabilityChecker
             return false;
         }
         // The format must be registered for the type, otherwise the indexer throws.
-        return (_deviceRegistry.RtfrReferences[devTypeId][streamFormat].Capabilities.SupportedStreamTypes & MediaStream_SupportedStreamTypes.MainStream) != 0;
+        return (_deviceRegistry.RtfrReferences[devTypeId][streamFormat].Capabilities.SupportedStreamTypes & Gardalor.IpDevices.ChannelStreamTypes.MainSound) != 0;
     }
 
     public bool AltSoundIsSupported(Guid  devTypeId,VideoStreamFormats streamFormat)
@@ -54,7 +55,7 @@ internal class StreamCapabilityChecker
         {
             return false;
         }
-        return (_deviceRegistry.RtfrReferences[devTypeId][streamFormat].Capabilities.SupportedStreamTypes & MediaStream_SupportedStreamTypes.SubStream) != 0;
+        return (_deviceRegistry.RtfrReferences[devTypeId][streamFormat].Capabilities.SupportedStreamTypes & Gardalor.IpDevices.ChannelStreamTypes.AlternativeSound) != 0;
     }
 
     public bool HasAnyStreamWithFlag64(Guid  devTypeId)
@@ -65,7 +66,7 @@ internal class StreamCapabilityChecker
         }
         foreach (var mediaStreamRegInfo in _deviceRegistry.RtfrReferences[devTypeId].Values)
         {
-            if ((mediaStreamRegInfo.Capabilities.SupportedStreamTypes & MediaStream_SupportedStreamTypes.ArchiveSubStream) != 0)
+            if ((mediaStreamRegInfo.Capabilities.SupportedStreamTypes & Gardalor.IpDevices.ChannelStreamTypes.IO) != 0)
             {
                 return true;
             }
@@ -80,7 +81,7 @@ internal class StreamCapabilityChecker
         {
             return false;
         }
-        return (devTypeRegInfo.Capabilities & DevType_Capabilities.Ptz) != DevType_Capabilities.None;
+        return (devTypeRegInfo.Capabilities & DevType_Capabilities.SupportsPanoramicCameras) != 0;
     }
 
     /// <summary>
@@ -108,7 +109,7 @@ internal class StreamCapabilityChecker
         }
         foreach (var mediaStreamRegInfo in _deviceRegistry.RtfrReferences[devTypeId].Values)
         {
-            if ((mediaStreamRegInfo.Capabilities.SupportedStreamTypes & (MediaStream_SupportedStreamTypes.MainStream | MediaStream_SupportedStreamTypes.SubStream)) != 0)
+            if ((mediaStreamRegInfo.Capabilities.SupportedStreamTypes & (Gardalor.IpDevices.ChannelStreamTypes.MainSound | Gardalor.IpDevices.ChannelStreamTypes.AlternativeSound)) != 0)
             {
                 return true;
             }
@@ -130,7 +131,7 @@ internal class StreamCapabilityChecker
         // Keeps looping after a match; the result is the same as stopping early.
         foreach (var mediaStreamRegInfo in _deviceRegistry.RtfrReferences[devTypeId].Values)
         {
-            if ((mediaStreamRegInfo.Capabilities.SupportedStreamTypes & MediaStream_SupportedStreamTypes.SubStreamV2) != 0)
+            if ((mediaStreamRegInfo.Capabilities.SupportedStreamTypes & Gardalor.IpDevices.ChannelStreamTypes.OutputSound) != 0)
             {
                 flag = true;
             }
@@ -146,7 +147,7 @@ internal class StreamCapabilityChecker
             return false;
         }
         DevType_Capabilities capabilities = devTypeRegInfo.Capabilities;
-        return capabilities.HasFlag(DevType_Capabilities.ExtStorage);
+        return capabilities.HasFlag(DevType_Capabilities.SupportsWasherAdjusting);
     }
 
     public bool HasCapabilityBit8192(Guid devTypeId)
@@ -156,13 +157,13 @@ internal class StreamCapabilityChecker
         {
             return false;
         }
-        return (devTypeRegInfo.Capabilities & DevType_Capabilities.MultiStreamArchive) != DevType_Capabilities.None;
+        return (devTypeRegInfo.Capabilities & DevType_Capabilities.SupportsPtz) != 0;
     }
 
     public bool HasCapabilityBit16(Guid devTypeId)
     {
         var devTypeRegInfo = _devTypeLookup.FindDevTypeInfo(devTypeId);
-        return devTypeRegInfo != null && devTypeRegInfo.Capabilities.HasFlag(DevType_Capabilities.ArchiveWithTimeShift);
+        return devTypeRegInfo != null && devTypeRegInfo.Capabilities.HasFlag(DevType_Capabilities.SupportsArchive);
     }
 
     /// <summary>
@@ -185,7 +186,7 @@ internal class StreamCapabilityChecker
         {
             return false;
         }
-        return !devTypeRegInfo.Capabilities.HasFlag(DevType_Capabilities.DoNotUseAlarmRecord);
+        return !devTypeRegInfo.Capabilities.HasFlag(DevType_Capabilities.NotSupportsStorageConcurrentAccess);
     }
 
     /// <summary>
@@ -204,7 +205,7 @@ internal class StreamCapabilityChecker
         {
             return false;
         }
-        return devTypeRegInfo.Capabilities.HasFlag(DevType_Capabilities.Digital);
+        return devTypeRegInfo.Capabilities.HasFlag(DevType_Capabilities.SupportsSDVideoCorrection);
     }
 
     public bool HasCapabilityBit262144(Guid  devTypeId)
@@ -214,6 +215,6 @@ internal class StreamCapabilityChecker
         {
             return false;
         }
-        return devTypeRegInfo.Capabilities.HasFlag(DevType_Capabilities.Analog);
+        return devTypeRegInfo.Capabilities.HasFlag(DevType_Capabilities.SupportsSDVideoStabilization);
     }
 }

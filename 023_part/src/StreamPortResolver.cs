@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Gardalor.IpDevices.NetworkPorts;
+using Gardalor.Config;
 using Gardalor.IpDevices.Registration;
 using Gardalor.RealTimeFrameProviding;
 
@@ -75,7 +76,7 @@ class StreamPortResolver
         {
             return false;
         }
-        return devTypeRegInfo.Capabilities.HasFlag(DevType_Capabilities.ExternalNetworkPorts);
+        return devTypeRegInfo.Capabilities.HasFlag(DevType_Capabilities.ExternalNetworkPortsRequired);
     }
 
     /// <summary>
