@@ -32,7 +32,7 @@ internal class HtmlReportPresenter
     /// </summary>
     private static readonly string Tdblack = $"<td style=\"padding: 4px 12px; border: 2px solid {RMRes.ColorWhite()}\"";
 
-    public ScheduledReportType ScheduledReportForm => ScheduledReportType.Html;
+    public ScheduledReportType ScheduledReportForm => ScheduledReportType.Table;
 
     public string GetReportPresentation(IScheduledReportSettings settings, PlateScheduledReportData scheduledReportData)
     {

@@ -24,15 +24,15 @@ internal static class ReportSummaryHelper
 
         // A period type other than minutes, hours or days leaves the unit name empty, so the
         // summary shows the bare number.
-        switch (PeriodLengthUtils.GetPeriodType(settings.Period.PeriodLength))
+        switch (PeriodHelper.GetPeriodType(settings.Period.PeriodLength))
         {
-            case PeriodType.Minutes:
+            case PeriodType.Minute:
                 periodFromName = Localization.Strings.Common.Action.MinutesLower;
                 break;
-            case PeriodType.Hours:
+            case PeriodType.Hour:
                 periodFromName = Localization.Strings.Common.Action.HoursLower;
                 break;
-            case PeriodType.Days:
+            case PeriodType.Day:
                 periodFromName = Localization.Strings.Common.Action.DaysLower;
                 break;
         }
@@ -40,7 +40,7 @@ internal static class ReportSummaryHelper
         // The shown end is one minute before EndTimeUtc, so a period ending at 10:00 reads as
         // ending at 09:59.
         var toTime = settings.Period.EndTimeUtc - TimeSpan.FromMinutes(1);
-        var periodFrom = PeriodLengthUtils.GetPeriodLengthInPeriodType(settings.Period.PeriodLength);
+        var periodFrom = PeriodHelper.GetPeriodCount(settings.Period.PeriodLength);
         return $"<font face=\"Open Sans\" color=\"black\"><b>{Localization.Strings.AutoVPRSPlugin.Plugin.Name}.</b>\n" +
                $"{Localization.Strings.AutoVPRSPlugin.Reports.AutoVPRSForTheLast} {periodFrom} {periodFromName} " +
                $"{Localization.Strings.Plugins.PeopleCounting.GUI.Report.FromLower} {settings.Period.StartTimeUtc.ToLocalTime():g} {Localization.Strings.Plugins.PeopleCounting.GUI.Report.ToLower} {toTime.ToLocalTime():g}</font>\n";
@@ -89,7 +89,7 @@ internal sealed class ScheduledReportGenerator
 
         switch (scheduledReportForm)
         {
-            case ScheduledReportType.Html:
+            case ScheduledReportType.Table:
                 return new HtmlTableReportResult(_htmlTableReporter.GetReportPresentation(reportSettings, _scheduledReportData), summary);
             case ScheduledReportType.Csv:
                 return new CsvReportResult(_csvReporter.GetReportPresentation(reportSettings, _scheduledReportData), summary);

@@ -24,7 +24,7 @@ sealed class PlateImageExtractor
             var plateImageInArchive = GetImageFromArchive(archiveReader, plateEvent, channelId);
             var mid = GetPlateRectangle(plateImageInArchive, plateEvent);
             var resizedPlateImage = ResizePlateImage(plateImageInArchive, mid);
-            retval = ImageDataFactory.FromBitmap(resizedPlateImage, default(DateTime));
+            retval = ImageStampService.ToSizedImageData(resizedPlateImage, default(DateTime));
         }
         catch (Exception e)
         {
@@ -38,7 +38,7 @@ sealed class PlateImageExtractor
     {
         // Takes the nearest frame at or after the event time; without one the method returns null.
         if (!archiveReader.FindVideoFrameNearest(channelId, plateEvent.EventTime,
-            out int width, out int height, out int pixelFormat, out int channels, out var imageData, out var foundTime, ArchiveFrameSearchDirection.Forward))
+            out int width, out int height, out int pixelFormat, out int channels, out var imageData, out var foundTime, ArchiveFrameSearchDirection.Greater))
         {
             return null;
         }
@@ -46,7 +46,7 @@ sealed class PlateImageExtractor
 
         // The event time is used when the archive gives no frame time.
         var frameTime = foundTime ?? plateEvent.EventTime;
-        return ImageDataDecoder.ToBitmap(
+        return ImageDataProcessor.ToBitmap(
             new ImageData(width, height, imageData, frameTime, channels, pixelFormat));
     }
 

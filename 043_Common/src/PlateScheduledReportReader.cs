@@ -7,6 +7,7 @@ using Gardalor;
 using Gardalor.Archiving;
 using Gardalor.RealTimeFrameProviding;
 using Gardalor.ScheduledReports;
+using Gardalor.Util;
 using AutoVPRSPlugin;
 using AutoVPRSPlugin.Core.Events;
 using PlateRecognition;

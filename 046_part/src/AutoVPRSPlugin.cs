@@ -253,6 +253,7 @@ internal class AutoVprsPlugin : Gardalor.IPlugin
 	{
 		PlateRecognition.Common.PlateRecognitionCommon.Logger = host.GetLogManager().GetLogger("AutoVPRS");
 		PlateRecognition.Common.PlateRecognitionCommon.AppInfo = host.GetAppInfo();
+		PlateRecognition.Common.LocalizationManager.LocManager = host.GetLocalizationManager();
 
 		// The analyst is registered only when the engine libraries loaded, so cameras never get an
 		// analyst without its engine.

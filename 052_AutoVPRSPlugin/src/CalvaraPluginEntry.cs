@@ -33,6 +33,7 @@ class CalvaraPluginEntry : IPlugin
     {
         PlateRecognitionCommon.Logger = host.GetLogManager().GetLogger("AutoVPRS");
         PlateRecognitionCommon.AppInfo = host.GetAppInfo();
+        PlateRecognition.Common.LocalizationManager.LocManager = host.GetLocalizationManager();
         // The analyst type is registered only when the engine is installed, so without it the
         // plugin loads but offers no analyst.
         if (EngineAvailability.IsEngineInstalled())

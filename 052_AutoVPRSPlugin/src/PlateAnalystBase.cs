@@ -1,9 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using AutoVPRSPlugin;
 using AutoVPRSPlugin.Util;
 using Gardalor;
 using Gardalor.Analysis;
+using Gardalor.ScheduledReports;
+using PlateRecognition;
+using PlateRecognition.Commands;
 using PlateRecognition.Common;
 using PlateRecognition.Server.Calvara.Engine;
 
@@ -11,10 +17,17 @@ using PlateRecognition.Server.Calvara.Engine;
 /// The base of the Calvara analyst on 013's VideoAnalyst (missing from the repository, written from its caller):
 /// the channel's settings from the host, the lock that keeps analysts from entering the engine together, the
 /// handlers of new plates (the analyst itself, which raises a plate event for each), the engine's HASP licence
-/// check, and the release of native resources when the analyst is collected undisposed.
+/// check, and the release of native resources when the analyst is collected undisposed. It serves the client's
+/// car commands from the car database that the general settings name, and makes the scheduled plate reports of its
+/// channel from the archive.
 /// </summary>
-internal abstract class PlateAnalystBase : VideoAnalyst, IPlateHandler
+internal abstract class PlateAnalystBase : VideoAnalyst, IPlateHandler, IScheduledReportGenerator
 {
+    private Guid _channelId;
+    private IPluginAnalystToolSet _toolSet;
+    private CarDatabaseProvider _carDatabase;
+    private ScheduledReportGenerator _reports;
+
     public static readonly object LockObjects = new object();
 
     protected List<IPlateHandler> _listPlateHandlers;
@@ -36,7 +49,23 @@ internal abstract class PlateAnalystBase : VideoAnalyst, IPlateHandler
 
     public override void Initialize(Guid id, IPluginAnalystToolSet analystToolSet, PluginEnvironment pluginEnv)
     {
+        _channelId = id;
+        _toolSet = analystToolSet;
         ChannelSettings = pluginEnv.pluginSettings.channelSpecificSettings as ChannelSettings ?? ChannelSettings;
+        var general = pluginEnv.pluginSettings.generalSettings as GeneralSettings ?? new GeneralSettings();
+        _carDatabase = new CarDatabaseProvider(general, Path.Combine(EngineLibraryPaths.EngineConfigurationPath, "cars.fdb"));
+    }
+
+    /// <summary>The client's car commands; other commands are not this analyst's.</summary>
+    public override object ProcessCommand(object cmdObj) => cmdObj is CarCommand command ? _carDatabase?.ProcessCommand(command) : null;
+
+    public IScheduledReportCapability Capability { get; } = new PlateScheduledReportCapability();
+
+    public Task<IScheduledReportResult> GenerateReportAsync(IScheduledReportSettings reportSettings, CancellationToken token)
+    {
+        if (_reports == null)
+            _reports = new ScheduledReportGenerator(_toolSet.ArchiveEventsReader, _carDatabase, _channelId);
+        return _reports.GenerateReportAsync(reportSettings, token);
     }
 
     public override void Dispose()

@@ -11,5 +11,9 @@ namespace Localization.Strings.AutoVPRSPlugin
         public static string DirectionOut => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.DirectionOut");
         public static string DirectionUnknown => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.DirectionUnknown");
         public static string ExportStarting => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.ExportStarting");
+        public static string AutoVPRSForTheLast => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.AutoVPRSForTheLast");
+        public static string FromGroup => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.FromGroup");
+        public static string FromGroups => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.FromGroups");
+        public static string PlatesTotal => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.PlatesTotal");
     }
 }

@@ -104,12 +104,48 @@ namespace Backend.Tests.PlateRecognition048
         public readonly List<RawChannelInfo> Channels = new List<RawChannelInfo>();
         public readonly List<IArchiveEvent> Events = new List<IArchiveEvent>();
 
+        /// <summary>The frame that every frame search finds (none when null).</summary>
+        public ImageData Frame;
+
+        public void Add(Guid channelId, RawEvent rawEvent) => Events.Add(new ArchiveEvent(channelId, rawEvent));
+
         public List<EventTypeInfo> GetEventTypes(bool? onlyUnifiedLogEvents, bool isOnlyWithGuiName) => new List<EventTypeInfo>();
         public List<RawChannelInfo> GetChannels(Guid? filteredPlugin) => Channels.ToList();
-        public FindSpecialEventsResult FindSpecialEvents(SpecialEventsSearchParams searchParams) => throw new NotSupportedException();
+        /// <summary>The events of the type in the period; the query options (the archive database's own filters) are not applied.</summary>
+        public FindSpecialEventsResult FindSpecialEvents(SpecialEventsSearchParams p) => new FindSpecialEventsResult
+        {
+            Events = Events.Where(e => e.RawEvent.GetType().GUID == p.SelectedEventTypeId
+                && (p.StartTime == null || e.RawEvent.EventTime >= p.StartTime) && (p.FinishTime == null || e.RawEvent.EventTime < p.FinishTime))
+                .Skip(p.Offset).Take(p.Limit).ToArray(),
+        };
+
         public bool FindVideoFrameNearest(Guid srcId, DateTime time, out int width, out int height, out int stride, out int format, out byte[] bytes,
-            out DateTime? frameTime, ArchiveFrameSearchDirection dir = ArchiveFrameSearchDirection.Near) => throw new NotSupportedException();
+            out DateTime? frameTime, ArchiveFrameSearchDirection dir = ArchiveFrameSearchDirection.Near)
+        {
+            width = Frame?.Width ?? 0;
+            height = Frame?.Height ?? 0;
+            stride = Frame?.Stride ?? 0;
+            format = Frame?.BitsPerPixel ?? 0;
+            bytes = Frame?.Data;
+            frameTime = Frame?.Timestamp;
+            return Frame != null;
+        }
         public Task<FindUnifiedLogEventsResult> FindUnifiedLogEventsAsync(UnifiedLogEventsSearchParams searchParams) => throw new NotSupportedException();
         public void Dispose() { }
+
+        private sealed class ArchiveEvent : IArchiveEvent
+        {
+            public ArchiveEvent(Guid channelId, RawEvent rawEvent)
+            {
+                ChannelId = channelId;
+                RawEvent = rawEvent;
+            }
+
+            public EventCategories EventCategory => default(EventCategories);
+            public Guid ChannelId { get; }
+            public RawEvent RawEvent { get; }
+            public int Compare(object x, object y) => 0;
+            public int CompareTo(object obj) => 0;
+        }
     }
 }

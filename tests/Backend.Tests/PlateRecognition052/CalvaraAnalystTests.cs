@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using AutoVPRSPlugin;
 using Gardalor;
 using Gardalor.Analysis;
-using PlateRecognition.Common;
 using Backend.Tests.PlateRecognition048;
 using Xunit;
 
@@ -25,12 +23,7 @@ namespace Backend.Tests.PlateRecognition052
         public void The_analyst_answers_the_client_and_its_engine_is_refused_by_the_HASP_licence()
         {
             var host = new PlateTestHost(_engine.Folder);
-            // The SDK's module folders and version file, where the plug-in looks for them (its paths end in "\").
-            PlateRecognitionCommon.Logger = host;
-            Directory.CreateDirectory(SdkPaths.AaotbPath);
-            Directory.CreateDirectory(SdkPaths.EoawtPath);
-            Directory.CreateDirectory(Path.GetDirectoryName(SdkPaths.SdkVersionPath));
-            File.WriteAllText(SdkPaths.SdkVersionPath, SdkPaths.SdkVersion);
+            _engine.InstallCalvaraSdk(host);
 
             var plugin = host.Load("052_AutoVPRSPlugin");
             Assert.Equal("LtvGorizont", plugin.Manufacturer);

@@ -134,7 +134,7 @@ namespace PlateRecognition.Export
             SpecialEventsSearchParams searchParams = new SpecialEventsSearchParams(channelId, PlateRecognitionEventGuid,
                 SelectedItems<EventCategories>.CreateAll(), startTime, finishTime, true, startOffset, limit, null, options);
 
-            FindSpecialEventsResult plateResults = await Task.Run(() => reader.FindSpecialEvents(searchParams));
+            FindSpecialEventsResult plateResults = await reader.FindSpecialEventsAsync(searchParams);
 
             if (plateResults.Events != null && plateResults.Events.Length > 0)
             {
