@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using Gardalor;
 using AutoVPRSPlugin;
 using Localization;
+using Strings = Localization.Strings;
 using PlateRecognition.Client.CarDatabase;
 using PlateRecognition.Client.Configurator.AutoMarshalSettingsEditor;
 using PlateRecognition.Client.Configurator.CalvaraSettingsEditor;
@@ -25,7 +26,7 @@ namespace PlateRecognition.Client {
 
     public Guid Id => new Guid("1B718099-7856-4600-BF01-D69398CBF97D");
 
-    public string Name => Strings.AutoVPRSPlugin.Name + ". Client.";
+    public string Name => Strings.AutoVPRSPlugin.Plugin.Name + ". Client.";
 
     public string Manufacturer => "Northwind Vision";
 

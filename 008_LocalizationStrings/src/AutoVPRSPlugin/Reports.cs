@@ -15,5 +15,14 @@ namespace Localization.Strings.AutoVPRSPlugin
         public static string FromGroup => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.FromGroup");
         public static string FromGroups => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.FromGroups");
         public static string PlatesTotal => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.PlatesTotal");
+        public static string AdditionalINfo => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.AdditionalINfo");
+        public static string AlarmTooltip => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.AlarmTooltip");
+        public static string Color => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.Color");
+        public static string DateTime => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.DateTime");
+        public static string Direction => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.Direction");
+        public static string FullName => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.FullName");
+        public static string Groups => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.Groups");
+        public static string Model => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.Model");
+        public static string NoChannelSelected => LocalizationManager.Instance.Translate("AutoVPRSPlugin.Reports.NoChannelSelected");
     }
 }

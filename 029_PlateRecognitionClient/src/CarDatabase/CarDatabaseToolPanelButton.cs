@@ -1,6 +1,7 @@
 using System.Runtime.InteropServices;
 using System.Windows.Media;
 using Gardalor.GUI;
+using Gardalor;
 using GUISDK.Themes;
 using Localization.Strings.AutoVPRSPlugin;
 

@@ -16,7 +16,7 @@ using PlateRecognition.Client.Common;
 using PlateRecognition.Client.ImportExport;
 using PlateRecognition.Client.Report;
 using PlateRecognition.Common;
-using AutoVPRSPlugin = Localization.Strings.AutoVPRSPlugin;
+using Localization.Strings.AutoVPRSPlugin;
 
 namespace PlateRecognition.Client.CarDatabase
 {
@@ -260,7 +260,7 @@ namespace PlateRecognition.Client.CarDatabase
         // In finally so the editor opens even if fetching the groups throws; SelectedRecord then
         // still holds the previous selection.
         IsInRecordEditingMode = true;
-        Description = AutoVPRSPlugin.CarCatalog.AddRecordToCatalog;
+        Description = CarCatalog.AddRecordToCatalog;
         IsLoadingData = false;
       }
     }
@@ -477,11 +477,11 @@ namespace PlateRecognition.Client.CarDatabase
       {
         // With one selected, the prompt names SelectedRecord's plate, which is taken to be that
         // single item.
-        message = string.Format(AutoVPRSPlugin.CarCatalog.SureRemoveCatalog, SelectedRecord.LicensePlateNumber);
+        message = string.Format(CarCatalog.SureRemoveCatalog, SelectedRecord.LicensePlateNumber);
       }
       else if (SelectedRecordList.Count > 1)
       {
-        message = string.Format(AutoVPRSPlugin.CarCatalog.SureRemoveCatalogAll, SelectedRecordList.Count);
+        message = string.Format(CarCatalog.SureRemoveCatalogAll, SelectedRecordList.Count);
       }
 
       if (!McMessageBox.ConfirmDlg(AncestorHelper.FindActiveWindow(), message))
@@ -528,7 +528,7 @@ namespace PlateRecognition.Client.CarDatabase
 
       // Snapshot taken before editing so cancelling can restore the original fields.
       _lastSelectedItem = SelectedRecord.GetCopy();
-      Description = AutoVPRSPlugin.CarCatalog.CardEditing;
+      Description = CarCatalog.CardEditing;
       IsInRecordEditingMode = true;
     }
 
@@ -553,7 +553,7 @@ namespace PlateRecognition.Client.CarDatabase
       // space-sensitive comparison.
       if (_allRecords.Any(a => a.LicensePlateNumber == SelectedRecord.LicensePlateNumber && a.Id != SelectedRecord.Id))
       {
-        ShowInfo?.Invoke(AutoVPRSPlugin.CarCatalog.ErorrTheSamePlate);
+        ShowInfo?.Invoke(CarCatalog.ErorrTheSamePlate);
         return;
       }
 

@@ -41,7 +41,7 @@ namespace PlateRecognition.Client.Common
             return newBrush;
         }
 
-        public static Color GetColorFromInt(int color)
+        public static Color GetColorFromInt(this int color)
         {
             var a = (byte)(color >> 24);
             var r = (byte)(color >> 16);

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Gardalor.GUI;
 using System.Windows.Input;
 
 namespace PlateRecognition.Client.Common

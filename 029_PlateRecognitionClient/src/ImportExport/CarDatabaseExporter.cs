@@ -57,13 +57,13 @@ namespace PlateRecognition.Client.ImportExport
             {
                 var errorMessage = CarCatalog.ExportFileAccessErrorMsg;
                 Msg = errorMessage;
-                PlateRecognitionCommon.Logger.LogException(ioEx, message: errorMessage);
+                PlateRecognitionCommon.Logger.LogException(ioEx, info: errorMessage);
                 return false;
             }
             catch (Exception ex)
             {
                 var errorMessage = CarCatalog.ExportErrorMsg;
-                PlateRecognitionCommon.Logger.LogException(ex, message: errorMessage);
+                PlateRecognitionCommon.Logger.LogException(ex, info: errorMessage);
                 return false;
             }
 
@@ -93,14 +93,14 @@ namespace PlateRecognition.Client.ImportExport
             {
                 var errorMessage = CarCatalog.ExportFileAccessErrorMsg;
                 Msg = errorMessage;
-                PlateRecognitionCommon.Logger.LogException(ioEx, message: errorMessage);
+                PlateRecognitionCommon.Logger.LogException(ioEx, info: errorMessage);
                 return false;
             }
             catch (Exception ex)
             {
                 var errorMessage = CarCatalog.ExportErrorMsg;
                 Msg = errorMessage;
-                PlateRecognitionCommon.Logger.LogException(ex, message: "");
+                PlateRecognitionCommon.Logger.LogException(ex, info: "");
                 return false;
             }
         }

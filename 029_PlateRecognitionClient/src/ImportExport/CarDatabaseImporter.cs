@@ -47,14 +47,14 @@ namespace PlateRecognition.Client.ImportExport
             {
                 var errorMessage = CarCatalog.ImportFileAccessErrore;
                 Msg = errorMessage;
-                PlateRecognitionCommon.Logger.LogException(ioEx, message: errorMessage);
+                PlateRecognitionCommon.Logger.LogException(ioEx, info: errorMessage);
                 return false;
             }
             catch (Exception ex)
             {
                 var errorMessage = CarCatalog.ImportErrorMsg;
                 Msg = errorMessage;
-                PlateRecognitionCommon.Logger.LogException(ex, message: "");
+                PlateRecognitionCommon.Logger.LogException(ex, info: "");
                 return false;
             }
         }
@@ -112,7 +112,7 @@ namespace PlateRecognition.Client.ImportExport
             {
                 var errorMessage = CarCatalog.ImportFileAccessErrore;
                 Msg = errorMessage;
-                PlateRecognitionCommon.Logger.LogException(e, message: errorMessage);
+                PlateRecognitionCommon.Logger.LogException(e, info: errorMessage);
                 return false;
             }
         }
@@ -168,7 +168,7 @@ namespace PlateRecognition.Client.ImportExport
                     var resultGroupArray = carGroupNames.Where(grName =>
                             !allCarCatalogGroups.Exists(c => c.Like(grName)))
                         .Where(a => !string.IsNullOrEmpty(a))
-                        .Select(grName => new CarGroup(Guid.NewGuid(), grName)).ToList();
+                        .Select(grName => new CarGroup(Guid.NewGuid(), grName, 0)).ToList();
 
 
                     // New groups also go into the working list, so the same name on a later line

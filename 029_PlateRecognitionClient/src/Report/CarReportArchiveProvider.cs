@@ -1,10 +1,12 @@
 using Gardalor;
 using Gardalor.Archiving;
+using Gardalor.Util;
 using Gardalor.GUI;
 using Gardalor.RealTimeFrameProviding;
 using AutoVPRSPlugin;
 using GUISDK;
 using PlateRecognition.Client.Common;
+using PlateRecognition.Client.Visualizing;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,9 +110,9 @@ namespace PlateRecognition.Client.Report
                 // Empty-GUID channel entries are dropped before the search.
                 var searchEventIds = SelectedItemsStrict<Guid>.CreateStrictSelective(_options.SelectedChannels.Items.Where((selectedChannel) => selectedChannel != Guid.Empty).ToList());
 
-                var newThreadResult = await _carContext.PluginToolSet.ArchiveEventsReader.GetSpecialEventsAsync(
+                var newThreadResult = await _carContext.PluginToolSet.ArchiveEventsReader.FindSpecialEventsAsync(
                     new SpecialEventsSearchParams(searchEventIds, EventId, SelectedItems<EventCategories>.CreateAll(),
-                        fromTime, toTime, !sortByDesc, from: 0, to: count + 1, queryOptions: _queryOptions));
+                        fromTime, toTime, !sortByDesc, offset: 0, limit: count + 1, comment: null, queryOptions: _queryOptions));
 
                 if (newThreadResult?.Events != null)
                 {
@@ -167,7 +169,7 @@ namespace PlateRecognition.Client.Report
             }
         }
 
-        public CarReportRecordVm GetUnifiedLogAutoVprsListViewItem(IArchiveEvent ev, List<CarRecord> carCatalogRecords)
+        public CarViewerPanelItemVm GetUnifiedLogAutoVprsListViewItem(IArchiveEvent ev, List<CarRecord> carCatalogRecords)
         {
             if (ev.RawEvent is PlateRecognizedEvent newEv)
             { 
@@ -177,7 +179,7 @@ namespace PlateRecognition.Client.Report
 
                 var isAlarm = ev.EventCategory == EventCategories.Alarm;
 
-                return new CarReportRecordVm(newEv, ev.ChannelId, caRecord, _carContext.PluginToolSet, isAlarm)
+                return new CarViewerPanelItemVm(newEv, ev.ChannelId, caRecord, _carContext.PluginToolSet, isAlarm)
                 {
                     DoubleClickCommand = new RelayCommand((a) =>
                     {

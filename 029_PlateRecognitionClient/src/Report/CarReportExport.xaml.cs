@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Gardalor;
 using Gardalor.Archiving;
+using Gardalor.Util;
 using Gardalor.GUI;
 using Gardalor.RealTimeFrameProviding;
 using GUISDK.Controls;
@@ -14,6 +15,7 @@ using GUISDK.Helpers;
 using PlateRecognition.Client.Common;
 using PlateRecognition.Client.Report.Export;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace PlateRecognition.Client.Report {
   /// <summary>

@@ -145,7 +145,7 @@ namespace PlateRecognition.Client.Report
                     if (checkBox.IsSelected)
                     {
                         fields.Add((int)UnifiedEventFieldTypes.ClassId);
-                        comparisonTypes.Add(ArchiveDbDataComparisonTypes.Equals);
+                        comparisonTypes.Add(ArchiveDbDataComparisonTypes.Equal);
                     }
                 }
 
@@ -204,7 +204,7 @@ namespace PlateRecognition.Client.Report
                 for (int i = 0; i < values.Count; i++)
                 {
                     fields.Add((int)UnifiedEventFieldTypes.Number);
-                    comparisonTypes.Add(ArchiveDbDataComparisonTypes.Equals);
+                    comparisonTypes.Add(ArchiveDbDataComparisonTypes.Equal);
                 }
 
                 // When no catalogue car qualifies, a single Equals "-1" comparison is added.
@@ -213,7 +213,7 @@ namespace PlateRecognition.Client.Report
                 if(values.Count == 0) // машин с запрошенными параметрами не найдено
                 {
                     fields.Add((int)UnifiedEventFieldTypes.Number);
-                    comparisonTypes.Add(ArchiveDbDataComparisonTypes.Equals);
+                    comparisonTypes.Add(ArchiveDbDataComparisonTypes.Equal);
                     values.Add("-1");
                 }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Gardalor;
 using Gardalor.Archiving;
+using Gardalor.Util;
 using Gardalor.GUI.Reports;
 using Gardalor.RealTimeFrameProviding;
 using GUISDK.Reports;
@@ -15,7 +16,7 @@ namespace PlateRecognition.Client.Report
     /// Registers this report under the plugin id that PluginId also returns, so the two GUID
     /// strings have to stay identical.
     /// </summary>
-    [ReportLocalizedName(customLocalizationStringWithPath: "AutoVPRSPlugin.Header")]
+    [ReportLocalizedName("AutoVPRSPlugin.Header")]
     [ReportAttachToPlugin("5E779E1C-6AC9-4561-A004-1F4B11760B31")]
     class PelraLiaCarReport : BasePluginReport<CarReportSearchOptions>
     {
@@ -51,6 +52,21 @@ namespace PlateRecognition.Client.Report
         }
 
         public override bool IsReportContentScrollDisabled => true;
+
+        /// <summary>Creates the report's settings and result controls over the car database of the plate channels.</summary>
+        public override void Initialize(IPluginClientToolSet pluginClientToolSet, Gardalor.GUI.Reports.IPluginReportSettings pluginReportSettings,
+            Gardalor.GUI.IFullScreenController fullScreenController)
+        {
+            base.Initialize(pluginClientToolSet, pluginReportSettings, fullScreenController);
+            _pluginToolSet = pluginClientToolSet;
+            var carContext = Client.Common.CarContext.Create(pluginClientToolSet, Guid.Empty);
+            _carReportSettingsVm = new CarReportSettingsVm();
+            _carReportSettingsVm.Initialize(carContext);
+            _carReportSettingsVm.ShouldStartBuildReport += CarReportSettingsVmOnShouldStartBuildReport;
+            _carReportSettings = new CarReportSettings { DataContext = _carReportSettingsVm };
+            _carReportSettings.InitializeChannelTree(carContext);
+            _carReportPresentation = new CarReportPresentation(carContext);
+        }
         
         /// <summary>
         /// Handler for the settings view model's ShouldStartBuildReport event, so clearing the
@@ -101,7 +117,7 @@ namespace PlateRecognition.Client.Report
                 _carReportSettingsVm.IsUseTimeFilter ? _carReportSettingsVm.FilterDateTimeLocalStart.ToUniversalTime() : DateTime.MinValue,
                 _carReportSettingsVm.IsUseTimeFilter ? _carReportSettingsVm.FilterDateTimeLocalEnd.ToUniversalTime() : DateTime.UtcNow,
                 SelectedItems<EventInitiatorTypes>.CreateNothing(), SelectedItems<Guid>.CreateNothing(),
-                _carReportSettingsVm.FilterIsUseBackwardOrder, from:0, to:105);
+                _carReportSettingsVm.FilterIsUseBackwardOrder, offset: 0, limit: 105, comment: null);
 
             var plateRecognizedEventsSearchParams = new CarReportSearchOptions(queryOptions, logEventsSearchParams);
 

@@ -8,6 +8,7 @@ using AutoVPRSPlugin;
 using GUISDK;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 using PlateRecognition.Client.Common;
 using PlateRecognition.Client.Report;
 using PlateRecognition.Common;
@@ -17,7 +18,7 @@ namespace PlateRecognition.Client.Visualizing {
   /// Display model for one recognized plate in the live viewer panel. Catalogue fields stay null
   /// when the plate has no CarRecord.
   /// </summary>
-  class CarViewerPanelItemVm : BaseViewModel {
+  class CarViewerPanelItemVm : BaseViewModel, IScrollableListViewItem {
     public DateTime DateTimeLocal => DateTime.ToLocalTime();
     public DateTime DateTime { get; }
     public bool ShowAdditionalInfo {
@@ -81,6 +82,8 @@ namespace PlateRecognition.Client.Visualizing {
       get => NotifyPropertyGet(() => ChannelId);
       set => NotifyPropertySet(() => ChannelId, value);
     }
+    public System.Windows.Input.ICommand DoubleClickCommand { get; set; }
+
     public string PlateStr {
       get => NotifyPropertyGet(() => PlateStr);
       set => NotifyPropertySet(() => PlateStr, value);
@@ -207,7 +210,7 @@ namespace PlateRecognition.Client.Visualizing {
     /// channel, whatever the plate text.
     /// </summary>
     public bool Equals(IScrollableListViewItem newScrollableListViewItem) {
-      var other = newScrollableListViewItem as CarReportRecordVm;
+      var other = newScrollableListViewItem as CarViewerPanelItemVm;
       return other != null &&
              this.DateTime == other.DateTime && this.ChannelId == other.ChannelId;
     }
@@ -223,7 +226,7 @@ namespace PlateRecognition.Client.Visualizing {
       var compareTo = -this.DateTime.CompareTo(iScrollableListViewItem.DateTime);
       if (compareTo != 0)
         return compareTo;
-      return -string.Compare(this.PlateStr, (iScrollableListViewItem as CarReportRecordVm).PlateStr, StringComparison.Ordinal);
+      return -string.Compare(this.PlateStr, (iScrollableListViewItem as CarViewerPanelItemVm).PlateStr, StringComparison.Ordinal);
     }
 
     /// <summary>

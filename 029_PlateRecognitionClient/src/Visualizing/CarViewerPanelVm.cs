@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Gardalor;
 using Gardalor.Archiving;
+using Gardalor.Util;
 using Gardalor.GUI;
 using Gardalor.GUI.Reports;
 using Gardalor.RealTimeFrameProviding;

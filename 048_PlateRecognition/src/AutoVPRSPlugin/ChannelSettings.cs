@@ -108,7 +108,7 @@ namespace AutoVPRSPlugin
 
         public int PlateStarMax { get; set; }
 
-        public int PlateProbabilityMin { get; set; }
+        public uint PlateProbabilityMin { get; set; }
 
         /// <summary>Smallest plate width as a fraction of the frame width; 0 when not set.</summary>
         public double PlateMinSize { get; set; }

@@ -140,6 +140,8 @@ namespace Gardalor.RealTimeFrameProviding
 		Info,
 		Alarm,
 		Error,
+		// A category that a plug-in gives its own events (the plate plug-ins: a pass with the barrier opened).
+		UserSpecified1,
 	}
 
 	/// <summary>

@@ -254,7 +254,7 @@ namespace PlateRecognition.Client.Configurator.AutoMarshalSettingsEditor
                     Settings.GeneralSettings.Version = Messages.ModuleNotFoundMessage + " " +
                                                        Messages.CheckServerMessage + " " +
                                                        Messages.InstallMessage + " " +
-                                                       global::Localization.Strings.AutoVPRSPlugin.Name.ToLowerInvariant() + ".";
+                                                       global::Localization.Strings.AutoVPRSPlugin.Plugin.Name.ToLowerInvariant() + ".";
                     // Without a server answer the channel settings still have to exist, because
                     // later handlers dereference Settings.ChannelSettings. Fast mode is set to
                     // null because the road-mode value is unknown.

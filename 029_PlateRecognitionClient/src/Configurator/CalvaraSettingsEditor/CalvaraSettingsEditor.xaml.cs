@@ -14,6 +14,7 @@ using AutoVPRSPlugin;
 using GUISDK.Controls;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 using PlateRecognition.Client.Common;
 using PlateRecognition.Client.Configurator.Common;
 using PlateRecognition.Common;
@@ -191,7 +192,7 @@ namespace PlateRecognition.Client.Configurator.CalvaraSettingsEditor
                     Settings.GeneralSettings.Version = Strings.AutoVPRSPlugin.Messages.ModuleNotFoundMessage + " " +
                                           Strings.AutoVPRSPlugin.Messages.CheckServerMessage + " " +
                                           Strings.AutoVPRSPlugin.Messages.InstallMessage + " " +
-                                          Strings.AutoVPRSPlugin.Name.ToLowerInvariant() + ".";
+                                          Strings.AutoVPRSPlugin.Plugin.Name.ToLowerInvariant() + ".";
                     PluginVersion = Settings.GeneralSettings.Version;
                 }
                 if (Settings != null && _serverSettings != null)

@@ -21,7 +21,7 @@ namespace GUISDK.Helpers
         }
 
         /// <summary>The nearest visual parent of type T, the element itself not included.</summary>
-        public static T FindVisualParent<T>(DependencyObject child) where T : DependencyObject
+        public static T FindVisualParent<T>(this DependencyObject child) where T : DependencyObject
         {
             return child == null ? null : FindAncestor<T>(GetParent(child));
         }

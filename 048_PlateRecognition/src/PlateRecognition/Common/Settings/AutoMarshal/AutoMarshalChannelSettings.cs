@@ -275,6 +275,8 @@ namespace PlateRecognition.Common.Settings.AutoMarshal
         /// Copies value by value. Lists are copied into new lists, and a null source list leaves
         /// the base class value unchanged.
         /// </summary>
+        public AutoMarshalChannelSettings Clone() => new AutoMarshalChannelSettings(this);
+
         public AutoMarshalChannelSettings(AutoMarshalChannelSettings channelSettings)
         {
             RecognitionArea = channelSettings.RecognitionArea;
