@@ -25,7 +25,7 @@ namespace TalroRel.RequestProcessors
         private readonly GatewayRtChannelProvider _gatewayRtChannelProvider;
 
         public HttpChannelStatusOnGatewayRequestProcessor(
-            IHttpRequestValidator requestValidator,
+            IRequestValidator requestValidator,
             IAuthorizator authorizator,
             IChannelsConfigReader channelsConfigReader, 
             GatewayRtChannelProvider gatewayRtChannelProvider)
@@ -81,11 +81,11 @@ namespace TalroRel.RequestProcessors
                 var state = channel.State;
                 // Busy when one stream is Ok and the other is not in Error; for example Primary Ok
                 // with Alternative Error is not busy.
-                var isBusy = state.GetStreamState(ChannelStreamTypes.Primary) == StreamState.Ok &&
-                             state.GetStreamState(ChannelStreamTypes.Alternative) != StreamState.Error
+                var isBusy = state.GetStreamState(ChannelStreamTypes.MainVideo) == StreamState.Active &&
+                             state.GetStreamState(ChannelStreamTypes.AlternativeVideo) != StreamState.NoConnection
                              ||
-                             state.GetStreamState(ChannelStreamTypes.Alternative) == StreamState.Ok &&
-                             state.GetStreamState(ChannelStreamTypes.Primary) != StreamState.Error;
+                             state.GetStreamState(ChannelStreamTypes.AlternativeVideo) == StreamState.Active &&
+                             state.GetStreamState(ChannelStreamTypes.MainVideo) != StreamState.NoConnection;
                 statuses.Add(new ChannelStatus(id,
                     channel.State.ArchiveRec, isBusy, true));
             }
@@ -97,7 +97,7 @@ namespace TalroRel.RequestProcessors
         {
             // The serialisation format is chosen from the query values and headers, so the same
             // data can be sent in different content types.
-            var format = ResponseFormat.Create(ParseValues, Request.Headers, false);
+            var format = ResponseSerializer.Create(ParseValues, Request.Headers, false);
             var str = format.Serialize(result);
             var bytes = System.Text.Encoding.UTF8.GetBytes(str);
             Response.ContentType = format.ContentType;

@@ -128,6 +128,10 @@ namespace Gardalor.RealTimeFrameProviding
 		/// Найти первый кадр больше или равный указанному
 		/// </summary>
 		Greater,
+		/// <summary>
+		/// The latest recording (what a device archive plays when no parameters were set)
+		/// </summary>
+		Last,
 	}
 
 	/// <summary>
@@ -140,6 +144,7 @@ namespace Gardalor.RealTimeFrameProviding
 		Info,
 		Alarm,
 		Error,
+		Configuration,
 		// A category that a plug-in gives its own events (the plate plug-ins: a pass with the barrier opened).
 		UserSpecified1,
 	}
