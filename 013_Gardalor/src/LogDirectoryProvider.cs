@@ -7,6 +7,12 @@ public static class LogDirectoryProvider
         return Logger.LogDirectory;
     }
 
+    /// <summary>The file of the server's archive settings (ArchiveConfig), in Config beside the program.</summary>
+    public static string GetConfigFileName()
+    {
+        return System.IO.Path.Combine(Gardalor.Util.DirUtils.GetBaseDirectory(), "Config", "ArchiveConfig.xml");
+    }
+
     /// <summary>The licence file of the server (beside the program); the server's licence check reads it.</summary>
     public static string GetLicenseClientFilePath()
     {

@@ -20,5 +20,12 @@ namespace Gardalor.Config
         public DateTime? NewArchiveStartTime { get; set; }
 
         public FirebirdConfig FirebirdConfig { get; set; }
+
+        /// <summary>The archive settings of an XML file, else of its backup copy; null when neither can be read.</summary>
+        public static ArchiveConfig Deserialize(string fileName, string backupFileName)
+        {
+            return Gardalor.Util.SerializationHelper.TryReadXml<ArchiveConfig>(fileName)
+                   ?? Gardalor.Util.SerializationHelper.TryReadXml<ArchiveConfig>(backupFileName);
+        }
     }
 }

@@ -54,6 +54,9 @@ namespace Gardalor.Config
 
         public string DriveName { get; set; }
 
+        /// <summary>The archive's folder on the drive, under DriveName.</summary>
+        public string Path { get; set; }
+
         /// <summary>The most archive the drive may hold, in MB.</summary>
         public int MaxArchiveSize { get; set; }
 

@@ -95,5 +95,32 @@ namespace Gardalor.Util
                 return null;
             }
         }
+
+        /// <summary>An object of an XML file (XmlSerializer); null when the file is missing or cannot be read.</summary>
+        public static T TryReadXml<T>(string path) where T : class
+        {
+            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+                return null;
+            try
+            {
+                using (var stream = File.OpenRead(path))
+                    return (T)new System.Xml.Serialization.XmlSerializer(typeof(T)).Deserialize(stream);
+            }
+            catch (InvalidOperationException)
+            {
+                return null;
+            }
+            catch (IOException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>Writes the object to an XML file (XmlSerializer), replacing it.</summary>
+        public static void WriteXml(string path, object obj)
+        {
+            using (var stream = File.Create(path))
+                new System.Xml.Serialization.XmlSerializer(obj.GetType()).Serialize(stream, obj);
+        }
     }
 }

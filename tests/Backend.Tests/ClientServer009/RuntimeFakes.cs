@@ -65,8 +65,8 @@ namespace Backend.Tests.ClientServer009
         public void Release() { }
     }
 
-    /// <summary>The live channels of the test server: one channel of TestCamera.</summary>
-    internal sealed class TestChannels : IRtChannelsProvider
+    /// <summary>The live channels of the test server: one channel of TestCamera (the controller's commands do nothing).</summary>
+    internal sealed class TestChannels : IRtChannelsController
     {
         public TestChannels(Guid channelId)
         {
@@ -88,6 +88,11 @@ namespace Backend.Tests.ClientServer009
         public event Action<Guid> RtChannelStoped;
         public event Action<Guid> RtChannelStarted;
 #pragma warning restore 67
+        public void AddRtChannel(Guid channelId) { }
+        public void StartRtChannel(Guid channelId) { }
+        public void StopRtChannel(Guid channelId) { }
+        public void RemoveRtChannel(Guid channelId) { }
+        public void RemoveAllRtChannels() { }
 
         /// <summary>Feeds JPEG pictures to the channel's main video until stopped.</summary>
         public Timer FeedPictures(int periodMs)

@@ -165,7 +165,7 @@ namespace Backend.Tests.ClientServer009
             return buffer;
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

@@ -369,7 +369,7 @@ namespace Gardalor.ClientServer
             if (!_authorizator.AuthenticateSuperUser(AuthInfo))
             {
                 CheckAntiFloodWhenIncorrectLoginOrPassword();
-                return new ServerRequestErrorException(Strings.Common.MsgWrongAuthentificate);
+                return new ServerRequestErrorException(Localization.Strings.Common.MsgWrongAuthentificate);
             }
 
             return null;

@@ -60,6 +60,11 @@ namespace Gardalor.ClientServer
             return new global::DiskDriveService();
         }
 
+        public ArchiveDriveService GetArchiveDriveService()
+        {
+            return new ArchiveDriveService();
+        }
+
         public SystemConfigurationService OpenSystemConfigurationService()
         {
             return new SystemConfigurationService();
@@ -68,6 +73,21 @@ namespace Gardalor.ClientServer
         public Gardalor.PlatformDependent.SystemDeviceInfo.SystemServices GetServices()
         {
             return new Gardalor.PlatformDependent.SystemDeviceInfo.SystemServices();
+        }
+    }
+
+    /// <summary>The machine's drives, as the archive drive checks see them.</summary>
+    public class ArchiveDriveService
+    {
+        public DriveInfo[] CreateDrivesList()
+        {
+            return DriveInfo.GetDrives();
+        }
+
+        /// <summary>The drive that holds <paramref name="path"/> (by its root).</summary>
+        public DriveInfo CreateADiskObject(string path)
+        {
+            return new DriveInfo(Path.GetPathRoot(path));
         }
     }
 
@@ -102,6 +122,21 @@ namespace Gardalor.ClientServer
         {
             using (var process = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, CreateNoWindow = true }))
                 process.WaitForExit();
+        }
+    }
+}
+
+namespace Gardalor.ClientServer
+{
+    /// <summary>
+    /// Whether this server runs a temporary archive (one that is not kept). Nothing in the program sets a server up
+    /// that way: every server keeps its archive, so its new archive drives are written as lasting ones.
+    /// </summary>
+    public static class TemporalServerHelper
+    {
+        public static bool IsTemporalServer()
+        {
+            return false;
         }
     }
 }

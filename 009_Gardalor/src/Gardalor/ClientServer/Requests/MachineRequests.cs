@@ -108,4 +108,69 @@ namespace Gardalor.ClientServer
             Environment.Exit(exitCode);
         }
     }
+    /// <summary>
+    /// Adds an archive drive to the server, restores one, or deletes one: the server checks the drive's folder and its
+    /// logic drive file (ArchiveLogicDrive.xml) and answers with CheckLogicDriveAnswer (KeepAliveEvent while it deletes).
+    /// </summary>
+    [Serializable]
+    public class CheckLogicDriveRequest : ServerRequest
+    {
+        public enum CheckLogicDriveRequestType
+        {
+            Add,
+            Delete,
+            TryToRestore,
+            Check,
+            Send,
+        }
+
+        public enum CheckLogicDriveAnswerResult
+        {
+            Wait,
+            CheckPassed,
+            DriveAdded,
+            DriveDuplicate,
+            DriveAdditionNotRequired,
+            DriveCannotBeConnectedToArchive,
+            DriveNotExist,
+            DriveNotExists,
+            DriveNotDeleted,
+            WrongDrivePath,
+            DiveWithNotUniqueId,
+            ArchiveIdNotMatchConfigIdAndNextArchivesNotExists,
+            DiveWithStrangeArchiveFiles,
+            DiveWithForeignArchiveFile,
+        }
+
+        /// <summary>The server's answer: what was asked, what came of it, and the id of the drive it added.</summary>
+        [Serializable]
+        public class CheckLogicDriveAnswer
+        {
+            public CheckLogicDriveAnswer(CheckLogicDriveRequestType requestType, CheckLogicDriveAnswerResult result)
+                : this(requestType, result, Guid.Empty)
+            {
+            }
+
+            public CheckLogicDriveAnswer(CheckLogicDriveRequestType requestType, CheckLogicDriveAnswerResult result, Guid driveId)
+            {
+                checkLogicDriveRequestType = requestType;
+                checkLogicDriveAnswerResult = result;
+                newDriveId = driveId;
+            }
+
+            public CheckLogicDriveRequestType checkLogicDriveRequestType;
+            public CheckLogicDriveAnswerResult checkLogicDriveAnswerResult;
+            public Guid newDriveId;
+        }
+
+        public CheckLogicDriveRequest(string serverUrl, AuthInfo authInfo, Gardalor.Config.ArchiveDriveSettings drive, CheckLogicDriveRequestType requestType)
+            : base(serverUrl, authInfo)
+        {
+            this.drive = drive;
+            checkLogicDriveRequestType = requestType;
+        }
+
+        public Gardalor.Config.ArchiveDriveSettings drive;
+        public CheckLogicDriveRequestType checkLogicDriveRequestType;
+    }
 }
