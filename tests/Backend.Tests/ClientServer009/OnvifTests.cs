@@ -71,6 +71,7 @@ namespace Backend.Tests.ClientServer009
             var gate = Channel("Gate", VideoStreamFormats.H264);
             gate.UseAlternativeStream = true;
             gate.AlternativeStreamSettings.StreamFormat = VideoStreamFormats.MJPEG;
+            gate.IsFaceDetectorEnabled = true;
             var config = new ChannelsConfig(gate, Channel("Yard", VideoStreamFormats.MJPEG), Channel("Off", VideoStreamFormats.H264));
             config.Channels[2].IsDisabled = true;
             int port = TestServer.FreePort();
@@ -89,6 +90,17 @@ namespace Backend.Tests.ClientServer009
 
                 string uri = Post(media, MediaNs, "<GetStreamUri xmlns=\"" + MediaNs + "\"><ProfileToken>" + gate.Id + "_main</ProfileToken></GetStreamUri>", Security("onvif", Password));
                 Assert.Contains(":8554/rtsp?channelid=" + gate.Id + "&amp;login=onvif&amp;password=" + MD5Helper.MD5Hash(Password), uri);
+
+                const string receiverNs = "http://www.onvif.org/ver10/receiver/wsdl";
+                string receivers = Post("http://127.0.0.1:" + port + "/onvif/receiver", receiverNs, "<GetReceivers xmlns=\"" + receiverNs + "\"/>", Security("onvif", Password));
+                Assert.Contains("<Token xmlns=\"http://www.onvif.org/ver10/schema\">" + gate.Id + "_main</Token>", receivers);
+                Assert.Contains("<Mode>AutoConnect</Mode>", receivers);
+
+                // The face detector of the channel is an analytics engine whose input is the channel's analysed stream.
+                const string analyticsNs = "http://www.onvif.org/ver10/analyticsdevice/wsdl";
+                string inputs = Post("http://127.0.0.1:" + port + "/onvif/analytics_device", analyticsNs, "<GetAnalyticsEngineInputs xmlns=\"" + analyticsNs + "\"/>", Security("onvif", Password));
+                Assert.Contains("token=\"" + gate.Id + "_main\"", inputs);
+                Assert.Contains("<Encoding>H264</Encoding>", inputs);
 
                 string multicast = Post(media, MediaNs, "<GetStreamUri xmlns=\"" + MediaNs + "\"><StreamSetup><Stream xmlns=\"http://www.onvif.org/ver10/schema\">RTP-Multicast</Stream></StreamSetup><ProfileToken>" + gate.Id + "_main</ProfileToken></GetStreamUri>", Security("onvif", Password));
                 Assert.DoesNotContain("MediaUri", multicast);
