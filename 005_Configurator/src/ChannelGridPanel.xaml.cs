@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Gardalor.Config;
 using GUISDK.Themes;
-using LogWriterSDK;
 
 namespace Configurator
 {

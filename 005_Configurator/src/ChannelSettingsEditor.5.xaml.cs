@@ -1,16 +1,9 @@
 using Gardalor;
 using Gardalor.Config;
 using Gardalor.GUI;
-using Gardalor.GUI.AttentionNotifier;
 using Gardalor.GUI.BalloonTips;
-using Gardalor.GUI.DeleteProtectionCalendar;
-using Gardalor.GUI.TrayWindow;
 using Gardalor.IpDevices.Registration;
-using Gardalor.LogSystem;
-using Gardalor.Presentation.Common;
 using Gardalor.RealTimeFrameProviding;
-using Gardalor.SDK;
-using Common;
 using GUISDK.Helpers;
 using Configurator.Diagnostic;
 using Localization;

@@ -3,29 +3,14 @@ using System.Collections.ObjectModel;
 using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Controls;
-using Gardalor.Aspects;
 using Gardalor.Config;
-using Gardalor.Config.AccessModes;
-using Gardalor.Config.Interface;
-using Gardalor.Config.Systems;
-using Gardalor.DeviceManager;
 using Gardalor.GUI;
 using Gardalor.GUI.BalloonTips;
-using Gardalor.GUI.NetworkPortsSetup;
-using Gardalor.GUI.NetworkPortsSetup.Model;
-using Gardalor.GUI.SettingsEditor;
-using Gardalor.Localization;
-using Gardalor.Log;
-using Gardalor.NetworkServerSideTasks;
-using Gardalor.NetworkServerSideTasks.Interface;
+using Configurator.TabCameras.NetworkPortsSetup;
+using Configurator.TabCameras.NetworkPortsSetup.Model;
 using Gardalor.RealTimeFrameProviding;
-using Gardalor.Video.GardalorConnection;
-using AlarWPFNavigationDialog;
-using Configurator.Diagnostic.ConnectionStatus;
 using Configurator.Diagnostic.StatisticCollector;
-using Configurator.Diagnostic.StatisticCollector.Collector;
 using Configurator.Diagnostic.StatisticCollector.View;
-using Configurator.Windows;
 
 // ReSharper disable once CheckNamespace
 namespace Configurator

@@ -7,36 +7,28 @@ using System.Windows;
 using System.Windows.Controls;
 using Gardalor;
 using Gardalor.Config;
-using Gardalor.Communication;
 using Gardalor.GUI;
 using Gardalor.GUI.Sound;
-using Gardalor.Log;
-using Gardalor.Net;
 using System.Windows.Controls.Primitives;
-using Gardalor.UPnP;
-using Gardalor.GUI.NetworkPortsSetup.Model;
+using Configurator.TabCameras.NetworkPortsSetup.Model;
 using System.IO;
-using Gardalor.SolarPackets;
 using Gardalor.IpDevices;
 using Gardalor.IpDevices.Registration;
 using Gardalor.GUI.BalloonTips;
-using Gardalor.MDPluginInterface;
 using Gardalor.IpDevices.Util;
 using System.Linq;
 using Gardalor.Events;
-using Configurator.Diagnostic.ConnectionStatus;
 using Configurator.Diagnostic;
 using Configurator.Diagnostic.StatisticCollector.View;
 using Configurator.Diagnostic.LogVisualizer.View;
 using Configurator.Diagnostic.StatisticCollector;
-using Gardalor.GUI.NetworkPortsSetup;
+using Configurator.TabCameras.NetworkPortsSetup;
 using Gardalor.RealTimeFrameProviding;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Markup;
-using Configurator.Diagnostic.VideoStreamSelector.View;
 #endregion Using directives
 
 

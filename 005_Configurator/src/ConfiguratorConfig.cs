@@ -1,8 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using System.IO;
-using Gardalor.Patterns;
-using Gardalor.CommonTools.Logging;
 
 namespace Configurator
 {

@@ -169,7 +169,7 @@ namespace Configurator
             BlueStyleSingleton.Instance.UseBlueHeader = true;
             SetTitleOnWidow();
 
-            var mainPage = new ConfiguratorMain();
+            var mainPage = new MainMenu.ConfiguratorMain();
             _mainWindow.Content = mainPage;
 
             MaximizeWindow();
@@ -293,7 +293,7 @@ namespace Configurator
             DisabledFeaturesInfo disabledFeaturesInfo
             , StartedConnectionParams startedConnectionParams
             , ApplicationInfoProvider applicationInfoProvider
-            , ConfiguratorMain mainPage
+            , MainMenu.ConfiguratorMain mainPage
             , UserInteractiveService userInteractiveService
             , AuthenticationService authenticationService)
         {
@@ -303,7 +303,7 @@ namespace Configurator
             // models, which then see the updated channels.
             ConfigUpdater.UpdateConfig(config.ChannelsConfig.SecChannels);
 
-            var configuratorCommonConfigReader = _commonConfigReader as ConfiguratorCommonConfigReader;
+            var configuratorCommonConfigReader = _commonConfigReader as MainMenu.ConfiguratorCommonConfigReader;
             // ReSharper disable once PossibleNullReferenceException
             configuratorCommonConfigReader?.SetCommonConfig(config);
 

@@ -1,10 +1,8 @@
 using Gardalor.Config;
-using Gardalor.Exceptions;
 using Configurator.ActionForMotionDetector;
 using Configurator.MainMenu;
 using Gardalor;
 using Gardalor.Config.ConfigProviding;
-using Gardalor.Defect;
 using Gardalor.GUI;
 using Gardalor.RealTimeFrameProviding;
 using Configurator.Bot;
@@ -29,7 +27,7 @@ namespace Configurator
 
             // The common config module is built on the configurator's reader type, which the
             // constructor later casts to in order to set the config after sign-in.
-            moduleRegistrator.RegisterModule<CommonConfigModule<ConfiguratorCommonConfigReader>>();
+            moduleRegistrator.RegisterModule<CommonConfigModule<MainMenu.ConfiguratorCommonConfigReader>>();
 
             moduleRegistrator.RegisterModule<MyBotModule>();
             moduleRegistrator.RegisterModule<ConstructParamModule>();

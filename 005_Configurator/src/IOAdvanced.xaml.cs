@@ -9,7 +9,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Gardalor;
 using Gardalor.GUI;
-using Gardalor.IpDevices.Commands;
 using Gardalor.RealTimeFrameProviding;
 using Strings = Localization.Strings.Configurator.IOAdvanced;
 using Point = System.Windows.Point;

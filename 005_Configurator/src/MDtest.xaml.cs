@@ -8,13 +8,11 @@ using Gardalor.Analysis;
 using Gardalor.Archiving;
 using Gardalor.ClientServer;
 using Gardalor.Config;
-using Gardalor.Config.Validation.Exceptions;
 using Gardalor.ConfigProviding;
 using Gardalor.GUI;
 using Gardalor.InputControllers;
 using Gardalor.IpDevices;
 using Gardalor.RealTimeFrameProviding;
-using Gardalor.GUI.InputControllers;
 
 namespace Configurator
 {

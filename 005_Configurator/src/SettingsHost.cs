@@ -4,8 +4,6 @@ using Gardalor;
 using Gardalor.Analysis;
 using Gardalor.ClientServer;
 using Gardalor.DecodingSystem;
-using Gardalor.Example.Extensions;
-using Gardalor.Plugins.ExtendedPluginManagerStructures;
 
 namespace Configurator
 {

@@ -7,7 +7,6 @@ using Gardalor;
 using Gardalor.Analysis.SoundAnalysis;
 using Gardalor.DecodingSystem;
 using System.ComponentModel;
-using Gardalor.Example.Extensions;
 using Gardalor.GUI;
 using Gardalor.RealTimeFrameProviding;
 

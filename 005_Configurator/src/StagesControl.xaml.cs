@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using Gardalor;
-using Gardalor.Example.Extensions;
 using Gardalor.GUI;
 
 namespace Configurator

@@ -3,8 +3,6 @@ using System.Windows.Controls;
 
 using Gardalor.GUI;
 using Gardalor.Config;
-using Gardalor.Stream;
-using Gardalor.Service;
 
 namespace Configurator
 {

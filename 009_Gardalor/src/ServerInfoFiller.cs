@@ -68,6 +68,7 @@ public class ServerInfoFiller
         serverInfo.LicenseId = Gardalor.Config.LicenseCheckHelper.LicenseId;
         serverInfo.HardDrivesSMART = ServerContext.GetHardDrivesSmart();
         serverInfo.ServerVersion = ApplicationInfo.GetVersionInfo().GetVersionString();
+        serverInfo.ConfigurationProtocolVersion = Gardalor.ProductApi.GetCurrent().GetProductType();
         serverInfo.Is64BitOperatingSystem = Environment.Is64BitOperatingSystem;
         serverInfo.Is64BitProcess = Environment.Is64BitProcess;
 

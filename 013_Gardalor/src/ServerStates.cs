@@ -13,5 +13,7 @@ namespace Gardalor
         Error,
         NoLicense,
         IncorrectLicense,
+        /// <summary>The server refuses the login that a client asks its state with.</summary>
+        WrongUserName,
     }
 }

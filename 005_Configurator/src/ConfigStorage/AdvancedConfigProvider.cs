@@ -2,14 +2,12 @@ using Gardalor;
 using Gardalor.Config;
 using Gardalor.ConfigProviding;
 using Gardalor.ConfigProviding.Requests;
-using Gardalor.ConfigStoraging.ConfigPrincipals;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Gardalor.ClientServer;
 using Localization;
 using Gardalor.Util;
-using Gardalor.ConfigStoraging;
 
 
 namespace Configurator.ConfigStorage

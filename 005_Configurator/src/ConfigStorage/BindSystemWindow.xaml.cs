@@ -6,7 +6,6 @@ using Gardalor.Util;
 using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.GUI;
-using Gardalor.GUI.BaseApp;
 using Gardalor.GUI.WaitDialog;
 using Gardalor.GUI.Authentication;
 using Configurator.ConfigStorage;

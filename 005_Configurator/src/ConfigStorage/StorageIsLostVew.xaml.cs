@@ -9,7 +9,6 @@ using Gardalor.ConfigProviding;
 using Gardalor.Config;
 using Gardalor.GUI;
 using Gardalor.GUI.Authentication;
-using Gardalor.GUI.BaseApp;
 using Gardalor.GUI.WaitDialog;
 using Gardalor.Util;
 using Configurator.ConfigStorage;

@@ -16,7 +16,6 @@ using Gardalor.ClientServer;
 using Gardalor.ConfigProviding;
 using Gardalor.GUI;
 using Gardalor.SelfDiagnostics;
-using Gardalor.GUI.SelfDiagnostics.Configurator;
 using Gardalor.SelfDiagnostics.Handler;
 using Gardalor.Util;
 using Gardalor.Config;

@@ -14,12 +14,10 @@ using Gardalor.Util;
 using Configurator.Common;
 using GUISDK.Helpers;
 using Localization;
-using Log;
 using Configurator.ServerUpdate;
 using GUISDK.Controls;
 using System.Linq;
 using Gardalor;
-using EventTransfer;
 
 namespace Configurator.ConnectToServer
 {

@@ -4,8 +4,6 @@ using Gardalor.Action_;
 using Gardalor.Config;
 using Gardalor.Config.ConfigProviding;
 using Gardalor.GUI.Authentication;
-using Gardalor.GUI.Mail;
-using Gardalor.IntegralIdentification.IntegralIdentification.NET;
 using Gardalor.RealTimeFrameProviding;
 using Configurator.Common;
 using Configurator.SettingsValidator;

@@ -5,10 +5,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using Gardalor.Config;
-using Configurator.Infrastructure;
-using Configurator.Infrastructure.Interfaces;
-using Configurator.Infrastructure.Navigation;
-using GUISDK.Commands;
 using GUISDK.Helpers;
 using Localization.Strings;
 

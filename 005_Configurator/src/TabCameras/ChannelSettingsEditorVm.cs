@@ -5,7 +5,6 @@ namespace Configurator.TabCameras
     using System.Windows;
     using Gardalor.Config;
     using Common;
-    using Common.CommonConfigExtensions;
     using GUISDK;
     using GUISDK.Helpers;
     using GUISDK.Validators;

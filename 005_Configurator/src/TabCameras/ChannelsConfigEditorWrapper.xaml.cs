@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Gardalor.Config;
 using Configurator.Common;
-using Configurator.Common.CommonConfigExtensions;
 using Configurator.MainMenu;
 using Configurator.TabCameras.TestConnection;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.DirectoryServices;
 using System.Threading.Tasks;
 
-using GUI;
 
 namespace Gardalor.ActiveDirectory
 {

@@ -1,7 +1,6 @@
 using Gardalor.Config;
 using Gardalor.Scenario;
 using Gardalor.Schedule;
-using Faster;
 using Gardalor.Util;
 using System.Collections.Generic;
 using System.Linq;

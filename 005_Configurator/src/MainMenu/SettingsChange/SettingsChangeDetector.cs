@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Gardalor.Config;
 using Configurator.TabCameras.TabAnalyze;
-using Faster;
 using System.Linq;
 using System.Threading.Tasks;
 

@@ -1,6 +1,5 @@
 using System;
 using Gardalor.GUI;
-using Gardalor.GUI.GeneralControls;
 using Configurator.TabCameras.CommonConfigLogic;
 using GUISDK.GuiEngine;
 using Localization.Strings;

@@ -9,7 +9,6 @@ using Gardalor.Config;
 using Gardalor.GUI;
 using Gardalor.IpDevices;
 using Gardalor.RealTimeFrameProviding;
-using Common.Logging;
 using Configurator.Common;
 using Configurator.TabCameras.CommonConfigLogic;
 using MelneDorSDK;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Gardalor;
-using Gardalor.AccessManagement;
 using Gardalor.Config;
 using Gardalor.GUI;
 using Configurator.Common;

@@ -5,7 +5,6 @@ using Gardalor.ClientServer;
 using Gardalor.DecodingSystem;
 using Gardalor.IpDevices;
 using Gardalor.RealTimeFrameProviding;
-using StartupIssuesReporting;
 
 namespace Configurator.TabCameras.TabAnalyze
 {

@@ -4,7 +4,6 @@ using Gardalor.RealTimeFrameProviding;
 using Configurator.Common;
 using Configurator.TabCameras.CommonConfigLogic;
 using GUISDK.GuiEngine;
-using RealTimeFrameProvidingFacility;
 using Localization;
 
 namespace Configurator.TabCameras.TabAnalyze

@@ -12,9 +12,6 @@ using Gardalor.RealTimeFrameProviding;
 using Configurator.TabCameras.CommonConfigLogic;
 using Configurator.Common;
 using GUISDK.Helpers;
-using RealTimeFrameProvidingFacility;
-using StartupIssuesReporting;
-using Video.FFMpegUtils;
 using Path = System.IO.Path;
 using Gardalor.GUI;
 

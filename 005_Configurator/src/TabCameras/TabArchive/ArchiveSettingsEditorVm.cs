@@ -4,19 +4,14 @@ using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Input;
 using Gardalor;
-using Gardalor.Common.Net;
 using Gardalor.Config;
 using Gardalor.GUI;
 using Configurator.Common;
 using Configurator.TabCameras.CommonConfigLogic;
-using Configurator.TabGraphAreas.TabSynopticSchemeAreas.Rendering.WinScreenPresenter;
-using CustomDataLib;
-using GUISDK.Controls.Validation;
 using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using GUISDK.Validators;
 using Localization.Strings.Configurator;
-using Localization.Strings.Configurator.ControlsValidation;
 
 namespace Configurator.TabCameras.TabArchive
 {

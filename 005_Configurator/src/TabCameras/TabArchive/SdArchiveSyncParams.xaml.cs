@@ -6,7 +6,6 @@ using Configurator.SettingsValidator;
 using Configurator.SettingsValidator.Archive;
 using Configurator.TabCameras.CommonConfigLogic;
 using GUISDK;
-using GUISDK.EventArgs.SDCard;
 using GUISDK.Helpers;
 using GUISDK.Validators;
 

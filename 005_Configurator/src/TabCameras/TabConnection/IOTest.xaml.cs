@@ -8,9 +8,7 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using Gardalor.GUI;
 using Gardalor.IpDevices;
-using Gardalor.IpDevices.Commands;
 using Gardalor.IpDevices.IO;
-using Gardalor.IpDevices.IO.DigitalOutputCommands;
 using Gardalor.IpDevices.Registration;
 using Gardalor.RealTimeFrameProviding;
 using GUISDK;
@@ -18,11 +16,7 @@ using GUISDK.Themes;
 using Gardalor;
 using CommonTools;
 
-using CommonTools.Exceptions;
 using Configurator.Common;
-using Configurator.IpCameras;
-using Configurator.IpCameras.HardwareInformation;
-using Configurator.IpCameras.IOAdvanced;
 using Localization;
 using System.Globalization;
 

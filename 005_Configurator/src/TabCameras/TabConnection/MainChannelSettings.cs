@@ -9,7 +9,6 @@ using System.Windows.Input;
 using Gardalor;
 using Gardalor.GUI;
 using Configurator.CamDiscovery.DiscoveryProcessing;
-using Configurator.CamDiscovery.GUI.ContextButtons;
 using Configurator.Common;
 using Configurator.TabCameras.CommonConfigLogic;
 using Configurator.TabCameras.NetworkPortsSetup;

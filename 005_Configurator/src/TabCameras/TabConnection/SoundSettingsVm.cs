@@ -5,7 +5,6 @@ using Gardalor.Config.ConfigProviding;
 using Gardalor.GUI;
 using Gardalor.GUI.Sound;
 using Gardalor.RealTimeFrameProviding;
-using CommonTools.TraceHelpers;
 using Configurator.SettingsValidator.Connection;
 using GUISDK.Helpers;
 using GUISDK.Validators;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using Gardalor.Config;
 using Gardalor.RealTimeFrameProviding;
-using Configurator.GardalorMelneDorSdk;
 using Configurator.SettingsValidator;
 using Configurator.SettingsValidator.Connection;
 using GUISDK.Helpers;

@@ -16,7 +16,6 @@ using Gardalor.IpDevices;
 using Gardalor.IpDevices.Registration;
 using Gardalor.IpDevices.Util;
 using Gardalor.RealTimeFrameProviding;
-using Common;
 using Localization;
 
 namespace Configurator.TabCameras.TabConnection

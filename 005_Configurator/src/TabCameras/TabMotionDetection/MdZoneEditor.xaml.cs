@@ -6,8 +6,6 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using Gardalor;
 using Gardalor.GUI;
-using Gardalor.Render;
-using GUISDK.Controls.ZoneEditor;
 using GUISDK.Plugins;
 
 namespace Configurator.TabCameras.TabMotionDetection

@@ -6,7 +6,6 @@ using Configurator.SettingsValidator;
 using Configurator.SettingsValidator.MotionDetection;
 using Configurator.TabCameras.CommonConfigLogic;
 using GUISDK.Helpers;
-using GUISDK.Interfaces;
 using GUISDK.Validators;
 
 namespace Configurator.TabCameras.TabMotionDetection

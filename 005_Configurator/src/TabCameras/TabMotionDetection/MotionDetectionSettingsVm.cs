@@ -8,10 +8,8 @@ using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using GUISDK.Validators;
 using Localization;
-using MainKernel.GUI;
 using Configurator.Common;
 using Configurator.TabCameras.CommonConfigLogic;
-using IFrameDecoders;
 
 namespace Configurator.TabCameras.TabMotionDetection
 {

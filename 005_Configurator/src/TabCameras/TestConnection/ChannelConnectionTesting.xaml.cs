@@ -13,7 +13,6 @@ using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using GUISDK.Themes;
 using Localization;
-using General.Resources.Gardalor;
 using Gardalor.RealTimeFrameProviding;
 using Configurator.TabCameras.TabConnection;
 

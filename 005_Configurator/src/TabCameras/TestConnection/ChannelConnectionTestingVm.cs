@@ -9,7 +9,6 @@ using Gardalor.Config;
 using Gardalor.GUI;
 using Gardalor.IpDevices;
 using Gardalor.IpDevices.Registration;
-using Gardalor.IpDevices.SdkWrappers;
 using Gardalor.RealTimeFrameProviding;
 using Gardalor.Util;
 using Configurator.Common;

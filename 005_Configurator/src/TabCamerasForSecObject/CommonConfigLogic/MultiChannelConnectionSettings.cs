@@ -5,7 +5,6 @@ using Gardalor;
 using Gardalor.Config;
 using Gardalor.RealTimeFrameProviding;
 using Configurator.TabCameras.CommonConfigLogic;
-using Configurator.TabCamerasForSecObject.CommonConfigLogic.CameraFeaturesSettings;
 
 namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
 {

@@ -1,7 +1,6 @@
 using Gardalor;
 using Gardalor.Config;
 using Configurator.Common;
-using Configurator.TabCameras.PresentationLogic.ArchiveCategory;
 
 namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
 {

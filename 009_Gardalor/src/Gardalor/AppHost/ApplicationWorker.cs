@@ -146,6 +146,35 @@ namespace Gardalor
         }
 
         /// <summary>
+        /// Starts a program whose thread runs its own message loop (a WPF client): constructs and runs the builder
+        /// on the calling thread and returns; Stop releases it. A termination through the terminator releases it too.
+        /// </summary>
+        public void Start()
+        {
+            _terminator.TerminationRequested += code => Stop();
+            _builder.Construct(_container);
+            _builder.Run(_terminator);
+        }
+
+        /// <summary>Releases the builder that Start ran (once).</summary>
+        public void Stop()
+        {
+            if (_stopped)
+                return;
+            _stopped = true;
+            try
+            {
+                _builder.Release();
+            }
+            catch (Exception e)
+            {
+                Logger.LogException(e, _builder.ProductInfo.ProductName + ": release failed");
+            }
+        }
+
+        private bool _stopped;
+
+        /// <summary>
         /// Registers the module tree: each module after the modules it adds, each module class once, the edition
         /// modules last; then the services of every module in that order, then their request processors.
         /// </summary>

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using Gardalor.Analysis;
 using Gardalor.Config;
 using Gardalor.GUI;
-using Common.Tools.Helpers;
 using Configurator.TabCameras.CommonConfigLogic;
 using GUISDK.GuiEngine;
 using GUISDK.Helpers;

@@ -17,6 +17,9 @@ namespace Gardalor.ClientServer
         public string[] ConfIpSubnets { get; set; }
         public string[] ConfDefaultIpGateways { get; set; }
         public string[] ConfDnsServers { get; set; }
+
+        /// <summary>The addresses the adapter has now.</summary>
+        public string[] IpAddresses { get; set; }
     }
 
     /// <summary>Sets a network adapter of the server machine; the server then restarts.</summary>

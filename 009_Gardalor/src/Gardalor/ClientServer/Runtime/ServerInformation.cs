@@ -92,6 +92,9 @@ namespace Gardalor.ClientServer
         public bool IsErrorInAllDrivesCorrupted { get; set; }
         public ArchiveTypes ArchiveWritingDriveTypes { get; set; }
         public List<ArchiveDriveSettings> CachedLogicDrives { get; set; }
+
+        /// <summary>The server's product type and configuration protocol (ProductApi); a configurator configures only its own.</summary>
+        public string ConfigurationProtocolVersion { get; set; }
     }
 
     /// <summary>ServerInfo with the client's address and the server machine's hardware.</summary>
