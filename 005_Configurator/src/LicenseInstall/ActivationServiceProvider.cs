@@ -31,7 +31,9 @@ namespace Configurator.LicenseInstall
         /// </summary>
         public ActivationServiceProvider(int timeoutMs)
         {
-            _activationServiceUrl = @"https://lic.activation.example";
+            // ACTIVATION_SERVICE_URL points the wizard at another activation server (e.g. the refusing
+            // stand-in of stubs/ActivationServer on this machine).
+            _activationServiceUrl = Environment.GetEnvironmentVariable("ACTIVATION_SERVICE_URL") ?? @"https://lic.activation.example";
             _networkCredential = new NetworkCredential("ActivationClient", "<ACTIVATION_SERVICE_PASSWORD>");
             _timeoutMs = timeoutMs;
         }

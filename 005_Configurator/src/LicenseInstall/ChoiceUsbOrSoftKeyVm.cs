@@ -26,7 +26,7 @@ namespace Configurator.LicenseInstall
         public override void GoNext()
         {
             // The default option selects Usb and the alternative selects SoftKey.
-            if (SelectedKeyType != null) SelectedKeyType(IsDefault ? LicenseKeyTypes.Usb : LicenseKeyTypes.SoftKey);
+            if (SelectedKeyType != null) SelectedKeyType(IsDefault ? LicenseKeyTypes.UsbKey : LicenseKeyTypes.SoftKey);
         }
     }
 }

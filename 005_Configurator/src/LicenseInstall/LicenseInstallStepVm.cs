@@ -44,5 +44,11 @@ namespace Configurator.LicenseInstall
         /// into the wizard.
         /// </summary>
         public abstract void Dispose();
+
+        /// <summary>Logs an error that a step caught (the step then reports it through its events).</summary>
+        protected void BaseCatchFinallyBlock(Exception exception)
+        {
+            LicenseInstallLogger.LogInfo(exception.ToString());
+        }
     }
 }

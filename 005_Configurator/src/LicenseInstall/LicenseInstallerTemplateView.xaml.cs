@@ -3,6 +3,7 @@ namespace Configurator.LicenseInstall
     using System.Windows;
     using System.Windows.Controls;
     using Localization;
+    using Strings = Localization.Strings;
 
     public partial class LicenseInstallerTemplateView : UserControl
     {

@@ -1,7 +1,4 @@
 using Gardalor.ClientServer.LicenseInstall;
-using Configurator.LicenseInstall.SoftKey.Offline;
-using Configurator.LicenseInstall.SoftKey.Online;
-using Configurator.LicenseInstall.UsbKey.Online;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -485,7 +482,7 @@ namespace Configurator.LicenseInstall
             }
             catch (Exception exc)
             {
-                Logging.Log.To.Gorizont().Exception(exc);
+                Logger.LogException(exc);
                 return null;
             }
         }

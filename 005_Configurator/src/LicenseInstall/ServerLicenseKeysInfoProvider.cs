@@ -114,7 +114,7 @@ namespace Configurator.LicenseInstall
 
             // USB key licences go through the generic NVR command request, not a dedicated install
             // request.
-            var request = new NvrCommandsRequest(EndpointFactory.MakeEndpoint(_ip, _port), _authInfo, NvrCommandsRequest.CommandType.UpdateAztecDefect, usbKeyLicenseBytes)
+            var request = new NvrCommandsRequest(EndpointFactory.MakeEndpoint(_ip, _port), _authInfo, NvrCommandsRequest.CommandType.UpdateLicense, usbKeyLicenseBytes)
             {
                 TimeoutMs = _timeoutMs
             };

@@ -156,7 +156,7 @@ namespace Configurator.LicenseInstall
             // Back is re-enabled below in every case.
             if (!t.IsFaulted && !t.IsCanceled && t.Result != null)
             {
-                var usbKeys = t.Result.Where(key => key.LicenseKeyType == LicenseKeyTypes.HardKey);
+                var usbKeys = t.Result.Where(key => key.LicenseKeyType == LicenseKeyTypes.UsbKey);
                 foreach (var usbKey in usbKeys)
                 {
                     AvailableUsbKeys.Add(usbKey);

@@ -47,6 +47,8 @@ namespace Configurator.ServerUpdate
 
     internal enum UnpackUpdatingError
     {
+        NoError,
+        None = NoError,
         Cancelled,
         IncorrectCommonInstaller,
         IncorrectProductType,

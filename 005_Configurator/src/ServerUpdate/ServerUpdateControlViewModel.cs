@@ -60,7 +60,7 @@ namespace Configurator.ServerUpdate
 
 		public ServerUpdateControlViewModel(IServersUpdateModel serverUpdateModel, IServerUpdateUserResponse serverUpdateUserResponse, Guid storageId)
 		{
-			_logger = McLogger.GetLogger("ServerUpdate");
+			_logger = Logger.CreateLogger("ServerUpdate");
 			if (serverUpdateModel == null)
 			{
 				throw new ArgumentNullException("serverUpdateModel");

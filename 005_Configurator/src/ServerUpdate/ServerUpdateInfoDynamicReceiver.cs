@@ -33,7 +33,7 @@ namespace Configurator.ServerUpdate
 		public ServerUpdateInfoDynamicReceiver(AuthInfo authInfo, IEnumerable<SecServer> servers)
 		{
 			_authInfo = authInfo;
-			_logger = McLogger.GetLogger("ServerUpdate");
+			_logger = Logger.CreateLogger("ServerUpdate");
 			// Throttles repeated "unreachable" messages.
 			_shrinkLogger = new ShrinkedLogger("ServerUpdate", 60000, false);
 
@@ -51,14 +51,14 @@ namespace Configurator.ServerUpdate
 			}
 
 			var serverName = server.Name;
-			var serverUrl = server.Ip.GetSystemUrl(server.Port);
+			var serverUrl = server.GetServerUrl();
 
 			var requestInfo = new GetServerUpdateInfoRequest(serverUrl, _authInfo);
 			ServerUpdateInfo result = null;
 
 			try
 			{
-				result = requestInfo.Execute() as ServerUpdateInfo;
+				result = RequestExecutor.ExecuteSync(requestInfo) as ServerUpdateInfo;
 			}
 			catch (ServerNotAuthentificatedException)
 			{
@@ -69,7 +69,7 @@ namespace Configurator.ServerUpdate
 				// некорректный пользователь мог быть, пойдем по циклу и узнаем можно ли вообще запросить
 				try
 				{
-					var serverInfo = new ServerInfoRequest(serverUrl).Execute() as ServerInfo;
+					var serverInfo = RequestExecutor.ExecuteSync(new ServerInfoRequest(serverUrl)) as ServerInfo;
 					if (serverInfo == null)
 					{
 						throw;
@@ -114,7 +114,7 @@ namespace Configurator.ServerUpdate
 			_logger.LogInfo(string.Format("Попытка аутентифицироваться на сервере с дефолтными логином-паролем. Сервер {0}", serverUrl));
 			try
 			{
-				result = new GetServerUpdateInfoRequest(serverUrl, AuthInfo.GetDefault()).Execute() as ServerUpdateInfo;
+				result = RequestExecutor.ExecuteSync(new GetServerUpdateInfoRequest(serverUrl, AuthInfo.GetDefault())) as ServerUpdateInfo;
 				if (result != null)
 				{
 					result.ServerName = serverName;

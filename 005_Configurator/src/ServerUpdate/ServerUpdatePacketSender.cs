@@ -81,7 +81,7 @@ namespace Configurator.ServerUpdate
 				try
 				{
 					var result = await fileTransmiter.SendAsync(updatePacketFile.FullPath);
-					var transmitResult = new SendPacketToServerResult(secServer.Id, result.GetFilePath(), result.GetMD5());
+					var transmitResult = new SendPacketToServerResult(secServer.Id, false);
 					if (SendingCompleted != null)
 					{
 						SendingCompleted(transmitResult);

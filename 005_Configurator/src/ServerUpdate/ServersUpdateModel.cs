@@ -12,9 +12,6 @@ using Gardalor.GUI;
 using Gardalor.Server;
 using Gardalor.ServerUpdate;
 using Gardalor.ServerUpdate.Requests;
-using Configurator.ServerUpdate.Packet;
-using Configurator.ServerUpdate.Packet.Sender;
-using Configurator.ServerUpdate.Packet.Unpacking;
 using Configurator.ServerUpdate.FileSystem;
 using Gardalor.ClientServer;
 
@@ -50,7 +47,7 @@ namespace Configurator.ServerUpdate
 
         public ServersUpdateModel(IEnumerable<SecServer> allServers, AuthInfo authInfo)
         {
-            _logger = Log.CreateLogger(LogSources.ServerUpdate);
+            _logger = Logger.CreateLogger("ServerUpdate");
             _servers = allServers;
             _authInfo = authInfo;
 
@@ -188,7 +185,7 @@ namespace Configurator.ServerUpdate
         private void GetLocalServerId()
         {
             var request = new ServerInfoRequest("http://127.0.0.1:8080");
-            var serverInfo = request.DoQuery() as ServerInfo;
+            var serverInfo = RequestExecutor.ExecuteSync(request) as ServerInfo;
             if (serverInfo != null)
             {
                 _currentServerId = serverInfo.ServerId;
@@ -253,12 +250,12 @@ namespace Configurator.ServerUpdate
 
                     var request = new ServerInfoRequest(secServer.GetServerUrl());
 
-                    var info = request.DoQuery() as ServerInfo;
+                    var info = RequestExecutor.ExecuteSync(request) as ServerInfo;
                     return info;
                 }
                 catch (Exception e)
                 {
-                    _logger.LogError(e, "Ошибка при попытке узнать информацию о сервере в ЦАС");
+                    _logger.LogException(e, "Ошибка при попытке узнать информацию о сервере в ЦАС");
                     return null;
                 }
             });
@@ -344,7 +341,7 @@ namespace Configurator.ServerUpdate
 
             await Task.Run(() =>
             {
-                var error = command.DoQuery();
+                var error = RequestExecutor.ExecuteNoResult(command);
                 if (error != null)
                 {
                     throw error;
@@ -360,7 +357,7 @@ namespace Configurator.ServerUpdate
             var command = new RunServerRevertRequest(secServer.GetServerUrl(), _authInfo);
 
             Exception error = null;
-            await Task.Run(() => error = command.DoQuery());
+            await Task.Run(() => error = RequestExecutor.ExecuteNoResult(command));
 
             // An authentication failure gets one retry with the default credentials. Any other
             // error, or a second failure, is passed on.
@@ -369,7 +366,7 @@ namespace Configurator.ServerUpdate
                 // если это ошибка аутентификации, то поработаем на дефолтных логин-пароле
                 _logger.LogInfo($"Не прошла команда откат на сервере {secServer.GetServerUrl()} с текущими логином-паролем. Ошибка аутентификации. Попытаемся с дефолтными.");
                 var newCommand = new RunServerRevertRequest(secServer.GetServerUrl(), AuthInfo.GetDefault());
-                await Task.Run(() => error = newCommand.DoQuery());
+                await Task.Run(() => error = RequestExecutor.ExecuteNoResult(newCommand));
 
                 if (error != null && error is ServerNotAuthentificatedException)
                 {
@@ -407,7 +404,7 @@ namespace Configurator.ServerUpdate
                 }
                 catch (Exception e)
                 {
-                    _logger.LogError(e, "error while PrepareAllPackagesAsync");
+                    _logger.LogException(e, "error while PrepareAllPackagesAsync");
                     GUIcommon.BeginInvokeIfRequired(() => GUIcommon.ShowInfo(Localization.Strings.Configurator.ServerUpdate.IncorrectPacketError));
                     ChangeUpdateUploadState(UpdateUploadStates.NotStarted);
                 }

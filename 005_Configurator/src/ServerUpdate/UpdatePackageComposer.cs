@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Gardalor.FileSystem;
+using Gardalor.Server;
 using Gardalor.ServerUpdate;
 using Configurator.DisconnectModule;
 

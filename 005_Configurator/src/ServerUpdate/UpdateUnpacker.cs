@@ -1,7 +1,6 @@
 using Gardalor;
 using Gardalor.FileSystem;
 using Gardalor.Server;
-using Gardalor.Server.Flags;
 using Configurator.DisconnectModule;
 using System;
 using System.Diagnostics;
@@ -66,7 +65,7 @@ namespace Configurator.ServerUpdate
 
         public UpdateUnpacker(string unpackedCommonInstallerFilesDirPath, ServerEditions serverEdition)
         {
-            _logger = McLoggerFactory.CreateLogger(UpdateUnpackerLogName);
+            _logger = Logger.CreateLogger(UpdateUnpackerLogName);
             _unpackedCommonInstallerFilesDirPath = unpackedCommonInstallerFilesDirPath;
             _currentPackageTypeString = serverEdition.ToString();
         }
@@ -301,7 +300,7 @@ namespace Configurator.ServerUpdate
         {
             using (var process = new Process())
             {
-                process.StartInfo.FileName = Path.Combine(CombinedPaths.BinPath, "innounp.exe");
+                process.StartInfo.FileName = Path.Combine(Gardalor.Util.DirUtils.GetBaseDirectory(), "innounp.exe");
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.CreateNoWindow = true;
 

@@ -7,6 +7,7 @@ namespace Configurator.LicenseInstall.Views
     using System.Windows.Controls;
     using GUISDK.Helpers;
     using Localization;
+    using Strings = Localization.Strings;
     using Microsoft.Win32;
 
     public partial class SendKeyRequestInstrucions : UserControl
@@ -46,7 +47,7 @@ namespace Configurator.LicenseInstall.Views
             }
             catch (Exception exception)
             {
-                ExceptionWatcher.WatchSendMessage(exception, "kfkfglgfd.;gfd;gfd");
+                Logger.LogException(exception, "kfkfglgfd.;gfd;gfd");
             }
         }
 

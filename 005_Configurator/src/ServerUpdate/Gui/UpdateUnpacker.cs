@@ -44,7 +44,7 @@ namespace Configurator.ServerUpdate.Gui
 
         public UpdateUnpacker(string unpackedCommonInstallerFilesDirPath, string currentPackageType)
         {
-            _logger = Bootstrap.Core.CreateLogger(UpdateUnpackerLogName);
+            _logger = Logger.CreateLogger(UpdateUnpackerLogName);
             _unpackedCommonInstallerFilesDirPath = unpackedCommonInstallerFilesDirPath;
             _currentPackageType = currentPackageType;
         }

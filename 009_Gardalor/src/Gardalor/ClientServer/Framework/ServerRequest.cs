@@ -35,5 +35,8 @@ namespace Gardalor.ClientServer
 
         /// <summary>The client's version, checked against the server's for processors with NeedSameVersion.</summary>
         public string ClientVersion { get; set; }
+
+        /// <summary>How long the client waits for the answer, in ms (0: the client's default).</summary>
+        public int TimeoutMs { get; set; }
     }
 }

@@ -106,6 +106,9 @@ namespace Gardalor.ClientServer
         public int CoreNumber { get; set; }
         /// <summary>The processor's clock, in MHz.</summary>
         public uint ClockRate { get; set; }
+
+        /// <summary>Whether the server takes licences activated online (the configurator's licence wizard asks).</summary>
+        public bool IsOnlineLicenseActivationSupported { get; set; }
     }
 
     /// <summary>Builds the server's information.</summary>
