@@ -142,7 +142,7 @@ namespace Configurator.CamDiscovery
         {
             if (sender != null && (sender as ComboBox).DataContext != null)
             {
-                var devInfo = (sender as ComboBox).DataContext as MelneDorDevInfo;
+                var devInfo = (sender as ComboBox).DataContext as CallevelGorizontDevInfo;
                 // While the model is still the unknown placeholder, opening the list swaps in the
                 // models for the detected brand and preselects the first. This assumes that brand
                 // has at least one model.
@@ -160,7 +160,7 @@ namespace Configurator.CamDiscovery
         {
             if (sender != null && (sender as CheckBox).DataContext != null)
             {
-                var devInfo = (sender as CheckBox).DataContext as MelneDorDevInfo;
+                var devInfo = (sender as CheckBox).DataContext as CallevelGorizontDevInfo;
                 // A device on another subnet needs confirmation. Only OK keeps it selected; the No
                 // or None result clears it.
                 if (devInfo.AnotherSubnet && devInfo.Selected)

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Gardalor.Config;
 using Gardalor.GUI;
 using GUISDK;
-using GUISDK.Wpf;
 
 namespace Configurator.CamDiscovery
 {

@@ -2,15 +2,9 @@ using System.Net.Sockets;
 using System.Timers;
 using System.Windows.Controls;
 using System.Xml.Linq;
-using Common.SDK.Common.Data;
-using static Common.SDK.Common.IpHelpers;
 using System.Net.Http;
 using GUISDK.Helpers;
 using Gardalor.Config;
-using static Common.SDK.Common.TaskWrapper;
-using static Common.SDK.Common.Data.Extensions;
-using static Common.SDK.Common.Checks.Checks;
-using ServerView;
 using Gardalor.GUI;
 using GUISDK.Controls;
 

@@ -9,7 +9,7 @@ namespace Configurator.CamDiscovery
 {    
     public partial class RequestAuthDataControl
     {
-        public RequestAuthDataControl(IEnumerable<MelneDorDevInfo> deviceList)
+        public RequestAuthDataControl(IEnumerable<CallevelGorizontDevInfo> deviceList)
         {
             InitializeComponent();
             DevicesDataGrid.ItemsSource = deviceList;
@@ -23,8 +23,8 @@ namespace Configurator.CamDiscovery
         private void TbApplyGroupLpClick(object sender, RoutedEventArgs e)
         {
             // Writes the shared login and password into every listed device. This throws if
-            // ItemsSource is not a sequence of MelneDorDevInfo.
-            foreach(var dev in DevicesDataGrid.ItemsSource as IEnumerable<MelneDorDevInfo>)
+            // ItemsSource is not a sequence of CallevelGorizontDevInfo.
+            foreach(var dev in DevicesDataGrid.ItemsSource as IEnumerable<CallevelGorizontDevInfo>)
             {               
                 dev.Login = tbGroupLogin.Text;
                 dev.Password = tbGroupPassword.Password;

@@ -21,6 +21,14 @@ namespace Gardalor.RealTimeFrameProviding
 		private readonly bool isSoundOn;
 		private readonly bool isTransmitSoundOn;
 
+		/// <summary>The connection of a device by its address and credentials only (e.g. to change its IP address).</summary>
+		public ConnectionParameters(Guid id, string ip, int channelNum, Guid devTypeId, bool isMultiChannelServer,
+			bool isNarrow, bool isSoundOn, bool isTransmitSoundOn, string login, string password)
+			: this(id, ip, channelNum, devTypeId, isMultiChannelServer, isNarrow, isSoundOn, isTransmitSoundOn, login, password,
+				false, false, false, false, new Dictionary<int, ExternalNetworkPortInfo>(), null, null, null, false, false, false)
+		{
+		}
+
 		public ConnectionParameters(Guid id, string ip, int channelNum, Guid devTypeId,
 			bool isMultiChannelServer, bool isNarrow, bool isSoundOn, bool isTransmitSoundOn,
 			string login, string password, bool isCamMDEnabled, bool isPTZ, bool isIOProcessingOn,

@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using Gardalor.GUI;
 using Gardalor.IpDevices.Discovery;
 using Gardalor.RealTimeFrameProviding;
-using Logging;
 
 namespace Configurator.CamDiscovery.DiscoveryProcessing
 {
@@ -303,7 +302,7 @@ namespace Configurator.CamDiscovery.DiscoveryProcessing
             }
             catch (Exception e)
             {
-                Logger.PrimaryLog.Error(e, "Исключение при создании CallevelGorizontDevInfo");
+                Logger.LogException(e, "Исключение при создании CallevelGorizontDevInfo");
             }
         }
 
@@ -317,7 +316,7 @@ namespace Configurator.CamDiscovery.DiscoveryProcessing
             BrandModelDict.Add(Localization.Strings.Configurator.CamDiscovery.CamDiscoveryViewer.UnknownBrandAndModel, new List<string>() {Localization.Strings.Configurator.CamDiscovery.CamDiscoveryViewer.UnknownBrandAndModel});
 
             List<string> brandNames = IdGuidReference.Instance.ConfigGuidBrandMap.Keys.ToList();
-            brandNames.Sort(new TabCameras.TabConnection.BrandNameComparer(IdGuidReference.Instance.BrandSortOrderMap));
+            brandNames.Sort(new BrandNameComparer());
             foreach (string brand in brandNames)
             {
                 BrandModelDict.Add(brand, new List<string>());

@@ -42,7 +42,7 @@ namespace Configurator.CamDiscovery.DiscoveryProcessing
             }
             catch (Exception e)
             {
-                Logging.Logger.PrimaryLog.Error(e, "Ошибка при верификации устройства {910CFF1E-4AA5-45A4-92C2-567043A12DFB}");
+                Logger.LogException(e, "Ошибка при верификации устройства {910CFF1E-4AA5-45A4-92C2-567043A12DFB}");
             }
         }
 

@@ -35,10 +35,10 @@ namespace Configurator.CamDiscovery.DiscoveryProcessing
         /// </summary>
         public FindingManager(EventHandler<DeviceFoundArgs> deviceFoundDelegate)
         {
-            _finderInfoLogger = MainLoggerHolder.GetLogger(FinderInfoLoggerName);
+            _finderInfoLogger = Logger.CreateLogger(FinderInfoLoggerName);
             _deviceFoundDelegate = deviceFoundDelegate;
             //Fill Discovery servers
-            foreach (var registerInfo in CoreModels.GetInstance().RegInfoDictOfModelGuids.Values)
+            foreach (var registerInfo in PluginManager.GetInstance().DeviceTypes.Values)
             {
                 if (registerInfo.GetDiscoveryKit != null)
                 {

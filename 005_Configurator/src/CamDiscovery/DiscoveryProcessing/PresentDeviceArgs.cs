@@ -8,8 +8,8 @@ namespace Configurator.CamDiscovery.DiscoveryProcessing
 	public class PresentDeviceArgs : EventArgs
 	{
 
-		public MelneDorDevInfo McDevInfo { get; private set; }
-		public PresentDeviceArgs(MelneDorDevInfo mcDevInfoParam)
+		public CallevelGorizontDevInfo McDevInfo { get; private set; }
+		public PresentDeviceArgs(CallevelGorizontDevInfo mcDevInfoParam)
 		{
 			McDevInfo = mcDevInfoParam;
 		}

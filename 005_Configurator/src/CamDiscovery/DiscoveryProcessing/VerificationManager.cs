@@ -56,11 +56,11 @@ namespace Configurator.CamDiscovery.DiscoveryProcessing
         /// </summary>
         public VerificationManager(Action<PresentationDeviceInformation> fireDevicePresented)
         {
-            _presentedMergedDeviceLogger = MainLoggerHolder.GetLogger(PresentedMergedDeviceLoggerName);
-            _foundedDeviceLogger = MainLoggerHolder.GetLogger(FoundedDeviceLoggerName);
+            _presentedMergedDeviceLogger = Logger.CreateLogger(PresentedMergedDeviceLoggerName);
+            _foundedDeviceLogger = Logger.CreateLogger(FoundedDeviceLoggerName);
             _fireDevicePresented = fireDevicePresented;
             //Fill verificators
-            foreach (var registerInfo in CoreModels.GetInstance().RegInfoDictOfModelGuids.Values)
+            foreach (var registerInfo in PluginManager.GetInstance().DeviceTypes.Values)
             {
                 if (registerInfo.GetDiscoveryKit != null)
                 {

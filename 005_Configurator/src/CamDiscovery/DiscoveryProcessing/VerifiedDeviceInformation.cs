@@ -107,7 +107,7 @@ namespace Configurator.CamDiscovery.DiscoveryProcessing
             string camModelName;
             // The model GUID stays empty when no verificator matched, and then the name is shown
             // as "Unknown".
-            if (CoreModels.GetInstance().RegInfoDictOfModelGuids.TryGetValue(this.ModelGuid, out DevType_RegInfo
+            if (PluginManager.GetInstance().DeviceTypes.TryGetValue(this.ModelGuid, out DevType_RegInfo
                 modelInfo))
             {
                 camModelName = modelInfo.DevTypeModelName;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Gardalor;
-using Gardalor.Domain.DLL;
 using Gardalor.IpDevices.Exceptions;
 using Gardalor.IpDevices.IP;
 using Gardalor.RealTimeFrameProviding;
@@ -22,7 +21,7 @@ namespace Configurator.CamDiscovery.Models
 
         public DevicesIpChangerModel()
         {
-            _logger = LogStorage.RegisterLogger("IpChangerLog");
+            _logger = Logger.CreateLogger("IpChangerLog");
         }
 
         /// <summary>
@@ -57,7 +56,7 @@ namespace Configurator.CamDiscovery.Models
             try
             {
                 _logger.LogInfo($"Попытка изменить адрес на камере, {deviceDescription}");
-                ClientManager.GetInstance().SupportedDevices[device.DeviceId].ChangeIpAddress(connectionParameters, req);
+                PluginManager.GetInstance().DeviceTypes[device.DeviceId].ChangeIpAddress(connectionParameters, req);
                 // Blocks for five seconds after each successful call, so one camera takes at least
                 // that long; several run in parallel to avoid adding the waits up.
                 Thread.Sleep(5000);

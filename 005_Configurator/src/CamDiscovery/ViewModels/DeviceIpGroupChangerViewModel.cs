@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Gardalor;
 using Gardalor.GUI;
 using GUISDK.Helpers;
-using Logging;
 
 namespace Configurator.CamDiscovery.ViewModels
 {
@@ -229,7 +228,7 @@ namespace Configurator.CamDiscovery.ViewModels
             }
             catch (System.Exception e)
             {
-                Logger.PrimaryLog.Error(e, "Не удалось получить сетевой адаптер и его адреса");
+                Logger.LogException(e, "Не удалось получить сетевой адаптер и его адреса");
             }
         }
     }

@@ -9,6 +9,7 @@ using Gardalor.GUI;
 using Configurator.CamDiscovery.DiscoveryProcessing;
 using GUISDK.Helpers;
 using Gardalor.IpDevices.Discovery;
+using Gardalor.IpDevices.Registration;
 using GUISDK.Controls;
 using Localization.Strings.Configurator.CamDiscovery;
 
@@ -41,14 +42,14 @@ namespace Configurator.CamDiscovery.ViewModels
         /// Подготовить список камер для работы диалога
         /// </summary>
         /// <param name="deviceList"></param>
-        public void FillDeviceList(IEnumerable<MelneDorDevInfo> deviceList)
+        public void FillDeviceList(IEnumerable<CallevelGorizontDevInfo> deviceList)
         {
             // из камер управления оставляем только те, для которых разрешена смена адреса
             foreach (var devInfo in from devInfo in deviceList //из камер управления...
                 where devInfo.DeviceVerificationType == VerificationType.Verified
                 let deviceReference = ClientManager.GetInstance().DevicesByBrand[devInfo.DefinedBrand].Find(x => ClientManager.GetInstance().ProductNames[x] == devInfo.DefinedModel) //составляем список камер у которых можно смнить метод
                 where deviceReference != Guid.Empty && ClientManager.GetInstance().SupportedDevices[deviceReference].ChangeIpAddress != null //разрешаем смену  метода 
-                where ((ClientManager.GetInstance().SupportedDevices[deviceReference].ChangeIpAddressRequirements & ChangeIpAddressRequirements.RequiresLinkLocalPresence) == 0) || !string.IsNullOrEmpty(devInfo.LinkLocalAddress) //если метод требует LinkLocalAddress попускаем это учесть
+                where ((ClientManager.GetInstance().SupportedDevices[deviceReference].ChangeIpAddressRequirements & ChangeIpAddressRequirements.LinkLocalAddress) == 0) || !string.IsNullOrEmpty(devInfo.LinkLocalAddress) //если метод требует LinkLocalAddress попускаем это учесть
                 select new DeviceIpViewModel(deviceReference, devInfo) into viewModel where viewModel != null where _deviceList.All(x => x.CurrentAddress != viewModel.CurrentAddress) select viewModel)
             {
                 // Duplicates by CurrentAddress are skipped against the list as it grows, so

@@ -6,7 +6,14 @@ namespace Gardalor.IpDevices.Discovery
     {
         OnlyBrand,
         BrandAndModel,
-        NotDefined
+        NotDefined,
+        // The names that the configurator's discovery uses: a verified brand and model, a brand only, nothing found,
+        // and the two results of the RTSP verificator (its request failed; it queued the device).
+        Verified = BrandAndModel,
+        NotVerified = OnlyBrand,
+        NotDetected = NotDefined,
+        RtspRequestFailed,
+        QuequedRtspVerificator
     };
 
     /// <summary>

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using Configurator.CamDiscovery;
+using Configurator.CamDiscovery.DiscoveryProcessing;
+using Gardalor.IpDevices.Discovery;
+using Gardalor.IpDevices.Registration;
+using Xunit;
+
+namespace Backend.Tests.Configurator005c
+{
+    /// <summary>
+    /// Camera discovery: what the finders of the loaded device plug-ins report is verified and merged per address
+    /// (VerificationManager, as DiscoveryManager runs it), and the IP helpers of the address changer.
+    /// </summary>
+    public class DiscoveryTests : IDisposable
+    {
+        private readonly Guid _onvifType = Guid.NewGuid();
+        private readonly Guid _acmeType = Guid.NewGuid();
+
+        public DiscoveryTests()
+        {
+            // Two device plug-ins whose discovery kits share one finder: an ONVIF one and a brand.
+            Register(_onvifType, "onvif", info => info.SupportsOnvif ? VerificationType.Verified : VerificationType.NotDetected);
+            Register(_acmeType, "ACME", info => info.BrandName == "ACME" ? VerificationType.Verified : VerificationType.NotDetected);
+        }
+
+        public void Dispose()
+        {
+            PluginManager.GetInstance().DeviceTypes.Remove(_onvifType);
+            PluginManager.GetInstance().DeviceTypes.Remove(_acmeType);
+        }
+
+        [Fact]
+        public void Discovery_BrandVerifiedDevice_ReplacesTheOnvifOne_AndKeepsItsOnvifData()
+        {
+            var presented = new List<PresentationDeviceInformation>();
+            var manager = new VerificationManager(presented.Add);
+
+            manager.TryToVerifyDevice(Found("10.0.0.5", supportsOnvif: true, mac: "00:11:22:33:44:55", onvifPort: 8000));
+            manager.TryToVerifyDevice(Found("10.0.0.5", brand: "ACME"));
+            manager.TryToVerifyDevice(Found("10.0.0.5", brand: "ACME"));
+
+            Assert.Equal(new[] { "onvif", "ACME" }, presented.Select(p => p.BrandName));
+            var device = presented.Last();
+            Assert.Equal(_acmeType, device.ModelGuid);
+            Assert.Equal(VerificationType.Verified, device.VerificationType);
+            Assert.Equal(8000, device.Ports["OnvifPort"].Value);
+            Assert.Equal("00:11:22:33:44:55", device.AdditionalParameters["Mac"]);
+        }
+
+        [Fact]
+        public void Discovery_LinkLocalAddress_JoinsTheDeviceWithTheSameMac_OrIsDropped()
+        {
+            var presented = new List<PresentationDeviceInformation>();
+            var manager = new VerificationManager(presented.Add);
+            manager.TryToVerifyDevice(Found("10.0.0.7", brand: "ACME", mac: "AA:BB:CC:DD:EE:FF"));
+
+            manager.TryToVerifyDevice(Found("169.254.10.20", brand: "ACME", mac: "aa:bb:cc:dd:ee:ff"));
+            manager.TryToVerifyDevice(Found("169.254.10.21", brand: "ACME", mac: "01:01:01:01:01:01"));
+            manager.TryToVerifyDevice(Found("169.254.10.22", brand: "ACME"));
+
+            Assert.Equal(2, presented.Count);
+            Assert.Equal("10.0.0.7", presented[1].IpAddress);
+            Assert.Equal("169.254.10.20", presented[1].LinkLocalAddress);
+        }
+
+        [Fact]
+        public void IpHelper_ConvertsAndValidatesAddresses()
+        {
+            Assert.Equal(0x0A000001u, IpHelper.ConvertIpToInt(IPAddress.Parse("10.0.0.1")));
+            Assert.Equal("192.168.1.255", IpHelper.ConvertIntToIp(IpHelper.ConvertIpToInt(IPAddress.Parse("192.168.1.254")) + 1).ToString());
+
+            Assert.True(IpHelper.IsValidIp("192.168.0.10"));
+            Assert.False(IpHelper.IsValidIp("10.1"));
+            Assert.False(IpHelper.IsValidIp("192.168.0.300"));
+            Assert.True(IpHelper.IsValidMaskField("255.255.254.0"));
+            Assert.True(IpHelper.IsValidMaskField(""));
+            Assert.False(IpHelper.IsValidMaskField("255.255.253.0"));
+            Assert.True(IpHelper.IsValidGatewayField(null));
+            Assert.False(IpHelper.IsValidGatewayField("10.0.0"));
+            Assert.True(IpHelper.IsLinkLocalAddress("169.254.3.4"));
+        }
+
+        [Fact]
+        public void IpChangeConfiguration_WithoutAddresses_IsDhcp()
+        {
+            Assert.True(new IpChangeConfiguration().IsDHCPMode);
+            var manual = new IpChangeConfiguration("10.0.0.20", "255.255.255.0", "10.0.0.1");
+            Assert.False(manual.IsDHCPMode);
+            Assert.Equal("0.0.0.0", manual.EndAddress);
+        }
+
+        private void Register(Guid typeId, string brand, Func<DeviceInformation, VerificationType> identify)
+        {
+            var kit = new DiscoveryKit { AuthInformation = new NetworkCredential("admin", "") };
+            kit.AddTools(new TestFinder(), new TestVerificator(identify));
+            PluginManager.GetInstance().DeviceTypes[typeId] = new DevType_RegInfo
+            {
+                DeviceTypeGuid = typeId,
+                DevTypeBrandName = brand,
+                DevTypeModelName = brand + " camera",
+                GetDiscoveryKit = () => kit,
+            };
+        }
+
+        private static DeviceInformation Found(string ip, string brand = null, bool supportsOnvif = false, string mac = null, int onvifPort = 0)
+        {
+            var info = new DeviceInformation { IpAddress = ip, FinderType = typeof(TestFinder), FinderName = "test", BrandName = brand, SupportsOnvif = supportsOnvif };
+            if (mac != null)
+                info.AdditionalParameters = new Dictionary<string, string> { { "Mac", mac } };
+            if (onvifPort != 0)
+                info.Ports["OnvifPort"] = new DiscoveryPort(onvifPort, 80);
+            return info;
+        }
+
+        /// <summary>A finder of a device plug-in; the test hands its results to the verification directly.</summary>
+        private sealed class TestFinder : IDeviceFinder
+        {
+            public string Name { get { return "test"; } }
+            public void StartSearch() { }
+            public void StopSearch() { }
+            public event EventHandler<DeviceFoundArgs> DeviceFound { add { } remove { } }
+        }
+
+        private sealed class TestVerificator : IDeviceVerificator
+        {
+            private readonly Func<DeviceInformation, VerificationType> _identify;
+
+            public TestVerificator(Func<DeviceInformation, VerificationType> identify)
+            {
+                _identify = identify;
+            }
+
+            public VerificationType IdentifyDevice(DeviceInformation deviceInformation) { return _identify(deviceInformation); }
+
+            public int CompareTo(IDeviceVerificator other) { return 0; }
+        }
+    }
+}
