@@ -15,6 +15,10 @@ namespace Gardalor
     public enum StreamTypes
     {
         Main = 0,
-        Alternative = 1
+        Alternative = 1,
+
+        /// <summary>The names that the configurator and the sub-stream parameters use.</summary>
+        MainStream = Main,
+        AlternativeStream = Alternative
     }
 }

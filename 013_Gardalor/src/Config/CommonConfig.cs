@@ -102,7 +102,7 @@ namespace Gardalor.Config
 
     /// <summary>A video channel of the configuration: its device, streams, sound, archive and analytics settings.</summary>
     [Serializable]
-    public class SecChannel : IChannelDescription
+    public partial class SecChannel : IChannelDescription
     {
         public SecChannel()
         {

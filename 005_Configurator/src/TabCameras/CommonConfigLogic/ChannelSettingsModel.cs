@@ -6,7 +6,7 @@ using Gardalor.Config;
 using Gardalor.IpDevices;
 using Gardalor.RealTimeFrameProviding;
 
-namespace Configurator.TabCameras.CommonConfigLogic
+namespace Configurator
 {
     /// <summary>What the camera editors show of one channel or of a group of channels (the counts: over the group).</summary>
     internal interface IChannelGeneralSettings
@@ -122,182 +122,183 @@ namespace Configurator.TabCameras.CommonConfigLogic
         SubStreamParameters[] ExtractSubStreamParameters();
     }
 
-    /// <summary>What the camera editors show of one channel.</summary>
-    internal class ChannelGeneralSettings : IChannelGeneralSettings
+}
+
+/// <summary>What the camera editors show of one channel.</summary>
+internal class ChannelGeneralSettings : Configurator.IChannelGeneralSettings
+{
+    private readonly SecChannel _secChannel;
+
+    public ChannelGeneralSettings(SecChannel secChannel)
     {
-        private readonly SecChannel _secChannel;
-
-        public ChannelGeneralSettings(SecChannel secChannel)
-        {
-            _secChannel = secChannel;
-        }
-
-        public Guid Id
-        {
-            get { return _secChannel.Id; }
-        }
-
-        public Guid DevTypeId
-        {
-            get { return _secChannel.DevTypeId; }
-        }
-
-        public VideoStreamFormats MainStreamFormat
-        {
-            get { return _secChannel.MainStreamSettings.StreamFormat; }
-        }
-
-        public VideoStreamFormats AltStreamFormat
-        {
-            get { return _secChannel.AlternativeStreamSettings.StreamFormat; }
-        }
-
-        public RotationModes MainStreamRotationMode
-        {
-            get { return _secChannel.MainStreamRotationMode; }
-        }
-
-        public RotationModes AltStreamRotationMode
-        {
-            get { return _secChannel.AltStreamRotationMode; }
-        }
-
-        public bool IsAlternativeStreamActive
-        {
-            get { return _secChannel.UseAlternativeStream; }
-        }
-
-        public bool IsSpecialRecorderLicenseActive
-        {
-            get { return _secChannel.IsSpecialRecorderLicense; }
-        }
-
-        /// <summary>A device type is chosen and the camera has an address.</summary>
-        public bool IsConfigured
-        {
-            get { return _secChannel.DevTypeId != Guid.Empty && !string.IsNullOrEmpty(_secChannel.AddressPoint); }
-        }
-
-        public int GetAllChannelsCount()
-        {
-            return 1;
-        }
-
-        public int GetCountOfChannelsWithNarrowActive()
-        {
-            return _secChannel.IsNarrow ? 1 : 0;
-        }
+        _secChannel = secChannel;
     }
 
-    /// <summary>The general settings of one channel, as the analytics and archive settings name them.</summary>
-    internal class ConcreteChannelGeneralSettings : ChannelGeneralSettings
+    public Guid Id
     {
-        public ConcreteChannelGeneralSettings(SecChannel secChannel)
-            : base(secChannel)
-        {
-        }
+        get { return _secChannel.Id; }
     }
 
-    /// <summary>The sound, transmitted sound, PTZ and I/O of one channel, and its sound volume.</summary>
-    internal class CameraFeaturesSettings : IChannelCameraFeaturesSettings
+    public Guid DevTypeId
     {
-        private readonly SecChannel _secChannel;
+        get { return _secChannel.DevTypeId; }
+    }
 
-        public CameraFeaturesSettings(SecChannel secChannel)
-        {
-            _secChannel = secChannel;
-        }
+    public VideoStreamFormats MainStreamFormat
+    {
+        get { return _secChannel.MainStreamSettings.StreamFormat; }
+    }
 
-        public PanoramicMode PanoramicMode
-        {
-            get { return _secChannel.PanoramicMode; }
-            set { _secChannel.PanoramicMode = value; }
-        }
+    public VideoStreamFormats AltStreamFormat
+    {
+        get { return _secChannel.AlternativeStreamSettings.StreamFormat; }
+    }
 
-        public bool? IsSoundActive
-        {
-            get { return _secChannel.IsSoundOn; }
-            set { _secChannel.IsSoundOn = value.GetValueOrDefault(); }
-        }
+    public RotationModes MainStreamRotationMode
+    {
+        get { return _secChannel.MainStreamRotationMode; }
+    }
 
-        public bool? IsTransmitSoundActive
-        {
-            get { return _secChannel.IsTransmitSoundOn; }
-            set { _secChannel.IsTransmitSoundOn = value.GetValueOrDefault(); }
-        }
+    public RotationModes AltStreamRotationMode
+    {
+        get { return _secChannel.AltStreamRotationMode; }
+    }
 
-        public bool? IsPtzActive
-        {
-            get { return _secChannel.IsPTZ; }
-            set { _secChannel.IsPTZ = value.GetValueOrDefault(); }
-        }
+    public bool IsAlternativeStreamActive
+    {
+        get { return _secChannel.UseAlternativeStream; }
+    }
 
-        public bool? IsIoProcessingActive
-        {
-            get { return _secChannel.IsIOEnabled; }
-            set { _secChannel.IsIOEnabled = value.GetValueOrDefault(); }
-        }
+    public bool IsSpecialRecorderLicenseActive
+    {
+        get { return _secChannel.IsSpecialRecorderLicense; }
+    }
 
-        public int SoundVolume
-        {
-            get { return _secChannel.SoundVolume; }
-            set { _secChannel.SoundVolume = value; }
-        }
+    /// <summary>A device type is chosen and the camera has an address.</summary>
+    public bool IsConfigured
+    {
+        get { return _secChannel.DevTypeId != Guid.Empty && !string.IsNullOrEmpty(_secChannel.AddressPoint); }
+    }
 
-        public int GetAllChannelsCount()
-        {
-            return 1;
-        }
+    public int GetAllChannelsCount()
+    {
+        return 1;
+    }
 
-        public int GetCountOfChannelsWithSoundActive()
-        {
-            return _secChannel.IsSoundOn ? 1 : 0;
-        }
+    public int GetCountOfChannelsWithNarrowActive()
+    {
+        return _secChannel.IsNarrow ? 1 : 0;
+    }
+}
 
-        public int GetCountOfChannelsWithTransmitSoundActive()
-        {
-            return _secChannel.IsTransmitSoundOn ? 1 : 0;
-        }
+/// <summary>The general settings of one channel, as the analytics and archive settings name them.</summary>
+internal class ConcreteChannelGeneralSettings : ChannelGeneralSettings
+{
+    public ConcreteChannelGeneralSettings(SecChannel secChannel)
+        : base(secChannel)
+    {
+    }
+}
 
-        public int GetCountOfChannelsWithPtzActive()
-        {
-            return _secChannel.IsPTZ ? 1 : 0;
-        }
+/// <summary>The sound, transmitted sound, PTZ and I/O of one channel, and its sound volume.</summary>
+internal class CameraFeaturesSettings : Configurator.IChannelCameraFeaturesSettings
+{
+    private readonly SecChannel _secChannel;
 
-        public int GetCountOfChannelsWithIoActive()
-        {
-            return _secChannel.IsIOEnabled ? 1 : 0;
-        }
+    public CameraFeaturesSettings(SecChannel secChannel)
+    {
+        _secChannel = secChannel;
+    }
+
+    public PanoramicMode PanoramicMode
+    {
+        get { return _secChannel.PanoramicMode; }
+        set { _secChannel.PanoramicMode = value; }
+    }
+
+    public bool? IsSoundActive
+    {
+        get { return _secChannel.IsSoundOn; }
+        set { _secChannel.IsSoundOn = value.GetValueOrDefault(); }
+    }
+
+    public bool? IsTransmitSoundActive
+    {
+        get { return _secChannel.IsTransmitSoundOn; }
+        set { _secChannel.IsTransmitSoundOn = value.GetValueOrDefault(); }
+    }
+
+    public bool? IsPtzActive
+    {
+        get { return _secChannel.IsPTZ; }
+        set { _secChannel.IsPTZ = value.GetValueOrDefault(); }
+    }
+
+    public bool? IsIoProcessingActive
+    {
+        get { return _secChannel.IsIOEnabled; }
+        set { _secChannel.IsIOEnabled = value.GetValueOrDefault(); }
+    }
+
+    public int SoundVolume
+    {
+        get { return _secChannel.SoundVolume; }
+        set { _secChannel.SoundVolume = value; }
+    }
+
+    public int GetAllChannelsCount()
+    {
+        return 1;
+    }
+
+    public int GetCountOfChannelsWithSoundActive()
+    {
+        return _secChannel.IsSoundOn ? 1 : 0;
+    }
+
+    public int GetCountOfChannelsWithTransmitSoundActive()
+    {
+        return _secChannel.IsTransmitSoundOn ? 1 : 0;
+    }
+
+    public int GetCountOfChannelsWithPtzActive()
+    {
+        return _secChannel.IsPTZ ? 1 : 0;
+    }
+
+    public int GetCountOfChannelsWithIoActive()
+    {
+        return _secChannel.IsIOEnabled ? 1 : 0;
     }
 }
 
 /// <summary>The connection of one channel (the camera editors' Connection tab): it reads and writes the channel itself.</summary>
-internal class ChannelConnectionSettings : Configurator.TabCameras.CommonConfigLogic.IChannelConnectionSettings
+internal class ChannelConnectionSettings : Configurator.IChannelConnectionSettings
 {
     public ChannelConnectionSettings(SecChannel secChannel)
     {
         SecChannel = secChannel;
-        ChannelGeneralSettings = new Configurator.TabCameras.CommonConfigLogic.ChannelGeneralSettings(secChannel);
-        CameraFeaturesSettings = new Configurator.TabCameras.CommonConfigLogic.CameraFeaturesSettings(secChannel);
+        ChannelGeneralSettings = new ChannelGeneralSettings(secChannel);
+        CameraFeaturesSettings = new CameraFeaturesSettings(secChannel);
     }
 
     public SecChannel SecChannel { get; private set; }
 
-    public Configurator.TabCameras.CommonConfigLogic.CameraFeaturesSettings CameraFeaturesSettings { get; private set; }
+    public CameraFeaturesSettings CameraFeaturesSettings { get; private set; }
 
-    Configurator.TabCameras.CommonConfigLogic.IChannelCameraFeaturesSettings Configurator.TabCameras.CommonConfigLogic.IChannelConnectionSettings.CameraFeaturesSettings
+    Configurator.IChannelCameraFeaturesSettings Configurator.IChannelConnectionSettings.CameraFeaturesSettings
     {
         get { return CameraFeaturesSettings; }
     }
 
-    public Configurator.TabCameras.CommonConfigLogic.ChannelGeneralSettings ChannelGeneralSettings { get; private set; }
+    public ChannelGeneralSettings ChannelGeneralSettings { get; private set; }
 
-    Configurator.TabCameras.CommonConfigLogic.IChannelGeneralSettings Configurator.TabCameras.CommonConfigLogic.IChannelConnectionSettings.ChannelGeneralSettings
+    Configurator.IChannelGeneralSettings Configurator.IChannelConnectionSettings.ChannelGeneralSettings
     {
         get { return ChannelGeneralSettings; }
     }
 
-    public Configurator.TabCameras.CommonConfigLogic.CameraFeaturesSettings GetCameraFeaturesSettings()
+    public CameraFeaturesSettings GetCameraFeaturesSettings()
     {
         return CameraFeaturesSettings;
     }

@@ -36,6 +36,17 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
 
         public bool IsAlternativeStreamActive { get; }
 
+        /// <summary>The group's rotation of a stream: the channels' one when all have the same, else none.</summary>
+        public RotationModes MainStreamRotationMode
+        {
+            get { return SecChannels.Select(c => c.MainStreamRotationMode).Distinct().Count() == 1 ? SecChannels[0].MainStreamRotationMode : RotationModes.None; }
+        }
+
+        public RotationModes AltStreamRotationMode
+        {
+            get { return SecChannels.Select(c => c.AltStreamRotationMode).Distinct().Count() == 1 ? SecChannels[0].AltStreamRotationMode : RotationModes.None; }
+        }
+
         public bool IsSpecialRecorderLicenseActive
         {
             get { return false; }

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using Gardalor.IpDevices.Util;
+using Gardalor.RealTimeFrameProviding;
+
+namespace Gardalor.Config
+{
+    /// <summary>The ONVIF profile of a channel: the device's video configurations and the resolution chosen for each stream.</summary>
+    [Serializable]
+    public class OnvifSettings
+    {
+        public OnvifDeviceCapabilities DeviceCaps { get; set; }
+
+        public Resolution MainStreamResolution { get; set; }
+
+        public string MainStreamResolutionToken { get; set; }
+
+        public Resolution AlternativeStreamResolution { get; set; }
+
+        public string AlternativeStreamResolutionToken { get; set; }
+    }
+
+    /// <summary>The settings of a channel's camera that the configurator's camera editors set.</summary>
+    public partial class SecChannel
+    {
+        private Dictionary<int, ExternalNetworkPortInfo> _externalNetworkPorts = new Dictionary<int, ExternalNetworkPortInfo>();
+
+        /// <summary>The camera's address as typed (host, host:port or a URL).</summary>
+        public string AddressPoint { get; set; }
+
+        public bool IsNarrow { get; set; }
+
+        public bool IsProxyEnabled { get; set; }
+
+        public bool IsDoorphone { get; set; }
+
+        public bool IsMultiChannelServer { get; set; }
+
+        public int ChannelNum { get; set; }
+
+        public bool IsIpv6Enabled { get; set; }
+
+        public bool IsUseDXVA { get; set; }
+
+        public bool IsIOEnabled { get; set; }
+
+        public bool IsCamMDEnabled { get; set; }
+
+        public bool IsSpecialRecorderLicense { get; set; }
+
+        public int SoundVolume { get; set; }
+
+        public PanoramicMode PanoramicMode { get; set; }
+
+        public OnvifSettings OnvifSettings { get; set; }
+
+        /// <summary>The camera's ports as seen from the server, by the port's key.</summary>
+        public Dictionary<int, ExternalNetworkPortInfo> ExternalNetworkPorts
+        {
+            get { return _externalNetworkPorts ?? (_externalNetworkPorts = new Dictionary<int, ExternalNetworkPortInfo>()); }
+            set { _externalNetworkPorts = value; }
+        }
+    }
+}
