@@ -39,28 +39,6 @@ namespace Configurator
         }
     }
 
-    /// <summary>The page of the main window that shows the editor once connected.</summary>
-    internal interface IConfiguratorMain
-    {
-        void ShowCommonConfigEditorPage(CommonConfig cmnConfig, ConnectionCredentials credentials, Guid serverId, CommonConfigEditorVm editorVm);
-    }
-
-    /// <summary>The services that the configurator's older views take statically, set by the constructor before any view is made.</summary>
-    internal static class ConfiguratorGuiContext
-    {
-        public static IArchiveEventsReader ArchiveEventsReader { get; set; }
-
-        public static IFrameDecodingService FrameDecodingService { get; set; }
-
-        public static ICommonConfigReader CommonConfigReader { get; set; }
-
-        public static IRtChannelsProvider RtChannelsProvider { get; set; }
-
-        public static ICameraService CameraService { get; set; }
-
-        public static IBotUsersStorage BotUsersStorage { get; set; }
-    }
-
     /// <summary>
     /// The configurator's command line (the client arguments that the updater passes on): -server IP, -port N, -user NAME,
     /// -pass PASSWORD or -ph PASSWORD-HASH, -usertype TYPE; -smoketest (a start that ends without asking, for tests),

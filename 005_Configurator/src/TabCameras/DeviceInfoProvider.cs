@@ -8,7 +8,7 @@ using Gardalor.IpDevices;
 using Gardalor.IpDevices.Registration;
 using Gardalor.RealTimeFrameProviding;
 using Configurator.Common;
-using RegStreamTypes = Gardalor.RealTimeFrameProviding.ChannelStreamTypes;
+using RegStreamTypes = Gardalor.IpDevices.ChannelStreamTypes;
 
 namespace Configurator
 {

@@ -72,5 +72,10 @@ namespace Gardalor.ConfigProviding
             : base(message)
         {
         }
+
+        protected ConfigStorageConfigurationSaveException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+            : base(info, context)
+        {
+        }
     }
 }
