@@ -133,6 +133,9 @@ namespace Configurator
                 , _rtChannelsProvider
                 , new ImageResizer());
 
+            // The client's plug-ins reach the server through this tool set.
+            PluginManager.Instance.ClientToolSet = _pluginClientToolSet;
+
             // The plans editor reads these statics, so they must be set before any plan page
             // opens.
             PlansEditorForHeatmapKostyl.PluginClientTool = _pluginClientToolSet;
