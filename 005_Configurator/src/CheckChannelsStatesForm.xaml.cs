@@ -12,7 +12,6 @@ using Gardalor.Config;
 using Gardalor.GUI;
 using System.Text;
 using Microsoft.Win32;
-using Localization.Localization;
 
 namespace Configurator
 {
