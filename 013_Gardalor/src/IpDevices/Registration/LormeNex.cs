@@ -145,6 +145,8 @@ namespace Gardalor.RealTimeFrameProviding
 		Alarm,
 		Error,
 		Configuration,
+		// A category that a plug-in gives its own events (the plate plug-ins: a pass with the barrier opened).
+		UserSpecified1,
 	}
 
 	/// <summary>
