@@ -13,5 +13,11 @@ namespace Gardalor
         Error,
         NoLicense,
         IncorrectLicense,
+        /// <summary>The client has no connection to the server.</summary>
+        NotConnected,
+        /// <summary>The server runs in service mode.</summary>
+        Service,
+        /// <summary>The client's name of a running server.</summary>
+        Normal = Started,
     }
 }

@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using Gardalor.GUI;
+using GUISDK.Controls;
 
 namespace Configurator.Monitoring
 {

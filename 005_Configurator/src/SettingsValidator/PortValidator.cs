@@ -1,6 +1,7 @@
 using GUISDK;
 using GUISDK.Validators;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.SettingsValidator
 {

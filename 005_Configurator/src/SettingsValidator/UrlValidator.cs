@@ -3,6 +3,7 @@ using Gardalor.Util;
 using GUISDK;
 using GUISDK.Validators;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.SettingsValidator
 {

@@ -6,6 +6,7 @@ namespace Localization.Strings.Configurator
     /// </summary>
     public static class ChannelsGroupEditor
     {
+        public static string ApplyToNChannels => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.ApplyToNChannels");
         public static string ArchiveIsSpezific => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.ArchiveIsSpezific");
         public static string ArchiveIsSpezificNeedUseMcArchive => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.ArchiveIsSpezificNeedUseMcArchive");
         public static string ArchiveTimeSettingsForNChannels => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.ArchiveTimeSettingsForNChannels");

@@ -6,6 +6,8 @@ namespace Localization.Strings.Configurator
     /// </summary>
     public static class MapsConfigEditor
     {
+        public static string Delete => LocalizationManager.Instance.Translate("Configurator.MapsConfigEditor.Delete");
+        public static string Rename => LocalizationManager.Instance.Translate("Configurator.MapsConfigEditor.Rename");
         public static string DeleteMapFromTemplate => LocalizationManager.Instance.Translate("Configurator.MapsConfigEditor.DeleteMapFromTemplate");
         public static string MoveDown => LocalizationManager.Instance.Translate("Configurator.MapsConfigEditor.MoveDown");
         public static string MoveUp => LocalizationManager.Instance.Translate("Configurator.MapsConfigEditor.MoveUp");

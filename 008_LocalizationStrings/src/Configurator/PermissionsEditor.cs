@@ -6,6 +6,13 @@ namespace Localization.Strings.Configurator
     /// </summary>
     public static class PermissionsEditor
     {
+        public static string AllAnalitics => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllAnalitics");
+        public static string AllSecmaps => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllSecmaps");
+        public static string AllServers => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllServers");
+        public static string GroupNameIsAlreadyExist => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.GroupNameIsAlreadyExist");
+        public static string GroupNameIsEmpty => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.GroupNameIsEmpty");
+        public static string NameContainsInvalidCharacters => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.NameContainsInvalidCharacters");
+        public static string ServersStageName => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ServersStageName");
         public static string Ad => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.Ad");
         public static string AddingGroupHeader => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AddingGroupHeader");
         public static string AddingUserHeader => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AddingUserHeader");

@@ -6,6 +6,15 @@ namespace Localization.Strings.Configurator
     /// </summary>
     public static class ScenarioControl
     {
+        public static string AnalystIsNotConfiguratedForSecCannel => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.AnalystIsNotConfiguratedForSecCannel");
+        public static string AnalystIsNotConfiguratedForSecObject => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.AnalystIsNotConfiguratedForSecObject");
+        public static string AnalystIsNotEnabledForSecCannel => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.AnalystIsNotEnabledForSecCannel");
+        public static string AnalystIsNotEnabledForSecObject => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.AnalystIsNotEnabledForSecObject");
+        public static string MotionDetectorIsNotEnabledForSecCannel => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.MotionDetectorIsNotEnabledForSecCannel");
+        public static string MotionDetectorIsNotEnabledForSecObject => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.MotionDetectorIsNotEnabledForSecObject");
+        public static string NeedToConfigurateAnalyst => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.NeedToConfigurateAnalyst");
+        public static string NeedToEnableAnalyst => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.NeedToEnableAnalyst");
+        public static string NeedToEnableMotionDetector => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.NeedToEnableMotionDetector");
         public static string ActionSettings => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.ActionSettings");
         public static string AddConditionHint => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.AddConditionHint");
         public static string AdjustSchedule => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.AdjustSchedule");

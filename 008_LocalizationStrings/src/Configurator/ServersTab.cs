@@ -6,6 +6,7 @@ namespace Localization.Strings.Configurator
     /// </summary>
     public static class ServersTab
     {
+        public static string ImportantArchiveMark => LocalizationManager.Instance.Translate("Configurator.ServersTab.ImportantArchiveMark");
         public static string CheckIntegrityBeforeDetach => LocalizationManager.Instance.Translate("Configurator.ServersTab.CheckIntegrityBeforeDetach");
         public static string CheckServerState => LocalizationManager.Instance.Translate("Configurator.ServersTab.CheckServerState");
         public static string FromMainServer => LocalizationManager.Instance.Translate("Configurator.ServersTab.FromMainServer");

@@ -9,7 +9,7 @@ namespace Gardalor.Config
     /// (under security objects), the rights of user groups to each channel, users, groups and the super user.
     /// </summary>
     [Serializable]
-    public class CommonConfig
+    public partial class CommonConfig
     {
         public CommonConfig()
         {
@@ -62,7 +62,7 @@ namespace Gardalor.Config
 
     /// <summary>A server of the system.</summary>
     [Serializable]
-    public class SecServer
+    public partial class SecServer
     {
         public Guid Id { get; set; }
 
@@ -75,7 +75,7 @@ namespace Gardalor.Config
 
     /// <summary>The channels of the configuration, each bound to the server that runs it.</summary>
     [Serializable]
-    public class ChannelsConfig
+    public partial class ChannelsConfig
     {
         public ChannelsConfig()
         {
@@ -96,7 +96,7 @@ namespace Gardalor.Config
 
     /// <summary>A video channel of the configuration: its device, streams, sound, archive and analytics settings.</summary>
     [Serializable]
-    public class SecChannel : IChannelDescription
+    public partial class SecChannel : IChannelDescription
     {
         public SecChannel()
         {
@@ -189,14 +189,16 @@ namespace Gardalor.Config
         }
     }
 
-    /// <summary>The user groups that are refused a channel's live video or its archive.</summary>
+    /// <summary>The server, reserve and replication servers of a channel and the user groups that are refused its
+    /// live video, its archive or its settings.</summary>
     [Serializable]
-    public class ChannelBindings
+    public partial class ChannelBindings
     {
         public ChannelBindings()
         {
-            RealTimeForbiddenGroups = new List<Guid>();
-            ArchiveForbiddenGroups = new List<Guid>();
+            ForbiddenGroupsRT = new List<UserGroup>();
+            ForbiddenGroupsArchive = new List<UserGroup>();
+            ForbiddenGroupsConfigure = new List<UserGroup>();
         }
 
         /// <summary>The server that runs the channel.</summary>
@@ -208,18 +210,30 @@ namespace Gardalor.Config
         /// <summary>The server that the channel's archive is replicated to.</summary>
         public Guid ReplicationServerId { get; set; }
 
-        public List<Guid> RealTimeForbiddenGroups { get; set; }
+        public List<UserGroup> ForbiddenGroupsRT { get; set; }
 
-        public List<Guid> ArchiveForbiddenGroups { get; set; }
+        public List<UserGroup> ForbiddenGroupsArchive { get; set; }
+
+        public List<UserGroup> ForbiddenGroupsConfigure { get; set; }
 
         public bool IsRealTimeForbidden(UserGroup group)
         {
-            return group != null && RealTimeForbiddenGroups.Contains(group.Id);
+            return IsIn(ForbiddenGroupsRT, group);
         }
 
         public bool IsArchiveForbidden(UserGroup group)
         {
-            return group != null && ArchiveForbiddenGroups.Contains(group.Id);
+            return IsIn(ForbiddenGroupsArchive, group);
+        }
+
+        public bool IsConfigureForbidden(UserGroup group)
+        {
+            return IsIn(ForbiddenGroupsConfigure, group);
+        }
+
+        private static bool IsIn(List<UserGroup> groups, UserGroup group)
+        {
+            return group != null && groups != null && groups.Any(g => g != null && g.Id == group.Id);
         }
     }
 

@@ -8,7 +8,7 @@ namespace Gardalor.Config
     /// uses on a server (LicenseCheckHelper.GetUsedLicParams).
     /// </summary>
     [Serializable]
-    public class LicParams
+    public partial class LicParams
     {
         public int MaxServers { get; set; }
 

@@ -24,6 +24,12 @@ namespace Gardalor.Config
             return text != null && Enum.TryParse(text, true, out edition) ? edition : LtvGorizontEdition.Software;
         }
 
+        /// <summary>The name of the edition that the clients show.</summary>
+        public static string GetEditionDescription(LtvGorizontEdition edition)
+        {
+            return edition == LtvGorizontEdition.Nvr ? "NVR" : "Software";
+        }
+
         public static bool IsSupportRestart(LtvGorizontEdition edition)
         {
             return edition == LtvGorizontEdition.Nvr;

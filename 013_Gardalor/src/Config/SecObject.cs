@@ -25,6 +25,12 @@ namespace Gardalor.Config
 
         public List<SecChannel> channels { get; set; }
 
+        /// <summary>The channels of this object and of all objects under it.</summary>
+        public List<SecChannel> GetAllChannels()
+        {
+            return channels.Concat(childObjects.SelectMany(child => child.GetAllChannels())).ToList();
+        }
+
         /// <summary>The object of this tree that holds the channel directly, or null.</summary>
         public SecObject FindSecObjectContainingChannelId(Guid channelId)
         {

@@ -4,7 +4,7 @@ namespace Gardalor.Config
 {
     /// <summary>A user of the configuration: name, password hash and group.</summary>
     [Serializable]
-    public class User
+    public partial class User
     {
         public Guid Id { get; set; }
 
@@ -25,7 +25,7 @@ namespace Gardalor.Config
 
     /// <summary>A group of users and the rights that its users share.</summary>
     [Serializable]
-    public class UserGroup
+    public partial class UserGroup
     {
         public Guid Id { get; set; }
 

@@ -22,6 +22,15 @@ namespace Gardalor.Util
             return defaultPort;
         }
 
+        /// <summary>The host and port of the address (the port 0 when it names none); a GardalorException for an address that is not one.</summary>
+        public static KeyValuePair<string, int> GetHostAndPortFromUrl(string url)
+        {
+            Uri uri;
+            if (!TryParse(url, out uri) || string.IsNullOrEmpty(uri.Host))
+                throw new GardalorException("Wrong network address: " + url);
+            return new KeyValuePair<string, int>(uri.Host, uri.IsDefaultPort || uri.Port < 0 ? 0 : uri.Port);
+        }
+
         private static bool TryParse(string url, out Uri uri)
         {
             uri = null;

@@ -2,6 +2,7 @@ using GUISDK.Helpers;
 using GUISDK.Validators;
 using Configurator.SettingsValidator;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabPermissions.BotService
 {

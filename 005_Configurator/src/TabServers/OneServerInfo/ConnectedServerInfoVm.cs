@@ -8,6 +8,8 @@ using Gardalor.Util;
 using GUISDK.Helpers;
 using Localization;
 using Convert = System.Convert;
+using Strings = Localization.Strings;
+using NewArchive = Gardalor.NewArchive;
 
 namespace Configurator.TabServers.OneServerInfo
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Gardalor.Config;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabServers.OneServerInfo
 {

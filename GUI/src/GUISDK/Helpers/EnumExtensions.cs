@@ -16,5 +16,13 @@ namespace GUISDK.Helpers
             var description = field == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
             return description == null ? value.ToString() : LocalizationManager.Instance.Translate(description.Description);
         }
+
+        /// <summary>The value's [Description] text as it is written (an icon or key name); the value's name when it has none.</summary>
+        public static string GetDescription(this Enum value)
+        {
+            var field = value.GetType().GetField(value.ToString());
+            var description = field == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
+            return description == null ? value.ToString() : description.Description;
+        }
     }
 }

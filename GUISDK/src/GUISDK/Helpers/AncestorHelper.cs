@@ -8,7 +8,7 @@ namespace GUISDK.Helpers
     public static class AncestorHelper
     {
         /// <summary>The nearest element of type T at or above the given one, through visual and logical parents.</summary>
-        public static T FindAncestor<T>(DependencyObject current) where T : DependencyObject
+        public static T FindAncestor<T>(this DependencyObject current) where T : DependencyObject
         {
             while (current != null)
             {

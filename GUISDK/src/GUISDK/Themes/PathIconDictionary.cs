@@ -39,20 +39,20 @@ namespace GUISDK.Themes
             { "SoundFull19Px", Speaker + "M 13,8 H 14 V 11 H 13 Z M 15,6 H 16 V 13 H 15 Z M 17,4 H 18 V 15 H 17 Z" }
         };
 
-        private static readonly Dictionary<string, Geometry> Cache = new Dictionary<string, Geometry>();
+        private static readonly Dictionary<string, PathGeometry> Cache = new Dictionary<string, PathGeometry>();
 
         /// <summary>The icon of that name; a KeyNotFoundException for a name that it does not hold.</summary>
-        public static Geometry GetTemplateByName(string name)
+        public static PathGeometry GetTemplateByName(string name)
         {
             lock (Cache)
             {
-                Geometry geometry;
+                PathGeometry geometry;
                 if (Cache.TryGetValue(name ?? string.Empty, out geometry))
                     return geometry;
                 string data;
                 if (name == null || !(PathData.TryGetValue(name, out data) || TryGetGridData(name, out data)))
                     throw new KeyNotFoundException("No icon named " + name);
-                geometry = Geometry.Parse(data);
+                geometry = PathGeometry.CreateFromGeometry(Geometry.Parse(data));
                 geometry.Freeze();
                 Cache[name] = geometry;
                 return geometry;

@@ -1,0 +1,49 @@
+using System;
+using Gardalor;
+
+/// <summary>What the clients do with an exception they catch: log it (and go on), or throw it on wrapped.</summary>
+public static class ExceptionReportingExtensions
+{
+    public static void LogException(this Exception e)
+    {
+        Logger.LogException(e);
+    }
+
+    public static void LogException(this Exception e, string info)
+    {
+        Logger.LogException(e, info);
+    }
+
+    /// <summary>Logs the exception with where it was caught; the caller goes on.</summary>
+    public static void ProcessException(this Exception e, string info)
+    {
+        Logger.LogException(e, info);
+    }
+
+    /// <summary>Logs the exception and swallows it.</summary>
+    public static void ReportAndEatException(this Exception e, string info)
+    {
+        Logger.LogException(e, info);
+    }
+
+    /// <summary>Throws a GardalorException with the message, the exception as its inner one.</summary>
+    public static void ThrowWrappedException(this Exception e, string message)
+    {
+        throw new GardalorException(message, e);
+    }
+
+    /// <summary>Throws an InvalidOperationException with the text as its message.</summary>
+    public static void ThrowInvalidOperationException(this string message)
+    {
+        throw new InvalidOperationException(message);
+    }
+}
+
+/// <summary>Logging of the faults that a screen shows around (a missing icon, ...) and goes on without.</summary>
+public static class ToolsForCheckGUI
+{
+    public static void LogDebugException(Exception e, string info)
+    {
+        Logger.LogException(e, info);
+    }
+}
