@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Gardalor;
+using Gardalor.Config;
 using Gardalor.Config.ConfigProviding;
 using Gardalor.RealTimeFrameProviding;
 using Gardalor.Util;
