@@ -133,6 +133,9 @@ namespace Configurator
                 , _rtChannelsProvider
                 , new ImageResizer());
 
+            // The client's plug-ins reach the server through this tool set.
+            PluginManager.Instance.ClientToolSet = _pluginClientToolSet;
+
             // The plans editor reads these statics, so they must be set before any plan page
             // opens.
             PlansEditorForHeatmapKostyl.PluginClientTool = _pluginClientToolSet;
@@ -169,7 +172,7 @@ namespace Configurator
             BlueStyleSingleton.Instance.UseBlueHeader = true;
             SetTitleOnWidow();
 
-            var mainPage = new ConfiguratorMain();
+            var mainPage = new MainMenu.ConfiguratorMain();
             _mainWindow.Content = mainPage;
 
             MaximizeWindow();
@@ -293,7 +296,7 @@ namespace Configurator
             DisabledFeaturesInfo disabledFeaturesInfo
             , StartedConnectionParams startedConnectionParams
             , ApplicationInfoProvider applicationInfoProvider
-            , ConfiguratorMain mainPage
+            , MainMenu.ConfiguratorMain mainPage
             , UserInteractiveService userInteractiveService
             , AuthenticationService authenticationService)
         {
@@ -303,7 +306,7 @@ namespace Configurator
             // models, which then see the updated channels.
             ConfigUpdater.UpdateConfig(config.ChannelsConfig.SecChannels);
 
-            var configuratorCommonConfigReader = _commonConfigReader as ConfiguratorCommonConfigReader;
+            var configuratorCommonConfigReader = _commonConfigReader as MainMenu.ConfiguratorCommonConfigReader;
             // ReSharper disable once PossibleNullReferenceException
             configuratorCommonConfigReader?.SetCommonConfig(config);
 

@@ -8,7 +8,7 @@ namespace Gardalor.Config
     /// uses on a server (LicenseCheckHelper.GetUsedLicParams).
     /// </summary>
     [Serializable]
-    public class LicParams
+    public partial class LicParams
     {
         public int MaxServers { get; set; }
 
@@ -73,6 +73,11 @@ namespace Gardalor.ConfigProviding
     {
         public ConfigStorageConfigurationSaveException(string message)
             : base(message)
+        {
+        }
+
+        protected ConfigStorageConfigurationSaveException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+            : base(info, context)
         {
         }
     }

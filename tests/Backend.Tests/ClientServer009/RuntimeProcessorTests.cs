@@ -45,7 +45,7 @@ namespace Backend.Tests.ClientServer009
             server.Services[typeof(IServerReserving)] = state;
             server.Services[typeof(IpDevicePackInfo)] = new IpDevicePackInfo { Version = new Version(3, 1) };
             server.Services[typeof(ISingleServerConfigReader)] = new TestSingleServerConfig(server);
-            server.Services[typeof(IDisabledFeaturesInfo)] = new DisabledFeaturesInfo();
+            server.Services[typeof(IDisabledFeaturesInfo)] = new Gardalor.ClientServer.DisabledFeaturesInfo();
             server.Services[typeof(IVideoServerProvider)] = new VideoServerProvider();
             server.Services[typeof(FrameDecodingService)] = new FrameDecodingService();
             server.Services[typeof(ArchiveFramesReceiverFactory)] = new ArchiveFramesReceiverFactory();

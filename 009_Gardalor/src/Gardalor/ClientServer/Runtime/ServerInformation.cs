@@ -92,6 +92,9 @@ namespace Gardalor.ClientServer
         public bool IsErrorInAllDrivesCorrupted { get; set; }
         public ArchiveTypes ArchiveWritingDriveTypes { get; set; }
         public List<ArchiveDriveSettings> CachedLogicDrives { get; set; }
+
+        /// <summary>The server's product type and configuration protocol (ProductApi); a configurator configures only its own.</summary>
+        public string ConfigurationProtocolVersion { get; set; }
     }
 
     /// <summary>ServerInfo with the client's address and the server machine's hardware.</summary>
@@ -106,6 +109,9 @@ namespace Gardalor.ClientServer
         public int CoreNumber { get; set; }
         /// <summary>The processor's clock, in MHz.</summary>
         public uint ClockRate { get; set; }
+
+        /// <summary>Whether the server takes licences activated online (the configurator's licence wizard asks).</summary>
+        public bool IsOnlineLicenseActivationSupported { get; set; }
     }
 
     /// <summary>Builds the server's information.</summary>
