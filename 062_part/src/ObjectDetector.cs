@@ -1,6 +1,5 @@
 using Gardalor;
 using Gardalor.Analysis;
-using Common.Primitives;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using Gardalor;
 using Gardalor.Analysis;
+using Gardalor.Analysis.Classifier;
 
 /// <summary>
 /// An object found on a frame, in pixels of the frame that was searched.
@@ -16,6 +17,11 @@ public class Detection
     public double Scale;
     public int ObjectClass;
     public double ClassificationScore;
+
+    /// <summary>
+    /// Where the classifier tested the window that found it (filled by the tree classifier's detectors).
+    /// </summary>
+    public List<FeaturePoint> FeaturePoints;
 }
 
 public class HumanDetection : Detection

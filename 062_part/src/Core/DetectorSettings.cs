@@ -21,6 +21,18 @@ public class DetectorSettings
     /// Expected object heights over the frame; null checks no size.
     /// </summary>
     public SearchWindow SearchWindow;
+
+    /// <summary>
+    /// How far a motion area is widened to each side, as a fraction of its width.
+    /// </summary>
+    public double ObjectStartWeightCoef = 0.9;
+
+    /// <summary>
+    /// How far a motion area is widened upwards and downwards, as fractions of its height.
+    /// </summary>
+    public double ObjectHeightStartWeightCoef = 0.25;
+
+    public double ObjectHeightEndWeightCoef = 0.25;
 }
 
 /// <summary>

@@ -25,7 +25,7 @@ namespace Backend.Tests.Analysis
             return new ImageData(w, h, data, new DateTime(2020, 1, 1), 24, w * 3);
         }
 
-        private static MotionObject Block(short x0, short y0, short size)
+        internal static MotionObject Block(short x0, short y0, short size)
         {
             var xs = new List<short>();
             var ys = new List<short>();
