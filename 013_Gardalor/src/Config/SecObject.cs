@@ -6,7 +6,7 @@ namespace Gardalor.Config
 {
     /// <summary>A security object of the configuration: a folder of channels and of other security objects.</summary>
     [Serializable]
-    public class SecObject
+    public partial class SecObject
     {
         public SecObject()
         {
@@ -24,6 +24,12 @@ namespace Gardalor.Config
         public List<SecObject> childObjects { get; set; }
 
         public List<SecChannel> channels { get; set; }
+
+        /// <summary>The channels of this object and of all objects under it.</summary>
+        public List<SecChannel> GetAllChannels()
+        {
+            return channels.Concat(childObjects.SelectMany(child => child.GetAllChannels())).ToList();
+        }
 
         /// <summary>The object of this tree that holds the channel directly, or null.</summary>
         public SecObject FindSecObjectContainingChannelId(Guid channelId)
