@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Gardalor.ClientServer;
 using Gardalor.Config;
-using Localization.Localization;
 
 namespace Configurator
 {

@@ -16,11 +16,8 @@ using Gardalor.Scenario;
 using Gardalor.RealTimeFrameProviding;
 using Gardalor.Archiving;
 using Gardalor.Action_;
-using Gardalor.Tools;
 using ScenarioControlStrings = Localization.Strings.Configurator.ScenarioControl;
 using ChannelSettingsEditorStrings = Localization.Strings.Configurator.ChannelSettingsEditor;
-using Configurator.Wizards;
-using Configurator.Scenarios;
 
 namespace Configurator
 {
@@ -53,7 +50,7 @@ namespace Configurator
         /// </summary>
         public void Initialize(IEnumerable<ActionDescription> actions)
         {
-            foreach (EventDescription ed in SingletoneLocator.ServiceProvider.EventDescriptions.Values)
+            foreach (EventDescription ed in PluginManager.Instance.EventDescriptions.Values)
             {
                 if (!String.IsNullOrEmpty(ed.GUIName) && !ed.NotUseInScenarios)
                 {
@@ -115,7 +112,7 @@ namespace Configurator
                     // Only the first stored action starts selected. Actions are added in list
                     // order, so lbActionsList mirrors the order in EventHandlers.
                     AddAction(gEventId,
-                              SingletoneLocator.ServiceProvider.ServerActionTypes[sAction.Action.GetType().GUID].GUIName,
+                              PluginManager.Instance.ServerActionTypes[sAction.Action.GetType().GUID].GUIName,
                               sAction,
                               i == 0);
                     ++i;
@@ -140,9 +137,9 @@ namespace Configurator
             int selectedItemNum = -1;
             // Fields start at index 4, so the first four event fields are never offered as
             // condition attributes. The same threshold appears in AddAction.
-            for (int i = 4; i < SingletoneLocator.ServiceProvider.EventDescriptions[eventId].FieldsDescription.Count; i++)
+            for (int i = 4; i < PluginManager.Instance.EventDescriptions[eventId].FieldsDescription.Count; i++)
             {
-                EventFieldDescription field = SingletoneLocator.ServiceProvider.EventDescriptions[eventId].FieldsDescription[i];
+                EventFieldDescription field = PluginManager.Instance.EventDescriptions[eventId].FieldsDescription[i];
                 ArchiveDbDataType fieldType = field.Type;
                 string fieldName = field.GUIName;
                 // Image and DateTime fields are excluded. A video-analyst object list is offered
@@ -207,7 +204,7 @@ namespace Configurator
                     
                 // выбранный пользователем параметр события
                 var eventFieldNumber = (int) ((ComboBoxItem) a.AddedItems[0]).Tag;
-                var eventDescription = SingletoneLocator.ServiceProvider.EventDescriptions[eventId];
+                var eventDescription = PluginManager.Instance.EventDescriptions[eventId];
                 var fieldDescription = eventDescription.FieldsDescription[eventFieldNumber];
                 ArchiveDbDataType fieldType = fieldDescription.Type;
 
@@ -265,7 +262,7 @@ namespace Configurator
                 {
                     var enumItemList = EnumDescriptionUtils.GetEnumDescriptionsListFromType(
                         eventDescription.FieldsDescription[eventFieldNumber].EnumDescription,
-                        SingletoneLocator.ServiceProvider.GetLocalizationManager());
+                        PluginManager.Instance.GetLocalizationManager());
 
                     var valueBox = ConstructComboBox(valueSelectorPanel, enumItemList);
                     if ((a.RemovedItems == null || a.RemovedItems.Count == 0) && (sCondition.Value != null))
@@ -814,7 +811,7 @@ namespace Configurator
             }
 
             //добавляем условия 4 и выше по условию
-            if (SingletoneLocator.ServiceProvider.EventDescriptions[eventId].FieldsDescription.Count > 4)
+            if (PluginManager.Instance.EventDescriptions[eventId].FieldsDescription.Count > 4)
             {
                 var hasEventFieldDescriptionsWithConditions = false;
 

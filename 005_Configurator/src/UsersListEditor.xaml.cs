@@ -14,7 +14,6 @@ namespace Configurator
 	using Localization.Strings.Configurator;
 	using Configurator.ActiveDirectory;
 	using GUISDK.Helpers;
-	using GorizontConfigurator.GUI.Properties;
 	using User = Gardalor.Config.User;
 
 	/// <summary>

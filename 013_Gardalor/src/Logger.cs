@@ -98,6 +98,12 @@ public static class Logger
         CreateDefaultLogger().LogException(e, info);
     }
 
+    /// <summary>An exception that is worth a debug line only.</summary>
+    public static void KbcDebug(Exception e, string info)
+    {
+        CreateDefaultLogger().LogDebugException(e, info);
+    }
+
     /// <summary>A named logger backed by its own log4net logger and file appender.</summary>
     private sealed class McLogger : IMcLogger
     {

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using Gardalor.GUI;
 using Gardalor.GUI.Oauth2;
-using Gardalor.ModuleManager;
 using Gardalor.Util;
 using GUISDK.Helpers;
 using Newtonsoft.Json;

@@ -5,11 +5,9 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using Gardalor.Plans;
 using Gardalor;
 using Gardalor.Config;
 using Brushes = System.Windows.Media.Brushes;
-using CommonTools.Logging;
 
 namespace Configurator.Plans
 {

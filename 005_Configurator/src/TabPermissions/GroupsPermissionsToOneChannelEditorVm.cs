@@ -6,7 +6,6 @@ using Gardalor.Config;
 using Configurator.SettingsValidator;
 using Configurator.TabCameras;
 using GUISDK.GuiEngine;
-using GUISDK.GuiEngine.PropertyChangedHelper;
 using GUISDK.Validators;
 
 namespace Configurator.TabPermissions

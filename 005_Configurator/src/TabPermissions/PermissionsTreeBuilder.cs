@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Gardalor;
-using Gardalor.Clients.LocalClientCommon.Models;
 using Gardalor.Config;
-using Common;
-using Common.Config;
 using Configurator.TabPermissions.SystemTree;
 using GUISDK;
 using Localization.Strings.Configurator;
@@ -430,7 +427,7 @@ namespace Configurator.TabPermissions
 	/// <summary>
 	/// One choice among the option rights of an editable system permission row.
 	/// </summary>
-	internal class SystemPermissionsComboboxItem : Helpers.BaseViewModel
+	internal class SystemPermissionsComboboxItem : GUISDK.Helpers.BaseViewModel
 	{
 		private readonly EditableSystemPermissionsTreeViewModel _parent;
 

@@ -13,7 +13,6 @@ using Configurator.TabPermissions.Masters;
 using Configurator.TabPermissions.SystemTree;
 using DisabledFeaturesInfo;
 using GUISDK.GuiEngine;
-using MainSDK;
 
 namespace Configurator.TabPermissions
 {

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Media;
+using JetBrains.Annotations;
 
 namespace Configurator.TabPlans
 {
@@ -20,7 +21,6 @@ namespace Configurator.TabPlans
     using Gardalor.ClientServer;
     using Gardalor.ConfigProviding;
     using Gardalor.GUI;
-    using Gardalor.GUI.Annotations;
     using Gardalor.GUI.PlansViewer;
     using Gardalor.GUI.PlansViewer.Providers;
     using GUISDK.Helpers;

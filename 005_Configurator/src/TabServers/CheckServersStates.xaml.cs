@@ -6,10 +6,9 @@ using System.Windows;
 using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.GUI;
-using Common.Helpers;
 using GUISDK.Helpers;
-using SOHelpers.Common.Security;
 using Strings = Localization.Strings;
+using Common.Helpers;
 
 namespace Configurator.TabServers
 {

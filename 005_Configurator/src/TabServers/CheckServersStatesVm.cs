@@ -5,7 +5,6 @@ namespace Configurator.TabServers
     using Gardalor.GUI;
     using Gardalor.Util;
     using Common;
-    using Common.UIData;
     using GUISDK.GuiEngine;
 
     /// <summary>

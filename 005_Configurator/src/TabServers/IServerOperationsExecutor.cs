@@ -1,9 +1,7 @@
 using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Config;
-using Gardalor.License;
 using Configurator.Common;
-using Configurator.License;
 using System.Windows;
 
 namespace Configurator.TabServers

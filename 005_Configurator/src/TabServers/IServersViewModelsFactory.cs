@@ -1,11 +1,8 @@
 using Gardalor.Config;
-using Gardalor.IOs.StateReloading;
-using Configurator.License;
 using Configurator.TabServers.ListServers;
 using Configurator.TabServers.Monitoring;
 using Configurator.TabServers.MultiServerInfo;
 using Configurator.TabServers.OneServerInfo;
-using Configurator.TabServers.OneServerInfo.IoStateReloadingMenuLogic;
 
 namespace Configurator.TabServers
 {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Gardalor.GUI;
 using Common.Helpers;
-using SOHelpers.Common.Security;
 
 namespace Configurator.TabServers
 {

@@ -6,6 +6,10 @@ namespace Localization.Strings.Configurator
     /// </summary>
     public static class PermissionsEditor
     {
+        public static string ContextMenuAddUser => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ContextMenuAddUser");
+        public static string ContextMenuCopyGroup => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ContextMenuCopyGroup");
+        public static string ContextMenuEdit => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ContextMenuEdit");
+        public static string ContextMenuRemove => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ContextMenuRemove");
         public static string AllAnalitics => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllAnalitics");
         public static string AllSecmaps => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllSecmaps");
         public static string AllServers => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllServers");

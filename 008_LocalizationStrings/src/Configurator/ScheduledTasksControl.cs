@@ -6,6 +6,16 @@ namespace Localization.Strings.Configurator
     /// </summary>
     public static class ScheduledTasksControl
     {
+        public static string HoursIm => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.HoursIm");
+        public static string HoursRod => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.HoursRod");
+        public static string HoursVin => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.HoursVin");
+        public static string IntervalDescription => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.IntervalDescription");
+        public static string MinutesIm => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.MinutesIm");
+        public static string MinutesRod => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.MinutesRod");
+        public static string MinutesVin => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.MinutesVin");
+        public static string SecondsIm => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.SecondsIm");
+        public static string SecondsRod => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.SecondsRod");
+        public static string SecondsVin => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.SecondsVin");
         public static string CertainMonthsAndDays => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.CertainMonthsAndDays");
         public static string CertainMonthsInLastDay => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.CertainMonthsInLastDay");
         public static string Days => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.Days");

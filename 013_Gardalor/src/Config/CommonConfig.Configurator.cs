@@ -28,6 +28,11 @@ namespace Gardalor.Config
             get { return SecMaps.Count; }
         }
 
+        public User GetUserById(Guid userId)
+        {
+            return Users.FirstOrDefault(u => u.Id == userId);
+        }
+
         public UserGroup GetGroupById(Guid groupId)
         {
             return UserGroups.FirstOrDefault(g => g.Id == groupId);
@@ -211,6 +216,26 @@ namespace Gardalor.Config
         }
     }
 
+    public partial class User
+    {
+        public string Comment { get; set; }
+
+        /// <summary>The domain authenticates the user (an Active Directory user or group).</summary>
+        public virtual bool IsExternal
+        {
+            get { return false; }
+        }
+
+        /// <summary>When the user was entered, in UTC.</summary>
+        public DateTime? CreationDateUtc { get; set; }
+
+        /// <summary>The creation date as the user's culture writes it (empty when unknown).</summary>
+        public string CreationDateUtcInCurrentCulture
+        {
+            get { return CreationDateUtc.HasValue ? CreationDateUtc.Value.ToString(System.Globalization.CultureInfo.CurrentCulture) : string.Empty; }
+        }
+    }
+
     public partial class SecServer
     {
         public SecServer()
@@ -223,12 +248,6 @@ namespace Gardalor.Config
 
         /// <summary>What the server's licence allows.</summary>
         public LicParams LicParams { get; set; }
-
-        /// <summary>The address of the server's requests: http://ip:port/.</summary>
-        public string GetServerUrl()
-        {
-            return "http://" + Ip + ":" + Port + "/";
-        }
     }
 
     public partial class UserGroup
@@ -264,6 +283,23 @@ namespace Gardalor.Config
         public bool IsOperator
         {
             get { return !CanConfigure; }
+        }
+
+        /// <summary>Configures only what it is given (CanConfigure without FullConfigAccess).</summary>
+        public bool IsJuniorAdmin
+        {
+            get { return CanConfigure && !FullConfigAccess; }
+        }
+
+        public void AllowPlan(Guid planId)
+        {
+            ForbiddenPlans.Remove(planId);
+        }
+
+        public void ForbidPlan(Guid planId)
+        {
+            if (!ForbiddenPlans.Contains(planId))
+                ForbiddenPlans.Add(planId);
         }
     }
 

@@ -5,6 +5,26 @@ using System.Windows;
 
 namespace Gardalor.Config
 {
+    public partial class CommonConfig
+    {
+        /// <summary>The configuration has plans.</summary>
+        public bool PlansExist()
+        {
+            return Plans != null && Plans.Count > 0;
+        }
+
+        public Plan GetPlanById(Guid planId)
+        {
+            return Plans == null ? null : Plans.FirstOrDefault(p => p.Id == planId);
+        }
+    }
+
+    public partial class UserGroup
+    {
+        /// <summary>The plans that the group's users may not open.</summary>
+        public List<Guid> ForbiddenPlans { get; set; } = new List<Guid>();
+    }
+
     /// <summary>
     /// A floor plan of the configuration: its image (by ImageId, the images are stored apart), its size and scale,
     /// the cameras, sensors and relays placed on it, the links to other plans, and its place in the tree of plans.

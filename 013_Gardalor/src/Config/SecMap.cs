@@ -88,3 +88,135 @@ namespace Gardalor.Config
         }
     }
 }
+
+namespace Gardalor.Config
+{
+    /// <summary>A sequence of view profiles that the client switches through, one every Interval seconds.</summary>
+    [Serializable]
+    public class SecMapsSwitcher
+    {
+        public SecMapsSwitcher()
+        {
+            Id = Guid.NewGuid();
+            Maps = new List<SecMap>();
+        }
+
+        public Guid Id { get; set; }
+
+        public string Name { get; set; }
+
+        /// <summary>Seconds between two profiles.</summary>
+        public int Interval { get; set; }
+
+        public List<SecMap> Maps { get; set; }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+
+    /// <summary>Where a channel stands in a view profile: the profile and the cell.</summary>
+    [Serializable]
+    public class SecMapPosition
+    {
+        public SecMap secMap;
+
+        public int index;
+    }
+
+    public partial class ChannelBindings
+    {
+        /// <summary>The view profiles that show the channel, each with the channel's cell.</summary>
+        public List<SecMapPosition> MapsList { get; set; } = new List<SecMapPosition>();
+
+        public bool MapContainsSecMap(SecMap map)
+        {
+            return map != null && MapsList.Any(p => p.secMap.Id == map.Id);
+        }
+
+        /// <summary>The channel's cell in the profile; -1 when the profile does not show it.</summary>
+        public int MapIndexBySecMap(SecMap map)
+        {
+            var position = map == null ? null : MapsList.FirstOrDefault(p => p.secMap.Id == map.Id);
+            return position == null ? -1 : position.index;
+        }
+
+        public void MapRemoveSecMap(SecMap map)
+        {
+            if (map != null)
+                MapsList.RemoveAll(p => p.secMap.Id == map.Id);
+        }
+    }
+
+    public partial class CommonConfig
+    {
+        /// <summary>The sequences of view profiles.</summary>
+        public List<SecMapsSwitcher> SecMapsSwitchers { get; set; } = new List<SecMapsSwitcher>();
+
+        public void AddMap(SecMap map)
+        {
+            SecMaps.Add(map);
+        }
+
+        /// <summary>Removes the profile, from the channels that it shows and from the sequences too.</summary>
+        public void RemoveMap(SecMap map)
+        {
+            SecMaps.Remove(map);
+            foreach (var bindings in ChannelsBindings.Values)
+                bindings.MapRemoveSecMap(map);
+            foreach (var switcher in SecMapsSwitchers)
+                switcher.Maps.RemoveAll(m => m.Id == map.Id);
+            foreach (var group in UserGroups)
+                group.AllowedSecMaps.Remove(map.Id);
+        }
+
+        public void MoveMapUp(SecMap map)
+        {
+            var index = SecMaps.IndexOf(map);
+            if (index <= 0)
+                return;
+            SecMaps.RemoveAt(index);
+            SecMaps.Insert(index - 1, map);
+        }
+
+        public void MoveMapDown(SecMap map)
+        {
+            var index = SecMaps.IndexOf(map);
+            if (index < 0 || index >= SecMaps.Count - 1)
+                return;
+            SecMaps.RemoveAt(index);
+            SecMaps.Insert(index + 1, map);
+        }
+
+        public void AddMapSwitcher(SecMapsSwitcher switcher)
+        {
+            SecMapsSwitchers.Add(switcher);
+        }
+
+        public void RemoveMapSwitcher(SecMapsSwitcher switcher)
+        {
+            SecMapsSwitchers.Remove(switcher);
+        }
+
+        /// <summary>Puts the channel in the cell of the profile (in place of where it stood there before).</summary>
+        public void BindChannelToMap(Guid channelId, SecMap map, int index)
+        {
+            ChannelBindings bindings;
+            if (!ChannelsBindings.TryGetValue(channelId, out bindings))
+            {
+                bindings = new ChannelBindings();
+                ChannelsBindings[channelId] = bindings;
+            }
+            bindings.MapRemoveSecMap(map);
+            bindings.MapsList.Add(new SecMapPosition { secMap = map, index = index });
+        }
+
+        public void UnbindChannelFromMap(Guid channelId, SecMap map)
+        {
+            ChannelBindings bindings;
+            if (ChannelsBindings.TryGetValue(channelId, out bindings))
+                bindings.MapRemoveSecMap(map);
+        }
+    }
+}

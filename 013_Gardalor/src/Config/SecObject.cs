@@ -6,7 +6,7 @@ namespace Gardalor.Config
 {
     /// <summary>A security object of the configuration: a folder of channels and of other security objects.</summary>
     [Serializable]
-    public class SecObject
+    public partial class SecObject
     {
         public SecObject()
         {

@@ -83,12 +83,17 @@ namespace GUISDK
         /// <summary>Raised with the node when it is selected (true) or left (false).</summary>
         public event Action<TreeViewModel, bool> SelectionChanged;
 
-        /// <summary>Runs the action on this node and every node below it.</summary>
-        public void PerformActionOnNodes(Action<TreeViewModel> action)
+        /// <summary>Runs the action on this node and every node below it (only the children when not recursive).</summary>
+        public void PerformActionOnNodes(Action<TreeViewModel> action, bool recursive = true)
         {
             action(this);
             foreach (var child in Children.ToList())
-                child.PerformActionOnNodes(action);
+            {
+                if (recursive)
+                    child.PerformActionOnNodes(action);
+                else
+                    action(child);
+            }
         }
 
         /// <summary>The nodes below this one, depth first; only the visible ones, or only those under expanded nodes, when asked.</summary>

@@ -1,7 +1,9 @@
+extern alias cfg005;
+
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Configurator.TabApplying;
+using cfg005::Configurator.TabApplying;
 using Gardalor.Config;
 using Xunit;
 

@@ -129,7 +129,7 @@ namespace Configurator.TabAutomation.TabScenario
         private void InitializeActions()
         {
             Actions = new ObservableCollection<ActionItemForAddVm>();
-            foreach (var actionDesc in ConfigManager.Config.ServerActionTypes.Values)
+            foreach (var actionDesc in PluginManager.Instance.ServerActionTypes.Values)
             {
                 // Only action types marked for use in scenarios are offered.
                 if (!actionDesc.IsUsedInScenarios) continue;
@@ -143,7 +143,7 @@ namespace Configurator.TabAutomation.TabScenario
         /// </summary>
         private void InitializeScenarios()
         {
-            foreach (var eventDesc in ConfigManager.Config.EventDescriptions.Values)
+            foreach (var eventDesc in PluginManager.Instance.EventDescriptions.Values)
             {
                 // Events without a display name or marked as not for scenarios are skipped, so the
                 // list shows only named and usable events.

@@ -9,7 +9,6 @@ namespace Configurator.TabAutomation.TabScenario
     using System.Windows.Media;
 
     using Gardalor.Action_;
-    using Gardalor.ActionSettings;
     using Gardalor.Analysis;
     using Gardalor.Archiving;
     using Gardalor.Config;
@@ -18,13 +17,11 @@ namespace Configurator.TabAutomation.TabScenario
     using Gardalor.RealTimeFrameProviding;
     using Gardalor.Scenario;
 
-    using Configurator.Scenarios;
     using Configurator.TabAutomation.TabSchedule;
 
     using GUISDK;
     using GUISDK.Controls;
     using GUISDK.Themes;
-    using GUISDK.Themes.ControlTemplates;
 
     using Localization.Strings.Configurator;
 
@@ -78,9 +75,9 @@ namespace Configurator.TabAutomation.TabScenario
 
             // Applies the same filtering as AddCondition. The method validates zone-analysis
             // settings and decides whether the conditions tab stays usable.
-            for (var i = attributesIndexOffset; i < EventDescriptionsProvider.GetInstance().EventDescriptions[eventId].FieldsDescription.Count; i++)
+            for (var i = attributesIndexOffset; i < PluginManager.Instance.EventDescriptions[eventId].FieldsDescription.Count; i++)
             {
-                var description = EventDescriptionsProvider.GetInstance().EventDescriptions[eventId].FieldsDescription[i];
+                var description = PluginManager.Instance.EventDescriptions[eventId].FieldsDescription[i];
                 var currDataBaseType = description.Type;
                 var fieldDescriptionGuiName = description.GUIName;
 
@@ -208,9 +205,9 @@ namespace Configurator.TabAutomation.TabScenario
 
             int conditionSelectedIndex = -1;
 
-            for (var i = indexOffset; i < EventDescriptionsProvider.GetInstance().EventDescriptions[eventId].FieldsDescription.Count; i++)
+            for (var i = indexOffset; i < PluginManager.Instance.EventDescriptions[eventId].FieldsDescription.Count; i++)
             {
-                var eventFieldDescription = EventDescriptionsProvider.GetInstance().EventDescriptions[eventId].FieldsDescription[i];
+                var eventFieldDescription = PluginManager.Instance.EventDescriptions[eventId].FieldsDescription[i];
                 var currDataBaseType = eventFieldDescription.Type;
                 var fieldDescriptionGuiName = eventFieldDescription.GUIName;
 
@@ -288,7 +285,7 @@ namespace Configurator.TabAutomation.TabScenario
                     }
 
                     int selectedIndex = (int)((ComboBoxItem)a.AddedItems[0]).Tag;
-                    EventDescription currentEventInfo = EventDescriptionsProvider.GetInstance().EventDescriptions[eventId];
+                    EventDescription currentEventInfo = PluginManager.Instance.EventDescriptions[eventId];
                     var fieldDesciption = currentEventInfo.FieldsDescription[selectedIndex];
                     ArchiveDbDataType currDataBaseType = fieldDesciption.Type;
 
@@ -346,7 +343,7 @@ namespace Configurator.TabAutomation.TabScenario
                         List<EnumDescriptionWithIntValue> enumDescriptions
                             = EnumDescriptionUtils.GetEnumDescriptionsListFromType(
                                 currentEventInfo.FieldsDescription[selectedIndex].EnumDescription,
-                                EventDescriptionsProvider.GetInstance().GetLocalizationManager());
+                                PluginManager.Instance.GetLocalizationManager());
 
                         ComboBox valueBox = ConstructComboBox(valueSelectorPanel, enumDescriptions);
                         if ((a.RemovedItems == null || a.RemovedItems.Count == 0) && sCondition.Value != null)
@@ -697,11 +694,11 @@ namespace Configurator.TabAutomation.TabScenario
                                                     : Visibility.Collapsed;
 
             // Event settings
-            if (EventDescriptionsProvider.GetInstance().EventDescriptions[eventId].FieldsDescription.Count > 4)
+            if (PluginManager.Instance.EventDescriptions[eventId].FieldsDescription.Count > 4)
             {
                 bool anyAttributes = false;
                 int i = 0;
-                foreach (EventFieldDescription eventFieldDescription in EventDescriptionsProvider.GetInstance().EventDescriptions[eventId].FieldsDescription.Values)
+                foreach (EventFieldDescription eventFieldDescription in PluginManager.Instance.EventDescriptions[eventId].FieldsDescription.Values)
                 {
                     // This check skips DateAndTime fields only partly: unlike the condition
                     // builders, it does not exclude them, so the tab can appear with no selectable

@@ -221,7 +221,7 @@ namespace Configurator.TabAutomation.TabScenario
             Scenarios.Clear();
             // A scenario is shown only when the event has a GUI name, is allowed in scenarios and
             // has a handler list on this channel.
-            foreach (var eventDescription in ProjectInfo.ProjectDescription.EventDescriptions.Values)
+            foreach (var eventDescription in PluginManager.Instance.EventDescriptions.Values)
             {
                 if (string.IsNullOrEmpty(eventDescription.GUIName))
                 {
@@ -248,7 +248,7 @@ namespace Configurator.TabAutomation.TabScenario
                 {
                     // Each action's runtime type must be registered in ServerActionTypes, or the
                     // indexer throws.
-                    var name = ProjectInfo.ProjectDescription.ServerActionTypes[action.Action.GetType().GUID].Name;
+                    var name = PluginManager.Instance.ServerActionTypes[action.Action.GetType().GUID].Name;
                     var scenarioActionItemVm = new ScenarioActionItemVm(name, action, CanModifyScenarios);
                     scenarioItemVm.AddAction(scenarioActionItemVm);
                 }

@@ -4,12 +4,9 @@ using System.Windows.Controls;
 using System.Windows.Resources;
 using Gardalor;
 using Gardalor.Action_;
-using Gardalor.Action_.MainServiceTriggerActions;
 using Gardalor.Config;
 using Gardalor.Schedule;
 using GUISDK.Controls;
-using CommonOcx_New;
-using Gardalor.Data.AuCmds;
 using CommonTools;
 using Localization.Strings.Configurator.ScheduleWizardFolder;
 

@@ -9,8 +9,6 @@ using Gardalor.Action_;
 using Gardalor.Config;
 using Gardalor.Schedule;
 using GUISDK.Controls;
-using CommonOcx_New;
-using Gardalor.Data.AuCmds;
 using CommonTools;
 using Configurator.TabAutomation.TabSchedule.Schedule;
 

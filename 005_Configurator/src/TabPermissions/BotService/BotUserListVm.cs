@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Gardalor.Config;
 using Gardalor.GUI;
 using Gardalor.MessengerBotIntegration.Responses;
-using Gardalor.Util.TaskUtility;
 using Configurator.Common;
 using Configurator.SettingsValidator;
 using Configurator.TabPermissions.BotService.ResponseHandlers;

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Gardalor.Config;
 using Gardalor.GUI;
 using GUISDK.Helpers;
-using Configurator.CommonView;
 using Gardalor.MessengerBotIntegration.DataTransferObject;
 using BotStorageDefaultsValue = Configurator.BotStorageFormatter.BotStorageDefaultValues;
 

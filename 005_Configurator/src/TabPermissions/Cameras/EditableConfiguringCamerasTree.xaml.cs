@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Configurator.Builder;
 using GUISDK;
 
 namespace Configurator.TabPermissions.Cameras

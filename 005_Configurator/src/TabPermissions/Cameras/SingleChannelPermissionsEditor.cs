@@ -2,7 +2,6 @@ using System;
 using Gardalor;
 using Gardalor.Config;
 using GUISDK.GuiEngine;
-using GUISDK.PagerNS;
 using Localization.Strings;
 
 namespace Configurator.TabPermissions.Cameras

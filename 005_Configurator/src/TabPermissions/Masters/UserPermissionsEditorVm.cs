@@ -14,11 +14,11 @@ using CommonTools;
 using Configurator.Common;
 using Configurator.SettingsValidator;
 using Configurator.TabPermissions.ActiveDirectory.ViewModel;
-using Configurator.TabPermissions.ActiveDirectory.Views;
 using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using Localization.Strings.Configurator;
 using Logger = CommonTools.Logger;
+using Configurator.TabPermissions.ActiveDirectory.Views;
 
 namespace Configurator.TabPermissions.Masters
 {

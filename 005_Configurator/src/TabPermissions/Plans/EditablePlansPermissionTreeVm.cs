@@ -1,6 +1,5 @@
 using System;
 using Gardalor.Config;
-using Configurator.Builder;
 using GUISDK.Helpers;
 using Localization.Strings;
 

@@ -1,6 +1,5 @@
 using System;
 using Gardalor.Config;
-using Configurator.Builder;
 
 namespace Configurator.TabPermissions.Plans
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Gardalor.Config;
-using Configurator.CtrlConfigTree;
 
 namespace Configurator.TabPermissions.SystemTree
 {

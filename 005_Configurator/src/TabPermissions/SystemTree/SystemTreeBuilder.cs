@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Gardalor.Config;
-using Configurator.CtrlConfigTree;
-using Configurator.TabPermissions.CellEditors;
 using Localization.Strings.Configurator;
 
 namespace Configurator.TabPermissions.SystemTree

@@ -1,5 +1,4 @@
 using Gardalor.Config;
-using Configurator.CtrlConfigTree;
 
 namespace Configurator.TabPermissions.SystemTree
 {

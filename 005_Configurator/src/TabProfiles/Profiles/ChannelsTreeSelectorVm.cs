@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Gardalor;
 using Gardalor.Config;
-using Client.Management.Utils;
 using GUISDK;
 using GUISDK.Helpers;
 

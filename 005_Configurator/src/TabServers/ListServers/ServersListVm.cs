@@ -8,7 +8,6 @@ using Gardalor.Config;
 using Gardalor.GUI;
 using Gardalor.GUI.Authentication;
 using Configurator.Common;
-using Configurator.TabServers.MultiServersManagement;
 using GUISDK;
 using GUISDK.GuiEngine;
 using GUISDK.Helpers;

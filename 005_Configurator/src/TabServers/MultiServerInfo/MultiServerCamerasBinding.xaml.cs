@@ -4,8 +4,6 @@ using System.Windows.Baml2006;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using Gardalor.Config;
-using Configurator.TabServers.Common.Controls;
-using Configurator.TabServers.ViewModels;
 using GUISDK.GuiEngine;
 
 namespace Configurator.TabServers.MultiServerInfo

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Gardalor.Config;
-using Gardalor.Security;
-using GUISDK.Converters;
 
 namespace Configurator.TabServers.OneServerInfo
 {

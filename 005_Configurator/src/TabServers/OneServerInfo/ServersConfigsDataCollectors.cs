@@ -4,9 +4,9 @@ using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.DynamicDataCollecting;
-using Gardalor.GUI.Annotations;
 using Configurator.Common;
 using Localization.Strings;
+using JetBrains.Annotations;
 
 namespace Configurator.TabServers.OneServerInfo
 {

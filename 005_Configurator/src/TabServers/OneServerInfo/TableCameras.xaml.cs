@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Configurator.Interfaces;
-using Configurator.Services;
-using GUISDK.Views;
 using Localization;
 
 namespace Configurator.TabServers.OneServerInfo

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using Gardalor.Schedule;
-using Configurator.Localization.Strings.Configurator;
+using Localization.Strings.Configurator;
 
 namespace Configurator.TabAutomation.TabSchedule.Schedule
 {

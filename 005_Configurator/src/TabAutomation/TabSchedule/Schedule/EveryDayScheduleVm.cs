@@ -1,5 +1,5 @@
 using Gardalor.Schedule;
-using Configurator.Localization.Strings.Configurator;
+using Localization.Strings.Configurator;
 
 namespace Configurator.TabAutomation.TabSchedule.Schedule
 {
