@@ -87,6 +87,52 @@ namespace Gardalor.Config
                 channel.ServerId = serverId;
         }
 
+        public void UnbindChannelFromServer(Guid channelId)
+        {
+            BindChannelToServer(channelId, Guid.Empty);
+        }
+
+        /// <summary>The server that runs the channel while its own server is down.</summary>
+        public void BindChannelToReservedServer(Guid channelId, Guid serverId)
+        {
+            GetBindings(channelId).ReservedServerId = serverId;
+        }
+
+        public void UnbindChannelFromReservedServer(Guid channelId)
+        {
+            GetBindings(channelId).ReservedServerId = Guid.Empty;
+        }
+
+        /// <summary>The server that keeps a copy of the channel's archive.</summary>
+        public void BindChannelToReplicationServer(Guid channelId, Guid serverId)
+        {
+            GetBindings(channelId).ReplicationServerId = serverId;
+        }
+
+        public void UnbindChannelFromReplicationServer(Guid channelId)
+        {
+            GetBindings(channelId).ReplicationServerId = Guid.Empty;
+        }
+
+        /// <summary>A copy of the whole configuration that shares nothing with it.</summary>
+        public CommonConfig GetDeepCopy()
+        {
+            using (var stream = new System.IO.MemoryStream())
+            {
+                var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                formatter.Serialize(stream, this);
+                stream.Position = 0;
+                return (CommonConfig)formatter.Deserialize(stream);
+            }
+        }
+
+        /// <summary>Recomputes the settings hash of every channel (to tell later which channels changed).</summary>
+        public void UpdateHashStringsOfAllChannels()
+        {
+            foreach (var channel in ChannelsConfig.SecChannels)
+                channel.UpdateHashString();
+        }
+
         /// <summary>The server after the given one in the list of servers, the first after the last.</summary>
         public SecServer ServerNextFrom(SecServer server)
         {
@@ -208,6 +254,29 @@ namespace Gardalor.Config
         /// <summary>The loud sound detector runs on the channel's sound.</summary>
         public bool SoundDetectorEnable { get; set; }
 
+        /// <summary>The hash of the channel's settings when UpdateHashString last ran.</summary>
+        public string HashString { get; set; }
+
+        /// <summary>Hashes the channel's serialized settings (the hash itself left out) into HashString.</summary>
+        public void UpdateHashString()
+        {
+            var previous = HashString;
+            HashString = null;
+            try
+            {
+                using (var stream = new System.IO.MemoryStream())
+                {
+                    new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, this);
+                    using (var md5 = System.Security.Cryptography.MD5.Create())
+                        previous = Convert.ToBase64String(md5.ComputeHash(stream.ToArray()));
+                }
+            }
+            finally
+            {
+                HashString = previous;
+            }
+        }
+
         /// <summary>Whether the analytics plug-in of that id (a Guid string) is attached to the channel.</summary>
         public bool IsAttachedAnalyst(string analystId)
         {
@@ -248,6 +317,12 @@ namespace Gardalor.Config
 
         /// <summary>What the server's licence allows.</summary>
         public LicParams LicParams { get; set; }
+
+        /// <summary>The address of the server's requests: http://ip:port/.</summary>
+        public string GetServerUrl()
+        {
+            return "http://" + Ip + ":" + Port + "/";
+        }
     }
 
     public partial class UserGroup

@@ -72,11 +72,6 @@ namespace Gardalor.Config
 
         public int Port { get; set; }
 
-        /// <summary>The address that requests to this server take.</summary>
-        public string GetServerUrl()
-        {
-            return "http://" + Ip + ":" + Port + "/";
-        }
     }
 
     /// <summary>The channels of the configuration, each bound to the server that runs it.</summary>
@@ -180,6 +175,9 @@ namespace Gardalor.Config
         public RotationModes AltStreamRotationMode { get; set; }
 
         public StreamTypes ArchiveStreamType { get; set; }
+
+        /// <summary>The stream that the channel's analytics (detectors, analysts) work on.</summary>
+        public StreamTypes AnalyseStreamType { get; set; }
 
         /// <summary>The camera's login and password.</summary>
         public string Login { get; set; }

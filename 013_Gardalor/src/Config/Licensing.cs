@@ -54,6 +54,9 @@ namespace Gardalor.Config
 
         public string DriveName { get; set; }
 
+        /// <summary>The archive's folder on the drive, under DriveName.</summary>
+        public string Path { get; set; }
+
         /// <summary>The most archive the drive may hold, in MB.</summary>
         public int MaxArchiveSize { get; set; }
 
@@ -70,6 +73,11 @@ namespace Gardalor.ConfigProviding
     {
         public ConfigStorageConfigurationSaveException(string message)
             : base(message)
+        {
+        }
+
+        protected ConfigStorageConfigurationSaveException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+            : base(info, context)
         {
         }
     }

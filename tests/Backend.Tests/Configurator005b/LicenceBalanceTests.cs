@@ -1,9 +1,7 @@
-extern alias cfg005;
-
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using cfg005::Configurator.TabApplying;
+using Configurator.TabApplying;
 using Gardalor.Config;
 using Xunit;
 

@@ -4,7 +4,7 @@ namespace GUISDK.Validators
     public abstract class ObjectValidator<T> : Validator
     {
         /// <summary>The value last handed in.</summary>
-        protected T ObjectToValidate { get; private set; }
+        protected T ObjectToValidate { get; set; }
 
         public void UpdateValidationObject(T objectToValidate)
         {
