@@ -21,5 +21,11 @@ namespace Gardalor
         Service,
         /// <summary>The client's name of a running server.</summary>
         Normal = Started,
+        /// <summary>The archive's files are damaged.</summary>
+        ArchiveFilesCorrupted,
+        /// <summary>The server's configuration could not be taken.</summary>
+        ConfigError,
+        /// <summary>The server's licence check failed.</summary>
+        LicenseError,
     }
 }

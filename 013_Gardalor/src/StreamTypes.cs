@@ -19,6 +19,7 @@ namespace Gardalor
 
         /// <summary>The names that the configurator and the sub-stream parameters use.</summary>
         MainStream = Main,
-        AlternativeStream = Alternative
+        AlternativeStream = Alternative,
+        Alt = Alternative
     }
 }
