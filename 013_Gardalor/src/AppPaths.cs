@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>Folders of the installed program.</summary>
-public static class AppPaths
+public static partial class AppPaths
 {
     /// <summary>The program's folder.</summary>
     public static string GetAppDirectory()

@@ -4,7 +4,7 @@ using System.Text;
 namespace Gardalor
 {
     /// <summary>The password hash that the configuration and AuthInfo keep: MD5 of the UTF-8 text, in lower-case hex.</summary>
-    public static class MD5Helper
+    public static partial class MD5Helper
     {
         public static string MD5Hash(string text)
         {

@@ -21,5 +21,7 @@ namespace Gardalor
         Service,
         /// <summary>The client's name of a running server.</summary>
         Normal = Started,
+        Disabled,
+        ReadError,
     }
 }

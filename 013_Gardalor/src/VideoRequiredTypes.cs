@@ -7,6 +7,7 @@ namespace Gardalor
     public enum VideoRequiredTypes
     {
         /// <summary>The decoded picture in the decoder's output format (DecodedFrame2.ImageData).</summary>
+        Undefined = 0,
         RawImageData = 1,
 
         /// <summary>The picture converted for display (ConvertedFrame).</summary>

@@ -10,7 +10,7 @@ using Gardalor.RealTimeFrameProviding;
 using Gardalor.Services;
 using GardalorServer;
 
-class ChannelAnalyserManager : ChannelAlias, IService, ChannelAnalysersController
+partial class ChannelAnalyserManager : ChannelAlias, IService, ChannelAnalysersController
 {
 	bool _isEnabled;
 

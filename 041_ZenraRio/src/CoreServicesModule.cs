@@ -1,53 +1,36 @@
 using Gardalor;
-using Gardalor.BaseDataTypes;
 using Gardalor.ClientServer;
-using Gardalor.ClientServer.ClientInteraction;
-using Gardalor.ClientServer.Common;
-using Gardalor.ClientServer.Logging;
-using Gardalor.ClientServer.ModelLogic.Chart;
-using Gardalor.ClientServer.Reporting;
-using Gardalor.ClientServer.SchedulingGardalor;
-using Gardalor.ClientServer.ServerCommonLogic;
-using Gardalor.ClientServer.ServerUpdate;
 using Gardalor.Config;
-using Gardalor.DeviceManagement;
-using Gardalor.GlobalRequests;
-using Gardalor.GlobalRequests2;
-using Gardalor.GlobalRequests3;
-using Gardalor.ModelLogic;
 using Gardalor.RealTimeFrameProviding;
-using Gardalor.RemoteAccessServerInternal;
 using Gardalor.Server;
-using callevel.ClientServer;
 
 /// <summary>
 /// Module that pulls in the settings and configuration modules and maps the core server contracts
 /// to their implementations.
 /// </summary>
-public class CoreServicesModule : ModuleBase
+public class CoreServicesModule : ProductSubmodule
 {
-	public override void RegisterDependencies(ComponentRegistry a, ModuleContext f)
+	public override void RegisterSubModules(IModuleRegistrator a, IEnvironment f)
 	{
-		a.RegisterModule<BaseSettings>();
-		a.RegisterModule<LoggingSettings>();
-		a.RegisterModule<CacheSettings>();
-		a.RegisterModule<ConnectionSettings>();
-		a.RegisterModule<SecuritySettings>();
-		a.RegisterModule<TimeoutSettings>();
-		a.RegisterModule<NetworkSettings>();
-		a.RegisterModule<FrameSettings>();
-		a.RegisterModule<ProviderSettings>();
-		a.RegisterModule<Gardalor.ConfigStorageModule>();
-		a.RegisterModule<ServerSettings2>();
-		a.RegisterModule<CommonConfigModule<CommonConfig2>>();
-		a.RegisterModule<StorageSettings>();
+		a.AddModule<BaseSettings>();
+		a.AddModule<LoggingSettings>();
+		a.AddModule<CacheSettings>();
+		a.AddModule<ConnectionSettings>();
+		a.AddModule<SecuritySettings>();
+		a.AddModule<TimeoutSettings>();
+		a.AddModule<NetworkSettings>();
+		a.AddModule<FrameSettings>();
+		a.AddModule<ProviderSettings>();
+		a.AddModule<ServerSettings2>();
+		a.AddModule<CommonConfigModule<CommonConfig2>>();
+		a.AddModule<StorageSettings>();
 	}
-	public override void RegisterTypeMappings(TypeRegistry a,
-		ModuleContext f)
+	public override void RegisterServices(IServiceRegistrator a,
+		IEnvironment f)
 	{
 		a.RegisterType<ConfigKey, ConfigValue>();
-		a.RegisterType<HostKey, ServerUpdateInfoReader>();
-		a.RegisterType<IServerUpdateInfoReader, ServerUpdateInfoReader>();
+		a.RegisterType<HostKey, HikUpdateManager>();
+		a.RegisterType<IServerUpdateInfoReader, HikUpdateManager>();
 		a.RegisterType<RouteKey, ConfigSynchronizer>();
 		a.RegisterType<ChannelAnalysersController, ChannelAnalyserManager>();
 		a.RegisterType<ChannelAlias, ChannelAnalyserManager>();
@@ -64,7 +47,7 @@ public class CoreServicesModule : ModuleBase
 		a.RegisterType<ChannelRegistry, WatchdogService>();
 		a.RegisterType<UpdateKey, UpdateValue>();
 	}
-	public override void RegisterProcessors(ProcessorRegistry a, ModuleContext f)
+	public override void RegisterRequestProcessors(IRequestProcessorRegistrator a, IEnvironment f)
 	{
 		// Only one processor is registered here, the one that receives pushed server update
 		// packets.

@@ -54,7 +54,7 @@ Guid archiveId)
         ArchiveDriveLoader.LoadLogicDrivesConfigs(driveContext, invalidHardwareDrives, duplicateHardwareDrives, duplicateLogicDrives, duplicateVolumes, archiveConfig, archiveId);
     }
 
-    internal static void PersistServerSettings(EventLogger dbHelper, Gardalor.Config.ServerSettings ss)
+    internal static void PersistServerSettings(ServerConfigStorage dbHelper, Gardalor.Config.ServerSettings ss)
     {
         dbHelper.SaveServerSettings(ss);
     }
@@ -102,7 +102,7 @@ Guid archiveId)
     /// </summary>
     internal static void StartNamedThread(ParameterizedThreadStart thread, string name, object param)
     {
-        ThreadUtils.StartThread(thread, name, param);
+        ThreadUtils.StartThread(thread, param, name);
     }
 
     internal static ArchiveInfoToStorageSender CreateArchiveInfoSender(IRealTimeFuncs realTimeFuncs, ISingleServerConfigReader singleServerConfigReader)
@@ -228,7 +228,7 @@ Guid archiveId)
 
     internal static SubStreamParameters[] GetChannelSubStreams(SecChannel secChannel)
     {
-        return secChannel.ExtractSubStreamParameters();
+        return new[] { secChannel.MainStreamSettings, secChannel.ExtractSubStreamParameters() };
     }
 
     internal static StreamTypes GetSubStreamType(SubStreamParameters subStreamParameter)
@@ -407,9 +407,9 @@ Guid archiveId)
     /// <summary>
     /// Returns only the settings id from the event logger, not a copy of the settings.
     /// </summary>
-    internal static Guid GetServerSettingsCopy(EventLogger dbHelper)
+    internal static Guid GetServerSettingsCopy(ServerConfigStorage dbHelper)
     {
-        return dbHelper.GetSettingsId();
+        return dbHelper.GenerateServerId();
     }
 
     /// <summary>
@@ -522,7 +522,7 @@ Guid archiveId)
     /// Creates new settings through the event logger. Persist them with PersistServerSettings if
     /// they should survive a restart.
     /// </summary>
-    internal static Gardalor.Config.ServerSettings GenerateServerSettings(EventLogger dbHelper)
+    internal static Gardalor.Config.ServerSettings GenerateServerSettings(ServerConfigStorage dbHelper)
     {
         return dbHelper.GenerateNewServerSettings();
     }
@@ -536,7 +536,7 @@ Guid archiveId)
         return ss.IsPortOpeningEnable;
     }
 
-    internal static AuthorizatorHolder GetAuthorizatorHolder(ArchiveStore archiveStore)
+    internal static TcpRangesService GetAuthorizatorHolder(ArchiveStore archiveStore)
     {
         return archiveStore.GetAuthorizatorHolder();
     }
@@ -544,9 +544,9 @@ Guid archiveId)
     /// <summary>
     /// Checks the given port and password against the holder. False means access is refused.
     /// </summary>
-    internal static bool CheckAuthorization(AuthorizatorHolder t, int connectionPort, string commandServerPassword)
+    internal static bool CheckAuthorization(TcpRangesService t, int connectionPort, string commandServerPassword)
     {
-        return t.Check(connectionPort, commandServerPassword);
+        return t.CheckRestictionsByOccupiedPort(connectionPort, commandServerPassword);
     }
 
     internal static AuthorizedSession CreateAuthorizedSession(int commandServerPort, int sortQueryPort, string commandServerPassword, IAuthorizator arcAuthorizator)
@@ -572,12 +572,12 @@ Guid archiveId)
         return t.Start();
     }
 
-    internal static LtvGorizontEditions GetCurrentEdition()
+    internal static LtvGorizontEdition GetCurrentEdition()
     {
         return LtvGorizontEditionCapabilities.GetCurrentServerEdition();
     }
 
-    internal static bool IsUpnpSupported(LtvGorizontEditions currentEdition)
+    internal static bool IsUpnpSupported(LtvGorizontEdition currentEdition)
     {
         return LtvGorizontEditionCapabilities.IsSupportUpnp(currentEdition);
     }
@@ -997,9 +997,9 @@ int connectionTimeoutSec)
         archiveInfoToStorageSender.Stop();
     }
 
-    internal static void ShutdownService(ArchiveInfoTask t)
+    internal static void ShutdownService(ArchiveInfoService t)
     {
-        t.Stop();
+        t.Dispose();
     }
 
     internal static void DisposeOnvifServer(EventBridge t)
@@ -1013,7 +1013,7 @@ int connectionTimeoutSec)
     /// </summary>
     internal void DisposeBase()
     {
-        base.Dispose();
+        smartInfoCollector?.Dispose();
     }
 
     internal static void ShutdownSource(LockObject t)

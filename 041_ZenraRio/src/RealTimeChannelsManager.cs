@@ -11,7 +11,6 @@ using Gardalor.IpDevices;
 using Gardalor.IpDevices.PTZ;
 using Gardalor.IpDevices.Registration;
 using Gardalor.IpDevices.IO;
-using Gardalor.Scenario;
 using Gardalor.Tour;
 using Gardalor.Util;
 using Gardalor.Analysis;
@@ -80,27 +79,27 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
     /// <summary>
     /// Raised when a channel has been initialized and added
     /// </summary>
-    public event Action<Guid> ChannelAdded;
+    public event Action<Guid> RtChannelAdded;
 
     /// <summary>
     /// Raised before a channel is removed
     /// </summary>
-    public event Action<Guid> ChannelRemoving;
+    public event Action<Guid> RtChannelRemoving;
 
     /// <summary>
     /// Raised after a channel has been removed
     /// </summary>
-    public event Action<Guid> ChannelRemoved;
+    public event Action<Guid> RtChannelRemoved;
 
     /// <summary>
     /// Raised when a channel has been stopped
     /// </summary>
-    public event Action<Guid> ChannelStopped;
+    public event Action<Guid> RtChannelStoped;
 
     /// <summary>
     /// Raised when a channel has been started
     /// </summary>
-    public event Action<Guid> ChannelStarted;
+    public event Action<Guid> RtChannelStarted;
 
     #endregion
 
@@ -213,7 +212,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
 
         // Subscribers are notified before the analyser and channel are torn down, so they can
         // still use them.
-        ChannelRemoving?.Invoke(channelId);
+        RtChannelRemoving?.Invoke(channelId);
 
         if (_channelAnalysersController.HasChannelAnalyser(channelId))
         {
@@ -230,7 +229,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
             });
         }
 
-        ChannelRemoved?.Invoke(channelId);
+        RtChannelRemoved?.Invoke(channelId);
     }
 
     /// <summary>
@@ -269,13 +268,13 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
         // this manager.
         foreach (Guid channelId in removedChannelsIds)
         {
-            ChannelRemoved?.Invoke(channelId);
+            RtChannelRemoved?.Invoke(channelId);
         }
     }
 
     public void AddRtChannel(Guid channelId)
     {
-        AddChannelOfType(channelId, ChannelInServerType.Default);
+        AddRealTimeCameraChannel(channelId, ChannelInServerType.Default);
     }
 
     /// <summary>
@@ -299,7 +298,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
                 throw new GardalorException($"Channel cannot be started {channelId}");
             }
 
-            ChannelStarted?.Invoke(channelId);
+            RtChannelStarted?.Invoke(channelId);
 
 
             return;
@@ -322,7 +321,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
         if (_channelAnalysersController.IsReservedChannel(channelId))
         {
             // For a reserved channel nothing starts unless the reserve switch succeeds, and then
-            // the method returns without raising ChannelStarted.
+            // the method returns without raising RtChannelStarted.
             bool isReserveSwitched = _reservingLogic.StartReserveUnavailableServers(channelId);
 
             if (!isReserveSwitched) return;
@@ -339,12 +338,12 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
         // Event processing starts before the streams, so events from the first frames are handled.
         channel.StartEventsProcessing();
 
-        channel.EnableAutoStart(ChannelStreamTypes.Main);
-        channel.EnableAutoStart(ChannelStreamTypes.Alt);
+        channel.EnableAutoStart(ChannelStreamTypes.MainVideo);
+        channel.EnableAutoStart(ChannelStreamTypes.AlternativeVideo);
         if (chDef.IsSoundOn)
         {
-            channel.EnableAutoStart(ChannelStreamTypes.Sound);
-            channel.EnableAutoStart(ChannelStreamTypes.AltSound);
+            channel.EnableAutoStart(ChannelStreamTypes.MainSound);
+            channel.EnableAutoStart(ChannelStreamTypes.AlternativeSound);
         }
 
 
@@ -352,11 +351,11 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
         // start; disabled ones are explicitly turned off.
         if (chDef.IsCamMDEnabled)
         {
-            channel.StartReceivingFrames(ChannelStreamTypes.Md);
+            channel.StartReceivingFrames(ChannelStreamTypes.MotionDetection);
         }
         else
         {
-            channel.DisableStreamType(ChannelStreamTypes.Md);
+            channel.DisableStreamType(ChannelStreamTypes.MotionDetection);
         }
 
         if (chDef.IsIOProcessingOn)
@@ -375,7 +374,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
         // is running; StopRtChannel deletes them.
         PerformanceRegistry.GetInstance().InitChannelCounters(channelId, performanceCounter, statusSnapshot);
 
-        ChannelStarted?.Invoke(channelId);
+        RtChannelStarted?.Invoke(channelId);
     }
 
     /// <summary>
@@ -420,7 +419,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
 
         PerformanceRegistry.GetInstance().DeleteChannel(channelId);
 
-        ChannelStopped?.Invoke(channelId);
+        RtChannelStoped?.Invoke(channelId);
     }
 
     #endregion
@@ -434,7 +433,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
     /// <param name="channelId"></param>
     /// <param name="channelType"></param>
     /// <exception cref="GardalorException"></exception>     
-    internal void AddChannelOfType(Guid channelId, ChannelInServerType channelType)
+    internal void AddRealTimeCameraChannel(Guid channelId, ChannelInServerType channelType)
     {
         ChannelFullConfig fullConfig = _channelsConfigReader.FindChannelConfig(channelId);
         if (fullConfig == null)
@@ -444,7 +443,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
 
         try
         {
-            // Any failure during initialization is wrapped, and ChannelAdded is raised only after
+            // Any failure during initialization is wrapped, and RtChannelAdded is raised only after
             // it succeeds.
             InitOneChannel(fullConfig.ChDef, channelType == ChannelInServerType.Reserved);
         }
@@ -453,7 +452,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
             throw new GardalorException($"Channel with id = {channelId} falied to initializing AS = {channelType}", ex);
         }
 
-        ChannelAdded?.Invoke(channelId);
+        RtChannelAdded?.Invoke(channelId);
     }
 
     /// <summary>
@@ -481,7 +480,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
 
             if (chDef.PushDeviceTypes == PushTypes.Native)
             {
-                cameraService = new PushCameraServiceProvider(_channelsConfigReader.ServerForChannelResolver, _pushSubsystem, chDef.ExtractConnectionParameters(), chDef.ExtractSubStreamParameters());
+                cameraService = new PushCameraServiceProvider((IServerForChannelResolver)_channelsConfigReader, _pushSubsystem, chDef.ExtractConnectionParameters(), chDef.ExtractSubStreamParameters());
             }
             else
             {
@@ -535,8 +534,8 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
         // **** Reader settings ****
         if (!chDef.UseAlternativeStream)
         {
-            chDef.ArchiveStreamType = StreamTypes.MAIN;
-            chDef.AnalyseStreamType = StreamTypes.MAIN;
+            chDef.ArchiveStreamType = StreamTypes.Main;
+            chDef.AnalyseStreamType = StreamTypes.Main;
         }
 
         // Replication channels stop here: they get no queues, decoding, sound or event processors.
@@ -548,12 +547,11 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
         channel.ArchiveConroller = videoStreamAnalyser.GetArchiveController();
         // Every stream starts with auto start disabled; StartRtChannel enables only the streams
         // the configuration asks for.
-        channel.DisableAutoStart(ChannelStreamTypes.Main);
-        channel.DisableAutoStart(ChannelStreamTypes.Alt);
-        channel.DisableAutoStart(ChannelStreamTypes.Sound);
+        channel.DisableAutoStart(ChannelStreamTypes.MainVideo);
+        channel.DisableAutoStart(ChannelStreamTypes.AlternativeVideo);
+        channel.DisableAutoStart(ChannelStreamTypes.MainSound);
         channel.DisableAutoStart(ChannelStreamTypes.IO);
-        channel.DisableAutoStart(ChannelStreamTypes.Md);
-        channel.DisableAutoStart(ChannelStreamTypes.Undefined);
+        channel.DisableAutoStart(ChannelStreamTypes.MotionDetection);
 
         bool isSoftwareMDEnabled = IsSoftwareMotionDetectorEnabled(chDef);
         bool isDecodedFramesNeeded = IsDecodedFramesNeeded(chDef);
@@ -564,23 +562,23 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
         {
             // With AllowChangeArchiveStream both main and alt queues are attached so the archive
             // stream can be switched later without reinitializing the channel.
-            if (chDef.ArchiveStreamType == StreamTypes.MAIN || chDef.AllowChangeArchiveStream)
+            if (chDef.ArchiveStreamType == StreamTypes.Main || chDef.AllowChangeArchiveStream)
             {
-                channel.AttachFrameQueue(ChannelStreamTypes.Main, frameQueues.GetMainArchiveId(), frameQueues.MainArchVideoFrameQueue);
+                channel.AttachFrameQueue(ChannelStreamTypes.MainVideo, frameQueues.GetMainArchiveId(), frameQueues.MainArchVideoFrameQueue);
             }
 
             if (chDef.UseAlternativeStream)
             {
-                if (chDef.ArchiveStreamType == StreamTypes.ALT || chDef.AllowChangeArchiveStream)
+                if (chDef.ArchiveStreamType == StreamTypes.Alternative || chDef.AllowChangeArchiveStream)
                 {
-                    channel.AttachFrameQueue(ChannelStreamTypes.Alt, frameQueues.GetAltArchiveId(), frameQueues.AltArchVideoFrameQueue);
+                    channel.AttachFrameQueue(ChannelStreamTypes.AlternativeVideo, frameQueues.GetAltArchiveId(), frameQueues.AltArchVideoFrameQueue);
                 }
             }
         }
 
         if (isDecodedFramesNeeded)
         {
-            DecodingRequest decodingRequest = new DecodingRequest(videoStreamAnalyser.DecodingConsumerId, VideoRequiredTypes.Cpu, videoStreamAnalyser.DecodingSink.BufferSize);
+            DecodingRequest decodingRequest = new DecodingRequest(videoStreamAnalyser.DecodingConsumerId, VideoRequiredTypes.Image, videoStreamAnalyser.DecodingSink.BufferSize);
             decodingRequest.Parameters.AdditionalDecodingInfo = chDef.GetAdditionalDecodingInfo();
             ChannelAnalyser2.RegisterDecodingRequest(decodingRequest, videoStreamAnalyser.DecodingSink);
 
@@ -593,7 +591,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
             }
 
             // Decode the analysed stream
-            ChannelStreamTypes tunnelType = chDef.AnalyseStreamType == StreamTypes.MAIN ? ChannelStreamTypes.Main : ChannelStreamTypes.Alt;
+            ChannelStreamTypes tunnelType = chDef.AnalyseStreamType == StreamTypes.Main ? ChannelStreamTypes.MainVideo : ChannelStreamTypes.AlternativeVideo;
             videoStreamAnalyser.SyncDistributor = _frameDecodingService.CreateCpuSyncDistributor(channelForDecoding, tunnelType, decodingRequest);
         }
 
@@ -606,16 +604,16 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
             //Init Pcm decoding
             DecodingRequest pcmDecodingRequest = new DecodingRequest(videoStreamAnalyser.SoundProcessor.Id, VideoRequiredTypes.Undefined, 1);
             pcmDecodingRequest.Parameters.AdditionalDecodingInfo = chDef.GetAdditionalDecodingInfo();
-            if ((main.SupportedStreamTypes & MediaSupportedStreamTypes.Pcm) != 0)
+            if ((main.SupportedStreamTypes & ChannelStreamTypes.MainSound) != 0)
             {
                 // Raw sound frames are queued only when something consumes them, either the
                 // archive or the software motion detector; decoded sound is produced either way.
                 if (chDef.ArchiveEnabled || isSoftwareMDEnabled)
                 {
-                    channel.AttachFrameQueue(ChannelStreamTypes.Sound, videoStreamAnalyser.Id, videoStreamAnalyser.SoundFrameQueue);
+                    channel.AttachFrameQueue(ChannelStreamTypes.MainSound, videoStreamAnalyser.Id, videoStreamAnalyser.SoundFrameQueue);
                 }
 
-                CpuAsyncDistributor outputEngine = _frameDecodingService.CreateCpuAsyncDistributor(channel, ChannelStreamTypes.Sound, pcmDecodingRequest);
+                CpuAsyncDistributor outputEngine = _frameDecodingService.CreateCpuAsyncDistributor(channel, ChannelStreamTypes.MainSound, pcmDecodingRequest);
                 videoStreamAnalyser.SoundProcessor.AttachDistributor(outputEngine);
             }
             else
@@ -623,24 +621,24 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
                 // When the main stream has no PCM, main sound is disabled and the alternative
                 // stream is tried; if its format is not registered, AltSound is neither attached
                 // nor disabled.
-                channel.DisableStreamType(ChannelStreamTypes.Sound);
+                channel.DisableStreamType(ChannelStreamTypes.MainSound);
 
                 if (SecurityContextFactory.GetDeviceRegistry().RtfrReferences[chDef.DevTypeId].ContainsKey(chDef.AlternativeStreamSettings.StreamFormat))
                 {
                     //Init PCM decoding for the alt stream
-                    if ((SecurityContextFactory.GetDeviceRegistry().RtfrReferences[chDef.DevTypeId][chDef.AlternativeStreamSettings.StreamFormat].Capabilities.SupportedStreamTypes & MediaSupportedStreamTypes.AltPcm) != 0)
+                    if ((SecurityContextFactory.GetDeviceRegistry().RtfrReferences[chDef.DevTypeId][chDef.AlternativeStreamSettings.StreamFormat].Capabilities.SupportedStreamTypes & ChannelStreamTypes.AlternativeSound) != 0)
                     {
                         if (chDef.ArchiveEnabled || isSoftwareMDEnabled)
                         {
-                            channel.AttachFrameQueue(ChannelStreamTypes.AltSound, videoStreamAnalyser.Id, videoStreamAnalyser.SoundFrameQueue);
+                            channel.AttachFrameQueue(ChannelStreamTypes.AlternativeSound, videoStreamAnalyser.Id, videoStreamAnalyser.SoundFrameQueue);
                         }
 
-                        CpuAsyncDistributor outputEngine = _frameDecodingService.CreateCpuAsyncDistributor(channel, ChannelStreamTypes.AltSound, pcmDecodingRequest);
+                        CpuAsyncDistributor outputEngine = _frameDecodingService.CreateCpuAsyncDistributor(channel, ChannelStreamTypes.AlternativeSound, pcmDecodingRequest);
                         videoStreamAnalyser.SoundProcessor.AttachDistributor(outputEngine);
                     }
                     else
                     {
-                        channel.DisableStreamType(ChannelStreamTypes.AltSound);
+                        channel.DisableStreamType(ChannelStreamTypes.AlternativeSound);
                     }
                 }
             }
@@ -881,7 +879,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
 
         foreach (Guid channelId in removedChannelIds)
         {
-            ChannelRemoving?.Invoke(channelId);
+            RtChannelRemoving?.Invoke(channelId);
         }
     }
     #endregion

@@ -35,14 +35,14 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         configMonitor.Run();
         powerMonitor = serviceLocator.Resolve<FrameDecodingService>();
         licenseChecker = serviceLocator.Resolve<LicenseChecker>();
-        problemReporter = serviceLocator.Resolve<ArchiveInfoTask>();
+        problemReporter = serviceLocator.Resolve<ArchiveInfoService>();
         archiveService = serviceLocator.Resolve<ArchiveService>();
         channelDataSource = serviceLocator.Resolve<ChannelSubscriber>();
         timeSyncService = serviceLocator.Resolve<TimeSyncService>();
         archiveWriter = serviceLocator.Resolve<ArchiveWriter>();
         securityManager = serviceLocator.Resolve<SecurityManager>();
         _singleServerConfigReader = serviceLocator.Resolve<ISingleServerConfigReader>();
-        eventLogger = serviceLocator.Resolve<EventLogger>();
+        eventLogger = serviceLocator.Resolve<ServerConfigStorage>();
         _commonConfigController = serviceLocator.Resolve<ICommonConfigController>();
         var generalConfigParamsReader = serviceLocator.Resolve<IGeneralConfigParamsReader>();
         _authorizator = serviceLocator.Resolve<IAuthorizator>();
@@ -58,8 +58,8 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         rtChannelController = (RealTimeChannelsManager)serviceLocator.Resolve<IRtChannelsController>();
 
         // Handlers are attached before Start so that channels started by Start are reported too.
-        rtChannelController.ChannelStopped += OnChannelRemoved;
-        rtChannelController.ChannelStarted += OnChannelChanged;
+        rtChannelController.RtChannelStoped += OnChannelRemoved;
+        rtChannelController.RtChannelStarted += OnChannelChanged;
 
         channelRegistry = serviceLocator.Resolve<ChannelRegistry>();
         configSynchronizer = (ConfigSynchronizer)(object)serviceLocator.Resolve<RouteKey>();
@@ -72,16 +72,10 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         var maintenanceService = serviceLocator.Resolve<MaintenanceService>();
         var monitoringService = serviceLocator.Resolve<MonitoringService>();
 
-        serviceLocator.Resolve<IServerForChannelResolver>().Initialize();
-        _authorizator.Initialize(generalConfigParamsReader);
-
         alertDispatcher = serviceLocator.Resolve<AlertDispatcher>();
 
         PluginHost.GetInstance().GetPushChannel().Initialize(pluginConfigDataService, pushSubsystem);
-        archiveEventsReader.Start();
         licenseChecker.Start();
-        powerMonitor.Start();
-        rtChannelController.Start();
         _commonConfigController.Initialize();
         alertDispatcher.Start();
         maintenanceService.Start();
@@ -111,7 +105,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
     public void Run(IArchiveLogger appTerminator)
     {
         var runner = new ArchiveInfoRunner();
-        runner.owner = this;
+        runner.host = this;
         runner.archiveLogger = appTerminator;
 
         errorReporter = runner.archiveLogger;
@@ -213,7 +207,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
     public bool IsRelatedChannel(Guid channelId)
     {
         var isBoundToServer = _commonConfigController.CommonConfig.ChannelsBindings.ContainsKey(channelId) &&
-                              _commonConfigController.CommonConfig.ChannelsBindings[channelId] == ServerId;
+                              _commonConfigController.CommonConfig.ChannelsBindings[channelId].ServerId == ServerId;
 
         var isReservedForServer = lifecycleHost.IsReserving(channelId);
         return isBoundToServer | isReservedForServer;
@@ -242,7 +236,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
     public void DistributeCoreEvent(CoreEvent coreEvent)
     {
         // System CoreEvent
-        if (coreEvent.IsSystemCoreEvent)
+        if (coreEvent.IsSystemEvent)
         {
             // System events go only to the server-wide channel and never reach a camera channel.
             _serverRealTimeSystemEventsChannel.AddCoreEvent(coreEvent);
@@ -257,7 +251,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
             return;
         }
 
-        var serverReceiver = rtChannel.Source as ServerEventReceiver;
+        var serverReceiver = rtChannel.EventReceiver as ServerEventReceiver;
         if (serverReceiver != null)
         {
             serverReceiver.AddCoreEvent(coreEvent);
@@ -504,7 +498,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
     private void ConfigChanged()
     {
         var configValidator = new ConfigValidator();
-        configValidator.owner = this;
+        configValidator.host = this;
         configValidator.newConfig = null;
         if (_commonConfigController.CommonConfig != null)
         {

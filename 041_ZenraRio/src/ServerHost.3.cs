@@ -773,7 +773,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 				}
 				SetSessionLimit(serverStateHolder, 1000);
 				pendingChannelChanges.SleepForAWhile();
-				healthMonitor.SleepForAWhile();
+				healthMonitor.Update();
 				Thread.Sleep(1000);
 			}
 			catch (Exception ex)

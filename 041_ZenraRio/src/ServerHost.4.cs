@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Gardalor;
 using Gardalor.Archiving;
@@ -83,7 +84,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         if ( ErrorLog.IsStatisticsEnabled() || isArchiveEnabled )
         {
             var throughputTestingTimerHandler = new StatisticsState();
-            throughputTestingTimerHandler.owner = this;
+            throughputTestingTimerHandler.host = this;
             ErrorLog.ConfigureLogger( Module.z<string>( 3024458438u ), Module.y<string>( 2064397291u ) );
             throughputTestingTimerHandler.logger = ErrorLog.GetLogger( Module.v<string>( 1328440381u ) );
             throughputTestingTimerHandler.lastFrameCount = 0;
@@ -444,7 +445,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         CheckAuthorization( GetAuthorizatorHolder( sdkContext ), port, Module.y<string>( 4225013149u ) );
 
         OnvifService onvifService = CreateOnvifService( _authorizator, GetOnvifSettings( ServerSettings ) );
-        eventBridge = CreateOnvifServer( archiveWriter, powerMonitor, onvifService, _channelsConfigReader, mjpegEnabled, port, 30000 );
+        eventBridge = CreateOnvifServer( archiveWriter, powerMonitor, _authorizator, _channelsConfigReader, mjpegEnabled, port, 30000 );
         StartOnvifServer( eventBridge );
     }
 

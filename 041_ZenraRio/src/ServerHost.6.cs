@@ -224,7 +224,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
             eventBridge = null;
         }
 
-        ((ServerHost)smartInfoCollector)?.DisposeBase();
+        DisposeBase();
         // The field is cleared after DisposeBase, so a second Release does not call it again.
         smartInfoCollector = null;
         driverStatus?.Dispose();
@@ -268,8 +268,8 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         // Channels are removed before the channel events are unsubscribed, so removal handlers
         // still run.
         rtChannelController.RemoveAllRtChannels();
-        rtChannelController.RtChannelRemoved -= OnChannelRemoved;
-        rtChannelController.RtChannelChanged -= OnChannelChanged;
+        rtChannelController.RtChannelStoped -= OnChannelRemoved;
+        rtChannelController.RtChannelStarted -= OnChannelChanged;
         UnsubscribeCriticalServerChanged(_commonConfigController, OnCriticalServerChanged);
         UnsubscribeServerChanged(_commonConfigController, OnServerChanged);
         UnsubscribeCommonConfigChanging(_commonConfigController, CommonConfigControllerOnCommonConfigChanging);

@@ -215,7 +215,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         try {
             // Commit failures are logged under the module logger and not rethrown, so callers
             // awaiting this method never observe them.
-            await channelRegistry.CommitAsync();
+            await channelRegistry.StartAsync();
         }
         catch (Exception ex) {
             ErrorLog.GetModuleLogger("ServerModule").LogException(ex, "General");

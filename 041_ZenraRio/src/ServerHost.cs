@@ -313,8 +313,6 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 
     private readonly object stateLock = gc();
 
-    public ServerSettings ServerSettings { get; }
-
     private readonly object licenseLock = gc();
 
     private readonly object channelLock = gc();
@@ -435,7 +433,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 
     private LicenseChecker licenseChecker;
 
-    private ArchiveInfoTask problemReporter;
+    private ArchiveInfoService problemReporter;
 
     private ArchiveService archiveService;
 
@@ -495,7 +493,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 
     private _OTajlKjcOgWs5MuMerwF4vCODaC credentialStore;
 
-    private EventLogger eventLogger;
+    private ServerConfigStorage eventLogger;
 
     private string licenseKey;
 

@@ -8,7 +8,6 @@ using Gardalor.Common;
 using Gardalor.Config;
 using Gardalor.ConfigProviding;
 using Gardalor.RealTimeFrameProviding.Statistics;
-using LtvGorizont;
 using ServerLib;
 
 public partial class ServerHost : AnalyserBase, IServerLifecycle, IChannelHost, IErrorReporter

@@ -1,19 +1,18 @@
-using Gardalor.ClientServer.ServerCommonLogic;
+using Gardalor;
 using Gardalor.Config;
-using Gardalor.DeviceManagement;
 using Gardalor.Server;
 
 public class ServerInstallationModule :
-	ModuleBase
+	ProductSubmodule
 {
-	public override void RegisterDependencies(ComponentRegistry a, ModuleContext f)
+	public override void RegisterSubModules(IModuleRegistrator a, IEnvironment f)
 	{
 		// Core services are declared as a dependency so this module only adds the installation
 		// type on top of them.
-		a.RegisterModule<CoreServicesModule>();
+		a.AddModule<CoreServicesModule>();
 	}
 	
-	public override void RegisterTypeMappings(TypeRegistry a, ModuleContext f)
+	public override void RegisterServices(IServiceRegistrator a, IEnvironment f)
 	{
 		// Binds a single selector instance fixed to RemoteWorkstation as the installation type.
 		a.RegisterInstance<InstallationTypeBase>(new InstallationTypeSelector(InstallationTypes.RemoteWorkstation));

@@ -2,10 +2,9 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Gardalor.ClientServer.Watchdog;
-using Gardalor.Lib;
 using GardalorServer.Watchdog;
 
-internal class WatchdogClient : IWatchdogClient
+internal class WatchdogClient : IWatchdogSession
 {
     private readonly ISerialDevice _device;
     private readonly WatchdogSettings _settings;
@@ -25,7 +24,7 @@ internal class WatchdogClient : IWatchdogClient
         _settings = settings;
         _commandBuilder = commandBuilder;
         CommandTypeParser parser = new CommandTypeParser();
-        _device = new SerialDevice(endpoint, parser);
+        _device = new SerialWatchdogDevice(endpoint, parser);
     }
 
     public async Task SendCommandAsync(byte command, CancellationToken cancellationToken = default(CancellationToken))
@@ -51,7 +50,7 @@ internal class WatchdogClient : IWatchdogClient
 
     public async Task ResetAsync(CancellationToken cancellationToken = default(CancellationToken))
     {
-        byte[] data = _commandBuilder.BuildRequestThree();
+        byte[] data = _commandBuilder.Set_StopIfCrcError();
         CommandResult result = await SendWithRetriesAsync(_settings.RetryCount, data, cancellationToken);
         if (!result.Success)
         {

@@ -48,13 +48,13 @@ internal class WatchdogService : IDisposable, IService, ChannelRegistry
     {
         // Returns the running session only when the port matches. Otherwise a new client is made
         // that is neither stored nor subscribed to commands.
-        if (m_transport != null && portName == m_transport.PortName)
+        if (m_transport != null && portName == m_transport.GetEndpoint())
         {
             return m_transport;
         }
 
         var commandBuilder = new WatchdogCommandBuilder();
-        var clientSettings = WatchdogClientSettings.CreateDefault();
+        var clientSettings = WatchdogSettings.CreateDefault();
         return new WatchdogClient(portName, clientSettings, commandBuilder);
     }
 
@@ -84,7 +84,7 @@ internal class WatchdogService : IDisposable, IService, ChannelRegistry
         
         var commandBuilder = new WatchdogCommandBuilder();
 
-        var clientSettings = WatchdogClientSettings.CreateDefault();
+        var clientSettings = WatchdogSettings.CreateDefault();
 
         m_transport = new WatchdogClient(port, clientSettings, commandBuilder);
 
@@ -133,7 +133,7 @@ internal class WatchdogService : IDisposable, IService, ChannelRegistry
     {
         if (m_transport != null)
         {
-            return m_transport.PortName;
+            return m_transport.GetEndpoint();
         }
 
         try
@@ -144,7 +144,7 @@ internal class WatchdogService : IDisposable, IService, ChannelRegistry
             {
                 // Probing uses its own settings instead of CreateDefault. The first port that
                 // answers GetInfoAsync is returned.
-                var clientSettings = new WatchdogClientSettings(1000, 0, 1000);
+                var clientSettings = new WatchdogSettings(1000, 0, 1000);
                 var client = new WatchdogClient(portName, clientSettings, commandBuilder);
                 try
                 {

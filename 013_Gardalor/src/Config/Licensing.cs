@@ -19,7 +19,7 @@ namespace Gardalor.Config
         public int MaxPTZChannels { get; set; }
     }
 
-    public static class LicenseCheckHelper
+    public static partial class LicenseCheckHelper
     {
         /// <summary>The id of the server's licence (its key); null while the server has no licence.</summary>
         public static string LicenseId { get; set; }
@@ -48,7 +48,7 @@ namespace Gardalor.Config
 
     /// <summary>An archive drive of the server's settings.</summary>
     [Serializable]
-    public class ArchiveDriveSettings
+    public partial class ArchiveDriveSettings
     {
         public Guid DriveId { get; set; }
 

@@ -4,7 +4,7 @@ namespace Gardalor.Config
 {
     /// <summary>The settings of one server that are kept beside its configuration (port, gateway, how it runs).</summary>
     [Serializable]
-    public class ServerSettings
+    public partial class ServerSettings
     {
         public ServerSettings()
         {

@@ -22,6 +22,8 @@ namespace Gardalor.Tour
             ContinueAfterUserPTZ = true;
         }
 
+        public Guid Id { get; set; } = Guid.NewGuid();
+
         public string Name { get; set; }
 
         public IEnumerable<PtzTourState> States

@@ -47,6 +47,7 @@ namespace Gardalor.ConfigProviding.Requests.Server.ArchiveInfo
         private const int PeriodMs = 60000;
 
         private readonly Dictionary<Guid, string> _states = new Dictionary<Guid, string>();
+        private readonly Dictionary<Guid, ArchiveServerInfo> _infos = new Dictionary<Guid, ArchiveServerInfo>();
         private readonly IMcLogger _logger = Logger.CreateLogger("ArchiveInfo");
         private Timer _timer;
         private Guid _serverId;
@@ -76,6 +77,8 @@ namespace Gardalor.ConfigProviding.Requests.Server.ArchiveInfo
                     using (var client = new ServerRequestClient(_requestCreator.CreateRequest(server)))
                     {
                         var info = client.Exec() as ArchiveServerInfo;
+                        lock (_states)
+                            _infos[server.Id] = info;
                         state = info == null ? "no archive" : string.Format("archive {0:o} .. {1:o}", info.MinArchiveTime, info.MaxArchiveTime);
                     }
                 }
@@ -92,6 +95,13 @@ namespace Gardalor.ConfigProviding.Requests.Server.ArchiveInfo
                 }
                 _logger.LogInfo("Server " + server.Name + " (" + server.Id + "): " + state);
             }
+        }
+
+        /// <summary>The archive state that each server answered last (null: it has no archive).</summary>
+        public Dictionary<Guid, ArchiveServerInfo> GetArchiveServerInfos()
+        {
+            lock (_states)
+                return new Dictionary<Guid, ArchiveServerInfo>(_infos);
         }
 
         public void Dispose()

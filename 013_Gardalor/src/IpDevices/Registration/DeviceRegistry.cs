@@ -10,7 +10,7 @@ namespace Gardalor.IpDevices.Registration
     /// and stream format, and the panoramic modes of the types that have them. DevTypes and DevTypeReferences
     /// are one dictionary under the two names its readers use.
     /// </summary>
-    public class DeviceRegistry
+    public partial class DeviceRegistry
     {
         public DeviceRegistry()
         {

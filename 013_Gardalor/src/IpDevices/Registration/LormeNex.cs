@@ -147,6 +147,10 @@ namespace Gardalor.RealTimeFrameProviding
 		Configuration,
 		// A category that a plug-in gives its own events (the plate plug-ins: a pass with the barrier opened).
 		UserSpecified1,
+		None,
+		Security,
+		Server,
+		System,
 	}
 
 	/// <summary>

@@ -19,7 +19,7 @@ namespace Gardalor.RealTimeFrameProviding
     /// Who builds it (the server's channel manager, the gateway, the configurator) sets its camera service,
     /// identity, event receiver and command processor.
     /// </summary>
-    public class RealTimeCameraChannel : IDisposable
+    public partial class RealTimeCameraChannel : IDisposable
     {
         private class Subscriber
         {
@@ -370,6 +370,7 @@ namespace Gardalor.RealTimeFrameProviding
                 if (!queue.IsDisposed)
                     queue.Enqueue(coreEvent);
             }
+            NotifyEventProcessors(rawEvent);
         }
 
         #endregion
@@ -400,6 +401,7 @@ namespace Gardalor.RealTimeFrameProviding
                 _eventQueues.Clear();
                 cameraService = _cameraService;
             }
+            DisposeEventProcessors();
             CameraService = null;
             EventReceiver = null;
             if (cameraService != null)

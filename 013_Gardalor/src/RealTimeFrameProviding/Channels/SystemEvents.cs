@@ -45,6 +45,11 @@ namespace Gardalor.RealTimeFrameProviding
         {
             return new SystemEventInitiator(initiatorType);
         }
+
+        /// <summary>Lets go of what a server's start held of the initiators: nothing is kept, each initiator is made when asked.</summary>
+        public static void Release(Guid serverId)
+        {
+        }
     }
 
     /// <summary>A message of a channel to show in the clients' alarm monitors.</summary>

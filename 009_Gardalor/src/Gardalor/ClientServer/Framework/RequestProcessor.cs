@@ -139,8 +139,15 @@ namespace Gardalor.ClientServer
         /// <summary>Most objects sent in one round.</summary>
         protected int MaxSentObjects = 1;
 
+        /// <summary>The processors of this kind that stream now, and those started since the server last counted.</summary>
+        public static int ActiveSRProcessors;
+
+        public static int SRProcessorsCounter;
+
         protected sealed override void ProcessRequestInternal(TRequest request)
         {
+            System.Threading.Interlocked.Increment(ref ActiveSRProcessors);
+            System.Threading.Interlocked.Increment(ref SRProcessorsCounter);
             try
             {
                 _Initialize(request);
@@ -168,6 +175,7 @@ namespace Gardalor.ClientServer
             }
             finally
             {
+                System.Threading.Interlocked.Decrement(ref ActiveSRProcessors);
                 _Release();
             }
         }

@@ -13,7 +13,19 @@ namespace Gardalor.ClientServer
     public enum ServerProblems
     {
         None = 0,
-        UnableToStopAlarmRecordingSafely
+        UnableToStopAlarmRecordingSafely,
+        /// <summary>The licence and protection checks of the server's start.</summary>
+        ProtectionInitFailure,
+        KeyNotFound,
+        AccessFailure,
+        NoKeyConnected,
+        KeyNotAccessing,
+        PolicyFormNotInitialized,
+        UnfixedEquipmentDetected,
+        OperatingSystemDenied,
+        LicenseInvalid,
+        InterserverReservingChannelsLimitExceeded,
+        Shutdown
     }
 
     /// <summary>The state of the server's subsystems.</summary>
