@@ -27,5 +27,7 @@ namespace Gardalor
         ConfigError,
         /// <summary>The server's licence check failed.</summary>
         LicenseError,
+        Disabled,
+        ReadError,
     }
 }
