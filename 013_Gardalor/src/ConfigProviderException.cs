@@ -12,6 +12,11 @@ namespace Gardalor
         {
         }
 
+        public ConfigProviderException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+
         protected ConfigProviderException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {

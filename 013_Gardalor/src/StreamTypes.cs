@@ -14,6 +14,9 @@ namespace Gardalor
 
     public enum StreamTypes
     {
+        /// <summary>No stream is named (a PTZ command measured against no particular stream).</summary>
+        Undefined = -1,
+
         Main = 0,
         Alternative = 1,
 

@@ -8,11 +8,11 @@ using ConfigStorage.Rest.Objects.Channels;
 /// </summary>
 class ArchiveSettingsMapper
 {
-    private readonly ArchiveSupportChecker _chStorage;
+    private readonly DeviceCapabilities _chStorage;
 
     #region Constructors
 
-    public ArchiveSettingsMapper(ArchiveSupportChecker chStorage)
+    public ArchiveSettingsMapper(DeviceCapabilities chStorage)
     {
         _chStorage = chStorage;
     }   

@@ -18,7 +18,7 @@ internal class ChannelRestMapper
     /// The same archive support checker is shared by the archive and connection mappers so both
     /// judge support the same way.
     /// </summary>
-    public ChannelRestMapper(ArchiveSupportChecker archiveSupportChecker)
+    public ChannelRestMapper(DeviceCapabilities archiveSupportChecker)
     {
         MotionDetectorMapper motionDetectorMapper = new MotionDetectorMapper();
         _mdSettingsManager = new AnalyzeSettingsMapper(motionDetectorMapper);

@@ -6,9 +6,9 @@ using ConfigStorage.Rest.Objects.Channels;
 
 internal class ChannelSettingsMapper
 {
-	private readonly ArchiveSupportChecker _supportChecker;
+	private readonly DeviceCapabilities _supportChecker;
 
-	public ChannelSettingsMapper(ArchiveSupportChecker supportChecker)
+	public ChannelSettingsMapper(DeviceCapabilities supportChecker)
 	{
 		_supportChecker = supportChecker;
 	}
@@ -260,7 +260,7 @@ internal class ChannelSettingsMapper
 			// Fallback when the stored or inherited main format is unsupported: MJPEG if the model
 			// offers it, otherwise the model's first format. First() throws if the model lists no
 			// main formats.
-			secChannel.MainStreamSettings.StreamFormat = mainVideoStreamFormats.Contains(VideoStreamFormats.Mjpeg) ? VideoStreamFormats.Mjpeg : mainVideoStreamFormats.First();
+			secChannel.MainStreamSettings.StreamFormat = mainVideoStreamFormats.Contains(VideoStreamFormats.MJPEG) ? VideoStreamFormats.MJPEG : mainVideoStreamFormats.First();
 		}
 
 		if (setings.AltVideoStreamFormat.HasValue && !altVideoStreamFormats.Contains(setings.AltVideoStreamFormat.Value))
@@ -271,7 +271,7 @@ internal class ChannelSettingsMapper
 		// A model with no alternative formats gets Unknown, whatever format was stored before.
 		if (!altVideoStreamFormats.Any())
 		{
-			secChannel.AlternativeStreamSettings.StreamFormat = VideoStreamFormats.Unknown;
+			secChannel.AlternativeStreamSettings.StreamFormat = VideoStreamFormats.NotSelected;
 			return;
 		}
 
@@ -279,7 +279,7 @@ internal class ChannelSettingsMapper
 		{
 			// Alternative stream fallback prefers MPEG-4, then the model's first format. Reached
 			// only when the list is non-empty, so First() cannot throw here.
-			secChannel.AlternativeStreamSettings.StreamFormat = altVideoStreamFormats.Contains(VideoStreamFormats.Mpeg4) ? VideoStreamFormats.Mpeg4 : altVideoStreamFormats.First();
+			secChannel.AlternativeStreamSettings.StreamFormat = altVideoStreamFormats.Contains(VideoStreamFormats.MPEG4_Part2) ? VideoStreamFormats.MPEG4_Part2 : altVideoStreamFormats.First();
 		}
 	}
 

@@ -10,7 +10,7 @@ using Newtonsoft.Json;
 /// <summary>
 /// REST resource for channels; an empty id addresses the collection, any other id a single channel.
 /// </summary>
-class ChannelsController: AbstractController
+class ChannelsController: RestResource
 {
 	private readonly Guid _channelId;
 

@@ -15,7 +15,7 @@ internal class ConfigureRequestProcessor : HttpRequestProcessorBase
     private readonly ClientInfoSettings _clientInfoSettings;
     private readonly IMonitoringGuard _monitoringGuard;
     private static readonly IMcLogger Logger = ErrorReporter.GetLogger("RestConfigure");
-    private static readonly ArchiveSupportChecker SupportChecker = new ConfigSource((CameraServiceFactory.Create()));
+    private static readonly DeviceCapabilities SupportChecker = new DeviceCapabilities(CameraServiceFactory.Create());
     private readonly RestResourceRouter _resourceRouter;
     public ConfigureRequestProcessor(ClientInfoSettings clientInfoSettings, IMonitoringGuard monitoringGuard)
     {
@@ -101,7 +101,7 @@ internal class ConfigureRequestProcessor : HttpRequestProcessorBase
         if (_monitoringGuard.IsRestApiDisabled())
             throw new RestUnknownException("REST API is not available for current product version.");
     }
-    private object ProcessRestResource(RestResourceBase restResource, Gardalor.Config.CommonConfig config, Gardalor.Config.User user)
+    private object ProcessRestResource(RestResource restResource, Gardalor.Config.CommonConfig config, Gardalor.Config.User user)
     {
         object result;
         bool needSave = false;

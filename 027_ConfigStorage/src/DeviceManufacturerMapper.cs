@@ -6,9 +6,9 @@ using ConfigStorage.Rest.Objects.DeviceManufacturers;
 
 internal class DeviceManufacturerMapper
 {
-    private readonly ArchiveSupportChecker _clientInstanceGetter;
+    private readonly DeviceCapabilities _clientInstanceGetter;
 
-    public DeviceManufacturerMapper(ArchiveSupportChecker archiveSupportChecker)
+    public DeviceManufacturerMapper(DeviceCapabilities archiveSupportChecker)
     {
         _clientInstanceGetter = archiveSupportChecker;
     }

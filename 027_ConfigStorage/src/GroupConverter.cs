@@ -44,7 +44,7 @@ internal class GroupConverter
 
 		// Admin groups get no workplace, channel-access or web/mobile options, so those sections
 		// are null rather than empty.
-		restGroup.WorkplaceOptions = configuringType == ConfiguringType.Admin ? null : new RestGroupWorkplaceOptions()
+		restGroup.WorkplaceOptions = configuringType == ConfiguringType.SeniorAdmin ? null : new RestGroupWorkplaceOptions()
 		{
 			ShutdownEnabled = userGroup.CanShutdown,
 			ChangeChannelModeEnabledEnabled = userGroup.CanChangeChannelMode,
@@ -75,14 +75,14 @@ internal class GroupConverter
 			PlansForbidden = userGroup.ForbiddenPlans
 		};
 
-		restGroup.ChannelsAccessOptions = configuringType == ConfiguringType.Admin ? null : new RestGroupChannelsAccessOptions()
+		restGroup.ChannelsAccessOptions = configuringType == ConfiguringType.SeniorAdmin ? null : new RestGroupChannelsAccessOptions()
 		{
 			AllowedOnePermissionForRealtimeAndArchiveEnabled = userGroup.IsOnePermission,
 			ChannelsRealtimeAllowed = new List<System.Guid>(),
 			ChannelsArchiveAllowed = new List<System.Guid>(),
 		};
 
-		restGroup.WebAndMobileOptions = configuringType == ConfiguringType.Admin ? null : new RestGroupWebAndMobileOptions()
+		restGroup.WebAndMobileOptions = configuringType == ConfiguringType.SeniorAdmin ? null : new RestGroupWebAndMobileOptions()
 		{
 			TranscodedVideoFromMobileServerEnabled = userGroup.CanGetTranscodedVideoFromMobileServer,
 			VideoViaWebEnabled = userGroup.CanAccessVideoViaWeb,

@@ -8,7 +8,7 @@ using ConfigStorage.Rest.Objects.System;
 /// Read-only list of the users of one group; both the group id must be given and the user id must
 /// be empty.
 /// </summary>
-class GroupUsersResource : AbstractController
+class GroupUsersResource : RestResource
 {
 	private readonly Guid _groupId;
 

@@ -10,7 +10,7 @@ using Newtonsoft.Json;
 /// <summary>
 /// REST resource for user groups; an empty id addresses the collection.
 /// </summary>
-class GroupsController : AbstractController
+class GroupsController : RestResource
 {
 	private readonly Guid _groupId;
 

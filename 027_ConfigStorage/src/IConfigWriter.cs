@@ -24,4 +24,8 @@ interface IConfigWriter
     void SaveVideowallConfig(Gardalor.ClientServer.Videowall.VideowallConfig videowallConfig);
     void SetServerName(string name, System.Guid serverId);
     void AssignUserToServer(Gardalor.AuthInfo authInfo, string serverUrl);
+    /// <summary>
+    /// Keeps what a server reported of its connected clients (JSON).
+    /// </summary>
+    void SaveClientsInfoToStorage(string jsonInfo, System.Guid serverId);
 }

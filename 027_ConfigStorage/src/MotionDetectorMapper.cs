@@ -15,8 +15,8 @@ internal class MotionDetectorMapper
         {
             BuildInCameraDetectorEnabled = secChannel.IsCamMDEnabled,
             GenerationOfEventMotionStartAndEndEnabled = secChannel.MotionStartEndEventEnabled,
-            DetectOnlyIndependentFrames = secChannel.MdConfigMode == MdConfigModes.MdByMd && secChannel.IsUseOprimizedAnalyzeTemp && secChannel.UseOnlyIFrame,
-            CustomFpsEnabled = secChannel.MdConfigMode == MdConfigModes.MdByMd && !secChannel.IsUseOprimizedAnalyzeTemp && secChannel.IsUseAnalyzeTemp,
+            DetectOnlyIndependentFrames = secChannel.MdConfigMode == MdConfigModes.All && secChannel.IsUseOprimizedAnalyzeTemp && secChannel.UseOnlyIFrame,
+            CustomFpsEnabled = secChannel.MdConfigMode == MdConfigModes.All && !secChannel.IsUseOprimizedAnalyzeTemp && secChannel.IsUseAnalyzeTemp,
             CustomFpsValue = secChannel.AnalyzeTemp,
             Zones = secChannel.Zones.Select(CreateRestMotionDetectorZone).ToList()
         };
@@ -90,7 +90,7 @@ internal class MotionDetectorMapper
 
     private static void FixRestZonesUpgrade25(SecChannel secChannel, RestMotionDetectorSettings r)
     {
-        if (secChannel.MdConfigMode != MdConfigModes.MdBySensor)
+        if (secChannel.MdConfigMode != MdConfigModes.Normal)
         {
             return;
         }
@@ -108,12 +108,12 @@ internal class MotionDetectorMapper
     /// </summary>
     private void MakeZonesUpgrade25(SecChannel secChannel)
     {
-        if (secChannel.MdConfigMode == MdConfigModes.MdByMd)
+        if (secChannel.MdConfigMode == MdConfigModes.All)
         {
             return;
         }
 
-        secChannel.MdConfigMode = MdConfigModes.MdByMd;
+        secChannel.MdConfigMode = MdConfigModes.All;
         secChannel.IsUseOprimizedAnalyzeTemp = true;
         secChannel.UseOnlyIFrame = false;
         secChannel.IsUseAnalyzeTemp = false;
@@ -141,7 +141,7 @@ internal class MotionDetectorMapper
         bool cameraDetectorSupported = false;
         foreach (Gardalor.IpDevices.Registration.MediaStream_RegInfo mediaStreamRegInfo in CameraServiceFactory.GetInstance().RtfrReferences[secChannel.DevTypeId].Values)
         {
-            if ((mediaStreamRegInfo.Capabilities.SupportedStreamTypes & Gardalor.IpDevices.Registration.StreamTypes.MD) != 0)
+            if ((mediaStreamRegInfo.Capabilities.SupportedStreamTypes & global::Gardalor.IpDevices.ChannelStreamTypes.MotionDetection) != 0)
             {
                 cameraDetectorSupported = true;
             }

@@ -165,13 +165,13 @@ internal class PeopleCounterMapper
         var peopleSettings = new RestPeopleCounterSettings
         {
             Enabled = true,
-            ObjWidth = alertSettings.ObjWidth_PC,
-            ObjHeight = alertSettings.ObjHeight_PC,
+            ObjWidth = (float)alertSettings.ObjWidth_PC,
+            ObjHeight = (float)alertSettings.ObjHeight_PC,
             LineBeginX = alertSettings.Points[0].X,
             LineBeginY = alertSettings.Points[0].Y,
             LineEndX = alertSettings.Points[1].X,
             LineEndY = alertSettings.Points[1].Y,
-            CountingMethod = (alertSettings.PCMethod == PeopleCountingMethod.SinglePeopleInChannel ? RestPeopleCounterCountingMethod.SinglePeople : RestPeopleCounterCountingMethod.EntryAndExitSigns),
+            CountingMethod = (alertSettings.PCMethod == PeopleCountingMethod.SinglePeopleInChannel ? RestPeopleCounterCountingMethod.SinglePeople : RestPeopleCounterCountingMethod.MultiplePeople),
             CountingInversedDirection = alertSettings.Direction == Direction.Inverse
         };
         return peopleSettings;

@@ -8,7 +8,7 @@ using Newtonsoft.Json;
 /// People-counter settings of one channel; only GET and PUT are overridden here, and a channel id
 /// is required.
 /// </summary>
-internal class PeopleCounterResource : RestResourceBase
+internal class PeopleCounterResource : RestResource
 {
     private readonly Guid _channelId;
     private readonly PeopleCounterMapper _peopleCounterMapper;

@@ -31,7 +31,7 @@ internal class PtzRequestProcessor : PtzProcessorBase
 	/// replaces the previous one's pending stop; guarded by locking the dictionary.
 	/// </summary>
 	private static readonly Dictionary<Guid, StopPtzTimer> StopPtzTimers = new Dictionary<Guid, StopPtzTimer>();
-	private ResponseWriter _responseFormat;
+	private ResponseSerializer _responseFormat;
 
 	public PtzRequestProcessor(PlatformServicesProvider platformServicesProvider, RequestValidator requestValidator, IAuthorizator authorizator, IVideoServerBehaviour videoserverBehaviour, ServerProvidingService serverProvidingService, IChannelsConfigReader channelsConfigReader)
 		: base(platformServicesProvider, requestValidator, authorizator, serverProvidingService, channelsConfigReader)
@@ -55,7 +55,7 @@ internal class PtzRequestProcessor : PtzProcessorBase
 
 		_rtChannel = _videoserverBehaviour.GetRtChannel(ChannelId, CurrentUser.GetAuthInfo());
 
-		_responseFormat = ResponseWriter.GetFormat(HttpRequestFilePartParameters, HttpRequest.Headers, true);
+		_responseFormat = ResponseSerializer.Create(HttpRequestFilePartParameters, HttpRequest.Headers, true);
 
 		PtzCommand command;
 
@@ -112,7 +112,7 @@ internal class PtzRequestProcessor : PtzProcessorBase
 	private Resolution GetStreamResolution()
 	{
 		StreamStatistics statistics;
-		if (_rtChannel.GetStreamsStatistics().TryGetStreamStatistics(ChannelStreamTypes.Stream1, out statistics))
+		if (_rtChannel.GetStreamsStatistics().TryGetStreamStatistics(ChannelStreamTypes.MainVideo, out statistics))
 		{
 			StreamSizeStatistic streamStats;
 			if (statistics.TryGetStreamSize(out streamStats))
@@ -210,7 +210,7 @@ internal class PtzRequestProcessor : PtzProcessorBase
 			return;
 		}
 
-		HttpResponse.ContentType = _responseFormat.GetContentType();
+		HttpResponse.ContentType = _responseFormat.ContentType;
 		HttpResponse.OutputStream.Write(result, 0, result.Length);
 		HttpResponse.OutputStream.Close();
 	}

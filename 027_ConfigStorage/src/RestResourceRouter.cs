@@ -20,7 +20,7 @@ internal class RestResourceRouter
     /// an empty id.
     /// </summary>
     private const string UrlPattern = "\\/configure\\/(?<param1Name>\\w*)\\/?(?<param1value>\\S[^\\/]*)?\\/?(?<param2Name>\\w*)?\\/?(?<param2Value>\\S[^\\/]*)?";
-    public RestResourceRouter(ArchiveSupportChecker archiveSupportChecker)
+    public RestResourceRouter(DeviceCapabilities archiveSupportChecker)
     {
         _channelMapper = new ChannelRestMapper(archiveSupportChecker);
         _secObjectMapper = new SecObjectMapper(_channelMapper);
@@ -32,7 +32,7 @@ internal class RestResourceRouter
         _peopleCounterMapper = new PeopleCounterMapper();
         _deviceManufacturerMapper = new DeviceManufacturerMapper(archiveSupportChecker);
     }
-    public RestResourceBase ResolveResource(string url)
+    public RestResource ResolveResource(string url)
     {
         // The query string is cut off first so that "?x=1" never becomes part of a resource name
         // or id.
@@ -52,7 +52,7 @@ internal class RestResourceRouter
         if (resourceName == "channels")
         {
             if (string.IsNullOrEmpty(subResourceName))
-                return new ChannelResource(resourceId, _channelMapper);
+                return new ChannelsController(resourceId, _channelMapper);
             if (subResourceName == "scenarios")
                 return new ScenariosResource(resourceId, _scenarioConverter);
             if (subResourceName == "peoplecounter")
@@ -61,7 +61,7 @@ internal class RestResourceRouter
         if (resourceName == "groups")
         {
             if (string.IsNullOrEmpty(subResourceName))
-                return new GroupResource(resourceId, _groupConverter);
+                return new GroupsController(resourceId, _groupConverter);
             if (subResourceName == "users")
                 return new GroupUsersResource(resourceId, subResourceId, _userMapper);
         }

@@ -15,7 +15,7 @@ internal class RestUserMapper
             Login = GetFullUserName(user),
             Comment = user.Comment,
             UserBlocked = user.IsBlocked,
-            UserType = user.IsExternal ? RestUserType.ActiveDirectory : RestUserType.User
+            UserType = user.IsExternal ? RestUserType.ActiveDirectory : RestUserType.Standart
         };
     }
 
@@ -98,7 +98,7 @@ internal class RestUserMapper
         var adGroup = user as ActiveDirectoryGroup;
         if (adGroup != null)
         {
-            return adGroup.DisplayName;
+            return adGroup.GroupName;
         }
         var adUser = user as ActiveDirectoryUser;
         if (adUser != null)

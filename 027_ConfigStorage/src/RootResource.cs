@@ -5,7 +5,7 @@ using Gardalor.Config;
 /// <summary>
 /// Root resource only lists device manufacturers; any id in the path reports not found.
 /// </summary>
-class RootResource : AbstractController
+class RootResource : RestResource
 {
 	private readonly Guid _resourceId;
 
@@ -24,6 +24,6 @@ class RootResource : AbstractController
 			throw new RestNotFoundException();
 		}
 
-		return _manufacturerMapper.GetManufacturers();
+		return _manufacturerMapper.GetDeviceManufacturers();
 	}
 }

@@ -8,7 +8,7 @@ using Newtonsoft.Json;
 /// <summary>
 /// Scenario list of one channel, read and replaced as a whole; a channel id is required.
 /// </summary>
-internal class ScenariosResource : RestResourceBase
+internal class ScenariosResource : RestResource
 {
     private readonly Guid _channelId;
     private readonly ScenarioConverter _scenarioConverter;

@@ -10,7 +10,7 @@ using Newtonsoft.Json;
 /// <summary>
 /// REST resource for guarded objects; an empty id reads the root object instead of a list.
 /// </summary>
-class SecObjectResource : AbstractController
+class SecObjectResource : RestResource
 {
 	private readonly Guid _secObjectId;
 

@@ -6,7 +6,7 @@ using Gardalor.Config;
 /// <summary>
 /// Read-only list of channels bound to one server; the channel id in the path must be empty.
 /// </summary>
-class ServerChannelsResource: AbstractController
+class ServerChannelsResource: RestResource
 {
 	private readonly Guid _serverId;
 

@@ -6,7 +6,7 @@ using Gardalor.Config;
 /// <summary>
 /// Read-only servers; an empty id lists them all with the same full shape as a single one.
 /// </summary>
-class ServerResource : AbstractController
+class ServerResource : RestResource
 {
 	private readonly Guid _serverId;
 

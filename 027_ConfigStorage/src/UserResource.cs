@@ -10,7 +10,7 @@ using Newtonsoft.Json;
 /// <summary>
 /// Access level/users
 /// </summary>
-class UserResource : RestExec
+class UserResource : RestResource
 {
     private readonly Guid _id;
     private readonly RestUserMapper _restConvertor;

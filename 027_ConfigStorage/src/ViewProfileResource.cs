@@ -10,7 +10,7 @@ using Newtonsoft.Json;
 /// <summary>
 /// ViewProfile
 /// </summary>
-class ViewProfileResource : RestExec
+class ViewProfileResource : RestResource
 {
     /// <summary>
     /// An empty id addresses all view profiles; any other id one profile.

@@ -28,7 +28,10 @@ public class ChannelSettings
 [Serializable]
 public enum AlertType
 {
-    PeopleCounting
+    PeopleCounting,
+
+    /// <summary>The name that the config storage's REST mapper gives the people-counting alert.</summary>
+    PeopleCounter = PeopleCounting
 }
 
 /// <summary>How the people are counted: by the flow across the line, by the tracker's objects, or by edges.</summary>
@@ -37,7 +40,21 @@ public enum PeopleCountingMethod
 {
     FlowSmart,
     IntDet,
-    Edge
+    Edge,
+
+    /// <summary>One person at a time crosses the line.</summary>
+    SinglePeopleInChannel,
+
+    /// <summary>The crossings are told apart by entry and exit signs.</summary>
+    EntryAndExitSigns
+}
+
+/// <summary>Which way across the counting line is entering: the line's first direction, or the other one.</summary>
+[Serializable]
+public enum Direction
+{
+    Direct,
+    Inverse
 }
 
 [Serializable]
@@ -58,6 +75,13 @@ public class AlertSettings
 
     /// <summary>Crossing in the line's first direction is entering (else leaving).</summary>
     public bool IsFirstDirectionEnter_PeopleCounting = true;
+
+    /// <summary>IsFirstDirectionEnter_PeopleCounting as a direction: Inverse when crossing in the first direction is leaving.</summary>
+    public Direction Direction
+    {
+        get { return IsFirstDirectionEnter_PeopleCounting ? Direction.Direct : Direction.Inverse; }
+        set { IsFirstDirectionEnter_PeopleCounting = value == Direction.Direct; }
+    }
 
     public bool FullFrameOpticalFlow;
 

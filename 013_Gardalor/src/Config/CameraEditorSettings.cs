@@ -19,6 +19,13 @@ namespace Gardalor.Config
             MinObjHeight = 0.05f;
         }
 
+        /// <summary>A new zone with the given id.</summary>
+        public MDZoneDef(Guid zoneId)
+            : this()
+        {
+            ZoneId = zoneId;
+        }
+
         public Guid ZoneId { get; set; }
 
         public string Name { get; set; }

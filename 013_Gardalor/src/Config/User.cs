@@ -44,5 +44,8 @@ namespace Gardalor.Config
         public bool CanManageRec { get; set; }
 
         public bool CanPTZ { get; set; }
+
+        /// <summary>The group's priority in controlling PTZ cameras.</summary>
+        public PtzPriorityLevel PtzPriority { get; set; }
     }
 }

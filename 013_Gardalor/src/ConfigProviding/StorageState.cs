@@ -64,6 +64,11 @@ namespace Gardalor.ConfigProviding
         {
         }
 
+        public ConfigStorageException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+
         protected ConfigStorageException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace Gardalor.RealTimeFrameProviding
@@ -7,6 +8,11 @@ namespace Gardalor.RealTimeFrameProviding
 	/// </summary>
 	public class RawPtzCommand : RawCameraCommand
 	{
+		/// <summary>The priority of the user who sent the command; the camera obeys a higher level before a lower one.</summary>
+		public Gardalor.Config.PtzPriorityLevel PtzPriorityLevel { get; set; }
+
+		/// <summary>Who sent the command (the user's id), so that commands of the same sender share its priority.</summary>
+		public Guid PtzPriorityToken { get; set; }
 	}
 	
 	/// <summary>

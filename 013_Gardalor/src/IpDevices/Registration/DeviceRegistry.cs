@@ -17,7 +17,11 @@ namespace Gardalor.IpDevices.Registration
             DevTypes = new Dictionary<Guid, DevType_RegInfo>();
             RtfrReferences = new Dictionary<Guid, Dictionary<VideoStreamFormats, MediaStream_RegInfo>>();
             PanoramicModes = new Dictionary<Guid, PanoramicMode[]>();
+            EventDescriptions = new Dictionary<Guid, EventDescription>();
         }
+
+        /// <summary>The registered event types, by event id.</summary>
+        public Dictionary<Guid, EventDescription> EventDescriptions { get; private set; }
 
         public Dictionary<Guid, DevType_RegInfo> DevTypes { get; private set; }
 

@@ -25,6 +25,12 @@ namespace Gardalor.ClientServer
             get { return _tcpRangesService; }
         }
 
+        /// <summary>The client that sends requests on to the other servers of the system.</summary>
+        public ProxyClient GetProxyClient()
+        {
+            return new ProxyClient();
+        }
+
         public ChunkedResponseWriterFactory GetStreamWriterFactory()
         {
             return _writerFactory;

@@ -1,0 +1,21 @@
+using Gardalor.Util;
+
+/// <summary>The settings that the configuration keeps for the analysts and other plug-ins (bytes), serialized as the configuration is.</summary>
+public static class SettingsSerializer
+{
+    public static byte[] Serialize(object settings)
+    {
+        return SerializationHelper.Serialize(settings);
+    }
+
+    public static T Deserialize<T>(byte[] bytes)
+    {
+        return (T)SerializationHelper.Deserialize(bytes);
+    }
+
+    /// <summary>The settings, or null when the bytes are not readable.</summary>
+    public static object TryDeserialize(byte[] bytes)
+    {
+        return SerializationHelper.TryDeserialize(bytes);
+    }
+}

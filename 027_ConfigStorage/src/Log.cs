@@ -1,0 +1,41 @@
+using System;
+using Gardalor;
+
+/// <summary>The config storage's logs: its general log, the storage's and the logins'.</summary>
+internal static class Log
+{
+    public static readonly IMcLogger Instance = Logger.CreateLogger("ConfigStorage");
+
+    public static readonly IMcLogger StorageLog = Logger.CreateLogger("ConfigStorage_Storage");
+
+    public static readonly IMcLogger AuthLog = Logger.CreateLogger("ConfigStorage_Auth");
+
+    public static IMcLogger CurrentInstance
+    {
+        get { return Instance; }
+    }
+
+    public static IMcLogger Default
+    {
+        get { return Instance; }
+    }
+
+    public static void LogException(Exception exception, string message)
+    {
+        Instance.LogException(exception, message);
+    }
+
+    public static void Error(Exception exception, string message)
+    {
+        Instance.LogException(exception, message);
+    }
+}
+
+/// <summary>Deep copies through the binary serialization that the configuration is kept with.</summary>
+internal static class ObjectCloner
+{
+    public static T DeepClone<T>(T value)
+    {
+        return (T)Gardalor.Util.SerializationHelper.Deserialize(Gardalor.Util.SerializationHelper.Serialize(value));
+    }
+}
