@@ -17,6 +17,12 @@ public static class ErrorReporter
         Logger.LogException(exception, message);
     }
 
+    /// <summary>Reports an error (an exception that ends what was being done).</summary>
+    public static void Error(Exception exception, string message)
+    {
+        Logger.LogException(exception, message);
+    }
+
     /// <summary>Reports an exception that was caught and handled.</summary>
     public static void Report(Exception exception, string message)
     {

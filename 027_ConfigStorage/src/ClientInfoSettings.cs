@@ -34,10 +34,11 @@ internal class ClientInfoSettings : IService
 /// </summary>
 internal class ServerProvidingService : IService
 {
-    public ServerProvidingService(Gardalor.ConfigProviding.ISingleServerConfigReader singleServerConfigReader, IConfigSource configSource, IConfigSession configSession)
+    /// <summary>The users' configurations (IConfigSession) are taken from the services when first asked for: they need this service themselves.</summary>
+    public ServerProvidingService(Gardalor.ConfigProviding.ISingleServerConfigReader singleServerConfigReader, IConfigSource configSource, IServiceLocator services)
     {
         SingleServerConfigReader = singleServerConfigReader;
-        ConfigProvider = new StorageConfigProvider(configSource, configSession);
+        ConfigProvider = new StorageConfigProvider(configSource, () => services.Resolve<IConfigSession>());
         ClientDataProvider = configSource;
     }
 
@@ -52,9 +53,9 @@ internal class ServerProvidingService : IService
 internal class StorageConfigProvider
 {
     private readonly IConfigSource _configSource;
-    private readonly IConfigSession _configSession;
+    private readonly System.Func<IConfigSession> _configSession;
 
-    public StorageConfigProvider(IConfigSource configSource, IConfigSession configSession)
+    public StorageConfigProvider(IConfigSource configSource, System.Func<IConfigSession> configSession)
     {
         _configSource = configSource;
         _configSession = configSession;
@@ -67,6 +68,6 @@ internal class StorageConfigProvider
 
     public Gardalor.Config.CommonConfig TryGetConfigForUser(AuthInfo authInfo, string serverUrl, bool isImportantRequest)
     {
-        return _configSession.TryGetConfigForUser(authInfo, serverUrl, isImportantRequest);
+        return _configSession().TryGetConfigForUser(authInfo, serverUrl, isImportantRequest);
     }
 }

@@ -14,7 +14,8 @@ using Gardalor.Util;
 /// <summary>
 /// The config storage (ЕХК) of the main server: the system's configuration in the server's config file (read by
 /// ConfigGetter, written through IServerConfigWriter), each save checked against the stored revision, given a new
-/// one and backed up where the gateway reads it (ConfigStorage/ConfigStorageBackup/BackupConfig.CmnConf). Beside it
+/// one, backed up where the gateway reads it (ConfigStorage/ConfigStorageBackup/BackupConfig.CmnConf) and handed to the
+/// users' configurations (IConfigSession) and to the monitoring cloud (MonitoringReporter). Beside it
 /// the storage keeps, in its folder (CommonPaths.ConfigStorageDir), the servers' own configuration blobs, the
 /// video-wall layout, and in memory what each server last reported of its clients.
 /// </summary>
@@ -31,10 +32,13 @@ internal class ConfigStorageService : IConfigSource, IConfigWriter, IConfigStora
     private readonly Dictionary<Guid, string> _clientsInfoByServer = new Dictionary<Guid, string>();
     private readonly Dictionary<Guid, DateTime> _lastConnectionByServer = new Dictionary<Guid, DateTime>();
     private readonly Dictionary<string, string> _serverOfUser = new Dictionary<string, string>();
+    private readonly IServiceLocator _services;
 
-    public ConfigStorageService(ConfigGetter configGetter, ISingleServerConfigReader reader, IServerConfigWriter writer)
+    /// <summary>The users' configurations (IConfigSession) are taken from the services when a save hands them on: they read this storage themselves.</summary>
+    public ConfigStorageService(ConfigGetter configGetter, ISingleServerConfigReader reader, IServerConfigWriter writer, IServiceLocator services)
     {
         _configGetter = configGetter;
+        _services = services;
         _reader = reader;
         _writer = writer;
         _backupKeeper = new CycledFileKeeper<CommonConfig>(BackupConfigPath, StorageLogger);
@@ -148,6 +152,12 @@ internal class ConfigStorageService : IConfigSource, IConfigWriter, IConfigStora
             newConfig.TimeStamp = DateTime.UtcNow;
             _writer.SaveSingleServerConfig(new SingleServerConfig(newConfig));
             MakeBackup(newConfig);
+            var sessions = _services.TryResolve(typeof(IConfigSession)) as IConfigSession;
+            if (sessions != null)
+                sessions.ApplyConfigBytes(ConfigZipper.GetZippedConfig(newConfig));
+            var monitoring = _services.TryResolve(typeof(MonitoringReporter)) as MonitoringReporter;
+            if (monitoring != null)
+                monitoring.PushMonitoringInfo(newConfig);
             StorageLogger.LogInfo("Configuration saved, revision " + newConfig.RevId);
         }
     }

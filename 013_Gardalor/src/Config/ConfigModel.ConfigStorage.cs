@@ -18,8 +18,16 @@ namespace Gardalor.Config
         /// <summary>The users that were cut out of a user's own configuration (ConvertToSingleUserConfig): id and name, so that the user still sees who they were.</summary>
         public Dictionary<Guid, string> CuttedUsersInfo { get; set; } = new Dictionary<Guid, string>();
 
+        /// <summary>
+        /// The channels or their folders changed: the channels' bindings follow (a new channel gets bindings to
+        /// the server it names, a removed one loses them), then ChannelsConfigChanged is raised.
+        /// </summary>
         public void NotifyChannelsConfigChanged(UserGroup group = null)
         {
+            foreach (var channelId in ChannelsBindings.Keys.Where(id => ChannelsConfig.GetChannel(id) == null).ToList())
+                ChannelsBindings.Remove(channelId);
+            foreach (var channel in ChannelsConfig.SecChannels.Where(c => !ChannelsBindings.ContainsKey(c.Id)))
+                ChannelsBindings[channel.Id] = new ChannelBindings { ServerId = channel.ServerId };
             var handler = ChannelsConfigChanged;
             if (handler != null)
                 handler(group);
@@ -150,18 +158,18 @@ namespace Gardalor.Config
         }
 
         /// <summary>
-        /// Mends what can be mended after an edit: the bindings of channels that are gone are dropped, a channel
-        /// without bindings is bound to its server (else the first one), and the groups that are gone leave the
-        /// bindings' refusals.
+        /// Mends what can be mended after an edit: a channel bound to no server of the configuration is bound to the
+        /// server it names, else to the only server there is; the groups that are gone leave the bindings' refusals.
         /// </summary>
         public void CheckConfigIntegrityAndFixIfCan()
         {
-            foreach (var channelId in ChannelsBindings.Keys.Where(id => ChannelsConfig.GetChannel(id) == null).ToList())
-                ChannelsBindings.Remove(channelId);
-            foreach (var channel in ChannelsConfig.SecChannels.Where(c => !ChannelsBindings.ContainsKey(c.Id)))
+            foreach (var pair in ChannelsBindings.Where(p => !HasServer(p.Value.ServerId)))
             {
-                var serverId = HasServer(channel.ServerId) ? channel.ServerId : Servers.Select(s => s.Id).FirstOrDefault();
-                ChannelsBindings[channel.Id] = new ChannelBindings { ServerId = serverId };
+                var channel = ChannelsConfig.GetChannel(pair.Key);
+                if (channel != null && HasServer(channel.ServerId))
+                    pair.Value.ServerId = channel.ServerId;
+                else if (Servers.Count == 1)
+                    pair.Value.ServerId = Servers[0].Id;
             }
             foreach (var bindings in ChannelsBindings.Values)
             {

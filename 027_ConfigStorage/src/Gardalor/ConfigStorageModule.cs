@@ -18,7 +18,10 @@ namespace Gardalor
             serviceRegistrator.RegisterType<IConfigWriter, ConfigStorageService>();
             serviceRegistrator.RegisterType<IConfigSession, SingleUserConfigCache>();
             serviceRegistrator.RegisterType<IMonitoringGuard, MonitoringGuard>();
+            // What the licence allows (the REST API); the server's own modules, registered after this one, may replace it.
+            serviceRegistrator.RegisterType<Gardalor.Config.IDisabledFeaturesInfo, Gardalor.ClientServer.DisabledFeaturesInfo>();
             serviceRegistrator.RegisterType<IVideoServerBehaviour, VideoServerBehaviour>();
+            serviceRegistrator.RegisterType<MonitoringReporter, MonitoringReporter>();
         }
 
         public override void RegisterRequestProcessors(IRequestProcessorRegistrator requestProcessorRegistrator, IEnvironment environment)
