@@ -11,5 +11,14 @@ namespace Gardalor.Config
 
         /// <summary>The address of the monitoring service that the servers report to (port 8889 when it names none).</summary>
         public string MonitoringUrl { get; set; }
+        /// <summary>The servers that the monitoring cloud watches.</summary>
+        public System.Collections.Generic.List<Guid> ServerForMonitoring { get; set; } = new System.Collections.Generic.List<Guid>();
+
+        /// <summary>The monitoring cloud's address (host, optionally with the port; 8889 when none) and the system's account there.</summary>
+        public string MonitoringUrl { get; set; }
+
+        public string MonitoringUserName { get; set; }
+
+        public string MonitoringPass { get; set; }
     }
 }
