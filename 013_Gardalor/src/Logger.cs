@@ -98,6 +98,12 @@ public static class Logger
         CreateDefaultLogger().LogException(e, info);
     }
 
+    /// <summary>Records what the user did in the MCM player (the "CalviRaActions" log).</summary>
+    public static void LogCalviRaAction(string action)
+    {
+        CreateLogger("CalviRaActions").LogInfo(action);
+    }
+
     /// <summary>A named logger backed by its own log4net logger and file appender.</summary>
     private sealed class McLogger : IMcLogger
     {

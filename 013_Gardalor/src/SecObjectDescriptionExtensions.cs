@@ -14,5 +14,11 @@ namespace Gardalor
                 channels.AddRange(child.GetAllChildrenChannelDescriptions());
             return channels;
         }
+
+        /// <summary>The channel's settings: the description itself when it is a channel of the configuration, else a channel made from it.</summary>
+        public static Gardalor.Config.SecChannel ConstructSecChannel(this IChannelDescription description)
+        {
+            return description as Gardalor.Config.SecChannel ?? new Gardalor.Config.SecChannel { Id = description.Id, Name = description.Name };
+        }
     }
 }

@@ -1,6 +1,7 @@
 using Gardalor;
 using Gardalor.Archiving;
 using Gardalor.Config;
+using Gardalor.ConfigAcquiring;
 using Gardalor.GUI;
 
 namespace CalviRa

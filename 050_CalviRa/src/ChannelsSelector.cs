@@ -192,7 +192,7 @@ namespace CalviRa
 			// track list is read from storage.
 			DeleteChannelsFromConfig(fileName);
 			_externalData.RemoveMcmFile(fileName);			
-			_externalData.SetChannels(_selectedChannels, force: true, showEmptyPacket: true);
+			_externalData.SetChannels(_selectedChannels, true, true);
 		}
 
 		private void SetChannels(object o)

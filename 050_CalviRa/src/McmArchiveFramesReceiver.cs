@@ -8,7 +8,7 @@ namespace CalviRa
     /// <summary>
     /// Координатор печати архива L3
     /// </summary>
-    internal class McmArchiveFramesReceiver : IService, IArchiveFramesReceiverFabric
+    internal class McmArchiveFramesReceiver : IService, McmArchiveFramesReceiverFabric
     {
         /// <summary>
         /// Supplies the channel-to-file mapping for every receiver this factory creates.
@@ -39,7 +39,7 @@ namespace CalviRa
         /// <summary>
         /// Получить получателя кадров архива
         /// </summary>
-        public IArchiveFramesReceiver GetFramesReceiver(ArchiveFramesReceiverParams receiverParams, FramesDistributor framesDistributor,
+        public IArchiveFramesReceiver GetFramesReceiver(ArchiveFramesReceiverParams receiverParams, IArchiveFramesDistributor framesDistributor,
             int maxBufferedVideoFrames, User user = null, string forceServerUrl = null)
         {
             var filename = string.Empty;

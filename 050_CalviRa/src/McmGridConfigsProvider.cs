@@ -112,7 +112,7 @@ namespace CalviRa
 		/// Every dependency except the grid type list and the export owner window is required;
 		/// those two may be null and are stored as given.
 		/// </summary>
-		public McmGridConfigsProvider(GridConfig gridConfig, List<GridTypes> avaliableGridTypes, Window exportOwner, McmArchiveIntervalsProvider archiveIntervalsProvider, McmArchiveFramesReceiverFabric archiveFramesReceiverFabric, IChannelsConfigReader channelsConfigReader, IMultiServerConfigReader multiServerConfigReader)
+		public McmGridConfigsProvider(GridConfig gridConfig, List<GridTypes> avaliableGridTypes, Window exportOwner, IArchiveIntervalsProvider archiveIntervalsProvider, McmArchiveFramesReceiverFabric archiveFramesReceiverFabric, IChannelsConfigReader channelsConfigReader, IMultiServerConfigReader multiServerConfigReader)
 		{
 			if (gridConfig == null)
 				throw new ArgumentNullException("gridConfig");
@@ -339,7 +339,7 @@ namespace CalviRa
 		private readonly List<GridTypes> _avaliableGridTypes;
 		private readonly GridConfig _gridConfig;
 		private readonly Window _exportOwner;
-		private readonly McmArchiveIntervalsProvider _archiveIntervalsProvider;
+		private readonly IArchiveIntervalsProvider _archiveIntervalsProvider;
 		private readonly McmArchiveFramesReceiverFabric _archiveFramesReceiverFabric;
 		private readonly IChannelsConfigReader _channelsConfigReader;
 		private readonly IMultiServerConfigReader _multiServerConfigReader;

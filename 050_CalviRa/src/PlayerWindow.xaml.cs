@@ -6,10 +6,10 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Gardalor;
 using Gardalor.Config;
+using Gardalor.ConfigAcquiring;
 using Gardalor.GUI;
 using Gardalor.GUI.Common;
 using GUISDK.Controls;
-using GUISDK.Resources;
 using Microsoft.Win32;
 using IService = Gardalor.IService;
 
@@ -23,8 +23,8 @@ namespace CalviRa
         private readonly IMcmFilesStorage _mcmFilesStorage;
         private readonly IArchiveIntervalsProvider _archiveIntervalsProvider;
         private readonly VideoFrameExtractor _videoFrameExtractor;
-        private readonly IArchiveFramesReceiverFabric _archiveFramesReceiverFabric;
-        private readonly IAppTerminator _appTerminator;
+        private readonly McmArchiveFramesReceiverFabric _archiveFramesReceiverFabric;
+        private readonly IApplicationTerminator _appTerminator;
         private readonly IChannelsConfigReader _channelsConfigReader;
         private readonly IMultiServerConfigReader _multiServerConfigReader;
 
@@ -33,7 +33,7 @@ namespace CalviRa
         private bool _needToReinitOnGridTypeChanged;
 
         public PlayerWindow(IMcmFilesStorage mcmFilesStorage, IArchiveIntervalsProvider archiveIntervalsProvider,
-            VideoFrameExtractor videoFrameExtractor, IArchiveFramesReceiverFabric archiveFramesReceiverFabric, IAppTerminator appTerminator,
+            VideoFrameExtractor videoFrameExtractor, McmArchiveFramesReceiverFabric archiveFramesReceiverFabric, IApplicationTerminator appTerminator,
             IChannelsConfigReader channelsConfigReader, IMultiServerConfigReader multiServerConfigReader)
         {
             if (mcmFilesStorage == null)

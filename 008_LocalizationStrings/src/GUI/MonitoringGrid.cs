@@ -7,5 +7,7 @@ namespace Localization.Strings.GUI
     public static class MonitoringGrid
     {
         public static string SelectChannelItem => LocalizationManager.Instance.Translate("GUI.MonitoringGrid.SelectChannelItem");
+        public static string HideChannelItem => LocalizationManager.Instance.Translate("GUI.MonitoringGrid.HideChannelItem");
+        public static string ExportArchiveItem => LocalizationManager.Instance.Translate("GUI.MonitoringGrid.ExportArchiveItem");
     }
 }

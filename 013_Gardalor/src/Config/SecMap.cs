@@ -45,7 +45,13 @@ namespace Gardalor.Config
         [Description("GridType25")] _5x5 = 25,
         [Description("GridType36")] _6x6 = 36,
         [Description("GridType64")] _8x8 = 64,
-        [Description("GridTypeCustom")] Custom = 1000
+        [Description("GridTypeCustom")] Custom = 1000,
+        // The names under which the players offer some of these layouts.
+        [Description("GridType1")] FullScreen = GT_1x1,
+        [Description("GridType4")] Grid2X_Major1 = _2x2,
+        [Description("GridType3x2")] SplittedMajor1_2FullChannels1000_6 = _3x2,
+        [Description("GridType9")] GridGolden3X3 = _3x3,
+        [Description("GridType16")] Grid4X4 = _4x4
     }
 
     public static class GridTypesHelper
@@ -79,6 +85,15 @@ namespace Gardalor.Config
         }
 
         /// <summary>The smallest layout that holds the given number of channels (the largest when none does).</summary>
+        /// <summary>The smallest of the layouts that holds the given number of channels (the largest of them when none does).</summary>
+        public static GridTypes GetGridTypeByChannelNum(int channelsCount, List<GridTypes> gridTypes)
+        {
+            var types = gridTypes.OrderBy(TypeCapacity).ToList();
+            return types.FirstOrDefault(t => TypeCapacity(t) >= channelsCount) == default(GridTypes)
+                ? types.Last()
+                : types.First(t => TypeCapacity(t) >= channelsCount);
+        }
+
         public static GridTypes GetGridTypeWithSuitableCapacity(int capacity)
         {
             var types = SortedGridTypes.ToList();

@@ -67,18 +67,23 @@ namespace GUISDK
 
         private CheckableChannelTreeViewModel CreateObjectNode(ISecObjectDescription secObject, ICollection<Guid> allowed, bool isRoot)
         {
-            var node = Track(new CheckableChannelTreeViewModel(secObject, TreeItemType.Object, isRoot) { IsEnabled = true });
+            var node = Track(CreateNode(secObject, TreeItemType.Object, isRoot));
+            node.IsEnabled = true;
             foreach (var child in secObject.ChildObject ?? new List<ISecObjectDescription>())
                 node.Children.Add(CreateObjectNode(child, allowed, false));
             foreach (var channel in secObject.Channels ?? new List<IChannelDescription>())
             {
-                var channelNode = Track(new CheckableChannelTreeViewModel(channel, TreeItemType.Channel, false)
-                {
-                    IsEnabled = allowed == null || allowed.Contains(channel.Id)
-                });
+                var channelNode = Track(CreateNode(channel, TreeItemType.Channel, false));
+                channelNode.IsEnabled = allowed == null || allowed.Contains(channel.Id);
                 node.Children.Add(channelNode);
             }
             return node;
+        }
+
+        /// <summary>Makes the node of a site or a channel.</summary>
+        protected virtual CheckableChannelTreeViewModel CreateNode(ISecObjectOrChanelDescription description, TreeItemType treeItemType, bool isRoot)
+        {
+            return new CheckableChannelTreeViewModel(description, treeItemType, isRoot);
         }
 
         private CheckableChannelTreeViewModel Track(CheckableChannelTreeViewModel node)

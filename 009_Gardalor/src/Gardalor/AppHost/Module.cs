@@ -60,5 +60,20 @@ namespace Gardalor
         {
             return serviceLocator.Resolve<T>();
         }
+
+        public static void RegisterSubModule<TModule>(this IModuleRegistrator moduleRegistrator) where TModule : ProductSubmodule, new()
+        {
+            moduleRegistrator.AddModule<TModule>();
+        }
+
+        public static void RegisterSingleton<TService>(this IServiceRegistrator serviceRegistrator, TService instance)
+        {
+            serviceRegistrator.RegisterInstance(instance);
+        }
+
+        public static T GetService<T>(this IServiceLocator serviceLocator)
+        {
+            return serviceLocator.Resolve<T>();
+        }
     }
 }
