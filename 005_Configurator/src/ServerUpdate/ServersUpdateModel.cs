@@ -68,7 +68,7 @@ namespace Configurator.ServerUpdate
 
             // The edition comes only from whether the authorized server name contains "ultra",
             // ignoring case.
-            _currentServerEdition = AuthorizationService.Instance.Context.ServerName.ToLowerInvariant().Contains("ultra") ? ServerEditions.Ultra : ServerEditions.Client;
+            _currentServerEdition = AuthorizationService.Instance.Context.ServerName.ToLowerInvariant().Contains("ultra") ? ServerEditions.Ultra : ServerEditions.Lite;
 
             _updateUnpacker = new UpdateUnpacker(commonFolderInstallation, _currentServerEdition);
             _updateUnpacker.UpdateUnpackSuccess += UpdateUnpackSuccess;

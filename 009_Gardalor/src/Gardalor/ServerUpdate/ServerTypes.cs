@@ -32,7 +32,6 @@ namespace Gardalor.Server
     {
         Lite,
         Ultra,
-        Client,
         Pro,
         Standard,
     }
