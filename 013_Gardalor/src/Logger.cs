@@ -102,6 +102,8 @@ public static class Logger
     public static void KbcDebug(Exception e, string info)
     {
         CreateDefaultLogger().LogDebugException(e, info);
+    }
+
     /// <summary>Records what the user did in the MCM player (the "CalviRaActions" log).</summary>
     public static void LogCalviRaAction(string action)
     {

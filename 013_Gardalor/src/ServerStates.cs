@@ -19,8 +19,6 @@ namespace Gardalor
         NotConnected,
         /// <summary>The server runs in service mode.</summary>
         Service,
-        /// <summary>The client's name of a running server.</summary>
-        Normal = Started,
         /// <summary>The archive's files are damaged.</summary>
         ArchiveFilesCorrupted,
         /// <summary>The server's configuration could not be taken.</summary>
@@ -29,5 +27,7 @@ namespace Gardalor
         LicenseError,
         Disabled,
         ReadError,
+        /// <summary>The client's name of a running server.</summary>
+        Normal = Started,
     }
 }

@@ -74,7 +74,6 @@ namespace Gardalor.Config
     {
         public int SecChannelsCount => SecChannels.Count;
 
-        public void RemoveSecChannel(Guid channelId) => SecChannels.RemoveAll(c => c.Id == channelId);
     }
 
     /// <summary>How a channel's device delivers its streams: the server connects to it, or it pushes them.</summary>

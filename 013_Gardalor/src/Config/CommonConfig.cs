@@ -71,12 +71,6 @@ namespace Gardalor.Config
         public string Ip { get; set; }
 
         public int Port { get; set; }
-
-        /// <summary>The address that requests to this server take.</summary>
-        public string GetServerUrl()
-        {
-            return "http://" + Ip + ":" + Port + "/";
-        }
     }
 
     /// <summary>The channels of the configuration, each bound to the server that runs it.</summary>

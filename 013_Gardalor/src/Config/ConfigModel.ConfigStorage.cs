@@ -33,11 +33,6 @@ namespace Gardalor.Config
                 handler(group);
         }
 
-        public CommonConfig GetDeepCopy()
-        {
-            return (CommonConfig)SerializationHelper.Deserialize(SerializationHelper.Serialize(this));
-        }
-
         /// <summary>The credentials are the super user's (login without case, password hash).</summary>
         public bool CheckSuperUser(AuthInfo authInfo)
         {
@@ -121,16 +116,6 @@ namespace Gardalor.Config
         {
             ChannelBindings bindings;
             return ChannelsBindings.TryGetValue(channelId, out bindings) ? GetServer(bindings.ServerId) : null;
-        }
-
-        /// <summary>The channels bound to the server.</summary>
-        public List<SecChannel> GetServerChannels(Guid serverId)
-        {
-            return ChannelsConfig.SecChannels.Where(c =>
-            {
-                ChannelBindings bindings;
-                return ChannelsBindings.TryGetValue(c.Id, out bindings) && bindings.ServerId == serverId;
-            }).ToList();
         }
 
         /// <summary>The channels that the user's group is not refused to configure.</summary>
@@ -297,9 +282,6 @@ namespace Gardalor.Config
         /// <summary>The text that describes the channel.</summary>
         public string Description { get; set; }
 
-        /// <summary>The settings of the analysts attached to the channel, by analyst id.</summary>
-        public Dictionary<Guid, byte[]> AnalystsSettings { get; set; } = new Dictionary<Guid, byte[]>();
-
         public ChannelArchiveModes ArchiveMode { get; set; }
 
         /// <summary>The archive keeps at least (at most) this many days of the channel; 0: no limit.</summary>
@@ -329,9 +311,6 @@ namespace Gardalor.Config
         public Gardalor.Analysis.PerspectiveInitialiseSettings PerspectiveSettings { get; set; }
 
         public Gardalor.Analysis.SoundAnalysis.SoundDetectorParameters SoundDetectorSettings { get; set; }
-
-        /// <summary>The camera's inputs and outputs are processed.</summary>
-        public bool IsIOProcessingOn { get; set; }
 
         public FdModes FaceDetectorMode { get; set; }
 
@@ -437,7 +416,5 @@ namespace Gardalor.Config
 
     public partial class SecServer
     {
-        /// <summary>The server's reserve takes its channels over at once, without waiting for it.</summary>
-        public bool UseFastReservation { get; set; }
     }
 }

@@ -9,12 +9,11 @@ namespace Gardalor.Config
         /// <summary>Whether the servers' state is watched (the monitoring agent polls only then).</summary>
         public bool MonitoringIsEnabled { get; set; }
 
-        /// <summary>The address of the monitoring service that the servers report to (port 8889 when it names none).</summary>
-        public string MonitoringUrl { get; set; }
         /// <summary>The servers that the monitoring cloud watches.</summary>
         public System.Collections.Generic.List<Guid> ServerForMonitoring { get; set; } = new System.Collections.Generic.List<Guid>();
 
-        /// <summary>The monitoring cloud's address (host, optionally with the port; 8889 when none) and the system's account there.</summary>
+        /// <summary>The address of the monitoring service that the servers report to (host, optionally with the port; 8889
+        /// when it names none), and the system's account there.</summary>
         public string MonitoringUrl { get; set; }
 
         public string MonitoringUserName { get; set; }

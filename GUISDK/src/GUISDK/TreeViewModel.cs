@@ -96,16 +96,6 @@ namespace GUISDK
             }
         }
 
-        /// <summary>Runs the action on this node and every node below it; only on the visible ones when asked.</summary>
-        public void PerformActionOnNodes(Action<TreeViewModel> action, bool onlyVisible)
-        {
-            if (onlyVisible && !IsVisible)
-                return;
-            action(this);
-            foreach (var child in Children.ToList())
-                child.PerformActionOnNodes(action, onlyVisible);
-        }
-
         /// <summary>The nodes below this one, depth first; only the visible ones, or only those under expanded nodes, when asked.</summary>
         public IEnumerable<TreeViewModel> GetAllNodes(bool onlyVisible = false, bool onlyExpanded = false)
         {
