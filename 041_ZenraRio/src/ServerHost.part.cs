@@ -157,9 +157,9 @@ public partial class ServerHost : AnalyserBase, IServerLifecycle, IChannelHost, 
 			SendSessionRequest(session, CreateSessionRequest(credentialStore));
 			configWatcher = session;
 			isLicenseValid = true;
-			// StartupSuccess is set only when no earlier startup step reported a warning, error or
-			// in-progress state.
-			if (serverStateHolder.GetState() != Gardalor.ServerStates.StartupWarning && serverStateHolder.GetState() != Gardalor.ServerStates.StartupError && serverStateHolder.GetState() != Gardalor.ServerStates.StartupExecuting)
+			// StartupSuccess is set only when no earlier startup step reported a warning, error
+			// (a refused licence among them) or in-progress state.
+			if (serverStateHolder.GetState() != Gardalor.ServerStates.StartupWarning && serverStateHolder.GetState() != Gardalor.ServerStates.StartupError && serverStateHolder.GetState() != Gardalor.ServerStates.StartupExecuting && serverStateHolder.GetState() != Gardalor.ServerStates.Error)
 			{
 				SetServerState(serverStateHolder, Gardalor.ServerStates.StartupSuccess);
 			}

@@ -15,9 +15,17 @@ using Gardalor.ServerUpdate;
 // written from the server host's and the channels' calls): the server's configuration, state, reserving, plug-in host,
 // decoding and archive services.
 
-/// <summary>The server's own configuration store: its single-server configuration, id and settings (Config beside the program).</summary>
+/// <summary>
+/// The server's base: its configuration store (its single-server configuration, id and settings in Config beside the
+/// program) and the client-server library's request processors that it serves (status, data, api, live and archive ...).
+/// </summary>
 public class BaseSettings : ProductSubmodule
 {
+    public override void RegisterRequestProcessors(IRequestProcessorRegistrator requestProcessorRegistrator, IEnvironment environment)
+    {
+        requestProcessorRegistrator.AddRequestProcessorsFromAssembly(typeof(RequestProcessorDispatcher).Assembly);
+    }
+
     public override void RegisterServices(IServiceRegistrator serviceRegistrator, IEnvironment environment)
     {
         serviceRegistrator.RegisterType<ISingleServerConfigReader, ServerConfigStorage>();
@@ -153,15 +161,25 @@ public class CommonConfig2 : ICommonConfigController, ICommonConfigReader, IServ
 
     public void SetCommonConfig(CommonConfig config)
     {
-        CommonConfigChanging?.Invoke(new CommonConfigChangingEventArgs(new SingleServerConfig(config)));
         _storage.SaveSingleServerConfig(new SingleServerConfig(config));
-        lock (_sync)
-            _config = config;
-        OnConfigChanged();
+        Apply(config);
     }
 
+    /// <summary>The store's configuration is read again; when it is another revision, it replaces the running one.</summary>
     public void OnConfigChanged()
     {
+        var stored = _storage.TryGetSingleServerConfig();
+        var current = CommonConfig;
+        if (stored == null || stored.Config == null || (current != null && current.RevId == stored.Config.RevId))
+            return;
+        Apply(stored.Config);
+    }
+
+    private void Apply(CommonConfig config)
+    {
+        CommonConfigChanging?.Invoke(new CommonConfigChangingEventArgs(new SingleServerConfig(config)));
+        lock (_sync)
+            _config = config;
         CommonConfigChanged?.Invoke();
         List<Action> actions;
         lock (_sync)
@@ -198,7 +216,7 @@ public class ServerReservingValue : ServerStatesManager, IService
 {
     private readonly object _sync = new object();
     private readonly ReaderWriterLockSlim _regionLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
-    private ServerStates _state = ServerStates.StartupExecuting;
+    private ServerStates _state = ServerStates.None;
     private ServerStateSaveable _saveable = new ServerStateSaveable();
 
     public int SessionLimit { get; private set; }
