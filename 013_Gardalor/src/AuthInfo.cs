@@ -7,6 +7,8 @@ namespace Gardalor
     {
         Standart,
         External,
+        /// <summary>A user of the configuration (Standart under the name that the client programs use).</summary>
+        Normal = Standart,
     }
 
     /// <summary>

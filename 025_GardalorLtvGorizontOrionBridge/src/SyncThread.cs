@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading;
+using Gardalor.Archiving;
 using Gardalor.Config;
 using Gardalor.OrionCOMBridge;
 using Gardalor.OrionCOMPacket;
@@ -1260,7 +1261,7 @@ namespace Gardalor.LtvGorizontOrionBridge
         {
             // System events go to the system events channel. Other events are executed on their
             // camera's channel, and dropped if that channel is not known.
-            if (coreEvent.IsSystemEvent())
+            if (coreEvent.IsSystemEvent)
             {
                 _clientRealTimeSystemEventsChannel.GenerateSystemEventOnServer(coreEvent);
             }

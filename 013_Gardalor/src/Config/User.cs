@@ -44,5 +44,11 @@ namespace Gardalor.Config
         public bool CanManageRec { get; set; }
 
         public bool CanPTZ { get; set; }
+
+        /// <summary>The group's users may switch a channel's mode (on guard or not).</summary>
+        public bool CanChangeChannelMode { get; set; }
+
+        /// <summary>The group's users may stop the server.</summary>
+        public bool CanShutdown { get; set; }
     }
 }

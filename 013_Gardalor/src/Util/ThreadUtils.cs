@@ -29,5 +29,19 @@ namespace Gardalor.Util
             thread.Start(parameter);
             return thread;
         }
+
+        /// <summary>Sleeps; a Thread.Interrupt of the sleeping thread ends it with ThreadInterruptedException.</summary>
+        public static void SleepSmart(int millisecondsTimeout)
+        {
+            Thread.Sleep(millisecondsTimeout);
+        }
+
+        /// <summary>Wakes the thread from its wait or sleep and, if it has not ended a second later, aborts it.</summary>
+        public static void SleepInterruptAndAbort(Thread thread)
+        {
+            thread.Interrupt();
+            if (!thread.Join(1000))
+                thread.Abort();
+        }
     }
 }
