@@ -48,6 +48,10 @@ namespace Gardalor.ClientServer
                 if (!ReadExactly(input, data))
                     throw new IOException("The answer ended inside a frame");
                 var answer = SerializationHelper.Deserialize(data);
+                // A big answer comes as its chunk count, then the serialized answer in chunks of raw bytes.
+                var large = answer as LargePayloadWrapper;
+                if (large != null)
+                    answer = SerializationHelper.Deserialize(ReadChunks(input, header, large.ChunksCount));
                 var refusal = answer as Exception;
                 if (refusal != null)
                     throw refusal;
@@ -61,6 +65,21 @@ namespace Gardalor.ClientServer
             foreach (var answer in ReadAnswers())
                 return answer;
             return null;
+        }
+
+        private static byte[] ReadChunks(Stream input, byte[] header, int count)
+        {
+            using (var whole = new MemoryStream())
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    var chunk = ReadExactly(input, header) ? new byte[FrameHeaderBuilder.ReadLength(header, 0)] : null;
+                    if (chunk == null || !ReadExactly(input, chunk))
+                        throw new IOException("The answer ended inside a frame");
+                    whole.Write(chunk, 0, chunk.Length);
+                }
+                return whole.ToArray();
+            }
         }
 
         private static bool ReadExactly(Stream stream, byte[] buffer)
