@@ -83,27 +83,23 @@ namespace GUISDK
         /// <summary>Raised with the node when it is selected (true) or left (false).</summary>
         public event Action<TreeViewModel, bool> SelectionChanged;
 
-        /// <summary>Runs the action on this node and every node below it (only the children when not recursive).</summary>
+        /// <summary>
+        /// Runs the action on this node and every node below it: by recursion, or (not recursive) over the list of the nodes
+        /// taken before the first action, so that the actions may change the tree.
+        /// </summary>
         public void PerformActionOnNodes(Action<TreeViewModel> action, bool recursive = true)
         {
-            action(this);
-            foreach (var child in Children.ToList())
+            if (!recursive)
             {
-                if (recursive)
-                    child.PerformActionOnNodes(action);
-                else
-                    action(child);
-            }
-        }
-
-        /// <summary>Runs the action on this node and every node below it; only on the visible ones when asked.</summary>
-        public void PerformActionOnNodes(Action<TreeViewModel> action, bool onlyVisible)
-        {
-            if (onlyVisible && !IsVisible)
+                var nodes = GetAllNodes().ToList();
+                action(this);
+                foreach (var node in nodes)
+                    action(node);
                 return;
+            }
             action(this);
             foreach (var child in Children.ToList())
-                child.PerformActionOnNodes(action, onlyVisible);
+                child.PerformActionOnNodes(action);
         }
 
         /// <summary>The nodes below this one, depth first; only the visible ones, or only those under expanded nodes, when asked.</summary>
