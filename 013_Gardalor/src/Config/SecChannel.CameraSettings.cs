@@ -11,11 +11,11 @@ namespace Gardalor.Config
     {
         public OnvifDeviceCapabilities DeviceCaps { get; set; }
 
-        public Resolution MainStreamResolution { get; set; }
+        public OnvifVideoSourceResolution MainStreamResolution { get; set; }
 
         public string MainStreamResolutionToken { get; set; }
 
-        public Resolution AlternativeStreamResolution { get; set; }
+        public OnvifVideoSourceResolution AlternativeStreamResolution { get; set; }
 
         public string AlternativeStreamResolutionToken { get; set; }
     }

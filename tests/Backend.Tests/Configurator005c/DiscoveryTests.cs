@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using Configurator.CamDiscovery;
 using Configurator.CamDiscovery.DiscoveryProcessing;
 using Gardalor.IpDevices.Discovery;
@@ -67,6 +68,44 @@ namespace Backend.Tests.Configurator005c
         }
 
         [Fact]
+        public void DiscoveryManager_PresentsTheFoundCallevelDevices_AsRows()
+        {
+            // A brand's plug-in whose finder reports what it finds on the network; its verificator knows its brand.
+            var callevel = Guid.NewGuid();
+            var avtech = Guid.NewGuid();
+            var finder = new ReportingFinder(
+                Found("10.0.0.30", brand: "CALLEVEL", webPort: 8080, rtspPort: 5554),
+                Found("10.0.0.31", brand: "AVTECH"),
+                Found("10.0.0.32", brand: "ACME"));
+            Register(callevel, "CALLEVEL", info => info.BrandName == "CALLEVEL" ? VerificationType.Verified : VerificationType.NotDetected, finder);
+            Register(avtech, "AVTECH", info => info.BrandName == "AVTECH" ? VerificationType.Verified : VerificationType.NotDetected, finder);
+            PluginManager.GetInstance().DeviceTypes[callevel].DevTypeModelName = "F3.8 Dome";
+            var rows = new List<CallevelGorizontDevInfo>();
+            try
+            {
+                var manager = new DiscoveryManager();
+                manager.CallevelGorizontDevicePresented += (s, e) => { lock (rows) rows.Add(e.McDevInfo); };
+                manager.StartDiscovery();
+                Assert.True(SpinWait.SpinUntil(() => { lock (rows) return rows.Count == 2; }, 5000));
+                manager.StopDiscovery();
+
+                // ACME is not a brand of the product: no row. AVTECH devices are shown as CALLEVEL's F3.8 model.
+                var first = rows.Single(r => r.Address == "10.0.0.30:8080");
+                Assert.Equal("CALLEVEL", first.DefinedBrand);
+                Assert.Equal("F3.8 Dome", first.DefinedModel);
+                Assert.Equal(5554, first.Ports[554].PortValue);
+                var second = rows.Single(r => r.Address == "10.0.0.31");
+                Assert.Equal("CALLEVEL", second.DefinedBrand);
+                Assert.Equal("F3.8 Dome", second.DefinedModel);
+            }
+            finally
+            {
+                PluginManager.GetInstance().DeviceTypes.Remove(callevel);
+                PluginManager.GetInstance().DeviceTypes.Remove(avtech);
+            }
+        }
+
+        [Fact]
         public void IpHelper_ConvertsAndValidatesAddresses()
         {
             Assert.Equal(0x0A000001u, IpHelper.ConvertIpToInt(IPAddress.Parse("10.0.0.1")));
@@ -92,10 +131,10 @@ namespace Backend.Tests.Configurator005c
             Assert.Equal("0.0.0.0", manual.EndAddress);
         }
 
-        private void Register(Guid typeId, string brand, Func<DeviceInformation, VerificationType> identify)
+        private void Register(Guid typeId, string brand, Func<DeviceInformation, VerificationType> identify, IDeviceFinder finder = null)
         {
             var kit = new DiscoveryKit { AuthInformation = new NetworkCredential("admin", "") };
-            kit.AddTools(new TestFinder(), new TestVerificator(identify));
+            kit.AddTools(finder ?? new TestFinder(), new TestVerificator(identify));
             PluginManager.GetInstance().DeviceTypes[typeId] = new DevType_RegInfo
             {
                 DeviceTypeGuid = typeId,
@@ -105,9 +144,13 @@ namespace Backend.Tests.Configurator005c
             };
         }
 
-        private static DeviceInformation Found(string ip, string brand = null, bool supportsOnvif = false, string mac = null, int onvifPort = 0)
+        private static DeviceInformation Found(string ip, string brand = null, bool supportsOnvif = false, string mac = null, int onvifPort = 0, int webPort = 0, int rtspPort = 0)
         {
             var info = new DeviceInformation { IpAddress = ip, FinderType = typeof(TestFinder), FinderName = "test", BrandName = brand, SupportsOnvif = supportsOnvif };
+            if (webPort != 0)
+                info.Ports["WebPort"] = new DiscoveryPort(webPort, 80);
+            if (rtspPort != 0)
+                info.Ports["RtspPort"] = new DiscoveryPort(rtspPort, 554);
             if (mac != null)
                 info.AdditionalParameters = new Dictionary<string, string> { { "Mac", mac } };
             if (onvifPort != 0)
@@ -122,6 +165,29 @@ namespace Backend.Tests.Configurator005c
             public void StartSearch() { }
             public void StopSearch() { }
             public event EventHandler<DeviceFoundArgs> DeviceFound { add { } remove { } }
+        }
+
+        /// <summary>A finder of a device plug-in that reports the devices it finds once its search starts.</summary>
+        private sealed class ReportingFinder : IDeviceFinder
+        {
+            private readonly DeviceInformation[] _devices;
+
+            public ReportingFinder(params DeviceInformation[] devices)
+            {
+                _devices = devices;
+            }
+
+            public string Name { get { return "reporting"; } }
+            public void StartSearch()
+            {
+                foreach (var device in _devices)
+                {
+                    device.FinderType = GetType();
+                    DeviceFound?.Invoke(this, new DeviceFoundArgs(device));
+                }
+            }
+            public void StopSearch() { }
+            public event EventHandler<DeviceFoundArgs> DeviceFound;
         }
 
         private sealed class TestVerificator : IDeviceVerificator
