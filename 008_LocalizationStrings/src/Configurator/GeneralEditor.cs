@@ -6,6 +6,7 @@ namespace Localization.Strings.Configurator
     /// </summary>
     public static class GeneralEditor
     {
+        public static string AndOthers => LocalizationManager.Instance.Translate("Configurator.GeneralEditor.AndOthers");
         public static string ActionConditionError => LocalizationManager.Instance.Translate("Configurator.GeneralEditor.ActionConditionError");
         public static string ChannelRecordingSettingsError => LocalizationManager.Instance.Translate("Configurator.GeneralEditor.ChannelRecordingSettingsError");
         public static string ChannelsCountLimit => LocalizationManager.Instance.Translate("Configurator.GeneralEditor.ChannelsCountLimit");

@@ -24,20 +24,57 @@ namespace Gardalor.Config
         /// <summary>The id of the server's licence (its key); null while the server has no licence.</summary>
         public static string LicenseId { get; set; }
 
-        /// <summary>What the configuration uses on the server: its channels, those with sound, those with PTZ.</summary>
+        /// <summary>
+        /// What the configuration uses on the server: its enabled channels, those with sound (received or sent), with
+        /// PTZ, and those with each licensed module (the face detector, the interactive search, the loud sound detector
+        /// and the analytics plug-ins, by their ids).
+        /// </summary>
         public static LicParams GetUsedLicParams(CommonConfig config, Guid serverId)
         {
             if (config == null)
                 throw new ArgumentNullException("config");
             var channels = config.ChannelsConfig.SecChannels.Where(c => c.ServerId == serverId && !c.IsDisabled).ToList();
-            return new LicParams
+            var used = new LicParams
             {
                 MaxServers = config.GetServer(serverId) != null ? 1 : 0,
                 MaxCameras = channels.Count,
-                MaxSoundChannels = channels.Count(c => c.IsSoundOn),
-                MaxPTZChannels = channels.Count(c => c.IsPTZ)
+                MaxSoundChannels = channels.Count(c => c.IsSoundOn || c.IsTransmitSoundOn),
+                MaxPTZChannels = channels.Count(c => c.IsPTZ),
+                MaxFaceDetectorChannels = channels.Count(c => c.IsFaceDetectorEnabled),
+                MaxInteractiveSearchChannels = channels.Count(c => c.IsInteractiveSearchEnabled),
+                MaxLoudSoundChannels = channels.Count(c => c.SoundDetectorEnable)
             };
+            foreach (var channel in channels)
+            {
+                foreach (var analyst in channel.AttachedAnalysts ?? new List<Guid>())
+                {
+                    Action<LicParams> count;
+                    if (AnalystCounters.TryGetValue(analyst, out count))
+                        count(used);
+                }
+            }
+            return used;
         }
+
+        /// <summary>The licence parameter that each analytics plug-in (by its id) takes one of.</summary>
+        private static readonly Dictionary<Guid, Action<LicParams>> AnalystCounters = new Dictionary<Guid, Action<LicParams>>
+        {
+            { new Guid("a202c213-5e53-4ba0-93a3-a761274bcba8"), l => l.MaxFaceRecognChannels++ },
+            { new Guid("90CCBB3C-1394-4C55-AF89-C160679F05D0"), l => l.MaxFaceRecognChannels++ },
+            { new Guid("b102c212-4e53-3ba0-83a3-e761274bcba9"), l => l.MaxPlateRecognChannels++ },
+            { new Guid("86C4DA90-11F3-4EF6-9420-8EAEB1D565A0"), l => l.MaxTrackingChannels++ },
+            { new Guid("3FD6A594-8795-44F9-B1E1-8D53112E518C"), l => l.MaxPeopleCntChannels++ },
+            { new Guid("65051ABD-6493-4078-A187-628A1E04FCEF"), l => l.MaxCrowdCountingChannels++ },
+            { new Guid("EDF48EE0-78B0-45C0-93A0-98E739996124"), l => l.MaxHeatMapChannels++ },
+            { new Guid("35FC4843-AE5F-4954-8C38-B899224ED576"), l => l.MaxQueueCounterChannels++ },
+            { new Guid("EDF48EE0-55B0-75C0-93A0-98E739AA6124"), l => l.MaxAbandonedObjectChannels++ },
+            { new Guid("A20F7DEA-F95E-4259-854D-85A2CC3D63D2"), l => l.MaxFishEyeChannels++ },
+            { new Guid("5E779E1C-6AC9-4561-A004-1F4B11760B31"), l => l.MaxAutoMarshalChannels++ },
+            { new Guid("C1E048A3-362B-4902-B588-51EA50A4B497"), l => l.MaxPersonalControlChannels++ },
+            { new Guid("F41B3543-2738-4D8B-9FCE-E2399A7E9220"), l => l.MaxFireAndSmokeChannels++ },
+            { new Guid("19E81851-F745-4F71-AE70-1D4B7BC3900B"), l => l.MaxPeopleCnt3DChannels++ },
+            { new Guid("AC4507D5-3F91-43B2-BD43-7832E7A984AD"), l => l.MaxHardHatDetectionChannels++ }
+        };
     }
 
     /// <summary>The features that the product (its edition and licence) leaves out.</summary>
@@ -62,6 +99,9 @@ namespace Gardalor.Config
 
         /// <summary>The free space the archive leaves on the drive, in MB.</summary>
         public int MinFreeSpace { get; set; }
+
+        /// <summary>What the server found of the drive.</summary>
+        public ArchiveDriveStatus DriveStatus { get; set; }
     }
 }
 

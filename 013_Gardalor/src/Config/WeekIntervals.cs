@@ -94,3 +94,36 @@ namespace Gardalor.Config
         }
     }
 }
+
+namespace Gardalor.Config
+{
+    /// <summary>What the server found of an archive drive (three generations of names side by side).</summary>
+    public enum ArchiveDriveStatus
+    {
+        Ok,
+        Active = Ok,
+        Online = Ok,
+        /// <summary>The drive's archive configuration files are locked or damaged.</summary>
+        ConfigFileNotCorrect,
+        ConfFilesBlockedOrCorrupted = ConfigFileNotCorrect,
+        FilesBlocked = ConfigFileNotCorrect,
+        /// <summary>The drive holds no archive configuration files.</summary>
+        ConfigFileNotFound,
+        ConfFilesNotExists = ConfigFileNotFound,
+        FilesNotExists = ConfigFileNotFound,
+        /// <summary>The drive's archive configuration files belong to another drive.</summary>
+        ConfigFileNotMatch,
+        ConfFilesNotMatch = ConfigFileNotMatch,
+        FilesNotMatch = ConfigFileNotMatch,
+        /// <summary>The drive is not there.</summary>
+        LogicDriveNotExists,
+        DriveNotExists = LogicDriveNotExists,
+        NotExists = LogicDriveNotExists,
+        /// <summary>Another drive has the same id.</summary>
+        DublicateDriveId,
+        IdDuplicated = DublicateDriveId,
+        /// <summary>Another drive has the same name.</summary>
+        DublicateDriveName,
+        NameDuplicated = DublicateDriveName
+    }
+}

@@ -18,3 +18,12 @@ namespace Gardalor.Util
         public const string DefaultFormat = "dd.MM.yyyy HH:mm:ss";
     }
 }
+
+namespace Gardalor.Util
+{
+    public static class FormatUtils
+    {
+        /// <summary>The folder of a drive that the archive is written to, unless the drive's settings name another.</summary>
+        public const string ArchivePath = "Archive";
+    }
+}
