@@ -59,16 +59,9 @@ internal static class TickTimeoutChecker
     }
 }
 
+// PtzProcessor names this namespace; what it took from it (the channel's event queue) now stands in Gardalor.RealTimeFrameProviding.
 namespace Gardalor.DataModel
 {
-    /// <summary>A queue of a channel's events, attached to the channel to read what it answers.</summary>
-    internal class ChannelEventQueue : DataQueue<CoreEvent>
-    {
-        public ChannelEventQueue(int capacity, bool isCapacityFixed)
-            : base(capacity, isCapacityFixed)
-        {
-        }
-    }
 }
 
 /// <summary>Runs an action once, a while after Start, unless it is disposed first (the stop of a continuous PTZ move).</summary>

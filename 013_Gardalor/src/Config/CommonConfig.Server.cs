@@ -226,17 +226,8 @@ namespace Gardalor.Config
         public List<Guid> GetMachineGuids() => archiveDrivesList.Select(d => d.DriveId).Distinct().ToList();
     }
 
-    /// <summary>Whether an archive drive can be written.</summary>
-    public enum ArchiveDriveStatus
-    {
-        Offline,
-        Online
-    }
-
     public partial class ArchiveDriveSettings
     {
-        public ArchiveDriveStatus DriveStatus { get; set; } = ArchiveDriveStatus.Online;
-
         public DriveType DriveType { get; set; } = DriveType.Fixed;
 
         /// <summary>The drive's kind (the server host's name of DriveType).</summary>

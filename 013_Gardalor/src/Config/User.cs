@@ -47,11 +47,5 @@ namespace Gardalor.Config
 
         /// <summary>The group's priority in controlling PTZ cameras.</summary>
         public PtzPriorityLevel PtzPriority { get; set; }
-
-        /// <summary>The group's users may switch a channel's mode (on guard or not).</summary>
-        public bool CanChangeChannelMode { get; set; }
-
-        /// <summary>The group's users may stop the server.</summary>
-        public bool CanShutdown { get; set; }
     }
 }

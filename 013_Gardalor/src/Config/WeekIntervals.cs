@@ -124,6 +124,8 @@ namespace Gardalor.Config
         IdDuplicated = DublicateDriveId,
         /// <summary>Another drive has the same name.</summary>
         DublicateDriveName,
-        NameDuplicated = DublicateDriveName
+        NameDuplicated = DublicateDriveName,
+        /// <summary>The drive cannot be written now.</summary>
+        Offline
     }
 }

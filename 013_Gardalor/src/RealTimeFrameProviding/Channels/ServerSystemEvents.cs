@@ -6,12 +6,6 @@ using Gardalor.Events;
 
 namespace Gardalor.RealTimeFrameProviding
 {
-    /// <summary>The server's events that no channel raises (start, stop, configuration, licence), as a channel of events.</summary>
-    public interface IRealTimeSystemEventsChannel
-    {
-        void AddCoreEvent(CoreEvent coreEvent);
-    }
-
     /// <summary>
     /// The main server's channel of system events: the event queues attached to it (clients, the event archive) get
     /// each system event that the server distributes.
@@ -20,6 +14,13 @@ namespace Gardalor.RealTimeFrameProviding
     {
         private readonly object _sync = new object();
         private readonly Dictionary<Guid, IQueueWriter<CoreEvent>> _queues = new Dictionary<Guid, IQueueWriter<CoreEvent>>();
+        private readonly ClientRealTimeSystemEventsChannel _subscribers = new ClientRealTimeSystemEventsChannel();
+
+        public void SubscribeEvents(Guid subscriberId, SystemEventsSubscriber subscriber) => _subscribers.SubscribeEvents(subscriberId, subscriber);
+
+        public void UnsubscribeEvents(Guid subscriberId) => _subscribers.UnsubscribeEvents(subscriberId);
+
+        public void GenerateSystemEventOnServer(CoreEvent coreEvent) => AddCoreEvent(coreEvent);
 
         public void AttachEventQueue(Guid queueId, IQueueWriter<CoreEvent> queue)
         {
@@ -45,6 +46,7 @@ namespace Gardalor.RealTimeFrameProviding
                 if (!queue.IsDisposed)
                     queue.Enqueue(coreEvent);
             }
+            _subscribers.ReceiveEvent(coreEvent);
         }
     }
 
