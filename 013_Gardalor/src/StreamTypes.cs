@@ -9,7 +9,11 @@ namespace Gardalor
         Auto = 0,
         Main = 1,
         Alternative = 2,
-        Optima = 3
+        Optima = 3,
+        // The names under which the configurator's viewers ask for the two streams.
+        Primary = Main,
+        Alt = Alternative,
+        Secondary = Alternative
     }
 
     public enum StreamTypes
@@ -23,6 +27,7 @@ namespace Gardalor
         /// <summary>The names that the configurator and the sub-stream parameters use.</summary>
         MainStream = Main,
         AlternativeStream = Alternative,
-        Alt = Alternative
+        Alt = Alternative,
+        Secondary = Alternative
     }
 }

@@ -267,5 +267,8 @@ namespace Gardalor.Config
         ChannelFullConfig FindChannelConfig(Guid channelId);
 
         IEnumerable<SecChannel> SecChannels { get; }
+
+        /// <summary>Whether there is a configuration to read yet.</summary>
+        bool ConfigExists { get; }
     }
 }

@@ -46,6 +46,11 @@ namespace Gardalor.ConfigAcquiring
             get { return this; }
         }
 
+        public bool ConfigExists
+        {
+            get { return _commonConfigReader.GetCommonConfig() != null; }
+        }
+
         public IEnumerable<SecChannel> SecChannels
         {
             get

@@ -10,6 +10,14 @@ namespace Gardalor.Util
     /// <summary>Value equality of configuration objects: their public properties compared one by one, collections item by item.</summary>
     public static class EqualityHelper
     {
+        /// <summary>True when both arrays hold the same bytes (or both are null).</summary>
+        public static bool AreBytesEquals(byte[] first, byte[] second)
+        {
+            if (first == null || second == null)
+                return first == second;
+            return first.Length == second.Length && first.SequenceEqual(second);
+        }
+
         /// <summary>True when both objects hold the same values in all public properties (but the ignored ones), deeply.</summary>
         public static bool AreObjectsEqualViaReflection<T>(T first, T second, params string[] ignoredProperties)
         {

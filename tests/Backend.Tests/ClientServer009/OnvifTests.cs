@@ -254,6 +254,8 @@ namespace Backend.Tests.ClientServer009
 
             public IEnumerable<SecChannel> SecChannels { get { return Channels; } }
 
+            public bool ConfigExists { get { return true; } }
+
             public ChannelFullConfig FindChannelConfig(Guid channelId)
             {
                 var channel = Channels.FirstOrDefault(c => c.Id == channelId);

@@ -16,13 +16,6 @@ namespace Gardalor.GUI
         Archive = 1
     }
 
-    /// <summary>Which channels a grid offers.</summary>
-    public enum ChannelDisplayModes
-    {
-        AllAvaliable = 0,
-        One = 1
-    }
-
     /// <summary>A cell of a grid: its place and the channel it shows.</summary>
     public class GridCellConfig
     {
