@@ -6,6 +6,7 @@ using Gardalor.ClientServer;
 using Gardalor.ClientServer.ClientLib;
 using Configurator.Common;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.ConnectToServer
 {

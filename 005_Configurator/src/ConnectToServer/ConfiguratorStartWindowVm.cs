@@ -12,6 +12,7 @@ using Configurator.MainMenu;
 using Configurator.TabApplying;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.ConnectToServer
 {
@@ -164,7 +165,7 @@ namespace Configurator.ConnectToServer
                             continue;
                         return null;
                     case ServerConnectionStatus.IncorrectLicence:
-                        if (_problemsResolver.TryInstallLicense(credentials, _userInteractiveService) == LicenseInstall.LicenseInstallationStatus.Installed)
+                        if (_problemsResolver.TryInstallLicense(credentials, _userInteractiveService) == LicenseInstall.LicenseInstallationStatus.Succeeded)
                             continue;
                         return null;
                     default:

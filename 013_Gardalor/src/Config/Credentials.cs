@@ -46,7 +46,7 @@ namespace Gardalor.Config
     /// with what the configurator also keeps of the server (the storage's address, the machine of the main server).
     /// </summary>
     [Serializable]
-    public class Credentials : IUserCredentials
+    public class Credentials : IUserCredentials, Gardalor.ConfigProviding.ServerCredentials
     {
         public const int DefaultPort = 8080;
 
