@@ -15,9 +15,6 @@ namespace Backend.Tests.ClientServer009
     [Collection("ServerContext009")]
     public class LogicDriveTests : IDisposable
     {
-        /// <summary>The processor is out of the build until ArchiveDriveSettings.DriveStatus (of wt-005b's ArchiveDriveStatus) lands.</summary>
-        private const string WaitsForDriveStatus = "CheckLogicDriveRequestProcessor waits for ArchiveDriveSettings.DriveStatus";
-
         private readonly string _root = Path.Combine(Path.GetTempPath(), "drives009-" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
@@ -41,7 +38,7 @@ namespace Backend.Tests.ClientServer009
             return Assert.IsType<Answer>(answers.Last());
         }
 
-        [Fact(Skip = WaitsForDriveStatus)]
+        [Fact]
         public void NewDriveGetsALogicDriveFileAndIsNotAddedTwice()
         {
             using (var server = new TestServer())
@@ -62,7 +59,7 @@ namespace Backend.Tests.ClientServer009
             }
         }
 
-        [Fact(Skip = WaitsForDriveStatus)]
+        [Fact]
         public void DuplicateForeignAndUnauthorizedChecksAreRefused()
         {
             using (var server = new TestServer())
