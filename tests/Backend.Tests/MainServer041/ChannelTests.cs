@@ -1,0 +1,92 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Gardalor;
+using Gardalor.ClientServer;
+using Gardalor.RealTimeFrameProviding;
+using Gardalor.Util;
+using SmokeFireDetectorLogic;
+using Xunit;
+
+namespace Backend.Tests.MainServer041
+{
+    /// <summary>
+    /// The server's channels behind its licence check (LicensedServer): the stand-in camera's frames reach a client's
+    /// request, and the plug-in host's analysts run on them and raise their events into the server's archive of events.
+    /// </summary>
+    public class ChannelTests
+    {
+        private static readonly Guid FireAnalyst = new Guid("F41B3543-2738-4D8B-9FCE-E2399A7E9220");
+        private static readonly Guid TamperingAnalyst = new Guid("37ea4b56-949b-4ab7-b8a7-80eb116bf56d");
+
+        [Fact]
+        public void A_channel_s_live_frames_reach_a_client_request()
+        {
+            using (var folder = new ServerFolder())
+            {
+                var channel = folder.AddChannel(string.Empty);
+                using (var server = new LicensedServer(folder))
+                {
+                    var request = new ProxyRequest(server.ServerUrl, channel.Id, new AuthInfo(ServerFolder.UserName, MD5Helper.MD5HashWithCheckEmpty(ServerFolder.Password)), Guid.NewGuid(), true, false);
+                    using (var client = new ServerRequestClient(request) { TimeoutMs = 20000 })
+                    {
+                        var frames = client.ReadAnswers().OfType<FrameRef>().Take(3).ToList();
+                        Assert.Equal(3, frames.Count);
+                        var first = frames[0].FrameWrapper.Frame.UndecodedRefData;
+                        using (var bitmap = new Bitmap(new MemoryStream(first.Buffer, first.Offset, first.Length)))
+                            Assert.Equal(new Size(320, 240), bitmap.Size);
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void Plugin_analysts_run_on_a_channel_and_their_fire_alarm_reaches_the_archive_of_events()
+        {
+            using (var folder = new ServerFolder())
+            {
+                foreach (var file in new[] { "016_SmokeFireDetectorLogic.dll", "051_FireDetectorLogics.dll", "051_FireDetectorLogics.dll.config", "libsfd64.so",
+                             "040_hnmC6TeB8rrQBVXJqCUJVGA0THFb.dll", "Tampering.Common.dll" })
+                    folder.AddPlugin(file);
+                Directory.CreateDirectory(Path.Combine(folder.Path, "Plugins", "SmokeFireDetector", "Resources", "SmokeClassifier"));
+                var flames = Path.Combine(folder.Path, "flames");
+                Directory.CreateDirectory(flames);
+                WriteScene(Path.Combine(flames, "1.jpg"), null);
+                WriteScene(Path.Combine(flames, "2.jpg"), Color.FromArgb(220, 120, 50));
+                WriteScene(Path.Combine(flames, "3.jpg"), Color.FromArgb(180, 100, 50));
+                var fire = folder.AddChannel(flames, FireAnalyst);
+                fire.AnalystsSettings[FireAnalyst] = SerializationHelper.Serialize(new SmokeFireDetectorSettings { DetectFire = true, FireLogicType = FireLogicType.FastAlarm });
+                var covered = folder.AddChannel("cover", TamperingAnalyst);
+                using (var server = new LicensedServer(folder))
+                {
+                    Assert.Equal(new[] { "SmokeFireAnalyst" }, server.Server.Analysts(fire.Id));
+                    Assert.Equal(new[] { "TamperingAnalyst" }, server.Server.Analysts(covered.Id));
+                    var watch = Stopwatch.StartNew();
+                    while (!server.Server.ArchivedEvents(fire.Id).Contains("FireAlarmEvent") && watch.Elapsed < TimeSpan.FromSeconds(20))
+                        Thread.Sleep(200);
+                    Assert.Contains("FireAlarmEvent", server.Server.ArchivedEvents(fire.Id));
+                    Assert.True(server.Server.AnalysedFrames(covered.Id) > 0);
+                }
+            }
+        }
+
+        /// <summary>A 640x480 grey checkerboard with a 160x120 patch of the colour at (320, 240).</summary>
+        private static void WriteScene(string file, Color? patch)
+        {
+            using (var bitmap = new Bitmap(640, 480, PixelFormat.Format24bppRgb))
+            {
+                for (int y = 0; y < 480; y++)
+                    for (int x = 0; x < 640; x++)
+                    {
+                        int v = ((x / 8) + (y / 8)) % 2 == 0 ? 90 : 130;
+                        bitmap.SetPixel(x, y, patch.HasValue && x >= 320 && x < 480 && y >= 240 && y < 360 ? patch.Value : Color.FromArgb(v, v, v));
+                    }
+                bitmap.Save(file, ImageFormat.Jpeg);
+            }
+        }
+    }
+}

@@ -1,0 +1,122 @@
+extern alias zenrario;
+using System;
+using System.IO;
+using System.Linq;
+using Gardalor;
+using Gardalor.Archiving;
+using Gardalor.ClientServer;
+using Gardalor.Config;
+using Gardalor.Config.ConfigAcquiring.Retrival;
+using Gardalor.RealTimeFrameProviding;
+using Z = zenrario::ServerHost;
+
+namespace Backend.Tests.MainServer041
+{
+    /// <summary>
+    /// The main server behind its licence check, which no test can pass (its dongle stand-ins refuse): in an application
+    /// domain whose base is a server folder, the server's container is built by the app host with the server's module,
+    /// and what InitializeServer and StartServer do once the licence is valid is done with the server's own services:
+    /// the state of a started server, the configuration loaded, the channel analysers' factory on an archive, each
+    /// channel added and started (RealTimeChannelsManager), the channels' event processors running, and the network
+    /// session on the server's port.
+    /// </summary>
+    public sealed class LicensedServer : IDisposable
+    {
+        private AppDomain _domain;
+
+        public LicensedServer(ServerFolder folder)
+        {
+            Folder = folder;
+            folder.WriteConfig();
+            File.Copy(typeof(LicensedServer).Assembly.Location, Path.Combine(folder.Path, Path.GetFileName(typeof(LicensedServer).Assembly.Location)), true);
+            _domain = AppDomain.CreateDomain("server041", null, new AppDomainSetup { ApplicationBase = folder.Path + Path.DirectorySeparatorChar });
+            Server = (Runner)_domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
+            Server.Start(folder.Port);
+        }
+
+        public ServerFolder Folder { get; private set; }
+
+        public Runner Server { get; private set; }
+
+        public string ServerUrl => ServicesProvider.GetServerConfigUpdateServiceUrl("127.0.0.1", Folder.Port);
+
+        public void Dispose()
+        {
+            try
+            {
+                // Not Server?.Stop(): that compiles to a non-virtual call, which Mono runs on the proxy in this domain.
+                if (Server != null)
+                    Server.Stop();
+            }
+            finally
+            {
+                if (_domain != null)
+                    AppDomain.Unload(_domain);
+                _domain = null;
+            }
+        }
+
+        /// <summary>The server's side, in its own domain.</summary>
+        public sealed class Runner : MarshalByRefObject
+        {
+            private zenrario::AuthorizedSession _session;
+            private IRtChannelsController _channels;
+            private zenrario::ChannelAnalysersController _analysers;
+
+            public void Start(int port)
+            {
+                var worker = ApplicationWorker.Create(new zenrario::ServerInstallationModule(), new ProductServerBuilder(new Z(), new Gardalor.Config.ConfigAcquiring.Retrival.ProductInfo("ZenraRio")), new ProductSubmodule[0]);
+                var locator = worker.ServiceLocator;
+                var config = locator.Resolve<zenrario::ICommonConfigController>();
+                config.LoadConfig();
+                var states = locator.Resolve<zenrario::ServerStatesManager>();
+                states.SetAndSaveState(ServerStates.Started);
+                var serverId = locator.Resolve<ServerConfigStorage>().TryGetServerId();
+                ServerContext.Initialize(serverId, states);
+                _channels = locator.Resolve<IRtChannelsController>();
+                ServerContext.RtChannels = _channels;
+                locator.Resolve<IArchiveEventsReader>();
+                var archive = new zenrario::ArchiveManager(new ArchiveConfig(), false, new zenrario::ArchiveDriveContext(Path.GetTempPath()),
+                    locator.Resolve<FrameDecodingService>(), config);
+                archive.SetArchiveEnabled(zenrario::ArchiveManager._kzu2LTZpAehCNi4a6YFgWmzhcpZ, true);
+                _analysers = locator.Resolve<zenrario::ChannelAnalysersController>();
+                _analysers.InitializeAnalysersFabric(archive, archive, locator.Resolve<zenrario::SecurityManager>().GetConfigHub(port));
+                RealTimeCameraChannel.RunEventProcessorsThreads();
+                foreach (var channel in config.CommonConfig.GetMyChannels(serverId))
+                {
+                    _channels.AddRtChannel(channel.Id);
+                    _channels.StartRtChannel(channel.Id);
+                }
+                _session = new zenrario::AuthorizedSession(port, 0, string.Empty, locator.Resolve<IAuthorizator>());
+                if (!_session.Start())
+                    throw new InvalidOperationException("The server's port " + port + " is taken");
+            }
+
+            /// <summary>The names of the events of the channel in the server's archive of events.</summary>
+            public string[] ArchivedEvents(Guid channelId)
+            {
+                var archive = zenrario::ServerEventArchive.Instance;
+                return archive == null ? new string[0]
+                    : archive.Find(new[] { channelId }, Guid.Empty, c => true, null, null).Select(e => e.RawEvent.GetType().Name).ToArray();
+            }
+
+            /// <summary>The analysts running on the channel (their type names).</summary>
+            public string[] Analysts(Guid channelId) =>
+                zenrario::ChannelAnalyser2.All.Where(a => a.ChannelId == channelId).SelectMany(a => a.Analysts).Select(a => a.GetType().Name).ToArray();
+
+            /// <summary>The frames that the channel's analysts had.</summary>
+            public long AnalysedFrames(Guid channelId) =>
+                zenrario::ChannelAnalyser2.All.Where(a => a.ChannelId == channelId).Sum(a => a.StatusSnapshot.AnalysedFrames);
+
+            public void Stop()
+            {
+                _session?.Stop();
+                // As the server's stop (ServerHost.Release): the analysers are told to stop before the channels go.
+                _analysers?.BeginStop();
+                _analysers?.StopProcessing();
+                _channels?.RemoveAllRtChannels();
+                RealTimeCameraChannel.StopEventProcessorsThreads();
+            }
+        }
+    }
+}
