@@ -27,6 +27,8 @@ namespace Gardalor
         LicenseError,
         Disabled,
         ReadError,
+        /// <summary>The server's licence has expired.</summary>
+        LicenseExpired,
         /// <summary>The client's name of a running server.</summary>
         Normal = Started,
     }

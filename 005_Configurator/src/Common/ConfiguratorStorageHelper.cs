@@ -13,6 +13,8 @@ using System.Linq;
 
 namespace Configurator.Common
 {
+    // The strings of the storage windows (the namespace Configurator.ConfigStorage would take the name first).
+    using ConfigStorage = Localization.Strings.Configurator.ConfigStorage;
     static class ConfiguratorStorageHelper
     {
         /// <summary>

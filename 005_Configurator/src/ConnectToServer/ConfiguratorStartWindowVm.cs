@@ -134,8 +134,10 @@ namespace Configurator.ConnectToServer
                 var channelsTestingStatusStorage = new ChannelsTestingStatusStorage(config, new ChannelServerProvider(config, user));
                 ChannelsTestingStatusStorage = channelsTestingStatusStorage;
                 IsActiveChanged?.Invoke(true);
+                var copyHolder = new CommonConfigCopyHolder();
+                copyHolder.UpdateCommonConfigAsync(config);
                 ConnectWasSuccess?.Invoke(new StartedConnectionParams(serverParams.ServerInfo.ServerId, credentials, config,
-                    new CommonConfigCopyHolder(config), storageParams.StorageId));
+                    copyHolder, storageParams.StorageId));
                 await channelsTestingStatusStorage.InitAllStatusesAsync();
                 return true;
             }

@@ -280,11 +280,28 @@ namespace Gardalor.ClientServer
         }
     }
 
-    public static class ServerRequestService
+    /// <summary>Sends a request once (SendRequest), or holds one to ask its answer (GetResponse) until disposed.</summary>
+    public class ServerRequestService : IDisposable
     {
+        private readonly ServerRequest _request;
+
+        public ServerRequestService(ServerRequest request)
+        {
+            _request = request;
+        }
+
         public static object SendRequest(ServerRequest request)
         {
             return ServerRequestSender.Send(request);
+        }
+
+        public object GetResponse()
+        {
+            return ServerRequestSender.Send(_request);
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

@@ -13,6 +13,10 @@ namespace Gardalor.IpDevices.NetworkPorts
         /// <summary>
         /// Network port was recieved from VMS
         /// </summary>
-        Remote
+        Remote,
+
+        /// <summary>The names under which the configurator describes the camera's own stream ports (RTSP, HTTP), checked on the camera.</summary>
+        Stream = Remote,
+        MediaStream = Remote
     }
 }

@@ -26,6 +26,11 @@ namespace Gardalor.GUI
         {
             Logger.LogException(exception, message);
         }
+
+        public static void LogError(Exception exception, string message)
+        {
+            Logger.LogException(exception, message);
+        }
     }
 
     /// <summary>Logs what is worth a warning.</summary>

@@ -6,6 +6,7 @@ using Gardalor.GUI;
 using Configurator.TabCameras.NetworkPortsSetup.Model;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabCameras.NetworkPortsSetup.ViewModel
 {

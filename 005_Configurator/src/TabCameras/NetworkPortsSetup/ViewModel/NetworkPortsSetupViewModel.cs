@@ -8,6 +8,7 @@ using Configurator.Common;
 using Configurator.TabCameras.CommonConfigLogic;
 using Configurator.TabCameras.NetworkPortsSetup.Model;
 using Configurator.TabCameras.NetworkPortsSetup.View;
+using Strings = Localization.Strings;
 using GUISDK.GuiEngine;
 using Localization;
 
