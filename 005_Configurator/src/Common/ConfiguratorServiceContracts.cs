@@ -47,8 +47,6 @@ namespace Configurator.Common
         event Action ValidationResultChanged;
 
         List<ValidationResult> GetValidationResults();
-
-        ValidationResult GetValidationResult();
     }
 
     /// <summary>Opens the settings of a server of the system.</summary>
