@@ -6,6 +6,8 @@ namespace Gardalor.Config
         AlwaysOn,
         MdOn,
         Manual,
-        Schedule
+        Schedule,
+        /// <summary>The configurator's name of Schedule.</summary>
+        BySchedule = Schedule
     }
 }

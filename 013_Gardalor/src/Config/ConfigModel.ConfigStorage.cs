@@ -297,11 +297,11 @@ namespace Gardalor.Config
         /// <summary>The archive records at most ArcRecTemp frames a second (and only independent frames) when enabled.</summary>
         public bool ArcRecTempEnabled { get; set; }
 
-        public double ArcRecTemp { get; set; } = 1;
+        public int ArcRecTemp { get; set; } = 1;
 
         public WeekIntervals ArchiveSheduleWeekIntervals { get; set; }
 
-        public IArchiveLayerThinningSettings ArchiveThinningSettings { get; set; }
+        public ArchiveThinningSettings ArchiveThinningSettings { get; set; } = new ArchiveThinningSettings();
 
         /// <summary>What the device itself tells about it (kept for the clients; not used by the server).</summary>
         public object ExternalDeviceInformation { get; set; }
@@ -356,6 +356,11 @@ namespace Gardalor.Config
         public void RemoveZone(MDZoneDef zone)
         {
             _zones.Remove(zone);
+        }
+
+        public void ClearZones()
+        {
+            _zones.Clear();
         }
     }
 

@@ -18,6 +18,11 @@ namespace Gardalor.Config
         [System.ComponentModel.Description("Configurator.ChannelSettingsEditor.StreamFormatH265")]
         Hevc = 4,
         [System.ComponentModel.Description("Configurator.ChannelSettingsEditor.StreamFormatMxPeg")]
-        MxPeg = 5
+        MxPeg = 5,
+        // The names under which the configurator's editors write these formats.
+        NotSet = NotSelected,
+        Undefined = NotSelected,
+        Mpeg4 = MPEG4_Part2,
+        Mpeg4Stream = MPEG4_Part2
     }
 }

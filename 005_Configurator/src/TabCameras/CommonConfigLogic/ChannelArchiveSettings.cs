@@ -166,5 +166,23 @@ namespace Configurator.TabCameras.CommonConfigLogic
         {
             return this._secChannel.IsArchivingStreamMjpeg();
         }
+
+        // The counts of the validators, for this one channel (1 or 0), as the site's settings count its channels.
+        public int GetCountOfChannelsWithAllowChangeArchiveStream() => Count(this._secChannel.AllowChangeArchiveStream);
+
+        public int GetCountOfChannelsWithArchiveRecTempIsActive() => Count(this._secChannel.ArcRecTempEnabled);
+
+        public int GetCountOfChannelsWithArchiveIsActive() => Count(true);
+
+        public int GetCountOfChannelsWithSelectedStreamForArchive(StreamTypes selectedStreamType) => Count(this._secChannel.ArchiveStreamType == selectedStreamType);
+
+        public int GetCountOfChannelsWithSoundRecIsActive() => Count(this._secChannel.IsSoundRecOn);
+
+        public int GetCountOfChannelsWithArchiveTypeBySchedule() => Count(this._secChannel.ArchiveMode == ChannelArchiveModes.BySchedule);
+
+        public int GetCountOfChannelsWithRecordSpeedIsActive() => Count(this._secChannel.ArcRecTempEnabled);
+
+        /// <summary>Only a channel whose archive is on counts.</summary>
+        private int Count(bool condition) => this._secChannel.ArchiveEnabled && condition ? 1 : 0;
     }
 }

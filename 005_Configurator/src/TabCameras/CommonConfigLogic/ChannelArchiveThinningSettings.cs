@@ -87,6 +87,32 @@ namespace Configurator.TabCameras.CommonConfigLogic
         {
             return this.SecChannel.IsArchivingStreamMjpeg();
         }
+
+        // One channel's values are written to it as they are set: there is nothing left to apply.
+        public void ApplyTextSettings()
+        {
+        }
+
+        public void ApplyArchiveMinDeepnessInDaysSettings()
+        {
+        }
+
+        public void ApplyArchiveMaxDeepnessInDaysSettings()
+        {
+        }
+
+        public void ApplyLayer1EnabledSettings()
+        {
+        }
+
+        public void ApplyLayer2EnabledSettings()
+        {
+        }
+
+        public int GetCountOfChannelsWithArchiveThinningIsActive()
+        {
+            return this.SecChannel.ArchiveEnabled ? 1 : 0;
+        }
         
         private void Layer1SettingsOnSettingsChanged()
         {

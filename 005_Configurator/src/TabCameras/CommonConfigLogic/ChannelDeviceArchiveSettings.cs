@@ -70,5 +70,14 @@ namespace Configurator.TabCameras.CommonConfigLogic
                 SecChannel.SDVideoStabilizationEnabled = value.GetValueOrDefault();
             }
         }
+
+        // The counts of the validators, for this one channel (1 or 0).
+        public int GetCountOfChannelsWithDeviceArchiveIsActive() => this.SecChannel.IsUseDeviceArchive ? 1 : 0;
+
+        public int GetCountOfChannelsWithArchiveStabilizationIsActive() => this.SecChannel.IsUseDeviceArchive && this.SecChannel.SDVideoStabilizationEnabled ? 1 : 0;
+
+        public int GetCountOfChannelsWithArchiveCorrectionIsActive() => this.SecChannel.IsUseDeviceArchive && this.SecChannel.SDVideoCorrectionEnabled ? 1 : 0;
+
+        public int GetCountOfChannelsWithArchiveSyncIsActive() => this.SecChannel.IsUseDeviceArchive && this.SecChannel.DeviceArchiveSynchronization ? 1 : 0;
     }
 }

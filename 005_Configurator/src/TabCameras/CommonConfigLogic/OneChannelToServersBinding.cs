@@ -48,5 +48,12 @@ namespace Configurator.TabCameras.CommonConfigLogic
                 this.BindChannelToReplicationServer();
             }
         }
+
+        // The counts of the validators, for this one channel (1 or 0).
+        public override int GetCountOfChannelsWithEnabledServer() => this._generalServerId.HasValue ? 1 : 0;
+
+        public override int GetCountOfChannelsWithEnabledReservedServer() => this._reservingServerId.HasValue ? 1 : 0;
+
+        public override int GetCountOfChannelsWithEnabledReplicationServer() => this._replicationServerId.HasValue ? 1 : 0;
     }
 }
