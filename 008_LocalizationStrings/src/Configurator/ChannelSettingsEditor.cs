@@ -6,6 +6,10 @@ namespace Localization.Strings.Configurator
     /// </summary>
     public static class ChannelSettingsEditor
     {
+        public static string Camera => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.Camera");
+        public static string Videoserver => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.Videoserver");
+        public static string VideoRegistratorWithLicense => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.VideoRegistratorWithLicense");
+        public static string Doorphone => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.Doorphone");
         public static string AltStreamVideoLabel => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.AltStreamVideoLabel");
         public static string AttentionMdNotEnabledButRecordIsOn => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.AttentionMdNotEnabledButRecordIsOn");
         public static string BrandNotSelected => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.BrandNotSelected");

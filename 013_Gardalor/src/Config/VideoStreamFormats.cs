@@ -23,6 +23,7 @@ namespace Gardalor.Config
         NotSet = NotSelected,
         Undefined = NotSelected,
         Mpeg4 = MPEG4_Part2,
-        Mpeg4Stream = MPEG4_Part2
+        Mpeg4Stream = MPEG4_Part2,
+        Jpeg = MJPEG
     }
 }

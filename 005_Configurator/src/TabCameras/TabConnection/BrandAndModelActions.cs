@@ -35,7 +35,7 @@ namespace Configurator.TabCameras.TabConnection
         /// a fresh copy.
         /// </summary>
         public static Dictionary<StreamTypes, Dictionary<VideoStreamFormats, DeviceParameters>> TryBuildDeviceParametersMap(
-            System.Guid devTypeId, DeviceInfoProvider deviceInfoProvider)
+            System.Guid devTypeId, IDeviceInfoProvider deviceInfoProvider)
         {
             return deviceInfoProvider.GetDeviceParametersMap(devTypeId).ToDictionary(deviceParams => deviceParams.Key,
                 deviceParams => deviceParams.Value);

@@ -6,6 +6,7 @@ using Configurator.SettingsValidator.Connection;
 using GUISDK.Helpers;
 using GUISDK.Validators;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabCameras.TabConnection
 {

@@ -9,6 +9,8 @@ namespace Configurator.TabCameras.TabConnection
 		Camera,
 		VideoServer,
 		Recorder,
-		Doorphone
+		Doorphone,
+		/// <summary>The brand and model selector's name of None (no type found for the channel).</summary>
+		Unknown = None
 	}
 }

@@ -9,6 +9,9 @@ using Localization.Strings.Configurator;
 
 namespace Configurator.TabCameras.TabConnection
 {
+  // The editor's strings (the view Configurator.TabCameras.ChannelSettingsEditor would take the name first).
+  using ChannelSettingsEditor = Localization.Strings.Configurator.ChannelSettingsEditor;
+
   /// <summary>
   /// Orders brand names so that brands of the generic protocol device types come first. Each group
   /// is then sorted alphabetically, ignoring case.
@@ -144,7 +147,7 @@ namespace Configurator.TabCameras.TabConnection
 
 
     public static Dictionary<string, DeviceItemType> GetDevicesTypesWithNameForSelectedBrand
-      (string selectedBrandName, DeviceInfoProvider deviceInfoProvider, IAllDevicesInfo allDevicesInfo)
+      (string selectedBrandName, IDeviceInfoProvider deviceInfoProvider, IAllDevicesInfo allDevicesInfo)
     {
       var deviceTypesList = new Dictionary<string, DeviceItemType>(DeviceTypes.Count);
       var anyVideoServers = false;
@@ -227,7 +230,7 @@ namespace Configurator.TabCameras.TabConnection
     /// A doorphone flag set to true wins. Otherwise the result follows the multi-channel and
     /// recorder license flags. When both flags are set the result is None.
     /// </summary>
-    public static DeviceItemType GetDeviceItemFromModelsBySecChannel(ChannelDefinition chDef,
+    public static DeviceItemType GetDeviceItemFromModelsBySecChannel(IChannelConnectionSettings chDef,
       BasicCameraSettingsVm basicCameraSettingsVm)
     {
       if (basicCameraSettingsVm.IsDoorphone != null)
@@ -258,7 +261,7 @@ namespace Configurator.TabCameras.TabConnection
     /// support them are listed. The final list is sorted ordinally by name.
     /// </summary>
     public static List<ComboboxDeviceItem> GetSelectedSortedModels(string selectedBrandName,
-      DeviceItemType selectedTypeDevice, DeviceInfoProvider deviceInfoProvider, IAllDevicesInfo allDevicesInfo)
+      DeviceItemType selectedTypeDevice, IDeviceInfoProvider deviceInfoProvider, IAllDevicesInfo allDevicesInfo)
     {
       var devModelRefs = allDevicesInfo.GetModelsList(selectedBrandName);
       var resultedList = new List<ComboboxDeviceItem>(devModelRefs.Count);

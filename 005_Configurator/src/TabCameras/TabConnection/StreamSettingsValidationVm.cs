@@ -17,11 +17,11 @@ namespace Configurator.TabCameras.TabConnection
     private readonly AltStreamSettingsValidator _altStreamSettingsValidator;
     private readonly ApplyingChannelsCountValidator _altStreamFormatValidator;
     private readonly ApplyingChannelsCountValidator _mainStreamFormatValidator;
-    private readonly ChannelDefinition _channelConnectionSettings;
+    private readonly IChannelConnectionSettings _channelConnectionSettings;
     private readonly BasicCameraSettingsVm _basicCameraSettingsVm;
 
 
-    public StreamSettingsValidationVm(DeviceInfoProvider deviceInfoProvider, ChannelDefinition channelConnectionSettings, BasicCameraSettingsVm basicCameraSettingsVm)
+    public StreamSettingsValidationVm(DeviceInfoProvider deviceInfoProvider, IChannelConnectionSettings channelConnectionSettings, BasicCameraSettingsVm basicCameraSettingsVm)
     {
       _channelConnectionSettings = channelConnectionSettings;
       _basicCameraSettingsVm = basicCameraSettingsVm;
