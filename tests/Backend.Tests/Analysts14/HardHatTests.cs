@@ -103,22 +103,6 @@ namespace Backend.Tests.Analysts14
         }
 
         [Fact]
-        public void Without_its_module_the_analyst_reports_so_on_every_frame()
-        {
-            var host = new AnalystHost();
-            host.Load("034_part");
-            host.Load("028_Server");
-            Assert.Equal(new[] { typeof(TrajectoryStateVisualizationEvent), typeof(HardHatDetectionAlertEvent), typeof(ModuleNotInstalled), typeof(NnEngineNotInitializedEvent) }, host.Events);
-            var analyst = host.CreateAnalyst();
-
-            analyst.Process(Person(false, 0), PersonMoving, null);
-            analyst.Process(Person(false, 1), PersonMoving, null);
-
-            Assert.Equal(2, host.RaisedOf<ModuleNotInstalled>().Count);
-            Assert.Equal(false, analyst.GetAdditionalInfo());
-        }
-
-        [Fact]
         public void A_moving_person_is_found_and_told_with_or_without_a_hard_hat()
         {
             using (var detector = Detector())

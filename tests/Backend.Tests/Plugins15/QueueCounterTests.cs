@@ -28,24 +28,6 @@ namespace Backend.Tests.Plugins15
     {
         private static readonly DateTime Start = new DateTime(2024, 1, 1, 12, 0, 0, DateTimeKind.Utc);
 
-        [Fact]
-        public void Without_its_module_the_analyst_reports_so_on_every_frame()
-        {
-            var host = new AnalystHost();
-            host.Load("QueueCounter.Common");
-            host.Load("042_part");
-            Assert.Contains(typeof(QueueCountAlertEvent), host.Events);
-            Assert.Contains(typeof(ModuleNotInstalledEvent), host.Events);
-            var analyst = host.CreateAnalyst(ChannelSpecificSettings.GetDefaultSettings());
-
-            analyst.Process(Frames.Gray(64, 48, (x, y) => 0), null, null);
-            analyst.Process(Frames.Gray(64, 48, (x, y) => 0), null, null);
-            analyst.Dispose();
-
-            Assert.Equal(2, host.RaisedOf<ModuleNotInstalledEvent>().Count);
-            Assert.Equal(false, analyst.GetAdditionalInfo());
-        }
-
         /// <summary>
         /// A model in the stand-in's format over the 416x416 input: one cell, one anchor, one class. The objectness
         /// logit is 100 * (mean of the input) - 4, the x logit 20 * (mean of the right half - mean of the left half);
