@@ -17,7 +17,7 @@ namespace Backend.Tests.Plugins15
     /// </summary>
     public class BeltaNoTests
     {
-        private sealed class Service : IDisposable
+        internal sealed class Service : IDisposable
         {
             private readonly Process _process;
             private readonly List<string> _answered = new List<string>();
