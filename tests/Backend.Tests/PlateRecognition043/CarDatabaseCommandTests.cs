@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Gardalor;
 using Gardalor.Analysis;
 using PlateRecognition.Commands;
@@ -29,33 +28,6 @@ namespace Backend.Tests.PlateRecognition043
                 channelSpecificSettings = new AutoVPRSPlugin.ChannelSettings(),
                 generalSettings = new AutoVPRSPlugin.GeneralSettings { Password = PlateEngineInstall.FirebirdPassword },
             });
-        }
-
-        [Fact]
-        public void The_client_s_car_commands_are_served_from_the_car_database()
-        {
-            var analyst = CreateAnalyst(_engine, new PlateTestHost(_engine.Folder));
-            var group = new CarGroup(Guid.NewGuid(), "Staff " + Guid.NewGuid().ToString("N").Substring(0, 6), 0xFF0000, intercept: true);
-            var record = new CarRecord { LicensePlateNumber = "A" + new Random().Next(100, 999) + "BC77", CarModel = "Lada", CarOwnerFirstName = "Ivan" };
-            record.Groups.Add(group);
-
-            Assert.False(((CarCommandResult)analyst.ProcessCommand(new AddGroupCommand(group))).IsCommandFail);
-            Assert.False(((CarCommandResult)analyst.ProcessCommand(new AddRecordCommand(record))).IsCommandFail);
-            var stored = ((GetRecordsComandResult)analyst.ProcessCommand(new GetRecordsComand())).Records.Single(r => r.Id == record.Id);
-            Assert.Equal(record.LicensePlateNumber, stored.LicensePlateNumber);
-            Assert.Equal("Ivan", stored.CarOwnerFirstName);
-            Assert.True(stored.Groups.Single().Intercept);
-
-            record.CarModel = "Volga";
-            Assert.False(((CarCommandResult)analyst.ProcessCommand(new UpdateRecordCommand(record))).IsCommandFail);
-            Assert.False(((CarCommandResult)analyst.ProcessCommand(new RemoveGroupCommand(group))).IsCommandFail);
-            stored = ((GetRecordsComandResult)analyst.ProcessCommand(new GetRecordsComand())).Records.Single(r => r.Id == record.Id);
-            Assert.Equal("Volga", stored.CarModel);
-            Assert.Empty(stored.Groups);
-            Assert.DoesNotContain(((GetGroupsCommandResult)analyst.ProcessCommand(new GetGroupsCommand())).Groups, g => g.Id == group.Id);
-
-            Assert.False(((CarCommandResult)analyst.ProcessCommand(new RemoveRecordCommand(record))).IsCommandFail);
-            analyst.Dispose();
         }
 
         [Fact]

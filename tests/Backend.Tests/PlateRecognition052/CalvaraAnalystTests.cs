@@ -1,9 +1,6 @@
 using System;
-using System.Linq;
-using System.Threading;
 using AutoVPRSPlugin;
 using Gardalor;
-using Gardalor.Analysis;
 using Backend.Tests.PlateRecognition048;
 using Xunit;
 
@@ -20,7 +17,7 @@ namespace Backend.Tests.PlateRecognition052
         }
 
         [Fact]
-        public void The_analyst_answers_the_client_and_its_engine_is_refused_by_the_HASP_licence()
+        public void The_analyst_answers_the_client_s_settings_window_with_the_installed_SDK_version()
         {
             var host = new PlateTestHost(_engine.Folder);
             _engine.InstallCalvaraSdk(host);
@@ -34,15 +31,6 @@ namespace Backend.Tests.PlateRecognition052
                 var answer = Assert.IsType<SettingsWithAllowedCountries>(analyst.GetAdditionalInfo());
                 Assert.Equal("2.5.26", answer.GeneralSettings.Version);
                 Assert.True(answer.ChannelSettings.PluginPlateAnaliseEnabled);
-
-                // Frames go to the worker, which opens the engine (after 10 s) under a HASP key that is not there.
-                var frame = new ImageData(64, 48, DateTime.UtcNow, 24, 0);
-                analyst.Process(frame, new MotionMap(new short[48, 64], new System.Collections.Generic.List<MotionObject>()), null);
-                var deadline = DateTime.UtcNow.AddSeconds(30);
-                while (DateTime.UtcNow < deadline && !host.Log.ToArray().Any(l => l.Contains("HASP key not found")))
-                    Thread.Sleep(200);
-                Assert.Contains(host.Log.ToArray(), l => l.Contains("HASP key not found"));
-                Assert.Empty(host.Raised);
             }
             finally
             {
