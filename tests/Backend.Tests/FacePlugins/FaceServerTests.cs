@@ -2,7 +2,8 @@ using System;
 using System.IO;
 using Backend.Tests.MainServer041;
 using Backend.Tests.PlatePlugins;
-using FaceRecognition.Commands;
+using FaceRecognition.Client;
+using FaceRecognition.Client.Common;
 using FaceRecognition.Settings;
 using Gardalor.Util;
 using Microsoft.Win32;
@@ -14,7 +15,7 @@ namespace Backend.Tests.FacePlugins
     /// <summary>
     /// The face plug-ins in the main server (behind its licence check, MainServer041's LicensedServer): the common
     /// plug-in (012) and the 3DiVi plug-in (026, over 031's analyst and the stand-in engine) loaded by its plug-in host,
-    /// the 3DiVi analyst created by a channel on the stand-in camera, and a client's face command sent to it.
+    /// the 3DiVi analyst created by a channel on the stand-in camera, and the face database window's command sent to it.
     /// </summary>
     [Collection("Face plug-in logger")]
     public class FaceServerTests : IDisposable
@@ -54,8 +55,10 @@ namespace Backend.Tests.FacePlugins
                     Assert.Contains("Plug-in FaceRecognition.Common", log);
                     Assert.Contains("no valid licence", log);
 
-                    var groups = Assert.IsType<GetGroupsCommandResult>(ServerPlugins.SendCommand(server, ThreeDiVi, channel.Id, new GetGroupsCommand()));
-                    Assert.True(groups.IsModuleLoadingFail);
+                    // The face database window's call: the analyst answers as a module that did not load, a licence error to the client.
+                    var faces = new FaceDatabaseRemoteProvider(ThreeDiVi, ServerPlugins.ClientToolSet(server), channel.Id);
+                    var refused = Assert.Throws<AggregateException>(() => faces.GetGroupsAsync().Wait());
+                    Assert.IsType<FaceCommandLicenseException>(refused.InnerException);
                     Assert.True(server.Server.AnalysedFrames(channel.Id) > 0);
                     Assert.Empty(server.Server.ArchivedEvents(channel.Id));
                 }

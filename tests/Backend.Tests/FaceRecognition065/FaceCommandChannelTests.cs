@@ -89,14 +89,9 @@ namespace Backend.Tests.FaceRecognition065
         }
 
         [Fact]
-        public void AModuleThatDidNotLoadIsALicenceErrorAndNoFaceChannelIsAConnectionError()
+        public void AnAnalystWithoutAFaceChannelIsAConnectionError()
         {
-            _server.Shutdown();
-
-            var licence = Assert.Throws<AggregateException>(() => new FaceDatabaseRemoteProvider(ThreeDiVi, _client, Guid.Empty).GetGroupsAsync().Wait());
             var connection = Assert.Throws<AggregateException>(() => new FaceDatabaseRemoteProvider(Guid.NewGuid(), _client, Guid.Empty).GetGroupsAsync().Wait());
-
-            Assert.IsType<FaceCommandLicenseException>(licence.InnerException);
             Assert.IsType<FaceCommandConnectionException>(connection.InnerException);
         }
     }

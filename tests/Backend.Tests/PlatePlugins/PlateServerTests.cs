@@ -5,7 +5,8 @@ using Backend.Tests.MainServer041;
 using Backend.Tests.PlateRecognition048;
 using Gardalor.Config;
 using Gardalor.Util;
-using PlateRecognition.Commands;
+using PlateRecognition.Client;
+using PlateRecognition.Client.Common;
 using PlateRecognition.Common;
 using PlateRecognition.Common.Settings.AutoMarshal;
 using Xunit;
@@ -76,21 +77,23 @@ namespace Backend.Tests.PlatePlugins
                 CarDatabaseFolder();
                 using (var server = new LicensedServer(folder))
                 {
-                    Func<object, object> send = command => ServerPlugins.SendCommand(server, Calvara, channel.Id, command);
+                    var cars = new CarDatabaseRemoteProvider(channel.Id, Calvara, ServerPlugins.ClientToolSet(server));
                     var group = new CarGroup(Guid.NewGuid(), "Staff " + Guid.NewGuid().ToString("N").Substring(0, 6), 0xFF0000, intercept: true);
                     var record = new CarRecord { LicensePlateNumber = "A" + new Random().Next(100, 999) + "BC77", CarModel = "Lada", CarOwnerFirstName = "Ivan" };
                     record.Groups.Add(group);
 
-                    Assert.False(((CarCommandResult)send(new AddGroupCommand(group))).IsCommandFail);
-                    Assert.False(((CarCommandResult)send(new AddRecordCommand(record))).IsCommandFail);
+                    cars.AddGroupAsync(group).Wait();
+                    cars.AddRecordAsync(record).Wait();
                     record.CarModel = "Volga";
-                    Assert.False(((CarCommandResult)send(new UpdateRecordCommand(record))).IsCommandFail);
-                    Assert.False(((CarCommandResult)send(new RemoveGroupCommand(group))).IsCommandFail);
-                    var stored = ((GetRecordsComandResult)send(new GetRecordsComand())).Records.Single(r => r.Id == record.Id);
+                    cars.UpdateRecordAsync(record).Wait();
+                    cars.RemoveGroupAsync(group).Wait();
+                    var stored = cars.GetRecordsAsync().Result.Single(r => r.Id == record.Id);
                     Assert.Equal(new[] { record.LicensePlateNumber, "Ivan", "Volga" }, new[] { stored.LicensePlateNumber, stored.CarOwnerFirstName, stored.CarModel });
                     Assert.Empty(stored.Groups);
-                    Assert.DoesNotContain(((GetGroupsCommandResult)send(new GetGroupsCommand())).Groups, g => g.Id == group.Id);
-                    Assert.False(((CarCommandResult)send(new RemoveRecordCommand(record))).IsCommandFail);
+                    Assert.DoesNotContain(cars.GetGroupsAsync().Result, g => g.Id == group.Id);
+                    cars.RemoveRecordAsync(record).Wait();
+                    var again = Assert.Throws<AggregateException>(() => cars.RemoveRecordAsync(record).Wait());
+                    Assert.IsType<CarCommandProcessingException>(again.InnerException);
                 }
             }
         }
