@@ -48,7 +48,7 @@ namespace Gardalor
             GroupName = groupName;
         }
 
-        public int MaxItemsSize { get; private set; }
+        public int MaxItemsSize { get; protected set; }
 
         public string GroupName { get; set; }
 
