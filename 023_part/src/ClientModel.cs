@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Gardalor.RealTimeFrameProviding;
 
@@ -25,4 +26,21 @@ internal static class EnumDescriptionHelper
         var attribute = field == null ? null : (System.ComponentModel.DescriptionAttribute)System.Attribute.GetCustomAttribute(field, typeof(System.ComponentModel.DescriptionAttribute));
         return attribute != null ? attribute.Description : value.ToString();
     }
+}
+
+/// <summary>
+/// The program's subscriptions to the system's events, and the events it raises (system events to the system-events
+/// channel, a channel's events to that channel).
+/// </summary>
+public interface ISystemEventSubscriptionManager
+{
+    void GenerateCoreEventOnServer(CoreEvent coreEvent);
+
+    void SubscribeSystemEvent(Guid subscriberId, Type systemEventType, NewChannelEventEventHandler handler);
+
+    void SubscribeSystemEvent(Guid subscriberId, NewChannelEventEventHandler handler);
+
+    void UnsubscribeSystemEvent(Guid subscriberId);
+
+    void UnsubscribeAll();
 }

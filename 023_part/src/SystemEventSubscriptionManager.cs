@@ -13,7 +13,7 @@ public class SystemEventSubscriptionManager : ISystemEventSubscriptionManager
 
     readonly object _syncRoot = new object();
 
-    public SystemEventSubscriptionManager(IRtChannelsController rtChannelsController, RealTimeSystemEventsChannel clientRealTimeSystemEventsChannel)
+    public SystemEventSubscriptionManager(IRtChannelsController rtChannelsController, ClientRealTimeSystemEventsChannel clientRealTimeSystemEventsChannel)
     {
         if (rtChannelsController == null)
             throw new ArgumentNullException(nameof(rtChannelsController));
@@ -30,7 +30,7 @@ public class SystemEventSubscriptionManager : ISystemEventSubscriptionManager
 	/// </summary>
 	public void GenerateCoreEventOnServer(CoreEvent coreEvent)
 	{
-		if (coreEvent.IsSystemEvent())
+		if (coreEvent.IsSystemEvent)
 		{
 			lock(_syncRoot)
 			{
