@@ -4,13 +4,17 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using Backend.Tests.ClientServer009;
+using Gardalor.ClientServer;
 using Gardalor.Config;
+using Gardalor.ConfigProviding;
 using Gardalor.Monitoring;
 using Xunit;
 using ZalmeFen.Json;
 
 namespace Backend.Tests.Libraries16
 {
+    [Collection("ServerContext009")]
     public class Monitoring054Tests
     {
         private sealed class Sink : IMonitoringSink
@@ -44,18 +48,24 @@ namespace Backend.Tests.Libraries16
         [Fact]
         public void Poller_hands_the_servers_serverinfo_to_the_sink()
         {
-            var id = Guid.NewGuid();
-            using (var server = Server("{\"ServerId\":\"" + id + "\",\"ServerName\":\"Main\",\"ServerVersion\":\"7.1\"}"))
+            // The server's own /serverinfo processor through the server's dispatcher, on localhost as the agent asks.
+            using (var server = new TestServer())
+            using (var local = new LoopbackHttp(c => server.Dispatcher.ProcessHttpRequest(c)))
             {
+                var serverId = Guid.NewGuid();
+                ServerContext.Initialize(serverId, server.States);
+                server.Services[typeof(ISingleServerConfigReader)] = new TestSingleServerConfig(server);
+                server.Config.Servers.Add(new SecServer { Id = serverId, Name = "Main", Port = local.Port });
+                server.Config.MonitoringInfo.MonitoringIsEnabled = true;
                 var sink = new Sink();
-                var config = Config(server.Port, true);
-                new ServerInfoPoller(sink, new MonitoringPolicy(() => config)).Start();
+                new ServerInfoPoller(sink, new MonitoringPolicy(() => server.Config)).Start();
 
                 ServerMonitoringInfo info;
                 Assert.True(sink.ServerInfos.TryTake(out info, 10000));
-                Assert.Equal(id, info.ServerId);
+                Assert.NotNull(info);
+                Assert.Equal(serverId, info.ServerId);
                 Assert.Equal("Main", info.ServerName);
-                Assert.Equal("7.1", info.ServerVersion);
+                Assert.Equal(ApplicationInfo.GetVersionInfo().GetFullVersion(), info.ServerVersion);
             }
         }
 
