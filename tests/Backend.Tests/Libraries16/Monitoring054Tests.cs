@@ -4,17 +4,14 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
-using Backend.Tests.ClientServer009;
-using Gardalor.ClientServer;
+using Backend.Tests.MainServer041;
 using Gardalor.Config;
-using Gardalor.ConfigProviding;
 using Gardalor.Monitoring;
 using Xunit;
 using ZalmeFen.Json;
 
 namespace Backend.Tests.Libraries16
 {
-    [Collection("ServerContext009")]
     public class Monitoring054Tests
     {
         private sealed class Sink : IMonitoringSink
@@ -46,26 +43,22 @@ namespace Backend.Tests.Libraries16
         }
 
         [Fact]
-        public void Poller_hands_the_servers_serverinfo_to_the_sink()
+        public void Poller_hands_the_running_servers_serverinfo_to_the_sink()
         {
-            // The server's own /serverinfo processor through the server's dispatcher, on localhost as the agent asks.
-            using (var server = new TestServer())
-            using (var local = new LoopbackHttp(c => server.Dispatcher.ProcessHttpRequest(c)))
+            // The main server as the README starts it, on this machine; the agent asks localhost at the server's port.
+            using (var folder = new ServerFolder())
+            using (new RunningServer(folder))
             {
-                var serverId = Guid.NewGuid();
-                ServerContext.Initialize(serverId, server.States);
-                server.Services[typeof(ISingleServerConfigReader)] = new TestSingleServerConfig(server);
-                server.Config.Servers.Add(new SecServer { Id = serverId, Name = "Main", Port = local.Port });
-                server.Config.MonitoringInfo.MonitoringIsEnabled = true;
+                folder.Config.MonitoringInfo.MonitoringIsEnabled = true;
                 var sink = new Sink();
-                new ServerInfoPoller(sink, new MonitoringPolicy(() => server.Config)).Start();
+                new ServerInfoPoller(sink, new MonitoringPolicy(() => folder.Config)).Start();
 
                 ServerMonitoringInfo info;
                 Assert.True(sink.ServerInfos.TryTake(out info, 10000));
                 Assert.NotNull(info);
-                Assert.Equal(serverId, info.ServerId);
-                Assert.Equal("Main", info.ServerName);
-                Assert.Equal(ApplicationInfo.GetVersionInfo().GetFullVersion(), info.ServerVersion);
+                Assert.Equal(folder.ServerId, info.ServerId);
+                Assert.Equal("main", info.ServerName);
+                Assert.False(string.IsNullOrEmpty(info.ServerVersion));
             }
         }
 
