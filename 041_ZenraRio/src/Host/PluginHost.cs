@@ -26,7 +26,7 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
 
     private static readonly object InstanceSync = new object();
     private static PluginHost _instance;
-    private static readonly string[] ClientAssemblies = { "PresentationFramework", "PresentationCore", "GUI", "GUISDK" };
+    private static readonly string[] ClientAssemblies = { "PresentationFramework", "PresentationCore", "GUI" };
 
     private readonly IMcLogger _logger = global::Logger.CreateLogger("Plugins");
     private readonly PluginPushChannel _pushChannel = new PluginPushChannel();
@@ -59,7 +59,7 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
     /// <summary>The server's (and common) plug-ins, in the order they were loaded.</summary>
     public List<IPlugin> Plugins { get; } = new List<IPlugin>();
 
-    /// <summary>The client plug-ins found in the folder (not initialized by the server).</summary>
+    /// <summary>The plug-ins of the folder whose assemblies hold a client half.</summary>
     public List<Type> ClientPlugins { get; } = new List<Type>();
 
     public Dictionary<Guid, Type> MotionDetectors { get; } = new Dictionary<Guid, Type>();
@@ -116,19 +116,17 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
         }
     }
 
-    /// <summary>Creates and initializes each plug-in class of the assembly (a client one is only recorded).</summary>
+    /// <summary>Creates and initializes each plug-in class of the assembly (those of an assembly with a client half are recorded as client plug-ins too).</summary>
     public void LoadPlugins(Assembly assembly)
     {
         bool isClient = assembly.GetReferencedAssemblies().Any(r => ClientAssemblies.Contains(r.Name));
         foreach (var type in GetLoadableTypes(assembly))
         {
-            if (type.IsAbstract || type.IsInterface || !typeof(IPlugin).IsAssignableFrom(type))
+            if (type.IsAbstract || type.IsInterface || !IsPlugin(type))
                 continue;
+            // A plug-in whose one assembly holds its client half too registers both; the server keeps what it runs.
             if (isClient)
-            {
                 ClientPlugins.Add(type);
-                continue;
-            }
             try
             {
                 var plugin = (IPlugin)Activator.CreateInstance(type, true);
@@ -142,6 +140,19 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
             {
                 _logger.LogException(e, "Plug-in " + type.FullName + " did not start");
             }
+        }
+    }
+
+    /// <summary>Whether the type implements IPlugin; a type whose interfaces cannot load (WPF under Mono) is none.</summary>
+    private static bool IsPlugin(Type type)
+    {
+        try
+        {
+            return type.GetInterfaces().Contains(typeof(IPlugin));
+        }
+        catch (Exception)
+        {
+            return false;
         }
     }
 

@@ -15,7 +15,7 @@ namespace Backend.Tests.PeopleCounting003
     {
         private static readonly Guid PeopleCounter = new Guid("3FD6A594-8795-44F9-B1E1-8D53112E518C");
 
-        [Fact(Skip = "waits for 041's plug-in host to start plug-ins whose one assembly holds server and WPF client (see wt-plugB's report)")]
+        [Fact]
         public void The_analyst_on_a_channel_counts_a_person_crossing_its_line_into_the_archive_of_events()
         {
             using (var folder = new ServerFolder())

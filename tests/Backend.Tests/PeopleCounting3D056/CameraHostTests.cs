@@ -16,7 +16,7 @@ namespace Backend.Tests.PeopleCounting3D056
     {
         private static readonly Guid PeopleCounter3D = new Guid("19E81851-F745-4F71-AE70-1D4B7BC3900B");
 
-        [Fact(Skip = "waits for 041's plug-in host to start server plug-ins that reference GUISDK (see wt-plugB's report)")]
+        [Fact]
         public void The_analyst_on_a_channel_turns_the_camera_s_counts_into_events_in_the_archive_of_events()
         {
             using (var folder = new ServerFolder())

@@ -34,7 +34,7 @@ namespace Backend.Tests.Plugins15
             File.Copy(file + ".tmp", file, true);
         }
 
-        [Fact(Skip = "waits for 041's plug-in host to start server plug-ins that reference GUISDK (see wt-plugB's report)")]
+        [Fact]
         public void A_bag_left_in_view_and_motion_in_a_zone_reach_the_archive_of_events()
         {
             using (var folder = new ServerFolder())

@@ -12,7 +12,7 @@ namespace Backend.Tests.Plugins15
     /// <summary>The access-control plug-in (061) loaded by the main server's plug-in host, its event processor attached to a channel and following the service's stand-in.</summary>
     public class BeltaNoHostTests
     {
-        [Fact(Skip = "waits for 041's plug-in host to start server plug-ins that reference GUISDK (see wt-plugB's report)")]
+        [Fact]
         public void The_processor_on_a_channel_turns_a_new_log_entry_into_an_event_in_the_archive_of_events()
         {
             var processorId = typeof(BeltaNoEvent).Assembly.GetType("MiteNo.BeltaNoEventProcessor").GUID;
