@@ -7,6 +7,7 @@ namespace Configurator.Diagnostic
     using ConnectionStatus;
     using LogVisualizer.ViewModel;
     using Localization;
+    using Strings = Localization.Strings;
     using StatisticCollector;
     using StatisticCollector.Model;
     using StatisticCollector.ViewModel;
@@ -58,10 +59,10 @@ namespace Configurator.Diagnostic
                 throw new ArgumentNullException("descriptionsProvider");
             }
             
-            // The settings must hold NvrChannelGeneralSettings, because the ports to check come
+            // The settings must hold ChannelGeneralSettings, because the ports to check come
             // from its SecChannel. A null channelConnectionSettings throws NullReferenceException
             // here.
-            var generalSettings = channelConnectionSettings.ChannelGeneralSettings as NvrChannelGeneralSettings;
+            var generalSettings = channelConnectionSettings.ChannelGeneralSettings as ChannelGeneralSettings;
             if (generalSettings == null)
             {
                 throw new GardalorException("expected ChannelConnectionSettings");
@@ -208,8 +209,8 @@ namespace Configurator.Diagnostic
         private void OnPortsDescriptionsChanged()
         {
             // This repeats the constructor's type check. A settings object that no longer holds
-            // NvrChannelGeneralSettings throws from inside the provider's event.
-            var generalSettings = _channelConnectionSettings.ChannelGeneralSettings as NvrChannelGeneralSettings;
+            // ChannelGeneralSettings throws from inside the provider's event.
+            var generalSettings = _channelConnectionSettings.ChannelGeneralSettings as ChannelGeneralSettings;
             if (generalSettings == null)
             {
                 throw new GardalorException("expected ChannelConnectionSettings");

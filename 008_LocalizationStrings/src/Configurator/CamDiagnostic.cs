@@ -22,6 +22,17 @@ namespace Localization.Strings.Configurator
             public static string AuthorizedError => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.ConnectionStatus.AuthorizedError");
         }
 
+        public static class StreamTypeNames
+        {
+            public static string Alarm => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.StreamTypeNames.Alarm");
+            public static string AlternativeSound => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.StreamTypeNames.AlternativeSound");
+            public static string AlternativeVideo => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.StreamTypeNames.AlternativeVideo");
+            public static string MainSound => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.StreamTypeNames.MainSound");
+            public static string MainVideo => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.StreamTypeNames.MainVideo");
+            public static string MotionDetector => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.StreamTypeNames.MotionDetector");
+            public static string OutputSound => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.StreamTypeNames.OutputSound");
+        }
+
         public static class LogVisualizer
         {
             public static string ConnectionUnknownErrorAdvice => LocalizationManager.Instance.Translate("Configurator.CamDiagnostic.LogVisualizer.ConnectionUnknownErrorAdvice");

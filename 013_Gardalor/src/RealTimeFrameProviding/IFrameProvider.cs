@@ -78,5 +78,12 @@ namespace Gardalor.IpDevices
         Alternative = AlternativeVideo,
         /// <summary>The stream of a camera's own analytics scenarios (it carries the control port on such cameras).</summary>
         SupercameraScenariosSubStream = 512,
+        /// <summary>The names that the configurator's connection log gives the streams.</summary>
+        VideoStreaming = MainVideo,
+        SecondVideoStreaming = AlternativeVideo,
+        AudioStreaming = MainSound,
+        SecondAudioStreaming = AlternativeSound,
+        MotionDetector = MotionDetection,
+        Alarm = IO,
     }
 }

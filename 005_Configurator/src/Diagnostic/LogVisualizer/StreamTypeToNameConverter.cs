@@ -1,5 +1,5 @@
 using Gardalor.IpDevices;
-using Localization.Strings.Configurator.CamDiagnostic;
+using static Localization.Strings.Configurator.CamDiagnostic;
 
 namespace Configurator.Diagnostic.LogVisualizer
 {

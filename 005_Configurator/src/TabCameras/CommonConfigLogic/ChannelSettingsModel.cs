@@ -134,6 +134,12 @@ internal class ChannelGeneralSettings : Configurator.IChannelGeneralSettings
         _secChannel = secChannel;
     }
 
+    /// <summary>The channel itself (the connection diagnostics check its ports).</summary>
+    public SecChannel SecChannel
+    {
+        get { return _secChannel; }
+    }
+
     public Guid Id
     {
         get { return _secChannel.Id; }

@@ -4,7 +4,6 @@ using Configurator.Diagnostic.LogVisualizer.View;
 using Configurator.TabCameras.NetworkPortsSetup;
 using Configurator.TabCameras.NetworkPortsSetup.Model;
 using GUISDK.GuiEngine;
-using GUISDK.GuiEngine.NewControls;
 
 namespace Configurator.Diagnostic.LogVisualizer.ViewModel
 {

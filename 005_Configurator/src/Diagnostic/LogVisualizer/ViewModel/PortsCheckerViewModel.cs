@@ -54,7 +54,7 @@ namespace Configurator.Diagnostic.LogVisualizer.ViewModel
         }
 
         /// <summary>
-        /// Rebuilds the list from scratch each time the descriptions change. Only GeneralSes
+        /// Rebuilds the list from scratch each time the descriptions change. Only ChannelGeneralSettings
         /// settings are handled; for any other settings type the list is left empty.
         /// </summary>
         private void OnPortsDescriptionsChanged()
@@ -63,7 +63,7 @@ namespace Configurator.Diagnostic.LogVisualizer.ViewModel
             {
                 PortsStatus.Clear();
             }
-            var generalSes = _channelConnectionSettings.ChannelGeneralSettings as GeneralSes;
+            var generalSes = _channelConnectionSettings.ChannelGeneralSettings as ChannelGeneralSettings;
             if (generalSes == null)
             {
                 return;
