@@ -19,6 +19,14 @@ namespace Gardalor
         NotConnected,
         /// <summary>The server runs in service mode.</summary>
         Service,
+        /// <summary>The archive's files are damaged.</summary>
+        ArchiveFilesCorrupted,
+        /// <summary>The server's configuration could not be taken.</summary>
+        ConfigError,
+        /// <summary>The server's licence check failed.</summary>
+        LicenseError,
+        Disabled,
+        ReadError,
         /// <summary>The client's name of a running server.</summary>
         Normal = Started,
     }

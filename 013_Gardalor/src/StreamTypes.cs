@@ -14,11 +14,15 @@ namespace Gardalor
 
     public enum StreamTypes
     {
+        /// <summary>No stream is named (a PTZ command measured against no particular stream).</summary>
+        Undefined = -1,
+
         Main = 0,
         Alternative = 1,
 
         /// <summary>The names that the configurator and the sub-stream parameters use.</summary>
         MainStream = Main,
-        AlternativeStream = Alternative
+        AlternativeStream = Alternative,
+        Alt = Alternative
     }
 }

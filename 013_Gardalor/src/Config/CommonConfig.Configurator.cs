@@ -28,6 +28,11 @@ namespace Gardalor.Config
             get { return SecMaps.Count; }
         }
 
+        public User GetUserById(Guid userId)
+        {
+            return Users.FirstOrDefault(u => u.Id == userId);
+        }
+
         public UserGroup GetGroupById(Guid groupId)
         {
             return UserGroups.FirstOrDefault(g => g.Id == groupId);
@@ -80,6 +85,52 @@ namespace Gardalor.Config
             var channel = ChannelsConfig.GetChannel(channelId);
             if (channel != null)
                 channel.ServerId = serverId;
+        }
+
+        public void UnbindChannelFromServer(Guid channelId)
+        {
+            BindChannelToServer(channelId, Guid.Empty);
+        }
+
+        /// <summary>The server that runs the channel while its own server is down.</summary>
+        public void BindChannelToReservedServer(Guid channelId, Guid serverId)
+        {
+            GetBindings(channelId).ReservedServerId = serverId;
+        }
+
+        public void UnbindChannelFromReservedServer(Guid channelId)
+        {
+            GetBindings(channelId).ReservedServerId = Guid.Empty;
+        }
+
+        /// <summary>The server that keeps a copy of the channel's archive.</summary>
+        public void BindChannelToReplicationServer(Guid channelId, Guid serverId)
+        {
+            GetBindings(channelId).ReplicationServerId = serverId;
+        }
+
+        public void UnbindChannelFromReplicationServer(Guid channelId)
+        {
+            GetBindings(channelId).ReplicationServerId = Guid.Empty;
+        }
+
+        /// <summary>A copy of the whole configuration that shares nothing with it.</summary>
+        public CommonConfig GetDeepCopy()
+        {
+            using (var stream = new System.IO.MemoryStream())
+            {
+                var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                formatter.Serialize(stream, this);
+                stream.Position = 0;
+                return (CommonConfig)formatter.Deserialize(stream);
+            }
+        }
+
+        /// <summary>Recomputes the settings hash of every channel (to tell later which channels changed).</summary>
+        public void UpdateHashStringsOfAllChannels()
+        {
+            foreach (var channel in ChannelsConfig.SecChannels)
+                channel.UpdateHashString();
         }
 
         /// <summary>The server after the given one in the list of servers, the first after the last.</summary>
@@ -203,11 +254,54 @@ namespace Gardalor.Config
         /// <summary>The loud sound detector runs on the channel's sound.</summary>
         public bool SoundDetectorEnable { get; set; }
 
+        /// <summary>The hash of the channel's settings when UpdateHashString last ran.</summary>
+        public string HashString { get; set; }
+
+        /// <summary>Hashes the channel's serialized settings (the hash itself left out) into HashString.</summary>
+        public void UpdateHashString()
+        {
+            var previous = HashString;
+            HashString = null;
+            try
+            {
+                using (var stream = new System.IO.MemoryStream())
+                {
+                    new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, this);
+                    using (var md5 = System.Security.Cryptography.MD5.Create())
+                        previous = Convert.ToBase64String(md5.ComputeHash(stream.ToArray()));
+                }
+            }
+            finally
+            {
+                HashString = previous;
+            }
+        }
+
         /// <summary>Whether the analytics plug-in of that id (a Guid string) is attached to the channel.</summary>
         public bool IsAttachedAnalyst(string analystId)
         {
             var id = new Guid(analystId);
             return AttachedAnalysts != null && AttachedAnalysts.Contains(id);
+        }
+    }
+
+    public partial class User
+    {
+        public string Comment { get; set; }
+
+        /// <summary>The domain authenticates the user (an Active Directory user or group).</summary>
+        public virtual bool IsExternal
+        {
+            get { return false; }
+        }
+
+        /// <summary>When the user was entered, in UTC.</summary>
+        public DateTime? CreationDateUtc { get; set; }
+
+        /// <summary>The creation date as the user's culture writes it (empty when unknown).</summary>
+        public string CreationDateUtcInCurrentCulture
+        {
+            get { return CreationDateUtc.HasValue ? CreationDateUtc.Value.ToString(System.Globalization.CultureInfo.CurrentCulture) : string.Empty; }
         }
     }
 
@@ -264,6 +358,23 @@ namespace Gardalor.Config
         public bool IsOperator
         {
             get { return !CanConfigure; }
+        }
+
+        /// <summary>Configures only what it is given (CanConfigure without FullConfigAccess).</summary>
+        public bool IsJuniorAdmin
+        {
+            get { return CanConfigure && !FullConfigAccess; }
+        }
+
+        public void AllowPlan(Guid planId)
+        {
+            ForbiddenPlans.Remove(planId);
+        }
+
+        public void ForbidPlan(Guid planId)
+        {
+            if (!ForbiddenPlans.Contains(planId))
+                ForbiddenPlans.Add(planId);
         }
     }
 

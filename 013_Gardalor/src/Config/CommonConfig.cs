@@ -71,7 +71,6 @@ namespace Gardalor.Config
         public string Ip { get; set; }
 
         public int Port { get; set; }
-
     }
 
     /// <summary>The channels of the configuration, each bound to the server that runs it.</summary>

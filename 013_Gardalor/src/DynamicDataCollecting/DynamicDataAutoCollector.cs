@@ -20,6 +20,9 @@ namespace Gardalor.DynamicDataCollecting
 
         /// <summary>A copy of the last data of each source that answered.</summary>
         Dictionary<Guid, T> CollectedDataMap();
+
+        /// <summary>Reads every source once now, besides the regular period.</summary>
+        System.Threading.Tasks.Task CollectDataAsync();
     }
 
     /// <summary>
@@ -65,6 +68,43 @@ namespace Gardalor.DynamicDataCollecting
         {
             lock (_data)
                 return new Dictionary<Guid, T>(_data);
+        }
+
+        public System.Threading.Tasks.Task CollectDataAsync()
+        {
+            return System.Threading.Tasks.Task.Run(() =>
+            {
+                foreach (var sourceId in _receiver.Sources)
+                    Collect(sourceId);
+            });
+        }
+
+        private void Collect(Guid sourceId)
+        {
+            T data = null;
+            try
+            {
+                data = _receiver.ReceiveData(sourceId);
+            }
+            catch (Exception exc)
+            {
+                Logger.LogException(exc, "DynamicDataAutoCollector: source " + sourceId);
+            }
+            lock (_data)
+            {
+                if (data == null)
+                    _data.Remove(sourceId);
+                else
+                    _data[sourceId] = data;
+            }
+            try
+            {
+                DataUpdated?.Invoke(sourceId);
+            }
+            catch (Exception exc)
+            {
+                Logger.LogException(exc, "DynamicDataAutoCollector: DataUpdated");
+            }
         }
 
         private void Poll(object state)

@@ -83,9 +83,20 @@ namespace GUISDK
         /// <summary>Raised with the node when it is selected (true) or left (false).</summary>
         public event Action<TreeViewModel, bool> SelectionChanged;
 
-        /// <summary>Runs the action on this node and every node below it.</summary>
-        public void PerformActionOnNodes(Action<TreeViewModel> action)
+        /// <summary>
+        /// Runs the action on this node and every node below it: by recursion, or (not recursive) over the list of the nodes
+        /// taken before the first action, so that the actions may change the tree.
+        /// </summary>
+        public void PerformActionOnNodes(Action<TreeViewModel> action, bool recursive = true)
         {
+            if (!recursive)
+            {
+                var nodes = GetAllNodes().ToList();
+                action(this);
+                foreach (var node in nodes)
+                    action(node);
+                return;
+            }
             action(this);
             foreach (var child in Children.ToList())
                 child.PerformActionOnNodes(action);

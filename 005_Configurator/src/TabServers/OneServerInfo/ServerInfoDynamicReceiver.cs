@@ -41,7 +41,7 @@ namespace Configurator.TabServers.OneServerInfo
             }
 
             // The as cast yields null when the response is not a ServerInfo.
-            var response = ServerRequestHelper.DoRequestAndGetResponse(
+            var response = ServerRequestSender.Send(
                 new ServerInfoRequest(server.GetServerUrl())) as ServerInfo;
 
             return response;            

@@ -10,14 +10,18 @@ namespace Gardalor.IpDevices.Registration
     /// and stream format, and the panoramic modes of the types that have them. DevTypes and DevTypeReferences
     /// are one dictionary under the two names its readers use.
     /// </summary>
-    public class DeviceRegistry
+    public partial class DeviceRegistry
     {
         public DeviceRegistry()
         {
             DevTypes = new Dictionary<Guid, DevType_RegInfo>();
             RtfrReferences = new Dictionary<Guid, Dictionary<VideoStreamFormats, MediaStream_RegInfo>>();
             PanoramicModes = new Dictionary<Guid, PanoramicMode[]>();
+            EventDescriptions = new Dictionary<Guid, EventDescription>();
         }
+
+        /// <summary>The registered event types, by event id.</summary>
+        public Dictionary<Guid, EventDescription> EventDescriptions { get; private set; }
 
         public Dictionary<Guid, DevType_RegInfo> DevTypes { get; private set; }
 
