@@ -1,10 +1,13 @@
+extern alias zenrario;
 using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using Backend.Tests.ClientServer009;
 using Configurator.ServerUpdate;
 using Configurator.ServerUpdate.FileSystem;
 using Gardalor;
+using Gardalor.Config;
 using Gardalor.FileSystem;
 using Gardalor.Server;
 using Gardalor.ServerUpdate;
@@ -133,6 +136,47 @@ namespace Backend.Tests.Configurator005c
 
             Assert.Equal(UnpackUpdatingError.IncorrectProductType, error.UnpackUpdatingError);
             Assert.False(Directory.Exists(_unpacked));
+        }
+
+        [Fact]
+        public void Send_PushesThePackageInPieces_IntoTheServersUpdateFolder_AndAnOperatorIsRefused()
+        {
+            var package = Path.Combine(_root, "ServerX64Lite_2.5.1.upkg");
+            var bytes = Enumerable.Range(0, 300000).Select(i => (byte)(i * 7)).ToArray(); // three pieces
+            File.WriteAllBytes(package, bytes);
+            using (var server = new TestServer())
+            {
+                // The server's update processor (041) with its update manager, as the server's host registers them.
+                var updateManager = new zenrario::HikUpdateManager(null, null, null, null, null, null);
+                server.Services[typeof(zenrario::HikUpdateManager)] = updateManager;
+                server.Locator.RegisterProcessor<zenrario::PushServerUpdatePacketRequestProcessor>();
+                var secServer = new SecServer { Id = Guid.NewGuid(), Ip = "127.0.0.1", Port = server.Port };
+                var received = Path.Combine(updateManager.GetUpdateDirectory(), Path.GetFileName(package));
+                try
+                {
+                    var sender = new ServerUpdatePacketSender();
+                    SendPacketToServerResult completed = null;
+                    var progress = new System.Collections.Generic.List<int>();
+                    sender.SendingCompleted += r => completed = r;
+                    sender.ProgressChanged += p => progress.Add(p.Progress);
+
+                    sender.SendUpdatePacketToServerAsync(secServer, TestServer.Credentials(TestServer.SuperUser, TestServer.SuperPassword), new FileWrapper(package)).Wait();
+
+                    Assert.Equal(secServer.Id, completed.TargetServerId);
+                    Assert.True(completed.IsSuccess);
+                    Assert.Equal(new[] { 43, 87, 100 }, progress);
+                    Assert.Equal(bytes, File.ReadAllBytes(received));
+                    Assert.Equal(ServerUpdateStates.UpdateExist, updateManager.GetUpdateState());
+
+                    var refused = Assert.Throws<AggregateException>(() => new ServerUpdatePacketSender()
+                        .SendUpdatePacketToServerAsync(secServer, TestServer.Credentials("operator", "op"), new FileWrapper(package)).Wait());
+                    Assert.IsType<McException>(refused.InnerException);
+                }
+                finally
+                {
+                    File.Delete(received);
+                }
+            }
         }
     }
 }
