@@ -5,6 +5,8 @@ using System.Net;
 using System.Threading;
 using Configurator.CamDiscovery;
 using Configurator.CamDiscovery.DiscoveryProcessing;
+using Configurator.CamDiscovery.Models;
+using Configurator.CamDiscovery.ViewModels;
 using Gardalor.IpDevices.Discovery;
 using Gardalor.IpDevices.Registration;
 using Xunit;
@@ -129,6 +131,29 @@ namespace Backend.Tests.Configurator005c
             var manual = new IpChangeConfiguration("10.0.0.20", "255.255.255.0", "10.0.0.1");
             Assert.False(manual.IsDHCPMode);
             Assert.Equal("0.0.0.0", manual.EndAddress);
+        }
+
+        [Fact]
+        public void IpChanger_ChangesEachCameraThroughItsPlugin_AndTellsARefusedLoginFromOtherErrors()
+        {
+            // The camera plug-in's address change: the first camera takes it, the second refuses the login, the third fails.
+            var asked = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+            PluginManager.GetInstance().DeviceTypes[_acmeType].ChangeIpAddress = (connection, change) =>
+            {
+                asked[connection.Address] = connection.Login + " " + change.NewAddress + " " + change.SubNetMask + " " + (change.GatewayAddress ?? "no gateway") + " " + change.EnableDHCP;
+                if (connection.Address == "10.0.0.6")
+                    throw new Gardalor.IpDevices.Exceptions.UnauthorizedException("login refused");
+                if (connection.Address == "10.0.0.7")
+                    throw new InvalidOperationException("no answer");
+            };
+            var cameras = new[] { "10.0.0.5", "10.0.0.6", "10.0.0.7" }.Select(ip => new DeviceIpViewModel(_acmeType,
+                new CallevelGorizontDevInfo { Address = ip, Login = "admin", Password = "" }) { NewAddress = "192.168.1.20", NewMask = "255.255.255.0", NewGateway = "" }).ToArray();
+
+            var statuses = new DevicesIpChangerModel().SetIpAdresses(cameras);
+
+            Assert.Equal(new[] { IpChangeStatus.Done, IpChangeStatus.AuthorizationError, IpChangeStatus.UnknownError }, cameras.Select(c => statuses[c]).ToArray());
+            Assert.Equal("admin 192.168.1.20 255.255.255.0 no gateway False", asked["10.0.0.5"]);
+            Assert.Equal(3, asked.Count);
         }
 
         private void Register(Guid typeId, string brand, Func<DeviceInformation, VerificationType> identify, IDeviceFinder finder = null)
