@@ -125,12 +125,32 @@ namespace Backend.Tests.Configurator005c
         }
 
         [Fact]
-        public void IpChangeConfiguration_WithoutAddresses_IsDhcp()
+        public void IpChanger_ListsTheVerifiedCamerasWhosePluginChangesAddresses_OnceEach()
         {
-            Assert.True(new IpChangeConfiguration().IsDHCPMode);
-            var manual = new IpChangeConfiguration("10.0.0.20", "255.255.255.0", "10.0.0.1");
-            Assert.False(manual.IsDHCPMode);
-            Assert.Equal("0.0.0.0", manual.EndAddress);
+            // ACME's plug-in changes addresses on a camera that has its link-local address; the ONVIF one does not change them.
+            var acme = PluginManager.GetInstance().DeviceTypes[_acmeType];
+            acme.ChangeIpAddress = (connection, change) => { };
+            acme.ChangeIpAddressRequirements = ChangeIpAddressRequirements.LinkLocalAddress;
+            // Found cameras' rows as the discovery fills them (the brands and models of the plug-ins, then the camera's own).
+            var models = new Dictionary<string, List<string>> { { "ACME", new List<string> { "ACME camera" } }, { "onvif", new List<string> { "onvif camera" } } };
+            Func<string, string, VerificationType, string, CallevelGorizontDevInfo> row = (ip, brand, verification, linkLocal) => new CallevelGorizontDevInfo
+            {
+                BrandModelDict = models, Address = ip, DefinedBrand = brand, DeviceVerificationType = verification, LinkLocalAddress = linkLocal,
+            };
+            var changer = new DevicesIpChangerViewModel();
+
+            changer.FillDeviceList(new[]
+            {
+                row("10.0.0.5", "ACME", VerificationType.Verified, "169.254.0.5"),
+                row("10.0.0.6", "ACME", VerificationType.NotDetected, "169.254.0.6"),
+                row("10.0.0.7", "ACME", VerificationType.Verified, null),
+                row("10.0.0.8", "onvif", VerificationType.Verified, "169.254.0.8"),
+            });
+            changer.FillDeviceList(new[] { row("10.0.0.5", "ACME", VerificationType.Verified, "169.254.0.5"), row("10.0.0.9", "ACME", VerificationType.Verified, "169.254.0.9") });
+
+            Assert.Equal(new[] { "10.0.0.5", "10.0.0.9" }, changer.DeviceList.Select(d => d.CurrentAddress).ToArray());
+            Assert.All(changer.DeviceList, d => Assert.Equal(_acmeType, d.DeviceId));
+            Assert.Equal("10.0.0.9", changer.DeviceList[1].NewAddress);
         }
 
         [Fact]
