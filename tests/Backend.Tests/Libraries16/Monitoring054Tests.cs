@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using Backend.Tests.MainServer041;
 using Gardalor.Config;
 using Gardalor.Monitoring;
 using Xunit;
@@ -42,20 +43,22 @@ namespace Backend.Tests.Libraries16
         }
 
         [Fact]
-        public void Poller_hands_the_servers_serverinfo_to_the_sink()
+        public void Poller_hands_the_running_servers_serverinfo_to_the_sink()
         {
-            var id = Guid.NewGuid();
-            using (var server = Server("{\"ServerId\":\"" + id + "\",\"ServerName\":\"Main\",\"ServerVersion\":\"7.1\"}"))
+            // The main server as the README starts it, on this machine; the agent asks localhost at the server's port.
+            using (var folder = new ServerFolder())
+            using (new RunningServer(folder))
             {
+                folder.Config.MonitoringInfo.MonitoringIsEnabled = true;
                 var sink = new Sink();
-                var config = Config(server.Port, true);
-                new ServerInfoPoller(sink, new MonitoringPolicy(() => config)).Start();
+                new ServerInfoPoller(sink, new MonitoringPolicy(() => folder.Config)).Start();
 
                 ServerMonitoringInfo info;
                 Assert.True(sink.ServerInfos.TryTake(out info, 10000));
-                Assert.Equal(id, info.ServerId);
-                Assert.Equal("Main", info.ServerName);
-                Assert.Equal("7.1", info.ServerVersion);
+                Assert.NotNull(info);
+                Assert.Equal(folder.ServerId, info.ServerId);
+                Assert.Equal("main", info.ServerName);
+                Assert.False(string.IsNullOrEmpty(info.ServerVersion));
             }
         }
 
