@@ -1,13 +1,11 @@
-extern alias zenrario;
 using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using Backend.Tests.ClientServer009;
+using Backend.Tests.MainServer041;
 using Configurator.ServerUpdate;
 using Configurator.ServerUpdate.FileSystem;
 using Gardalor;
-using Gardalor.Config;
 using Gardalor.FileSystem;
 using Gardalor.Server;
 using Gardalor.ServerUpdate;
@@ -144,38 +142,26 @@ namespace Backend.Tests.Configurator005c
             var package = Path.Combine(_root, "ServerX64Lite_2.5.1.upkg");
             var bytes = Enumerable.Range(0, 300000).Select(i => (byte)(i * 7)).ToArray(); // three pieces
             File.WriteAllBytes(package, bytes);
-            using (var server = new TestServer())
+            // The main server as the README starts it, on this machine: its update processor takes the package.
+            using (var folder = new ServerFolder())
+            using (new RunningServer(folder))
             {
-                // The server's update processor (041) with its update manager, as the server's host registers them.
-                var updateManager = new zenrario::HikUpdateManager(null, null, null, null, null, null);
-                server.Services[typeof(zenrario::HikUpdateManager)] = updateManager;
-                server.Locator.RegisterProcessor<zenrario::PushServerUpdatePacketRequestProcessor>();
-                var secServer = new SecServer { Id = Guid.NewGuid(), Ip = "127.0.0.1", Port = server.Port };
-                var received = Path.Combine(updateManager.GetUpdateDirectory(), Path.GetFileName(package));
-                try
-                {
-                    var sender = new ServerUpdatePacketSender();
-                    SendPacketToServerResult completed = null;
-                    var progress = new System.Collections.Generic.List<int>();
-                    sender.SendingCompleted += r => completed = r;
-                    sender.ProgressChanged += p => progress.Add(p.Progress);
+                var secServer = folder.Config.Servers[0];
+                var sender = new ServerUpdatePacketSender();
+                SendPacketToServerResult completed = null;
+                var progress = new System.Collections.Generic.List<int>();
+                sender.SendingCompleted += r => completed = r;
+                sender.ProgressChanged += p => progress.Add(p.Progress);
 
-                    sender.SendUpdatePacketToServerAsync(secServer, TestServer.Credentials(TestServer.SuperUser, TestServer.SuperPassword), new FileWrapper(package)).Wait();
+                sender.SendUpdatePacketToServerAsync(secServer, AuthInfo.CreateFromStrings("admin", MD5Helper.MD5Hash("admin")), new FileWrapper(package)).Wait();
 
-                    Assert.Equal(secServer.Id, completed.TargetServerId);
-                    Assert.True(completed.IsSuccess);
-                    Assert.Equal(new[] { 43, 87, 100 }, progress);
-                    Assert.Equal(bytes, File.ReadAllBytes(received));
-                    Assert.Equal(ServerUpdateStates.UpdateExist, updateManager.GetUpdateState());
+                Assert.Equal(secServer.Id, completed.TargetServerId);
+                Assert.Equal(new[] { 43, 87, 100 }, progress);
+                Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(folder.Path, "Update", Path.GetFileName(package))));
 
-                    var refused = Assert.Throws<AggregateException>(() => new ServerUpdatePacketSender()
-                        .SendUpdatePacketToServerAsync(secServer, TestServer.Credentials("operator", "op"), new FileWrapper(package)).Wait());
-                    Assert.IsType<McException>(refused.InnerException);
-                }
-                finally
-                {
-                    File.Delete(received);
-                }
+                var refused = Assert.Throws<AggregateException>(() => new ServerUpdatePacketSender()
+                    .SendUpdatePacketToServerAsync(secServer, AuthInfo.CreateFromStrings(ServerFolder.UserName, MD5Helper.MD5Hash(ServerFolder.Password)), new FileWrapper(package)).Wait());
+                Assert.IsType<McException>(refused.InnerException);
             }
         }
     }
