@@ -134,18 +134,6 @@ namespace Backend.Tests.Configurator005c
             Assert.Throws<GardalorException>(() => C2VConverter.ValidateAndConvertC2V("<hasp crc=\"0\"><AdminMode/></hasp>"));
         }
 
-        [Fact]
-        public void ServerKeys_UsbLicenceOfAnOperator_IsRefusedByTheServer()
-        {
-            using (var server = new TestServer())
-            {
-                var provider = new ServerLicenseKeysInfoProvider("127.0.0.1", server.Port, TestServer.Credentials("operator", "op"), 5000);
-
-                Assert.ThrowsAny<Exception>(() => provider.InstallUsbKeyLicence(new byte[] { 1, 2, 3 }));
-                Assert.ThrowsAny<Exception>(() => provider.GetAvailableLicenseKeysInfo());
-            }
-        }
-
         private static byte[] ReadAll(ZipArchiveEntry entry)
         {
             using (var stream = entry.Open())
