@@ -84,6 +84,8 @@ namespace Backend.Tests.Configurator005c
                     Assert.Equal(ErrorType.Error, statuses[statuses.Count - 1]);
                     Assert.True(diagnoster.ConnectionStatusViewModel.AllPortsAreUnavailable);
                     Assert.Contains("DeviceUnauthorizedErrorEvent", diagnoster.LogViewModel.AdvancedLogVisualizerViewModel.LogRecords);
+                    diagnoster.ProcessEvent(new DeviceConnectionAttemptEvent { StreamTypesMask = ChannelStreamTypes.MainSound });
+                    Assert.Equal(1, diagnoster.StatisticViewModel.ConnectionStatisticViewModel.ConnectionAttemptTrying.Value); // the main video's attempts
 
                     diagnoster.Stop();
                     diagnoster.ProcessEvent(new DeviceEstablishedPhysicalConnectionEvent { StreamTypesMask = ChannelStreamTypes.MainVideo });
