@@ -8,7 +8,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using ActivationServerStandIn;
-using Backend.Tests.ClientServer009;
+using Backend.Tests.MainServer041;
 using Configurator.LicenseInstall;
 using Gardalor;
 using Gardalor.ClientServer;
@@ -41,20 +41,22 @@ namespace Backend.Tests.Configurator005c
         }
 
         [Fact]
-        public void Wizard_AgainstTheServer_EndsInAnErrorStep_WhenTheServerListsNoKeys()
+        public void Wizard_AgainstTheMainServer_EndsInAnErrorStep_ItsServerDoesNotActivateOnline()
         {
-            using (var server = new TestServer())
+            // The main server as the README starts it, on this machine (its dongle stand-ins find no key).
+            using (var folder = new ServerFolder())
+            using (new RunningServer(folder))
             {
                 var runner = new StepRunner();
-                var keysProvider = new ServerLicenseKeysInfoProvider("127.0.0.1", server.Port, TestServer.Credentials(TestServer.SuperUser, TestServer.SuperPassword), 5000);
-                var wizard = new LicenseInstallerWizard(runner, new ActivationServiceProvider(5000), keysProvider, "127.0.0.1", server.Port);
+                var keysProvider = new ServerLicenseKeysInfoProvider("127.0.0.1", folder.Port, AuthInfo.CreateFromStrings("admin", MD5Helper.MD5Hash("admin")), 5000);
+                var wizard = new LicenseInstallerWizard(runner, new ActivationServiceProvider(5000), keysProvider, "127.0.0.1", folder.Port);
                 var failed = false;
                 wizard.InstallationFailed += () => failed = true;
 
                 wizard.StartInstallation();
                 var error = runner.WaitFor<ErrorOccuredVm>();
 
-                Assert.Contains(error.LicenseInstallError, new[] { LicenseInstallErrors.VideoServerUnavailable, LicenseInstallErrors.VideoServerNotSupportOnlineActivation });
+                Assert.Equal(LicenseInstallErrors.VideoServerNotSupportOnlineActivation, error.LicenseInstallError);
                 error.GoNext();
                 Assert.True(failed);
             }
