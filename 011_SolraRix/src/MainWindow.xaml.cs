@@ -11,6 +11,7 @@ using Gardalor.ClientServer;
 using Gardalor.ClientServer.ClientLib;
 using Gardalor.Common;
 using Gardalor.Config;
+using Gardalor.Config.ConfigAcquiring.Retrival;
 using Gardalor.ConfigProviding;
 using Gardalor.GUI;
 using Gardalor.GUI.Authentication;
@@ -55,7 +56,7 @@ namespace SolraRix
 		readonly NotifyIcon _notifyIcon;
 		readonly IssueRaiser _issueRaiser;
 		readonly StatusInfoSelfDiagnostics _statusInfoSelfDiagnostics;
-		private readonly AppTerminator _appTerminator;
+		private readonly appHoster.AppHosting.IAppTerminator _appTerminator;
 		private readonly ServerStatusInfoViewModel _serverStatusInfoViewModel;
 		private UiServerStatus _serverStatus = UiServerStatus.Err;
 
@@ -73,7 +74,7 @@ namespace SolraRix
 		Mutex _mutex;
 
 		public MainWindow(ISingleServerConfigReader singleServerConfigReader, IAuthenticationService authenticationService,
-			IssueRaiser issueRaiser, StatusInfoSelfDiagnostics statusInfoSelfDiagnostics, IssuesContainerViewModel issuesContainerViewModel, AppTerminator appTerminator)
+			IssueRaiser issueRaiser, StatusInfoSelfDiagnostics statusInfoSelfDiagnostics, IssuesContainerViewModel issuesContainerViewModel, appHoster.AppHosting.IAppTerminator appTerminator)
 		{
 			if (authenticationService == null) throw new ArgumentNullException(nameof(authenticationService));
 			if (issueRaiser == null) throw new ArgumentNullException(nameof(issueRaiser));
@@ -137,7 +138,7 @@ namespace SolraRix
 		{
 			Window window = (Window) sender;
 			if (window == null || window.WindowState == WindowState.Minimized) return;
-			_serverStatusInfoViewModel.UpdateStatus(_serverStatus, string.Empty);
+			_serverStatusInfoViewModel.UpdateStatus(_serverStatus, _cachedServerStatusText);
 		}
 
 		private void UpdateServerStateText(string serverStatusInfo, UiServerStatus serverStatus)
@@ -519,8 +520,8 @@ namespace SolraRix
 
 					try
 					{
-						ServerInfo serverInfo = SvrReqManager.ProcessRequest(
-							new ServerInfoRequest(ConnectionHelper.GetRequestParams("127.0.0.1", GetServerPort()))) as ServerInfo;
+						ServerInfo serverInfo = RequestExecutor.ExecuteSync(
+							new ServerInfoRequest(EndpointFactory.MakeEndpoint("127.0.0.1", GetServerPort()))) as ServerInfo;
 						state.ServerInfo = serverInfo;
 
 						if (serverInfo == null)
@@ -661,7 +662,7 @@ namespace SolraRix
 			// stopped.
 			if (_currentState.ServerInfo.ServerState == ServerStates.ArchiveConverting)
 			{
-				SvrReqManager.SendRequest( new UnblockServerRequest(ConnectionHelper.GetRequestParams("127.0.0.1", port)));
+				RequestExecutor.ExecuteNoResult( new UnblockServerRequest(EndpointFactory.MakeEndpoint("127.0.0.1", port)));
 			}
 
 			// In these states the server is stopped without asking for credentials.
@@ -674,14 +675,14 @@ namespace SolraRix
 			}
 
 			
-			var reqParams = ConnectionHelper.GetRequestParams("127.0.0.1", port);
+			var reqParams = EndpointFactory.MakeEndpoint("127.0.0.1", port);
 
 			ICredentialsRequest credentialsRequest =
 				new CredentialsRequest(Localization.Strings.Configurator.ConfigStorage.ServerNameClose,
 					reqParams);
 
 			if (!_authenticationService.Authenticate(this, credentialsRequest,
-				out LightUserAccount curUserCredentials))
+				out Credentials curUserCredentials))
 			{
 				return;
 			}
@@ -689,11 +690,11 @@ namespace SolraRix
 			StopServer();
 		}
 
-		public bool TryAuthorize(LightUserAccount credentials)
+		public bool TryAuthorize(Credentials credentials)
 		{
 			try
 			{
-				User user = new ConfigProvider(ConnectionHelper.GetRequestParams("127.0.0.1", GetServerPort()), 
+				User user = new ConfigProvider(EndpointFactory.MakeEndpoint("127.0.0.1", GetServerPort()), 
 										credentials.GetAuthInfo()).GetSingleUserConfig(ClientsConfigPriority.Server)
 										.FindUserByAuthInfo(credentials.GetAuthInfo());
 
@@ -728,7 +729,7 @@ namespace SolraRix
 		{
 			try
 			{
-				Exception exc = SvrReqManager.SendRequest(new UnblockServerRequest(ConnectionHelper.GetRequestParams("127.0.0.1", GetServerPort())));
+				Exception exc = RequestExecutor.ExecuteNoResult(new UnblockServerRequest(EndpointFactory.MakeEndpoint("127.0.0.1", GetServerPort())));
 				bUnblock.Visibility = Visibility.Hidden;
 				// SendRequest returns its error instead of throwing it. It is rethrown here so
 				// that the typed catch blocks below choose the message.

@@ -27,6 +27,10 @@ namespace Gardalor
         LicenseError,
         Disabled,
         ReadError,
+        /// <summary>The server runs without a valid licence (the tray monitor's name for a refused licence).</summary>
+        LicenseNotValid,
+        /// <summary>The server converts its archive and stays blocked until it is unblocked.</summary>
+        ArchiveConverting,
         /// <summary>The client's name of a running server.</summary>
         Normal = Started,
     }

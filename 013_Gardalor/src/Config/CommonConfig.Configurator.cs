@@ -33,6 +33,15 @@ namespace Gardalor.Config
             return Users.FirstOrDefault(u => u.Id == userId);
         }
 
+        /// <summary>The user of the login's name whose password hash is the login's; null when none.</summary>
+        public User FindUserByAuthInfo(AuthInfo authInfo)
+        {
+            if (authInfo == null)
+                return null;
+            return Users.FirstOrDefault(u => string.Equals(u.Name, authInfo.UserName, StringComparison.OrdinalIgnoreCase)
+                                             && string.Equals(u.Password ?? string.Empty, authInfo.Password ?? string.Empty, StringComparison.OrdinalIgnoreCase));
+        }
+
         public UserGroup GetGroupById(Guid groupId)
         {
             return UserGroups.FirstOrDefault(g => g.Id == groupId);

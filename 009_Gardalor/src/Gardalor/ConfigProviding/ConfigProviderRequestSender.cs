@@ -172,6 +172,12 @@ namespace Gardalor.ConfigProviding
         }
     }
 
+    /// <summary>Where a client takes the configuration from.</summary>
+    public enum ClientsConfigPriority
+    {
+        Server,
+    }
+
     /// <summary>
     /// The base config provider of a client: the storage's id and address, the user's config and the plans, asked of
     /// one server with one login.
@@ -209,6 +215,12 @@ namespace Gardalor.ConfigProviding
         public CommonConfig GetSingleUserConfig()
         {
             return _sender.GetFullConfig();
+        }
+
+        /// <summary>The configuration as the user sees it, taken from the server (the only source the clients ask).</summary>
+        public CommonConfig GetSingleUserConfig(ClientsConfigPriority priority)
+        {
+            return GetSingleUserConfig();
         }
 
         public byte[] GetPlan(Guid imageId)

@@ -49,4 +49,13 @@ namespace Gardalor.ClientServer
 
         protected ServerRequestErrorException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
+
+    /// <summary>The server refuses the request because its archive's files are damaged.</summary>
+    [Serializable]
+    public class ServerArchiveFilesCorrupted : GardalorException
+    {
+        public ServerArchiveFilesCorrupted(string message) : base(message) { }
+
+        protected ServerArchiveFilesCorrupted(SerializationInfo info, StreamingContext context) : base(info, context) { }
+    }
 }

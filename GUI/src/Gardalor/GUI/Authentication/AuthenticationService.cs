@@ -34,6 +34,31 @@ namespace Gardalor.GUI.Authentication
     {
         /// <summary>Asks the user a login in a modal window; false when the user cancels.</summary>
         bool Authenticate(Window owner, AuthenticationWindowParameters parameters, ref Credentials credentials);
+
+        /// <summary>Asks a login until the owner (IWpfWindow) authorizes it; false when the user cancels.</summary>
+        bool Authenticate(Window owner, ICredentialsRequest request, out Credentials credentials);
+    }
+
+    /// <summary>What a login is asked for: the title of the login window and the server it is for.</summary>
+    public interface ICredentialsRequest
+    {
+        string Title { get; }
+
+        string ServerUrl { get; }
+    }
+
+    /// <summary>A login for an action on one server (the server cannot be changed, the password is not kept).</summary>
+    public class CredentialsRequest : AuthenticationWindowParameters, ICredentialsRequest
+    {
+        public CredentialsRequest(string title, string serverUrl) : base(title, serverUrl, false, false)
+        {
+        }
+    }
+
+    /// <summary>A window that asks a login for an action and decides whether the login may do it.</summary>
+    public interface IWpfWindow
+    {
+        bool TryAuthorize(Credentials credentials);
     }
 
     /// <summary>Asks logins in the login window (ConnectToServerView) and keeps them in the login history.</summary>
@@ -70,6 +95,20 @@ namespace Gardalor.GUI.Authentication
             credentials = view.Credentials;
             view.SaveLastConnectionData();
             return true;
+        }
+
+        public bool Authenticate(Window owner, ICredentialsRequest request, out Credentials credentials)
+        {
+            var parameters = request as AuthenticationWindowParameters ?? new CredentialsRequest(request.Title, request.ServerUrl);
+            credentials = null;
+            var authorizer = owner as IWpfWindow;
+            while (Authenticate(owner, parameters, ref credentials))
+            {
+                if (authorizer == null || authorizer.TryAuthorize(credentials))
+                    return true;
+            }
+            credentials = null;
+            return false;
         }
     }
 }

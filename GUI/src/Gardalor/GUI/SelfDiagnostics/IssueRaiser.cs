@@ -29,6 +29,14 @@ namespace Gardalor.GUI.SelfDiagnostics
         {
             IssueRaised?.Invoke(issue);
         }
+
+        /// <summary>The self-diagnostic issues of the programs beside the server (CoreSelfDiagnostics).</summary>
+        public event Action<Gardalor.SelfDiagnostics.Issues.Issue> CoreIssueRaised;
+
+        public void RaiseIssue(Gardalor.SelfDiagnostics.Issues.Issue issue)
+        {
+            CoreIssueRaised?.Invoke(issue);
+        }
     }
 
     /// <summary>
