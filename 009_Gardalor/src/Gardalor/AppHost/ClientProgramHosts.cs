@@ -237,18 +237,9 @@ namespace Gardalor
     {
         void Construct(IServiceLocator serviceLocator);
 
-        void Run(IApplicationTerminator appTerminator);
+        void Run(IAppTerminator appTerminator);
 
         void Release();
-    }
-
-    /// <summary>What a program started by SdkApplication is started with; the host registers it as a service.</summary>
-    public class LoadAppSettings : ModuleInitializeParams
-    {
-        public LoadAppSettings(string[] args, bool isGuiApplication)
-            : base(args, isGuiApplication)
-        {
-        }
     }
 }
 
