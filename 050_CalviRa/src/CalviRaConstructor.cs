@@ -4,6 +4,7 @@ using Gardalor.Config;
 using Gardalor.ConfigAcquiring;
 using Gardalor.GUI;
 using Gardalor.GUI.Common;
+using Gardalor.GUI.DecodedVideo;
 
 namespace CalviRa
 {

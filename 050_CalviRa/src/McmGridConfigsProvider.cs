@@ -106,7 +106,7 @@ namespace CalviRa
 			}
 		}
 
-		public IViewerTitleParameters ViewerTitleParameters { get; } = new McViewerTitleParameters();
+		public IViewerTitleParameters ViewerTitleParameters { get; } = new ViewerTitleParameters();
 
 		/// <summary>
 		/// Every dependency except the grid type list and the export owner window is required;
@@ -157,7 +157,7 @@ namespace CalviRa
 						Id = mcmTrackInfo.ChannelId,
 						Name = mcmTrackInfo.ChannelName,
 						ArchiveEnabled = true,
-						ArchiveMode = ChannelArchiveModes.Always,
+						ArchiveMode = ChannelArchiveModes.AlwaysOn,
 						ArchiveStreamType = StreamTypes.Main,
 						MainStreamRotationMode = mcmTrackInfo.ArchiveRotationMode,
 						IsSoundOn = mcmTrackInfo.IsSoundOn

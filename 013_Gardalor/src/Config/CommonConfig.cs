@@ -92,6 +92,13 @@ namespace Gardalor.Config
         {
             return SecChannels.FirstOrDefault(c => c.Id == channelId);
         }
+
+        /// <summary>Puts the object under the parent object of the tree.</summary>
+        public void AddSingleSecObject(SecObject parent, SecObject secObject)
+        {
+            secObject.ParentId = parent.Id;
+            parent.childObjects.Add(secObject);
+        }
     }
 
     /// <summary>A video channel of the configuration: its device, streams, sound, archive and analytics settings.</summary>

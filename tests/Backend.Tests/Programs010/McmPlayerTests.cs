@@ -95,6 +95,56 @@ namespace Backend.Tests.Programs010
             Assert.All(distributor.Frames, f => Assert.Equal(Street, f.SrcId));
         }
 
+        [Fact]
+        public void PlayerModuleOnTheAppHostHandsItsConstructorOneStorageThatItsReceiversRead()
+        {
+            var probe = new ConstructorProbe();
+            var module = GardalorModuleFactory.ConstructForMistyMod<CalviRaModule>(probe, new CalviRaModuleInitializeParams(new string[0], true));
+            module.Initialize();
+            module.Worker.Start();
+            try
+            {
+                Assert.True(probe.Ran);
+                Assert.True(probe.Storage.TryAddFile(TwoTrackFile()));
+                var fragments = probe.Fabric.CreateFragmentsReceiver(null).GetOriginalFragments(Street, T0, T0.AddHours(1), 100, null);
+                Assert.Equal(5, fragments.Count());
+                Assert.IsType<Gardalor.GUI.ForbiddenIntervalsProvider>(probe.Intervals);
+            }
+            finally
+            {
+                module.Worker.Stop();
+            }
+        }
+
+        /// <summary>Takes in Construct what CalviRaConstructor takes from the host, but the WPF pieces (decoded video, window).</summary>
+        private sealed class ConstructorProbe : IConstructor
+        {
+            public IMcmFilesStorage Storage;
+            public McmArchiveFramesReceiverFabric Fabric;
+            public Gardalor.GUI.IArchiveIntervalsProvider Intervals;
+            public bool Ran;
+
+            public void Construct(IServiceLocator serviceLocator)
+            {
+                Storage = serviceLocator.GetService<IMcmFilesStorage>();
+                Fabric = serviceLocator.GetService<McmArchiveFramesReceiverFabric>();
+                Intervals = serviceLocator.GetService<Gardalor.GUI.IArchiveIntervalsProvider>();
+                Assert.NotNull(serviceLocator.GetService<Gardalor.GUI.IGlobalRenderService>());
+                Assert.NotNull(serviceLocator.GetService<Gardalor.GUI.IChannelsDelayHolder>());
+                Assert.NotNull(serviceLocator.GetService<Gardalor.GUI.IChannelsSoundAmplifierService>());
+                Assert.NotNull(serviceLocator.GetService<IMcmFrameDecodingService>());
+            }
+
+            public void Run(IApplicationTerminator appTerminator)
+            {
+                Ran = true;
+            }
+
+            public void Release()
+            {
+            }
+        }
+
         private sealed class Collector : IArchiveFramesDistributor
         {
             public readonly List<Gardalor.RealTimeFrameProviding.FrameRef> Frames = new List<Gardalor.RealTimeFrameProviding.FrameRef>();
