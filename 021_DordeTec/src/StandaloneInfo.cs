@@ -28,7 +28,7 @@ namespace DordeTec
 			get 
 			{ 
 				// The Default state is shown as an empty string rather than a localized name.
-				return _serverInfo.ServerState == ServerStates.Default
+				return _serverInfo.ServerState == ServerStates.None
 							? string.Empty
 							: EnumExtensions.GetLocalizedDescription(_serverInfo.ServerState);
 			}
@@ -52,7 +52,7 @@ namespace DordeTec
         {
             get
             {
-                return _serverInfo.ServerState == ServerStates.Default
+                return _serverInfo.ServerState == ServerStates.None
                            ? string.Empty
                            : EnumExtensions.GetLocalizedDescription(_serverInfo.ServerState);
             }
@@ -74,7 +74,7 @@ namespace DordeTec
 		{
 			// The property patterns give false when _serverInfo is null, so these flags never
 			// throw.
-			get { return _serverInfo is {ServerState: ServerStates.Running}; }
+			get { return _serverInfo is {ServerState: ServerStates.Started}; }
 		}
 
 		/// <summary>
@@ -82,7 +82,7 @@ namespace DordeTec
 		/// </summary>
 		public bool IsCanConfigureServer
 		{
-			get { return _serverInfo is {ServerState: ServerStates.NeedLicence}; }
+			get { return _serverInfo is {ServerState: ServerStates.NoLicense}; }
 		}
 
 		/// <summary>
@@ -92,7 +92,7 @@ namespace DordeTec
 		{
 			get
 			{
-				return _serverInfo is {ServerState: ServerStates.NeedLicence or ServerStates.NeedConfig or ServerStates.ErrorClosed};
+				return _serverInfo is {ServerState: ServerStates.NoLicense or ServerStates.ConfigError or ServerStates.Error};
 			}
 		}
         
@@ -103,7 +103,7 @@ namespace DordeTec
         {
 	        // A null _serverInfo also gives false here, so a missing server does not count as a
 	        // correct licence.
-	        get { return _serverInfo is {ServerState: not ServerStates.NeedLicence}; }
+	        get { return _serverInfo is {ServerState: not ServerStates.NoLicense}; }
         }
 
 		#endregion
