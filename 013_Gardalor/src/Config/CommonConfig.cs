@@ -92,6 +92,13 @@ namespace Gardalor.Config
         {
             return SecChannels.FirstOrDefault(c => c.Id == channelId);
         }
+
+        /// <summary>Puts the object under the parent object of the tree.</summary>
+        public void AddSingleSecObject(SecObject parent, SecObject secObject)
+        {
+            secObject.ParentId = parent.Id;
+            parent.childObjects.Add(secObject);
+        }
     }
 
     /// <summary>A video channel of the configuration: its device, streams, sound, archive and analytics settings.</summary>
@@ -267,5 +274,8 @@ namespace Gardalor.Config
         ChannelFullConfig FindChannelConfig(Guid channelId);
 
         IEnumerable<SecChannel> SecChannels { get; }
+
+        /// <summary>Whether there is a configuration to read yet.</summary>
+        bool ConfigExists { get; }
     }
 }
