@@ -58,6 +58,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         {
             _serverSettings = GenerateServerSettings( eventLogger );
         }
+        ServerContext.SetNewServerSettings( _serverSettings );
 
         Log( Module.y<string>( 2852438336u ) );
         WriteEventToLog( this, Module.y<string>( 2852438336u ) );
