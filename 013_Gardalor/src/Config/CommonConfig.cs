@@ -43,12 +43,6 @@ namespace Gardalor.Config
         /// <summary>The log of the configuration's own checks.</summary>
         public static IMcLogger CommonConfigLogger { get; } = LoggerFactory.GetLogger("CommonConfig");
 
-        /// <summary>The user of the login's name, or null.</summary>
-        public User FindUserByAuthInfo(AuthInfo authInfo)
-        {
-            return authInfo == null || Users == null ? null : Users.FirstOrDefault(u => string.Equals(u.Name, authInfo.UserName, StringComparison.OrdinalIgnoreCase));
-        }
-
         public List<UserGroup> UserGroups { get; set; }
 
         public ChannelsConfig ChannelsConfig { get; set; }
