@@ -21,7 +21,9 @@ for (int i = 0; i < 3; i++)
     if (analysts[i] != null)
         channel.AttachedAnalysts.Add(new System.Guid(analysts[i]));
     config.ChannelsConfig.SecChannels.Add(channel);
+    config.ChannelsConfig.RootSecObject.channels.Add(channel);
 }
+config.NotifyChannelsConfigChanged();
 System.IO.Directory.CreateDirectory("Config");
 System.IO.File.WriteAllBytes("Config/CommonConfig.cfg", SerializationHelper.Serialize(config));
 System.IO.File.WriteAllBytes("Config/ServerId.cfg", SerializationHelper.Serialize(serverId.ToString()));

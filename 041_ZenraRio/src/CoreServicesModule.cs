@@ -13,6 +13,8 @@ public class CoreServicesModule : ProductSubmodule
 	public override void RegisterSubModules(IModuleRegistrator a, IEnvironment f)
 	{
 		a.AddModule<BaseSettings>();
+		// The config storage (027): its own registrations first, so that the server's modules below may replace them.
+		a.AddModule<global::Gardalor.ConfigStorageModule>();
 		a.AddModule<LoggingSettings>();
 		a.AddModule<CacheSettings>();
 		a.AddModule<ConnectionSettings>();

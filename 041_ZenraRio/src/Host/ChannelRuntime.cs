@@ -145,7 +145,7 @@ public class PushCameraServiceProvider : CameraServiceProvider
         return result;
     }
 
-    public override DeviceCapabilities EndGetCapabilities(IAsyncResult asyncResult) => new DeviceCapabilities(string.Empty);
+    public override Gardalor.IpDevices.DeviceCapabilities EndGetCapabilities(IAsyncResult asyncResult) => new Gardalor.IpDevices.DeviceCapabilities(string.Empty);
 
     public override void SendSound(Gardalor.Frames.Sound.RawSoundFrame frame)
     {

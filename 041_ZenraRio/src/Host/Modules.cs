@@ -356,7 +356,12 @@ public class ConfigValue : ConfigKey, IStatusProbe
 /// <summary>Holds the licence parameters that the server runs under (none until a licence is validated).</summary>
 public class ConfigControllerValue : ConfigControllerKey, IService
 {
-    public LicParams LicenseParameters { get; set; }
+    /// <summary>Kept in the server's context, where the request processors read it (IDisabledFeaturesInfo, the server's info).</summary>
+    public LicParams LicenseParameters
+    {
+        get { return ServerContext.LicenseParameters; }
+        set { ServerContext.LicenseParameters = value; }
+    }
 }
 
 /// <summary>The update service's key (the update packets that clients push).</summary>

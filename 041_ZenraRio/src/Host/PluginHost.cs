@@ -33,7 +33,8 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
 
     public PluginHost()
     {
-        Registry = new DeviceRegistry();
+        // The program's one registry of device types (CameraServiceFactory), which the config storage's checks read too.
+        Registry = CameraServiceFactory.GetInstance();
         RealTimeCameraChannel.EventProcessorFactory = CreateEventProcessor;
     }
 

@@ -16,7 +16,7 @@ namespace Backend.Tests.MainServer041
     /// The main server behind its licence check, which no test can pass (its dongle stand-ins refuse): in an application
     /// domain whose base is a server folder, the server's container is built by the app host with the server's module,
     /// and what InitializeServer and StartServer do once the licence is valid is done with the server's own services:
-    /// the state of a started server, the configuration loaded, the channel analysers' factory on an archive, each
+    /// the licence's parameters (ValidateLicense), the state of a started server, the configuration loaded, the channel analysers' factory on an archive, each
     /// channel added and started (RealTimeChannelsManager), the channels' event processors running, and the network
     /// session on the server's port.
     /// </summary>
@@ -69,6 +69,7 @@ namespace Backend.Tests.MainServer041
                 var locator = worker.ServiceLocator;
                 var config = locator.Resolve<zenrario::ICommonConfigController>();
                 config.LoadConfig();
+                locator.Resolve<zenrario::ConfigControllerKey>().LicenseParameters = new LicParams();
                 var states = locator.Resolve<zenrario::ServerStatesManager>();
                 states.SetAndSaveState(ServerStates.Started);
                 var serverId = locator.Resolve<ServerConfigStorage>().TryGetServerId();

@@ -46,6 +46,7 @@ namespace Backend.Tests.MainServer041
             channel.MainStreamSettings.StreamFormat = VideoStreamFormats.MJPEG;
             channel.AttachedAnalysts.AddRange(analysts);
             Config.ChannelsConfig.SecChannels.Add(channel);
+            Config.ChannelsConfig.RootSecObject.channels.Add(channel);
             return channel;
         }
 
@@ -60,6 +61,7 @@ namespace Backend.Tests.MainServer041
         {
             var folder = System.IO.Path.Combine(Path, "Config");
             Directory.CreateDirectory(folder);
+            Config.NotifyChannelsConfigChanged();   // the channels' bindings to their server, as the configurator gives them
             File.WriteAllBytes(System.IO.Path.Combine(folder, "CommonConfig.cfg"), SerializationHelper.Serialize(Config));
             File.WriteAllBytes(System.IO.Path.Combine(folder, "ServerId.cfg"), SerializationHelper.Serialize(ServerId.ToString()));
             File.WriteAllBytes(System.IO.Path.Combine(folder, "ServerSettings.cfg"), SerializationHelper.Serialize(new ServerSettings { ServerPort = Port }));
