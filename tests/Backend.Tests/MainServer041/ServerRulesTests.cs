@@ -1,0 +1,60 @@
+extern alias zenrario;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Xunit;
+using WatchdogCommandType = zenrario::GardalorServer.Watchdog.WatchdogCommandType;
+
+namespace Backend.Tests.MainServer041
+{
+    /// <summary>The rules under the server's watchdog (its commands, their CRC, the board's answers) and its config backups.</summary>
+    public class ServerRulesTests
+    {
+        [Fact]
+        public void Watchdog_commands_carry_the_ccitt_crc_of_their_bytes_and_answers_with_a_wrong_crc_are_errors()
+        {
+            Assert.Equal(0x29B1, zenrario::Crc16.ComputeCrc16(Encoding.ASCII.GetBytes("123456789")));
+
+            var builder = new zenrario::WatchdogCommandBuilder();
+            Assert.Equal(new byte[] { 0x01, 0x01, 0x01, 0xBC, 0xD8 }, builder.BuildSetValueCommand(0));
+            Assert.Equal(new byte[] { 0x05, 0x00 }, builder.BuildRequestFive().Take(2).ToArray());
+
+            var info = new zenrario::WatchdogResponse(new byte[] { 0x04, 0x01, 0x07, 0x8A, 0x53 });
+            Assert.Equal(WatchdogCommandType.GetInfo, info.Type);
+            Assert.Equal(7, info.Info.FirmwareVersion);
+            Assert.True(new zenrario::WatchdogResponse(new byte[] { 0x05, 0x00, 0x00, 0x6C, 0x27 }).ResetStatus);
+            Assert.Equal(WatchdogCommandType.Error, new zenrario::WatchdogResponse(new byte[] { 0x04, 0x01, 0x08, 0x8A, 0x53 }).Type);
+            Assert.Throws<ArgumentException>(() => new zenrario::WatchdogResponse(new byte[] { 0x42, 0x00, 0x00, 0x00, 0x00 }));
+        }
+
+        [Fact]
+        public void Backup_rotation_leaves_fewer_than_ten_folders_alone_and_prunes_folders_that_are_no_kept_snapshot()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "backup041-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                for (int i = 0; i < 9; i++)
+                    Directory.CreateDirectory(Path.Combine(root, "other" + i));
+                Job(root).Run();
+                Assert.Equal(9, Directory.GetDirectories(root).Length);
+
+                Directory.CreateDirectory(Path.Combine(root, "other9"));
+                File.WriteAllText(Path.Combine(root, "other9", "file.txt"), "x");
+                Job(root).Run();
+                // The snapshots' names (their date format) are hidden strings of the obfuscated code: no folder here
+                // is one, so the rotation keeps none of them.
+                Assert.Empty(Directory.GetDirectories(root));
+            }
+            finally
+            {
+                if (Directory.Exists(root))
+                    Directory.Delete(root, true);
+            }
+        }
+
+        private static zenrario::BackupJob Job(string root) =>
+            new zenrario::BackupJob(DateTime.Now, root, Guid.NewGuid(), new List<string>(), new List<string>(), Path.Combine(root, "none"));
+    }
+}
