@@ -26,7 +26,6 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
 
     private static readonly object InstanceSync = new object();
     private static PluginHost _instance;
-    private static readonly string[] ClientAssemblies = { "PresentationFramework", "PresentationCore", "GUI", "GUISDK" };
 
     private readonly IMcLogger _logger = global::Logger.CreateLogger("Plugins");
     private readonly PluginPushChannel _pushChannel = new PluginPushChannel();
@@ -59,9 +58,6 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
 
     /// <summary>The server's (and common) plug-ins, in the order they were loaded.</summary>
     public List<IPlugin> Plugins { get; } = new List<IPlugin>();
-
-    /// <summary>The client plug-ins found in the folder (not initialized by the server).</summary>
-    public List<Type> ClientPlugins { get; } = new List<Type>();
 
     public Dictionary<Guid, Type> MotionDetectors { get; } = new Dictionary<Guid, Type>();
 
@@ -117,19 +113,16 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
         }
     }
 
-    /// <summary>Creates and initializes each plug-in class of the assembly (a client one is only recorded).</summary>
+    /// <summary>
+    /// Creates and initializes each plug-in class of the assembly, server, common or client (what a client half registers
+    /// is recorded); one whose class or registrations need what does not load here (WPF under Mono) is logged.
+    /// </summary>
     public void LoadPlugins(Assembly assembly)
     {
-        bool isClient = assembly.GetReferencedAssemblies().Any(r => ClientAssemblies.Contains(r.Name));
         foreach (var type in GetLoadableTypes(assembly))
         {
-            if (type.IsAbstract || type.IsInterface || !typeof(IPlugin).IsAssignableFrom(type))
+            if (!IsPluginClass(type))
                 continue;
-            if (isClient)
-            {
-                ClientPlugins.Add(type);
-                continue;
-            }
             try
             {
                 var plugin = (IPlugin)Activator.CreateInstance(type, true);
@@ -143,6 +136,19 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
             {
                 _logger.LogException(e, "Plug-in " + type.FullName + " did not start");
             }
+        }
+    }
+
+    /// <summary>A plug-in class; a type whose base or fields do not load here (a WPF class under Mono) is none.</summary>
+    private static bool IsPluginClass(Type type)
+    {
+        try
+        {
+            return !type.IsAbstract && !type.IsInterface && typeof(IPlugin).IsAssignableFrom(type);
+        }
+        catch (TypeLoadException)
+        {
+            return false;
         }
     }
 
