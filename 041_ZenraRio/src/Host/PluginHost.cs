@@ -26,14 +26,14 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
 
     private static readonly object InstanceSync = new object();
     private static PluginHost _instance;
-    private static readonly string[] ClientAssemblies = { "PresentationFramework", "PresentationCore", "GUI" };
 
     private readonly IMcLogger _logger = global::Logger.CreateLogger("Plugins");
     private readonly PluginPushChannel _pushChannel = new PluginPushChannel();
 
     public PluginHost()
     {
-        Registry = new DeviceRegistry();
+        // The program's one registry of device types (CameraServiceFactory), which the config storage's checks read too.
+        Registry = CameraServiceFactory.GetInstance();
         RealTimeCameraChannel.EventProcessorFactory = CreateEventProcessor;
     }
 
@@ -58,9 +58,6 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
 
     /// <summary>The server's (and common) plug-ins, in the order they were loaded.</summary>
     public List<IPlugin> Plugins { get; } = new List<IPlugin>();
-
-    /// <summary>The plug-ins of the folder whose assemblies hold a client half.</summary>
-    public List<Type> ClientPlugins { get; } = new List<Type>();
 
     public Dictionary<Guid, Type> MotionDetectors { get; } = new Dictionary<Guid, Type>();
 
@@ -116,17 +113,16 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
         }
     }
 
-    /// <summary>Creates and initializes each plug-in class of the assembly (those of an assembly with a client half are recorded as client plug-ins too).</summary>
+    /// <summary>
+    /// Creates and initializes each plug-in class of the assembly, server, common or client (what a client half registers
+    /// is recorded); one whose class or registrations need what does not load here (WPF under Mono) is logged.
+    /// </summary>
     public void LoadPlugins(Assembly assembly)
     {
-        bool isClient = assembly.GetReferencedAssemblies().Any(r => ClientAssemblies.Contains(r.Name));
         foreach (var type in GetLoadableTypes(assembly))
         {
             if (type.IsAbstract || type.IsInterface || !IsPlugin(type))
                 continue;
-            // A plug-in whose one assembly holds its client half too registers both; the server keeps what it runs.
-            if (isClient)
-                ClientPlugins.Add(type);
             try
             {
                 var plugin = (IPlugin)Activator.CreateInstance(type, true);
