@@ -3,6 +3,6 @@ public interface IDecodedFrameQueue
     void Dispose();
     void EnqueueFrame(Gardalor.RealTimeFrameProviding.FrameRef frame);
     int QueueLength();
-    DecodedFrame GetDecodedFrame(FrameQueueId queueId);
+    DecodedFrame2 GetDecodedFrame(FrameQueueId queueId);
     FrameStatusResult GetFrameStatus(FrameQueueId queueId);
 }

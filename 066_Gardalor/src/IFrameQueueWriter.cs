@@ -1,4 +1,5 @@
 using System;
+using CommonTools.DataQueue;
 using Gardalor;
 using Gardalor.RealTimeFrameProviding;
 
@@ -14,7 +15,7 @@ internal interface IFrameQueueWriter : IQueueWriter<FrameRef>, IDisposable
     /// <summary>
     /// Removes a decoded frame for the given queue id.
     /// </summary>
-    DecodedFrame DequeueFrame(FrameQueueId id);
+    DecodedFrame2 DequeueFrame(FrameQueueId id);
     /// <summary>
     /// Returns frame status without removing the frame.
     /// </summary>

@@ -10,7 +10,7 @@ internal interface ISharedMemoryReader : IDisposable, IReferencedData
     /// Получить представление кадра.
     /// </summary>
     /// <returns>Буфер кадра.</returns>
-    FrameBuffer2 GetFrameView();
+    FrameBuffer GetFrameView();
 
     /// <summary>
     /// Получить доступ к данным со смещением.

@@ -1,9 +1,18 @@
+extern alias zenrario;
+
 using System;
 using System.Linq;
+using CommonTools.DataQueue;
 using Gardalor;
+using Gardalor.Frames.Video;
+using Gardalor.IpDevices;
+using Gardalor.RealTimeFrameProviding;
 using Gardalor.Frames.Sound;
 using Gardalor.Sound;
 using Xunit;
+using CpuSyncDistributor = zenrario::CpuSyncDistributor;
+using DecodingRequest = zenrario::Gardalor.DecodingProviding.DecodingRequest;
+using DecodingSink = zenrario::DecodingSink;
 
 namespace Backend.Tests.Libraries16
 {
@@ -77,6 +86,36 @@ namespace Backend.Tests.Libraries16
             Assert.False(decoder.TryDecodeFrame(new ReferencedBytes(new byte[] { 0, 0, 0, 1, 0x65, 1, 2, 3 }), ref required, ref decoded, ref converted, Int32Size.Empty));
             Assert.Throws<NotSupportedException>(() => service.CreateDecoder(FrameDecoderTypes.IntelH264Ipp61, Bgr));
             decoder.Dispose();
+        }
+
+        /// <summary>A channel as the distributor sees it: the frame queue that it attaches.</summary>
+        private sealed class AttachedQueue : IRawFramesProvider
+        {
+            public IQueueWriter<FrameRef> Queue;
+
+            public void AttachFrameQueue(ChannelStreamTypes streamType, Guid queueId, IQueueWriter<FrameRef> queue) => Queue = queue;
+
+            public void DetachFrameQueue(ChannelStreamTypes streamType, Guid queueId) => Queue = null;
+        }
+
+        [Fact]
+        public void Channel_h264_frame_reaches_the_consumer_as_bgr_through_the_servers_distributor()
+        {
+            var channel = new AttachedQueue();
+            var sink = new DecodingSink(2);
+            using (new CpuSyncDistributor(channel, ChannelStreamTypes.MainVideo, new DecodingRequest(Guid.NewGuid(), VideoRequiredTypes.Image, 2), sink))
+            {
+                var frame = new RawH264IFrame { UndecodedRefData = new ReferencedBytes(Convert.FromBase64String(H264Frame)), TimeStamp = new DateTime(2026, 1, 2) };
+                channel.Queue.Enqueue(new FrameRef(RawFrameWrapper.CreateFromRawFrame(frame), Guid.NewGuid()));
+
+                var image = sink.Take(20000);
+                Assert.NotNull(image);
+                Assert.Equal(64, image.Width);
+                Assert.Equal(48, image.Height);
+                Assert.Equal(new DateTime(2026, 1, 2), image.Timestamp);
+                AssertHalves(image.Data, 64, image.Stride, 48);
+            }
+            Assert.Null(channel.Queue);   // detached when disposed
         }
 
         private static short[] Samples(byte[] pcm)
