@@ -25,6 +25,8 @@ namespace Backend.Tests.Libraries16
         private const int Mpeg4VopOffset = 54;
         private const string H264Frame = "AAAAAWdCwArcR6EAAAMAAQAAAwAyjxIngAAAAAFozg/IAAABBgX//03cRem95tlIt5Ys2CDZI+7veDI2NCAtIGNvcmUgMTY0IHIzMDk1IGJhZWU0MDAgLSBILjI2NC9NUEVHLTQgQVZDIGNvZGVjIC0gQ29weWxlZnQgMjAwMy0yMDIyIC0gaHR0cDovL3d3dy52aWRlb2xhbi5vcmcveDI2NC5odG1sIC0gb3B0aW9uczogY2FiYWM9MCByZWY9MSBkZWJsb2NrPTA6MDowIGFuYWx5c2U9MDowIG1lPWRpYSBzdWJtZT0wIHBzeT0xIHBzeV9yZD0xLjAwOjAuMDAgbWl4ZWRfcmVmPTAgbWVfcmFuZ2U9MTYgY2hyb21hX21lPTEgdHJlbGxpcz0wIDh4OGRjdD0wIGNxbT0wIGRlYWR6b25lPTIxLDExIGZhc3RfcHNraXA9MSBjaHJvbWFfcXBfb2Zmc2V0PTAgdGhyZWFkcz0xIGxvb2thaGVhZF90aHJlYWRzPTEgc2xpY2VkX3RocmVhZHM9MCBucj0wIGRlY2ltYXRlPTEgaW50ZXJsYWNlZD0wIGJsdXJheV9jb21wYXQ9MCBjb25zdHJhaW5lZF9pbnRyYT0wIGJmcmFtZXM9MCB3ZWlnaHRwPTAga2V5aW50PTEga2V5aW50X21pbj0xIHNjZW5lY3V0PTAgaW50cmFfcmVmcmVzaD0wIHJjPWNyZiBtYnRyZWU9MCBjcmY9MjMuMCBxY29tcD0wLjYwIHFwbWluPTAgcXBtYXg9NjkgcXBzdGVwPTQgaXBfcmF0aW89MS40MCBhcT0wAIAAAAFliIQ6JigACMfJyYoAAmRSddddddddeA==";
         private const string G726Frame = "93d3d3+JmrvfJGVUQv26mrzfJFZUMv66mrzeJFVVM/66qbzeE1ZFMi7KqqvdEkZUQx/aqqvNEUZFQy/bqqrcH0VVQz/sqbvN0jVVQ0/syOzu0SJTRCHuu6u8/iNEUULvyurM7jE0QzH+68vN7E9FNF4vvLndzj9iReT9+ru+3TJFQyEszJ2/s/JTNv083azs5e9+Ph/7K+7fLmH0TP3eug==";
+        // Two access units of AAC-LC (16 kHz, mono, configuration 0x1408) of a 440 Hz tone at half scale, 282 and 225 bytes.
+        private const string AacUnits = "AP71rZQ2IV9C39t16/tn+3xPOXVcZe5EkktcklyS0eQkbuL8968/pF+u51FTtszy6WTuxLjbjbsrRz+Ubl+FzqJhduiZNbgQaadS0SIH9tzVMV5QHSPZPavFuKxV8xLSXcXdXF2VRzkWRndpxNhUuBmTZs2VFIVeGGHkwFscccZmQnwwwwcfHx8D39/cZPjMM/voD/x8B330B/4zB330A/xmDvvoD/x8B330A/xmDvv7g/x8BPv7g/j8BPv7g/x8BPv7g/x8Ae/oD/HwB76A/8fBk+/uD/HiZPv7g/w2E+/uR/j4Mn30Ef4+An39OY/x8BPv7g/x8B339xk+MwT76A/8fHl2++gH+Mwd94Qf4bGf3hOf4bGf3IH4AN41rVQ2IijPoRFoTJoU+aqv/9Wf//NOHidZWom6u7+3xpz1T/nrqavMH1L6j9S+o/gv0v9L/TGUYxlGMZRjN1OzdTtzXLc1sz00ACjOpKwAqAH9767zFn3mLPuJU7ZrLJSOdWWzTslIyTVs1ZMWdnZ2dnZ8e7J5pGeboAhISEnAkJCQkJCQkJCQmYqEvNpjDBLo6YJKu8wS0+EwTk80wRW/tHO2qOdtbXMNraLdbpjQifPNra2rW2oxttBKDa6/ZsiRinTQJRPtYCwxgRFhaQ3+0et2g1liqURpksETaiOA";
         private const string Mp3Frames = "/+NIxAA5Yv5wAVoYAUA6Acu+XLLloB0V0x1jqCJCIBC5BcgvAg4oIsRU6EstmWTLJlx23vJzgIIkaZVecWyenqfv2fXWdmGakWpqydeBdwvAg4po1yWZyt/3Lct/43b05hAAAAEocAEbuegABgb/XDgYAAIiIgAAAYGLd3cDAwAAEIiBAAAAwMDd3DgYGAAAAiIEAAADAwMW7hwMDAAAAEIgQAAAMDAxbu4GLAAAAREQIIAwMW7u7iwAAREREQW7u7u7iEAAAAAw8PDw8AAAAAAw8PDw8AAAAAAw8PDw8AAAAAAw8PDw8AAAAAAw8PDw8AAFAAFDpgkhIGE2FAYYYfxgqBWxGKvtEv//MLwM0w/BTzB9D4MSUV5+nRjrEf///+NIxC1CazJMGZ6oADHrKeMOwaE+DGIjUHO8UOMIYFA+HVaDIKCE8wXQ3zxysrMdULEDTkzA5pEQN/REDI6SA0ujANGpwgRbIqTJ4vS74GJCuBl4tgZaM4GExwBj8fAY/JAGCBOBiwWmTmKLJKf/AxYMwMAhoDD4eAw+JACAiBhQKgYUDICQQBg8HAYNCCK2V//4DgGBgYDgYGBIN0gMBgIDAYCDAoNkg2DQ6IG4gsi////E2hcKGKRXgxUHzDOiCoskhwoIcRRFy////tyqcIsX0y6WEUiGl5IcomS6LNIcRa9EeSFB6/9S//////////////++YACADGATgORgUIEUYDSAUGAkgXRgs4UIYZWFhGGsjvhjEvFQZPwOIGKP/+NIxDYXyKYoAd8AAITYYOeDtGB8gNJgH4EiYF8A2mApALpgFwAQ1J///p/////////////0VUxBTUUzLjEwMFVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVVV//q/rNAMmzAJQEwwFYCHMCZAojA/QQQwVwF9MJLCtjFNiJE6uv6JNgkGvTEYwi4wdADXHgW4g0nN3HGlmrfK";
 
         private static readonly DecodingSubscriberParams Bgr = new DecodingSubscriberParams(McPixelFormats.BGR24, IppScaleQuality.Linear, Int32Size.Empty);
@@ -123,6 +125,39 @@ namespace Backend.Tests.Libraries16
             var samples = new short[pcm.Length / 2];
             Buffer.BlockCopy(pcm, 0, samples, 0, pcm.Length);
             return samples;
+        }
+
+        /// <summary>An RTP payload after RFC 3640: one AU header (13 bits of size, 3 of index) before the unit.</summary>
+        private static byte[] RtpAac(byte[] unit, int declaredSize)
+        {
+            return new byte[] { 0, 16, (byte)(declaredSize >> 5), (byte)(declaredSize << 3) }.Concat(unit).ToArray();
+        }
+
+        [Fact]
+        public void Aac_frames_plain_and_over_rtp_are_decoded_to_pcm()
+        {
+            var units = Convert.FromBase64String(AacUnits);
+            byte[] first = units.Take(282).ToArray(), second = units.Skip(282).ToArray();
+            var service = new DecoderService();
+
+            using (var plain = service.CreateSoundDecoderFromFrame(new RawAACFrame(new ReferencedBytes(first), AACProfile.LC, 16000, 16, 1, 32000)))
+            {
+                plain.Decode(new RawAACFrame(new ReferencedBytes(first), AACProfile.LC, 16000, 16, 1, 32000));
+                var tone = Samples(plain.Decode(new RawAACFrame(new ReferencedBytes(second), AACProfile.LC, 16000, 16, 1, 32000)));
+                Assert.Equal(1024, tone.Length);
+                Assert.True(tone.Max() > 10000 && tone.Min() < -10000);
+            }
+
+            var rtpFrame = new RawRTPAACFrame(new ReferencedBytes(RtpAac(first, first.Length)), 0x1408, 3, 3, 13, 32000);
+            var rtp = service.CreateSoundDecoderFromFrame(rtpFrame);
+            Assert.Equal(16000, rtp.SamplesPerSecond);    // from the stream's configuration
+            Assert.Equal(1, rtp.Channels);
+            rtp.Decode(rtpFrame);
+            var rtpTone = Samples(rtp.Decode(new RawRTPAACFrame(new ReferencedBytes(RtpAac(second, second.Length)), 0x1408, 3, 3, 13, 32000)));
+            Assert.True(rtpTone.Length == 1024 && rtpTone.Max() > 10000);
+            Assert.Null(rtp.Decode(new RawRTPAACFrame(new ReferencedBytes(RtpAac(second, second.Length + 1)), 0x1408, 3, 3, 13, 32000)));   // a unit longer than the packet
+            Assert.False(rtp.CanDecode(new RawAACFrame()));
+            rtp.Dispose();
         }
 
         [Fact]

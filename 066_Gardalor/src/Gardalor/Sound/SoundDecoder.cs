@@ -8,7 +8,7 @@ namespace Gardalor.Sound
     /// <summary>
     /// A decoder of the sound frames of one stream to 16-bit PCM, as the decoder service hands it out
     /// (IDecoderService.CreateSoundDecoderFromFrame): the speech codecs over the IPP speech decoder, MPEG audio over
-    /// the IPP MP3 decoder.
+    /// the IPP MP3 decoder, AAC (plain or RTP) over the IPP AAC decoder.
     /// </summary>
     public abstract class SoundDecoder : IDisposable
     {
@@ -34,6 +34,8 @@ namespace Gardalor.Sound
         {
             if (frame is RawMPEGAudioFrame)
                 return Mp3Decoder.Create();
+            if (frame is RawAACFrame || frame is RawRTPAACFrame)
+                return AacDecoder.Create(frame);
             GStandart standard;
             if (!TryGetStandard(frame, out standard))
                 return null;
@@ -165,6 +167,67 @@ namespace Gardalor.Sound
             {
                 if (_handle != IntPtr.Zero)
                     IppMp3DecoderNative.decoder_finalize(_handle);
+                _handle = IntPtr.Zero;
+            }
+        }
+
+        private sealed class AacDecoder : SoundDecoder
+        {
+            private readonly AACSDPFields _rtp;
+            private IntPtr _handle;
+
+            private AacDecoder(IntPtr handle, AACFormat format, AACSDPFields rtp)
+            {
+                _handle = handle;
+                _rtp = rtp;
+                Channels = format.Channels;
+                SamplesPerSecond = format.SamplesPerSecond;
+            }
+
+            /// <summary>The format of a plain frame is its own; that of an RTP frame comes from its configuration.</summary>
+            public static SoundDecoder Create(RawSoundFrame frame)
+            {
+                var format = new AACFormat();
+                AACSDPFields rtp = null;
+                var rtpFrame = frame as RawRTPAACFrame;
+                if (rtpFrame != null)
+                {
+                    IppAacNative.decoder_config_to_format(format, rtpFrame.Config);
+                    rtp = new AACSDPFields { SizeLength = rtpFrame.SizeLength, IndexLength = rtpFrame.IndexLength, IndexDeltaLength = rtpFrame.IndexDeltaLength };
+                }
+                else
+                {
+                    format.Profile = (int)((RawAACFrame)frame).Profile;
+                    format.SamplesPerSecond = frame.SamplesPerSecond;
+                    format.Channels = frame.Channels;
+                }
+                IntPtr handle = IppAacNative.decoder_init(format);
+                return handle == IntPtr.Zero ? null : new AacDecoder(handle, format, rtp);
+            }
+
+            public override bool CanDecode(RawSoundFrame frame)
+            {
+                return _rtp != null ? frame is RawRTPAACFrame : frame is RawAACFrame;
+            }
+
+            public override byte[] Decode(RawSoundFrame frame)
+            {
+                IntPtr output = IntPtr.Zero;
+                int outputLength = 0;
+                int result = WithFrameBytes(frame, (data, length) =>
+                {
+                    int offset = 0;
+                    if (_rtp != null && IppAacNative.decoder_parse_rtp(data, length, out offset, out length, _rtp) != 0)
+                        return -1;
+                    return IppAacNative.decoder_getframe(_handle, data + offset, length, out output, out outputLength);
+                });
+                return result == 0 ? Copy(output, outputLength) : null;
+            }
+
+            public override void Dispose()
+            {
+                if (_handle != IntPtr.Zero)
+                    IppAacNative.decoder_finalize(_handle);
                 _handle = IntPtr.Zero;
             }
         }
