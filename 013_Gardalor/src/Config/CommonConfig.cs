@@ -40,6 +40,9 @@ namespace Gardalor.Config
 
         public List<User> Users { get; set; }
 
+        /// <summary>The log of the configuration's own checks.</summary>
+        public static IMcLogger CommonConfigLogger { get; } = LoggerFactory.GetLogger("CommonConfig");
+
         public List<UserGroup> UserGroups { get; set; }
 
         public ChannelsConfig ChannelsConfig { get; set; }
