@@ -33,7 +33,5 @@ namespace Gardalor
         ArchiveConverting,
         /// <summary>The server's licence has expired.</summary>
         LicenseExpired,
-        /// <summary>The client's name of a running server.</summary>
-        Normal = Started,
     }
 }

@@ -42,7 +42,7 @@ namespace Configurator.TabServers.OneServerInfo
 
             // Configuration, archive, drive and port rows are shown only in the Normal state, and
             // they come right after the state row.
-            if (serverInfo.ServerState == ServerStates.Normal)
+            if (serverInfo.ServerState == ServerStates.Started)
             {
                 FillInfoForActiveServer(serverInfo);
             }
@@ -81,7 +81,7 @@ namespace Configurator.TabServers.OneServerInfo
                 ServerInfoItems.Add(item);
             }
 
-            if (serverInfo.ServerState == ServerStates.Normal && serverInfo.IsReservedModeActivated)
+            if (serverInfo.ServerState == ServerStates.Started && serverInfo.IsReservedModeActivated)
             {
                 var reservedModeDescription = Strings.BelsaTia.MainWindow.ReservedModeActivated;
                 var reservedModeItem = new ServerInfoItemVm(Strings.BelsaTia.MainWindow.Other, reservedModeDescription);
@@ -90,7 +90,7 @@ namespace Configurator.TabServers.OneServerInfo
 
             // Constant replication is reported only when the server is Normal, a replication
             // server and has manual replication enabled.
-            if (serverInfo.ServerState == ServerStates.Normal && serverInfo.IsReplicationServer && serverInfo.IsEnableManualReplication)
+            if (serverInfo.ServerState == ServerStates.Started && serverInfo.IsReplicationServer && serverInfo.IsEnableManualReplication)
             {
                 var manualReplicationdescription = Strings.BelsaTia.MainWindow.ConstantReplicationEnabled;
                 var manualReplication = new ServerInfoItemVm(Strings.BelsaTia.MainWindow.Other, manualReplicationdescription);
