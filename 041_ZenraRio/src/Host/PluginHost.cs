@@ -193,7 +193,7 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
 
     public ILocalizationManager GetLocalizationManager() => LocalizationManager.Instance;
 
-    public IPluginHostFactory CreatePluginHostFabric() => null;
+    public IPluginHostFactory CreatePluginHostFabric() => new ServerPluginHostFactory(_pushChannel);
 
     public IPluginAppInfo GetAppInfo() => this;
 

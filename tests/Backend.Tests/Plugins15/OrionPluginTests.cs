@@ -37,7 +37,7 @@ namespace Backend.Tests.Plugins15
             public IPluginConfigDataService CreatePluginConfigDataService() { throw new NotSupportedException(); }
         }
 
-        private sealed class Database : IDisposable
+        internal sealed class Database : IDisposable
         {
             private readonly Process _process;
             public readonly string Table = Path.Combine(Path.GetTempPath(), "plogdata-" + Guid.NewGuid() + ".tsv");
