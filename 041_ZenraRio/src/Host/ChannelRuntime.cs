@@ -15,6 +15,7 @@ using Gardalor.Frames;
 using Gardalor.IpDevices;
 using Gardalor.IpDevices.Registration;
 using Gardalor.RealTimeFrameProviding;
+using Gardalor.ScheduledReports;
 using Gardalor.Services;
 using Gardalor.Tour;
 using GardalorServer;
@@ -247,9 +248,17 @@ public static class DataQueueBase<T>
     public static void ClearAnalyserOverloadCounter() => AnalyserOverloadCounter = 0;
 }
 
-/// <summary>The engine of the scheduled reports that the analysts make (each analyst's own GenerateReportAsync).</summary>
-public class ScheduledReportEngine
+namespace Gardalor.ScheduledReports
 {
+    /// <summary>
+    /// The engine of the scheduled reports that the analysts make (each analyst's own GenerateReportAsync), in the
+    /// namespace that its callers name (ChannelAnalyserFactory's using, 005's MotionDetectionAndPtzTest). Its callers
+    /// only create it and hand it to the channel analysers: what asks it for a report (the schedule's send-report
+    /// action, ISendScheduledReportAction, and the server's schedule runner) is held by no part.
+    /// </summary>
+    public class ScheduledReportEngine
+    {
+    }
 }
 
 /// <summary>A channel analyser as the server finds it (ChannelAlias).</summary>
