@@ -31,6 +31,8 @@ namespace Gardalor
         LicenseNotValid,
         /// <summary>The server converts its archive and stays blocked until it is unblocked.</summary>
         ArchiveConverting,
+        /// <summary>The server's licence has expired.</summary>
+        LicenseExpired,
         /// <summary>The client's name of a running server.</summary>
         Normal = Started,
     }
