@@ -47,5 +47,37 @@ namespace Localization.Strings.Configurator
         public static string TimeCreation => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.TimeCreation");
         public static string UserName => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.UserName");
         public static string UserType => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.UserType");
+        public static string AllUsersInUnifiedLog => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllUsersInUnifiedLog");
+        public static string ArchMarksAccess => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ArchMarksAccess");
+        public static string CameraAccessHeader => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CameraAccessHeader");
+        public static string CanAccessExpertMode => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanAccessExpertMode");
+        public static string CanAccessNewCamera => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanAccessNewCamera");
+        public static string CanChangDataFromIntellectualPlugins => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanChangDataFromIntellectualPlugins");
+        public static string CanChangeChannelsModeRight => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanChangeChannelsModeRight");
+        public static string CanCloseRight => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanCloseRight");
+        public static string CanConfigRight => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanConfigRight");
+        public static string CanConfigureWorkplace => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanConfigureWorkplace");
+        public static string CanConnectToMobileServer => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanConnectToMobileServer");
+        public static string CanManageRec => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanManageRec");
+        public static string CanPTZRight => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanPTZRight");
+        public static string CanReceiveMobilePush => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanReceiveMobilePush");
+        public static string CanReceiveSound => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanReceiveSound");
+        public static string CanTransmitSound => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanTransmitSound");
+        public static string CanUseArchiveExport => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.CanUseArchiveExport");
+        public static string ChangePassRight => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ChangePassRight");
+        public static string ChatAccess => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ChatAccess");
+        public static string ClientAccess => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ClientAccess");
+        public static string ConfigureHeader => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ConfigureHeader");
+        public static string ExternalAccess => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ExternalAccess");
+        public static string OnlyCurrentUserInUnifiedLog => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.OnlyCurrentUserInUnifiedLog");
+        public static string OnlyReadingMessages => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.OnlyReadingMessages");
+        public static string OnlyWatch => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.OnlyWatch");
+        public static string PlanAccess => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.PlanAccess");
+        public static string ReadAndWriteAccess => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ReadAndWriteAccess");
+        public static string ReportAccess => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ReportAccess");
+        public static string SearchAccess => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.SearchAccess");
+        public static string UnifiedLogAccess => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.UnifiedLogAccess");
+        public static string UnifiedLogAccessRight => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.UnifiedLogAccessRight");
+        public static string WatchAndConfigure => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.WatchAndConfigure");
     }
 }

@@ -51,9 +51,9 @@ namespace Configurator.TabPermissions.SystemTree
 			return CreateComboboxRight(GUISDK.Helpers.EnumExtensions.GetLocalizedDescription(enumValue as Enum), actionForEnumType, funcForEnum);
 		}
 
-		public static SystemRight CreateComboboxRight(string name, Action<bool, UserGroup> saveRightAction, Func<UserGroup, bool> getRightValue)
+		public static SystemRight CreateComboboxRight(string title, Action<bool, UserGroup> accessModeSetter, Func<UserGroup, bool> accessModeGetter)
 		{
-			return new SystemRight(name, saveRightAction, getRightValue)
+			return new SystemRight(title, accessModeSetter, accessModeGetter)
 			{
 				IsCombobox = true,
 				IsHeader = false
