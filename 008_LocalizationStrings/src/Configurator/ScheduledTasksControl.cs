@@ -33,5 +33,6 @@ namespace Localization.Strings.Configurator
         public static string OnceOnlyDescription => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.OnceOnlyDescription");
         public static string Was => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.Was");
         public static string Will => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.Will");
+        public static string EveryDayDescription2 => LocalizationManager.Instance.Translate("Configurator.ScheduledTasksControl.EveryDayDescription2");
     }
 }

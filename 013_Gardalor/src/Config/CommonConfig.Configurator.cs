@@ -11,6 +11,9 @@ namespace Gardalor.Config
     /// <summary>What the configurator reads and edits of the configuration besides servers, channels and users.</summary>
     public partial class CommonConfig
     {
+        /// <summary>The ranges ("first-last" addresses) that the channels' multicast groups are given from.</summary>
+        public List<string> MulticastGroupIntervals { get; set; } = new List<string>();
+
         /// <summary>The revision this one was saved over.</summary>
         public Guid PrevRevId { get; set; }
 
@@ -234,6 +237,9 @@ namespace Gardalor.Config
 
     public partial class SecChannel
     {
+        /// <summary>The multicast group (address) that the channel's streams are sent to when MulticastEnabled.</summary>
+        public string MulticastGroup { get; set; }
+
         /// <summary>The external event processors that the channel's events go to.</summary>
         public List<Guid> AttachedEventProcessors { get; set; } = new List<Guid>();
 

@@ -5,9 +5,7 @@ namespace GUISDK
     {
         Edit,
         Delete,
-        Remove,
         Rename,
-        ChangeName,
         Copy,
         Cut,
         Paste,
@@ -34,6 +32,10 @@ namespace GUISDK
         SetMainServer,
         UnbindServer,
         SaveConfiguratorSettings,
-        PasteConfiguratorSettings
+        PasteConfiguratorSettings,
+        /// <summary>The menus name Delete so too (a menu item of one name is handled under the other).</summary>
+        Remove = Delete,
+        /// <summary>The renaming that the lists start with Edit.</summary>
+        ChangeName = Edit
     }
 }
