@@ -1,5 +1,4 @@
 using Gardalor.Config;
-using Configurator.TabPlans.PlansEditor;
 using System;
 using System.Windows;
 
@@ -23,7 +22,7 @@ namespace Configurator.TabPlans
     [Obsolete("НЕ ИСПОЛЬЗОВАТЬ! необходим только для открытия планов из тепловых карт (плагина)")]
     public static class PlansEditorForHeatmapKostyl
     {
-        public static DecodedVideoProviderFactory DecodedVideoProviderCreator;
+        public static Gardalor.GUI.DecodedVideo.IDecodedVideoProviderCreator DecodedVideoProviderCreator;
         public static Gardalor.Config.IChannelsConfigReader ChannelsConfigReader;
         public static Gardalor.RealTimeFrameProviding.IRtChannelsProvider RtChannelsProvider;
         public static Gardalor.IPluginClientToolSet PluginClientTool;

@@ -1,6 +1,7 @@
 using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Config;
+using Gardalor.GUI.Authentication;
 using Configurator.Common;
 using System.Windows;
 

@@ -4,6 +4,7 @@ namespace Configurator.TabServers
     using Gardalor;
     using Gardalor.ClientServer;
     using Gardalor.Config;
+using Gardalor.GUI.Authentication;
     using Gardalor.GUI;
     using Gardalor.GUI.Authentication;
     using Common;
