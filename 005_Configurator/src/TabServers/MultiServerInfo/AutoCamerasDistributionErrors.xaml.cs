@@ -5,6 +5,7 @@ using Gardalor.ClientServer.Config;
 using Configurator.TabApplying;
 using GUISDK.GuiEngine;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabServers.MultiServerInfo
 {
