@@ -3,7 +3,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using Gardalor.Analysis;
 using System.Windows;
-using LtvGorizontConfigurator;
 using System.Drawing.Imaging;
 using System.IO;
 using HeatMaps.Logic;
@@ -90,7 +89,7 @@ public class HeatMapAccumulator
 		_colorScheme = ImageColorScheme.BlueGreenYellowRed;
 		_scaleType = Scale.Linear;
 		_imageProcessor = new HeatMapImageGenerator(_colorScheme, _scaleType,
-			OpacityLookup.GetOpacityByType(OpacityTypes.Medium), 0);
+			OpacityLookup.GetOpacity(OpacityTypes.Medium), 0);
 
 		_lastFrameTime = DateTime.UtcNow;
 		_lastMotionDetectedTimestamp = DateTime.UtcNow;
@@ -178,7 +177,7 @@ public class HeatMapAccumulator
 	{
 		var proc = _imageProcessor as HeatMapImageGenerator;
 		proc?.SetSettings(imageColorScheme, scaleType,
-			OpacityLookup.GetOpacityByType(OpacityTypes.Medium), -1);
+			OpacityLookup.GetOpacity(OpacityTypes.Medium), -1);
 	}
 	#endregion
 
