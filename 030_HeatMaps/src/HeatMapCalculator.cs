@@ -1,4 +1,3 @@
-using MelneDorConfigurator;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,6 +7,9 @@ using Gardalor;
 using HeatMaps.Logic;
 using Localization;
 using GUISDK.Reports;
+using Gardalor.GUI;
+using Gardalor.Util;
+using Strings = Localization.Strings;
 
 /// <summary>
 /// Builds one averaged, normalized activity map per channel up front; queries later only look maps
@@ -157,7 +159,7 @@ public class HeatMapCalculator : IMotionActivityProvider
         }
         catch (Exception ex)
         {
-            ErrorLogger.Add(ex, "");
+            ErrorLogger.LogException(ex, "");
         }
         return result;
     }

@@ -10,6 +10,9 @@ namespace Gardalor.Archiving
         Like = 7,
         NotEqual = 6,
         Smaller = 1,
-        SmallerOrEqual = 2
+        SmallerOrEqual = 2,
+        // The hour of the day of a time field: from this hour on, up to this hour (the heat-map report's hours).
+        FromStarttime = 8,
+        ToStarttime = 9
     }
 }
