@@ -172,6 +172,10 @@ public class CameraFieldOfViewPictureParameters : Gardalor.Plans.IGetCameraField
             _configReader = value;
         }
     }
+    /// <summary>
+    /// Set when the colours, scale or opacity differ from the last picture's, so that the cached layers take the new style.
+    /// </summary>
+    public bool IsStyleChanged { get; set; }
     public HeatMaps.Logic.NormMode NormalizationMode {
         get {
             return _normalizationMode;

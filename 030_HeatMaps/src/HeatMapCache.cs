@@ -285,7 +285,7 @@ public class HeatMapCache : System.IDisposable, IHeatMapGenerator
         terminatingPlugin = new HeatMapLayer(this._archiveEventsReader, this._options, this._pluginsConfigReader, terminatingPlugin, d.Query);
         // The style is configured before any layer that takes it, so new and reused layers see the
         // same palette and scale.
-        d.Style.Configure(
+        d.Style.SetSettings(
             d.ColorScheme,
             d.ScaleType,
             OpacityLookup.GetOpacity(d.Opacity),

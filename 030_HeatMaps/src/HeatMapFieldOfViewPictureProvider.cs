@@ -9,6 +9,7 @@ using Gardalor.Plans;
 using HeatMaps.GUI;
 
 using Localization;
+using Strings = Localization.Strings;
 
 /// <summary>
 /// Supplies heat-map pictures for camera fields of view on floor plans, one bitmap per channel that
@@ -105,10 +106,10 @@ internal class HeatMapFieldOfViewPictureProvider : ICameraFieldOfViewPictureProv
 
         var channelIdsList = heatMapChannels.Select(description => description.Id).ToList();
 
-        _parameters.Query.Channels = channelIdsList;
+        _parameters.Query.ChannelIds = channelIdsList;
         // The query needs a selected channel; the first matching channel is used, which is safe
         // because an empty list returned earlier.
-        _parameters.Query.SelectedChannelId = channelIdsList[0];
+        _parameters.Query.ChannelId = channelIdsList[0];
 
         _parameters.CameraIds = channelIdsList;
         _parameters.IsShowGrid = true;

@@ -25,6 +25,11 @@ public class HeatMapImageGenerator : ActivityImageGenerator
         SetSettings(palette, scaleType, opacity, threshold);
     }
 
+    /// <summary>All values drawn, fully opaque (the legend's scale).</summary>
+    public HeatMapImageGenerator(ImageColorScheme palette, Scale scaleType) : this(palette, scaleType, 1, -1)
+    {
+    }
+
     public void SetSettings(ImageColorScheme palette, Scale scaleType, double opacity, double threshold)
     {
         Palette = palette;

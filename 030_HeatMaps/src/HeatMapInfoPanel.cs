@@ -6,6 +6,7 @@ using Gardalor;
 using Gardalor.Analysis;
 using System.Drawing.Imaging;
 using Localization;
+using Strings = Localization.Strings;
 
 /// <summary>
 /// Renders a caption bitmap listing the channel name, date range, hours and weekdays of the report.

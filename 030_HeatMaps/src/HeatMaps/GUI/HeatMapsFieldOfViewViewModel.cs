@@ -79,12 +79,12 @@ namespace HeatMaps.GUI
                 // StartTime and FinishTime read and write Settings.Query directly, so Query must
                 // not be null and changes go straight into the shared parameters without raising
                 // PropertyChanged.
-                return this.Settings.Query.StartTime;
+                return this.Settings.Query.FromTime;
             }
 
             set
             {
-                this.Settings.Query.StartTime = value;
+                this.Settings.Query.FromTime = value;
             }
         }
 
@@ -95,12 +95,12 @@ namespace HeatMaps.GUI
         {
             get
             {
-                return this.Settings.Query.FinishTime;
+                return this.Settings.Query.ToTime;
             }
 
             set
             {
-                this.Settings.Query.FinishTime = value;
+                this.Settings.Query.ToTime = value;
             }
         }
         #endregion
