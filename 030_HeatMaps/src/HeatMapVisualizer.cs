@@ -15,6 +15,7 @@ using GUISDK.Helpers;
 using GUISDK.Themes;
 
 using Localization;
+using Strings = Localization.Strings;
 
 using HeatMaps;
 using HeatMaps.Logic;
@@ -39,11 +40,11 @@ internal class HeatMapVisualizer : PluginVisualiser
     private IPluginClientToolSet m_toolSet;
 
     private Guid m_Channel;
-    public override DrawingVisual GetVisual() => m_drawingVisual;
+    public override DrawingVisual Visual => m_drawingVisual;
 
     public HeatMapVisualizer(Guid plugUid) : base(plugUid) { }
 
-    public override void SetUp(Guid channel, IPluginClientToolSet toolSet, IPluginVisualizerSet visorSet)
+    public override void Initialize(Guid channel, IPluginClientToolSet toolSet, IPluginVisualizerSet visorSet)
     {
         m_toolSet = toolSet;
         m_Channel = channel;
@@ -78,13 +79,13 @@ internal class HeatMapVisualizer : PluginVisualiser
     /// </summary>
     private void AddMenuItems()
     {
-        MenuAction miHeatMapRoot = new MenuAction(MenuCategory.Analyst, Int32.MaxValue - 1)
+        MenuAction miHeatMapRoot = new MenuAction(MenuActionGroups.PluginGroup, Int32.MaxValue - 1)
         {
             Header = Strings.Plugins.HeatMaps.HeatMapOnScreenMessage,
             IsPlugin = true
         };
 
-        m_miShow = new MenuAction(MenuCategory.Analyst, Int32.MaxValue - 1)
+        m_miShow = new MenuAction(MenuActionGroups.PluginGroup, Int32.MaxValue - 1)
         {
             IsImage = true,
             PathImage = PathIconDictionary.GetTemplateByName("HeatMap24Px"),
@@ -95,7 +96,7 @@ internal class HeatMapVisualizer : PluginVisualiser
             Command = new RelayCommand(OnShow)
         };
 
-        m_miColorSchemeBlueGreenYellowRed = new MenuAction(MenuCategory.Analyst, Int32.MaxValue - 1)
+        m_miColorSchemeBlueGreenYellowRed = new MenuAction(MenuActionGroups.PluginGroup, Int32.MaxValue - 1)
         {
             IsImage = true,
             PathImage = PathIconDictionary.GetTemplateByName("HeatMap24Px"),
@@ -106,7 +107,7 @@ internal class HeatMapVisualizer : PluginVisualiser
             Command = new RelayCommand(OnColorSchemeBlueGreenYellowRed)
         };
 
-        m_miColorSchemeBlueRed = new MenuAction(MenuCategory.Analyst, Int32.MaxValue - 1)
+        m_miColorSchemeBlueRed = new MenuAction(MenuActionGroups.PluginGroup, Int32.MaxValue - 1)
         {
             IsImage = true,
             PathImage = PathIconDictionary.GetTemplateByName("HeatMap24Px"),
@@ -117,7 +118,7 @@ internal class HeatMapVisualizer : PluginVisualiser
             Command = new RelayCommand(OnColorSchemeBlueRed)
         };
 
-        m_miColorSchemeVioletYellow = new MenuAction(MenuCategory.Analyst, Int32.MaxValue - 1)
+        m_miColorSchemeVioletYellow = new MenuAction(MenuActionGroups.PluginGroup, Int32.MaxValue - 1)
         {
             IsImage = true,
             PathImage = PathIconDictionary.GetTemplateByName("HeatMap24Px"),
@@ -128,7 +129,7 @@ internal class HeatMapVisualizer : PluginVisualiser
             Command = new RelayCommand(OnColorSchemeVioletYellow)
         };
 
-        m_miScaleTypeLin = new MenuAction(MenuCategory.Analyst, Int32.MaxValue - 1)
+        m_miScaleTypeLin = new MenuAction(MenuActionGroups.PluginGroup, Int32.MaxValue - 1)
         {
             IsImage = true,
             PathImage = PathIconDictionary.GetTemplateByName("HeatMap24Px"),
@@ -139,7 +140,7 @@ internal class HeatMapVisualizer : PluginVisualiser
             Command = new RelayCommand(OnScaleTypeLinear)
         };
 
-        m_miScaleTypeLog = new MenuAction(MenuCategory.Analyst, Int32.MaxValue - 1)
+        m_miScaleTypeLog = new MenuAction(MenuActionGroups.PluginGroup, Int32.MaxValue - 1)
         {
             IsImage = true,
             PathImage = PathIconDictionary.GetTemplateByName("HeatMap24Px"),
@@ -150,7 +151,7 @@ internal class HeatMapVisualizer : PluginVisualiser
             Command = new RelayCommand(OnScaleTypeLogarithmic)
         };
 
-        m_miScaleTypeExp = new MenuAction(MenuCategory.Analyst, Int32.MaxValue - 1)
+        m_miScaleTypeExp = new MenuAction(MenuActionGroups.PluginGroup, Int32.MaxValue - 1)
         {
             IsImage = true,
             PathImage = PathIconDictionary.GetTemplateByName("HeatMap24Px"),
@@ -329,7 +330,7 @@ internal class HeatMapVisualizer : PluginVisualiser
     /// <summary>
     /// Activating always turns the overlay on, whatever was saved.
     /// </summary>
-    protected override void OnActivate()
+    protected override void ShowEvents()
     {
         m_miShow.IsChecked = true;
 

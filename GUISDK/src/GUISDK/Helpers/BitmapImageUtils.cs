@@ -7,6 +7,20 @@ namespace GUISDK.Helpers
     /// <summary>Pictures for the client's views.</summary>
     public static class BitmapImageUtils
     {
+        /// <summary>A frozen WPF copy of a GDI+ bitmap (through PNG, so that its transparency stays).</summary>
+        public static System.Windows.Media.Imaging.BitmapSource BitmapSourceFromBitmap(System.Drawing.Bitmap bitmap)
+        {
+            using (var stream = new MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                stream.Position = 0;
+                var frame = System.Windows.Media.Imaging.BitmapFrame.Create(stream,
+                    System.Windows.Media.Imaging.BitmapCreateOptions.None, System.Windows.Media.Imaging.BitmapCacheOption.OnLoad);
+                frame.Freeze();
+                return frame;
+            }
+        }
+
         /// <summary>
         /// Reads the named figure from a vector-picture file: one figure a line, "Name=path markup" (WPF's path
         /// mini-language), such as the client's Resources\vectorpicts.dat.
