@@ -7,7 +7,6 @@ using Gardalor;
 using Gardalor.Analysis;
 using HeatMaps;
 using HeatMaps.Logic;
-using LtvGorizontConfigurator;
 
 [PluginHasSettings]
 [PluginGUILocalizedName("Plugins.HeatMaps.HeatMapPluginName")]
@@ -27,7 +26,7 @@ public class HeatMapPlugin : VideoAnalyst
 		get { return true; }
 	}
 
-	public override void InitializeAnalyst(Guid videoAnalysisID, IPluginAnalystToolSet videoAnalysisHost, PluginEnvironment env)
+	public override void Initialize(Guid videoAnalysisID, IPluginAnalystToolSet videoAnalysisHost, PluginEnvironment env)
 	{
 		_heatMapProcessor = new HeatMapAccumulator();
 		_needToSendNewFlowImage = true;
@@ -41,7 +40,7 @@ public class HeatMapPlugin : VideoAnalyst
 				videoAnalysisHost.ArchiveEventsReader);
 	}
 
-	public override void ProcessFrame(ImageData img, MotionMap map, BackgroundImage background)
+	public override void Process(ImageData img, MotionMap map, BackgroundImage background)
 	{
 		var curTime = img.Timestamp;
 		var readyForMotionProcess = _heatMapProcessor.TryAccumulateSample(curTime);
@@ -101,7 +100,7 @@ public class HeatMapPlugin : VideoAnalyst
 			_needToSendNewFlowImage = true;
 	}
 
-	public override object HandleCommand(object data)
+	public override object ProcessCommand(object data)
 	{
 		// Each command type is checked on its own; only one can match a given object.
 		if (data is HeatMapChangeColorSchemeCommand changeColorScheme)
@@ -119,7 +118,7 @@ public class HeatMapPlugin : VideoAnalyst
 		return null;
 	}
 
-	public override void Shutdown()
+	public override void Dispose()
 	{
 		if (_databaseDump != null)
 			_databaseDump.Shutdown();
@@ -127,7 +126,7 @@ public class HeatMapPlugin : VideoAnalyst
 	}
 
 
-	public override PluginSettings EditSettings(Guid videoAnalysisId, ISettingsHost hostApplication, PluginSettings input)
+	public override PluginSettings SetSettings(Guid videoAnalysisId, ISettingsHost hostApplication, PluginSettings input)
 	{
 		var channelSpecificSettings = input.channelSpecificSettings as HeatMapChannelSpecificSettings;
 		var generalSettings = input.generalSettings as HeatMapGeneralSettings;
