@@ -61,14 +61,31 @@ namespace GUISDK
             _root.SetExpandRecursiveFromParent(isExpanded);
         }
 
-        /// <summary>Selects the node and opens the nodes above it.</summary>
-        public void SetSelectedNode(TreeViewModel node)
+        /// <summary>Selects the node and opens the nodes above it; scrolls to its line when asked and the line is made.</summary>
+        public void SetSelectedNode(TreeViewModel node, bool scrollIntoView = true)
         {
             if (node == null)
                 return;
             for (var parent = node.Parent; parent != null; parent = parent.Parent)
                 parent.IsExpanded = true;
             node.IsSelected = true;
+            if (scrollIntoView)
+                (FindContainer(this, node) as FrameworkElement)?.BringIntoView();
+        }
+
+        private static DependencyObject FindContainer(ItemsControl items, object node)
+        {
+            var container = items.ItemContainerGenerator.ContainerFromItem(node);
+            if (container != null)
+                return container;
+            foreach (var item in items.Items)
+            {
+                var child = items.ItemContainerGenerator.ContainerFromItem(item) as ItemsControl;
+                container = child == null ? null : FindContainer(child, node);
+                if (container != null)
+                    return container;
+            }
+            return null;
         }
     }
 }
