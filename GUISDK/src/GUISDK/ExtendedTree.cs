@@ -29,6 +29,16 @@ namespace GUISDK
             ReCreateRootCollection();
         }
 
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            return new TreeListViewItem();
+        }
+
+        protected override bool IsItemItsOwnContainerOverride(object item)
+        {
+            return item is TreeListViewItem;
+        }
+
         /// <summary>The hidden node whose children are the tree's top lines.</summary>
         public TreeViewModel GetRoot()
         {
