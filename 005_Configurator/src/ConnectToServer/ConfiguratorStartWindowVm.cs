@@ -12,6 +12,7 @@ using Configurator.MainMenu;
 using Configurator.TabApplying;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.ConnectToServer
 {
@@ -133,8 +134,10 @@ namespace Configurator.ConnectToServer
                 var channelsTestingStatusStorage = new ChannelsTestingStatusStorage(config, new ChannelServerProvider(config, user));
                 ChannelsTestingStatusStorage = channelsTestingStatusStorage;
                 IsActiveChanged?.Invoke(true);
+                var copyHolder = new CommonConfigCopyHolder();
+                copyHolder.UpdateCommonConfigAsync(config);
                 ConnectWasSuccess?.Invoke(new StartedConnectionParams(serverParams.ServerInfo.ServerId, credentials, config,
-                    new CommonConfigCopyHolder(config), storageParams.StorageId));
+                    copyHolder, storageParams.StorageId));
                 await channelsTestingStatusStorage.InitAllStatusesAsync();
                 return true;
             }
@@ -164,7 +167,7 @@ namespace Configurator.ConnectToServer
                             continue;
                         return null;
                     case ServerConnectionStatus.IncorrectLicence:
-                        if (_problemsResolver.TryInstallLicense(credentials, _userInteractiveService) == LicenseInstall.LicenseInstallationStatus.Installed)
+                        if (_problemsResolver.TryInstallLicense(credentials, _userInteractiveService) == LicenseInstall.LicenseInstallationStatus.Succeeded)
                             continue;
                         return null;
                     default:

@@ -40,6 +40,9 @@ namespace Gardalor.Config
 
         public List<User> Users { get; set; }
 
+        /// <summary>The log of the configuration's own checks.</summary>
+        public static IMcLogger CommonConfigLogger { get; } = LoggerFactory.GetLogger("CommonConfig");
+
         public List<UserGroup> UserGroups { get; set; }
 
         public ChannelsConfig ChannelsConfig { get; set; }
@@ -91,6 +94,13 @@ namespace Gardalor.Config
         public SecChannel GetChannel(Guid channelId)
         {
             return SecChannels.FirstOrDefault(c => c.Id == channelId);
+        }
+
+        /// <summary>Puts the object under the parent object of the tree.</summary>
+        public void AddSingleSecObject(SecObject parent, SecObject secObject)
+        {
+            secObject.ParentId = parent.Id;
+            parent.childObjects.Add(secObject);
         }
     }
 
@@ -267,5 +277,8 @@ namespace Gardalor.Config
         ChannelFullConfig FindChannelConfig(Guid channelId);
 
         IEnumerable<SecChannel> SecChannels { get; }
+
+        /// <summary>Whether there is a configuration to read yet.</summary>
+        bool ConfigExists { get; }
     }
 }

@@ -5,6 +5,8 @@ using System.Net;
 using System.Threading;
 using Configurator.CamDiscovery;
 using Configurator.CamDiscovery.DiscoveryProcessing;
+using Configurator.CamDiscovery.Models;
+using Configurator.CamDiscovery.ViewModels;
 using Gardalor.IpDevices.Discovery;
 using Gardalor.IpDevices.Registration;
 using Xunit;
@@ -123,12 +125,55 @@ namespace Backend.Tests.Configurator005c
         }
 
         [Fact]
-        public void IpChangeConfiguration_WithoutAddresses_IsDhcp()
+        public void IpChanger_ListsTheVerifiedCamerasWhosePluginChangesAddresses_OnceEach()
         {
-            Assert.True(new IpChangeConfiguration().IsDHCPMode);
-            var manual = new IpChangeConfiguration("10.0.0.20", "255.255.255.0", "10.0.0.1");
-            Assert.False(manual.IsDHCPMode);
-            Assert.Equal("0.0.0.0", manual.EndAddress);
+            // ACME's plug-in changes addresses on a camera that has its link-local address; the ONVIF one does not change them.
+            var acme = PluginManager.GetInstance().DeviceTypes[_acmeType];
+            acme.ChangeIpAddress = (connection, change) => { };
+            acme.ChangeIpAddressRequirements = ChangeIpAddressRequirements.LinkLocalAddress;
+            // Found cameras' rows as the discovery fills them (the brands and models of the plug-ins, then the camera's own).
+            var models = new Dictionary<string, List<string>> { { "ACME", new List<string> { "ACME camera" } }, { "onvif", new List<string> { "onvif camera" } } };
+            Func<string, string, VerificationType, string, CallevelGorizontDevInfo> row = (ip, brand, verification, linkLocal) => new CallevelGorizontDevInfo
+            {
+                BrandModelDict = models, Address = ip, DefinedBrand = brand, DeviceVerificationType = verification, LinkLocalAddress = linkLocal,
+            };
+            var changer = new DevicesIpChangerViewModel();
+
+            changer.FillDeviceList(new[]
+            {
+                row("10.0.0.5", "ACME", VerificationType.Verified, "169.254.0.5"),
+                row("10.0.0.6", "ACME", VerificationType.NotDetected, "169.254.0.6"),
+                row("10.0.0.7", "ACME", VerificationType.Verified, null),
+                row("10.0.0.8", "onvif", VerificationType.Verified, "169.254.0.8"),
+            });
+            changer.FillDeviceList(new[] { row("10.0.0.5", "ACME", VerificationType.Verified, "169.254.0.5"), row("10.0.0.9", "ACME", VerificationType.Verified, "169.254.0.9") });
+
+            Assert.Equal(new[] { "10.0.0.5", "10.0.0.9" }, changer.DeviceList.Select(d => d.CurrentAddress).ToArray());
+            Assert.All(changer.DeviceList, d => Assert.Equal(_acmeType, d.DeviceId));
+            Assert.Equal("10.0.0.9", changer.DeviceList[1].NewAddress);
+        }
+
+        [Fact]
+        public void IpChanger_ChangesEachCameraThroughItsPlugin_AndTellsARefusedLoginFromOtherErrors()
+        {
+            // The camera plug-in's address change: the first camera takes it, the second refuses the login, the third fails.
+            var asked = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+            PluginManager.GetInstance().DeviceTypes[_acmeType].ChangeIpAddress = (connection, change) =>
+            {
+                asked[connection.Address] = connection.Login + " " + change.NewAddress + " " + change.SubNetMask + " " + (change.GatewayAddress ?? "no gateway") + " " + change.EnableDHCP;
+                if (connection.Address == "10.0.0.6")
+                    throw new Gardalor.IpDevices.Exceptions.UnauthorizedException("login refused");
+                if (connection.Address == "10.0.0.7")
+                    throw new InvalidOperationException("no answer");
+            };
+            var cameras = new[] { "10.0.0.5", "10.0.0.6", "10.0.0.7" }.Select(ip => new DeviceIpViewModel(_acmeType,
+                new CallevelGorizontDevInfo { Address = ip, Login = "admin", Password = "" }) { NewAddress = "192.168.1.20", NewMask = "255.255.255.0", NewGateway = "" }).ToArray();
+
+            var statuses = new DevicesIpChangerModel().SetIpAdresses(cameras);
+
+            Assert.Equal(new[] { IpChangeStatus.Done, IpChangeStatus.AuthorizationError, IpChangeStatus.UnknownError }, cameras.Select(c => statuses[c]).ToArray());
+            Assert.Equal("admin 192.168.1.20 255.255.255.0 no gateway False", asked["10.0.0.5"]);
+            Assert.Equal(3, asked.Count);
         }
 
         private void Register(Guid typeId, string brand, Func<DeviceInformation, VerificationType> identify, IDeviceFinder finder = null)

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using Backend.Tests.MainServer041;
 using Configurator.ServerUpdate;
 using Configurator.ServerUpdate.FileSystem;
 using Gardalor;
@@ -133,6 +134,35 @@ namespace Backend.Tests.Configurator005c
 
             Assert.Equal(UnpackUpdatingError.IncorrectProductType, error.UnpackUpdatingError);
             Assert.False(Directory.Exists(_unpacked));
+        }
+
+        [Fact]
+        public void Send_PushesThePackageInPieces_IntoTheServersUpdateFolder_AndAnOperatorIsRefused()
+        {
+            var package = Path.Combine(_root, "ServerX64Lite_2.5.1.upkg");
+            var bytes = Enumerable.Range(0, 300000).Select(i => (byte)(i * 7)).ToArray(); // three pieces
+            File.WriteAllBytes(package, bytes);
+            // The main server as the README starts it, on this machine: its update processor takes the package.
+            using (var folder = new ServerFolder())
+            using (new RunningServer(folder))
+            {
+                var secServer = folder.Config.Servers[0];
+                var sender = new ServerUpdatePacketSender();
+                SendPacketToServerResult completed = null;
+                var progress = new System.Collections.Generic.List<int>();
+                sender.SendingCompleted += r => completed = r;
+                sender.ProgressChanged += p => progress.Add(p.Progress);
+
+                sender.SendUpdatePacketToServerAsync(secServer, AuthInfo.CreateFromStrings("admin", MD5Helper.MD5Hash("admin")), new FileWrapper(package)).Wait();
+
+                Assert.Equal(secServer.Id, completed.TargetServerId);
+                Assert.Equal(new[] { 43, 87, 100 }, progress);
+                Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(folder.Path, "Update", Path.GetFileName(package))));
+
+                var refused = Assert.Throws<AggregateException>(() => new ServerUpdatePacketSender()
+                    .SendUpdatePacketToServerAsync(secServer, AuthInfo.CreateFromStrings(ServerFolder.UserName, MD5Helper.MD5Hash(ServerFolder.Password)), new FileWrapper(package)).Wait());
+                Assert.IsType<McException>(refused.InnerException);
+            }
         }
     }
 }
