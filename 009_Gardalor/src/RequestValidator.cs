@@ -29,6 +29,11 @@ public class RequestValidator : IService, IRequestValidator
         return Validate(request.AuthInfo, request.ChannelId, false);
     }
 
+    public Exception ValidateProxyServerLiveStreamedRequest(ServerRequest request, ClientData clientData)
+    {
+        return Validate(request.AuthInfo, request.ChannelId, false);
+    }
+
     /// <summary>The super user, a user without a group, and a user whose group may hear sound receive sound.</summary>
     public bool CanReceiveSound(ServerRequest request, ClientData clientData)
     {

@@ -85,5 +85,13 @@ namespace Gardalor.IpDevices
         SecondAudioStreaming = AlternativeSound,
         MotionDetector = MotionDetection,
         Alarm = IO,
+        /// <summary>The names that the proxy of another server's live video gives the streams.</summary>
+        VideoPrimary = MainVideo,
+        VideoAdditional = AlternativeVideo,
+        Sound = MainSound,
+        Resource0 = AlternativeSound,
+        Resource2 = OutputSound,
+        Resource3 = IO,
+        Resource4 = MotionDetection,
     }
 }

@@ -16,4 +16,16 @@ namespace Gardalor.Queues
         {
         }
     }
+
+    /// <summary>A queue of one sound stream's frames: past its size, the oldest frames are dropped.</summary>
+    public class SoundQueue : DataQueue<FrameRef>
+    {
+        /// <param name="maxItemsSize">How many frames it holds.</param>
+        /// <param name="denyToEnqueueSize">When greater than zero, frames that come while it holds this many are refused.</param>
+        /// <param name="needFullDecode">Unused, as in DependentFrameQueue.</param>
+        public SoundQueue(int maxItemsSize, int denyToEnqueueSize, bool needFullDecode)
+            : base(maxItemsSize, denyToEnqueueSize, null, needFullDecode)
+        {
+        }
+    }
 }

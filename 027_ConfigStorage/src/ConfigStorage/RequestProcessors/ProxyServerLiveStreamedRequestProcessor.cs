@@ -15,6 +15,7 @@ namespace ConfigStorage.RequestProcessors {
 	/// <summary>
 	/// Потоковая передача кадров канала реального времени (видео или звука) через очередь.
 	/// </summary>
+	[RequestProcessorRegInfo(NeedAuth = true, NeedConfig = true, NeedLicense = true, NeedSameVersion = false)]
 	internal class ProxyServerLiveStreamedRequestProcessor : StreamedRequestProcessor<ProxyServerStreamedRequest, FrameRef> {
 
 		#region Fields
@@ -179,7 +180,7 @@ namespace ConfigStorage.RequestProcessors {
 			// The lock spans both lookup and attach, so a concurrent release cannot detach from
 			// the channel in between.
 			lock (ChannelsMap) {
-				RealTimeCameraChannel channel = GetRealTimeCameraChannel(_channelsConfigReader.ServerForChannelResolver, _channelsConfigReader.FindChannelConfig(subRequest.ChannelId).ChDef, request);
+				RealTimeCameraChannel channel = GetRealTimeCameraChannel(ServerForChannelResolverHolder.ServerForChannelResolver, _channelsConfigReader.FindChannelConfig(subRequest.ChannelId).ChDef, request);
 				// With no channel, the queue stays unsubscribed and the request receives no
 				// frames.
 				if (channel == null) {
