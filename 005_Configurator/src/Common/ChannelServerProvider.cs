@@ -38,6 +38,12 @@ namespace Configurator.Common
 
         /// <summary>http://ip:port/ of the server (null when the config has no such server).</summary>
         string GetServerUrlById(Guid serverId);
+
+        /// <summary>The enabled channels that the server runs (what its licence's camera count counts).</summary>
+        int GetServerChannelsCount(Guid serverId);
+
+        /// <summary>Of those, the channels that only take a registrator's streams.</summary>
+        int GetRegistratorChannelsCount(Guid serverId);
     }
 
     /// <summary>The servers of a config for its current user (channel bindings of the config, rights of the user's group).</summary>
@@ -87,6 +93,16 @@ namespace Configurator.Common
         {
             var server = _config.GetServer(serverId);
             return server == null ? null : server.GetServerUrl();
+        }
+
+        public int GetServerChannelsCount(Guid serverId)
+        {
+            return _config.GetMyChannels(serverId).Count(c => !c.IsDisabled);
+        }
+
+        public int GetRegistratorChannelsCount(Guid serverId)
+        {
+            return _config.GetMyChannels(serverId).Count(c => !c.IsDisabled && c.IsOnlyRegistratorChannel);
         }
 
         private ISecServerProvider Find(Guid serverId, out bool found)
