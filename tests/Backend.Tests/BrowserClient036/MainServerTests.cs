@@ -1,5 +1,7 @@
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading;
+using Backend.Tests.Gateway053;
 using Backend.Tests.MainServer041;
 using SolveTro;
 using Xunit;
@@ -7,18 +9,19 @@ using Xunit;
 namespace Backend.Tests.BrowserClient036
 {
     /// <summary>
-    /// The browser client against the main server (behind its licence check): login and configuration. (Its live frames
-    /// come through the server's /data, which relays them from the mobile gateway that runs beside the server.)
+    /// The browser client against the main server (behind its licence check): login, configuration, and a channel's live
+    /// frames through the server's /data, which relays them from the mobile gateway that runs beside the server.
     /// </summary>
     public class MainServerTests
     {
         [Fact]
-        public void The_client_logs_in_and_reads_the_channels_it_may_watch()
+        public void The_client_logs_in_reads_the_channels_it_may_watch_and_gets_their_frames()
         {
             using (var folder = new ServerFolder())
             {
                 var channel = folder.AddChannel(string.Empty);
                 using (var server = new LicensedServer(folder))
+                using (var gateway = new RunningGateway(folder.Config, folder.ServerId, port: folder.GatewayPort))
                 {
                     var refused = new CallevelGorizontManager();
                     ConfigLoadedEventArgs refusal = null;
@@ -36,6 +39,18 @@ namespace Backend.Tests.BrowserClient036
                     var description = manager.AvailableChannels.Single();
                     Assert.Equal(channel.Id, description.Id);
                     Assert.Equal(VideoStreamFormats.MJPEG, description.MainStreamFormat);
+
+                    var pictures = new BlockingCollection<FrameInfo>();
+                    manager.StartCamera(channel.Id, pictures.Add, xml => { }, null, 320, 240, false, 10);
+                    FrameInfo picture = null;
+                    for (var i = 0; i < 30 && picture == null; i++)
+                    {
+                        manager.UpdateCameras();
+                        pictures.TryTake(out picture, 1000);
+                    }
+                    Assert.True(picture != null, "No frame came: " + folder.ReadLog() + gateway.ReadLog());
+                    Assert.Equal(new byte[] { 0xFF, 0xD8 }, picture.Frame.Take(2).ToArray());
+                    manager.StopCamera(channel.Id, pictures.Add);
                 }
             }
         }

@@ -24,7 +24,7 @@ namespace Backend.Tests.Gateway053
         private readonly string _savedBackup = BackupFile + ".test-saved";
         private Process _process;
 
-        public RunningGateway(CommonConfig config, Guid serverId, string extraModule = null)
+        public RunningGateway(CommonConfig config, Guid serverId, string extraModule = null, int port = 0)
         {
             Folder = Path.Combine(Path.GetTempPath(), "gateway053-" + Guid.NewGuid().ToString("N"));
             CopyDirectory(GatewayBuildFolder, Folder);
@@ -37,7 +37,7 @@ namespace Backend.Tests.Gateway053
                 File.Copy(BackupFile, _savedBackup);
             WriteBackupConfig(config);
 
-            Port = FreePort();
+            Port = port == 0 ? FreePort() : port;
             var settings = new GatewaySettings { Port = Port };
             _process = Start("-settings " + Convert.ToBase64String(SerializationHelper.Serialize(settings)) + " -serverid " + serverId);
             var deadline = DateTime.UtcNow.AddSeconds(30);

@@ -8,6 +8,7 @@ using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.Config.ConfigAcquiring.Retrival;
 using Gardalor.RealTimeFrameProviding;
+using Gardalor.Util;
 using Z = zenrario::ServerHost;
 
 namespace Backend.Tests.MainServer041
@@ -69,6 +70,8 @@ namespace Backend.Tests.MainServer041
                 var locator = worker.ServiceLocator;
                 var config = locator.Resolve<zenrario::ICommonConfigController>();
                 config.LoadConfig();
+                // As the server does once its licence holds: its settings (the gateway's port among them) for the processors.
+                ServerContext.SetNewServerSettings((ServerSettings)SerializationHelper.Deserialize(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "ServerSettings.cfg"))));
                 locator.Resolve<zenrario::ConfigControllerKey>().LicenseParameters = new LicParams();
                 var states = locator.Resolve<zenrario::ServerStatesManager>();
                 states.SetAndSaveState(ServerStates.Started);

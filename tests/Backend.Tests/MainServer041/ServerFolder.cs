@@ -28,6 +28,7 @@ namespace Backend.Tests.MainServer041
             Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "server041-" + Guid.NewGuid().ToString("N"));
             CopyDirectory(BuildFolder, Path);
             Port = FreePort();
+            GatewayPort = FreePort();
             Config = new CommonConfig { Id = Guid.NewGuid(), RevId = Guid.NewGuid(), Name = "server test", SuperUser = "admin", SuperPass = MD5Helper.MD5HashWithCheckEmpty("admin") };
             Config.Servers.Add(new SecServer { Id = ServerId, Name = "main", Ip = "127.0.0.1", Port = Port });
             var group = new UserGroup { Id = Guid.NewGuid(), Name = "operators", CanGetTranscodedVideoFromMobileServer = true, CanReceiveMainStream = true };
@@ -38,6 +39,9 @@ namespace Backend.Tests.MainServer041
         public string Path { get; private set; }
 
         public int Port { get; private set; }
+
+        /// <summary>The port of the mobile gateway beside the server (its settings name it; the server's /data relays from it).</summary>
+        public int GatewayPort { get; private set; }
 
         /// <summary>Adds a channel of this server on the stand-in camera, with the analysts attached to it.</summary>
         public SecChannel AddChannel(string input, params Guid[] analysts)
@@ -64,7 +68,7 @@ namespace Backend.Tests.MainServer041
             Config.NotifyChannelsConfigChanged();   // the channels' bindings to their server, as the configurator gives them
             File.WriteAllBytes(System.IO.Path.Combine(folder, "CommonConfig.cfg"), SerializationHelper.Serialize(Config));
             File.WriteAllBytes(System.IO.Path.Combine(folder, "ServerId.cfg"), SerializationHelper.Serialize(ServerId.ToString()));
-            File.WriteAllBytes(System.IO.Path.Combine(folder, "ServerSettings.cfg"), SerializationHelper.Serialize(new ServerSettings { ServerPort = Port }));
+            File.WriteAllBytes(System.IO.Path.Combine(folder, "ServerSettings.cfg"), SerializationHelper.Serialize(new ServerSettings { ServerPort = Port, GatewaySettings = new GatewaySettings { Port = GatewayPort } }));
         }
 
         public string ReadLog()

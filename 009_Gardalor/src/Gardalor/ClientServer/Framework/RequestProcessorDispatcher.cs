@@ -237,7 +237,7 @@ namespace Gardalor.ClientServer
 
         /// <summary>
         /// The credentials of a raw request: HTTP Basic, else the login and password parameters. The password is
-        /// passed on hashed, as the configuration keeps it.
+        /// passed on hashed, as the configuration keeps it (a local request of the server's relay comes hashed).
         /// </summary>
         public static AuthInfo ReadCredentials(HttpListenerRequest request)
         {
@@ -248,6 +248,9 @@ namespace Gardalor.ClientServer
                 return plain == null ? null : AuthInfo.CreateFromStrings(plain.UserName, MD5Helper.MD5HashWithCheckEmpty(plain.Password));
             }
             var login = request.QueryString["login"];
+            // The server's own relay (RawHttpDataWorker, localrequest=true) hands on the hash that it was given.
+            if (login != null && request.QueryString["localrequest"] == "true")
+                return AuthInfo.CreateFromStrings(login, request.QueryString["password"] ?? string.Empty);
             if (login != null)
                 return AuthInfo.CreateFromStrings(login, MD5Helper.MD5HashWithCheckEmpty(request.QueryString["password"] ?? string.Empty));
             return null;
