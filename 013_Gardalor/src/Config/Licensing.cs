@@ -17,12 +17,29 @@ namespace Gardalor.Config
         public int MaxSoundChannels { get; set; }
 
         public int MaxPTZChannels { get; set; }
+
+        /// <summary>The edition of the system that the licence names.</summary>
+        public SystemEditions SystemEdition { get; set; }
+
+        /// <summary>The language of the licence, a culture name (e.g. "en-US"); null when the licence names none.</summary>
+        public string Language { get; set; }
+    }
+
+    /// <summary>The language of a licence for the user.</summary>
+    public static class LicLanguageHelper
+    {
+        public static string CultureToString(string culture) =>
+            string.IsNullOrEmpty(culture) ? string.Empty : System.Globalization.CultureInfo.GetCultureInfo(culture).DisplayName;
     }
 
     public static partial class LicenseCheckHelper
     {
         /// <summary>The id of the server's licence (its key); null while the server has no licence.</summary>
         public static string LicenseId { get; set; }
+
+        public static SystemEditions DetermineSystemEdition(LicParams licParams) => licParams == null ? SystemEditions.Undefined : licParams.SystemEdition;
+
+        public static string GetSystemEditionString(SystemEditions edition) => edition.ToString();
 
         /// <summary>
         /// What the configuration uses on the server: its enabled channels, those with sound (received or sent), with
