@@ -11,6 +11,7 @@ using Gardalor.Config;
 using GUISDK.Helpers;
 using Localization.Strings;
 using Microsoft.Win32;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabCameras
 {

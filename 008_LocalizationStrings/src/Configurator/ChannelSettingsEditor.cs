@@ -7,6 +7,7 @@ namespace Localization.Strings.Configurator
     public static class ChannelSettingsEditor
     {
         public static string Camera => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.Camera");
+        public static string WasherAdjust => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.WasherAdjust");
         public static string Videoserver => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.Videoserver");
         public static string VideoRegistratorWithLicense => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.VideoRegistratorWithLicense");
         public static string Doorphone => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.Doorphone");

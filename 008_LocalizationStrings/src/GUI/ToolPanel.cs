@@ -8,5 +8,6 @@ namespace Localization.Strings.GUI
     {
         public static string Channels => LocalizationManager.Instance.Translate("GUI.ToolPanel.Channels");
         public static string Exit => LocalizationManager.Instance.Translate("GUI.ToolPanel.Exit");
+        public static string Help => LocalizationManager.Instance.Translate("GUI.ToolPanel.Help");
     }
 }

@@ -8,6 +8,10 @@ namespace Gardalor.Config
         Manual,
         Schedule,
         /// <summary>The configurator's name of Schedule.</summary>
-        BySchedule = Schedule
+        BySchedule = Schedule,
+        /// <summary>The archive validator's names: always on, on the motion detector, and manual (the server does not wait for motion).</summary>
+        CONTINUOUS = AlwaysOn,
+        ON_MOTION = MdOn,
+        MOTION_ANALYZE = Manual
     }
 }

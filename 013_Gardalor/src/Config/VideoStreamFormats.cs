@@ -24,6 +24,9 @@ namespace Gardalor.Config
         Undefined = NotSelected,
         Mpeg4 = MPEG4_Part2,
         Mpeg4Stream = MPEG4_Part2,
-        Jpeg = MJPEG
+        Jpeg = MJPEG,
+        None = NotSelected,
+        Mjpeg = MJPEG,
+        MPEG4Part2 = MPEG4_Part2
     }
 }

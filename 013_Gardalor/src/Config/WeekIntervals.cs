@@ -92,6 +92,12 @@ namespace Gardalor.Config
         {
             _days[IsAllDaysOfWeekEqual ? 0 : dayIndex] = day;
         }
+
+        /// <summary>Some slot of the week records on events (the archive tab warns when the motion detector is off).</summary>
+        public bool AnyIntervalsByDetection
+        {
+            get { return Enumerable.Range(0, 7).Any(i => GetDay(i).GetAllSelectedStatus().Contains(SelectedStatus.Event)); }
+        }
     }
 }
 

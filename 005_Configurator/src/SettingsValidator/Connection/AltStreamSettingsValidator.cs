@@ -11,11 +11,11 @@ namespace Configurator.SettingsValidator.Connection
     /// </summary>
     class AltStreamSettingsValidator : ObjectValidator<bool?>
     {
-        private readonly IChannelDeviceInfoProvider _channelDeviceInfoProvider;
+        private readonly IDeviceInfoProvider _channelDeviceInfoProvider;
         private readonly IChannelConnectionSettings _channelConnectionSettings;
         private readonly BasicCameraSettingsVm _basicCameraSettingsVm;
 
-        public AltStreamSettingsValidator(IChannelDeviceInfoProvider channelDeviceInfoProvider, IChannelConnectionSettings channelConnectionSettings,
+        public AltStreamSettingsValidator(IDeviceInfoProvider channelDeviceInfoProvider, IChannelConnectionSettings channelConnectionSettings,
             BasicCameraSettingsVm basicCameraSettingsVm)
         {
             _channelDeviceInfoProvider = channelDeviceInfoProvider;

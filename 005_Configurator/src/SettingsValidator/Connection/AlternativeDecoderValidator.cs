@@ -8,10 +8,10 @@ namespace Configurator.SettingsValidator.Connection
     /// </summary>
     internal class AlternativeDecoderValidator : IMultiChannelValidator
     {
-        private readonly ChannelConnectionSettings _channelConnectionSettings;
+        private readonly IChannelConnectionSettings _channelConnectionSettings;
 
 
-        public AlternativeDecoderValidator(ChannelConnectionSettings channelConnectionSettings)
+        public AlternativeDecoderValidator(IChannelConnectionSettings channelConnectionSettings)
         {
             _channelConnectionSettings = channelConnectionSettings;
         }

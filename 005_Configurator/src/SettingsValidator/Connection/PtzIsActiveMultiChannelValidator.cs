@@ -6,9 +6,9 @@ namespace Configurator.SettingsValidator.Connection
     /// </summary>
     class PtzIsActiveMultiChannelValidator : IMultiChannelValidator
     {
-        private readonly ICameraFeaturesSettings _channelConnectionSettings;
+        private readonly IChannelCameraFeaturesSettings _channelConnectionSettings;
 
-        public PtzIsActiveMultiChannelValidator(ICameraFeaturesSettings channelConnectionSettings)
+        public PtzIsActiveMultiChannelValidator(IChannelCameraFeaturesSettings channelConnectionSettings)
         {
             _channelConnectionSettings = channelConnectionSettings;
         }

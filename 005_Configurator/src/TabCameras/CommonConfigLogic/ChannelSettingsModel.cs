@@ -252,6 +252,20 @@ internal class CameraFeaturesSettings : Configurator.IChannelCameraFeaturesSetti
         set { _secChannel.SoundVolume = value; }
     }
 
+    /// <summary>The lens washer's parameters (null: none stored).</summary>
+    public WasherParameters WasherParameters
+    {
+        get { return _secChannel.WasherParameters; }
+        set { _secChannel.WasherParameters = value; }
+    }
+
+    /// <summary>The channel's PTZ tours (the PTZ tab's tours editor).</summary>
+    public List<Gardalor.Tour.PtzTour> PtzTours
+    {
+        get { return _secChannel.PTZTours; }
+        set { _secChannel.PTZTours = value; }
+    }
+
     public int GetAllChannelsCount()
     {
         return 1;

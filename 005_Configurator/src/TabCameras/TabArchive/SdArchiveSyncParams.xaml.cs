@@ -8,6 +8,7 @@ using Configurator.TabCameras.CommonConfigLogic;
 using GUISDK;
 using GUISDK.Helpers;
 using GUISDK.Validators;
+using ValidationResult = GUISDK.Validators.ValidationResult;
 
 namespace Configurator.TabCameras.TabArchive
 {

@@ -9,6 +9,7 @@ using Localization;
 using GUISDK.Helpers;
 using Gardalor;
 using Gardalor.GUI;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabCameras.TabConnection
 {

@@ -5,6 +5,7 @@ using Gardalor;
 using Configurator.TabCameras.TabMotionDetection;
 using GUISDK;
 using Localization;
+using Strings = Localization.Strings;
 
 // ReSharper disable LocalizableElement
 namespace Configurator.TabCameras.TabConnection

@@ -3,6 +3,7 @@ using GUISDK.Helpers;
 using Localization.Strings;
 using System.IO;
 using System.Windows.Documents;
+using GUI = Localization.Strings.GUI;
 
 namespace Configurator.TabCameras.TabConnection
 {

@@ -234,7 +234,7 @@ namespace Configurator.TabCameras.TabConnection
             outputButton.Pressed += DigitalOutputButton_Pressed;
         }
 
-        private void Initialize(ICameraFeaturesSettings chDef, IRtChannelsProvider rtChannelsProvider,
+        private void Initialize(IChannelCameraFeaturesSettings chDef, IRtChannelsProvider rtChannelsProvider,
                                 BasicCameraSettingsVm basicCameraSettingsVm)
         {
             var ipCh = chDef as IpCameraChannel;

@@ -9,6 +9,7 @@ using Gardalor.GUI;
 using GUISDK;
 using Configurator.SettingsValidator.Connection;
 using GUISDK.Validators;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabCameras.TabConnection
 {

@@ -19,6 +19,7 @@ using GUISDK.Helpers;
 using GUISDK.Validators;
 using JetBrains.Annotations;
 using Localization.Strings.GUI;
+using ValidationResult = GUISDK.Validators.ValidationResult;
 
 namespace Configurator.TabCameras.TabConnection
 {
@@ -398,7 +399,7 @@ namespace Configurator.TabCameras.TabConnection
         {
             // Port setup needs the secondary channel, which only SecChannelConnectionSettings
             // carries.
-            if (!(ChannelConnectionSettings is SecChannelConnectionSettings channelWithSecChannel))
+            if (!(ChannelConnectionSettings is ChannelConnectionSettings channelWithSecChannel))
             {
                 throw new GardalorException("expected ChannelConnectionSettings");
             }

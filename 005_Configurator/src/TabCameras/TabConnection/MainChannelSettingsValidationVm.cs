@@ -4,6 +4,8 @@ using Configurator.SettingsValidator.Connection;
 using GUISDK.Helpers;
 using GUISDK.Validators;
 using Localization;
+using PasswordValidator = Configurator.SettingsValidator.Connection.PasswordValidator;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabCameras.TabConnection
 {

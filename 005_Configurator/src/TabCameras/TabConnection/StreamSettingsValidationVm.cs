@@ -21,7 +21,7 @@ namespace Configurator.TabCameras.TabConnection
     private readonly BasicCameraSettingsVm _basicCameraSettingsVm;
 
 
-    public StreamSettingsValidationVm(DeviceInfoProvider deviceInfoProvider, IChannelConnectionSettings channelConnectionSettings, BasicCameraSettingsVm basicCameraSettingsVm)
+    public StreamSettingsValidationVm(IDeviceInfoProvider deviceInfoProvider, IChannelConnectionSettings channelConnectionSettings, BasicCameraSettingsVm basicCameraSettingsVm)
     {
       _channelConnectionSettings = channelConnectionSettings;
       _basicCameraSettingsVm = basicCameraSettingsVm;

@@ -17,6 +17,7 @@ using Gardalor.IpDevices.Registration;
 using Gardalor.IpDevices.Util;
 using Gardalor.RealTimeFrameProviding;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabCameras.TabConnection
 {

@@ -61,7 +61,7 @@ namespace Configurator.TabCameras.TabConnection
 		private void ChangeWasherSettings(object obj)
 		{
 			// The dialog edits the same WasherParameters instance, and it shows no bottom buttons.
-			var washerParamsVm = new WasherParamsVm(ChannelSettingsEditor.WasherAdjust, WasherParameters);
+			var washerParamsVm = new WasherParamsVm(Localization.Strings.Configurator.ChannelSettingsEditor.WasherAdjust, WasherParameters);
 			var windowOptions = new WindowPresenterOptions(false, WindowBottomButtons.None, false);
 			_windowPresenter.ShowOkCancel(washerParamsVm, windowOptions);
 		}

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using GUISDK.GuiEngine;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabCameras.TabConnection.PtzTours
 {

@@ -10,7 +10,7 @@ namespace Configurator.TabCameras.TabConnection.PtzTours
     /// </summary>
     class PtzToursProvider : IPtzToursProvider
     {
-        private readonly CameraSettings _settings;
+        private readonly CameraFeaturesSettings _settings;
         /// <summary>
         /// Written when a tour has no resume timeout; kept equal to the default in PtzTourVm.
         /// </summary>
@@ -19,7 +19,7 @@ namespace Configurator.TabCameras.TabConnection.PtzTours
         /// <summary>
         /// Создать экземпляр класса поставщика для PTZ-обходов
         /// </summary>
-        public PtzToursProvider(CameraSettings settings)
+        public PtzToursProvider(CameraFeaturesSettings settings)
         {
             _settings = settings;
         }
@@ -53,7 +53,7 @@ namespace Configurator.TabCameras.TabConnection.PtzTours
                 var ptzTourVm = new PtzTourVm(ptzTour.Name,
                                               ptzPresetsListEditorVm,
                                               ptzTour.ContinueAfterUserPTZ,
-                                              ptzTour.ContinueType,
+                                              (ResumeTourFromPosition)ptzTour.ContinueType,
                                               ptzTour.ContinueAfterTime);
 
                 ptzTourVms.Add(ptzTourVm);
@@ -75,7 +75,7 @@ namespace Configurator.TabCameras.TabConnection.PtzTours
                 var tour = new PtzTour(ptzTourVm.TourName)
                 {
                     ContinueAfterUserPTZ = ptzTourVm.ResumeTourAfterUserActions,
-                    ContinueType = ptzTourVm.ResumeTourFromPosition,
+                    ContinueType = (PtzTourContinueType)ptzTourVm.ResumeTourFromPosition,
                     ContinueAfterTime = ptzTourVm.ResumeTourTimeout ?? DefaultResumeTourTimeout
                 };
                 generatorTours.Add(tour);
