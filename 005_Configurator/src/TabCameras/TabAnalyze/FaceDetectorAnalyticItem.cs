@@ -4,7 +4,7 @@ using Gardalor.Config;
 using Gardalor.GUI;
 using Configurator.TabCameras.CommonConfigLogic;
 using GUISDK.GuiEngine;
-using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabCameras.TabAnalyze
 {

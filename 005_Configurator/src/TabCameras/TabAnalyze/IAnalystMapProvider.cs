@@ -5,10 +5,10 @@ namespace Configurator.TabCameras.TabAnalyze
 {
     internal interface IAnalystMapProvider
     {
-        List<PluginDef> GetAllPluginDefinitions();
+        List<PluginDefinition> GetAllPluginDefinitions();
         /// <summary>
         /// Same definitions as the list, keyed by plugin id for lookup.
         /// </summary>
-        Dictionary<Guid, PluginDef> GetIdPluginDefinitionDictionary();
+        Dictionary<Guid, PluginDefinition> GetIdPluginDefinitionDictionary();
     }
 }

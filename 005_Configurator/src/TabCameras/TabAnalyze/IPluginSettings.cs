@@ -23,7 +23,7 @@ namespace Configurator.TabCameras.TabAnalyze
             IChannelAnalyticsSettings channelAnalyticsSettings,
             ConfiguratorServerInfo configuratorServerInfo,
             IChannelServerProvider channelServerProvider,
-            PluginDef pDef,
+            PluginDefinition pDef,
             ICommonConfigReader commonConfigReader);
     }
 }

@@ -24,7 +24,7 @@ namespace Configurator.TabCameras.TabAnalyze
     private readonly FrameDecodingService _frameDecodingService;
     private readonly IRtChannelsProvider _rtChannelsProvider;
 
-    public PluginAnalyticItem(PluginInfo pluginDefinition,
+    public PluginAnalyticItem(PluginDefinition pluginDefinition,
       IChannelAnalyticsSettings channelAnalyticsSettings,
       IPluginSettings pluginSettings,
       IChannelServerProvider channelServerProvider,

@@ -46,7 +46,7 @@ namespace Configurator.TabCameras.TabAnalyze
     public SettingsHost CreateSettingsHost(IChannelAnalyticsSettings channelAnalyticsSettings,
       ConfiguratorServerInfo configuratorServerInfo,
       IChannelServerProvider channelServerProvider,
-      PluginInfo pDef,
+      PluginDefinition pDef,
       ICommonConfigReader commonConfigReader)
     {
       bool csPedicate;

@@ -15,11 +15,11 @@ namespace Configurator.TabCameras.TabAnalyze
 		public SoundDetectorParameters SoundDetectorSettings { get; }
 		public IChannelAnalyticsSettings ChannelAnalyticsSettings { get; }
 		public IRtChannelsProvider RtChannelsProvider { get; }
-		public Framework.IFrameDecodingService FrameDecodingService { get; }
+		public IFrameDecodingService FrameDecodingService { get; }
 		public IDeviceInfoProvider DeviceInfoProvider { get; }
 		private readonly SoundDetectorParameters _originSoundDetectorSettings;	//есть вероятность, что в процессе редактирования профиля детектора звуковых событий потребуется отвергнуть изменения
 
-		public SoundDetectorSettigsEditorVm(string header, IChannelAnalyticsSettings channelAnalyticsSettings, IRtChannelsProvider rtChannelsProvider, Framework.IFrameDecodingService frameDecodingService, IDeviceInfoProvider deviceInfoProvider, SoundDetectorParameters originSoundDetectorSettings)
+		public SoundDetectorSettigsEditorVm(string header, IChannelAnalyticsSettings channelAnalyticsSettings, IRtChannelsProvider rtChannelsProvider, IFrameDecodingService frameDecodingService, IDeviceInfoProvider deviceInfoProvider, SoundDetectorParameters originSoundDetectorSettings)
 			: base(header)
 		{
 			RtChannelsProvider = rtChannelsProvider;

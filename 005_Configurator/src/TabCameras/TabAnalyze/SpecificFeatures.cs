@@ -21,18 +21,18 @@ namespace Configurator.TabCameras.TabAnalyze
 
 	class AnalystMapProvider : IAnalystMapProvider
 	{
-		public System.Collections.Generic.List<AnalystMapDefinition> GetAllPluginDefinitions()
+		public System.Collections.Generic.List<PluginDefinition> GetAllPluginDefinitions()
 		{
-			var result = new System.Collections.Generic.List<AnalystMapDefinition>();
-			foreach (var map in AnalystMapGuids.Instance.MapDefinitionsDict.Values)
+			var result = new System.Collections.Generic.List<PluginDefinition>();
+			foreach (var map in PluginManager.Instance.AvailableAnalystPlugins.Values)
 			{
 				// A definition whose plugin GUID also has an id-plugin entry is skipped here, so
 				// the id-plugin version is the one listed.
-				if (!AnalystMapGuids.Instance.IdPluginMapDefinitionDictionary.ContainsKey(map.PluginDefinition.GUID))
+				if (!PluginManager.Instance.AvailableClientPlugins.ContainsKey(map.PluginDescription.GUID))
 					result.Add(map);
 			}
 
-			foreach (var map in AnalystMapGuids.Instance.IdPluginMapDefinitionDictionary.Values)
+			foreach (var map in PluginManager.Instance.AvailableClientPlugins.Values)
 			{
 				result.Add(map);
 			}
@@ -40,10 +40,10 @@ namespace Configurator.TabCameras.TabAnalyze
 			return result;
 		}
 
-		public System.Collections.Generic.Dictionary<System.Guid, AnalystMapDefinition> GetIdPluginDefinitionDictionary()
+		public System.Collections.Generic.Dictionary<System.Guid, PluginDefinition> GetIdPluginDefinitionDictionary()
 		{
-			var result = AnalystMapGuids.Instance.MapDefinitionsDict;
-			foreach (var idPluginMapDefinition in AnalystMapGuids.Instance.IdPluginMapDefinitionDictionary)
+			var result = new System.Collections.Generic.Dictionary<System.Guid, PluginDefinition>(PluginManager.Instance.AvailableAnalystPlugins);
+			foreach (var idPluginMapDefinition in PluginManager.Instance.AvailableClientPlugins)
 			{
 				// Id-plugin entries overwrite map definitions that have the same key.
 				result[idPluginMapDefinition.Key] = idPluginMapDefinition.Value;

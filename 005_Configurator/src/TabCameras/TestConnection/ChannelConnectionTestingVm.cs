@@ -11,6 +11,8 @@ using Gardalor.IpDevices;
 using Gardalor.IpDevices.Registration;
 using Gardalor.RealTimeFrameProviding;
 using Gardalor.Util;
+using Gardalor.Queues;
+using ConnectionStatus = Configurator.Diagnostic.ConnectionStatus;
 using Configurator.Common;
 using Configurator.Diagnostic;
 using Configurator.Diagnostic.StatisticCollector;
@@ -77,7 +79,7 @@ namespace Configurator.TabCameras.TestConnection
 
 		public ValidationResult TestValidationResult { get { return NotifyPropertyGet(() => TestValidationResult); } set { NotifyPropertySet(() => TestValidationResult, value); } }
 
-		public GardalorChannelConnectionSettingsVm ChannelConnectionSettings { get; private set; }
+		public IChannelConnectionSettings ChannelConnectionSettings { get; private set; }
 		public IDeviceInfoProvider DeviceInfoProvider { get; private set; }
 		public IWindowPresenter WindowPresenter { get; private set; }
 		public IChannelsConfigReader ChannelsConfigReader { get; private set; }
@@ -93,7 +95,7 @@ namespace Configurator.TabCameras.TestConnection
 		public ChannelConnectionTestingVm(
 			INetworkPortsDescriptionsProvider networkPortsDescriptionsProvider,
 			INetworkPortAvailabilityCheckerFactory networkPortAvailabilityCheckerFactory,
-			GardalorChannelConnectionSettingsVm channelConnectionSettings,
+			IChannelConnectionSettings channelConnectionSettings,
 			IDeviceInfoProvider deviceInfoProvider,
 			ChannelTestValidator validator,
 			IChannelsConfigReader channelsConfigReader,
