@@ -8,6 +8,8 @@ namespace Gardalor.Config
         Manual,
         Schedule,
         /// <summary>The configurator's name of Schedule.</summary>
-        BySchedule = Schedule
+        BySchedule = Schedule,
+        /// <summary>No common mode (the configurator's edit of several channels with different modes); never stored.</summary>
+        Undefined = -1
     }
 }

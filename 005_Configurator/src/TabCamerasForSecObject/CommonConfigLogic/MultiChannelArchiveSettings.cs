@@ -326,6 +326,69 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
             }
         }
 
+        /// <summary>
+        /// The common playback speeds of the channels, null when they differ; a list set goes to every channel, null
+        /// leaves each channel's own.
+        /// </summary>
+        public List<double> ArchivePlaybackSpeeds
+        {
+            get
+            {
+                var first = _secChannels.FirstOrDefault()?.ArchivePlaybackSpeeds;
+                if (first == null || _secChannels.Any(ch => ch.ArchivePlaybackSpeeds == null || !ch.ArchivePlaybackSpeeds.SequenceEqual(first)))
+                {
+                    return null;
+                }
+
+                return new List<double>(first);
+            }
+            set
+            {
+                if (value == null)
+                {
+                    return;
+                }
+
+                foreach (var ch in _secChannels)
+                {
+                    ch.ArchivePlaybackSpeeds = new List<double>(value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Pre and post motion recording times: the channels' common value (0 when they differ); a value set goes to
+        /// every channel whose archive is enabled and active.
+        /// </summary>
+        public int ArcPreMotionDetectorRecTime
+        {
+            get { return GetCommonValue(ch => ch.ArcPreMDRecTime); }
+            set { ApplyToActiveArchives(ch => ch.ArcPreMDRecTime = value); }
+        }
+
+        public int ArcPostMotionDetectorRecTime
+        {
+            get { return GetCommonValue(ch => ch.ArcPostMDRecTime); }
+            set { ApplyToActiveArchives(ch => ch.ArcPostMDRecTime = value); }
+        }
+
+        private int GetCommonValue(System.Func<SecChannel, int> value)
+        {
+            var values = _secChannels.Select(value).Distinct().ToList();
+            return values.Count == 1 ? values[0] : 0;
+        }
+
+        private void ApplyToActiveArchives(System.Action<SecChannel> apply)
+        {
+            foreach (var ch in _secChannels)
+            {
+                if (_oneChannelFeatures.IsArchiveEnabledAndActive(ch))
+                {
+                    apply(ch);
+                }
+            }
+        }
+
         public bool? IsSoundRecActive
         {
             get { return _isSoundRecActive; }

@@ -29,8 +29,9 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
 
 		public bool IsSpecialRecorderLicenseActive
 		{
-			// Always false when several channels are edited together.
+			// Always false when several channels are edited together; a value set is not taken.
 			get => false;
+			set { }
 		}
 
 		public bool? IsDoorphone

@@ -44,6 +44,8 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
         public MultiChannelGeneralSettings ChannelGeneralSettings { get; }
         public IChannelArchiveSettings ChannelArchiveSettings { get; }
         public MultiChannelConnectionSettings ChannelConnectionSettings { get; }
+        IChannelGeneralSettings IChannelSettings.ChannelGeneralSettings => ChannelGeneralSettings;
+        IChannelConnectionSettings IChannelSettings.ChannelConnectionSettings => ChannelConnectionSettings;
         public IChannelAnalyticsSettings ChannelAnalyticsSettings { get; }
         public IChannelMotionDetectionSettings ChannelMotionDetectionSettings { get; }
         public IChannelToServersBinding ChannelToServersBinding { get; }
