@@ -16,7 +16,7 @@ using GUISDK.Controls;
 using GUISDK.Helpers;
 using Microsoft.Win32;
 using Configurator.TabPlans;
-using Localization.Strings;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabPlans
 {
@@ -32,7 +32,7 @@ namespace Configurator.TabPlans
         ConfiguratorServerInfo _connectedServerInfo;
         private bool _isNewPlan;
         private readonly PlansTreeBuilder _plansTreeBuilder;
-        private DecodedVideoProviderCreator _decodedVideoProviderCreator;
+        private Gardalor.GUI.DecodedVideo.IDecodedVideoProviderCreator _decodedVideoProviderCreator;
 
         public PlansEditor()
         {
@@ -138,7 +138,7 @@ namespace Configurator.TabPlans
         }
 
         public void Initialize(ConfiguratorServerInfo connectedServerInfo, CommonConfig config, User authorizedUser,
-            DecodedVideoProviderCreator decodedVideoProviderCreator, IChannelsConfigReader channelsConfigReader,
+            Gardalor.GUI.DecodedVideo.IDecodedVideoProviderCreator decodedVideoProviderCreator, IChannelsConfigReader channelsConfigReader,
             IRtChannelsProvider rtChannelsProvider, IPluginClientToolSet pluginClientTool)
         {
             _decodedVideoProviderCreator = decodedVideoProviderCreator;
@@ -257,7 +257,7 @@ namespace Configurator.TabPlans
             {
                 string message = Strings.Configurator.ChannelsConfigEditor.ElementDeleteConfirmDialog;
                 string caption = Strings.Configurator.ChannelsConfigEditor.ElementDeleteConfirmDialogTitle;
-                confirmation = GUIcommon.ConfirmDlg(message, caption);
+                confirmation = McMessageBox.Show(this, message, caption, McMessageBoxButton.YesNo, MessageBoxType.Question) == MessageBoxResult.Yes;
             }
             if (result == MessageBoxResult.No || !confirmation)
             {

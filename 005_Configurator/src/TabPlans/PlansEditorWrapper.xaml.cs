@@ -14,7 +14,7 @@ namespace Configurator.TabPlans
     {
         public ConfiguratorServerInfo ConfiguratorServerInfo { get; private set; }
         public CommonConfig CommonConfig { get; private set; }
-        public global::DecodedVideoProviderCreator DecodedVideoProviderCreator { get; private set; }
+        public Gardalor.GUI.DecodedVideo.IDecodedVideoProviderCreator DecodedVideoProviderCreator { get; private set; }
         public IChannelsConfigReader ChannelsConfigReader { get; private set; }
         public IRtChannelsProvider RtChannelsProvider { get; private set; }
         public Gardalor.IPluginClientToolSet PluginClientToolSet { get; private set; }
@@ -22,7 +22,7 @@ namespace Configurator.TabPlans
         public Action FinishLoading { get; private set; }
 
         public void Initialize(ConfiguratorServerInfo configuratorServerInfo, CommonConfig commonConfig,
-            global::DecodedVideoProviderCreator decodedVideoProviderCreator, IChannelsConfigReader channelsConfigReader,
+            Gardalor.GUI.DecodedVideo.IDecodedVideoProviderCreator decodedVideoProviderCreator, IChannelsConfigReader channelsConfigReader,
             IRtChannelsProvider rtChannelsProvider, Gardalor.IPluginClientToolSet pluginClientTool, Action finishLoading)
         {
             FinishLoading = finishLoading;

@@ -268,7 +268,7 @@ namespace Configurator.TabPlans
         }
 
         //инициализация
-        public void Initialize(User authorizedUser, CommonConfig config, PlansEditor plansSettings, DecodedVideoProviderCreator decodedVideoProviderCreator, IChannelsConfigReader channelsConfigReader, IRtChannelsProvider rtChannelsProvider, IPluginClientToolSet pluginClientTool)
+        public void Initialize(User authorizedUser, CommonConfig config, PlansEditor plansSettings, Gardalor.GUI.DecodedVideo.IDecodedVideoProviderCreator decodedVideoProviderCreator, IChannelsConfigReader channelsConfigReader, IRtChannelsProvider rtChannelsProvider, IPluginClientToolSet pluginClientTool)
         {
             _rtChannelsProvider = rtChannelsProvider;
             _channelsConfigReader = channelsConfigReader;
@@ -277,7 +277,7 @@ namespace Configurator.TabPlans
             _authorizedUser = authorizedUser;
             // The provider is registered before the config check, so it is registered even when
             // the method returns early.
-            DecodedVideoProviders.Register(decodedVideoProviderCreator.CreateProvider());
+            DecodedVideoProviders.Register(decodedVideoProviderCreator.Create());
             // Without a channels root nothing else is set up: no popup, no field-of-view logic and
             // no Delete key binding.
             if (_commonConfig == null || _commonConfig.ChannelsConfig == null || _commonConfig.ChannelsConfig.RootSecObject == null)
@@ -1793,7 +1793,7 @@ namespace Configurator.TabPlans
             // The viewer is disposed when the popup closes.
             if (_borderInPopup.Child is RtViewer)
             {
-                ((VideoViewer)_borderInPopup.Child).Dispose();
+                ((RtViewer)_borderInPopup.Child).Dispose();
             }
         }
 
@@ -1995,7 +1995,7 @@ namespace Configurator.TabPlans
             }
         }
 
-        public void LoadPlan(Plan curPlan, ServerConnectionInfo credentials, ref bool isNewPlan
+        public void LoadPlan(Plan curPlan, IUserCredentials credentials, ref bool isNewPlan
             , bool reloadingSamePlan = false, bool undoOrRedo = false          
             )
         {
@@ -2027,7 +2027,7 @@ namespace Configurator.TabPlans
             }
             else
             {
-                var planImageFilePath = System.IO.Path.Combine(ClientPaths.PlansImagesPathConfigurator, _commonConfig.Id.ToString(),
+                var planImageFilePath = System.IO.Path.Combine(AppPaths.PlansImagesPathConfigurator, _commonConfig.Id.ToString(),
                     curPlan.ImageId.ToString());
                 // New plans never touch the file system or the server and get the blank image.
                 if (!isNewPlan && !File.Exists(planImageFilePath))
@@ -2130,7 +2130,7 @@ namespace Configurator.TabPlans
             }
         }
 
-        private void LoadPlanImageFromServer(Plan curPlan, ServerConnectionInfo credentials, string planImageFilePath)
+        private void LoadPlanImageFromServer(Plan curPlan, IUserCredentials credentials, string planImageFilePath)
         {
             try
             {
@@ -2143,7 +2143,7 @@ namespace Configurator.TabPlans
                         try
                         {
                             var configProvider = new ConfigProvider(serverUrl,
-                                credentials.GetCredentials());
+                                credentials.GetAuthInfo());
                             var imageId = curPlan.ImageId;
                             return configProvider.GetPlan(imageId);
                         }

@@ -6,6 +6,7 @@ namespace Localization.Strings.Configurator
     /// </summary>
     public static class PlansImageEditor
     {
+        public static string AllImages => LocalizationManager.Instance.Translate("Configurator.PlansImageEditor.AllImages");
         public static string ChangeLinkDist => LocalizationManager.Instance.Translate("Configurator.PlansImageEditor.ChangeLinkDist");
         public static string ChangeTargetPlan => LocalizationManager.Instance.Translate("Configurator.PlansImageEditor.ChangeTargetPlan");
         public static string ClearPlanQuestion => LocalizationManager.Instance.Translate("Configurator.PlansImageEditor.ClearPlanQuestion");

@@ -182,6 +182,12 @@ namespace Gardalor.Config
             get { return Descendants(RootSecObject); }
         }
 
+        /// <summary>The security objects under the root (the root not counted).</summary>
+        public int SecObjectsCount
+        {
+            get { return RootSecObject == null ? 0 : SecObjects.Count() - 1; }
+        }
+
         private static IEnumerable<SecObject> Descendants(SecObject secObject)
         {
             yield return secObject;

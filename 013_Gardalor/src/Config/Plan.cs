@@ -160,7 +160,7 @@ namespace Gardalor.Config
         }
 
         /// <summary>Adds a link to the target plan (Guid.Empty until it is chosen) whose twin on that plan is id2.</summary>
-        public void AddCoordLink(double abscissa, double ordinata, Guid targetPlan, int id2, int distance)
+        public void AddCoordLink(double abscissa, double ordinata, Guid targetPlan, int id2, double distance)
         {
             coord_links.Add(new PlansCoordLink { id = NextElementId(), abscissa = abscissa, ordinata = ordinata, target_plan = targetPlan, id2 = id2, distance = distance });
         }
@@ -170,7 +170,7 @@ namespace Gardalor.Config
             return coord_links.FirstOrDefault(l => l.id == id);
         }
 
-        public void SetPlanForCoordLink(int id, Guid targetPlan, int id2, int distance)
+        public void SetPlanForCoordLink(int id, Guid targetPlan, int id2, double distance)
         {
             var link = FindCoordLinkById(id);
             if (link == null)
@@ -280,7 +280,7 @@ namespace Gardalor.Config
         public Guid target_plan;
         public double abscissa;
         public double ordinata;
-        public int distance;
+        public double distance;
 
         public object Clone()
         {

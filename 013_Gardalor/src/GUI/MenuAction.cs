@@ -124,6 +124,13 @@ namespace Gardalor.GUI
 
         public IMenuActionBehavior Behavior { get; set; }
 
+        /// <summary>Set (after PathImage and PathBrush), shows the geometry as the item's icon.</summary>
+        public bool IsNeedAddPathImageToMenuAction
+        {
+            get { return Icon != null; }
+            set { Icon = value && PathImage != null ? new System.Windows.Shapes.Path { Data = PathImage, Fill = PathBrush, Stretch = Stretch.Uniform, Width = 12, Height = 12 } : null; }
+        }
+
         public Guid ChannelId { get; set; }
 
         public bool Init;

@@ -76,6 +76,8 @@ namespace Gardalor.IpDevices
         Main = MainVideo,
         /// <summary>The alternative video stream under the name the device drivers use.</summary>
         Alternative = AlternativeVideo,
+        /// <summary>The alternative video stream under the name the configurator's plans give it.</summary>
+        Alt = AlternativeVideo,
         /// <summary>The stream of a camera's own analytics scenarios (it carries the control port on such cameras).</summary>
         SupercameraScenariosSubStream = 512,
         /// <summary>The names that the configurator's connection log gives the streams.</summary>

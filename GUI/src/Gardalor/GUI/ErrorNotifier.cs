@@ -31,6 +31,11 @@ namespace Gardalor.GUI
         {
             Logger.LogException(exception, message);
         }
+
+        public static void Log(Exception exception, string message)
+        {
+            Logger.LogException(exception, message);
+        }
     }
 
     /// <summary>Logs what is worth a warning.</summary>

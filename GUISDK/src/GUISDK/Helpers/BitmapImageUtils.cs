@@ -22,6 +22,30 @@ namespace GUISDK.Helpers
         }
 
         /// <summary>
+        /// The picture of the file, made smaller (its proportions kept) when it is wider or higher than the bounds.
+        /// </summary>
+        public static System.Windows.Media.Imaging.BitmapImage LoadResizedImage(string fileName, int maxWidth, int maxHeight)
+        {
+            var image = LoadImage(fileName, 0);
+            if (image.PixelWidth <= maxWidth && image.PixelHeight <= maxHeight)
+                return image;
+            var scale = Math.Min((double)maxWidth / image.PixelWidth, (double)maxHeight / image.PixelHeight);
+            return LoadImage(fileName, Math.Max(1, (int)(image.PixelWidth * scale)));
+        }
+
+        private static System.Windows.Media.Imaging.BitmapImage LoadImage(string fileName, int decodePixelWidth)
+        {
+            var image = new System.Windows.Media.Imaging.BitmapImage();
+            image.BeginInit();
+            image.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+            image.UriSource = new Uri(Path.GetFullPath(fileName));
+            image.DecodePixelWidth = decodePixelWidth;
+            image.EndInit();
+            image.Freeze();
+            return image;
+        }
+
+        /// <summary>
         /// Reads the named figure from a vector-picture file: one figure a line, "Name=path markup" (WPF's path
         /// mini-language), such as the client's Resources\vectorpicts.dat.
         /// </summary>

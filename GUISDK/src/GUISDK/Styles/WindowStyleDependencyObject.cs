@@ -9,6 +9,20 @@ namespace GUISDK.Styles
         public static readonly DependencyProperty MinimizeEnabledProperty = DependencyProperty.RegisterAttached("MinimizeEnabled",
             typeof(bool), typeof(WindowStyleDependencyObject), new PropertyMetadata(true, OnMinimizeEnabledChanged));
 
+        /// <summary>A window of a small title bar (a dialog): the bar's text is set smaller.</summary>
+        public static readonly DependencyProperty IsSmallTitleProperty = DependencyProperty.RegisterAttached("IsSmallTitle",
+            typeof(bool), typeof(WindowStyleDependencyObject), new PropertyMetadata(false));
+
+        public static bool GetIsSmallTitle(DependencyObject window)
+        {
+            return (bool)window.GetValue(IsSmallTitleProperty);
+        }
+
+        public static void SetIsSmallTitle(DependencyObject window, bool value)
+        {
+            window.SetValue(IsSmallTitleProperty, value);
+        }
+
         public static bool GetMinimizeEnabled(DependencyObject window)
         {
             return (bool)window.GetValue(MinimizeEnabledProperty);
