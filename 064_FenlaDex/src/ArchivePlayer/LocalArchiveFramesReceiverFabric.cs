@@ -1,18 +1,7 @@
 using System;
 using Gardalor;
-using Gardalor.T103;
-using Gardalor.Archive;
-using Gardalor.Archive.DatabaseExchanger;
 using Gardalor.Archiving;
-using Gardalor.Collections;
 using Gardalor.Config;
-using Gardalor.Data;
-using Gardalor.Log;
-using Gardalor.Statuses;
-using Gardalor.Videomanager.PacketViewer;
-using Gardalor.Videomanager.Serialization;
-using Gardalor.Videomanager.Zip;
-using Gardalor.Zip.Size;
 
 namespace ArchivePlayer
 {
@@ -28,7 +17,7 @@ namespace ArchivePlayer
         {
             // Each call builds a new receiver, so it picks up the current selection. The user and
             // forceServerUrl arguments are ignored.
-            return new ArchiveFramesReceiverForReadXml(receiverParams, framesDistributor, maxBufferedVideoFrames, new ZipArchiveForTimeFilesReader(MainWindow.GetArchiveReader()),MainWindow.GetArchiveType());
+            return new ArchiveFramesReceiver(receiverParams, framesDistributor, maxBufferedVideoFrames, new McmArchiveStreamReadingStrategy(MainWindow.GetArchiveReader()),MainWindow.GetArchiveType());
         }
 
         public IFragmentsReceiver CreateFragmentsReceiver(AuthInfo authInfo)

@@ -3,8 +3,10 @@ using System.IO;
 using System.Windows;
 using Gardalor;
 using Gardalor.Archiving;
+using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.GUI;
+using Gardalor.GUI.DecodedVideo;
 using Gardalor.RealTimeFrameProviding;
 using ArchivePlayer;
 
@@ -34,8 +36,8 @@ namespace FenlaDex
             _channelsConfigReader = serviceLocator.Resolve<IChannelsConfigReader>();
             _multiServerConfigReader = serviceLocator.Resolve<IMultiServerConfigReader>();
             _decodedVideoProviderCreator = serviceLocator.Resolve<IDecodedVideoProviderCreator>();
-            var clientToolSet = serviceLocator.Resolve<IClientToolSet>();
-            var eventsReader = serviceLocator.Resolve<IEventsReader>();
+            var clientToolSet = serviceLocator.Resolve<IPluginClientToolSet>();
+            var eventsReader = serviceLocator.Resolve<IArchiveEventsReader>();
             var globalRenderService = serviceLocator.Resolve<IGlobalRenderService>();
 
             // One decoded video provider is created here and handed to the viewer singleton below;

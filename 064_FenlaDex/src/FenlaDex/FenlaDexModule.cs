@@ -1,4 +1,5 @@
 using Gardalor;
+using Gardalor.Archiving;
 using Gardalor.Config;
 using Gardalor.GUI;
 using ArchivePlayer;
@@ -26,7 +27,7 @@ namespace FenlaDex
             // Frames and intervals are read from a local archive instead of a server, so these two
             // registrations must stay for the player to work offline.
             serviceRegistrator.Register<IArchiveFramesReceiverFabric, LocalArchiveFramesReceiverFabric>();
-            serviceRegistrator.Register<IArchiveIntervalsProvider, LocalArchiveIntervalsProvider>();
+            serviceRegistrator.Register<IArchiveIntervalsProvider, ForbiddenIntervalsProvider>();
         }
     }
 }

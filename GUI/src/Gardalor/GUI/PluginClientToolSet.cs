@@ -43,6 +43,13 @@ namespace Gardalor.GUI
             ToStringConverter = new ClientToStringConverter(commonConfigReader);
         }
 
+        /// <summary>The tool set of a client program without real-time channels (a player): the channels' servers from the factory.</summary>
+        public PluginClientToolSet(IChannelToServerInfoProviderFactory channelToServerInfoProviderFactory, IArchiveEventsReader archiveEventsReader,
+            ICommonConfigReader commonConfigReader, IImageResizer imageResizer)
+            : this(channelToServerInfoProviderFactory.GetChannelToServerInfoProvider(), archiveEventsReader, commonConfigReader, null, imageResizer)
+        {
+        }
+
         /// <summary>The super user, or a user whose group may edit the analyst plug-ins from the client.</summary>
         public bool CanAccessEditingAnalystPluginsInClient
         {
