@@ -141,7 +141,7 @@ namespace Configurator
 			var format = (VideoStreamFormats)cbStreamFormats.SelectedValue;
 			subParams.StreamFormat = format;
 			DeviceParameters dParams = 0;
-			if (format != VideoStreamFormats.Undefined)
+			if (format != VideoStreamFormats.NotSelected)
 			{
 				dParams = paramsMap[selectedType][format];
 			}

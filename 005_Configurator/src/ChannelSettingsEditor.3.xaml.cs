@@ -468,8 +468,8 @@ namespace Configurator
                 // video is shown.
                 if (ch.DevTypeId != Guid.Empty)
                 {
-                    if (ch.MainStreamSettings.StreamFormat != VideoStreamFormats.None
-                        || (ch.UseAlternativeStream && ch.AlternativeStreamSettings.StreamFormat != VideoStreamFormats.None))
+                    if (ch.MainStreamSettings.StreamFormat != VideoStreamFormats.NotSelected
+                        || (ch.UseAlternativeStream && ch.AlternativeStreamSettings.StreamFormat != VideoStreamFormats.NotSelected))
                     {
                         StartPreview();
 

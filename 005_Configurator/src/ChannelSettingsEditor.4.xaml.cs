@@ -496,7 +496,7 @@ namespace Configurator
                 CbAltStreamFormats.ItemsSource = _streamAltFormatsList;
                 // If the stored main format is missing or not offered by this model, H264 is
                 // preferred, then the first format offered, else None.
-                if (_chDef.MainStreamSettings.StreamFormat == VideoStreamFormats.None || !_streamMainFormatsList.Contains(_chDef.MainStreamSettings.StreamFormat))
+                if (_chDef.MainStreamSettings.StreamFormat == VideoStreamFormats.NotSelected || !_streamMainFormatsList.Contains(_chDef.MainStreamSettings.StreamFormat))
                 {
                     if (_streamMainFormatsList.Count > 0)
                     {
@@ -513,7 +513,7 @@ namespace Configurator
                     }
                     else
                     {
-                        _chDef.MainStreamSettings.StreamFormat = VideoStreamFormats.None;
+                        _chDef.MainStreamSettings.StreamFormat = VideoStreamFormats.NotSelected;
                         CbStreamFormats.SelectedIndex = -1;
                     }
                 }
@@ -521,11 +521,11 @@ namespace Configurator
                 {
                     CbStreamFormats.SelectedValue = _chDef.MainStreamSettings.StreamFormat;
                 }
-                if (_chDef.AlternativeStreamSettings.StreamFormat == VideoStreamFormats.None || !_streamAltFormatsList.Contains(_chDef.AlternativeStreamSettings.StreamFormat))
+                if (_chDef.AlternativeStreamSettings.StreamFormat == VideoStreamFormats.NotSelected || !_streamAltFormatsList.Contains(_chDef.AlternativeStreamSettings.StreamFormat))
                 {
                     // The alternative stream gets no H264 preference; it simply falls back to the
                     // first format offered.
-                    _chDef.AlternativeStreamSettings.StreamFormat = ((_streamAltFormatsList.Count > 0) ? _streamAltFormatsList[0] : VideoStreamFormats.None);
+                    _chDef.AlternativeStreamSettings.StreamFormat = ((_streamAltFormatsList.Count > 0) ? _streamAltFormatsList[0] : VideoStreamFormats.NotSelected);
                 }
                 if (capabilities.HasFlag(DevType_Capabilities.SupportsSprayer))
                 {

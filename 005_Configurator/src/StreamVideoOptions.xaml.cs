@@ -127,7 +127,7 @@ namespace Configurator
                         AddOnvifResolutions(_chDef.OnvifSettings.DeviceCaps.H264Configuration);
                     }
                 }
-                else if (ss.StreamFormat == VideoStreamFormats.Mpeg4)
+                else if (ss.StreamFormat == VideoStreamFormats.MPEG4_Part2)
                 {
                     if (_chDef.OnvifSettings.DeviceCaps.Mpeg4Configuration == null)
                     {
@@ -503,7 +503,7 @@ namespace Configurator
                             token = _isMainStream ? matchResolutionH264.First().Key : matchResolutionH264.Last().Key;
                         }
                     }
-                    else if (ss.StreamFormat == VideoStreamFormats.Mpeg4)
+                    else if (ss.StreamFormat == VideoStreamFormats.MPEG4_Part2)
                     {
                         if (_chDef.OnvifSettings.DeviceCaps.Mpeg4Configuration != null)
                         {

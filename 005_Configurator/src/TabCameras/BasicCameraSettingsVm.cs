@@ -238,9 +238,9 @@ namespace Configurator.TabCameras
             }
 
             var mainStreamIsJpgeAnalyzed = _channelMotionDetectionSettings.AnalyseStreamType == StreamTypes.Main &&
-                                           _channelMotionDetectionSettings.ChannelGeneralSettings.MainStreamFormat == VideoStreamFormats.Jpeg;
+                                           _channelMotionDetectionSettings.ChannelGeneralSettings.MainStreamFormat == VideoStreamFormats.MJPEG;
             var altStreamIsJpgeAnalyzed = _channelMotionDetectionSettings.AnalyseStreamType == StreamTypes.Alternative &&
-                                          _channelMotionDetectionSettings.ChannelGeneralSettings.AltStreamFormat == VideoStreamFormats.Jpeg;
+                                          _channelMotionDetectionSettings.ChannelGeneralSettings.AltStreamFormat == VideoStreamFormats.MJPEG;
 
             // Analysing a JPEG stream turns on I-frame-only analysis.
             if (mainStreamIsJpgeAnalyzed || altStreamIsJpgeAnalyzed)
@@ -268,9 +268,9 @@ namespace Configurator.TabCameras
             }
 
             var mainStreamIsJpeg =
-                _channelMotionDetectionSettings.ChannelGeneralSettings.MainStreamFormat == VideoStreamFormats.Jpeg;
+                _channelMotionDetectionSettings.ChannelGeneralSettings.MainStreamFormat == VideoStreamFormats.MJPEG;
             var altStreamIsJpeg =
-                _channelMotionDetectionSettings.ChannelGeneralSettings.AltStreamFormat == VideoStreamFormats.Jpeg;
+                _channelMotionDetectionSettings.ChannelGeneralSettings.AltStreamFormat == VideoStreamFormats.MJPEG;
             var analyzingStreamIsJpeg = (_channelMotionDetectionSettings.AnalyseStreamType == StreamTypes.Main &&
                                          mainStreamIsJpeg) ||
                                         (_channelMotionDetectionSettings.AnalyseStreamType == StreamTypes.Alternative &&

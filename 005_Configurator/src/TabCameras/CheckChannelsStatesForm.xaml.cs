@@ -90,10 +90,10 @@ namespace Configurator.TabCameras
 						case VideoStreamFormats.MJPEG:
 							cd.Format = "MJPEG";
 							break;
-						case VideoStreamFormats.MPEG4Part2:
+						case VideoStreamFormats.MPEG4_Part2:
 							cd.Format = "MPEG4 Part2";
 							break;
-						case VideoStreamFormats.None:
+						case VideoStreamFormats.NotSelected:
 							cd.Format = Strings.Configurator.CheckChannelsStatesForm.StreamFormatNotSelected;
 							break;
 					}

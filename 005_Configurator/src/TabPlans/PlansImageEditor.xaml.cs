@@ -1756,18 +1756,18 @@ namespace Configurator.TabPlans
                 // format set; otherwise the viewer stays empty.
                 if ((channel != null) && (channel.DevTypeId != Guid.Empty))
                 {
-                    if ((channel.MainStreamSettings.StreamFormat != VideoStreamFormats.None) ||
+                    if ((channel.MainStreamSettings.StreamFormat != VideoStreamFormats.NotSelected) ||
                         (channel.UseAlternativeStream &&
-                         (channel.AlternativeStreamSettings.StreamFormat != VideoStreamFormats.None)))
+                         (channel.AlternativeStreamSettings.StreamFormat != VideoStreamFormats.NotSelected)))
                     {
                         realTimeChannel.CameraService = CameraServiceFactory.GetInstance().ConstructCameraService(channel);
                         realTimeChannel.ChDef = channel;
-                        if (channel.MainStreamSettings.StreamFormat != VideoStreamFormats.None)
+                        if (channel.MainStreamSettings.StreamFormat != VideoStreamFormats.NotSelected)
                         {
                             realTimeChannel.StartReceivingFrames(ChannelStreamTypes.Main);
                         }
                         if (channel.UseAlternativeStream &&
-                            (channel.AlternativeStreamSettings.StreamFormat != VideoStreamFormats.None))
+                            (channel.AlternativeStreamSettings.StreamFormat != VideoStreamFormats.NotSelected))
                         {
                             realTimeChannel.StartReceivingFrames(ChannelStreamTypes.Alt);
                         }

@@ -18,15 +18,6 @@ namespace Gardalor.Config
         [System.ComponentModel.Description("Configurator.ChannelSettingsEditor.StreamFormatH265")]
         Hevc = 4,
         [System.ComponentModel.Description("Configurator.ChannelSettingsEditor.StreamFormatMxPeg")]
-        MxPeg = 5,
-        // The names under which the configurator's editors write these formats.
-        NotSet = NotSelected,
-        Undefined = NotSelected,
-        Mpeg4 = MPEG4_Part2,
-        Mpeg4Stream = MPEG4_Part2,
-        Jpeg = MJPEG,
-        None = NotSelected,
-        Mjpeg = MJPEG,
-        MPEG4Part2 = MPEG4_Part2
+        MxPeg = 5
     }
 }

@@ -151,12 +151,12 @@ namespace Configurator.TabCameras.CommonConfigLogic
             bool primaryStreamVersionIsOk = _secChannel.AnalyseStreamType == StreamTypes.MainStream
                                             && _secChannel.MainStreamSettings != null &&
                                             _secChannel.MainStreamSettings.StreamFormat ==
-                                            VideoStreamFormats.Mpeg4Stream;
+                                            VideoStreamFormats.MPEG4_Part2;
 
             bool secondaryStreamVersionIsOk = _secChannel.AnalyseStreamType == StreamTypes.AlternativeStream
                                             && _secChannel.AlternativeStreamSettings != null &&
                                             _secChannel.AlternativeStreamSettings.StreamFormat ==
-                                            VideoStreamFormats.Mpeg4Stream;
+                                            VideoStreamFormats.MPEG4_Part2;
 
             return !primaryStreamVersionIsOk && !secondaryStreamVersionIsOk;
         }

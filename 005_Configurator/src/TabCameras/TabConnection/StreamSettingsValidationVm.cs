@@ -67,7 +67,7 @@ namespace Configurator.TabCameras.TabConnection
       // the alt format path differs from the main format path, which passes a plain bool.
       var enabledFeatureStreamSettings = new EnabledFeatureSettings
       (
-      (selectedStreamAltFormat == VideoStreamFormats.None)
+      (selectedStreamAltFormat == VideoStreamFormats.NotSelected)
       ? new bool?()
       : true,
       _basicCameraSettingsVm,
@@ -81,7 +81,7 @@ namespace Configurator.TabCameras.TabConnection
     {
       var multiFormatVal = new StreamMainFormatMultiChannelValidator(_channelConnectionSettings, selectedStreamMainFormat);
       // The main format is treated as enabled whenever it is anything other than None.
-      var enabledFeatureStreamSettings = new EnabledFeatureSettings(selectedStreamMainFormat != VideoStreamFormats.None, _basicCameraSettingsVm, multiFormatVal);
+      var enabledFeatureStreamSettings = new EnabledFeatureSettings(selectedStreamMainFormat != VideoStreamFormats.NotSelected, _basicCameraSettingsVm, multiFormatVal);
       _mainStreamFormatValidator.UpdateValidationObject(enabledFeatureStreamSettings);
     }
 

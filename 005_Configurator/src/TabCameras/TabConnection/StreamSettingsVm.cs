@@ -216,7 +216,7 @@ namespace Configurator.TabCameras.TabConnection
         {
             // A stored format is kept only if it is set and still offered. Otherwise the first
             // offered format is used, or None if the list is empty.
-            var isStreamFormatWasSelected = ChannelConnectionSettings.AlternativeStreamSettings.StreamFormat != VideoStreamFormats.None;
+            var isStreamFormatWasSelected = ChannelConnectionSettings.AlternativeStreamSettings.StreamFormat != VideoStreamFormats.NotSelected;
             var altStreamFormatListContainsSelectedValue = StreamAltFormatsList.Contains(ChannelConnectionSettings.AlternativeStreamSettings.StreamFormat);
             if (isStreamFormatWasSelected && altStreamFormatListContainsSelectedValue)
             {
@@ -234,7 +234,7 @@ namespace Configurator.TabCameras.TabConnection
                 }
                 else
                 {
-                    ChannelConnectionSettings.AlternativeStreamSettings.StreamFormat = VideoStreamFormats.None;
+                    ChannelConnectionSettings.AlternativeStreamSettings.StreamFormat = VideoStreamFormats.NotSelected;
                 }
             }
         }
@@ -243,7 +243,7 @@ namespace Configurator.TabCameras.TabConnection
         {
             // The same rule as for the alternate stream, except that H264 is preferred over the
             // first listed format when the device offers it.
-            var isStreamFormatWasSelected = ChannelConnectionSettings.MainStreamSettings.StreamFormat != VideoStreamFormats.None;
+            var isStreamFormatWasSelected = ChannelConnectionSettings.MainStreamSettings.StreamFormat != VideoStreamFormats.NotSelected;
             var mainStreamFormatListContainsSelectedValue = StreamMainFormatsList.Contains(ChannelConnectionSettings.MainStreamSettings.StreamFormat);
             if (isStreamFormatWasSelected && mainStreamFormatListContainsSelectedValue)
             {
@@ -267,7 +267,7 @@ namespace Configurator.TabCameras.TabConnection
                 }
                 else
                 {
-                    ChannelConnectionSettings.MainStreamSettings.StreamFormat = VideoStreamFormats.None;
+                    ChannelConnectionSettings.MainStreamSettings.StreamFormat = VideoStreamFormats.NotSelected;
                 }
             }
         }
@@ -286,13 +286,13 @@ namespace Configurator.TabCameras.TabConnection
                 }
                 if (ChannelConnectionSettings.OnvifSettings.DeviceCaps.MjpegConfiguration != null)
                 {
-                    StreamMainFormatsList.Add(VideoStreamFormats.Mjpeg);
-                    StreamAltFormatsList.Add(VideoStreamFormats.Mjpeg);
+                    StreamMainFormatsList.Add(VideoStreamFormats.MJPEG);
+                    StreamAltFormatsList.Add(VideoStreamFormats.MJPEG);
                 }
                 if (ChannelConnectionSettings.OnvifSettings.DeviceCaps.Mpeg4Configuration != null)
                 {
-                    StreamMainFormatsList.Add(VideoStreamFormats.Mpeg4);
-                    StreamAltFormatsList.Add(VideoStreamFormats.Mpeg4);
+                    StreamMainFormatsList.Add(VideoStreamFormats.MPEG4_Part2);
+                    StreamAltFormatsList.Add(VideoStreamFormats.MPEG4_Part2);
                 }
             }
             else
@@ -337,11 +337,11 @@ namespace Configurator.TabCameras.TabConnection
                 {
                     codecResolutions = ChannelConnectionSettings.OnvifSettings.DeviceCaps.H264Configuration.VideoEncoderResolutionsMap;
                 }
-                else if (streamParams.StreamFormat == VideoStreamFormats.Mjpeg)
+                else if (streamParams.StreamFormat == VideoStreamFormats.MJPEG)
                 {
                     codecResolutions = ChannelConnectionSettings.OnvifSettings.DeviceCaps.MjpegConfiguration.VideoEncoderResolutionsMap;
                 }
-                else if (streamParams.StreamFormat == VideoStreamFormats.Mpeg4)
+                else if (streamParams.StreamFormat == VideoStreamFormats.MPEG4_Part2)
                 {
                     codecResolutions = ChannelConnectionSettings.OnvifSettings.DeviceCaps.Mpeg4Configuration.VideoEncoderResolutionsMap;
                 }
@@ -394,7 +394,7 @@ namespace Configurator.TabCameras.TabConnection
 
             // TestableSettingsChanged is not raised for None, so clearing a format does not count
             // as a testable change. SelectedVideoStreamFormatChanged above still fires for None.
-            if (streamParams.StreamFormat != VideoStreamFormats.None)
+            if (streamParams.StreamFormat != VideoStreamFormats.NotSelected)
                 TestableSettingsChanged?.Invoke();
         }
 

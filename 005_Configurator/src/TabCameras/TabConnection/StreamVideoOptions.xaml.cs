@@ -128,7 +128,7 @@ namespace Configurator.TabCameras.TabConnection
 						AddOnvifResolutions(_channelConnectionSettings.OnvifSettings.DeviceCaps.H264Configuration);
 					}
 				}
-				else if (subParams.StreamFormat == VideoStreamFormats.Mpeg4)
+				else if (subParams.StreamFormat == VideoStreamFormats.MPEG4_Part2)
 				{
 					if (channelConnectionSettings.OnvifSettings.DeviceCaps.Mpeg4Configuration == null)
 					{
@@ -139,7 +139,7 @@ namespace Configurator.TabCameras.TabConnection
 						AddOnvifResolutions(_channelConnectionSettings.OnvifSettings.DeviceCaps.Mpeg4Configuration);
 					}
 				}
-				else if (subParams.StreamFormat == VideoStreamFormats.Jpeg)
+				else if (subParams.StreamFormat == VideoStreamFormats.MJPEG)
 				{
 					if (channelConnectionSettings.OnvifSettings.DeviceCaps.MjpegConfiguration == null)
 					{
@@ -605,7 +605,7 @@ namespace Configurator.TabCameras.TabConnection
 							onvifToken = _isMainStream ? onvifMainTokens.First().Key : onvifMainTokens.Last().Key;
 						}
 					}
-					else if (subParams.StreamFormat == VideoStreamFormats.Mpeg4)
+					else if (subParams.StreamFormat == VideoStreamFormats.MPEG4_Part2)
 					{
 						if (_channelConnectionSettings.OnvifSettings.DeviceCaps.Mpeg4Configuration != null)
 						{
@@ -614,7 +614,7 @@ namespace Configurator.TabCameras.TabConnection
 							onvifToken = _isMainStream ? onvifMainTokens.First().Key : onvifMainTokens.Last().Key;
 						}
 					}
-					else if (subParams.StreamFormat == VideoStreamFormats.Jpeg)
+					else if (subParams.StreamFormat == VideoStreamFormats.MJPEG)
 					{
 						if (_channelConnectionSettings.OnvifSettings.DeviceCaps.MjpegConfiguration != null)
 						{

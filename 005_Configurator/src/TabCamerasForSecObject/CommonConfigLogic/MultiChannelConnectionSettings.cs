@@ -42,8 +42,8 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
             _isProxyActive = null;
             _login = null;
             _password = null;
-            _mainStreamFormat = VideoStreamFormats.NotSet;
-            _altStreamFormat = VideoStreamFormats.NotSet;
+            _mainStreamFormat = VideoStreamFormats.NotSelected;
+            _altStreamFormat = VideoStreamFormats.NotSelected;
 
             _channelConnectionFeatures = channelConnectionFeatures;
         }
@@ -131,7 +131,7 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
                 // The value is stored before the NotSet check, so the getter reports NotSet even
                 // though channels keep their previous formats.
                 _mainStreamFormat = value;
-                if (_mainStreamFormat == VideoStreamFormats.NotSet)
+                if (_mainStreamFormat == VideoStreamFormats.NotSelected)
                 {
                     return;
                 }
@@ -154,7 +154,7 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
             set
             {
                 _altStreamFormat = value;
-                if (_altStreamFormat == VideoStreamFormats.NotSet)
+                if (_altStreamFormat == VideoStreamFormats.NotSelected)
                 {
                     return;
                 }

@@ -17,8 +17,8 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
             // The alternative stream is always reported as active, so stream choices stay
             // available for the whole group.
             IsAlternativeStreamActive = true;
-            MainStreamFormat = VideoStreamFormats.Undefined;
-            AltStreamFormat = VideoStreamFormats.Undefined;
+            MainStreamFormat = VideoStreamFormats.NotSelected;
+            AltStreamFormat = VideoStreamFormats.NotSelected;
         }
 
         public List<SecChannel> SecChannels { get; }

@@ -78,7 +78,7 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
             if (secChannel.DevTypeId == DeviceHelper.PerseeDeviceGuid)
                 return false;
 
-            if (streamFormat != VideoStreamFormats.Mpeg4)
+            if (streamFormat != VideoStreamFormats.MPEG4_Part2)
                 return false;
 
             if (secChannel.IsUseAnalyzeTemp)
