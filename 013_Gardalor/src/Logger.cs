@@ -88,6 +88,12 @@ public static class Logger
         CreateDefaultLogger().LogException(e, info);
     }
 
+    /// <summary>LogError under the name the client programs call it.</summary>
+    public static void Error(Exception e, string info)
+    {
+        LogError(e, info);
+    }
+
     public static void LogException(Exception e)
     {
         CreateDefaultLogger().LogException(e, string.Empty);

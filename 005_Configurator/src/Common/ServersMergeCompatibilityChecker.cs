@@ -1,9 +1,11 @@
+using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Config;
 using Localization.Strings.Configurator;
 
 namespace Configurator.Common
 {
+    using ConfigStorage = Localization.Strings.Configurator.ConfigStorage;
     /// <summary>
     /// Two servers can be merged only when their editions are compatible and their license
     /// languages match; otherwise ConfigProviderException is thrown.

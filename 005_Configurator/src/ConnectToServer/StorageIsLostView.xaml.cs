@@ -547,7 +547,7 @@ namespace Configurator.ConnectToServer
                 return LicenseInstall.LicenseInstallerConstructor.CreateAndStart(credentials.MachineName, credentials.MainSecServerPort, credentials.AuthInfo);
             }
 
-            if (GUIcommon.ConfirmDlg(Strings.Configurator.ConfiguratorMain.LicenceNotFoundConfDialog,
+            if (GUIcommon.ConfirmDlg(null, Strings.Configurator.ConfiguratorMain.LicenceNotFoundConfDialog,
                 Strings.Configurator.ConfiguratorMain.LicenceNotFoundConfDialogTitle))
             {
                 return LicenseInstall.LicenseInstallerConstructor.CreateAndStart(credentials.MachineName, credentials.MainSecServerPort, credentials.AuthInfo);

@@ -14,6 +14,7 @@ namespace Localization.Strings.Configurator
         public static string DeviceArchive => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.DeviceArchive");
         public static string DeviceMotionDetector => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.DeviceMotionDetector");
         public static string EnabledChannelsCounterName => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.EnabledChannelsCounterName");
+        public static string RootObjectName => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.RootObjectName");
         public static string MotionDetector => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.MotionDetector");
         public static string ThinningSettingsAreIncorrect => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.ThinningSettingsAreIncorrect");
         public static string WindowTitle => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.WindowTitle");

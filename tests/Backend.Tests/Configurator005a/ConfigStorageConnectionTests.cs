@@ -25,6 +25,7 @@ namespace Backend.Tests.Configurator005a
             _server.Services[typeof(ISingleServerConfigReader)] = storage;
             _server.Services[typeof(IServerConfigWriter)] = storage;
             _server.Config.RevId = Guid.NewGuid();
+            _server.States.State = ServerStates.Started;   // past its licence check: the whole config needs it
         }
 
         public void Dispose()

@@ -33,7 +33,8 @@ namespace Gardalor.ConfigProviding
         }
     }
 
-    [RequestProcessorRegInfo(NeedAuth = true, NeedConfig = false, NeedLicense = false, NeedSameVersion = false, CanExecuteWhenIncorrectState = true)]
+    /// <summary>The whole configuration, from a licensed server only (else the client's licence exception: the storage without licence).</summary>
+    [RequestProcessorRegInfo(NeedAuth = true, NeedConfig = false, NeedLicense = true, NeedSameVersion = false, CanExecuteWhenIncorrectState = true)]
     internal class GetFullConfigRequestProcessor : SingleObjectRequestProcessor<GetFullConfigRequest, CommonConfig>
     {
         private readonly ISingleServerConfigReader _reader;
@@ -52,7 +53,8 @@ namespace Gardalor.ConfigProviding
         }
     }
 
-    [RequestProcessorRegInfo(NeedAuth = true, NeedConfig = false, NeedLicense = false, NeedSameVersion = false, CanExecuteWhenIncorrectState = true)]
+    /// <summary>The storage's id, asked before the login is checked (a refused login is told by the whole config's request).</summary>
+    [RequestProcessorRegInfo(NeedAuth = false, NeedConfig = false, NeedLicense = false, NeedSameVersion = false, CanExecuteWhenIncorrectState = true)]
     internal class GetStorageIdRequestProcessor : SingleObjectRequestProcessor<GetStorageIdRequest, Guid>
     {
         private readonly ISingleServerConfigReader _reader;
@@ -78,8 +80,8 @@ namespace Gardalor.ConfigProviding
         }
     }
 
-    /// <summary>The storage of a single server is the server itself: it answers while the server does.</summary>
-    [RequestProcessorRegInfo(NeedAuth = true, NeedConfig = false, NeedLicense = false, NeedSameVersion = false, CanExecuteWhenIncorrectState = true)]
+    /// <summary>The storage of a single server is the server itself: it answers while the server does (before the login is checked).</summary>
+    [RequestProcessorRegInfo(NeedAuth = false, NeedConfig = false, NeedLicense = false, NeedSameVersion = false, CanExecuteWhenIncorrectState = true)]
     internal class GetStorageStatusRequestProcessor : SingleObjectRequestProcessor<GetStorageStatusRequest, StorageStatus>
     {
         protected override StorageStatus ProcessAndGetResult(GetStorageStatusRequest request)

@@ -57,6 +57,14 @@ namespace Gardalor.GUI
             return result;
         }
 
+        /// <summary>Asks the user to confirm under a caption; true on Yes.</summary>
+        public static bool ConfirmDlg(DependencyObject owner, string text, string caption)
+        {
+            bool result = false;
+            InvokeIfRequired(() => result = McMessageBox.Show(owner ?? FindActiveWindow(), text, caption, McMessageBoxButton.YesNo, MessageBoxType.Question) == MessageBoxResult.Yes);
+            return result;
+        }
+
         public static Window FindActiveWindow()
         {
             return AncestorHelper.FindActiveWindow();
