@@ -9,6 +9,8 @@ namespace Gardalor.Config
     {
         [System.ComponentModel.Description("")]
         NotSelected = 0,
+        /// <summary>No format chosen, under the name the plans' viewer gives it.</summary>
+        None = NotSelected,
         [System.ComponentModel.Description("Configurator.ChannelSettingsEditor.StreamFormatMJPEG")]
         MJPEG = 1,
         [System.ComponentModel.Description("Configurator.ChannelSettingsEditor.StreamFormatMPEG4_Part2")]
@@ -24,6 +26,9 @@ namespace Gardalor.Config
         Undefined = NotSelected,
         Mpeg4 = MPEG4_Part2,
         Mpeg4Stream = MPEG4_Part2,
-        Jpeg = MJPEG
+        Jpeg = MJPEG,
+        None = NotSelected,
+        Mjpeg = MJPEG,
+        MPEG4Part2 = MPEG4_Part2
     }
 }
