@@ -26,6 +26,12 @@ public class PluginDefinition
         get { return PluginDescription.Name; }
     }
 
+    /// <summary>The plug-in's name, as the configurator's lists of changes show it.</summary>
+    public string Title
+    {
+        get { return PluginDescription.Name; }
+    }
+
     /// <summary>The plug-in has a settings dialog (<see cref="PluginHasSettingsAttribute"/>).</summary>
     public bool ShowProperties { get; }
 

@@ -1,3 +1,4 @@
+using Gardalor;
 using System;
 using Gardalor.Config;
 using Gardalor.ConfigProviding;

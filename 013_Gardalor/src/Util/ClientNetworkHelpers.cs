@@ -119,5 +119,11 @@ namespace Gardalor
         {
             Logger.LogException(exception, message);
         }
+
+        /// <summary>WriteRtLog under the name the configurator's change detection calls it.</summary>
+        public static void LogMsg(this Exception exception, string message)
+        {
+            Logger.LogException(exception, message);
+        }
     }
 }

@@ -18,6 +18,12 @@ namespace Gardalor.Util
             return first.Length == second.Length && first.SequenceEqual(second);
         }
 
+        /// <summary>True when both objects hold the same values in all public properties, deeply (the configurator's change checks).</summary>
+        public static bool AreObjectsTheSame(this object first, object second)
+        {
+            return AreObjectsEqualViaReflection(first, second);
+        }
+
         /// <summary>True when both objects hold the same values in all public properties (but the ignored ones), deeply.</summary>
         public static bool AreObjectsEqualViaReflection<T>(T first, T second, params string[] ignoredProperties)
         {

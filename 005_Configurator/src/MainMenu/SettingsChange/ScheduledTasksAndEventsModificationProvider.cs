@@ -1,3 +1,4 @@
+using Gardalor;
 using Gardalor.Config;
 using Gardalor.Scenario;
 using Gardalor.Schedule;

@@ -1,3 +1,4 @@
+using Gardalor;
 using System;
 using System.Collections.Generic;
 using Gardalor.Config;

@@ -10,6 +10,9 @@ namespace GUISDK
     /// <summary>The client toolkit's resources in a program.</summary>
     public static class SdkGui
     {
+        /// <summary>The program's maker of the toolkit's elements, set by the program at its start.</summary>
+        public static ISdkGuiFabric SdkGuiFabric { get; set; }
+
         /// <summary>Makes the toolkit's control styles the program's own (the implicit styles of its text boxes, lists, menus).</summary>
         public static void InitializeStandartResources()
         {
@@ -19,6 +22,16 @@ namespace GUISDK
             resources[typeof(CheckBox)] = StyleDictionary.CheckBoxStyleForConfigurator;
             resources[typeof(ContextMenu)] = StyleDictionary.LightContextMenuStyle;
         }
+    }
+
+    /// <summary>What makes the toolkit's elements in a program (the program registers it on its host).</summary>
+    public interface ISdkGuiFabric
+    {
+    }
+
+    /// <summary>The toolkit's own elements: the program makes them as they are.</summary>
+    public class SdkGuiFabric : ISdkGuiFabric
+    {
     }
 
     /// <summary>The standard theme: the palette's brushes as the program's resources, by name.</summary>
