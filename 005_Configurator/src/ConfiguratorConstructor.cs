@@ -13,6 +13,9 @@ using Gardalor.GUI.DecodedVideo;
 using Gardalor.RealTimeFrameProviding;
 using Gardalor.SelfDiagnostics.Handler;
 using Gardalor.Services;
+using Gardalor.ClientServer;
+using Gardalor.GUI.SelfDiagnostics;
+using Gardalor.ConfigProviding.Requests.Server.ArchiveInfo;
 using Configurator.Common;
 using Configurator.ConnectToServer;
 using Configurator.MainMenu;
@@ -23,6 +26,7 @@ using Configurator.TabPlans;
 using GUISDK;
 using GUISDK.Controls;
 using GUISDK.GuiEngine;
+using GUISDK.Themes;
 
 namespace Configurator
 {

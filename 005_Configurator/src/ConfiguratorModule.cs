@@ -6,6 +6,7 @@ using Gardalor.Config.ConfigProviding;
 using Gardalor.GUI;
 using Gardalor.RealTimeFrameProviding;
 using Configurator.Bot;
+using GUISDK.GuiEngine;
 
 namespace Configurator
 {

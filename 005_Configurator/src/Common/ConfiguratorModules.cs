@@ -1,5 +1,8 @@
 using Gardalor;
+using Gardalor.Archiving;
+using Gardalor.ConfigProviding.Requests.Server.ArchiveInfo;
 using Gardalor.GUI;
+using Gardalor.RealTimeFrameProviding;
 using Gardalor.GUI.SelfDiagnostics;
 
 namespace Configurator.ActionForMotionDetector
@@ -37,9 +40,31 @@ namespace Configurator
     {
     }
 
-    /// <summary>The services that the configurator's construction takes from the host.</summary>
+    /// <summary>
+    /// The services that the configurator's construction takes from the host and that its other modules do not give:
+    /// the viewers' renderer and frame decoding, the servers of the system, the archives' state, the archive's events
+    /// and each channel's server as the client reaches them, the device registry, the feature flags, the toolkit's maker.
+    /// </summary>
     internal class ConstructParamModule : Module
     {
+        public override void RegisterSubModules(IModuleRegistrator moduleRegistrator, IModuleEnvironment environment)
+        {
+            moduleRegistrator.RegisterModule<RenderModule>();
+            moduleRegistrator.RegisterModule<ArchiveModule>();
+            moduleRegistrator.RegisterModule<EnterpriseModule>();
+        }
+
+        public override void RegisterServices(IServiceRegistrator serviceRegistrator, IModuleEnvironment environment)
+        {
+            // The channels' reader that also tells each channel's server (the constructor hands it on as IServerForChannelResolver).
+            serviceRegistrator.RegisterService<Gardalor.Config.IChannelsConfigReader, Gardalor.ConfigAcquiring.ChannelsConfigReader>();
+            serviceRegistrator.RegisterService<ArchiveInfoService, ArchiveInfoService>();
+            serviceRegistrator.RegisterService<IChannelToServerInfoProviderFactory, ChannelToServerInfoProviderFactory>();
+            serviceRegistrator.RegisterService<IArchiveEventsReader, ServerArchiveEventsReader>();
+            serviceRegistrator.RegisterService<GUISDK.ISdkGuiFabric, GUISDK.SdkGuiFabric>();
+            serviceRegistrator.RegisterServiceInstance<ICameraService>(CameraServiceFactory.GetInstance());
+            serviceRegistrator.RegisterServiceInstance(new DisabledFeaturesInfo());
+        }
     }
 }
 

@@ -64,6 +64,11 @@ namespace GUISDK.Controls
         protected override void OnSourceInitialized(EventArgs e)
         {
             base.OnSourceInitialized(e);
+            if (BlueStyleSingleton.Instance.UseBlueHeader)
+            {
+                BorderBrush = StyleDictionary.BlueBrush;
+                BorderThickness = new Thickness(BorderThickness.Left, 4, BorderThickness.Right, BorderThickness.Bottom);
+            }
             if (IsBlackoutEffectEnabled && Owner != null)
             {
                 _ownerOpacity = Owner.Opacity;
