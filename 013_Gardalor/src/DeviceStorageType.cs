@@ -14,5 +14,9 @@ public enum DeviceStorageType
     /// <summary>
     /// Устройство является DVR-шной
     /// </summary>
-    DVR = 2
+    DVR = 2,
+
+    // The camera editors' names (the archive tab tests the DVR first, as the older editor does).
+    Mc = DVR,
+    Sd = SD
 }

@@ -14,6 +14,12 @@ public static class ExceptionReportingExtensions
         Logger.LogException(e, info);
     }
 
+    /// <summary>Logs the exception with what was being done (the configurator's views' name of LogException).</summary>
+    public static void Log(this Exception e, string info)
+    {
+        Logger.LogException(e, info);
+    }
+
     /// <summary>Logs the exception with where it was caught; the caller goes on.</summary>
     public static void ProcessException(this Exception e, string info)
     {

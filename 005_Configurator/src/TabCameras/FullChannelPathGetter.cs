@@ -13,7 +13,7 @@ namespace Configurator.TabCameras
         /// </summary>
         public static List<string> GetFullChannelPath(Guid channelId, string name, CommonConfig config)
         {
-            var parentSecObj = config.ChannelsConfig.RootSecObject.FindParentSecObj(channelId);
+            var parentSecObj = config.ChannelsConfig.RootSecObject.FindSecObjectContainingChannelId(channelId);
             var path = new List<string> { name };
             if (parentSecObj == null)
             {

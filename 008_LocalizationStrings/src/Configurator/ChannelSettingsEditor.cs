@@ -8,6 +8,10 @@ namespace Localization.Strings.Configurator
     {
         public static string Camera => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.Camera");
         public static string WasherAdjust => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.WasherAdjust");
+        public static string FormattedSecondStr => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.FormattedSecondStr");
+        public static string RecordingHelp => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.RecordingHelp");
+        public static string StorageArchiveParamsBtn => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.StorageArchiveParamsBtn");
+        public static string EmptyStorageArchiveParamsBtn => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.EmptyStorageArchiveParamsBtn");
         public static string Videoserver => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.Videoserver");
         public static string VideoRegistratorWithLicense => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.VideoRegistratorWithLicense");
         public static string Doorphone => LocalizationManager.Instance.Translate("Configurator.ChannelSettingsEditor.Doorphone");

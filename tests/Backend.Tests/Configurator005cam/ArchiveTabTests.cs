@@ -4,7 +4,9 @@ using Configurator.Common;
 using Configurator.TabCameras;
 using Configurator.TabCameras.CommonConfigLogic;
 using Configurator.TabCameras.TabArchive;
+using Gardalor;
 using Gardalor.Config;
+using Gardalor.IpDevices.Registration;
 using GUISDK;
 using Xunit;
 using OneChannelSettings = Configurator.TabCameras.CommonConfigLogic.ChannelSettings;
@@ -64,6 +66,38 @@ namespace Backend.Tests.Configurator005cam
             };
 
             Assert.Equal(expected, Validate(channel, true).ArchiveModeValidationResult.Status);
+        }
+
+        [Theory]
+        [InlineData(DeviceStorageType.SD, true)]
+        [InlineData(DeviceStorageType.DVR, false)]
+        [InlineData(DeviceStorageType.SD | DeviceStorageType.DVR, false)]
+        public void DeviceArchive_TheDevicesStorageIsTakenFromItsType(DeviceStorageType storage, bool isSd)
+        {
+            var camera = Guid.NewGuid();
+            PluginManager.Instance.RegisterDevType(new DevType_RegInfo
+            {
+                DeviceTypeGuid = camera, DevTypeBrandName = "ACME", DevTypeModelName = "Cam SD", StorageType = storage,
+                Capabilities = DevType_Capabilities.SupportsCameras | DevType_Capabilities.SupportsArchive
+            });
+            try
+            {
+                var channel = new SecChannel { Id = Guid.NewGuid(), DevTypeId = camera };
+                var settings = new OneChannelSettings(channel, new CommonConfig());
+                var devices = new DeviceInfoProvider();
+                var basic = new BasicCameraSettingsVm(false, settings.ChannelConnectionSettings, settings.ChannelMotionDetectionSettings,
+                    devices, new ChannelBasicSettings(channel));
+
+                var vm = new SdArchiveSyncParamsVm(devices, settings.ChannelArchiveSettings, basic, null);
+
+                Assert.True(vm.SupportDeviceArchive);
+                Assert.Equal(isSd, vm.IsStorageTypeSd);
+                Assert.Equal(storage, settings.ChannelArchiveSettings.DeviceArchiveSettings.DeviceStorageType);
+            }
+            finally
+            {
+                PluginManager.Instance.DeviceTypes.Remove(camera);
+            }
         }
 
         [Fact]

@@ -13,9 +13,9 @@ namespace Configurator.SettingsValidator.Archive
 	{
 		private readonly IChannelArchiveSettings _channelArchiveSettings;
 		private readonly BasicCameraSettingsVm _basicCameraSettingsVm;
-		private readonly IDeviceInfoProvider _deviceInfoProvider;
+		private readonly IDeviceArchiveInfoProvider _deviceInfoProvider;
 
-		public UseDeviceArchiveValidator(IChannelArchiveSettings channelArchiveSettings, BasicCameraSettingsVm basicCameraSettingsVm, IDeviceInfoProvider deviceInfoProvider)
+		public UseDeviceArchiveValidator(IChannelArchiveSettings channelArchiveSettings, BasicCameraSettingsVm basicCameraSettingsVm, IDeviceArchiveInfoProvider deviceInfoProvider)
 		{
 			_channelArchiveSettings = channelArchiveSettings;
 			_basicCameraSettingsVm = basicCameraSettingsVm;

@@ -15,6 +15,8 @@ using Localization.Strings.Configurator;
 
 namespace Configurator.TabCameras.TabArchive
 {
+    using ChannelSettingsEditor = Localization.Strings.Configurator.ChannelSettingsEditor;
+
     /// <summary>
     /// View model for the archive tab of one channel or a group of channels. Every setter writes
     /// straight through to the shared channel archive settings, then refreshes the matching
@@ -407,7 +409,7 @@ namespace Configurator.TabCameras.TabArchive
         {
             _recordingScheduleVm.InitialWeekIntervals = _channelArchiveSettings.ArchiveSheduleWeekIntervals;
 
-            var windowPresenterOptions = new WindowPresenterOptions(allowMultipleWindowsOpened: false);
+            var windowPresenterOptions = new WindowPresenterOptions(modal: true);
             _windowPresenter.ShowOkCancel(_recordingScheduleVm, windowPresenterOptions);
         }
 
