@@ -10,6 +10,7 @@ using Gardalor;
 using Gardalor.Config;
 using Gardalor.IpDevices;
 using Gardalor.IpDevices.Registration;
+using Gardalor.RealTimeFrameProviding;
 using Gardalor.Tour;
 using GUISDK;
 using Xunit;
@@ -25,6 +26,7 @@ namespace Backend.Tests.Configurator005cam
     {
         private readonly Guid _withAltStream = Guid.NewGuid();
         private readonly Guid _withoutAltStream = Guid.NewGuid();
+        private readonly MediaStream_RegInfo _soundStream;
 
         public ConnectionTabTests()
         {
@@ -38,12 +40,19 @@ namespace Backend.Tests.Configurator005cam
                 DeviceTypeGuid = _withoutAltStream, DevTypeBrandName = "ACME", DevTypeModelName = "Cam 1",
                 Capabilities = DevType_Capabilities.SupportsCameras
             });
+            _soundStream = new MediaStream_RegInfo
+            {
+                DeviceTypeGuid = _withAltStream, StreamFormat = VideoStreamFormats.H264, ConnectionType = NetworkConnectionTypes.RTPoverTCP,
+                Capabilities = new MediaStream_Capabilities { SupportedStreamTypes = ChannelStreamTypes.MainVideo | ChannelStreamTypes.MainSound }
+            };
+            PluginManager.Instance.RegisterMediaStreamInfo(_soundStream);
         }
 
         public void Dispose()
         {
             PluginManager.Instance.DeviceTypes.Remove(_withAltStream);
             PluginManager.Instance.DeviceTypes.Remove(_withoutAltStream);
+            PluginManager.Instance.MediaStreams.Remove(_soundStream);
         }
 
         private static StreamSettingsValidationVm StreamValidation(SecChannel channel)
@@ -71,6 +80,31 @@ namespace Backend.Tests.Configurator005cam
             var single = StreamValidation(new SecChannel { Id = Guid.NewGuid(), DevTypeId = _withoutAltStream });
             single.UpdateAltStreamSettingsValidator(false);
             Assert.NotEqual(ValidationStatus.Warning, single.AltStreamValidationResult?.Status ?? ValidationStatus.None);
+        }
+
+        private static SoundSettingsVm Sound(SecChannel channel)
+        {
+            var settings = new OneChannelSettings(channel, new CommonConfig());
+            var devices = new DeviceInfoProvider();
+            var basic = new BasicCameraSettingsVm(false, settings.ChannelConnectionSettings, settings.ChannelMotionDetectionSettings,
+                devices, new ChannelBasicSettings(channel));
+            var connection = (ChannelConnectionSettings)settings.ChannelConnectionSettings;
+            return new SoundSettingsVm(devices, connection.CameraFeaturesSettings, null, null, null, connection, basic);
+        }
+
+        [Fact]
+        public void Sound_IsKeptOnlyWhereTheDeviceSendsIt()
+        {
+            var withSound = new SecChannel { Id = Guid.NewGuid(), DevTypeId = _withAltStream, IsSoundOn = true };
+            var vm = Sound(withSound);
+            Assert.True(vm.IsSoundEnabled);
+            Assert.True(vm.IsSoundActive);
+            vm.IsSoundActive = false;
+            Assert.False(withSound.IsSoundOn);
+
+            var withoutSound = new SecChannel { Id = Guid.NewGuid(), DevTypeId = _withoutAltStream, IsSoundOn = true };
+            Assert.False(Sound(withoutSound).IsSoundEnabled);
+            Assert.False(withoutSound.IsSoundOn);
         }
 
         [Fact]

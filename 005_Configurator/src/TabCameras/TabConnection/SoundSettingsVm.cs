@@ -160,7 +160,7 @@ namespace Configurator.TabCameras.TabConnection
 			IFrameDecodingService frameDecodingService,
 			IServerForChannelResolver serverForChannelResolver,
 			IRtChannelsProvider rtChannelsProvider,
-			CommonCheckboxesSettings channelConnectionSettings,
+			IChannelConnectionSettings channelConnectionSettings,
 			BasicCameraSettingsVm basicCameraSettingsVm)
 		{
 			CameraFeatureSettings = cameraFeatureSettings;
@@ -228,7 +228,7 @@ namespace Configurator.TabCameras.TabConnection
 				}
 				catch (Exception exception)
 				{
-					CommonLogger.Write(exception, @"Ошибка при определении кодека для передачи звука");
+					Logger.LogException(exception, @"Ошибка при определении кодека для передачи звука");
 					IsTestTransmitSoundOn = false;
 				}
 			}
