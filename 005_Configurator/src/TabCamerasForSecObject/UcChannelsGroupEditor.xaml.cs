@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Gardalor;
 using Gardalor.Config;
+using Gardalor.IpDevices.Registration;
+using Gardalor.RealTimeFrameProviding;
 using Configurator.TabCameras;
 using Configurator.TabCamerasForSecObject.CommonConfigLogic;
 using MelneDorSDK;
@@ -160,7 +163,62 @@ namespace Configurator.TabCamerasForSecObject
         /// </summary>
         public DeviceStorageType GetDeviceStorageType(Guid devTypeId)
         {
-            return DeviceStorageType.Flash;
+            return DeviceStorageType.SD;
+        }
+
+        /// <summary>
+        /// Union of the playback speeds of all channels' devices, in ascending order.
+        /// </summary>
+        public double[] GetArchivePlaybackSpeeds(Guid devTypeId)
+        {
+            return _secChannels.SelectMany(secChannel => _deviceInfoProvider.GetArchivePlaybackSpeeds(secChannel.DevTypeId) ?? new double[0]).Distinct().OrderBy(speed => speed).ToArray();
+        }
+
+        /// <summary>
+        /// The brand, model and connection type that all channels share; empty (null for the type) when they differ.
+        /// </summary>
+        public string GetDeviceBrandName(Guid devTypeId)
+        {
+            return GetCommon(secChannel => _deviceInfoProvider.GetDeviceBrandName(secChannel.DevTypeId)) ?? string.Empty;
+        }
+
+        public string GetDeviceModelName(Guid devTypeId)
+        {
+            return GetCommon(secChannel => _deviceInfoProvider.GetDeviceModelName(secChannel.DevTypeId)) ?? string.Empty;
+        }
+
+        public NetworkConnectionTypes? TryFindNetworkConnectionType(Guid devTypeId, VideoStreamFormats streamFormat)
+        {
+            return GetCommon(secChannel => _deviceInfoProvider.TryFindNetworkConnectionType(secChannel.DevTypeId, streamFormat));
+        }
+
+        public string GetMainConnectionTypeDescription(Guid devTypeId, VideoStreamFormats streamFormat)
+        {
+            return GetCommon(secChannel => _deviceInfoProvider.GetMainConnectionTypeDescription(secChannel.DevTypeId, streamFormat)) ?? string.Empty;
+        }
+
+        /// <summary>
+        /// A group has no panoramic modes (PanoramicModesAreSupported), nor one device's parameters or ports.
+        /// </summary>
+        public PanoramicMode[] GetPanoramicModes(Guid devTypeId)
+        {
+            return new PanoramicMode[0];
+        }
+
+        public Dictionary<StreamTypes, Dictionary<VideoStreamFormats, DeviceParameters>> GetDeviceParametersMap(Guid devTypeId)
+        {
+            return new Dictionary<StreamTypes, Dictionary<VideoStreamFormats, DeviceParameters>>();
+        }
+
+        public Dictionary<int, ExternalNetworkPortInfo> GetExternalNetworkPorts(Guid devTypeId, IChannelConnectionSettings channelConnectionSettings)
+        {
+            return new Dictionary<int, ExternalNetworkPortInfo>();
+        }
+
+        private T GetCommon<T>(Func<SecChannel, T> value)
+        {
+            var values = _secChannels.Select(value).Distinct().ToList();
+            return values.Count == 1 ? values[0] : default(T);
         }
     }
 }
