@@ -28,6 +28,7 @@ namespace Gardalor
         MainStream = Main,
         AlternativeStream = Alternative,
         Alt = Alternative,
-        Secondary = Alternative
+        Secondary = Alternative,
+        AltStream = Alternative
     }
 }

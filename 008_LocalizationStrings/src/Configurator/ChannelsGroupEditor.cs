@@ -10,6 +10,7 @@ namespace Localization.Strings.Configurator
         public static string ArchiveIsSpezific => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.ArchiveIsSpezific");
         public static string ArchiveIsSpezificNeedUseMcArchive => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.ArchiveIsSpezificNeedUseMcArchive");
         public static string ArchiveTimeSettingsForNChannels => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.ArchiveTimeSettingsForNChannels");
+        public static string CanIncreaseServerCpu => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.CanIncreaseServerCpu");
         public static string ChannelsCounterName => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.ChannelsCounterName");
         public static string DeviceArchive => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.DeviceArchive");
         public static string DeviceMotionDetector => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.DeviceMotionDetector");

@@ -24,6 +24,7 @@ namespace Gardalor.Config
         Undefined = NotSelected,
         Mpeg4 = MPEG4_Part2,
         Mpeg4Stream = MPEG4_Part2,
-        Jpeg = MJPEG
+        Jpeg = MJPEG,
+        H265 = Hevc
     }
 }

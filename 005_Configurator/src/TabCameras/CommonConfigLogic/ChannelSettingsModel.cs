@@ -27,6 +27,9 @@ namespace Configurator
 
         bool IsSpecialRecorderLicenseActive { get; }
 
+        /// <summary>A device type is chosen and the camera has an address (for a group: each camera).</summary>
+        bool IsConfigured { get; }
+
         int GetAllChannelsCount();
 
         int GetCountOfChannelsWithNarrowActive();
@@ -44,6 +47,9 @@ namespace Configurator
         bool? IsPtzActive { get; set; }
 
         bool? IsIoProcessingActive { get; set; }
+
+        /// <summary>The live sound's volume (for a group: the cameras' common one, 0 when they differ).</summary>
+        int SoundVolume { get; set; }
 
         int GetAllChannelsCount();
 

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
 using Gardalor;
+using Gardalor.Config;
 using Gardalor.GUI;
 using GUISDK.Plugins;
 

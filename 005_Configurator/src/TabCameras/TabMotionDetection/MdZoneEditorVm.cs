@@ -10,6 +10,7 @@ using Gardalor.GUI;
 using GUISDK;
 using GUISDK.GuiEngine;
 using Localization;
+using Strings = Localization.Strings;
 using Configurator.TabCameras.CommonConfigLogic;
 
 namespace Configurator.TabCameras.TabMotionDetection

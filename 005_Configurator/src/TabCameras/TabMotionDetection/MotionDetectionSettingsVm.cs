@@ -8,6 +8,7 @@ using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using GUISDK.Validators;
 using Localization;
+using Strings = Localization.Strings;
 using Configurator.Common;
 using Configurator.TabCameras.CommonConfigLogic;
 

@@ -39,6 +39,21 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
             set { }
         }
 
+        /// <summary>
+        /// The channels' common volume (0 when they differ); a volume set goes to every channel.
+        /// </summary>
+        public int SoundVolume
+        {
+            get { return SecChannels.Select(ch => ch.SoundVolume).Distinct().Count() == 1 ? SecChannels[0].SoundVolume : 0; }
+            set
+            {
+                foreach (var ch in SecChannels)
+                {
+                    ch.SoundVolume = value;
+                }
+            }
+        }
+
         public bool? IsSoundActive
         {
             get { return _isSoundActive; }

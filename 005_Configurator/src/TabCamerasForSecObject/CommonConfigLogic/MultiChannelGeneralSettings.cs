@@ -52,6 +52,11 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
             get { return false; }
         }
 
+        public bool IsConfigured
+        {
+            get { return SecChannels.All(c => c.DevTypeId != Guid.Empty && !string.IsNullOrEmpty(c.AddressPoint)); }
+        }
+
 
         public Guid Id
         {
