@@ -25,6 +25,9 @@ namespace Gardalor.Config
         Mpeg4 = MPEG4_Part2,
         Mpeg4Stream = MPEG4_Part2,
         Jpeg = MJPEG,
-        H265 = Hevc
+        H265 = Hevc,
+        None = NotSelected,
+        Mjpeg = MJPEG,
+        MPEG4Part2 = MPEG4_Part2
     }
 }
