@@ -8,6 +8,7 @@ using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using GUISDK.Validators;
 using Localization;
+using Strings = Localization.Strings;
 using Configurator.Common;
 using Configurator.TabCameras.CommonConfigLogic;
 
@@ -265,7 +266,7 @@ namespace Configurator.TabCameras.TabMotionDetection
         /// </summary>
         public void NotifySelectedVideoStreamFormatChanged(VideoStreamFormats videoStreamFormats)
         {
-            if (videoStreamFormats == VideoStreamFormats.H264 || videoStreamFormats == VideoStreamFormats.H265)
+            if (videoStreamFormats == VideoStreamFormats.H264 || videoStreamFormats == VideoStreamFormats.Hevc)
                 UseOnlyIFrame = true;
         }
 
