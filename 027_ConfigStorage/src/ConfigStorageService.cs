@@ -94,7 +94,7 @@ internal class ConfigStorageService : IConfigSource, IConfigWriter, IConfigStora
     public CommonConfigInfo GetCommonConfigInfo()
     {
         var config = GetConfig();
-        return new CommonConfigInfo(config.RevId, config.TimeStamp);
+        return new CommonConfigInfo(config.RevId, config.PrevRevId, config.TimeStamp);
     }
 
     public VideowallConfig GetVideowallConfig()

@@ -3,6 +3,7 @@ using Configurator.Utils;
 using GUISDK;
 using GUISDK.Validators;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.SettingsValidator
 {

@@ -4,8 +4,10 @@ using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.ConfigProviding;
 using Configurator.Common;
+using Gardalor;
 using Configurator.TabPlans;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabApplying
 {

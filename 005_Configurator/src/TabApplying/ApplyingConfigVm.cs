@@ -16,6 +16,7 @@ using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using GUISDK.Validators;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabApplying
 {

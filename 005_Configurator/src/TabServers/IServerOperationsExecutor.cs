@@ -22,7 +22,7 @@ namespace Configurator.TabServers
             IWaitDialog waitDialog, IConfiguratorSwitch configuratorSwitch);
 
         void ConfigureServer(ConfiguratorServerInfo configuratorServerInfo, SecServer selectedServer,
-            CommonConfig config, DisabledFeaturesInfo disabledFeaturesInfo);
+            CommonConfig config, IDisabledFeaturesInfo disabledFeaturesInfo);
         /// <summary>
         /// The Try prefix suggests a failed probe is reported through the return value.
         /// </summary>

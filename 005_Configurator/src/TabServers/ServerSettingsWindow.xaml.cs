@@ -8,6 +8,7 @@ using Gardalor.Config;
 using GUISDK.Helpers;
 using Localization;
 using Gardalor.GUI;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabServers
 {

@@ -5,6 +5,7 @@ namespace Configurator.TabServers
     using Gardalor.Config;
     using Gardalor.GUI.Authentication;
     using Configurator.Common;
+    using Configurator.ConnectToServer;
     using Configurator.TabServers.ListServers;
     using Configurator.TabServers.MultiServerInfo;
     using Configurator.TabServers.Monitoring;
@@ -122,9 +123,9 @@ namespace Configurator.TabServers
 
         public ServerAddressAndPortEditorVm CreateServerAddressAndPortEditorVm(ServerItemVm serverItemVm, ServerInfo serverInfo)
         {
-            // The key chain is built fresh from the current credentials on each call, so an editor
+            // The hardware provider is built fresh from the current credentials on each call, so an editor
             // opened after a credentials change uses the new ones.
-            var keyChain = new KeyChain(_configuratorServerInfo.Credentials.GetUserAuthInfo(), _configuratorServerInfo.Credentials.GetServerAuthInfo());
+            var serverHardwareInfoProvider = new ServerHardwareInfoProvider(serverItemVm.SecServer?.GetServerUrl(), _configuratorServerInfo.Credentials.GetServerAuthInfo());
             var serverAddressAndPortEditorVm = new ServerAddressAndPortEditorVm(
                 serverItemVm,
                 _advancedConfigProvider,
@@ -133,7 +134,7 @@ namespace Configurator.TabServers
                 _userInteractiveService,
                 _configuratorServerInfo,
                 _configuratorSwitch,
-                keyChain,
+                serverHardwareInfoProvider,
                 serverInfo);
 
             return serverAddressAndPortEditorVm;

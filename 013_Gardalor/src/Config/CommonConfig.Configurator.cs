@@ -17,6 +17,25 @@ namespace Gardalor.Config
         /// <summary>The revision this one was saved over.</summary>
         public Guid PrevRevId { get; set; }
 
+        /// <summary>How many times the configurator has applied this configuration.</summary>
+        public int RevNum { get; set; }
+
+        /// <summary>The time of this revision (TimeStamp, UTC) as local time in the current culture.</summary>
+        public string LocalTimeInCurrentCulture
+        {
+            get { return TimeStamp.ToLocalTime().ToString(System.Globalization.CultureInfo.CurrentCulture); }
+        }
+
+        /// <summary>Drops the bindings (server, rights, profiles) of channels that are no longer in the configuration.</summary>
+        public void CheckChannelBindingsInConfig()
+        {
+            foreach (var channelId in ChannelsBindings.Keys.ToList())
+            {
+                if (ChannelsConfig.GetChannel(channelId) == null)
+                    ChannelsBindings.Remove(channelId);
+            }
+        }
+
         /// <summary>The floor plans (the first one is the root plan).</summary>
         public List<Plan> Plans { get; set; }
 

@@ -14,7 +14,7 @@ namespace Gardalor.Config
     }
 
     /// <summary>The address of a server and the login a client connects to it with, in the forms its callers ask for.</summary>
-    public interface IUserCredentials : ConnectionCredentials
+    public interface IUserCredentials : ConnectionCredentials, Gardalor.ConfigProviding.StorageCredentials
     {
         AuthInfo AuthInfo { get; }
 
@@ -140,6 +140,16 @@ namespace Gardalor.Config
         }
 
         public AuthInfo GetServerAuthInfo()
+        {
+            return AuthInfo;
+        }
+
+        public string GetPipeFullName()
+        {
+            return GetServerUrl();
+        }
+
+        public AuthInfo GetAuthenticationToken()
         {
             return AuthInfo;
         }

@@ -35,7 +35,15 @@ namespace Gardalor.ConfigProviding
             TimeStamp = timeStamp;
         }
 
+        public CommonConfigInfo(Guid revId, Guid prevRevId, DateTime timeStamp) : this(revId, timeStamp)
+        {
+            PrevRevId = prevRevId;
+        }
+
         public Guid RevId { get; private set; }
+
+        /// <summary>The revision that this one was saved over.</summary>
+        public Guid PrevRevId { get; private set; }
 
         public DateTime TimeStamp { get; private set; }
     }

@@ -18,10 +18,11 @@ using GUISDK.Helpers;
 using GUISDK.GuiEngine;
 using System.Windows.Controls;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabServers.ListServers
 {
-    public partial class BindSystemWindow : Window, IAuthorizationTarget
+    public partial class BindSystemWindow : Window, IWpfWindow
     {
         public static readonly DependencyProperty TryBindSystemCommandProperty =
             DependencyProperty.Register("TryBindSystemCommand", typeof(ICommand), typeof(BindSystemWindow),
@@ -53,7 +54,7 @@ namespace Configurator.TabServers.ListServers
             set { SetValue(IsCorrectServerUrlProperty, value); }
         }
 
-        private readonly ConfigAuthenticationCredentials _credentials;
+        private readonly IUserCredentials _credentials;
         private readonly bool _needRestartAnyWay;
         private readonly AdvancedConfigProvider _connectedConfigProvider;
         private string _attachedServerUrl;
@@ -113,7 +114,7 @@ namespace Configurator.TabServers.ListServers
         /// Always accepts; credentials for the attached system are requested separately in
         /// GetAttachedCredentials.
         /// </summary>
-        public bool TryAuthorize(ConfigAuthenticationCredentials credentials)
+        public bool TryAuthorize(Credentials credentials)
         {
             return true;
         }

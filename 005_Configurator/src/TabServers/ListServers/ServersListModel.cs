@@ -8,6 +8,7 @@ using Gardalor.ConfigProviding;
 using Gardalor.SelfDiagnostics;
 using Gardalor.Util;
 using Configurator.Common;
+using Configurator.ConnectToServer;
 
 namespace Configurator.TabServers.ListServers
 {

@@ -12,6 +12,7 @@ using GUISDK;
 using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabServers.ListServers
 {

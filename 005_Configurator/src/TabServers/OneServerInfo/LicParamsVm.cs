@@ -13,6 +13,7 @@ using Configurator.TabServers.ListServers;
 using GUISDK.Helpers;
 using Localization;
 using Timer = System.Windows.Forms.Timer;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabServers.OneServerInfo
 {

@@ -12,6 +12,7 @@ using Configurator.Common;
 using Configurator.TabServers.ListServers;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabServers.OneServerInfo
 {

@@ -9,6 +9,7 @@ using GUISDK;
 using GUISDK.Helpers;
 using GUISDK.Validators;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabServers.WatchdogSettings
 {

@@ -101,7 +101,7 @@ namespace Gardalor.ConfigProviding
         protected override CommonConfigInfo ProcessAndGetResult(GetCommonConfigInfoRequest request)
         {
             var config = StorageAccess.GetConfig(_reader);
-            return new CommonConfigInfo(config.RevId, config.TimeStamp);
+            return new CommonConfigInfo(config.RevId, config.PrevRevId, config.TimeStamp);
         }
     }
 
@@ -134,10 +134,11 @@ namespace Gardalor.ConfigProviding
                 var stored = _reader.TryGetSingleServerConfig();
                 if (stored != null && stored.Config != null && stored.Config.RevId != request.Config.RevId)
                     throw new ConfigStorageConfigurationSaveException("The configuration was changed since it was read");
+                request.Config.PrevRevId = request.Config.RevId;
                 request.Config.RevId = Guid.NewGuid();
                 request.Config.TimeStamp = DateTime.UtcNow;
                 _writer.SaveSingleServerConfig(new SingleServerConfig(request.Config));
-                return new CommonConfigInfo(request.Config.RevId, request.Config.TimeStamp);
+                return new CommonConfigInfo(request.Config.RevId, request.Config.PrevRevId, request.Config.TimeStamp);
             }
         }
     }
