@@ -33,5 +33,9 @@ namespace Gardalor
         ArchiveConverting,
         /// <summary>The server's licence has expired.</summary>
         LicenseExpired,
+        /// <summary>A server that the configurator shows without asking it (its connection is faked).</summary>
+        Fake,
+        MasterPete,
+        SlavePete,
     }
 }

@@ -110,12 +110,12 @@ namespace Configurator.TabServers
                 // Each server first shows the in-checking status, then its result after the
                 // request, at the next percentage.
                 _worker.ReportProgress(100 * ord / count, new CheckChange(server.Id, Strings.Configurator.CheckServersStatesForm.InCheckingStatus));
-                var servAddr = ClientFactory.GetServerAdress(server.Ip, server.Port);
+                var servAddr = server.GetServerUrl();
                 string status;
 
                 try
                 {
-                    var si = (ServerInfo)ClientRequests.GetRequest(new ServerInfoRequest(servAddr));
+                    var si = (ServerInfo)ServerRequestSender.Send(new ServerInfoRequest(servAddr));
                     // An empty configuration id means the server has not been configured; an id
                     // other than this system's means it belongs to another system.
                     if (si.ConfigId == Guid.Empty)

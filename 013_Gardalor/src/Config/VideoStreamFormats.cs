@@ -27,7 +27,6 @@ namespace Gardalor.Config
         Mpeg4 = MPEG4_Part2,
         Mpeg4Stream = MPEG4_Part2,
         Jpeg = MJPEG,
-        None = NotSelected,
         Mjpeg = MJPEG,
         MPEG4Part2 = MPEG4_Part2
     }

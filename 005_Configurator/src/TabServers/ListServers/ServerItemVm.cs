@@ -10,6 +10,7 @@ using Localization.Strings.GUI.Tracker;
 
 namespace Configurator.TabServers.ListServers
 {
+	using ConfigStorage = Localization.Strings.Configurator.ConfigStorage;
 	class ServerItemVm : BaseViewModel
 	{
 		readonly ContextMenuItem _deleteServerItem;

@@ -14,6 +14,8 @@ namespace Configurator.TabServers.ListServers
         [Description("ConfigStorage.States.Disconnect2")] Disconnect = 1,
         [Description("ConfigStorage.States.IncorrectConfig")] IncorrectConfig = 2,
         [Description("ConfigStorage.States.LicenceError")] LicenceError = 3,
-        [Description("ConfigStorage.States.ArchiveFilesCorrupted")] ArchiveFilesCorrupted = 4
+        [Description("ConfigStorage.States.ArchiveFilesCorrupted")] ArchiveFilesCorrupted = 4,
+        /// <summary>The name under which the servers list reads Connect.</summary>
+        On = Connect
     }
 }

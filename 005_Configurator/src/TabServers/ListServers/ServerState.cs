@@ -8,6 +8,8 @@ namespace Configurator.TabServers.ListServers
         Exist,
         NotExist,
         Unavailable,
-        ConfigChanged
+        ConfigChanged,
+        /// <summary>The name under which the servers' operations read NotExist.</summary>
+        ServerNotExist = NotExist
     }
 }

@@ -10,6 +10,8 @@ namespace Configurator.TabServers.ListServers
         /// <summary>
         /// NeedUpdate reuses the Connect key, so the user sees the same text as Connect.
         /// </summary>
-        [Description("ConfigStorage.States.Connect")] NeedUpdate = 3
+        [Description("ConfigStorage.States.Connect")] NeedUpdate = 3,
+        /// <summary>The name under which the servers list reads Connect (the storage answers).</summary>
+        Available = Connect
     }
 }

@@ -14,6 +14,7 @@ using Localization.Strings.Configurator;
 
 namespace Configurator.TabServers.ListServers
 {
+	using ConfigStorage = Localization.Strings.Configurator.ConfigStorage;
 	static class ServersOperationHelper
 	{
 		/// <summary>

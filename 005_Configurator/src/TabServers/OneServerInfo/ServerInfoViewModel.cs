@@ -13,11 +13,11 @@ using GUISDK.Helpers;
 using GUISDK.Validators;
 using Localization.Strings;
 using ServersTab = Localization.Strings.Configurator.ServersTab;
-using ConfigStorage = Localization.Strings.Configurator.ConfigStorage;
-using ServerSettingsEditor = Localization.Strings.Configurator.ServerSettingsEditor;
 
 namespace Configurator.TabServers.OneServerInfo
 {
+	using ConfigStorage = Localization.Strings.Configurator.ConfigStorage;
+	using ServerSettingsEditor = Localization.Strings.Configurator.ServerSettingsEditor;
     /// <summary>
     /// View model for one server's settings panel; mirrors replication and fast-reservation flags
     /// onto the server's SecServer and reports status through two validators.
@@ -103,7 +103,7 @@ namespace Configurator.TabServers.OneServerInfo
 
             ServerAddressAndPortEditorVm = serversViewModelsFactory.CreateServerAddressAndPortEditorVm(serverItemVm, serverInfo);
             // A null serverInfo or ServerState.None counts as not connected.
-            IsConnected = serverInfo != null && serverInfo.ServerState != ServerState.None;
+            IsConnected = serverInfo != null && serverInfo.ServerState != ServerStates.None;
             ConnectedServerInfoVm = new ConnectedServerInfoVm(serverInfo);
             
             // Handlers are attached before the two status assignments below so their first

@@ -25,7 +25,7 @@ namespace Configurator.TabServers.WatchdogSettings
 
 		private readonly IWatchdogSettingsModel _watchdogSettingsModel;
 		private readonly IMessageBoxServiceProvider _messageBoxServiceProvider;
-		private readonly IMcLogger _watchdogLogger = LoggersContainer.GetLogger("Watchdog");
+		private readonly IMcLogger _watchdogLogger = LoggerFactory.GetLogger("Watchdog");
 		private readonly ServerSettings _serverSettings;
 
 		private readonly string _timeoutRangeValidateErrorMessage =
