@@ -25,6 +25,7 @@ namespace Gardalor.Config
         Mpeg4 = MPEG4_Part2,
         Mpeg4Stream = MPEG4_Part2,
         Jpeg = MJPEG,
+        None = NotSelected,
         Mjpeg = MJPEG,
         MPEG4Part2 = MPEG4_Part2
     }
