@@ -14,6 +14,17 @@ public static class ExceptionReportingExtensions
         Logger.LogException(e, info);
     }
 
+    /// <summary>Logs the exception with where it was caught (the servers tab's names for LogException).</summary>
+    public static void Log(this Exception e, string info)
+    {
+        Logger.LogException(e, info);
+    }
+
+    public static void LogError(this Exception e, string info)
+    {
+        Logger.LogException(e, info);
+    }
+
     /// <summary>Logs the exception with where it was caught; the caller goes on.</summary>
     public static void ProcessException(this Exception e, string info)
     {

@@ -69,9 +69,9 @@ using Gardalor.GUI.Authentication;
         {
             try
             {
-                using (var serverRequestCrt = new ServerRequestCrt(new ServerInfoRequest(serverUrl)))
+                using (var serverRequestCrt = new ServerRequestService(new ServerInfoRequest(serverUrl)))
                 {
-                    return serverRequestCrt.Create() as ServerInfoEx;
+                    return serverRequestCrt.GetResponse() as ServerInfoEx;
                 }
             }
             catch (Exception)

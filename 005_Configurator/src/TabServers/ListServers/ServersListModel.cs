@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.ConfigProviding;
@@ -125,15 +126,7 @@ namespace Configurator.TabServers.ListServers
             try
             {
                 var credentials = _configuratorServerInfo.Credentials.GetCopy();
-                var serverUrl =
-                    new ServerURL
-                    (
-                        secServer.Ip,
-                        secServer.Port,
-                        credentials.UserName,
-                        credentials.Password,
-                        credentials.UserType
-                    );
+                var serverUrl = new Credentials(secServer.Ip, secServer.Port, credentials.GetAuthInfo());
                 
                 serverInfo = _serverConnector.TryGetServerInfo(serverUrl, out _, out _);
                 

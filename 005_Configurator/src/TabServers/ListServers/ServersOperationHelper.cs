@@ -183,7 +183,7 @@ namespace Configurator.TabServers.ListServers
 		{
 			if (serverInfo != null)
 			{
-				var curVer = new Version(ApplicationInfo.GetInstance().ConfiguratorVersion);
+				var curVer = new Version(ApplicationVersionInfo.GetInstance().GetFullVersion());
 				var serverVer = new Version(serverInfo.ServerVersion);
 				var wrongVer = serverVer.Minor < curVer.Minor;
 

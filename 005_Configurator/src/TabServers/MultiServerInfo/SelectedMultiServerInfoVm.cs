@@ -33,7 +33,7 @@ namespace Configurator.TabServers.MultiServerInfo
 
 			// The update model starts working as soon as it is created, using the current server
 			// list and the configurator's password.
-			_serversUpdateModel = ServersUpdateModel.CreateAndRun(CommonConfig.Servers, configuratorServerInfo.Credentials.Password);
+			_serversUpdateModel = ServersUpdateModel.CreateAndRun(CommonConfig.Servers, configuratorServerInfo.Credentials.GetAuthInfo());
 
 			// The update control is a WPF element and has to be created on the UI thread, so this
 			// blocks until that is done.

@@ -274,7 +274,7 @@ namespace Configurator.TabServers.OneServerInfo
             var storageId = _configProvider.GetStorageId();
             // Separate provider connected directly to the selected server with the configurator's
             // credentials.
-            var configProvider = new AdvancedConfigProvider(server.GetServerUrl(), _configuratorServerInfo.Credentials.ToUri());
+            var configProvider = new AdvancedConfigProvider(server.GetServerUrl(), _configuratorServerInfo.Credentials.GetAuthInfo());
             _waitDialog.StartLongOperation(MultiServersOperationsStrings.SendStorageInfoToCurrentServer);
             configProvider.TryFixServer(server.Id,storageAddress, Config, _waitDialog);
             // After the repair the server must report the same storage id and address as the

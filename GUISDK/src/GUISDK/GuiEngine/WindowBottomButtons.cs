@@ -7,6 +7,8 @@ namespace GUISDK.GuiEngine
         OkCancelButtons = OkCancel,
         Default = OkCancel,
         Ok = 1,
+        /// <summary>The single button that closes the window (the servers tab's name for Ok).</summary>
+        Close = Ok,
         None = 2
     }
 }
