@@ -13,6 +13,18 @@ public static class SettingsSerializer
         return (T)SerializationHelper.Deserialize(bytes);
     }
 
+    /// <summary>A plug-in's settings of one channel, as the configuration keeps them.</summary>
+    public static object DeserializeChannelSettings(byte[] bytes)
+    {
+        return SerializationHelper.Deserialize(bytes);
+    }
+
+    /// <summary>A plug-in's settings common to all channels, as the configuration keeps them.</summary>
+    public static object DeserializeGeneralSettings(byte[] bytes)
+    {
+        return SerializationHelper.Deserialize(bytes);
+    }
+
     /// <summary>The settings, or null when the bytes are not readable.</summary>
     public static object TryDeserialize(byte[] bytes)
     {

@@ -171,7 +171,8 @@ public class PluginManager : IPluginHost
             GUID = eventType.GUID,
             GUIName = GetEventName(eventType),
             NotUseInScenarios = eventType.GetCustomAttribute<EventNotUseInScenarios>() != null,
-            ActionsByDefault = eventType.GetCustomAttributes<EventActionByDefault>().ToList()
+            ActionsByDefault = eventType.GetCustomAttributes<EventActionByDefault>().ToList(),
+            FieldsDescription = Gardalor.Scenario.EventFieldDescription.DescribeFields(eventType, LocalizationManager.Instance)
         };
     }
 
@@ -185,7 +186,8 @@ public class PluginManager : IPluginHost
         {
             ActionType = actionType,
             GUIName = name,
-            IsUsedInScenarios = actionType.GetCustomAttribute<ActionNotUsedInScenarios>() == null
+            IsUsedInScenarios = actionType.GetCustomAttribute<ActionNotUsedInScenarios>() == null,
+            NeedsEventArgument = actionType.GetCustomAttribute<ActionNeedsEventArgument>() != null
         };
         var target = actionType.GetCustomAttribute<ActionTargetHost>();
         if (target != null && target.Target == ActionTarget.Client)

@@ -23,7 +23,7 @@ namespace Configurator.TabAutomation
     internal class AutomationVm : BaseViewModel, IDisposable
     {
         public AutomationVm(CommonConfig config, IActionSettingsControlFactory actionSettingsControlFactory,
-            IPersedeDeviceInfoProvider deviceInfoProvider, IWindowPresenter windowPresenter, 
+            IDeviceInfoProvider deviceInfoProvider, IWindowPresenter windowPresenter, 
             IPluginSettings pluginSettings, IUserInteractiveService userInteractiveService, IPluginClientToolSet pluginClientToolSet, 
             Action finishLoading, bool canUserModifyCameras)
         {
@@ -166,7 +166,7 @@ namespace Configurator.TabAutomation
 
         private readonly IActionSettingsControlFactory _actionSettingsControlFactory;
         private readonly IUserInteractiveService _userInteractiveService;
-        private readonly IPersedeDeviceInfoProvider _deviceInfoProvider;
+        private readonly IDeviceInfoProvider _deviceInfoProvider;
         private readonly IWindowPresenter _windowPresenter;
         private readonly IPluginSettings _pluginSettings;
         private readonly IPluginClientToolSet _pluginClientToolSet;

@@ -16,6 +16,7 @@ using GUISDK;
 using GUISDK.Helpers;
 using GUISDK.GuiEngine;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabAutomation
 {
@@ -214,7 +215,7 @@ namespace Configurator.TabAutomation
                 }
                 catch (Exception e)
                 {
-                    LogService.Log.Error(e, string.Format("error while add task to channel {0}", channel.Id));
+                    Logger.LogError(e, string.Format("error while add task to channel {0}", channel.Id));
                 }
             }
             FillSecObject();
@@ -273,7 +274,7 @@ namespace Configurator.TabAutomation
                 
             catch (Exception e)
             {
-                LogService.Log.Error(e, string.Empty);
+                Logger.LogError(e, string.Empty);
                 return;
             }
             var scenarioId = SelectedScenarioItem.ScenarioId;
@@ -287,8 +288,8 @@ namespace Configurator.TabAutomation
             {
                 Id = Guid.Empty,
                 DevTypeId = new Guid("B499B4C5-4109-475d-8F08-341A5A5E70BD"),
-                MainStreamSettings = { StreamFormat = VideoStreamFormats.MJpegRtsp },
-                AlternativeStreamSettings = { StreamFormat = VideoStreamFormats.MJpegRtsp }
+                MainStreamSettings = { StreamFormat = VideoStreamFormats.MJPEG },
+                AlternativeStreamSettings = { StreamFormat = VideoStreamFormats.MJPEG }
             };
             _lastFakeChannelForScenarios.EventHandlers.Add(SelectedScenarioItem.ScenarioId, new List<ScenarioAction>());
             using (var scenarioActionEditorVm = new ScenarioActionEditorVm(_lastFakeChannelForScenarios,
@@ -321,7 +322,7 @@ namespace Configurator.TabAutomation
             {
                 foreach (var eventHandler in firstEventHandlers.Value)
                 {
-                    var scenarioActionForAdd = eventHandler.CreateCopy();
+                    var scenarioActionForAdd = eventHandler.CloneJson();
                     // Each copy is bound to its own channel, so channels do not share one action
                     // instance.
                     scenarioActionForAdd.Action.Initialize(ActionHostFactory.Create(channel.Id));

@@ -16,6 +16,7 @@ namespace Localization.Strings.Configurator
         public static string NeedToEnableAnalyst => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.NeedToEnableAnalyst");
         public static string NeedToEnableMotionDetector => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.NeedToEnableMotionDetector");
         public static string ActionSettings => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.ActionSettings");
+        public static string ActionForCameras => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.ActionForCameras");
         public static string AddConditionHint => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.AddConditionHint");
         public static string AdjustSchedule => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.AdjustSchedule");
         public static string Comparison => LocalizationManager.Instance.Translate("Configurator.ScenarioControl.Comparison");

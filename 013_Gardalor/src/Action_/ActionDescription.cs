@@ -19,6 +19,9 @@ namespace Gardalor.Action_
             get { return GUIName; }
         }
 
+        /// <summary>The action takes the event that started it (<see cref="ActionNeedsEventArgument"/>): scheduled tasks, which have none, do not offer it.</summary>
+        public bool NeedsEventArgument { get; set; }
+
         /// <summary>False for types marked <see cref="ActionNotUsedInScenarios"/>.</summary>
         public bool IsUsedInScenarios { get; set; }
     }

@@ -296,7 +296,13 @@ namespace Gardalor.Config
         public bool IsAttachedAnalyst(string analystId)
         {
             var id = new Guid(analystId);
-            return AttachedAnalysts != null && AttachedAnalysts.Contains(id);
+            return IsAttachedAnalyst(id);
+        }
+
+        /// <summary>Whether the analytics plug-in of that id is attached to the channel.</summary>
+        public bool IsAttachedAnalyst(Guid analystId)
+        {
+            return AttachedAnalysts != null && AttachedAnalysts.Contains(analystId);
         }
     }
 

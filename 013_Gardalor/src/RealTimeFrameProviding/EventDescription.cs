@@ -19,5 +19,8 @@ namespace Gardalor.RealTimeFrameProviding
 
         /// <summary>The event type's <see cref="EventActionByDefault"/> attributes.</summary>
         public List<EventActionByDefault> ActionsByDefault { get; set; } = new List<EventActionByDefault>();
+
+        /// <summary>The event's fields by their number (see <see cref="Gardalor.Scenario.EventFieldDescription.DescribeFields"/>).</summary>
+        public Dictionary<int, Gardalor.Scenario.EventFieldDescription> FieldsDescription { get; set; } = new Dictionary<int, Gardalor.Scenario.EventFieldDescription>();
     }
 }

@@ -10,7 +10,7 @@ namespace Configurator.TabAutomation.ExternalSystems
 		/// </summary>
 		public List<EventProcessorInfo> GetEventProcessors()
 		{
-			return EventProcessorRegistry.GetInstance().EventProcessors.Values.ToList();
+			return PluginManager.Instance.EventProcessors.Select(type => new EventProcessorInfo(type)).ToList();
 		}
 	}
 }

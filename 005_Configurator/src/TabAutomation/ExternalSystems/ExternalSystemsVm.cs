@@ -210,7 +210,7 @@ namespace Configurator.TabAutomation.ExternalSystems
 			}
 			catch (Exception ex)
 			{
-				Logger.Error(ex, "Fail try deSerialize settings object");
+				Logger.LogError(ex, "Fail try deSerialize settings object");
 			}
 
 			return settings;
@@ -227,7 +227,7 @@ namespace Configurator.TabAutomation.ExternalSystems
 			}
 			catch (Exception ex)
 			{
-				Logger.Error(ex, String.Format("error while create settings for external event processor {0}", _externalSystem.ProcessorType));
+				Logger.LogError(ex, String.Format("error while create settings for external event processor {0}", _externalSystem.ProcessorType));
 			}
 
 			return null;
@@ -264,7 +264,7 @@ namespace Configurator.TabAutomation.ExternalSystems
 
 				// A serialisation failure part-way can leave the channel part replaced and the
 				// general part unchanged.
-				Logger.Error(ex, "Fail try serialize settings object");
+				Logger.LogError(ex, "Fail try serialize settings object");
 			}
 		}
 	}

@@ -7,6 +7,6 @@ namespace Configurator.TabAutomation.ExternalSystems
     /// </summary>
     internal interface IEventProcessorsProvider
     {
-        List<PluginDef> GetEventProcessors();
+        List<EventProcessorInfo> GetEventProcessors();
     }
 }

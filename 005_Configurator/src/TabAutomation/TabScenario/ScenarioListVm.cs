@@ -27,7 +27,7 @@ namespace Configurator.TabAutomation.TabScenario
         private readonly IActionSettingsControlFactory _actionSettingsControlFactory;
         private readonly IUserInteractiveService _userInteractiveService;
 
-        public ScenarioListVm(ChannelSettingsBase channelGeneralSettings, IWindowPresenter windowPresenter
+        public ScenarioListVm(IChannelGeneralSettings channelGeneralSettings, IWindowPresenter windowPresenter
                               , CommonConfig commonConfig, IActionSettingsControlFactory actionSettingsControlFactory
                               , bool canModifyScenarios, IUserInteractiveService userInteractiveService)
         {
@@ -143,7 +143,7 @@ namespace Configurator.TabAutomation.TabScenario
                 // The type must have a public parameterless constructor; otherwise the catch logs
                 // the error and null is returned.
                 scenarioAction.Action = Activator.CreateInstance(type) as IAction;
-                AppInitialization.InjectDependencies(scenarioAction.Action as InternalAction);
+                ActionDependencyInjector.InjectDependencies(scenarioAction.Action as InternalAction);
 
                 if (scenarioAction.Action is EnableRecAction enableRecAction)
                 {
@@ -172,7 +172,7 @@ namespace Configurator.TabAutomation.TabScenario
             }
             catch (Exception e)
             {
-                Logger.Error(e, "error initial action");
+                Logger.LogError(e, "error initial action");
                 return null;
             }
         }

@@ -40,7 +40,7 @@ namespace Configurator.TabAutomation.TabSchedule
 
             // Only action types that need no event argument are offered, since a scheduled task
             // has no triggering event to supply one.
-            foreach (var actDescr in GorizontConfiguratorEnvironment.GorizontEnv.ServerActionTypes.Values)
+            foreach (var actDescr in PluginManager.Instance.ServerActionTypes.Values)
             {
                 if (!actDescr.NeedsEventArgument)
                 {
@@ -60,7 +60,7 @@ namespace Configurator.TabAutomation.TabSchedule
                         // Every other type gets a fresh instance; if the type does not implement
                         // IAction the item is left with no Tag.
                         var act = (Activator.CreateInstance(actDescr.ActionType) as IAction);
-                        DependencyInjector.InjectDependencies(act as InternalAction);
+                        ActionDependencyInjector.InjectDependencies(act as InternalAction);
                         if (act != null)
                         {
                             act.Initialize(actionHost);

@@ -68,7 +68,7 @@ namespace Configurator.TabAutomation.TabSchedule
                 // when two rows hold the same action object.
                 var newItem = new ActionItemVm
                 {
-                    Name = global::ConfiguratorContext.GetInstance().ServerActionTypes[action.GetType().GUID].Name,
+                    Name = PluginManager.Instance.ServerActionTypes[action.GetType().GUID].Name,
                     Description = string.IsNullOrEmpty(action.Description)
                         ? string.Empty
                         : "[" + action.Description + "]",
@@ -137,7 +137,7 @@ namespace Configurator.TabAutomation.TabSchedule
                 var newItem = new ActionItemVm
                 {
                     Id = Guid.NewGuid(),
-                    Name = global::ConfiguratorContext.GetInstance().ServerActionTypes[newAction.GetType().GUID].Name,
+                    Name = PluginManager.Instance.ServerActionTypes[newAction.GetType().GUID].Name,
                     Description = string.IsNullOrEmpty(newAction.Description) ? string.Empty : "[" + newAction.Description + "]",
                     Action = newAction
                 };
@@ -294,7 +294,7 @@ namespace Configurator.TabAutomation.TabSchedule
             if (actionSelectorWindow.ShowDialog() == true)
             {
                 IAction newAction = actionSelectorWindow.Result;
-                actionItemVm.Name = global::ConfiguratorContext.GetInstance().ServerActionTypes[newAction.GetType().GUID].Name;
+                actionItemVm.Name = PluginManager.Instance.ServerActionTypes[newAction.GetType().GUID].Name;
                 actionItemVm.Description = string.IsNullOrEmpty(newAction.Description) ? string.Empty : "[" + newAction.Description + "]";
                 // The old action is replaced at its index, found by reference; if the same object
                 // appears more than once, only its first occurrence is replaced.

@@ -6,6 +6,7 @@ using GUISDK;
 using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

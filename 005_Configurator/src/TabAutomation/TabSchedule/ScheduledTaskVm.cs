@@ -4,6 +4,7 @@ using Configurator.TabAutomation.TabSchedule.Schedule;
 using GUISDK;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -45,7 +45,7 @@ namespace Gardalor.GUI
     }
 
     /// <summary>
-    /// The client's video services: the decoded video providers' creator, over the configuration of the program (an
+    /// The client's video services: the decoded video providers' creator, the actions' settings controls, over the configuration of the program (an
     /// empty one until the program's own configuration module replaces it).
     /// </summary>
     public class GuiModule : ProductSubmodule
@@ -54,6 +54,7 @@ namespace Gardalor.GUI
         {
             serviceRegistrator.RegisterType<ICommonConfigReader, CommonConfigHolder>();
             serviceRegistrator.RegisterType<IDecodedVideoProviderCreator, DecodedVideoProviderCreator>();
+            serviceRegistrator.RegisterType<IActionSettingsControlFactory, ActionSettingsControlFactory>();
         }
     }
 

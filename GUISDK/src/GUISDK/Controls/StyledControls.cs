@@ -13,6 +13,13 @@ namespace GUISDK.Controls
         {
             Style = StyleDictionary.BlueButtonImageStyle;
         }
+
+        /// <summary>The picture (a path icon of <see cref="PathIconDictionary"/>), shown as the button's content.</summary>
+        public Geometry PathImage
+        {
+            get { return (Content as System.Windows.Shapes.Path)?.Data; }
+            set { Content = new System.Windows.Shapes.Path { Data = value, Fill = Foreground, Stretch = Stretch.Uniform }; }
+        }
     }
 
     /// <summary>The toggle form of <see cref="BigButtonWithImage"/>.</summary>
@@ -33,6 +40,13 @@ namespace GUISDK.Controls
             Content = "?";
             MinWidth = 22;
             MinHeight = 22;
+        }
+
+        /// <summary>The help shown when the pointer rests on the button.</summary>
+        public string HelpText
+        {
+            get { return ToolTip as string; }
+            set { ToolTip = value; }
         }
     }
 

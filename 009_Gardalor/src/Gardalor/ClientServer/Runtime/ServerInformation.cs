@@ -316,12 +316,18 @@ internal static class ClientVersionSource
     }
 }
 
-internal static class ObjectCopier
+public static class ObjectCopier
 {
     /// <summary>A deep copy (through serialization).</summary>
     public static T CopyList<T>(T list)
     {
-        return (T)Gardalor.Util.SerializationHelper.Deserialize(Gardalor.Util.SerializationHelper.Serialize(list));
+        return DeepCopy(list);
+    }
+
+    /// <summary>A deep copy of a serializable object (through serialization).</summary>
+    public static T DeepCopy<T>(T source)
+    {
+        return (T)Gardalor.Util.SerializationHelper.Deserialize(Gardalor.Util.SerializationHelper.Serialize(source));
     }
 }
 
