@@ -19,6 +19,16 @@ public class PluginManager : IPluginHost
 {
     private static readonly PluginManager _instance = new PluginManager();
 
+    /// <summary>The server's own actions (the ServerAction types of the core library) are offered beside the plug-ins' ones.</summary>
+    public PluginManager()
+    {
+        foreach (var type in GetLoadableTypes(typeof(ServerAction).Assembly))
+        {
+            if (!type.IsAbstract && typeof(ServerAction).IsAssignableFrom(type))
+                RegisterExternalAction(type);
+        }
+    }
+
     /// <summary>The client's one plug-in host.</summary>
     public static PluginManager Instance
     {

@@ -21,7 +21,8 @@ namespace Backend.Tests.Configurator005auto
             var task = new ScheduledEveryWeekTask("Night", null) { WeekInterval = 2 };
             task.AddDay(DayOfWeek.Monday);
             task.Actions.Add(new RingBellAction());
-            task.Actions.Add(new RingBellAction());
+            // The server's own actions are known to the client's plug-in host without a plug-in.
+            task.Actions.Add(new EnableRecAction());
 
             var row = new ScheduledTaskVm(task, new ServerActionTypeProvider(), new ObservableCollection<ContextMenuItem>(), true);
 
@@ -29,7 +30,7 @@ namespace Backend.Tests.Configurator005auto
             // No description: the placeholder text is shown.
             Assert.Equal(Localization.Strings.Configurator.ScheduledTasksControl.NoDescription, row.TaskDescription);
             Assert.IsType<EveryWeekScheduleVm>(row.ScheduleVm);
-            Assert.Equal(new[] { "Ring the bell", "Ring the bell" }, row.Actions.Select(a => a.Name));
+            Assert.Equal(new[] { "Ring the bell", nameof(EnableRecAction) }, row.Actions.Select(a => a.Name));
             Assert.Equal(new[] { 1, 2 }, row.Actions.Select(a => a.IndexActionInCollection));
 
             // After an edit the row follows the new task.
