@@ -14,6 +14,12 @@ public static class ExceptionReportingExtensions
         Logger.LogException(e, info);
     }
 
+    /// <summary>Logs a COM failure (e.g. of the directory services) with its error code.</summary>
+    public static void LogComException(this System.Runtime.InteropServices.COMException e)
+    {
+        Logger.LogException(e, "COM error 0x" + e.ErrorCode.ToString("X8"));
+    }
+
     /// <summary>Logs the exception with where it was caught; the caller goes on.</summary>
     public static void ProcessException(this Exception e, string info)
     {

@@ -25,6 +25,7 @@ namespace Localization.Strings.Configurator
         public static string AllGrids => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllGrids");
         public static string Allgrids => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.Allgrids");
         public static string AllGroups => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllGroups");
+        public static string AllObjectsAndCamerasHeader => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllObjectsAndCamerasHeader");
         public static string AllPlans => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllPlans");
         public static string AllSystemRigths => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllSystemRigths");
         public static string Archive => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.Archive");

@@ -98,6 +98,9 @@ namespace Gardalor.Config
     public interface IDisabledFeaturesInfo
     {
         bool IsRestApiDisabled();
+
+        /// <summary>True while there is no licence key (the default key): the rights that need one are not offered.</summary>
+        bool HardwareKeyIsDefault();
     }
 
     /// <summary>An archive drive of the server's settings.</summary>

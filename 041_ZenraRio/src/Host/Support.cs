@@ -179,18 +179,6 @@ namespace Gardalor.Threads
     }
 }
 
-namespace Gardalor.Util.TaskUtility
-{
-    /// <summary>Runs a task to its end and logs its failure.</summary>
-    internal static class TaskLauncher
-    {
-        public static void LaunchTask(Task task, string name)
-        {
-            task.ContinueWith(t => Logger.LogException(t.Exception, name), TaskContinuationOptions.OnlyOnFaulted);
-        }
-    }
-}
-
 namespace GardalorServer.Watchdog
 {
     /// <summary>The watchdog's configuration file beside the server: its change stops the watchdog session.</summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.DirectoryServices;
 using System.Threading.Tasks;
-
+using Configurator.TabPermissions.ActiveDirectory.Search;
 
 namespace Gardalor.ActiveDirectory
 {

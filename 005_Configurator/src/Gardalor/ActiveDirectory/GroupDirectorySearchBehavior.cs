@@ -1,4 +1,5 @@
 using System.DirectoryServices;
+using Configurator.TabPermissions.ActiveDirectory.Search;
 
 namespace Gardalor.ActiveDirectory
 {

@@ -23,21 +23,21 @@ namespace Configurator.TabPermissions.BotService
     internal class AddBotUserAccountVm : ViewModelWithOkCancelOptions
     {
         private readonly IUserInteractiveService _userInteractiveService;
-        private readonly Gardalor.MessengerBotIntegration.MessengerBotIntegrationClient _botServiceClient;
+        private readonly IBotServiceClient _botServiceClient;
         private readonly Gardalor.MessengerBotIntegrationDTO.BotServiceSettings _botServiceSettings;
         private readonly IBotUsersEmailsValidator _botUsersEmailsValidator;
         private readonly BotUserItem _initUserView;
-        private readonly UsersStorage _botUsersStorage;
+        private readonly IBotUsersStorage _botUsersStorage;
         private readonly IWaitDialog _waitDialog;
         private readonly IErrorResponseHandler _errorResponseHandler;
 
         public AddBotUserAccountVm(
             IUserInteractiveService userInteractiveService,
-            Gardalor.MessengerBotIntegration.MessengerBotIntegrationClient botServiceClient,
+            IBotServiceClient botServiceClient,
             Gardalor.MessengerBotIntegrationDTO.BotServiceSettings botServiceSettings,
             List<UserGroup> userGroups,
             IBotUsersEmailsValidator botUsersEmailsValidator,
-            UsersStorage botUsersStorage,
+            IBotUsersStorage botUsersStorage,
             string title,
             IWaitDialog waitDialog,
             IErrorResponseHandler errorResponseHandler,

@@ -3,6 +3,7 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Gardalor;
+using Gardalor.Config;
 using Gardalor.GUI;
 using Gardalor.GUI.Mail;
 using Gardalor.MessengerBotIntegration;
@@ -118,7 +119,7 @@ namespace Configurator.TabPermissions.BotService
                 _userInteractiveService.ShowInfo(Strings.IncorrectEmail);
                 return;
             }
-            var getConfirmationCodeResponse = await _botServiceClient.CreateConfirmationLogin(Login, ConfirmationCodeType.ChangePassword);
+            var getConfirmationCodeResponse = await _botServiceClient.CreateConfirmationCodeAsync(Login, ConfirmationCodeType.ChangePassword);
             if (!_errorResponseHandler.HandleErrors(getConfirmationCodeResponse, null, null, null, null, null, null, null,
                 Strings.ResponseError.CreateConfirmationLoginBadRequest, null, null))
             {
@@ -179,7 +180,7 @@ namespace Configurator.TabPermissions.BotService
                 systemToken = Guid.NewGuid();
             }
             var getSubscriptonParametersResponse = await _botServiceClient.GetSubscriptionParameters(credentials, systemToken);
-            if (_errorResponseHandler.HandleErrors(getSubscriptonParametersResponse, httpInternalServerErrorMessage: Strings.ResponseError.IncorrectCredentials))
+            if (_errorResponseHandler.HandleErrors(getSubscriptonParametersResponse, serverErrorMessage: Strings.ResponseError.IncorrectCredentials))
             {
                 _waitDialog.Close();
                 return;

@@ -154,7 +154,7 @@ namespace Configurator.TabPermissions.BotService
         {
             _config.BotServiceSettings = botSettings;
             var refreshSubscriptionParametersResponse = await RefreshSubscriptionParametersAsync();
-            if (_errorResponseHandler.HandleErrors(refreshSubscriptionParametersResponse, httpForbiddenMessage: Strings.ResponseError.LicenceParametersForbidden)) return;
+            if (_errorResponseHandler.HandleErrors(refreshSubscriptionParametersResponse, dataForbiddenMessage: Strings.ResponseError.LicenceParametersForbidden)) return;
             var refreshUserListResponse = await BotUserListWatcher.AccountAuthorizedCallback();
             _errorResponseHandler.HandleErrors(refreshUserListResponse);
         }
@@ -165,7 +165,7 @@ namespace Configurator.TabPermissions.BotService
             var credentials = _config.BotServiceSettings.CompanyAccount;
             var systemToken = _config.BotServiceSettings.SystemToken;
             var subscriptionParametersResponse = await _botServiceClient.GetSubscriptionParameters(credentials, credentials.UserName, systemToken);
-            if (subscriptionParametersResponse.GetResponseResultStatus() != ResultStatus.Success)
+            if (subscriptionParametersResponse.GetResultStatus() != ResultStatus.Ok)
             {
                 return subscriptionParametersResponse;
             }

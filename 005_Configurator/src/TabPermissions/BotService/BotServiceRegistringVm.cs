@@ -11,7 +11,7 @@ using Gardalor.MessengerBotIntegrationDTO;
 using Configurator.Common;
 using GUISDK.GuiEngine;
 using GUISDK.Validators;
-using Localization.Strings.FaceRecognitionPlugin;
+using static Localization.Strings.FaceRecognitionPlugin;
 using ResponseError = Localization.Strings.Configurator.BotService.ResponseError;
 using IBotAccountWatcher = Configurator.TabPermissions.BotService.Watchers.IBotAccountWatcher;
 using IPasswordValidator = Configurator.Utils.Validators.IPasswordValidator;
@@ -83,7 +83,7 @@ namespace Configurator.TabPermissions.BotService
 
         private readonly Timer _confirmCodeActiveTimer;
         private DateTime _endDateTime, _beginDateTime;
-        private readonly BotServiceClient _botServiceClient;
+        private readonly IBotServiceClient _botServiceClient;
         private readonly IUserInteractiveService _userInteractiveService;
         private readonly IEmailValidator _emailValidator;
         private readonly IPasswordValidator _passwordValidator;
@@ -92,7 +92,7 @@ namespace Configurator.TabPermissions.BotService
         private readonly IBotAccountWatcher _registrationWatcher;
         private readonly IErrorResponseHandler _errorResponseHandler;
 
-        public BotServiceRegistringVm(BotServiceClient botServiceClient,
+        public BotServiceRegistringVm(IBotServiceClient botServiceClient,
             IUserInteractiveService userInteractiveService, IEmailValidator emailValidator, IPasswordValidator passwordValidator,
             IBotAccountWatcher registrationWatcher, IWaitDialog waitDialog, IErrorResponseHandler errorResponseHandler)
             : base(Localization.Strings.Configurator.BotService.RegisterWindowHeader)
@@ -242,7 +242,7 @@ namespace Configurator.TabPermissions.BotService
             var response = await _botServiceClient.RegisterAccountAsync(_credentials);
             var conflictMessage = string.Format(ResponseError.AccountRegistrationConflict, Login);
             var notModifiedMessage = string.Format(ResponseError.AccountRegistrationNotModified, Login);
-            var faultDetected = _errorResponseHandler.HandleErrors(response, conflictMessage: conflictMessage, notModifiedMessage: notModifiedMessage);
+            var faultDetected = _errorResponseHandler.HandleErrors(response, dataConflictMessage: conflictMessage, dataNotModifiedMessage: notModifiedMessage);
             if (faultDetected)
             {
                 _waitDialog.Close();

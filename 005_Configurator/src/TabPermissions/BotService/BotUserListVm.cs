@@ -15,6 +15,8 @@ using GUISDK;
 using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
+using Gardalor.Util.TaskUtility;
 
 namespace Configurator.TabPermissions.BotService
 {
@@ -25,7 +27,7 @@ namespace Configurator.TabPermissions.BotService
 	[View(typeof(BotUserList))]
     class BotUserListVm : BaseViewModel, IBotUserListWatcher
 	{
-        private readonly ICallevelGorizontPerformer _botServiceClient;
+        private readonly IBotServiceClient _botServiceClient;
         private readonly CommonConfig _config;
         private readonly IBotUsersEmailsValidator _botUsersEmailsValidator;
         private readonly IUserInteractiveService _userInteractiveService;
@@ -36,7 +38,7 @@ namespace Configurator.TabPermissions.BotService
 
         public ICommand AddBotUserCommand { get; }
 
-        public BotUserListVm(ICallevelGorizontPerformer botServiceClient, 
+        public BotUserListVm(IBotServiceClient botServiceClient, 
             CommonConfig config,
             IBotUsersEmailsValidator botUsersEmailsValidator,
             BotServiceMonitoringVm botServiceMonitoringVm,
@@ -150,7 +152,7 @@ namespace Configurator.TabPermissions.BotService
 
 			var usersResponse = await _botUsersStorage.GetBotUsersAsync();
 
-			if (usersResponse.ResultStatus != ResultStatus.Success)
+			if (usersResponse.ResultStatus != ResultStatus.Ok)
 				return usersResponse;
 
 			IsBotServiceActivated = true;

@@ -10,7 +10,7 @@ using Configurator.Common;
 using Configurator.SettingsValidator;
 using GUISDK.GuiEngine;
 using GUISDK.Helpers;
-using Localization.Strings.FaceRecognitionPlugin;
+using static Localization.Strings.FaceRecognitionPlugin;
 using ResponseError = Localization.Strings.Configurator.BotService.ResponseError;
 using IErrorResponseHandler = Configurator.TabPermissions.BotService.ResponseHandlers.IErrorResponseHandler;
 
@@ -18,11 +18,11 @@ namespace Configurator.TabPermissions.BotService
 {
     internal class BotUsersTableVm : BaseViewModel
     {
-        private readonly BotServiceClient _botServiceClient;
+        private readonly IBotServiceClient _botServiceClient;
         private readonly CommonConfig _config;
         private readonly IBotUsersEmailsValidator _botUsersEmailsValidator;
         private readonly IUserInteractiveService _userInteractiveService;
-        private readonly BotUsersStorage _botUsersStorage;
+        private readonly IBotUsersStorage _botUsersStorage;
         private readonly IWindowPresenter _windowPresenter;
         private readonly IWaitDialog _waitDialog;
         private readonly IErrorResponseHandler _errorResponseHandler;
@@ -47,8 +47,8 @@ namespace Configurator.TabPermissions.BotService
         public event Action UserDeleted;
         public event Action<BotUserItem> UserEdited;
 
-        public BotUsersTableVm(BotServiceClient botServiceClient , CommonConfig config, IBotUsersEmailsValidator botUsersEmailsValidator, BotUserItem user,
-            IUserInteractiveService userInteractiveService, BotUsersStorage botUsersStorage, 
+        public BotUsersTableVm(IBotServiceClient botServiceClient , CommonConfig config, IBotUsersEmailsValidator botUsersEmailsValidator, BotUserItem user,
+            IUserInteractiveService userInteractiveService, IBotUsersStorage botUsersStorage, 
             IWindowPresenter windowPresenter, IWaitDialog waitDialog, IErrorResponseHandler errorResponseHandler)
         {
             _botServiceClient = botServiceClient;
@@ -93,7 +93,7 @@ namespace Configurator.TabPermissions.BotService
                 _waitDialog.StartLongOperation(Localization.Strings.Configurator.BotService.DeleteUser);
                 var botUser = BotUserItem.BotUser;
                 var response = await _botUsersStorage.DeleteUserAsync(botUser);
-                if (_errorResponseHandler.HandleErrors(response, notFoundMessage: ResponseError.DeleteUserNotFound))
+                if (_errorResponseHandler.HandleErrors(response, resourceNotFoundMessage: ResponseError.DeleteUserNotFound))
                 {
                     _waitDialog.Close();
                     return;
@@ -130,7 +130,7 @@ namespace Configurator.TabPermissions.BotService
             var response = await _botServiceClient.SendInviteAsync(_config.BotServiceSettings.CompanyAccount, _config.BotServiceSettings.SystemToken, userWithAccount);
             var notFoundMessage = ResponseError.SendInviteNotFound;
             var forbiddenMesage = ResponseError.SendInviteForbidden;
-            if (_errorResponseHandler.HandleErrors(response, serverErrorMessage: ResponseError.SendInviteServerError, forbiddenMessage: forbiddenMesage, notFoundMessage: notFoundMessage))
+            if (_errorResponseHandler.HandleErrors(response, serverErrorMessage: ResponseError.SendInviteServerError, dataForbiddenMessage: forbiddenMesage, resourceNotFoundMessage: notFoundMessage))
             {
                 _waitDialog.Close();
                 return;

@@ -4,7 +4,6 @@ using Gardalor.Config;
 using Gardalor.GUI;
 using GUISDK.Helpers;
 using Gardalor.MessengerBotIntegration.DataTransferObject;
-using BotStorageDefaultsValue = Configurator.BotStorageFormatter.BotStorageDefaultValues;
 
 namespace Configurator.TabPermissions.BotService
 {

@@ -29,6 +29,12 @@ namespace GUISDK.GuiEngine
         /// <summary>Raised when the view model is done: true after OK, false after Cancel.</summary>
         public event Action<bool> CloseRequested;
 
+        /// <summary>Raised when OK was applied (before the window closes).</summary>
+        public event Action SuccesfullyOk;
+
+        /// <summary>Raised when Cancel was accepted (before the window closes).</summary>
+        public event Action SuccesfullyCancel;
+
         protected virtual bool CanProcessOk(object o)
         {
             return true;
@@ -56,6 +62,7 @@ namespace GUISDK.GuiEngine
         {
             if (!TryProcessCancel())
                 return false;
+            SuccesfullyCancel?.Invoke();
             CloseRequested?.Invoke(false);
             return true;
         }
@@ -64,10 +71,18 @@ namespace GUISDK.GuiEngine
         {
         }
 
+        /// <summary>OK as the OK button does (a view model that finishes its own work ends itself this way).</summary>
+        protected async void OnOk(object o)
+        {
+            await ProcessOkAsync();
+        }
+
         private async Task ProcessOkAsync()
         {
-            if (await TryProcessOkAsync())
-                CloseRequested?.Invoke(true);
+            if (!await TryProcessOkAsync())
+                return;
+            SuccesfullyOk?.Invoke();
+            CloseRequested?.Invoke(true);
         }
     }
 }

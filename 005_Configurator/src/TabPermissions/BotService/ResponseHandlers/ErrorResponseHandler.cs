@@ -22,7 +22,7 @@ namespace Configurator.TabPermissions.BotService.ResponseHandlers
         /// so callers stop on true.
         /// </summary>
         public bool HandleErrors(
-            Gardalor.MessengerBotIntegration.Responses.IBotServiceResponse botServiceResponse,
+            BotServiceResponse botServiceResponse,
             string connectionErrorMessage = null,
             string serverErrorMessage = null,
             string unknownErrorMessage = null,

@@ -1,3 +1,5 @@
+using Gardalor.MessengerBotIntegration.Responses;
+
 namespace Configurator.TabPermissions.BotService.ResponseHandlers
 {
     internal interface IErrorResponseHandler

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Gardalor.MessengerBotIntegration.Responses;
 
 namespace Configurator.TabPermissions.BotService.Watchers
 {

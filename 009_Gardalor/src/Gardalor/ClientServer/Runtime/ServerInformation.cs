@@ -224,6 +224,11 @@ namespace Gardalor.ClientServer
         {
             return ServerContext.LicenseParameters == null;
         }
+
+        public bool HardwareKeyIsDefault()
+        {
+            return ServerContext.LicenseParameters == null;
+        }
     }
 }
 
