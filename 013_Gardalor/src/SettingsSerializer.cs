@@ -13,6 +13,12 @@ public static class SettingsSerializer
         return (T)SerializationHelper.Deserialize(bytes);
     }
 
+    /// <summary>The settings of a file (the bytes of Serialize).</summary>
+    public static T Deserialize<T>(string filePath)
+    {
+        return Deserialize<T>(System.IO.File.ReadAllBytes(filePath));
+    }
+
     /// <summary>The settings, or null when the bytes are not readable.</summary>
     public static object TryDeserialize(byte[] bytes)
     {

@@ -21,7 +21,7 @@ public class HeatMapPlugin : VideoAnalyst
 	private bool _needToSendNewFlowImage;
 	private bool _saveHMData;
 
-	public override bool SupportsSettings
+	public bool SupportsSettings
 	{
 		get { return true; }
 	}
@@ -153,7 +153,7 @@ public class HeatMapPlugin : VideoAnalyst
 		return input;
 	}
 
-	public override byte[] SerializeSettings(string filePath)
+	public byte[] SerializeSettings(string filePath)
 	{
 		var settings = HeatMapSettingsMapper.ToLogicSettings(
 			SettingsSerializer.Deserialize<HeatMapSettingsExternal>(filePath));

@@ -34,7 +34,7 @@ public partial class HeatMapSettingsWindow : Window
 
     public HeatMapGeneralSettings GetGeneralSettings()
     {
-        return _heatMapSettingsViewModel.GetGeneralSettings();
+        return _heatMapSettingsViewModel.receiveGeneralSettings();
     }
 
     public HeatMapChannelSpecificSettings GetChannelSettings()

@@ -36,5 +36,7 @@ namespace Gardalor.Analysis.TrackerNS
         Week,
         [System.ComponentModel.Description("GUI.Tracker.MainWindowPC.Mounth")]
         Month,
+        /// <summary>No period (the settings windows leave it out of their lists).</summary>
+        None,
     }
 }

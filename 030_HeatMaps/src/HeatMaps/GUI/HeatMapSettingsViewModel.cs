@@ -11,6 +11,7 @@ using GUISDK.Controls;
 using HeatMaps.Logic;
 using LtvGorizontSDK;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace HeatMaps.GUI
 {
