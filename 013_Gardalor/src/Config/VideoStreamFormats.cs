@@ -9,8 +9,6 @@ namespace Gardalor.Config
     {
         [System.ComponentModel.Description("")]
         NotSelected = 0,
-        /// <summary>No format chosen, under the name the plans' viewer gives it.</summary>
-        None = NotSelected,
         [System.ComponentModel.Description("Configurator.ChannelSettingsEditor.StreamFormatMJPEG")]
         MJPEG = 1,
         [System.ComponentModel.Description("Configurator.ChannelSettingsEditor.StreamFormatMPEG4_Part2")]
