@@ -9,6 +9,8 @@ namespace Gardalor
         External,
         /// <summary>A user of the configuration (Standart under the name that the client programs use).</summary>
         Normal = Standart,
+        /// <summary>A user of the configuration (Standart under the name that the standalone host uses).</summary>
+        Local = Standart,
     }
 
     /// <summary>

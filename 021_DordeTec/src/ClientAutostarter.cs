@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using Gardalor;
 using Gardalor.ClientServer;
+using Gardalor.Config;
 using Gardalor.Logging;
 using Gardalor.Server;
 using DordeTec.Utils;
@@ -87,7 +88,7 @@ namespace DordeTec
                 IDisposable socket;
                 // Opening and at once disposing the socket only tests reachability; any exception
                 // while connecting counts as offline.
-                using (socket = new TcpSocket(new ServerInfoRequest(_credentials.ClientType)));
+                using (socket = new TcpSocket(new ServerInfoRequest(_credentials.GetServerUrl())));
                 return true;
             }
             catch (Exception) { return false; }

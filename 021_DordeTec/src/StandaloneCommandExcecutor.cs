@@ -1,4 +1,5 @@
 using Gardalor;
+using Gardalor.Config;
 using Gardalor.Configurator;
 using DordeTec.Utils;
 using System;

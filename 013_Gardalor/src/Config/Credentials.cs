@@ -63,6 +63,12 @@ namespace Gardalor.Config
             AuthInfo = authInfo;
         }
 
+        /// <summary>A login to the server at ip:port: the user's name, the hash of the password and where the user is kept.</summary>
+        public Credentials(string serverIp, int serverPort, string userName, string passwordHash, UserType userType)
+            : this(serverIp, serverPort, new AuthInfo(userName, passwordHash) { UserType = userType })
+        {
+        }
+
         public string ServerIp { get; set; }
 
         public int ServerPort { get; set; }

@@ -13,8 +13,12 @@ using Gardalor.ServerUpdate.Requests;
 
 namespace Gardalor
 {
-    /// <summary>The command line of the server: -port N (its network port), -instance N (its instance number), -nvr.</summary>
-    internal class CommandLineArgs
+    /// <summary>
+    /// The command line of the server: -port N (its network port), -instance N (its instance number), -nvr; and, where
+    /// the standalone host (021) runs it, the login that it starts the client with: -server ip, -user name, -ph hash,
+    /// -usertype (External for a user of an external directory).
+    /// </summary>
+    public class CommandLineArgs
     {
         public int ServerPort { get; private set; } = -1;
 
@@ -22,6 +26,14 @@ namespace Gardalor
 
         /// <summary>The server runs on an NVR (its update is the NVR's).</summary>
         public bool NvrFlag { get; private set; }
+
+        public string ServerIp { get; private set; }
+
+        public string UserName { get; private set; }
+
+        public string PassHash { get; private set; }
+
+        public bool IsExternalUser { get; private set; }
 
         public static CommandLineArgs Create() => Parse(Environment.GetCommandLineArgs());
 
@@ -32,8 +44,18 @@ namespace Gardalor
             {
                 if (string.Equals(args[i], "-nvr", StringComparison.OrdinalIgnoreCase))
                     result.NvrFlag = true;
+                if (i + 1 >= args.Length)
+                    continue;
+                if (string.Equals(args[i], "-server", StringComparison.OrdinalIgnoreCase))
+                    result.ServerIp = args[i + 1];
+                else if (string.Equals(args[i], "-user", StringComparison.OrdinalIgnoreCase))
+                    result.UserName = args[i + 1];
+                else if (string.Equals(args[i], "-ph", StringComparison.OrdinalIgnoreCase))
+                    result.PassHash = args[i + 1];
+                else if (string.Equals(args[i], "-usertype", StringComparison.OrdinalIgnoreCase))
+                    result.IsExternalUser = string.Equals(args[i + 1], UserType.External.ToString(), StringComparison.OrdinalIgnoreCase);
                 int value;
-                if (i + 1 >= args.Length || !int.TryParse(args[i + 1], out value))
+                if (!int.TryParse(args[i + 1], out value))
                     continue;
                 if (string.Equals(args[i], "-port", StringComparison.OrdinalIgnoreCase))
                     result.ServerPort = value;
