@@ -14,9 +14,5 @@ public enum DeviceStorageType
     /// <summary>
     /// Устройство является DVR-шной
     /// </summary>
-    DVR = 2,
-
-    // The camera editors' names (the archive tab tests the DVR first, as the older editor does).
-    Mc = DVR,
-    Sd = SD
+    DVR = 2
 }

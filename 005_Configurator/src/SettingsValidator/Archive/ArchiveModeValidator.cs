@@ -46,11 +46,11 @@ namespace Configurator.SettingsValidator.Archive
 
 			var archiveMode = archiveSettings.ArchiveMode;
 
-			if (archiveMode == ChannelArchiveModes.CONTINUOUS || archiveMode == ChannelArchiveModes.MOTION_ANALYZE)
+			if (archiveMode == ChannelArchiveModes.AlwaysOn || archiveMode == ChannelArchiveModes.Manual)
 			{
 				return new ValidationResult(ValidationStatus.Ok, string.Empty);
 			}
-			else if (archiveMode == ChannelArchiveModes.ON_MOTION)
+			else if (archiveMode == ChannelArchiveModes.MdOn)
 			{
 				return new ValidationResult(ValidationStatus.Attention, Localization.Strings.Configurator.ChannelSettingsEditor.AttentionMdNotEnabledButRecordIsOn);
 			}

@@ -363,11 +363,11 @@ namespace Configurator.TabCameras.TabArchive
             _channelArchiveSettings.DeviceArchiveSettings.DeviceStorageType = _deviceInfoProvider.GetDeviceStorageType(devTypeId);
             // Mc is tested first, so a device that reports both Mc and Sd is treated as not SD.
             // With neither flag, IsStorageTypeSd keeps its previous value.
-            if (_channelArchiveSettings.DeviceArchiveSettings.DeviceStorageType.HasFlag(DeviceStorageType.Mc))
+            if (_channelArchiveSettings.DeviceArchiveSettings.DeviceStorageType.HasFlag(DeviceStorageType.DVR))
             {
                 IsStorageTypeSd = false;
             }
-            else if (_channelArchiveSettings.DeviceArchiveSettings.DeviceStorageType.HasFlag(DeviceStorageType.Sd))
+            else if (_channelArchiveSettings.DeviceArchiveSettings.DeviceStorageType.HasFlag(DeviceStorageType.SD))
             {
                 IsStorageTypeSd = true;
             }
