@@ -26,6 +26,7 @@ namespace Gardalor.Config
         Mpeg4Stream = MPEG4_Part2,
         Jpeg = MJPEG,
         H265 = Hevc,
+        Unknown = NotSelected,
         None = NotSelected,
         Mjpeg = MJPEG,
         MPEG4Part2 = MPEG4_Part2

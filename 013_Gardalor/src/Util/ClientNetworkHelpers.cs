@@ -19,7 +19,10 @@ namespace Gardalor.Util
     public enum AddrPointPart
     {
         Ip,
-        Port
+        Port,
+        // The names under which the camera editors ask for the host.
+        Host = Ip,
+        BaseAddress = Ip
     }
 
     public static class AddressExtensions

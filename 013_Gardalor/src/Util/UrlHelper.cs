@@ -5,6 +5,12 @@ namespace Gardalor.Util
     /// <summary>Host and port of addresses given as URLs ("http://host:port/...") or as "host:port".</summary>
     public static class UrlHelper
     {
+        /// <summary>The part of a camera's address (<see cref="AddressExtensions.GetAddrPointPart"/>).</summary>
+        public static string GetAddrPointPart(string addressPoint, AddrPointPart part, string defaultValue)
+        {
+            return addressPoint.GetAddrPointPart(part, defaultValue);
+        }
+
         public static string GetHostFromUrl(this string url)
         {
             Uri uri;

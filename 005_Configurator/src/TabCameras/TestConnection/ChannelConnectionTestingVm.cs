@@ -153,8 +153,8 @@ namespace Configurator.TabCameras.TestConnection
 			if (newDeviceTestingResult == ConnectionStatus.ErrorType.None)
 				return;
 			ChannelConnectionTestStatus newValidationStatus = newDeviceTestingResult == ConnectionStatus.ErrorType.Error
-																? ChannelConnectionTestStatus.TestingFailed
-																: ChannelConnectionTestStatus.TestingPassed;
+																? ChannelConnectionTestStatus.Failed
+																: ChannelConnectionTestStatus.Success;
 			// Storage and validator are both updated before ValidationResultChanged fires.
 			_channelsTestingStatusStorage.ChangeChannelTestingStatus(ChannelConnectionSettings.ChannelGeneralSettings.Id, newValidationStatus);
 			_validator.UpdateValidationObject(newValidationStatus);
@@ -175,7 +175,7 @@ namespace Configurator.TabCameras.TestConnection
 			// started.
 			if (!IsTestingStarted)
 				return;
-			SoundStreamType = ChannelStreamTypes.Primary;
+			SoundStreamType = ChannelStreamTypes.Main;
 			IsTestingStarted = false;
 			AltConType = string.Empty;
 			_singleAltFrameQueue.Clear();
@@ -234,7 +234,7 @@ namespace Configurator.TabCameras.TestConnection
 			{
 				// Errors are reported here rather than rethrown, because this runs queued from the
 				// start command.
-				ErrorReporter.ReportError(ex, "Ошибка при тестировании камеры");
+				ErrorReporter.Report(ex, "Ошибка при тестировании камеры");
 			}
 		}
 
