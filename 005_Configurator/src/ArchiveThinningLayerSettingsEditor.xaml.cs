@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using GUI;
+using Configurator.TabCameras.TabArchive;
 
 
 namespace Configurator

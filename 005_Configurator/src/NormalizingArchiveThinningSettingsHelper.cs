@@ -49,8 +49,8 @@ namespace Configurator
 
         public static void NormalizeArchiveThinningDeepnessSettings(
             object sender, 
-            GUI.DayAndHourSetter minDeepnessEditor,
-            GUI.DayAndHourSetter maxDeepnessEditor,
+            TabCameras.TabArchive.DayAndHourSetter minDeepnessEditor,
+            TabCameras.TabArchive.DayAndHourSetter maxDeepnessEditor,
             ArchiveThinningLayerSettingsEditor firstLayerEditor,
             ArchiveThinningLayerSettingsEditor secondLayerEditor)
         {
@@ -73,7 +73,7 @@ namespace Configurator
 
         private static void NormalizeArcheveDeepnessWithThining(
             object sender,
-            GUI.DayAndHourSetter minDeepnessEditor,
+            TabCameras.TabArchive.DayAndHourSetter minDeepnessEditor,
             ArchiveThinningLayerSettingsEditor firstLayerEditor, ArchiveThinningLayerSettingsEditor secondLayerEditor)
         {
             // These rules keep the order min <= first layer <= second layer. Whichever editor
@@ -95,7 +95,7 @@ namespace Configurator
             }
         }
 
-        private static void NormalizeArcheveDeepnessWithoutThining(object sender, GUI.DayAndHourSetter minDeepnessEditor, GUI.DayAndHourSetter maxDeepnessEditor)
+        private static void NormalizeArcheveDeepnessWithoutThining(object sender, TabCameras.TabArchive.DayAndHourSetter minDeepnessEditor, TabCameras.TabArchive.DayAndHourSetter maxDeepnessEditor)
         {
             // If the min was raised, the max is raised to match. Any other sender pulls the min
             // down to the max.

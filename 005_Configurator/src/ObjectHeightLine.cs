@@ -7,6 +7,7 @@ using System.Windows.Shapes;
 using System.Windows.Input;
 using System.Windows.Controls;
 using System.IO;
+using Configurator.TabCameras.TabAnalyze.Perspective;
 
 
 namespace Configurator
@@ -46,7 +47,7 @@ namespace Configurator
 
     Point _startDragPosition; // стартовая точка позиционирования (начало drag & drop)
 
-    StreamGeometry _humanVectorImage = VectorImageHelper.GetStreamGeomentryFromFilePath(System.IO.Path.Combine(ExeDirectoryHelper.ExeDirectory, "Resources\\vectorpicts.dat"), "FilledHuman");
+    StreamGeometry _humanVectorImage = GUISDK.Helpers.BitmapImageUtils.GetStreamGeomFromFile(System.IO.Path.Combine(ConfiguratorVersions.GetCurrentExeDir(), "Resources\\vectorpicts.dat"), "FilledHuman");
 
     /// <summary>
     /// _y is the top of the figure and _h its height, in the same units as the parent panel.
