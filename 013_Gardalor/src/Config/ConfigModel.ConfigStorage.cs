@@ -118,6 +118,20 @@ namespace Gardalor.Config
             return ChannelsBindings.TryGetValue(channelId, out bindings) ? GetServer(bindings.ServerId) : null;
         }
 
+        /// <summary>The server that runs the channel while its own server is down (null when none).</summary>
+        public SecServer GetReservingServerByChannel(Guid channelId)
+        {
+            ChannelBindings bindings;
+            return ChannelsBindings.TryGetValue(channelId, out bindings) ? GetServer(bindings.ReservedServerId) : null;
+        }
+
+        /// <summary>The server that the channel's archive is replicated to (null when none).</summary>
+        public SecServer GetReplicationServerByChannel(Guid channelId)
+        {
+            ChannelBindings bindings;
+            return ChannelsBindings.TryGetValue(channelId, out bindings) ? GetServer(bindings.ReplicationServerId) : null;
+        }
+
         /// <summary>The channels that the user's group is not refused to configure.</summary>
         public List<SecChannel> GetAllowedToConfigureChannelsForUser(User user)
         {
@@ -171,6 +185,14 @@ namespace Gardalor.Config
         public int ChannelsCount
         {
             get { return GetAllChannels().Count; }
+        }
+
+        /// <summary>The object (this one or one under it) that holds the channel; null when none does.</summary>
+        public SecObject FindParentSecObj(Guid channelId)
+        {
+            if (channels.Any(c => c.Id == channelId))
+                return this;
+            return childObjects.Select(child => child.FindParentSecObj(channelId)).FirstOrDefault(parent => parent != null);
         }
     }
 
