@@ -156,6 +156,19 @@ namespace Gardalor.GUI
     {
         event Action<IEnumerable<GridTypes>> GridTypesDisabledChanged;
 
+        /// <summary>Raised after <see cref="SetGridType"/> changed the layout.</summary>
+        event Action GridTypeChanged;
+
+        /// <summary>Raised when the list of layouts on offer changed.</summary>
+        event Action AvaliableGridTypesChanged;
+
+        GridTypes CurrentGridType { get; }
+
+        /// <summary>The layouts on offer.</summary>
+        List<GridTypes> AvaliableGridTypes { get; }
+
+        void SetGridType(GridTypes newGridType);
+
         void DisableGridTypesLessThenCurrentOrAll(GridTypes currentGridType, bool isDisableAll);
     }
 
