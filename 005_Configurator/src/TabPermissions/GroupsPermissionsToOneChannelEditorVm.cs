@@ -13,7 +13,7 @@ namespace Configurator.TabPermissions
     [View(typeof(GroupsPermissionsToOneChannelEditor))]
     internal class GroupsPermissionsToOneChannelEditorVm : ViewModelWithOkCancelOptions
     {
-        private readonly IndicatorDevicesAndLicenseProvider _disabledFeaturesInfo;
+        private readonly DisabledFeaturesInfo _disabledFeaturesInfo;
         private readonly IPermissionsToOneChannelSettings _permissionsToOneChannelSettings;
         private readonly ApplyingChannelsCountValidator _permissionValidator;
         private readonly bool _applyChangesImmidiate;
@@ -46,7 +46,7 @@ namespace Configurator.TabPermissions
 
         public GroupsPermissionsToOneChannelEditorVm(
             Guid selectedGroupId,
-            IndicatorDevicesAndLicenseProvider disabledFeaturesInfo,
+            DisabledFeaturesInfo disabledFeaturesInfo,
             IPermissionsToOneChannelSettings permissionsToOneChannelSettings,
             bool applyChangesImmidiate,
             string header,

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Gardalor.Config.XmlSerialization;
 using Gardalor.Proxy;
 
 namespace Gardalor.MessengerBotIntegrationDTO
@@ -82,39 +83,6 @@ namespace Gardalor.MessengerBotIntegration.DataTransferObject
         public IEnumerable<UserGroupInfo> UserGroups { get; set; }
     }
 
-    public class XmlServerInfo
-    {
-        public Guid Id { get; set; }
-
-        public string Name { get; set; }
-
-        /// <summary>"ip:port" of the server.</summary>
-        public string Url { get; set; }
-    }
-
-    public class XmlChannelInfo
-    {
-        public Guid Id { get; set; }
-
-        public string Name { get; set; }
-
-        public string Description { get; set; }
-
-        public bool IsDisabled { get; set; }
-
-        public Guid AttachedToServer { get; set; }
-
-        public bool IsSoundOn { get; set; }
-
-        public bool IsArchivingEnabled { get; set; }
-
-        public bool IsPtzOn { get; set; }
-
-        public bool IsTransmitSoundOn { get; set; }
-
-        public string ArchiveMode { get; set; }
-    }
-
     public class UserInfo
     {
         public Guid Id { get; set; }
@@ -173,5 +141,43 @@ namespace Gardalor.MessengerBotIntegration.DataTransferObject
         public bool CanPtz { get; set; }
 
         public bool CanTransmitSound { get; set; }
+    }
+}
+
+namespace Gardalor.Config.XmlSerialization
+{
+    /// <summary>A server as the bot service is told it.</summary>
+    public class XmlServerInfo
+    {
+        public Guid Id { get; set; }
+
+        public string Name { get; set; }
+
+        /// <summary>"ip:port" of the server.</summary>
+        public string Url { get; set; }
+    }
+
+    /// <summary>A camera as the bot service is told it.</summary>
+    public class XmlChannelInfo
+    {
+        public Guid Id { get; set; }
+
+        public string Name { get; set; }
+
+        public string Description { get; set; }
+
+        public bool IsDisabled { get; set; }
+
+        public Guid AttachedToServer { get; set; }
+
+        public bool IsSoundOn { get; set; }
+
+        public bool IsArchivingEnabled { get; set; }
+
+        public bool IsPtzOn { get; set; }
+
+        public bool IsTransmitSoundOn { get; set; }
+
+        public string ArchiveMode { get; set; }
     }
 }

@@ -14,6 +14,9 @@ namespace GUISDK.GuiEngine
 
         public Type ViewType { get; }
 
+        /// <summary>The view model's view in the "ultra" layout, when it has one of its own.</summary>
+        public Type UltraViewType { get; set; }
+
         /// <summary>The view named on the view model's class, bound to the view model; null when it names none.</summary>
         public static FrameworkElement CreateView(object viewModel)
         {

@@ -321,8 +321,14 @@ internal static class ClientVersionSource
     }
 }
 
-internal static class ObjectCopier
+public static class ObjectCopier
 {
+    /// <summary>A deep copy (through serialization).</summary>
+    public static T DeepCopy<T>(T value)
+    {
+        return CopyList(value);
+    }
+
     /// <summary>A deep copy (through serialization).</summary>
     public static T CopyList<T>(T list)
     {
