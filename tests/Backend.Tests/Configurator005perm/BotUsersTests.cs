@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Configurator.Bot;
 using Configurator.MainMenu;
 using Configurator.SettingsValidator;
 using Gardalor;
@@ -34,6 +35,16 @@ namespace Backend.Tests.Configurator005perm
             return new BotServiceSettings(account, Guid.NewGuid(), null);
         }
 
+        /// <summary>The users storage of a configurator: the host registers MyBotModule's services, the client reads the bot service's url.</summary>
+        private static IBotUsersStorage ConfiguratorStorage(ICommonConfigReader reader, string url)
+        {
+            var host = new Gardalor.ServiceContainer();
+            host.RegisterInstance<ICommonConfigReader>(reader);
+            new MyBotModule().RegisterServices(host, null);
+            ((MessengerBotIntegrationClient)host.Resolve<IBotServiceProvider>()).BotUrl = url;
+            return host.Resolve<IBotUsersStorage>();
+        }
+
         private static BotUser User(string email, Guid group) =>
             new BotUser { Email = email, Name = email.Split('@')[0], GroupToken = group, Token = Guid.NewGuid(), Messengers = new List<MessengerItem>
             {
@@ -51,13 +62,13 @@ namespace Backend.Tests.Configurator005perm
                 reader.SetCommonConfig(config);
                 var group = Guid.NewGuid();
 
-                var storage = new BotUsersStorage(client, reader);
+                var storage = ConfiguratorStorage(reader, service.Url);
                 Assert.Equal(ResultStatus.Ok, (await storage.RegisterUserAsync(User("ivan@company.example", group))).GetResultStatus());
                 Assert.Equal(ResultStatus.DataConflict, (await storage.RegisterUserAsync(User("ivan@company.example", group))).GetResultStatus());
                 Assert.Equal(ResultStatus.Ok, (await storage.RegisterUserAsync(User("olga@company.example", group))).GetResultStatus());
 
                 // Another configurator reads the users from the service.
-                var otherStorage = new BotUsersStorage(client, reader);
+                var otherStorage = ConfiguratorStorage(reader, service.Url);
                 var users = await otherStorage.GetBotUsersAsync();
                 Assert.Equal(ResultStatus.Ok, users.GetResultStatus());
                 Assert.Equal(new[] { "ivan@company.example", "olga@company.example" }, users.Data.Select(u => u.Email).OrderBy(e => e));
