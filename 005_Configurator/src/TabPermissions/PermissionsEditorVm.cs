@@ -24,6 +24,8 @@ namespace Configurator.TabPermissions
 
     using Localization;
 
+    using Strings = Localization.Strings;
+
     /// <summary>
     /// View model behind the permissions tab: keeps the user/group tree, the read-only rights views
     /// for the selected group and the bot-service refresh in step with one shared config.
