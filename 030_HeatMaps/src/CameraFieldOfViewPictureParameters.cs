@@ -176,6 +176,8 @@ public class CameraFieldOfViewPictureParameters : Gardalor.Plans.IGetCameraField
     /// Set when the colours, scale or opacity differ from the last picture's, so that the cached layers take the new style.
     /// </summary>
     public bool IsStyleChanged { get; set; }
+    /// <summary>IsStyleChanged under the name the report's settings set it (the colours were changed).</summary>
+    public bool IsColorUpdated { get { return IsStyleChanged; } set { IsStyleChanged = value; } }
     public HeatMaps.Logic.NormMode NormalizationMode {
         get {
             return _normalizationMode;

@@ -17,4 +17,10 @@ public static class OpacityLookup
                 return 0.55;
         }
     }
+
+    /// <summary>The same as GetOpacity (the name the report's settings use).</summary>
+    public static double HMOpacity(OpacityTypes type)
+    {
+        return GetOpacity(type);
+    }
 }

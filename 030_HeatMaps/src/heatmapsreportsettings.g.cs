@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using GUISDK;
+using Gardalor.Primitives;
 using HeatMaps.GUI.Report;
 
 public partial class HeatMapsReportSettingsView : UserControl

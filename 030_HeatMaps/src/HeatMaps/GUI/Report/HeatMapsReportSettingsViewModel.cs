@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using Gardalor;
 using Gardalor.Events;
+using Gardalor.GUI;
 using Gardalor.Primitives;
 using GUISDK;
 using GUISDK.Helpers;
