@@ -60,8 +60,8 @@ namespace Configurator.SettingsValidator.MotionDetection
                 IChannelMotionDetectionSettings motionDetectionSettings =
                     ObjectToValidate.ChannelMotionDetectionSettings;
                 bool isMainStreamH265 = motionDetectionSettings.ChannelGeneralSettings.MainStreamFormat ==
-                                        VideoStreamFormats.H265;
-                bool isAltStreamH265 = motionDetectionSettings.ChannelGeneralSettings.AltStreamFormat == VideoStreamFormats.H265;
+                                        VideoStreamFormats.Hevc;
+                bool isAltStreamH265 = motionDetectionSettings.ChannelGeneralSettings.AltStreamFormat == VideoStreamFormats.Hevc;
 
                 // && binds tighter than ||, so each stream type is paired with its own format.
                 bool isSelectedStreamForDetectingOptimizedByIFrame = motionDetectionSettings.AnalyseStreamType == StreamTypes.Main && isMainStreamH265 ||
