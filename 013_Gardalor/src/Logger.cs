@@ -99,12 +99,6 @@ public static class Logger
         CreateDefaultLogger().LogException(e, string.Empty);
     }
 
-    /// <summary>The same as LogException (the name the configurator's channel grid and automation use).</summary>
-    public static void Error(Exception e, string info)
-    {
-        LogException(e, info);
-    }
-
     /// <summary>The same as LogException (the name the configurator's plans use).</summary>
     public static void Log(Exception e, string info)
     {
