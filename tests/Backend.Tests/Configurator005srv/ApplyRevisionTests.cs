@@ -1,3 +1,4 @@
+using Gardalor;
 using System;
 using Backend.Tests.ClientServer009;
 using Gardalor.ClientServer;
@@ -19,6 +20,7 @@ namespace Backend.Tests.Configurator005srv
         {
             using (var server = new TestServer())
             {
+                server.States.State = ServerStates.Started;   // past its licence check: the whole config needs it
                 var storage = new MemoryStorage(server);
                 server.Services[typeof(ISingleServerConfigReader)] = storage;
                 server.Services[typeof(IServerConfigWriter)] = storage;
