@@ -16,6 +16,12 @@ namespace Gardalor
             return Current;
         }
 
+        /// <summary>The version of this build (the server's, in the server).</summary>
+        public string GetServerVersion()
+        {
+            return typeof(ProductApi).Assembly.GetName().Version.ToString();
+        }
+
         public string GetProductType()
         {
             return ProductType + "-" + ConfigurationProtocolVersionNumber;

@@ -19,6 +19,16 @@ public class PluginManager : IPluginHost
 {
     private static readonly PluginManager _instance = new PluginManager();
 
+    /// <summary>The server's own actions (the ServerAction types of the core library) are offered beside the plug-ins' ones.</summary>
+    public PluginManager()
+    {
+        foreach (var type in GetLoadableTypes(typeof(ServerAction).Assembly))
+        {
+            if (!type.IsAbstract && typeof(ServerAction).IsAssignableFrom(type))
+                RegisterExternalAction(type);
+        }
+    }
+
     /// <summary>The client's one plug-in host.</summary>
     public static PluginManager Instance
     {
@@ -171,7 +181,8 @@ public class PluginManager : IPluginHost
             GUID = eventType.GUID,
             GUIName = GetEventName(eventType),
             NotUseInScenarios = eventType.GetCustomAttribute<EventNotUseInScenarios>() != null,
-            ActionsByDefault = eventType.GetCustomAttributes<EventActionByDefault>().ToList()
+            ActionsByDefault = eventType.GetCustomAttributes<EventActionByDefault>().ToList(),
+            FieldsDescription = Gardalor.Scenario.EventFieldDescription.DescribeFields(eventType, LocalizationManager.Instance)
         };
     }
 
@@ -185,7 +196,8 @@ public class PluginManager : IPluginHost
         {
             ActionType = actionType,
             GUIName = name,
-            IsUsedInScenarios = actionType.GetCustomAttribute<ActionNotUsedInScenarios>() == null
+            IsUsedInScenarios = actionType.GetCustomAttribute<ActionNotUsedInScenarios>() == null,
+            NeedsEventArgument = actionType.GetCustomAttribute<ActionNeedsEventArgument>() != null
         };
         var target = actionType.GetCustomAttribute<ActionTargetHost>();
         if (target != null && target.Target == ActionTarget.Client)

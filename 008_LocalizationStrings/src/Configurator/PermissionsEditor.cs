@@ -25,6 +25,16 @@ namespace Localization.Strings.Configurator
         public static string AllGrids => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllGrids");
         public static string Allgrids => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.Allgrids");
         public static string AllGroups => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllGroups");
+        public static string AllObjectsAndCamerasHeader => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllObjectsAndCamerasHeader");
+        public static string AddAndModify => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AddAndModify");
+        public static string AddPassword => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AddPassword");
+        public static string AnaliticsStageName => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AnaliticsStageName");
+        public static string ChangePasswordAction => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ChangePasswordAction");
+        public static string FullAccess => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.FullAccess");
+        public static string NoAccess => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.NoAccess");
+        public static string ObjectsAndCamerasHeader => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ObjectsAndCamerasHeader");
+        public static string OnlyAdd => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.OnlyAdd");
+        public static string OnlyModify => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.OnlyModify");
         public static string AllPlans => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllPlans");
         public static string AllSystemRigths => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.AllSystemRigths");
         public static string Archive => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.Archive");

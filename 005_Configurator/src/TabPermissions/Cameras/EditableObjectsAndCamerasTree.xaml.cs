@@ -12,7 +12,7 @@ namespace Configurator.TabPermissions.Cameras
             InitializeComponent();
             // One builder per control lives as long as the control and is handed to each new view
             // model.
-            _permissionsTreeBuilder = new PermissionsTreeBuilder(Tree, showToggleExpandButton: false);
+            _permissionsTreeBuilder = new PermissionsTreeBuilder(Tree);
         }
 
         private void EditableObjectsAndCamerasTree_OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)

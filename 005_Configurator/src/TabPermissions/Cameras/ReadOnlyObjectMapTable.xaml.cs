@@ -10,7 +10,7 @@ namespace Configurator.TabPermissions.Cameras
         public ReadOnlyCamerasTree()
         {
             InitializeComponent();
-            _permissionsTreeBuilder = new PermissionsTreeBuilder(Tree, showToggleExpandButton: false);
+            _permissionsTreeBuilder = new PermissionsTreeBuilder(Tree);
         }
 
         private void ReadOnlyObjectsAndCamerasTree_OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
