@@ -3,6 +3,7 @@ namespace Configurator.MainMenu.SettingsChange
 	using Gardalor.Config;
 	using Gardalor.Util;
 	using Configurator.TabProfiles;
+	using Profiles = Configurator.TabProfiles.Profiles;
 	using System.Collections.Generic;
 	using System.Linq;
 
