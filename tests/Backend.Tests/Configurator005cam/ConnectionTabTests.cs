@@ -108,6 +108,28 @@ namespace Backend.Tests.Configurator005cam
         }
 
         [Fact]
+        public void MainChannel_AnAddressAndALoginAreAskedFor()
+        {
+            var channel = new SecChannel { Id = Guid.NewGuid(), DevTypeId = _withAltStream };
+            var settings = new OneChannelSettings(channel, new CommonConfig());
+            var basic = new BasicCameraSettingsVm(false, settings.ChannelConnectionSettings, settings.ChannelMotionDetectionSettings,
+                new DeviceInfoProvider(), new ChannelBasicSettings(channel));
+            var vm = new MainChannelSettingsValidationVm((ChannelConnectionSettings)settings.ChannelConnectionSettings, basic);
+
+            vm.UpdateIpValidation();
+            vm.UpdateLoginValidation();
+            Assert.Equal(ValidationStatus.Error, vm.IpValidationResult.Status);
+            Assert.Equal(ValidationStatus.Warning, vm.LoginValidationResult.Status);
+
+            channel.Ip = "127.0.0.1";
+            channel.Login = "admin";
+            vm.UpdateIpValidation();
+            vm.UpdateLoginValidation();
+            Assert.Equal(ValidationStatus.Ok, vm.IpValidationResult.Status);
+            Assert.Equal(ValidationStatus.Information, vm.LoginValidationResult.Status);
+        }
+
+        [Fact]
         public void PtzTours_TheEditorsToursAreKeptOnTheChannel()
         {
             var channel = new SecChannel { Id = Guid.NewGuid(), IsPTZ = true };
