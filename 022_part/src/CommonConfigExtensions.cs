@@ -81,8 +81,8 @@ internal static class CommonConfigExtensions
 		var result = new MessengerCommonConfig
 		{
 			Servers = secServers,
-			ServerVersion = ProductInfoProvider.GetInstance().GetServerVersion(),
-			ProductType = ProductInfoProvider.GetInstance().GetProductType(),
+			ServerVersion = Gardalor.ProductApi.GetCurrent().GetServerVersion(),
+			ProductType = Gardalor.ProductApi.GetCurrent().GetProductType(),
 			Channels = secChannels,
 			Users = users,
 			UserGroups = userGroups

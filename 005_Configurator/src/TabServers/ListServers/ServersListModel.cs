@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.ConfigProviding;
 using Gardalor.SelfDiagnostics;
 using Gardalor.Util;
 using Configurator.Common;
+using Configurator.ConnectToServer;
 
 namespace Configurator.TabServers.ListServers
 {
@@ -124,15 +126,7 @@ namespace Configurator.TabServers.ListServers
             try
             {
                 var credentials = _configuratorServerInfo.Credentials.GetCopy();
-                var serverUrl =
-                    new ServerURL
-                    (
-                        secServer.Ip,
-                        secServer.Port,
-                        credentials.UserName,
-                        credentials.Password,
-                        credentials.UserType
-                    );
+                var serverUrl = new Credentials(secServer.Ip, secServer.Port, credentials.GetAuthInfo());
                 
                 serverInfo = _serverConnector.TryGetServerInfo(serverUrl, out _, out _);
                 
