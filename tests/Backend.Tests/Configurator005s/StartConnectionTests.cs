@@ -109,6 +109,7 @@ namespace Backend.Tests.Configurator005s
             public bool CanDetachServerWithUnsavedState() => false;
             public bool CanDetachServerWithChannels(int mainCount, int reservedCount, int replicatedCount) => false;
             public bool CanDetachChannelFromServer() => false;
+            public bool CanDetachChannelFromServer(string channelName, string bindingType) => false;
             public bool CanDetachAllChannelsFromServers(int mainChannelsCount, int reservedChannelsCount) => false;
             public bool CanDetachAllReplicationChannelsFromServers(int replicationChannelsCount) => false;
             public bool CanDistributeCamerasBetweenServersAutomatically() => false;
