@@ -266,7 +266,7 @@ namespace Configurator.TabCameras.TabMotionDetection
         /// </summary>
         public void NotifySelectedVideoStreamFormatChanged(VideoStreamFormats videoStreamFormats)
         {
-            if (videoStreamFormats == VideoStreamFormats.H264 || videoStreamFormats == VideoStreamFormats.H265)
+            if (videoStreamFormats == VideoStreamFormats.H264 || videoStreamFormats == VideoStreamFormats.Hevc)
                 UseOnlyIFrame = true;
         }
 

@@ -221,9 +221,9 @@ namespace Configurator.TabCameras.TestConnection
 				// alternative stream is active, its format must be known too. The panel stays open
 				// with nothing running.
 				if (ChannelConnectionSettings.ChannelGeneralSettings.DevTypeId == Guid.Empty ||
-					  ChannelConnectionSettings.MainStreamSettings.StreamFormat == VideoStreamFormats.Unknown ||
+					  ChannelConnectionSettings.MainStreamSettings.StreamFormat == VideoStreamFormats.NotSelected ||
 					  ChannelConnectionSettings.ChannelGeneralSettings.IsAlternativeStreamActive &&
-					  ChannelConnectionSettings.AlternativeStreamSettings.StreamFormat == VideoStreamFormats.Unknown)
+					  ChannelConnectionSettings.AlternativeStreamSettings.StreamFormat == VideoStreamFormats.NotSelected)
 					return;
 				CamLogIsEnabled = true;
 				IsTestingStarted = true;

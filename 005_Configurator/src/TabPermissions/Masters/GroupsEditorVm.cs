@@ -91,7 +91,7 @@ namespace Configurator.TabPermissions.Masters
                               string title)
             : base(title)
         {
-            _originalUserGroup = userGroup.DeepCloneBinary();
+            _originalUserGroup = ObjectCopier.DeepCopy(userGroup);
             CurrentGroupName = userGroup.Name;
             _config = config;
             _group = userGroup;
@@ -310,7 +310,7 @@ namespace Configurator.TabPermissions.Masters
             // group instead of merging with earlier rights.
             foreach(var secChannel in _config.ChannelsConfig.SecChannels)
             {
-                if (_config.IsGrantedRtForGroup(group, secChannel.Id))
+                if (_config.IsGrantedRtForGroup(group, secChannel.Id) == true)
                 {
                     _config.AllowRTchannel(secChannel.Id, _group);
                 }
@@ -319,7 +319,7 @@ namespace Configurator.TabPermissions.Masters
                     _config.ForbidRTchannel(secChannel.Id, _group);
                 }
 
-                if (_config.IsGrantedArchiveForGroup(group, secChannel.Id))
+                if (_config.IsGrantedArchiveForGroup(group, secChannel.Id) == true)
                 {
                     _config.AllowArchiveChannel(secChannel.Id, _group);
                 }
@@ -327,7 +327,7 @@ namespace Configurator.TabPermissions.Masters
                 {
                     _config.ForbidArchiveChannel(secChannel.Id, _group);
                 }
-                if(_config.IsGrantedConfigureForGroup(group, secChannel.Id))
+                if(_config.IsGrantedConfigureForGroup(group, secChannel.Id) == true)
                 {
                     _config.AllowChannelToConfigure(secChannel.Id, _group);
                 }

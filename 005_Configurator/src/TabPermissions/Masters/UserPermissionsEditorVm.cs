@@ -17,7 +17,6 @@ using Configurator.TabPermissions.ActiveDirectory.ViewModel;
 using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using Localization.Strings.Configurator;
-using Logger = CommonTools.Logger;
 using Configurator.TabPermissions.ActiveDirectory.Views;
 
 namespace Configurator.TabPermissions.Masters
@@ -105,7 +104,7 @@ namespace Configurator.TabPermissions.Masters
                     return;
                 }
 
-                if (UserNameValidator.IsNameContainsProhibitedSymbols(Name))
+                if (UserExtensions.CheckNameForExceptionalSymbols(Name))
                 {
                     ErrorState = ErrorState.InvalidCharactersInName;
                     return;
@@ -143,7 +142,7 @@ namespace Configurator.TabPermissions.Masters
             set
             {
                 _userPasswordNoHash = value;
-                UserPasswordHash = value.MD5HashWithCheckEmpty();
+                UserPasswordHash = MD5Helper.MD5HashWithCheckEmpty(value);
             }
         }
 

@@ -4,6 +4,7 @@ using Gardalor.Config;
 using GUISDK;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabPermissions.SystemTree
 {
