@@ -16,6 +16,7 @@ namespace Localization.Strings.Configurator
         public static string FaceDetector => LocalizationManager.Instance.Translate("Configurator.ChannelTab.FaceDetector");
         public static string FaceDetectorSettings => LocalizationManager.Instance.Translate("Configurator.ChannelTab.FaceDetectorSettings");
         public static string InteractiveSearch => LocalizationManager.Instance.Translate("Configurator.ChannelTab.InteractiveSearch");
+        public static string InteractiveSearchSettings => LocalizationManager.Instance.Translate("Configurator.ChannelTab.InteractiveSearchSettings");
         public static string LoadConfig => LocalizationManager.Instance.Translate("Configurator.ChannelTab.LoadConfig");
         public static string MotionDetectorMustBeActive => LocalizationManager.Instance.Translate("Configurator.ChannelTab.MotionDetectorMustBeActive");
         public static string OpenChannelsState => LocalizationManager.Instance.Translate("Configurator.ChannelTab.OpenChannelsState");

@@ -3,6 +3,7 @@ using Gardalor.GUI;
 using Configurator.TabCameras.CommonConfigLogic;
 using GUISDK.GuiEngine;
 using Localization.Strings;
+using Strings = Localization.Strings;
 namespace Configurator.TabCameras.TabAnalyze
 {
   internal class InteractiveSearchAnalyticItem : AnalyticItem

@@ -7,6 +7,7 @@ using CommonTools.Indexator;
 using Configurator.TabCameras.CommonConfigLogic;
 using GUISDK;
 using GUISDK.Plugins;
+using Gardalor.GUI;
 namespace Configurator.TabCameras.TabAnalyze
 {
   public partial class InteractiveSearchSettings : UserControl

@@ -6,6 +6,9 @@ namespace CommonTools.Indexator
 		StreetVertical,
 		BigRoomHorizontal,
 		SmallRoomHorizontal,
-		RoomVertical
+		RoomVertical,
+		// The two positions that the configurator offers for a camera (a room, the default, and the street).
+		Room = BigRoomHorizontal,
+		Street = StreetHorizontal
 	}
 }
