@@ -57,4 +57,13 @@ namespace Configurator.Common
             }
         }
     }
+
+    /// <summary>The servers tab's form of the detach question: it names the channel and the kind of its binding.</summary>
+    internal static class UserInteractiveServiceExtensions
+    {
+        public static bool CanDetachChannelFromServer(this IUserInteractiveService userInteractiveService, string channelName, string bindingType)
+        {
+            return userInteractiveService.CanDetachChannelFromServer();
+        }
+    }
 }

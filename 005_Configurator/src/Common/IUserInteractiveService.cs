@@ -18,9 +18,6 @@ namespace Configurator.Common
         bool CanDetachServerWithUnsavedState();
         bool CanDetachServerWithChannels(int mainCount, int reservedCount, int replicatedCount);
         bool CanDetachChannelFromServer();
-
-        /// <summary>Asks before the channel is detached from its server of the given binding (regular, reserving, replication).</summary>
-        bool CanDetachChannelFromServer(string channelName, string bindingType);
         bool CanDetachAllChannelsFromServers(int mainChannelsCount, int reservedChannelsCount);
         bool CanDetachAllReplicationChannelsFromServers(int replicationChannelsCount);
         bool CanDistributeCamerasBetweenServersAutomatically();

@@ -37,7 +37,6 @@ namespace Configurator.Common
         }
 
         public bool CanDetachChannelFromServer() { return Ask(Strings.DetachChannelFromServer); }
-        public bool CanDetachChannelFromServer(string channelName, string bindingType) { return Ask(string.Format(Strings.DetachChannelFromServer, channelName, bindingType)); }
 
         public bool CanDetachAllChannelsFromServers(int mainChannelsCount, int reservedChannelsCount)
         {

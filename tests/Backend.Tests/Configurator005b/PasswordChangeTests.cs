@@ -26,7 +26,6 @@ namespace Backend.Tests.Configurator005b
             public bool CanDetachServerWithUnsavedState() => true;
             public bool CanDetachServerWithChannels(int mainCount, int reservedCount, int replicatedCount) => true;
             public bool CanDetachChannelFromServer() => true;
-            public bool CanDetachChannelFromServer(string channelName, string bindingType) => true;
             public bool CanDetachAllChannelsFromServers(int mainChannelsCount, int reservedChannelsCount) => true;
             public bool CanDetachAllReplicationChannelsFromServers(int replicationChannelsCount) => true;
             public bool CanDistributeCamerasBetweenServersAutomatically() => true;

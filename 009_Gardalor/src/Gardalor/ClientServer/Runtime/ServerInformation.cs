@@ -324,12 +324,6 @@ internal static class ClientVersionSource
 public static class ObjectCopier
 {
     /// <summary>A deep copy (through serialization).</summary>
-    public static T DeepCopy<T>(T value)
-    {
-        return CopyList(value);
-    }
-
-    /// <summary>A deep copy (through serialization).</summary>
     public static T CopyList<T>(T list)
     {
         return DeepCopy(list);
