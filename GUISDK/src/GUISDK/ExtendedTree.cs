@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 
 namespace GUISDK
@@ -37,6 +38,31 @@ namespace GUISDK
         protected override bool IsItemItsOwnContainerOverride(object item)
         {
             return item is TreeListViewItem;
+        }
+
+        /// <summary>Raised when another node is selected: the node that lost the selection is removed, the new one added.</summary>
+        public event SelectionChangedEventHandler SelectionChanged;
+
+        /// <summary>The selected node.</summary>
+        public new TreeViewModel SelectedItem
+        {
+            get { return base.SelectedItem as TreeViewModel; }
+        }
+
+        /// <summary>The control that shows the nodes' lines and raises <see cref="SelectionChanged"/>: the tree itself.</summary>
+        public ExtendedTree GetItemsSelector()
+        {
+            return this;
+        }
+
+        protected override void OnSelectedItemChanged(RoutedPropertyChangedEventArgs<object> e)
+        {
+            base.OnSelectedItemChanged(e);
+            var handler = SelectionChanged;
+            if (handler != null)
+                handler(this, new SelectionChangedEventArgs(Selector.SelectionChangedEvent,
+                    e.OldValue == null ? new object[0] : new[] { e.OldValue },
+                    e.NewValue == null ? new object[0] : new[] { e.NewValue }));
         }
 
         /// <summary>The hidden node whose children are the tree's top lines.</summary>
