@@ -461,7 +461,7 @@ namespace Configurator.TabPermissions
 
 		public SystemRight SystemRight { get; }
 
-		public SystemPermissionsComboboxItem(string name, SystemRight systemRight, EditableSystemPermissionsTreeViewModel parent)
+		public SystemPermissionsComboboxItem(string name, SystemRight systemRight, EditableSystemPermissionsTreeViewModel parent = null)
 		{
 			Name = name;
 			SystemRight = systemRight;

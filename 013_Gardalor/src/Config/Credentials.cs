@@ -14,7 +14,7 @@ namespace Gardalor.Config
     }
 
     /// <summary>The address of a server and the login a client connects to it with, in the forms its callers ask for.</summary>
-    public interface IUserCredentials : ConnectionCredentials
+    public interface IUserCredentials : ConnectionCredentials, Gardalor.ConfigProviding.StorageCredentials
     {
         AuthInfo AuthInfo { get; }
 
@@ -61,6 +61,12 @@ namespace Gardalor.Config
             ServerIp = serverIp;
             ServerPort = serverPort;
             AuthInfo = authInfo;
+        }
+
+        /// <summary>A login to the server at ip:port: the user's name, the hash of the password and where the user is kept.</summary>
+        public Credentials(string serverIp, int serverPort, string userName, string passwordHash, UserType userType)
+            : this(serverIp, serverPort, new AuthInfo(userName, passwordHash) { UserType = userType })
+        {
         }
 
         public string ServerIp { get; set; }
@@ -140,6 +146,16 @@ namespace Gardalor.Config
         }
 
         public AuthInfo GetServerAuthInfo()
+        {
+            return AuthInfo;
+        }
+
+        public string GetPipeFullName()
+        {
+            return GetServerUrl();
+        }
+
+        public AuthInfo GetAuthenticationToken()
         {
             return AuthInfo;
         }

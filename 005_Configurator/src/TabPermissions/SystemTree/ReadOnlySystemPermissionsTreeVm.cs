@@ -5,6 +5,7 @@ using GUISDK;
 using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabPermissions.SystemTree
 {

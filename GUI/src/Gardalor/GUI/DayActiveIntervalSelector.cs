@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -7,128 +8,104 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Gardalor.Config;
-using DayStrings = Localization.Strings.GUI.DayActiveIntervalSelector;
+using DayNames = Localization.Strings.GUI.DayActiveIntervalSelector;
 
 namespace Gardalor.GUI
 {
     /// <summary>
-    /// One day of a week's schedule as a row of <see cref="Cnt"/> equal slots (from midnight), each painted in its
-    /// status's colour. A click on a slot sets it to <see cref="ActiveStatus"/>, or back to
-    /// <see cref="DefaultStatus"/> when it already has that status; the day is then written to
-    /// <see cref="SelectedInterval"/> and <see cref="OnChanged"/> is raised.
+    /// One day of a week's schedule as a row of equal slots (Cnt of them, from 00:00 to 24:00) after the day's name.
+    /// Pressing a slot (and dragging over others) sets them to ActiveStatus; a slot that the day's intervals do not
+    /// cover shows DefaultStatus. Every change is written into SelectedInterval and raises OnChanged.
     /// </summary>
     public class DayActiveIntervalSelector : UserControl, IDisposable
     {
-        /// <summary>The names of the days, Monday first (index 0), as the week's schedule counts them.</summary>
+        /// <summary>The names of the days, Monday first.</summary>
         public static class DaysTranscription
         {
             public static string GetTranscriptionByIndex(int index)
             {
                 switch (index)
                 {
-                    case 0: return DayStrings.Monday;
-                    case 1: return DayStrings.Tuesday;
-                    case 2: return DayStrings.Wednesday;
-                    case 3: return DayStrings.Thursday;
-                    case 4: return DayStrings.Friday;
-                    case 5: return DayStrings.Saturday;
-                    default: return DayStrings.Sunday;
+                    case 0: return DayNames.Monday;
+                    case 1: return DayNames.Tuesday;
+                    case 2: return DayNames.Wednesday;
+                    case 3: return DayNames.Thursday;
+                    case 4: return DayNames.Friday;
+                    case 5: return DayNames.Saturday;
+                    default: return DayNames.Sunday;
                 }
             }
         }
 
-        private const int SlotsCount = 48;
-
-        private readonly TextBlock _caption = new TextBlock { Width = 90, VerticalAlignment = VerticalAlignment.Center };
-        private readonly Rectangle[] _slots = new Rectangle[SlotsCount];
-        private readonly SelectedStatus[] _statuses = new SelectedStatus[SlotsCount];
+        private readonly TextBlock _dayName = new TextBlock { Width = 100, VerticalAlignment = VerticalAlignment.Center };
+        private readonly Rectangle[] _slots;
+        private readonly SelectedStatus[] _statuses;
         private DayIntervals _selectedInterval = new DayIntervals();
+        private bool _painting;
+
+        public event EventHandler OnChanged;
 
         public DayActiveIntervalSelector()
         {
-            ActiveStatus = SelectedStatus.Selected;
-            DefaultStatus = SelectedStatus.NotSelected;
-            var slotsGrid = new UniformGrid { Rows = 1, Columns = SlotsCount };
-            for (var i = 0; i < SlotsCount; i++)
-            {
-                var slot = new Rectangle { Height = 20, Margin = new Thickness(0, 0, 1, 0), Tag = i };
-                slot.MouseLeftButtonDown += OnSlotClick;
-                _slots[i] = slot;
-                slotsGrid.Children.Add(slot);
-            }
-
+            _slots = new Rectangle[Cnt];
+            _statuses = new SelectedStatus[Cnt];
             var row = new DockPanel();
-            DockPanel.SetDock(_caption, Dock.Left);
-            row.Children.Add(_caption);
-            row.Children.Add(slotsGrid);
+            DockPanel.SetDock(_dayName, Dock.Left);
+            row.Children.Add(_dayName);
+            var grid = new UniformGrid { Rows = 1, Columns = Cnt, Height = 20 };
+            for (int i = 0; i < Cnt; i++)
+            {
+                var slot = new Rectangle { Stroke = Brushes.LightGray, StrokeThickness = 0.5, Tag = i };
+                slot.MouseLeftButtonDown += (s, e) => { _painting = true; Paint((int)((Rectangle)s).Tag); };
+                slot.MouseEnter += (s, e) => { if (_painting && e.LeftButton == MouseButtonState.Pressed) Paint((int)((Rectangle)s).Tag); };
+                _slots[i] = slot;
+                grid.Children.Add(slot);
+            }
+            grid.MouseLeftButtonUp += (s, e) => _painting = false;
+            grid.MouseLeave += (s, e) => _painting = false;
+            row.Children.Add(grid);
             Content = row;
-            Redraw();
+            ActiveStatus = SelectedStatus.Active;
+            DefaultStatus = SelectedStatus.NotSelected;
         }
 
-        /// <summary>Raised after a click changed the day, and after <see cref="SelectedInterval"/> was set.</summary>
-        public event EventHandler OnChanged;
-
-        /// <summary>How many slots the day is cut into (each 1440 / Cnt minutes).</summary>
+        /// <summary>The slots of a day (48: half an hour each).</summary>
         public int Cnt
         {
-            get { return SlotsCount; }
+            get { return 48; }
         }
 
-        /// <summary>The day's name, shown before its slots.</summary>
         public string DayTranscription
         {
-            get { return _caption.Text; }
-            set { _caption.Text = value; }
+            get { return _dayName.Text; }
+            set { _dayName.Text = value; }
         }
 
-        /// <summary>The status that a click gives a slot.</summary>
+        /// <summary>The status that a pressed slot takes.</summary>
         public SelectedStatus ActiveStatus { get; set; }
 
-        /// <summary>The status that a click on a slot of <see cref="ActiveStatus"/> gives it back.</summary>
+        /// <summary>The status of a slot that the day's intervals do not cover.</summary>
         public SelectedStatus DefaultStatus { get; set; }
 
-        /// <summary>The day as its slots show it.</summary>
+        /// <summary>The day shown and edited; setting it redraws the row and raises OnChanged.</summary>
         public DayIntervals SelectedInterval
         {
             get { return _selectedInterval; }
             set
             {
                 _selectedInterval = value ?? new DayIntervals();
-                for (var i = 0; i < SlotsCount; i++)
-                    _statuses[i] = _selectedInterval.GetStatus(TimeSpan.FromMinutes(1440.0 * i / SlotsCount));
-                Redraw();
+                for (int i = 0; i < Cnt; i++)
+                {
+                    var status = _selectedInterval.GetStatus(TimeSpan.FromMinutes(1440.0 * (i + 0.5) / Cnt));
+                    _statuses[i] = status == SelectedStatus.NotSelected ? DefaultStatus : status;
+                    _slots[i].Fill = GetColor(_statuses[i], false);
+                }
                 OnChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
-        /// <summary>The colour of a status (lighter where highlighted).</summary>
-        public static Brush GetColor(SelectedStatus status, bool highlighted)
-        {
-            Color color;
-            switch (status)
-            {
-                case SelectedStatus.Selected:
-                case SelectedStatus.Active:
-                    color = Color.FromRgb(0x3C, 0xA0, 0x3C);
-                    break;
-                case SelectedStatus.ActiveOnlyMaxResolution:
-                    color = Color.FromRgb(0x2E, 0x7D, 0xC8);
-                    break;
-                case SelectedStatus.Event:
-                    color = Color.FromRgb(0xE8, 0xA0, 0x20);
-                    break;
-                default:
-                    color = Color.FromRgb(0xC8, 0xC8, 0xC8);
-                    break;
-            }
-
-            if (highlighted)
-                color = Color.FromArgb(0xA0, color.R, color.G, color.B);
-            return new SolidColorBrush(color);
-        }
-
-        /// <summary>The context menu of the slots.</summary>
-        public void SetMenuItems(IEnumerable<Control> items)
+        /// <summary>The row's context menu (the caller's entries).</summary>
+        public void SetMenuItems(List<Control> items)
         {
             var menu = new ContextMenu();
             foreach (var item in items)
@@ -136,38 +113,37 @@ namespace Gardalor.GUI
             ContextMenu = menu;
         }
 
+        /// <summary>The colour of a status (darker when highlighted).</summary>
+        public static Brush GetColor(SelectedStatus status, bool highlighted)
+        {
+            Color color;
+            switch (status)
+            {
+                case SelectedStatus.Active: color = Color.FromRgb(0x5C, 0xB8, 0x5C); break;
+                case SelectedStatus.ActiveOnlyMaxResolution: color = Color.FromRgb(0x5B, 0xC0, 0xDE); break;
+                case SelectedStatus.Event: color = Color.FromRgb(0xF0, 0xAD, 0x4E); break;
+                case SelectedStatus.Selected: color = Color.FromRgb(0x33, 0x7A, 0xB7); break;
+                default: color = Colors.White; break;
+            }
+            if (highlighted)
+                color = Color.FromRgb((byte)(color.R * 3 / 4), (byte)(color.G * 3 / 4), (byte)(color.B * 3 / 4));
+            return new SolidColorBrush(color);
+        }
+
+        private void Paint(int index)
+        {
+            _statuses[index] = ActiveStatus;
+            var day = DayIntervals.StandartDay;
+            var from = Enumerable.Range(0, Cnt).Select(i => day.AddMinutes(1440.0 * i / Cnt)).ToList();
+            var to = Enumerable.Range(0, Cnt).Select(i => day.AddMinutes(1440.0 * (i + 1) / Cnt)).ToList();
+            _selectedInterval.SetAllIntervals(from, to, _statuses.ToList());
+            SelectedInterval = _selectedInterval;
+        }
+
         public void Dispose()
         {
-            foreach (var slot in _slots)
-                slot.MouseLeftButtonDown -= OnSlotClick;
             OnChanged = null;
-        }
-
-        private void OnSlotClick(object sender, MouseButtonEventArgs e)
-        {
-            var index = (int)((FrameworkElement)sender).Tag;
-            _statuses[index] = _statuses[index] == ActiveStatus ? DefaultStatus : ActiveStatus;
-            var from = new List<DateTime>();
-            var to = new List<DateTime>();
-            var statuses = new List<SelectedStatus>();
-            for (var i = 0; i < SlotsCount; i++)
-            {
-                from.Add(DayIntervals.StandartDay.AddMinutes(1440.0 * i / SlotsCount));
-                to.Add(DayIntervals.StandartDay.AddMinutes(1440.0 * (i + 1) / SlotsCount));
-                statuses.Add(_statuses[i]);
-            }
-
-            var day = new DayIntervals();
-            day.SetAllIntervals(from, to, statuses);
-            _selectedInterval = day;
-            Redraw();
-            OnChanged?.Invoke(this, EventArgs.Empty);
-        }
-
-        private void Redraw()
-        {
-            for (var i = 0; i < SlotsCount; i++)
-                _slots[i].Fill = GetColor(_statuses[i], false);
+            ContextMenu = null;
         }
     }
 }

@@ -224,6 +224,11 @@ namespace Gardalor.ClientServer
         {
             return ServerContext.LicenseParameters == null;
         }
+
+        public bool HardwareKeyIsDefault()
+        {
+            return ServerContext.LicenseParameters == null;
+        }
     }
 }
 
@@ -318,6 +323,12 @@ internal static class ClientVersionSource
 
 public static class ObjectCopier
 {
+    /// <summary>A deep copy (through serialization).</summary>
+    public static T DeepCopy<T>(T value)
+    {
+        return CopyList(value);
+    }
+
     /// <summary>A deep copy (through serialization).</summary>
     public static T CopyList<T>(T list)
     {
