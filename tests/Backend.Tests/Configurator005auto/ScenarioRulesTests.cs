@@ -99,6 +99,27 @@ namespace Backend.Tests.Configurator005auto
             Assert.Equal(typeof(ZonesAnalystClient).GUID, zone.GuidDescriptionForVideoAnalystGuid);
         }
 
+        [Fact]
+        public void TheChannelsStoredScenariosAreListedWithTheirActions()
+        {
+            PluginManager.Instance.RegisterExternalEvent(typeof(GateEvent));
+            var config = ConfigWith(out var channel);
+            channel.EventHandlers[typeof(GateEvent).GUID] = new List<Gardalor.Scenario.ScenarioAction>
+            {
+                new Gardalor.Scenario.ScenarioAction { Action = new Gardalor.Action_.EnableRecAction() },
+                new Gardalor.Scenario.ScenarioAction { Action = new Gardalor.Action_.PauseAction() }
+            };
+
+            var list = new ScenarioListVm(new ChannelGeneralSettings(channel), null, config, null, true, null);
+
+            var gate = Assert.Single(list.Scenarios);
+            Assert.Same(gate, list.SelectedScenario);
+            Assert.Equal("Gate", gate.Name);
+            Assert.Equal(new[] { nameof(Gardalor.Action_.EnableRecAction), nameof(Gardalor.Action_.PauseAction) }, gate.ScenarioActions.Select(a => a.Name));
+            Assert.True(gate.ScenarioActions[0].IsFirstItem);
+            Assert.True(gate.ScenarioActions[1].IsLastItem);
+        }
+
         [Serializable]
         public class ZoneNames
         {
