@@ -362,7 +362,7 @@ namespace Configurator.TabPermissions
             // cameras" name instead of the object's own.
             var rootItem = new EditablePermissionsForChannelsTreeViewModel(rootSecObj, true, _isConfiguring, true, false)
             {
-	            Name = PermissionsEditor.AllObjectsAndCamerasHeader
+	            Name = Localization.Strings.Configurator.PermissionsEditor.AllObjectsAndCamerasHeader
             };
             _root.Children.Add(rootItem);
             rootItem.IsExpanded = true;

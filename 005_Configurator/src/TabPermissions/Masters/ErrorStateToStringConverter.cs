@@ -5,6 +5,9 @@ using Localization.Strings.Configurator;
 
 namespace Configurator.TabPermissions.Masters
 {
+    // The tab's view PermissionsEditor (this namespace) would shadow the strings class.
+    using PermissionsEditor = Localization.Strings.Configurator.PermissionsEditor;
+
     /// <summary>
     /// Maps a group-name validation state to its localized message for display.
     /// </summary>

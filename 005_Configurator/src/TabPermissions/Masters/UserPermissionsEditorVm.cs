@@ -21,6 +21,9 @@ using Configurator.TabPermissions.ActiveDirectory.Views;
 
 namespace Configurator.TabPermissions.Masters
 {
+    // The tab's view PermissionsEditor (this namespace) would shadow the strings class.
+    using PermissionsEditor = Localization.Strings.Configurator.PermissionsEditor;
+
     [View(typeof(UserPermissionsEditorView))]
     internal class UserPermissionsEditorVm : ViewModelWithOkCancelOptions
     {

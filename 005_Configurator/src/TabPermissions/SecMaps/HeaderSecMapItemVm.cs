@@ -5,6 +5,9 @@ using Localization.Strings.Configurator;
 
 namespace Configurator.TabPermissions.SecMaps
 {
+    // The tab's view PermissionsEditor (this namespace) would shadow the strings class.
+    using PermissionsEditor = Localization.Strings.Configurator.PermissionsEditor;
+
     internal class HeaderSecMapItemVm : SecMapItemVm
     {
         private readonly ObservableCollection<SecMapItemVm> _childs;

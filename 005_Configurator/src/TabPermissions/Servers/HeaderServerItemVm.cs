@@ -5,6 +5,9 @@ using Localization.Strings.Configurator;
 
 namespace Configurator.TabPermissions.Servers
 {
+    // The tab's view PermissionsEditor (this namespace) would shadow the strings class.
+    using PermissionsEditor = Localization.Strings.Configurator.PermissionsEditor;
+
     internal class HeaderServerItemVm : ServerItemVm
     {
         private readonly ObservableCollection<ServerItemVm> _childs;

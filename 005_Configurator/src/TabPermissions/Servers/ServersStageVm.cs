@@ -6,6 +6,9 @@ using Localization.Strings.Configurator;
 
 namespace Configurator.TabPermissions.Servers
 {
+    // The tab's view PermissionsEditor (this namespace) would shadow the strings class.
+    using PermissionsEditor = Localization.Strings.Configurator.PermissionsEditor;
+
     internal class ServersStageVm : BaseViewModel, IStage
     {
         public ObservableCollection<ServerItemVm> ServersVm

@@ -6,6 +6,9 @@ using Localization.Strings.Configurator;
 
 namespace Configurator.TabPermissions.SystemTree
 {
+    // The tab's view PermissionsEditor (this namespace) would shadow the strings class.
+    using PermissionsEditor = Localization.Strings.Configurator.PermissionsEditor;
+
     /// <summary>
     /// Builds the system-permission tree for one user group: four headers, each filled with rights
     /// whose getter and setter read and write a single flag on the group.
