@@ -145,7 +145,7 @@ namespace Configurator
                         case VideoStreamFormats.MJpeg:
                             cds.Format = "MJPEG";
                             break;
-                        case VideoStreamFormats.MPEG4Part2:
+                        case VideoStreamFormats.MPEG4_Part2:
                             cds.Format = "MPEG4 Part2";
                             break;
                         case VideoStreamFormats.Null:
