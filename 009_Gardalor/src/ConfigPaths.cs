@@ -20,6 +20,12 @@ internal static class ConfigPaths
         return Path.Combine(GetConfigDirectory(), "ServerId.cfg");
     }
 
+    /// <summary>The images of the system's plans that the configurator saved on this server, a file per image id.</summary>
+    public static string GetPlansImagesDirectory()
+    {
+        return Path.Combine(GetConfigDirectory(), "Plans");
+    }
+
     public static string GetServerSettingsPath()
     {
         return Path.Combine(GetConfigDirectory(), "ServerSettings.cfg");

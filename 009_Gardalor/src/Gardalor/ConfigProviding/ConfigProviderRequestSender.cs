@@ -87,9 +87,11 @@ namespace Gardalor.ConfigProviding
             Send(new SavePlanRequest(ServerUrl, AuthInfo, image, imageId));
         }
 
+        /// <summary>The plan's image, or null when the server has none (it answers an empty image).</summary>
         public byte[] GetPlan(Guid imageId)
         {
-            return (byte[])Send(new GetPlanRequest(ServerUrl, AuthInfo, imageId));
+            var image = (byte[])Send(new GetPlanRequest(ServerUrl, AuthInfo, imageId));
+            return image == null || image.Length == 0 ? null : image;
         }
 
         public void SaveServerIp(Guid serverId, string newHost)
