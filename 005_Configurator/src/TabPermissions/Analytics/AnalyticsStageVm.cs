@@ -59,7 +59,7 @@ namespace Configurator.TabPermissions.Analytics
             // Everything is forbidden first, then checked rows are allowed, so a module with no
             // row stays forbidden.
             _selectedGroup.ForbiddenAnaliticModules.Clear();
-            Dictionary<Guid, AnalyticsPluginOrderDefinition> analyticsDict = null;
+            Dictionary<Guid, PluginDefinition> analyticsDict = null;
             var analyticsDictionary = _analystMapProvider.GetIdPluginDefinitionDictionary();
             // The dictionary is assigned through InvokeIfRequired, so analyticsDict is used only
             // after that call returns.
@@ -91,7 +91,7 @@ namespace Configurator.TabPermissions.Analytics
             {
                 // A module absent from the forbidden list is shown as allowed.
                 var isActive = _selectedGroup.ForbiddenAnaliticModules.Contains(dictPair.Key) == false;
-                var module = new AnalyticsPermissionItemVm(IsReadOnly, true, dictPair.Value.ModuleHeader, dictPair.Key);
+                var module = new AnalyticsPermissionItemVm(IsReadOnly, true, dictPair.Value.PluginName, dictPair.Key);
                 AnalyticsVm.Add(module);
                 // Checked state is set after the row is added to the collection.
                 module.IsChecked = isActive;
