@@ -13,6 +13,24 @@ public static class SettingsSerializer
         return (T)SerializationHelper.Deserialize(bytes);
     }
 
+    /// <summary>A plug-in's settings of one channel, as the configuration keeps them.</summary>
+    public static object DeserializeChannelSettings(byte[] bytes)
+    {
+        return SerializationHelper.Deserialize(bytes);
+    }
+
+    /// <summary>A plug-in's settings common to all channels, as the configuration keeps them.</summary>
+    public static object DeserializeGeneralSettings(byte[] bytes)
+    {
+        return SerializationHelper.Deserialize(bytes);
+    }
+
+    /// <summary>The settings of a file (the bytes of Serialize).</summary>
+    public static T Deserialize<T>(string filePath)
+    {
+        return Deserialize<T>(System.IO.File.ReadAllBytes(filePath));
+    }
+
     /// <summary>The settings, or null when the bytes are not readable.</summary>
     public static object TryDeserialize(byte[] bytes)
     {

@@ -11,7 +11,6 @@ using Configurator.TabPermissions.BotService.ResponseHandlers;
 using Configurator.TabPermissions.Cameras;
 using Configurator.TabPermissions.Masters;
 using Configurator.TabPermissions.SystemTree;
-using DisabledFeaturesInfo;
 using GUISDK.GuiEngine;
 
 namespace Configurator.TabPermissions
@@ -24,7 +23,7 @@ namespace Configurator.TabPermissions
     {
         private readonly IAnalystMapProvider _analystMapProvider;
         private readonly IWindowPresenter _windowPresenter;
-        private readonly ILicenseProvider _disabledFeaturesInfo;
+        private readonly DisabledFeaturesInfo _disabledFeaturesInfo;
         private readonly IUserInteractiveService _userInteractiveService;
         private readonly IBotServiceClient _botServiceClient;
         private readonly IBotUsersStorage _botUsersStorage;
@@ -32,7 +31,7 @@ namespace Configurator.TabPermissions
         private readonly CommonConfig _commonConfig;
 
         public PermissionsViewModelsFactory(CommonConfig commonConfig, IAnalystMapProvider analystMapProvider,
-            IWindowPresenter windowPresenter, ILicenseProvider disabledFeaturesInfo, IUserInteractiveService userInteractiveService,
+            IWindowPresenter windowPresenter, DisabledFeaturesInfo disabledFeaturesInfo, IUserInteractiveService userInteractiveService,
             IBotServiceClient botServiceClient, IBotUsersStorage botUsersStorage, IWaitDialog waitDialog)
         {
             _commonConfig = commonConfig;

@@ -14,12 +14,12 @@ namespace Configurator.TabPermissions
     {
         private readonly CommonConfig _config;
         private readonly SystemRight _systemRightId;
-        private readonly IndicatorDevicesAndLicenseProvider _disabledFeaturesInfo;
+        private readonly DisabledFeaturesInfo _disabledFeaturesInfo;
 
         public ObservableCollection<SystemPermissionsItemVm> GroupsList { get; }
 
         public SystemPermissionsEditorVm(CommonConfig config, SystemRight systemRightId,
-           Guid selectedGroupId, IndicatorDevicesAndLicenseProvider disabledFeaturesInfo, string title) : base(title)
+           Guid selectedGroupId, DisabledFeaturesInfo disabledFeaturesInfo, string title) : base(title)
         {
             _config = config;
             _systemRightId = systemRightId;

@@ -41,8 +41,14 @@ namespace Gardalor.Action_
 
     /// <summary>Starts recording the channel for TimeInterval milliseconds.</summary>
     [Serializable]
+    [System.Runtime.InteropServices.Guid("F7E1824B-A25D-484D-B187-06D4DD81F897")]
     public class EnableRecAction : ServerAction
     {
+        /// <summary>An action of the user's making (the configurator sets its initiator).</summary>
+        public EnableRecAction()
+        {
+        }
+
         public EnableRecAction(RecordInitiatorTypes initiator)
         {
             Initiator = initiator;
@@ -60,8 +66,14 @@ namespace Gardalor.Action_
 
     /// <summary>Stops recording the channel.</summary>
     [Serializable]
+    [System.Runtime.InteropServices.Guid("2EBC32E1-0491-4C0B-B44F-A431076FD24D")]
     public class DisableRecAction : ServerAction
     {
+        /// <summary>An action of the user's making (the configurator sets its initiator).</summary>
+        public DisableRecAction()
+        {
+        }
+
         public DisableRecAction(RecordInitiatorTypes initiator)
         {
             Initiator = initiator;
@@ -77,6 +89,7 @@ namespace Gardalor.Action_
 
     /// <summary>Sends a mail through the mail server of index ServerIndex (of the server's settings), with the event's frame if AttachFrame.</summary>
     [Serializable]
+    [System.Runtime.InteropServices.Guid("D111F5D4-9CA9-4221-9F3A-8DC156EC5592")]
     public class SendEmailAction : ServerAction
     {
         public int ServerIndex { get; set; }
@@ -97,6 +110,7 @@ namespace Gardalor.Action_
 
     /// <summary>Sets the camera's output PortID to Value.</summary>
     [Serializable]
+    [System.Runtime.InteropServices.Guid("53A44B16-37F6-4E61-A117-204A671492E4")]
     public class SetCameraOutputAction : ServerAction
     {
         public int PortID { get; set; }
@@ -111,6 +125,7 @@ namespace Gardalor.Action_
 
     /// <summary>Raises an alarm on the channel.</summary>
     [Serializable]
+    [System.Runtime.InteropServices.Guid("56CC80A6-2A02-4756-8400-954DD2938B47")]
     public class GenerateAlarmAction : ServerAction
     {
         public override string Description

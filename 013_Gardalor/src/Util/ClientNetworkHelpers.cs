@@ -19,7 +19,10 @@ namespace Gardalor.Util
     public enum AddrPointPart
     {
         Ip,
-        Port
+        Port,
+        // The names under which the camera editors ask for the host.
+        Host = Ip,
+        BaseAddress = Ip
     }
 
     public static class AddressExtensions
@@ -116,6 +119,12 @@ namespace Gardalor
 
         /// <summary>Writes the exception to the program's log.</summary>
         public static void WriteRtLog(this Exception exception, string message)
+        {
+            Logger.LogException(exception, message);
+        }
+
+        /// <summary>WriteRtLog under the name the configurator's change detection calls it.</summary>
+        public static void LogMsg(this Exception exception, string message)
         {
             Logger.LogException(exception, message);
         }
