@@ -70,13 +70,6 @@ namespace Gardalor
     }
 }
 
-namespace Gardalor.DecodingSystem
-{
-    internal enum DecodedFrameStatus
-    {
-    }
-}
-
 namespace Gardalor.DirectView.Base
 {
     public interface IDirectViewWindow

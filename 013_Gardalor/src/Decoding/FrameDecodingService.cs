@@ -1,5 +1,6 @@
 using System;
 using Gardalor;
+using Gardalor.DecodingSystem;
 using Gardalor.Frames;
 using Gardalor.Frames.Sound;
 using Gardalor.RealTimeFrameProviding;
@@ -14,6 +15,9 @@ public interface IFrameDecodingService : IService
 {
     /// <summary>A new converter of sound frames; the caller disposes it.</summary>
     SoundFrameConverter CreateSoundFrameConverter();
+
+    /// <summary>A distributor that decodes the stream of the channel on its own thread; the caller disposes it.</summary>
+    CpuAsyncFrameDistributor CreateCpuAsyncDistributor(IRawFramesProvider provider, Gardalor.IpDevices.ChannelStreamTypes streamType, FrameDecodingOutput output);
 }
 
 public class FrameDecodingService : IFrameDecodingService
@@ -21,6 +25,33 @@ public class FrameDecodingService : IFrameDecodingService
     public virtual SoundFrameConverter CreateSoundFrameConverter()
     {
         return new SoundFrameConverter();
+    }
+
+    public CpuAsyncFrameDistributor CreateCpuAsyncDistributor(IRawFramesProvider provider, Gardalor.IpDevices.ChannelStreamTypes streamType, FrameDecodingOutput output)
+    {
+        return new CpuAsyncFrameDistributor(this, provider, streamType, output);
+    }
+
+    /// <summary>
+    /// A frame decoded for the distributors: sound to 16-bit PCM (by the converter), MJPEG pictures to BGR24; null
+    /// for a format that is not decoded here (a service derived from this one decodes more).
+    /// </summary>
+    public virtual IRawFrame DecodeFrame(FrameRef frame, ISoundFrameConverter converter)
+    {
+        RawFrame raw = frame.FrameWrapper.Frame;
+        if (raw is RawSoundFrame)
+        {
+            IReferencedBytes pcm = converter.GetSoundFragment(frame);
+            if (pcm == null)
+                return null;
+            var samples = new short[pcm.Length / 2];
+            Buffer.BlockCopy(pcm.Buffer, pcm.Offset, samples, 0, samples.Length * 2);
+            return new DecodedSoundFrame(samples, raw.TimeStamp);
+        }
+        IReferencedBytes data = raw.UndecodedRefData;
+        if (raw is Gardalor.Frames.Video.RawMJPEGFrame && data != null && data.Length > 0)
+            return DecodedPicture.FromJpeg(data, raw.TimeStamp);
+        return null;
     }
 }
 
