@@ -67,21 +67,6 @@ namespace Gardalor.DecodingSystem
         void DeleteCallback(Action<DecodedFrameStatus, IRawFrame> callback);
     }
 
-    /// <summary>What a consumer asks of the decoding: its id, the pictures it wants, how many at once.</summary>
-    public class FrameDecodingOutput
-    {
-        public FrameDecodingOutput(Guid consumerId, VideoRequiredTypes requiredTypes, int count)
-        {
-            ConsumerId = consumerId;
-            RequiredTypes = requiredTypes;
-            Count = count;
-        }
-
-        public Guid ConsumerId { get; }
-        public VideoRequiredTypes RequiredTypes { get; }
-        public int Count { get; }
-    }
-
     /// <summary>
     /// Attaches a queue to a stream of a channel (IRawFramesProvider), decodes its frames on a worker thread through
     /// the frame decoding service (sound to PCM, MJPEG pictures to BGR24) and calls the subscribers with each.
@@ -204,5 +189,23 @@ namespace Gardalor.DecodingSystem
                 }
             }
         }
+    }
+}
+
+namespace Gardalor
+{
+    /// <summary>What a consumer asks of the decoding: its id, the pictures it wants, how many at once.</summary>
+    public class FrameDecodingOutput
+    {
+        public FrameDecodingOutput(Guid consumerId, VideoRequiredTypes requiredTypes, int count)
+        {
+            ConsumerId = consumerId;
+            RequiredTypes = requiredTypes;
+            Count = count;
+        }
+
+        public Guid ConsumerId { get; }
+        public VideoRequiredTypes RequiredTypes { get; }
+        public int Count { get; }
     }
 }
