@@ -11,6 +11,9 @@ namespace Gardalor
         RawImageData = 1,
 
         /// <summary>The picture converted for display (ConvertedFrame).</summary>
-        Image = 2
+        Image = 2,
+
+        /// <summary>One picture at a time as RGB24 (the analysis plug-ins' settings).</summary>
+        OneRgb24 = 4
     }
 }

@@ -19,6 +19,7 @@ namespace Localization.Strings.Configurator
         public static string InteractiveSearchSettings => LocalizationManager.Instance.Translate("Configurator.ChannelTab.InteractiveSearchSettings");
         public static string LoadConfig => LocalizationManager.Instance.Translate("Configurator.ChannelTab.LoadConfig");
         public static string MotionDetectorMustBeActive => LocalizationManager.Instance.Translate("Configurator.ChannelTab.MotionDetectorMustBeActive");
+        public static string PerspectiveMustBeActive => LocalizationManager.Instance.Translate("Configurator.ChannelTab.PerspectiveMustBeActive");
         public static string OpenChannelsState => LocalizationManager.Instance.Translate("Configurator.ChannelTab.OpenChannelsState");
         public static string PerspectiveSettings => LocalizationManager.Instance.Translate("Configurator.ChannelTab.PerspectiveSettings");
         public static string SaveConfig => LocalizationManager.Instance.Translate("Configurator.ChannelTab.SaveConfig");

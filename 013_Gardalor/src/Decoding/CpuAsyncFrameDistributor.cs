@@ -207,5 +207,13 @@ namespace Gardalor
         public Guid ConsumerId { get; }
         public VideoRequiredTypes RequiredTypes { get; }
         public int Count { get; }
+
+        /// <summary>What the decoder of the RGB pictures is told besides the frames.</summary>
+        public RgbDecodingDescription RgbDescr { get; } = new RgbDecodingDescription();
+    }
+
+    public class RgbDecodingDescription
+    {
+        public Gardalor.DecodingProviding.AdditionalDecodingInfo AdditionalDecodingInfo { get; set; }
     }
 }

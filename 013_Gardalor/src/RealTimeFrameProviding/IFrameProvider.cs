@@ -78,6 +78,9 @@ namespace Gardalor.IpDevices
         Alternative = AlternativeVideo,
         /// <summary>The alternative video stream under the name the configurator's plans give it.</summary>
         Alt = AlternativeVideo,
+        /// <summary>The streams under the names the analytics tab gives them.</summary>
+        FirstStream = MainVideo,
+        SecondStream = AlternativeVideo,
         /// <summary>The stream of a camera's own analytics scenarios (it carries the control port on such cameras).</summary>
         SupercameraScenariosSubStream = 512,
         /// <summary>The names that the configurator's connection log gives the streams.</summary>

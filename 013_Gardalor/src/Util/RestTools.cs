@@ -23,4 +23,13 @@ namespace Gardalor
             Logger.LogException(exception, string.IsNullOrEmpty(comment) ? "Crash report" : comment);
         }
     }
+
+    /// <summary>An exception that ends what a view was doing: written to the program's log.</summary>
+    public static class LoggedExceptions
+    {
+        public static void ProcessFatal(System.Exception exception, string message)
+        {
+            Logger.LogException(exception, message);
+        }
+    }
 }

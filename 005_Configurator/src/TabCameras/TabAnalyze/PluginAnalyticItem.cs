@@ -13,6 +13,7 @@ using Configurator.Common;
 using Configurator.TabCameras.CommonConfigLogic;
 using MelneDorSDK;
 using Localization.Strings;
+using Strings = Localization.Strings;
 namespace Configurator.TabCameras.TabAnalyze
 {
   internal class PluginAnalyticItem : AnalyticItem
