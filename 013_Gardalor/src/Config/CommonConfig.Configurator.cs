@@ -361,7 +361,13 @@ namespace Gardalor.Config
         /// <summary>The address of the server's requests: http://ip:port/.</summary>
         public string GetServerUrl()
         {
-            return "http://" + Ip + ":" + Port + "/";
+            return GetServerUrlFromIpAndPort(Ip, Port);
+        }
+
+        /// <summary>The address of the requests of a server at ip and port: http://ip:port/.</summary>
+        public static string GetServerUrlFromIpAndPort(string ip, int port)
+        {
+            return "http://" + ip + ":" + port + "/";
         }
     }
 

@@ -135,7 +135,8 @@ namespace Gardalor.Config
     {
         Demo,
         Standard,
-        Pro
+        Pro,
+        Ultimate
     }
 
     public partial class LicParams

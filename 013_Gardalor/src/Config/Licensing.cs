@@ -23,6 +23,22 @@ namespace Gardalor.Config
 
         /// <summary>The language of the licence, a culture name (e.g. "en-US"); null when the licence names none.</summary>
         public string Language { get; set; }
+
+        /// <summary>Whether the licence ends (it names an end, TimeLimit).</summary>
+        public bool IsTimeLimited => TimeLimit.HasValue;
+
+        /// <summary>Whether the licence limits the clients connected at once (to MaxClients).</summary>
+        public bool IsMaxClientsLimited { get; set; }
+
+        public int MaxClients { get; set; }
+
+        /// <summary>Whether the licence limits the face recognition database (to MaxFaceRecognDatabaseSize faces).</summary>
+        public bool IsFaceRecognDatabaseLimited { get; set; }
+
+        public int MaxFaceRecognDatabaseSize { get; set; }
+
+        /// <summary>Whether the licence allows the video wall.</summary>
+        public bool VideowallEnabled { get; set; }
     }
 
     /// <summary>The language of a licence for the user.</summary>
@@ -101,6 +117,9 @@ namespace Gardalor.Config
 
         /// <summary>True while there is no licence key (the default key): the rights that need one are not offered.</summary>
         bool HardwareKeyIsDefault();
+
+        /// <summary>True where the licence offers no archive replication between servers.</summary>
+        bool IsArchiveReplicationDisabled();
     }
 
     /// <summary>An archive drive of the server's settings.</summary>

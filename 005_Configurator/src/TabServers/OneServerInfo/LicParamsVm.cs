@@ -373,7 +373,7 @@ namespace Configurator.TabServers.OneServerInfo
 			// Any result other than Success, including cancel, leaves the button and key
 			// untouched.
 			var execResult = LicenseInstallerConstructor.CreateAndStart(_secServer.Ip, _secServer.Port, authInfo);
-			if (execResult != ProcessExecutionResult.Success)
+			if (execResult != LicenseInstallationStatus.Succeeded)
 			{
 				return;
 			}

@@ -31,7 +31,7 @@ namespace Configurator.TabServers.OneServerInfo
         private readonly bool _applyChangeReplcationServerState;
         private readonly IAdvancedConfigProvider _configProvider;
         private readonly ConfiguratorServerInfo _configuratorServerInfo;
-        private readonly DisabledFeaturesInfo _disabledFeaturesInfo;
+        private readonly IDisabledFeaturesInfo _disabledFeaturesInfo;
         private readonly IWaitDialog _waitDialog;
         private readonly IWindowPresenter _windowPresenter;
         private readonly ServerStatusValidator _serverStatusValidator = new ServerStatusValidator();
@@ -89,7 +89,7 @@ namespace Configurator.TabServers.OneServerInfo
             private set { NotifyPropertySet(() => ConnectedServerInfoVm, value); }
         }
 
-        public ServerInfoViewModel(ServerInfo serverInfo, ServerItemVm serverItemVm, IUserInteractiveService userInteractiveService, ConfiguratorServerInfo configuratorServerInfo, Gardalor.Config.CommonConfig config, DisabledFeaturesInfo disabledFeaturesInfo, IWaitDialog waitDialog, IWindowPresenter windowPresenter, IServerOperationsExecutor serverOperationsExecutor, IAdvancedConfigProvider advancedConfigProvider, IServersViewModelsFactory serversViewModelsFactory)
+        public ServerInfoViewModel(ServerInfo serverInfo, ServerItemVm serverItemVm, IUserInteractiveService userInteractiveService, ConfiguratorServerInfo configuratorServerInfo, Gardalor.Config.CommonConfig config, IDisabledFeaturesInfo disabledFeaturesInfo, IWaitDialog waitDialog, IWindowPresenter windowPresenter, IServerOperationsExecutor serverOperationsExecutor, IAdvancedConfigProvider advancedConfigProvider, IServersViewModelsFactory serversViewModelsFactory)
         {
             ServerItemVm = serverItemVm;
             UserInteractiveService = userInteractiveService;

@@ -59,6 +59,14 @@ namespace Gardalor.ClientServer
         public int MemoryLoadPercent { get; set; }
     }
 
+    /// <summary>The editions of the server's product.</summary>
+    public enum MelneDorEditions
+    {
+        Standard,
+        EditionLt,
+        EditionLt1
+    }
+
     /// <summary>What a client learns of a server: its identity, state, licence, configuration and archive.</summary>
     [Serializable]
     public class ServerInfo
@@ -68,6 +76,8 @@ namespace Gardalor.ClientServer
         public int ServerPort { get; set; }
         public string ServerVersion { get; set; }
         public LtvGorizontEdition LtvGorizontEdition { get; set; }
+        /// <summary>The edition of the server's product; the Lt editions keep the server's port.</summary>
+        public MelneDorEditions MelneDorEdition { get; set; }
         public bool IsClientAutoUpdateEnabled { get; set; }
         public string ClientUpdateVersion { get; set; }
         public string IpDevicePackVersion { get; set; }
@@ -226,6 +236,11 @@ namespace Gardalor.ClientServer
         }
 
         public bool HardwareKeyIsDefault()
+        {
+            return ServerContext.LicenseParameters == null;
+        }
+
+        public bool IsArchiveReplicationDisabled()
         {
             return ServerContext.LicenseParameters == null;
         }
