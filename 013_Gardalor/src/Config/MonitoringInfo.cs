@@ -19,5 +19,8 @@ namespace Gardalor.Config
         public string MonitoringUserName { get; set; }
 
         public string MonitoringPass { get; set; }
+
+        /// <summary>How often the servers push their state to the monitoring service, in ms.</summary>
+        public int MonitoringPushIntervalMs { get; set; }
     }
 }

@@ -14,6 +14,7 @@ using Configurator.Common;
 using Configurator.Monitoring;
 using GUISDK.GuiEngine;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabServers.Monitoring
 {
@@ -295,7 +296,7 @@ namespace Configurator.TabServers.Monitoring
 		{
 			var monitoringUrlHost = UrlHelper.GetHostFromUrl(_monitoringUrl);
 			var monitoringUrlPort = UrlHelper.GetPortFromUrl(_monitoringUrl, 8889);
-			return MonitoringHelper.GetWebApiUrl(monitoringUrlHost, monitoringUrlPort);
+			return Gardalor.ServerAddressBuilder.GetCloudUrl(monitoringUrlHost, monitoringUrlPort);
 		}
 
 		private string GetPassHash()

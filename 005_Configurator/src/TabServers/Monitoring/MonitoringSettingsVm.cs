@@ -207,7 +207,7 @@ namespace Configurator.TabServers.Monitoring
 			{
 				bool isChecked = _monitoringInfo.ServerForMonitoring.Any((Guid a) => a == server.Id);
 				string header = $"{server.Name}";
-				ServerItemVm serverItemVm = new ServerItemVm(allowModifyLeft: false, allowModifyRight: true, header, server)
+				ServerItemVm serverItemVm = new ServerItemVm(isReadOnly: false, isEnabled: true, header, server)
 				{
 					IsChecked = isChecked
 				};
@@ -296,7 +296,7 @@ namespace Configurator.TabServers.Monitoring
 					return;
 				}
 				_waitDialog.Close();
-				WindowPresenterOptions options = new WindowPresenterOptions(includeButtonsPanel: false, WindowBottomButtons.None, showOkCancelButtons: false);
+				WindowPresenterOptions options = new WindowPresenterOptions(modal: false, WindowBottomButtons.None, saveWindowPlacement: false);
 				_windowPresenter.ShowOkCancel(model, options);
 			}
 			catch (Exception ex)
