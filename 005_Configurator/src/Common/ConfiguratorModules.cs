@@ -74,7 +74,7 @@ namespace Gardalor.SelfDiagnostics.Handler
     /// The configurator's self-diagnostics: the client's issues, and the older screens' registration of themselves as
     /// issue detectors. The last one made answers GetIssuesForUrl.
     /// </summary>
-    internal class ConfiguratorSelfDiagnostics : ClientSelfDiagnostics
+    internal partial class ConfiguratorSelfDiagnostics : ClientSelfDiagnostics
     {
         private static ConfiguratorSelfDiagnostics _current;
         private object _registered;

@@ -5,6 +5,7 @@ using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.GUI;
+using Gardalor.SelfDiagnostics.Handler;
 using Configurator.Common;
 using Configurator.SettingsValidator.TabServers;
 using Configurator.TabServers.ListServers;
