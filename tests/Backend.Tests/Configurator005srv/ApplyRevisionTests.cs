@@ -1,3 +1,4 @@
+using Gardalor;
 using System;
 using Backend.Tests.ClientServer009;
 using Gardalor.ClientServer;
@@ -19,10 +20,12 @@ namespace Backend.Tests.Configurator005srv
         {
             using (var server = new TestServer())
             {
+                server.States.State = ServerStates.Started;   // past its licence check: the whole config needs it
                 var storage = new MemoryStorage(server);
                 server.Services[typeof(ISingleServerConfigReader)] = storage;
                 server.Services[typeof(IServerConfigWriter)] = storage;
                 server.Config.RevId = Guid.NewGuid();
+                server.States.State = Gardalor.ServerStates.Started;   // past its licence check: the whole config needs it
                 var sender = new ConfigProviderRequestSender(server.Url, TestServer.Credentials(TestServer.SuperUser, TestServer.SuperPassword), 10000);
                 var config = sender.GetFullConfig();
                 var applied = config.RevId;
