@@ -1,11 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Gardalor;
 using Strings = Localization.Strings;
 
 /// <summary>
-/// Registers the heat maps with the host: so far the plans' field-of-view picture provider (the analyst, its live
-/// visualiser and the report join as they come into the build), and keeps the host for the plug-in (PluginContext).
+/// Registers the heat maps with the host: the analyst (with its settings window), its events, its live visualiser and
+/// the plans' field-of-view picture provider, and keeps the host for the plug-in (PluginContext).
 /// </summary>
 [Guid("EDF48EE0-78B0-45C0-93A0-98E739996124")]
 public class HeatMapsPlugin : IPlugin
@@ -30,6 +31,10 @@ public class HeatMapsPlugin : IPlugin
     {
         PluginContext.Host = host;
         PluginContext.AppInfo = host.GetAppInfo();
+        host.RegisterAnalyst(typeof(HeatMapPlugin));
+        host.RegisterExternalEvent(typeof(HeatMaps.HeatMapShowOnScreenEvent));
+        host.RegisterExternalEvent(typeof(HeatMaps.Logic.HeatMapDbDumpEvent));
+        host.RegisterRTVisualizer(typeof(HeatMapVisualizer), new List<Guid> { typeof(HeatMapPlugin).GUID });
         host.RegisterCameraFieldOfViewPictureProvider(typeof(HeatMapFieldOfViewPictureProvider));
     }
 }
