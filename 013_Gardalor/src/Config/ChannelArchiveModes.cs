@@ -7,8 +7,6 @@ namespace Gardalor.Config
         MdOn,
         Manual,
         Schedule,
-        /// <summary>The configurator's name of Schedule.</summary>
-        BySchedule = Schedule,
         /// <summary>No common mode (the configurator's edit of several channels with different modes); never stored.</summary>
         Undefined = -1
     }

@@ -178,7 +178,7 @@ namespace Configurator.TabCameras.CommonConfigLogic
 
         public int GetCountOfChannelsWithSoundRecIsActive() => Count(this._secChannel.IsSoundRecOn);
 
-        public int GetCountOfChannelsWithArchiveTypeBySchedule() => Count(this._secChannel.ArchiveMode == ChannelArchiveModes.BySchedule);
+        public int GetCountOfChannelsWithArchiveTypeBySchedule() => Count(this._secChannel.ArchiveMode == ChannelArchiveModes.Schedule);
 
         public int GetCountOfChannelsWithRecordSpeedIsActive() => Count(this._secChannel.ArcRecTempEnabled);
 

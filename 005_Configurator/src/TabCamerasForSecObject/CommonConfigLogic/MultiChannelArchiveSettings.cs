@@ -151,7 +151,7 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
 
         public int GetCountOfChannelsWithArchiveTypeBySchedule()
         {
-            return _secChannels.Count(secChannel => secChannel.ArchiveEnabled && secChannel.ArchiveMode == ChannelArchiveModes.BySchedule);
+            return _secChannels.Count(secChannel => secChannel.ArchiveEnabled && secChannel.ArchiveMode == ChannelArchiveModes.Schedule);
         }
 
         public int GetCountOfChannelsWithRecordSpeedIsActive()

@@ -31,7 +31,7 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
         public bool IsArchiveModeBySchedule(SecChannel secChannel)
         {
             return IsArchiveEnabledAndActive(secChannel)
-                && secChannel.ArchiveMode == ChannelArchiveModes.BySchedule;
+                && secChannel.ArchiveMode == ChannelArchiveModes.Schedule;
         }
 
         public bool IsAltStreamForArchiveEnabled(SecChannel secChannel)
