@@ -25,7 +25,6 @@ namespace Backend.Tests.Configurator005srv
                 server.Services[typeof(ISingleServerConfigReader)] = storage;
                 server.Services[typeof(IServerConfigWriter)] = storage;
                 server.Config.RevId = Guid.NewGuid();
-                server.States.State = Gardalor.ServerStates.Started;   // past its licence check: the whole config needs it
                 var sender = new ConfigProviderRequestSender(server.Url, TestServer.Credentials(TestServer.SuperUser, TestServer.SuperPassword), 10000);
                 var config = sender.GetFullConfig();
                 var applied = config.RevId;
