@@ -4,6 +4,7 @@ using Gardalor.Action_;
 using Gardalor.Config;
 using Gardalor.Config.ConfigProviding;
 using Gardalor.GUI.Authentication;
+using Gardalor.GUI.DecodedVideo;
 using Gardalor.RealTimeFrameProviding;
 using Configurator.Common;
 using Configurator.SettingsValidator;
