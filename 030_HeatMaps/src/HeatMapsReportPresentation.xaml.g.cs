@@ -2,6 +2,7 @@
 
 using HeatMaps.GUI.Report;
 using HeatMaps.Logic;
+using GUISDK.Controls;
 
 /// <summary>
 /// HeatMapsReportView
@@ -154,14 +155,14 @@ internal class HeatMapsReportView : System.Windows.Controls.UserControl, System.
     
     private bool _contentLoaded;
 
-    public HeatMapsReportView(HeatMapsReportViewModel viewModel) {
+    public HeatMapsReportView(HeatMapsReportPresentationViewModel viewModel) {
         PluginConfigStore.ConfigReader = viewModel.PluginsConfigReader;
         InitializeComponent();
         this.DataContext = viewModel;
         viewModel.SelectionReset += HideSelection;
     }
 
-    public void ApplySettings(HeatMapsReportSettingsViewModel settings) {
+    public void OnSettingsChanged(HeatMapsReportSettingsViewModel settings) {
         BlueGreenYellowRedMenuItem.IsChecked = settings.ColorLegendType == ImageColorScheme.BlueGreenYellowRed;
         BlueRedMenuItem.IsChecked = settings.ColorLegendType == ImageColorScheme.BlueRed;
         VioletYellowMenuItem.IsChecked = settings.ColorLegendType == ImageColorScheme.VioletYellow;
@@ -173,6 +174,12 @@ internal class HeatMapsReportView : System.Windows.Controls.UserControl, System.
         ExponentialScaleMenuItem.IsChecked = settings.ScaleType == Scale.Exponential;
     }
 
+    /// <summary>Shows the built map, with no selection left from the previous one.</summary>
+    public void ShowHeatMap() {
+        HideSelection();
+        ImageBorder.Visibility = System.Windows.Visibility.Visible;
+    }
+
     public System.Windows.Controls.UserControl View {
         get {
             return this;
@@ -182,7 +189,7 @@ internal class HeatMapsReportView : System.Windows.Controls.UserControl, System.
     private void HeatMapImage_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e) {
         _isSelecting = false;
         System.Windows.Point position = e.GetPosition(HeatMapImage);
-        HeatMapsReportViewModel viewModel = (HeatMapsReportViewModel)this.DataContext;
+        HeatMapsReportPresentationViewModel viewModel = (HeatMapsReportPresentationViewModel)this.DataContext;
         if (position.X == _selectionStart.X && position.Y == _selectionStart.Y) {
             ValueText.Text = (viewModel.GetPointValue(position.X / HeatMapImage.ActualWidth, position.Y / HeatMapImage.ActualHeight) * 100d).ToString("0") + "%";
         } else {
@@ -218,7 +225,7 @@ internal class HeatMapsReportView : System.Windows.Controls.UserControl, System.
     }
 
     private void ColorSchemeMenuItem_Checked(object sender, System.Windows.RoutedEventArgs e) {
-        HeatMapsReportViewModel viewModel = this.DataContext as HeatMapsReportViewModel;
+        HeatMapsReportPresentationViewModel viewModel = this.DataContext as HeatMapsReportPresentationViewModel;
         if (viewModel == null) {
             return;
         }
@@ -236,7 +243,7 @@ internal class HeatMapsReportView : System.Windows.Controls.UserControl, System.
     }
 
     private void OpacityMenuItem_Checked(object sender, System.Windows.RoutedEventArgs e) {
-        HeatMapsReportViewModel viewModel = this.DataContext as HeatMapsReportViewModel;
+        HeatMapsReportPresentationViewModel viewModel = this.DataContext as HeatMapsReportPresentationViewModel;
         if (viewModel == null) {
             return;
         }
@@ -254,7 +261,7 @@ internal class HeatMapsReportView : System.Windows.Controls.UserControl, System.
     }
 
     private void ScaleMenuItem_Checked(object sender, System.Windows.RoutedEventArgs e) {
-        HeatMapsReportViewModel viewModel = this.DataContext as HeatMapsReportViewModel;
+        HeatMapsReportPresentationViewModel viewModel = this.DataContext as HeatMapsReportPresentationViewModel;
         if (viewModel == null) {
             return;
         }

@@ -25,7 +25,15 @@ namespace GUISDK.Reports
 
         public abstract Guid PluginId { get; }
 
-        public abstract string ButtonReportText { get; }
+        /// <summary>The report's button text; by default the translated name of its ReportLocalizedName attribute.</summary>
+        public virtual string ButtonReportText
+        {
+            get
+            {
+                var name = (ReportLocalizedNameAttribute) Attribute.GetCustomAttribute(GetType(), typeof(ReportLocalizedNameAttribute));
+                return name == null ? string.Empty : Localization.LocalizationManager.Instance.Translate(name.Value);
+            }
+        }
 
         public event Action SuccesCompleted;
 

@@ -9,6 +9,7 @@ using Gardalor.GUI.Reports;
 using Localization;
 using GUISDK;
 using GUISDK.Reports;
+using Strings = Localization.Strings;
 
 #nullable disable
 namespace HeatMaps.GUI.Report
