@@ -118,10 +118,10 @@ namespace HeatMaps.GUI.Report
             set { ChangeStyle(s => s.ScaleType = value); }
         }
 
+        /// <summary>Drops the shown map; called from the report's building thread.</summary>
         public void ClearPreviousReport()
         {
             HeatMapImage = null;
-            SelectionReset?.Invoke();
         }
 
         /// <summary>Shows the new report: the channel shown stays if it is still in it, else the first one.</summary>
