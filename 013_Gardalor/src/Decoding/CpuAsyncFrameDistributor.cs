@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Drawing.Imaging;
-using System.IO;
 using System.Threading;
 using CommonTools.DataQueue;
 using Gardalor.Frames;
@@ -167,28 +164,6 @@ namespace Gardalor.DecodingSystem
         public BlockedFrameId FrameId => new BlockedFrameId { SequenceNumber = Image.Data };
         public BlockedFrameDataType FrameDataType => new BlockedFrameDataType { BitsPerPixel = Image.BitsPerPixel };
 
-        /// <summary>A JPEG picture as BGR24.</summary>
-        public static DecodedPicture FromJpeg(IReferencedBytes bytes, DateTime timestamp)
-        {
-            using (var stream = new MemoryStream(bytes.Buffer, bytes.Offset, bytes.Length, false))
-            using (var source = new Bitmap(stream))
-            using (var bitmap = source.Clone(new Rectangle(0, 0, source.Width, source.Height), PixelFormat.Format24bppRgb))
-            {
-                var data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
-                try
-                {
-                    int stride = bitmap.Width * 3;
-                    var pixels = new byte[stride * bitmap.Height];
-                    for (int y = 0; y < bitmap.Height; y++)
-                        System.Runtime.InteropServices.Marshal.Copy(data.Scan0 + y * data.Stride, pixels, y * stride, stride);
-                    return new DecodedPicture(new ImageData(bitmap.Width, bitmap.Height, pixels, timestamp, 24, stride));
-                }
-                finally
-                {
-                    bitmap.UnlockBits(data);
-                }
-            }
-        }
     }
 }
 

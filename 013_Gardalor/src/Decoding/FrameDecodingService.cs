@@ -1,4 +1,7 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using Gardalor;
 using Gardalor.DecodingSystem;
 using Gardalor.Frames;
@@ -50,8 +53,31 @@ public class FrameDecodingService : IFrameDecodingService
         }
         IReferencedBytes data = raw.UndecodedRefData;
         if (raw is Gardalor.Frames.Video.RawMJPEGFrame && data != null && data.Length > 0)
-            return DecodedPicture.FromJpeg(data, raw.TimeStamp);
+            return new DecodedPicture(DecodeJpeg(data, raw.TimeStamp));
         return null;
+    }
+
+    /// <summary>A JPEG picture as BGR24.</summary>
+    public static ImageData DecodeJpeg(IReferencedBytes bytes, DateTime timestamp)
+    {
+        using (var stream = new MemoryStream(bytes.Buffer, bytes.Offset, bytes.Length, false))
+        using (var source = new Bitmap(stream))
+        using (var bitmap = source.Clone(new Rectangle(0, 0, source.Width, source.Height), PixelFormat.Format24bppRgb))
+        {
+            var data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+            try
+            {
+                int stride = bitmap.Width * 3;
+                var pixels = new byte[stride * bitmap.Height];
+                for (int y = 0; y < bitmap.Height; y++)
+                    System.Runtime.InteropServices.Marshal.Copy(data.Scan0 + y * data.Stride, pixels, y * stride, stride);
+                return new ImageData(bitmap.Width, bitmap.Height, pixels, timestamp, 24, stride);
+            }
+            finally
+            {
+                bitmap.UnlockBits(data);
+            }
+        }
     }
 }
 

@@ -401,7 +401,7 @@ public class CpuSyncDistributor : IDisposable
         if (bytes == null || bytes.Length == 0)
             return null;
         if (frame is Gardalor.Frames.Video.RawMJPEGFrame)
-            return DecodeJpeg(bytes, frame.TimeStamp);
+            return FrameDecodingService.DecodeJpeg(bytes, frame.TimeStamp);
         var format = frame is Gardalor.Frames.Video.RawH264Frame ? FrameEncodingFormats.H264_I
             : frame is Gardalor.Frames.Video.RawMPEG4Frame ? FrameEncodingFormats.MPEG4_I : FrameEncodingFormats.Undefined;
         if (format == FrameEncodingFormats.Undefined)
@@ -422,29 +422,6 @@ public class CpuSyncDistributor : IDisposable
         if (converted.Data == null || converted.AlignedWidth == 0)
             return null;
         return new ImageData(converted.AlignedWidth, converted.AlignedHeight, converted.Data, frame.TimeStamp, 24, converted.AlignedWidth * 3);
-    }
-
-    /// <summary>A JPEG picture as BGR24.</summary>
-    internal static ImageData DecodeJpeg(IReferencedBytes bytes, DateTime timestamp)
-    {
-        using (var stream = new MemoryStream(bytes.Buffer, bytes.Offset, bytes.Length, false))
-        using (var source = new Bitmap(stream))
-        using (var bitmap = source.Clone(new Rectangle(0, 0, source.Width, source.Height), PixelFormat.Format24bppRgb))
-        {
-            var data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
-            try
-            {
-                int stride = bitmap.Width * 3;
-                var pixels = new byte[stride * bitmap.Height];
-                for (int y = 0; y < bitmap.Height; y++)
-                    System.Runtime.InteropServices.Marshal.Copy(data.Scan0 + y * data.Stride, pixels, y * stride, stride);
-                return new ImageData(bitmap.Width, bitmap.Height, pixels, timestamp, 24, stride);
-            }
-            finally
-            {
-                bitmap.UnlockBits(data);
-            }
-        }
     }
 
     public void Stop() => _sink.IsStopped = true;
