@@ -15,6 +15,16 @@ namespace Configurator
         {
             Logger.LogException(exception, message);
         }
+
+        public static void LogError(Exception exception, string message)
+        {
+            Logger.LogError(exception, message);
+        }
+
+        public static void LogError(string message)
+        {
+            Logger.LogError(message);
+        }
     }
 }
 

@@ -36,7 +36,7 @@ namespace Configurator.TabCameras
         private readonly IWindowPresenter _windowPresenter;
         private readonly IRtChannelsProvider _rtChannelsProvider;
         private readonly IFrameDecodingService _frameDecodingService;
-        private readonly IDisabledFeaturesInfo _disabledFeaturesInfo;
+        private readonly DisabledFeaturesInfo _disabledFeaturesInfo;
         private readonly IUserInteractiveService _userInteractiveService;
         private readonly IChannelsConfigReader _channelsConfigReader;
         /// <summary>
@@ -85,7 +85,7 @@ namespace Configurator.TabCameras
             _isFakeConnect = isFakeConnect;
             _rtChannelsProvider = rtChannelsProvider;
             _frameDecodingService = frameDecodingService;
-            _disabledFeaturesInfo = disabledFeaturesInfo;
+            _disabledFeaturesInfo = (DisabledFeaturesInfo)disabledFeaturesInfo;
             _userInteractiveService = userInteractiveService;
             _configuratorServerInfo = configuratorServerInfo;
             _channelsConfigReader = channelsConfigReader;
@@ -174,8 +174,8 @@ namespace Configurator.TabCameras
             BasicCameraSettingsVm basicCameraSettingsVm,
             IDeviceInfoProvider deviceInfoProvider)
         {
-            return new ConnectionSettingsVm(deviceInfoProvider,
-                channelSettings.ChannelConnectionSettings,
+            return new ConnectionSettingsVm((DeviceInfoProvider)deviceInfoProvider,
+                (ChannelConnectionSettings)channelSettings.ChannelConnectionSettings,
                 channelSettings.ChannelToServersBinding,
                 basicCameraSettingsVm,
                 this);
@@ -213,7 +213,7 @@ namespace Configurator.TabCameras
             return new ObjectInfoVm(
                 _commonConfig,
                 secObj,
-                channelDeviceInfoProvider,
+                (DeviceInfoProvider)channelDeviceInfoProvider,
                 _analystMapProvider,
                 accessProvider,
                 _windowPresenter,
@@ -266,7 +266,7 @@ namespace Configurator.TabCameras
         {
             return new WasherSettingsVm(
                 deviceInfoProvider,
-                channelConnectionSettings.CameraFeaturesSettings,
+                (CameraFeaturesSettings)channelConnectionSettings.CameraFeaturesSettings,
                 _windowPresenter,
                 basicCameraSettingsVm);
         }
@@ -276,10 +276,10 @@ namespace Configurator.TabCameras
             BasicCameraSettingsVm basicCameraSettingsVm)
         {
             return new IoSettingsVm(deviceInfoProvider,
-                channelConnectionSettings.CameraFeaturesSettings,
+                (CameraFeaturesSettings)channelConnectionSettings.CameraFeaturesSettings,
                 _rtChannelsProvider,
                 _windowPresenter,
-                channelConnectionSettings,
+                (ChannelConnectionSettings)channelConnectionSettings,
                 basicCameraSettingsVm);
         }
 
@@ -288,7 +288,7 @@ namespace Configurator.TabCameras
             BasicCameraSettingsVm basicCameraSettingsVm)
         {
             return new PtzSettingsVm(deviceInfoProvider,
-                channelConnectionSettings.CameraFeaturesSettings,
+                (CameraFeaturesSettings)channelConnectionSettings.CameraFeaturesSettings,
                 _frameDecodingService,
                 basicCameraSettingsVm,
                 _windowPresenter);
@@ -299,7 +299,7 @@ namespace Configurator.TabCameras
             BasicCameraSettingsVm basicCameraSettingsVm)
         {
             return new SoundSettingsVm(deviceInfoProvider,
-                channelConnectionSettings.CameraFeaturesSettings,
+                (CameraFeaturesSettings)channelConnectionSettings.CameraFeaturesSettings,
                 _frameDecodingService,
                 _serverForChannelResolver,
                 _rtChannelsProvider,
@@ -317,7 +317,7 @@ namespace Configurator.TabCameras
         {
             return new MainChannelSettingsVm(
                 deviceInfoProvider,
-                channelConnectionSettings,
+                (ChannelConnectionSettings)channelConnectionSettings,
                 new NetworkPortAvailabilityCheckerFactory(),
                 new NetworkPortsDescriptionsProvider(),
                 channelToServersBinding,

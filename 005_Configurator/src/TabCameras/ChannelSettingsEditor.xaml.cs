@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using Gardalor.Config;
 using GUISDK.Helpers;
 using Localization.Strings;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabCameras
 {

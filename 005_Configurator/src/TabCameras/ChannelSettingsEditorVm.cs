@@ -133,7 +133,7 @@ namespace Configurator.TabCameras
             ICamerasViewModelsFactory camerasViewModelsFactory,
             IPermissionsToOneChannelSettings permissionsToOneChannelSettings,
             IDeviceInfoProvider deviceInfoProvider,
-            IDisabledFeaturesInfo disabledFeaturesInfo,
+            DisabledFeaturesInfo disabledFeaturesInfo,
             string channelsCountInfoText = null)
         {
             _cmnConf = commonConfig;
@@ -430,7 +430,7 @@ namespace Configurator.TabCameras
                 ChannelConnectionTestingVm?.ClearPreview();
                 ChannelConnectionTestingVm?.RefreshFieldsFromSecChannel(true);
             }
-            _testingValidator?.UpdateValidationObject(_channelSettings.IsDisabled == true ? ChannelConnectionTestStatus.Disabled : ChannelConnectionTestStatus.NotTested);
+            _testingValidator?.UpdateValidationObject(_channelSettings.IsDisabled == true ? ChannelConnectionTestStatus.Disabled : ChannelConnectionTestStatus.NotYetRun);
         }
 
         private void ChannelDisabledValidatorOnValidationStatusChanged(ValidationResult validationResult)

@@ -30,6 +30,9 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using ChannelsConfigEditorStrings = Localization.Strings.Configurator.ChannelsConfigEditor;
 using ChannelTabStrings = Localization.Strings.Configurator.ChannelTab;
+using ConfiguratorExecutionProtocol = Configurator.Common.ConfiguratorUsageLogging;
+using McLogger = Configurator.LogManager;
+using NodeExpander = System.Windows.Controls.Primitives.ToggleButton;
 
 namespace Configurator.TabCameras
 {
@@ -55,7 +58,7 @@ namespace Configurator.TabCameras
 
 		public event Action<Guid> ConfigureArchiveExecuted;
 
-		private DeviceInfoProvider _deviceInfoProvider;
+		private IDeviceInfoProvider _deviceInfoProvider;
 		private IChannelsTestingStatusStorage _channelsTestingStatusStorage;
 		private IChannelServerProvider _channelServerProvider;
 		private ICamerasViewModelsFactory _viewModelsFactory;
@@ -94,7 +97,7 @@ namespace Configurator.TabCameras
 
         public IMcLogger LoggerInstance => McLogger.GetLogger("Configurator");
 
-        internal void Initialize(ICamerasViewModelsFactory camerasViewModelsFactory, ConfiguratorServerInfo configuratorServerInfo, CommonConfig commonConfig, bool isFakeConnect, DisabledFeaturesInfo disabledFeaturesInfo, IChannelsTestingStatusStorage channelsTestingStatusStorage, IChannelServerProvider channelServerProvider, DeviceInfoProvider deviceInfoProvider)
+        internal void Initialize(ICamerasViewModelsFactory camerasViewModelsFactory, ConfiguratorServerInfo configuratorServerInfo, CommonConfig commonConfig, bool isFakeConnect, DisabledFeaturesInfo disabledFeaturesInfo, IChannelsTestingStatusStorage channelsTestingStatusStorage, IChannelServerProvider channelServerProvider, IDeviceInfoProvider deviceInfoProvider)
 		{
 			_deviceInfoProvider = deviceInfoProvider;
 			_channelServerProvider = channelServerProvider;
@@ -625,7 +628,7 @@ namespace Configurator.TabCameras
 			return sourceSecObject;
         }
 
-		public void AddChannelsConfig(SecObject sourceRoot, ConfigureChannelsTreeViewModel targetNodeObject)
+		internal void AddChannelsConfig(SecObject sourceRoot, ConfigureChannelsTreeViewModel targetNodeObject)
 		{
 			foreach (SecChannel secChannel in sourceRoot.GetAllChannels())
 			{

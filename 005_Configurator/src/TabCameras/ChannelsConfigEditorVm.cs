@@ -19,7 +19,7 @@ namespace Configurator.TabCameras
 
         public bool IsFakeConnect { get; private set; }
 
-        public IDisabledFeaturesInfo DisabledFeaturesInfo { get; private set; }
+        public DisabledFeaturesInfo DisabledFeaturesInfo { get; private set; }
 
         public ConfiguratorServerInfo ConfiguratorServerInfo { get; private set; }
 
@@ -55,7 +55,7 @@ namespace Configurator.TabCameras
             FinishLoading = finishLoading;
             IsFakeConnect = isFakeConnect;
             ChannelsTestingStatusStorage = channelsTestingStatusStorage;
-            DisabledFeaturesInfo = disabledFeaturesInfo;
+            DisabledFeaturesInfo = (DisabledFeaturesInfo)disabledFeaturesInfo;
             ConfiguratorServerInfo = configuratorServerInfo;
             CommonConfig = commonConfig;
             // The subscription is removed in Dispose; without that call, the common editor keeps

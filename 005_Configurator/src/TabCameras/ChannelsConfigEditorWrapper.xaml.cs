@@ -61,7 +61,7 @@ namespace Configurator.TabCameras
             IDeviceInfoProvider deviceInfoProvider = _channelsConfigEditorVm.DeviceInfoProvider;
             CommonConfig commonConfig = _channelsConfigEditorVm.CommonConfig;
             bool isFakeConnect = _channelsConfigEditorVm.IsFakeConnect;
-            IDisabledFeaturesInfo disabledFeaturesInfo = _channelsConfigEditorVm.DisabledFeaturesInfo;
+            DisabledFeaturesInfo disabledFeaturesInfo = _channelsConfigEditorVm.DisabledFeaturesInfo;
             IChannelsTestingStatusStorage channelsTestingStatusStorage =
                 _channelsConfigEditorVm.ChannelsTestingStatusStorage;
             IChannelServerProvider channelServerProvider = _channelsConfigEditorVm.ChannelServerProvider;

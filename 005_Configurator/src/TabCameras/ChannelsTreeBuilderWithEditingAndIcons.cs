@@ -5,6 +5,7 @@ using Gardalor;
 using GUISDK;
 using GUISDK.Validators;
 using Localization.Strings.Configurator;
+using ChannelsConfigEditorStrings = Localization.Strings.Configurator.ChannelsConfigEditor;
 
 namespace Configurator.TabCameras
 {
@@ -121,32 +122,32 @@ namespace Configurator.TabCameras
         {
             var node = Track(new ConfigureChannelsTreeViewModel(channel, TreeItemType.Channel));
             node.IsEditable = CanCurrentUserModifyChannelSettings(channel.Id);
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.RenameMenuItem, ContextMenuAction.EditChannelSettings, node));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.CopyMenuItem, ContextMenuAction.Copy, node));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.CutMenuItem, ContextMenuAction.Cut, node, _canRemoveNodes));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.MoveUpMenuItem, ContextMenuAction.MoveUp, node));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.MoveDownMenuItem, ContextMenuAction.MoveDown, node));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.SaveChannelsConfigMenuItem, ContextMenuAction.SaveConfiguratorSettings, node));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.DeleteMenuItem, ContextMenuAction.DeleteChannelOrServerBinding, node, _canRemoveNodes));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.RenameMenuItem, ContextMenuAction.EditChannelSettings, node));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.CopyMenuItem, ContextMenuAction.Copy, node));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.CutMenuItem, ContextMenuAction.Cut, node, _canRemoveNodes));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.MoveUpMenuItem, ContextMenuAction.MoveUp, node));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.MoveDownMenuItem, ContextMenuAction.MoveDown, node));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.SaveChannelsConfigMenuItem, ContextMenuAction.SaveConfiguratorSettings, node));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.DeleteMenuItem, ContextMenuAction.DeleteChannelOrServerBinding, node, _canRemoveNodes));
             return node;
         }
 
         public ChannelTreeViewModel InitializeObjectItem(ISecObjectDescription secObject, TreeViewModel parent)
         {
             var node = Track(new ConfigureChannelsTreeViewModel(secObject, TreeItemType.Object));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.AddChannelMenuItem, ContextMenuAction.AddChannel, node, _canAddCameras));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.AddSecurityObjectMenuItem, ContextMenuAction.AddObject, node, _canAddCameras));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.RenameMenuItem, ContextMenuAction.EditChannelSettings, node));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.PasteMenuItem, ContextMenuAction.Paste, node, false));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.LoadChannelsConfigMenuItem, ContextMenuAction.PasteConfiguratorSettings, node, _canAddCameras));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.SaveChannelsConfigMenuItem, ContextMenuAction.SaveConfiguratorSettings, node));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.ExpandAllMenuItem, ContextMenuAction.ExpandTreeItemChildren, node));
-            node.ContextMenuItems.Add(Item(ChannelsConfigEditor.CollapseAllMenuItem, ContextMenuAction.CollapseTreeItemChildren, node));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.AddChannelMenuItem, ContextMenuAction.AddChannel, node, _canAddCameras));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.AddSecurityObjectMenuItem, ContextMenuAction.AddObject, node, _canAddCameras));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.RenameMenuItem, ContextMenuAction.EditChannelSettings, node));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.PasteMenuItem, ContextMenuAction.Paste, node, false));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.LoadChannelsConfigMenuItem, ContextMenuAction.PasteConfiguratorSettings, node, _canAddCameras));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.SaveChannelsConfigMenuItem, ContextMenuAction.SaveConfiguratorSettings, node));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.ExpandAllMenuItem, ContextMenuAction.ExpandTreeItemChildren, node));
+            node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.CollapseAllMenuItem, ContextMenuAction.CollapseTreeItemChildren, node));
             if (parent != null)
             {
-                node.ContextMenuItems.Add(Item(ChannelsConfigEditor.MoveUpMenuItem, ContextMenuAction.MoveUp, node));
-                node.ContextMenuItems.Add(Item(ChannelsConfigEditor.MoveDownMenuItem, ContextMenuAction.MoveDown, node));
-                node.ContextMenuItems.Add(Item(ChannelsConfigEditor.DeleteMenuItem, ContextMenuAction.DeleteChannelOrServerBinding, node, _canRemoveNodes));
+                node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.MoveUpMenuItem, ContextMenuAction.MoveUp, node));
+                node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.MoveDownMenuItem, ContextMenuAction.MoveDown, node));
+                node.ContextMenuItems.Add(Item(ChannelsConfigEditorStrings.DeleteMenuItem, ContextMenuAction.DeleteChannelOrServerBinding, node, _canRemoveNodes));
             }
             return node;
         }

@@ -12,6 +12,7 @@ using GUISDK.Helpers;
 using Localization.Strings;
 using Microsoft.Win32;
 using Strings = Localization.Strings;
+using Folders = Configurator.PathHolder;
 
 namespace Configurator.TabCameras
 {
@@ -79,7 +80,7 @@ namespace Configurator.TabCameras
 				}
 				foreach (var secChannel in childGroup.channels)
 				{
-					var cd = new CheckDataSource {Name = secChannel.Name, FullPath = parentPath + secChannel.Name, Address = secChannel.Ip, Camera = secChannel.DevModelName};
+					var cd = new CheckDataSource {Name = secChannel.Name, FullPath = parentPath + secChannel.Name, Address = secChannel.Ip, Camera = new DeviceInfoProvider().GetDeviceModelName(secChannel.DevTypeId)};
 					// A format not listed here leaves Format null, which exports as an empty
 					// field.
 					switch (secChannel.MainStreamSettings.StreamFormat)

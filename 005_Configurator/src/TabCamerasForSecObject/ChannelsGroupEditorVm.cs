@@ -6,9 +6,11 @@ using Configurator.Common;
 using Configurator.MainMenu;
 using Configurator.TabCameras;
 using Configurator.TabCameras.TestConnection;
+using Configurator.TabPermissions;
 using Configurator.TabCamerasForSecObject.CommonConfigLogic;
 using GUISDK.GuiEngine;
 using Localization.Strings.Configurator;
+using Strings = Localization.Strings.Configurator;
 using MelneDorSDK;
 
 namespace Configurator.TabCamerasForSecObject
@@ -118,7 +120,7 @@ namespace Configurator.TabCamerasForSecObject
             var objectInfoProvider = new ObjectFeaturesInfoProvider(channels, _deviceInfoProvider);
             var permissionsSettingsManager = new MultiPermissionsToOneChannelSettings(channelsIds, _commonConfig);
             var connectionFeatures = new OneChannelConnectionFeatures(_deviceInfoProvider);
-            var basicSettings = new MultiChannelBasicSettings(_channelsForModify, connectionFeatures, _deviceInfoProvider);
+            var basicSettings = new MultiChannelBasicSettings(_channelsForModify, connectionFeatures, (DeviceInfoProvider)_deviceInfoProvider);
             var basicCameraSettingsVm = new BasicCameraSettingsVm(true, _objectSettings.ChannelConnectionSettings, _objectSettings.ChannelMotionDetectionSettings,
                 _deviceInfoProvider, basicSettings);
 

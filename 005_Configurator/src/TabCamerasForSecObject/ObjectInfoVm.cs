@@ -14,6 +14,7 @@ using Configurator.TabCameras.TabAnalyze;
 using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabCamerasForSecObject
 {
@@ -146,7 +147,7 @@ namespace Configurator.TabCamerasForSecObject
 			IEnumerable<PluginDefinition> defns = AnalystMapProvider.GetAllPluginDefinitions();
 			foreach (PluginDefinition pluginDefinition in defns)
 			{
-				var itemViewModel = new ObjectInfoItemViewModel { Name = pluginDefinition.Name };
+				var itemViewModel = new ObjectInfoItemViewModel { Name = pluginDefinition.PluginName };
 				Guid pluginId = pluginDefinition.PluginType.GUID;
 				int pluginCounter = channels.Count(channel => channel.AttachedAnalysts.Contains(pluginId));
 				itemViewModel.Count = pluginCounter;

@@ -12,6 +12,7 @@ namespace Localization.Strings.Configurator
         public static string ArchiveTimeSettingsForNChannels => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.ArchiveTimeSettingsForNChannels");
         public static string CanIncreaseServerCpu => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.CanIncreaseServerCpu");
         public static string ChannelsCounterName => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.ChannelsCounterName");
+        public static string ChannelsForEditing => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.ChannelsForEditing");
         public static string DeviceArchive => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.DeviceArchive");
         public static string DeviceMotionDetector => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.DeviceMotionDetector");
         public static string EnabledChannelsCounterName => LocalizationManager.Instance.Translate("Configurator.ChannelsGroupEditor.EnabledChannelsCounterName");

@@ -6,6 +6,7 @@ namespace Localization.Strings.GUI
     /// </summary>
     public static class ChannelCheckTree
     {
+        public static string AllChannelsAndObjects => LocalizationManager.Instance.Translate("GUI.ChannelCheckTree.AllChannelsAndObjects");
         public static string FaceDetectionModule => LocalizationManager.Instance.Translate("GUI.ChannelCheckTree.FaceDetectionModule");
         public static string InteractiveSearchModule => LocalizationManager.Instance.Translate("GUI.ChannelCheckTree.InteractiveSearchModule");
         public static string OnvifReady => LocalizationManager.Instance.Translate("GUI.ChannelCheckTree.OnvifReady");

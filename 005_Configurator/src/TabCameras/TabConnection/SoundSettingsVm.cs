@@ -12,6 +12,8 @@ using Localization.Strings.Configurator;
 
 namespace Configurator.TabCameras.TabConnection
 {
+	using ChannelSettingsEditor = Localization.Strings.Configurator.ChannelSettingsEditor;
+
 	/// <summary>
 	/// View model for sound capture and sound output of one camera or a group, including the live
 	/// output test.

@@ -7,6 +7,8 @@ namespace Configurator.TabCameras.TestConnection
 		/// </summary>
 		Success,
 		NotYetRun,
-		Failed
+		Failed,
+		/// <summary>The channel is switched off: it needs no test.</summary>
+		Disabled
 	}
 }

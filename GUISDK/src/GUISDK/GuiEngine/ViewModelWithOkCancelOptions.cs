@@ -71,6 +71,12 @@ namespace GUISDK.GuiEngine
         {
         }
 
+        /// <summary>Has the Cancel button ask again whether it may cancel.</summary>
+        protected void NotifyCanCancelChanged()
+        {
+            CommandManager.InvalidateRequerySuggested();
+        }
+
         /// <summary>OK as the OK button does (a view model that finishes its own work ends itself this way).</summary>
         protected async void OnOk(object o)
         {
