@@ -24,6 +24,7 @@ public class BaseSettings : ProductSubmodule
     public override void RegisterRequestProcessors(IRequestProcessorRegistrator requestProcessorRegistrator, IEnvironment environment)
     {
         requestProcessorRegistrator.AddRequestProcessorsFromAssembly(typeof(RequestProcessorDispatcher).Assembly);
+        requestProcessorRegistrator.RegisterProcessor<AdditionalPluginInfoRequestProcessor>();
     }
 
     public override void RegisterServices(IServiceRegistrator serviceRegistrator, IEnvironment environment)

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Gardalor;
+using Gardalor.Analysis;
+using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.Frozen.ConfigStorage;
 using Gardalor.IpDevices;
@@ -300,5 +302,22 @@ public class PluginPushChannel
     {
         ConfigDataService = configDataService;
         PushSubsystem = pushSubsystem;
+    }
+}
+
+/// <summary>
+/// What an analysis plug-in tells its settings in the configurator (SettingsHost.GetAdditionalInfoFromServer): the
+/// GetAdditionalInfo of an analyst of that plug-in made for the request (the request names no channel).
+/// </summary>
+[RequestProcessorRegInfo(NeedAuth = true, NeedConfig = false, NeedLicense = true, NeedSameVersion = false, CanExecuteWhenIncorrectState = true)]
+public class AdditionalPluginInfoRequestProcessor : SingleObjectRequestProcessor<AdditionalPluginInfoRequest, object>
+{
+    protected override object ProcessAndGetResult(AdditionalPluginInfoRequest request)
+    {
+        AnalystRegInfo info;
+        if (!SecurityContextFactory.GetDeviceRegistry().Analysts.TryGetValue(request.PluginId, out info))
+            throw new InvalidOperationException("No analyst " + request.PluginId + " is registered");
+        using (var analyst = (VideoAnalyst)Activator.CreateInstance(info.AnalystType, true))
+            return analyst.GetAdditionalInfo();
     }
 }

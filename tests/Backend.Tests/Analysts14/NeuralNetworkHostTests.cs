@@ -1,5 +1,8 @@
 using System;
 using Backend.Tests.MainServer041;
+using Configurator.TabCameras.TabAnalyze;
+using Gardalor;
+using Gardalor.ClientServer;
 using Gardalor.Util;
 using Xunit;
 
@@ -32,6 +35,22 @@ namespace Backend.Tests.Analysts14
                     Assert.Equal(new[] { "QueueCounterAnalyst" }, server.Server.Analysts(queue.Id));
                     Assert.True(HostRun.WaitForEvent(server, hats.Id, "ModuleNotInstalled"));
                     Assert.True(HostRun.WaitForEvent(server, queue.Id, "ModuleNotInstalledEvent"));
+                }
+            }
+        }
+
+        [Fact]
+        public void The_hard_hat_settings_ask_the_server_whether_its_module_is_installed()
+        {
+            using (var folder = new ServerFolder())
+            {
+                foreach (var file in new[] { "HardHatDetection.Common.dll", "034_part.dll", "028_Server.dll", "TensorFlowSharp.dll", "062_part.dll", "047_Bricks.dll" })
+                    folder.AddPlugin(file);
+                using (var server = new LicensedServer(folder))
+                {
+                    var auth = new AuthInfo(ServerFolder.UserName, MD5Helper.MD5HashWithCheckEmpty(ServerFolder.Password));
+                    Assert.Equal(false, new SettingsHost(server.ServerUrl, auth, HardHatAnalyst, null, null).GetAdditionalInfoFromServer());
+                    Assert.ThrowsAny<Exception>(() => new SettingsHost(server.ServerUrl, auth, Guid.NewGuid(), null, null).GetAdditionalInfoFromServer());
                 }
             }
         }
