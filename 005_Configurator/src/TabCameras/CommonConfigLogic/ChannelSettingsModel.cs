@@ -222,6 +222,9 @@ internal class CameraFeaturesSettings : Configurator.IChannelCameraFeaturesSetti
         _secChannel = secChannel;
     }
 
+    /// <summary>The channel whose features these are (the I/O and sound-output tests open its live channel).</summary>
+    public SecChannel SecChannel => _secChannel;
+
     public PanoramicMode PanoramicMode
     {
         get { return _secChannel.PanoramicMode; }

@@ -19,6 +19,7 @@ using CommonTools;
 using Configurator.Common;
 using Localization;
 using System.Globalization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabCameras.TabConnection
 {
@@ -47,7 +48,7 @@ namespace Configurator.TabCameras.TabConnection
             InitializeComponent();
             // Events are sent to NewEventCame on the creating thread's synchronization context, so
             // the UI can be updated there; this needs construction on the UI thread.
-            _queue.SetNotifyData(SynchronizationContext.Current, NewEventCame);
+            _queue.SetNotifyData(SynchronizationContext.Current, NewEventCame, false);
             AddRowWithInputs();
             AddRowWithOutputs();
             Loaded += OnLoaded;
@@ -63,7 +64,7 @@ namespace Configurator.TabCameras.TabConnection
             }
             catch (Exception ex)
             {
-                Debugger.LogHandledException(ex, "~IOAdvanced");
+                Logger.LogException(ex, "~IOAdvanced");
             }
         }
 
@@ -237,27 +238,32 @@ namespace Configurator.TabCameras.TabConnection
         private void Initialize(IChannelCameraFeaturesSettings chDef, IRtChannelsProvider rtChannelsProvider,
                                 BasicCameraSettingsVm basicCameraSettingsVm)
         {
-            var ipCh = chDef as IpCameraChannel;
+            var ipCh = chDef as CameraFeaturesSettings;
             if (ipCh == null)
             {
                 return;
             }
             _rtChannel = RealTimeCameraChannelCreator.CreateRtChannel(rtChannelsProvider, ipCh.SecChannel);
-            IDigitalOutputsController controller = _rtChannel.CameraService.GetDigitalOutputsController();
-            _rtChannel.CommandProcessor.IpDeviceCommandsService.SetAlarmController(controller);
+            // The preview's channel has a device-command processor only once a test view gave it one.
+            var commandProcessor = _rtChannel.CommandProcessor as ServerCommandProcessor ?? new ServerCommandProcessor(_rtChannel);
+            _rtChannel.CommandProcessor = commandProcessor;
+            Gardalor.IpDevices.IO.IDigitalOutputsController controller = _rtChannel.CameraService.GetDigitalOutputsController();
+            commandProcessor.IpDeviceCommandsService.SetDigitalOutputsController(controller);
             _rtChannel.EventReceiver = new ServerEventReceiver(Guid.NewGuid());
-            _rtChannel.CommandProcessor.IpDeviceCommandsService.EventReceiver = _rtChannel.EventReceiver;
+            commandProcessor.IpDeviceCommandsService.EventReceiver = _rtChannel.EventReceiver;
+            _rtChannel.EventReceiver.Start();
+            _rtChannel.StartEventsProcessing();
 
             _rtChannel.AttachEventQueue(_id, _queue);
 
-            DeviceParameters deviceCapabilities = CamerasModelMap.Instance.DeviceTypes[basicCameraSettingsVm.DevTypeId].Capabilities;
+            DevType_Capabilities deviceCapabilities = CameraServiceFactory.GetInstance().DeviceTypes[basicCameraSettingsVm.DevTypeId].Capabilities;
             // Output capabilities are requested only for device types that report IO; the polling
             // timer starts only once that reply arrives.
-            if ((deviceCapabilities & DeviceParameters.IO) != DeviceParameters.None)
+            if ((deviceCapabilities & DevType_Capabilities.SupportsDigitalOutputs) != 0)
             {
                 _rtChannel.ExecCommand(new GetCapabilitiesDigitalOutputCommand(), true);
             }
-            _rtChannel.CameraService.StartStream(ChannelStreamTypes.Event);
+            _rtChannel.CameraService.StartStream(ChannelStreamTypes.IO);
         }
 
         private void NewEventCame(Object status)

@@ -47,7 +47,7 @@ namespace Configurator.TabCameras.TabConnection
 			// sound codec can take a while.
 			using (var waitDialog = new WaitDialog(
 				GUIcommon.FindActiveWindow(),
-				ChannelSettingsEditor.SoundCodecDetecting,
+				Localization.Strings.Configurator.ChannelSettingsEditor.SoundCodecDetecting,
 				host => InitOutputSoundTransmitter(isActive),
 				false,
 				500,
@@ -61,7 +61,7 @@ namespace Configurator.TabCameras.TabConnection
 		{
 			// Sound output needs the PTZ-and-sound settings type, because it carries the secondary
 			// channel used for transmitting.
-			if (!(_soundSettingsVm.CameraFeatureSettings is CameraFeaturePtzSoundSettings cameraFeaturePtzSoundSettings))
+			if (!(_soundSettingsVm.CameraFeatureSettings is CameraFeaturesSettings cameraFeaturePtzSoundSettings))
 				throw new GardalorException("expected cameraFeatureSettings");
 			if (isActive)
 			{

@@ -193,7 +193,7 @@ namespace Configurator.TabCameras.TabConnection
 				IsTransmitSoundActive = CameraFeatureSettings.IsTransmitSoundActive;
 			}
 
-			BTransmitSoundStatus = ChannelSettingsEditor.SoundTransmitTest;
+			BTransmitSoundStatus = Localization.Strings.Configurator.ChannelSettingsEditor.SoundTransmitTest;
 			var isDoorphone = basicCameraSettingsVm.IsDoorphone;
 			// IsDoorphone is nullable; only an explicit true locks both sound features on.
 			if (isDoorphone == true)
@@ -224,7 +224,7 @@ namespace Configurator.TabCameras.TabConnection
 					// A failure in the handler rolls the flag back, which re-enters this method
 					// and sends a stop request.
 					TestTransmitSoundActivated?.Invoke(true);
-					BTransmitSoundStatus = ChannelSettingsEditor.Talk;
+					BTransmitSoundStatus = Localization.Strings.Configurator.ChannelSettingsEditor.Talk;
 				}
 				catch (Exception exception)
 				{
@@ -235,7 +235,7 @@ namespace Configurator.TabCameras.TabConnection
 			else
 			{
 				TestTransmitSoundActivated?.Invoke(false);
-				BTransmitSoundStatus = ChannelSettingsEditor.SoundTransmitTest;
+				BTransmitSoundStatus = Localization.Strings.Configurator.ChannelSettingsEditor.SoundTransmitTest;
 			}
 		}
 

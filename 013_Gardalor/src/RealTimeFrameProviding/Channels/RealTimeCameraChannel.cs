@@ -310,6 +310,12 @@ namespace Gardalor.RealTimeFrameProviding
 
         private void OnNewDeviceEvent(object sender, NewEventEventArgs e)
         {
+            // The device's events go on as the channel's (inputs' levels kept in the state) through the event receiver.
+            RawEvent rawEvent = e.Event as RawEvent ?? (e.Event as IpDeviceEvent)?.Convert();
+            if (rawEvent is DeviceInputSignalLevelChangedEvent input)
+                State.SetInputState(input.PortId, input.PortValue);
+            if (rawEvent != null)
+                EventReceiver?.ReceiveEvent(rawEvent);
             var noData = e.Event as NoDataConnectionDeviceEvent;
             if (noData == null)
                 return;

@@ -12,6 +12,7 @@ namespace Gardalor.RealTimeFrameProviding
     {
         private readonly object _sync = new object();
         private readonly Dictionary<ChannelStreamTypes, StreamState> _streams = new Dictionary<ChannelStreamTypes, StreamState>();
+        private readonly Dictionary<int, bool> _inputs = new Dictionary<int, bool>();
 
         public bool ArchiveRec { get; set; }
 
@@ -39,6 +40,20 @@ namespace Gardalor.RealTimeFrameProviding
                 return new Dictionary<ChannelStreamTypes, StreamState>(_streams);
         }
 
+        /// <summary>The last level that the device reported for its input (port numbers as the device gives them).</summary>
+        public void SetInputState(int portId, bool value)
+        {
+            lock (_sync)
+                _inputs[portId] = value;
+        }
+
+        /// <summary>The level of each input that the device reported, by port.</summary>
+        public Dictionary<int, bool> GetInputStatesCopy()
+        {
+            lock (_sync)
+                return new Dictionary<int, bool>(_inputs);
+        }
+
         /// <summary>A copy that later changes of the channel do not touch (an event carries it).</summary>
         public RtChannelState Clone()
         {
@@ -47,6 +62,8 @@ namespace Gardalor.RealTimeFrameProviding
             {
                 foreach (var pair in _streams)
                     copy._streams[pair.Key] = pair.Value;
+                foreach (var pair in _inputs)
+                    copy._inputs[pair.Key] = pair.Value;
             }
             return copy;
         }
