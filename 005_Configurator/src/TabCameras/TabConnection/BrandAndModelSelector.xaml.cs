@@ -189,13 +189,13 @@ namespace Configurator.TabCameras.TabConnection
             var devTypeId = chDef.ChannelGeneralSettings.DevTypeId;
             if (devTypeId == Guid.Empty) return;
 
-            var devicesInfo = IPDeviceManager.GetInstance().s_DevTypes_Info[devTypeId];
+            var devicesInfo = CameraServiceFactory.GetInstance().DevTypes[devTypeId];
             var streamTypes = new System.Collections.ObjectModel.ObservableCollection<string> { Strings.Common.SDK.StreamTypeMain, Strings.Common.SDK.StreamTypeAlternative };
             var resolutions = GetResolutionsList();
             var deviceParamsMap = BrandAndModelActions.TryBuildDeviceParametersMap(devTypeId, _brandAndModelSelectorVm.DeviceInfoProvider);
-            // Plane-count editing is offered only when the device type has the enableImageSplit
-            // capability bit.
-            var supportPlaneCount = (devicesInfo.Capabilities & Gardalor.IpDevices.Registration.DeviceCapabilities.enableImageSplit) != 0;
+            // The editor hides its stream-format row when the device type's parameters do not
+            // depend on the stream format (the DeviceParametersFormatIndependent capability bit).
+            var supportPlaneCount = (devicesInfo.Capabilities & Gardalor.IpDevices.Registration.DevType_Capabilities.DeviceParametersFormatIndependent) != 0;
 
             var editor = new CameraSettingsEditor(resolutions, deviceParamsMap, supportPlaneCount)
                          { StreamTypes = streamTypes, Owner = GUIcommon.FindActiveWindow() };
@@ -218,7 +218,7 @@ namespace Configurator.TabCameras.TabConnection
                                                           {
                                                               try
                                                               {
-                                                                  var isSettingsChanged = IPDeviceManager.GetInstance().s_DevTypes_Info[devTypeId].SetDeviceParameters(chDef.ExtractConnectionParameters(),
+                                                                  var isSettingsChanged = CameraServiceFactory.GetInstance().DevTypes[devTypeId].SetDeviceParameters(chDef.ExtractConnectionParameters(),
                                                                                                                                                           editor.Result);
                                                                   // A false result goes through the same log-and-error
                                                                   // path as an exception.
@@ -266,7 +266,7 @@ namespace Configurator.TabCameras.TabConnection
         {
             System.Collections.Generic.List<Gardalor.IpDevices.Util.Resolution> list;
 
-            if (IPDeviceManager.GetInstance().s_SupportedResolutions_in_SDK.TryGetValue(_brandAndModelSelectorVm.DevTypeId, out var resolutions))
+            if (CameraServiceFactory.GetInstance().AllResolutionsForModels.TryGetValue(_brandAndModelSelectorVm.DevTypeId, out var resolutions))
             {
                 // The SDK's resolutions are copied into a new list, so changing the list passed to
                 // the editor leaves the SDK table's membership untouched.
@@ -279,7 +279,7 @@ namespace Configurator.TabCameras.TabConnection
                 list = new System.Collections.Generic.List<Gardalor.IpDevices.Util.Resolution>();
                 foreach (var item in typeof(Gardalor.Config.VideoResolutions).GetEnumValues())
                 {
-                    var resolution = XmlConfigReader.ParseSingleResolutionNode(item.ToString());
+                    var resolution = Gardalor.IpDevices.Util.Resolution.FromString(item.ToString());
                     list.Add(resolution);
                 }
             }

@@ -23,7 +23,7 @@ namespace Configurator.TabCameras.TabConnection
     public partial class CameraSettingsEditor : Window
     {
         private readonly Dictionary<StreamTypes, Dictionary<VideoStreamFormats, DeviceParameters>>_paramsMap;
-        private readonly SubStreamParameters _subParams = new SubStreamParameters(Gardalor.StreamTypes.Video);
+        private readonly SubStreamParameters _subParams = new SubStreamParameters(Gardalor.StreamTypes.Main);
 
         public CameraSettingsEditor(IEnumerable<Resolution> resolutions, Dictionary<StreamTypes, Dictionary<VideoStreamFormats, DeviceParameters>> paramsMap, bool paramsMapFormatIndependent)
         {
@@ -48,7 +48,7 @@ namespace Configurator.TabCameras.TabConnection
             // Assumes a selection was added; clearing the items or ItemsSource would raise this
             // with an empty AddedItems and throw.
             var dimension = (String)e.AddedItems[0];
-            _subParams.VideoResolution =SimpleTypesHelper.ResolutionFromString(dimension);
+            _subParams.VideoResolution =Resolution.FromString(dimension);
         }
 
         public ObservableCollection<string> StreamTypes
@@ -110,9 +110,9 @@ namespace Configurator.TabCameras.TabConnection
         private void cbStreamType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var formatValues = new ObservableCollection<VideoStreamFormats>();
-            // Index 0 maps to Video and any other index to Analytic, so the stream type list must
-            // be ordered with Video first.
-            var type = CbStreamType.SelectedIndex == 0 ? Gardalor.StreamTypes.Video : Gardalor.StreamTypes.Analytic;
+            // Index 0 maps to the main stream and any other index to the alternative one, so the
+            // stream type list must be ordered with the main stream first.
+            var type = CbStreamType.SelectedIndex == 0 ? Gardalor.StreamTypes.Main : Gardalor.StreamTypes.Alternative;
 
             if ( _paramsMap.Count <= 0)
             {
@@ -152,16 +152,16 @@ namespace Configurator.TabCameras.TabConnection
         private void cbStreamFormats_SelectionChanged(object sender,
                                                       SelectionChangedEventArgs e)
         {
-            var type = CbStreamType.SelectedIndex == 0 ? Gardalor.StreamTypes.Video : Gardalor.StreamTypes.Analytic;
+            var type = CbStreamType.SelectedIndex == 0 ? Gardalor.StreamTypes.Main : Gardalor.StreamTypes.Alternative;
             if (CbStreamFormats.SelectedIndex == -1) return;
 
             var format = (VideoStreamFormats) CbStreamFormats.SelectedValue;
             _subParams.StreamFormat = format;
             // MJPEG never looks up the map, so no extra parameters are shown for it and all three
             // settings fall back to the camera's own, even when the map has no MJPEG key.
-            var state = format == VideoStreamFormats.MJPEG ? DeviceParameters.None : _paramsMap[type][format];
+            var state = format == VideoStreamFormats.MJPEG ? DeviceParameters.Null : _paramsMap[type][format];
             
-            if ((state & DeviceParameters.ChannelParamResolution) == DeviceParameters.None)
+            if ((state & DeviceParameters.Resolution) == DeviceParameters.Null)
             {
                 // When the format cannot change a parameter, it is forced to the camera's own
                 // setting and its row is hidden, so Result never asks for an unsupported override.
@@ -173,7 +173,7 @@ namespace Configurator.TabCameras.TabConnection
                 PExtraParamResolution.Visibility = Visibility.Visible;
             }
 
-            if ((state & DeviceParameters.ChannelParamFps) == DeviceParameters.None)
+            if ((state & DeviceParameters.FramesPerSecond) == DeviceParameters.Null)
             {
                 _subParams.IsUsingCamFrameRateSetting = true;
                 PExtraParamFps.Visibility = Visibility.Collapsed;
@@ -183,7 +183,7 @@ namespace Configurator.TabCameras.TabConnection
                 PExtraParamFps.Visibility = Visibility.Visible;
             }
 
-            if ((state & DeviceParameters.ChannelParamCompression) == DeviceParameters.None)
+            if ((state & DeviceParameters.Compression) == DeviceParameters.Null)
             {
                 _subParams.IsUsingCamCompressionSetting = true;
                 PExtraParamCompression.Visibility = Visibility.Collapsed;

@@ -50,15 +50,15 @@ namespace Configurator.TabCameras.TabConnection
             var brandName = _streamSettingsVm.BrandName;
             channelSettingsEditor.Initialize(channelConnectionSettings, true, resolutionsList,
                 brandName);
-            channelSettingsEditor.UpdateProfiles(channelConnectionSettings, StreamTypes.Primary);
+            channelSettingsEditor.UpdateProfiles(channelConnectionSettings, StreamTypes.Main);
             var parameters = channelConnectionSettings.MainStreamSettings;
-            // A registration entry is looked up only when a format is set; UnsetO passes null to
+            // A registration entry is looked up only when a format is set; NotSelected passes null to
             // UpdateBindings instead.
-            if (parameters.StreamFormat != VideoStreamFormats.UnsetO)
+            if (parameters.StreamFormat != VideoStreamFormats.NotSelected)
             {
                 // Indexes both dictionaries directly, so a missing model or format entry throws
                 // here.
-                MediaStream_RegInfo regInfo = ConfiguratorClientLib.GetInstance().RtfrReferences[channelConnectionSettings.ChannelGeneralSettings.DevTypeId][parameters.StreamFormat];
+                MediaStream_RegInfo regInfo = CameraServiceFactory.GetInstance().RtfrReferences[channelConnectionSettings.ChannelGeneralSettings.DevTypeId][parameters.StreamFormat];
                 channelSettingsEditor.UpdateBindings(regInfo, channelConnectionSettings.MainStreamSettings);
             }
             else
@@ -106,11 +106,11 @@ namespace Configurator.TabCameras.TabConnection
             var brandName = _streamSettingsVm.BrandName;
             channelSettingsEditor.Initialize(channelConnectionSettings, false, resolutionsList,
                 brandName);
-            channelSettingsEditor.UpdateProfiles(channelConnectionSettings, StreamTypes.AlternativeLowerQuality);
+            channelSettingsEditor.UpdateProfiles(channelConnectionSettings, StreamTypes.Alternative);
             var parameters = channelConnectionSettings.AlternativeStreamSettings;
-            if (parameters.StreamFormat != VideoStreamFormats.UnsetO)
+            if (parameters.StreamFormat != VideoStreamFormats.NotSelected)
             {
-                MediaStream_RegInfo regInfo = ConfiguratorClientLib.GetInstance().RtfrReferences[channelConnectionSettings.ChannelGeneralSettings.DevTypeId][parameters.StreamFormat];
+                MediaStream_RegInfo regInfo = CameraServiceFactory.GetInstance().RtfrReferences[channelConnectionSettings.ChannelGeneralSettings.DevTypeId][parameters.StreamFormat];
                 channelSettingsEditor.UpdateBindings(regInfo, channelConnectionSettings.AlternativeStreamSettings);
             }
             else
@@ -145,7 +145,7 @@ namespace Configurator.TabCameras.TabConnection
         {
             List<Resolution> result;
             if (
-                ConfiguratorClientLib.GetInstance().AllResolutionsForModels.TryGetValue(_streamSettingsVm.ChannelConnectionSettings.ChannelGeneralSettings.DevTypeId, out List<Resolution> resolutinsList))
+                CameraServiceFactory.GetInstance().AllResolutionsForModels.TryGetValue(_streamSettingsVm.ChannelConnectionSettings.ChannelGeneralSettings.DevTypeId, out List<Resolution> resolutinsList))
             {
                 result = new List<Resolution>(resolutinsList);
             }
@@ -156,7 +156,7 @@ namespace Configurator.TabCameras.TabConnection
                 result = new List<Resolution>();
                 foreach (VideoResolutions value in typeof(VideoResolutions).GetEnumValues())
                 {
-                    var resolution = ResolutionHelper.GetResolution(value.ToString());
+                    var resolution = Resolution.FromString(value.ToString());
                     result.Add(resolution);
                 }
             }

@@ -41,7 +41,7 @@ namespace Configurator.TabCameras.TabConnection
 		private string _altStreamProfile = string.Empty;
 		private string _mainStreamProfile = string.Empty;
 
-		private ChannelConnectionSettings _channelConnectionSettings;
+		private IChannelConnectionSettings _channelConnectionSettings;
 		private ObservableCollection<string> _resolutionsList = new ObservableCollection<string>();
 
 		private ICameraServiceProvider _csp;
@@ -85,13 +85,13 @@ namespace Configurator.TabCameras.TabConnection
 		private string ConvertResolutionToStringSpecial(int width, int height)
 		{
 			double aspectHor, aspectVert;
-			ASecMediaFrameProcessor.GetAspectRatio((double)width / height, 100, out aspectHor, out aspectVert);
+			MathHelper.ExpressRatioInIntegers((double)width / height, 100, out aspectHor, out aspectVert);
 			// The text starts with "W x H", and InitResolutions finds the saved resolution by a
 			// substring search on that text. Changing this format changes what matches.
 			return string.Format($"{width} x {height}      ({aspectHor}:{aspectVert})");
 		}
 
-		internal void Initialize(ChannelConnectionSettings channelConnectionSettings, bool isMainStream,
+		internal void Initialize(IChannelConnectionSettings channelConnectionSettings, bool isMainStream,
 			List<Resolution> resolutions, string brand)
 		{
 			_channelConnectionSettings = channelConnectionSettings;
@@ -152,7 +152,8 @@ namespace Configurator.TabCameras.TabConnection
 				}
 			}
 
-			var channel = channelConnectionSettings.SecChannel;
+			// A single channel's settings carry the channel itself; a group's have none.
+			var channel = (channelConnectionSettings as ChannelConnectionSettings)?.SecChannel;
 			DataContext = channel;
 
 			InitResolutions();
@@ -386,11 +387,11 @@ namespace Configurator.TabCameras.TabConnection
 				{
 					case RotationModes.None:
 						comboBoxItem.Content = Strings.Common.Config.SecChannel.RotationModeNone; break;
-					case RotationModes.By90ClockWiseDegrees:
+					case RotationModes.By90ClockwiseDegree:
 						comboBoxItem.Content = Strings.Common.Config.SecChannel.RotationModeBy90ClockwiseDegree; break;
-					case RotationModes.By90AntiClockWiseDegrees:
+					case RotationModes.By90AntiClockwiseDegree:
 						comboBoxItem.Content = Strings.Common.Config.SecChannel.RotationModeBy90AntiClockwiseDegree; break;
-					case RotationModes.By180Degrees:
+					case RotationModes.By180Degree:
 						comboBoxItem.Content = Strings.Common.Config.SecChannel.RotationModeBy180Degree; break;
 				}
 				comboBoxItem.Tag = netType;
@@ -435,7 +436,7 @@ namespace Configurator.TabCameras.TabConnection
 					{
 						deviceParameters = mediaStreamInfo.Capabilities.SupportedExtraParameters[0];
 					}
-					else if (subParams.StreamType == StreamTypes.Second &&
+					else if (subParams.StreamType == StreamTypes.Alternative &&
 							 mediaStreamInfo.Capabilities.SupportedExtraParameters.Length > 1)
 					{
 						deviceParameters = mediaStreamInfo.Capabilities.SupportedExtraParameters[1];
@@ -462,7 +463,7 @@ namespace Configurator.TabCameras.TabConnection
 					pExtraParamResolution.Visibility = Visibility.Collapsed;
 				}
 
-				if ((DeviceParameters.FrameRate & deviceParameters) != 0)
+				if ((DeviceParameters.FramesPerSecond & deviceParameters) != 0)
 				{
 					Binding binding = new Binding
 					{
@@ -733,17 +734,18 @@ namespace Configurator.TabCameras.TabConnection
 		}
 
 
-		internal void UpdateProfiles(ChannelConnectionSettings channelConnectionSettings, StreamTypes streamType)
+		internal void UpdateProfiles(IChannelConnectionSettings channelConnectionSettings, StreamTypes streamType)
 		{
-			// Devices without profile support return here, leaving the profile combo untouched.
-			if (!CallevelSdkManager.DevTypeHashtable[_channelConnectionSettings.ChannelGeneralSettings.DevTypeId].Capabilities
-				.HasFlag(DevType_Capabilities.SupportProfiles))
+			// Devices that cannot answer the capabilities request (where the profiles come from) return
+			// here, leaving the profile combo untouched.
+			if (!CameraServiceFactory.GetInstance().DevTypes[_channelConnectionSettings.ChannelGeneralSettings.DevTypeId].Capabilities
+				.HasFlag(DevType_Capabilities.GettingCapabilitiesSupports))
 			{
 				return;
 			}
 
 			_streamType = streamType;
-			_csp = CallevelSdkManager.DevTypeHashtable[channelConnectionSettings.ChannelGeneralSettings.DevTypeId]
+			_csp = CameraServiceFactory.GetInstance().DevTypes[channelConnectionSettings.ChannelGeneralSettings.DevTypeId]
 				.GetCameraService(channelConnectionSettings.ExtractConnectionParameters(),
 					channelConnectionSettings.ExtractSubStreamParameters());
 			Task.Factory.StartNew(() =>
@@ -763,7 +765,7 @@ namespace Configurator.TabCameras.TabConnection
 				}
 				catch (Exception e)
 				{
-					Unique.RegisterException(e, "{1B2A0472-CCB7-4B89-A3A3-DCED1B2D82D6}");
+					e.ProcessException("{1B2A0472-CCB7-4B89-A3A3-DCED1B2D82D6}");
 				}
 			});
 		}
@@ -781,7 +783,7 @@ namespace Configurator.TabCameras.TabConnection
 			{
 				// A failed request falls back to the single placeholder profile.
 				_deviceCapabilities = null;
-				Unique.RegisterException(e, "{B1A7A926-522C-4AF3-8A01-F1E73328EB63}");
+				e.ProcessException("{B1A7A926-522C-4AF3-8A01-F1E73328EB63}");
 			}
 
 			if (_deviceCapabilities != null)

@@ -33,5 +33,20 @@ namespace Gardalor.IpDevices.Registration
         public Dictionary<Guid, Dictionary<VideoStreamFormats, MediaStream_RegInfo>> RtfrReferences { get; private set; }
 
         public Dictionary<Guid, PanoramicMode[]> PanoramicModes { get; private set; }
+
+        /// <summary>The resolutions of each registered device type that lists any (its AvailableResolutions), by type id.</summary>
+        public Dictionary<Guid, List<Gardalor.IpDevices.Util.Resolution>> AllResolutionsForModels
+        {
+            get
+            {
+                var result = new Dictionary<Guid, List<Gardalor.IpDevices.Util.Resolution>>();
+                foreach (var pair in DevTypes)
+                {
+                    if (pair.Value != null && pair.Value.AvailableResolutions != null && pair.Value.AvailableResolutions.Count > 0)
+                        result[pair.Key] = pair.Value.AvailableResolutions;
+                }
+                return result;
+            }
+        }
     }
 }

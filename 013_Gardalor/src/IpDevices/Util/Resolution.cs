@@ -50,5 +50,36 @@ namespace Gardalor.IpDevices.Util
         {
             return Height * Width;
         }
+
+        /// <summary>
+        /// "W x H", as the stream editors list resolutions (and as OnvifVideoSourceResolution writes itself).
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Format("{0} x {1}", Width, Height);
+        }
+
+        /// <summary>
+        /// The resolution that a text names: the editors' "W x H" (anything may follow it) or a VideoResolutions
+        /// name such as "Res640x480".
+        /// </summary>
+        public static Resolution FromString(string text)
+        {
+            var match = System.Text.RegularExpressions.Regex.Match(text ?? string.Empty, @"(\d+)\s*[xX]\s*(\d+)");
+            if (!match.Success)
+                throw new FormatException("Not a resolution: " + text);
+            return new Resolution(Int32.Parse(match.Groups[1].Value), Int32.Parse(match.Groups[2].Value));
+        }
+
+        /// <summary>The stream editors show and pick resolutions as "W x H" texts (null stays null).</summary>
+        public static implicit operator Resolution(string text)
+        {
+            return text == null ? null : FromString(text);
+        }
+
+        public static implicit operator string(Resolution resolution)
+        {
+            return resolution == null ? null : resolution.ToString();
+        }
     }
 }

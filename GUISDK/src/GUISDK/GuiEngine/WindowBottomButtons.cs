@@ -9,6 +9,8 @@ namespace GUISDK.GuiEngine
         Ok = 1,
         /// <summary>The single button that closes the window (the servers tab's name for Ok).</summary>
         Close = Ok,
-        None = 2
+        None = 2,
+        /// <summary>A single Cancel button (a window that only shows something, such as a help text).</summary>
+        Cancel = 3
     }
 }

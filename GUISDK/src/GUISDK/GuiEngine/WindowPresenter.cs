@@ -72,8 +72,9 @@ namespace GUISDK.GuiEngine
 
             var panel = new DockPanel { LastChildFill = true };
             var buttonPanel = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(8) };
-            buttonPanel.Children.Add(new Button { Content = "OK", MinWidth = 80, IsDefault = true, Command = viewModel.OkCommand });
-            if (buttons == WindowBottomButtons.OkCancel)
+            if (buttons != WindowBottomButtons.Cancel)
+                buttonPanel.Children.Add(new Button { Content = "OK", MinWidth = 80, IsDefault = true, Command = viewModel.OkCommand });
+            if (buttons == WindowBottomButtons.OkCancel || buttons == WindowBottomButtons.Cancel)
                 buttonPanel.Children.Add(new Button { Content = "Cancel", MinWidth = 80, Margin = new Thickness(8, 0, 0, 0), IsCancel = true, Command = viewModel.CancelCommand });
             DockPanel.SetDock(buttonPanel, Dock.Bottom);
             panel.Children.Add(buttonPanel);
