@@ -13,6 +13,8 @@ using Gardalor.ConfigProviding;
 using Gardalor.GUI;
 using Gardalor.GUI.Authentication;
 using Gardalor.ClientServer;
+using Gardalor.ClientServer.ClientLib;
+using Gardalor.Util;
 using Configurator.Common;
 using GUISDK.Helpers;
 using GUISDK.GuiEngine;
@@ -159,7 +161,7 @@ namespace Configurator.TabServers.ListServers
                 try
                 {
                     string enteredServerUrl = ServerInfoView.ServerUrl;
-                    bool isAttachedSystemThemSelves = ServerUrlHelper.IsCurrentServerUrl(enteredServerUrl);
+                    bool isAttachedSystemThemSelves = IsCurrentServerUrl(enteredServerUrl);
                     IsCorrectServerUrl = !isAttachedSystemThemSelves && !string.IsNullOrEmpty(enteredServerUrl);
                 }
                 catch (Exception e)
@@ -170,9 +172,18 @@ namespace Configurator.TabServers.ListServers
             });
         }
 
+        /// <summary>
+        /// Whether the entered address is the connected server's own (host and port).
+        /// </summary>
+        private bool IsCurrentServerUrl(string serverUrl)
+        {
+            return string.Equals(serverUrl.GetHostFromUrl(), _credentials.ServerIp, StringComparison.OrdinalIgnoreCase)
+                   && serverUrl.GetPortFromUrl(Credentials.DefaultPort) == _credentials.ServerPort;
+        }
+
         private AuthInfo GetAttachedCredentials()
         {
-            ConfigAuthenticationCredentials attachedCredentials = null;
+            Credentials attachedCredentials = null;
             string serverName = _attachedServerUrl.Replace("http://", string.Empty);
             var authParametrs = new AuthenticationWindowParameters(
                     string.Format(Strings.Configurator.ConfigStorage.AuthFor, serverName), _attachedServerUrl,
@@ -208,19 +219,20 @@ namespace Configurator.TabServers.ListServers
             _waitDialog.StartLongOperation(MultiServersOperationsStrings.CheckIntegrity);
 
             Stopwatch stopwatch = Stopwatch.StartNew();
-            CommandCheckResult canAttach;
-            using (var request = new RequestExecutor(new ServerInfoRequest(_attachedServerUrl)))
+            ProductTypeComparationResult canAttach;
+            var productTypeInfo = new ProductTypeInfo();
+            using (var request = new ServerRequestService(new ServerInfoRequest(_attachedServerUrl)))
             {
-                canAttach = ServerApiVersions.GetCommandChecker().CanExecuteCommand(
-                        ServerApiVersions.GetCurrentVersion(), request.ExecutingRequest, request.BeforePostRequest,
-                        request.BeforePostRequest, Strings.Configurator.ConfigStorage.ErrorWrongProductTypes);
-
                 ServerInfoEx response = (ServerInfoEx) request.GetResponse();
+                string serverProtocolVersion = response?.ConfigurationProtocolVersion;
+                canAttach = new ProductTypeComparer().GetComparationResult(productTypeInfo, null, serverProtocolVersion,
+                        serverProtocolVersion, Strings.Configurator.ConfigStorage.ErrorWrongProductTypes);
+
                 // A null response skips the protocol comparison and leaves the decision to
                 // canAttach.
                 if (response != null &&
                     response.ConfigurationProtocolVersion !=
-                    ServerApiVersions.GetCurrentVersion().GetConfigurationProtocolVersion())
+                    productTypeInfo.GetConfigurationProtocolVersionNumber())
                 {
                     _userInteractiveService.ShowInfo(Strings.Configurator.ConfigStorage.VersionsWrongConf);
                     Invoking.InvokeIfRequired(ShowWindow);
@@ -231,9 +243,9 @@ namespace Configurator.TabServers.ListServers
             ConfigProviderUtils.MergeActionLogger.LogInfo(
                 $"ServerInfoRequest for {_attachedServerUrl}; time = {stopwatch.ElapsedMilliseconds} ");
 
-            if (!canAttach.IsAllowed())
+            if (!canAttach.ProductsAreTheSame())
             {
-                _userInteractiveService.ShowInfo(canAttach.GetMessage());
+                _userInteractiveService.ShowInfo(canAttach.GetComparationResultMessage());
                 Invoking.InvokeIfRequired(ShowWindow);
                 throw new MeaninglessException();
             }
