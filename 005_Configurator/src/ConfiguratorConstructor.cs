@@ -27,6 +27,7 @@ using GUISDK;
 using GUISDK.Controls;
 using GUISDK.GuiEngine;
 using GUISDK.Themes;
+using PluginSettings = Configurator.TabCameras.TabAnalyze.PluginSettings;
 
 namespace Configurator
 {

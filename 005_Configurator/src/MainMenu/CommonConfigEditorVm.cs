@@ -279,7 +279,7 @@ namespace Configurator.MainMenu
 
             var isReplicationServer = server.IsReplicationServer;
             _serverSettingsModifier.ChangeServerSettings(serverId, isReplicationServer, _configCopyHolder.CommonConfig,
-                _configuratorServerInfo.Credentials, _disabledFeaturesInfo);
+                _configuratorServerInfo.credentials, _disabledFeaturesInfo);
         }
 
         private void OnCameraChanged(Guid cameraId)
@@ -381,7 +381,7 @@ namespace Configurator.MainMenu
         private async Task OnConfigUpdatedAsync(CommonConfig commonConfig)
         {
             var channelBindings = new ConfigChannelBindings(
-                global::ObjectCloner.DeepClone<Dictionary<Guid, ChannelBindings>>(commonConfig.ChannelsBindings));
+                Gardalor.ConstructionHelper.CreateNewInstance<Dictionary<Guid, ChannelBindings>>(commonConfig.ChannelsBindings));
             var channelIds = commonConfig.ChannelsConfig.SecChannels.Select(channel => channel.Id).ToList();
             _configuratorServerInfo.UpdateInfoFromConfig(channelBindings, channelIds);
 

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Gardalor;
 using Gardalor.Config;
 using Configurator.Common;
 using GUISDK;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.MainMenu
 {

@@ -5,6 +5,7 @@ using Gardalor.Config;
 using Gardalor.Config.ConfigProviding;
 using Gardalor.GUI.Authentication;
 using Gardalor.GUI.DecodedVideo;
+using Gardalor.GUI.Mail;
 using Gardalor.RealTimeFrameProviding;
 using Configurator.Common;
 using Configurator.SettingsValidator;
@@ -42,7 +43,7 @@ namespace Configurator.MainMenu
             bool isFakeConnect,
             IRtChannelsProvider rtChannelsProvider,
             IFrameDecodingService frameDecodingService,
-            IDisabledFeaturesInfo disabledFeaturesInfo,
+            DisabledFeaturesInfo disabledFeaturesInfo,
             IUserInteractiveService userInteractiveService,
             ConfiguratorServerInfo configuratorServerInfo,
             IChannelsConfigReader channelsConfigReader,
@@ -277,7 +278,7 @@ namespace Configurator.MainMenu
         private readonly IUserInteractiveService _userInteractiveService;
         private readonly IPluginClientToolSet _pluginClientToolSet;
         private readonly IActionSettingsControlFactory _actionSettingsControlFactory;
-        private readonly IDisabledFeaturesInfo _disabledFeaturesInfo;
+        private readonly DisabledFeaturesInfo _disabledFeaturesInfo;
         private readonly IConfiguratorSwitch _configuratorSwitch;
         private readonly IAdvancedConfigProvider _advancedConfigProvider;
         private readonly CommonConfigCopyHolder _commonConfigCopyHolder;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Controls;
 using Gardalor.Config;
 using Gardalor.Config.ConfigProviding;
+using Gardalor.Util;
 
 namespace Configurator.MainMenu
 {

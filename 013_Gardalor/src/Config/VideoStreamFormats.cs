@@ -18,6 +18,10 @@ namespace Gardalor.Config
         [System.ComponentModel.Description("Configurator.ChannelSettingsEditor.StreamFormatH265")]
         Hevc = 4,
         [System.ComponentModel.Description("Configurator.ChannelSettingsEditor.StreamFormatMxPeg")]
-        MxPeg = 5
+        MxPeg = 5,
+        [System.ComponentModel.Description("Configurator.ChannelSettingsEditor.StreamFormatH264_CBH_PVT")]
+        H264_CBH_PVT = 6,
+        [System.ComponentModel.Description("Configurator.ChannelSettingsEditor.StreamFormatH264_CBR_PVT")]
+        H264_CBR_PVT = 7
     }
 }

@@ -17,5 +17,10 @@ namespace Gardalor.Util
                 Directory.CreateDirectory(folder);
             File.WriteAllBytes(path, bytes);
         }
+
+        public static void DeleteFile(string path)
+        {
+            File.Delete(path);
+        }
     }
 }
