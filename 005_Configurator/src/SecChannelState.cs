@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Gardalor.Common;
 using Gardalor.Config;
 using Gardalor.RealTimeFrameProviding;
 
@@ -47,7 +48,7 @@ namespace Configurator
         {
             // The snapshot is a clone, so later edits to the live channel object do not change
             // what IsModified compares against. initialChDef must not be null.
-            _initialChDef = initialChDef.GetClone();
+            _initialChDef = DeepCopyHelper.DeepCopy(initialChDef);
 
             _isTestedMain = false;
             _isTestedAlternative = false;

@@ -25,10 +25,10 @@ namespace Configurator.Common
 		/// <summary>
 		/// Конструктор (Для работы с объектом Конфигурация по http, помимо базовых методов конфигурации).
 		/// </summary>
-		public AdvancedConfigProvider(string serverUrl, AuthInfo authInfo) :
-			base(serverUrl, authInfo)
+		public AdvancedConfigProvider(string serverUrl, AuthInfo authInfo, int timeoutMs = ConfigProviderRequestSender.DefaultTimeoutMs) :
+			base(serverUrl, authInfo, timeoutMs)
 		{
-			_configProviderRequestSender = new ConfigProviderRequestSender(serverUrl, authInfo);
+			_configProviderRequestSender = new ConfigProviderRequestSender(serverUrl, authInfo, timeoutMs);
 		}		
 
 		#endregion

@@ -7,7 +7,7 @@ using System.Windows.Input;
 using Gardalor;
 using Gardalor.GUI;
 using Gardalor.GUI.Authentication;
-using Gardalor.GUI.WaitDialog;
+using Configurator.Common;
 using Localization;
 using System.Collections.Generic;
 using System.Timers;
@@ -65,7 +65,7 @@ namespace Configurator.ConfigStorage
         /// <param name="connectedConfigProvider">Подключенный провайдер конфигурации.</param>
         /// <param name="commonConfig">Общая конфигурация.</param>
         /// <param name="serverHost">Имя или IP адрес сервера</param>
-        public ChangeServerIpWindow(AdvancedConfigProvider connectedConfigProvider, Guid serverId, CommonConfig commonConfig, string serverHost, string serverUrl, AuthInfo authInfo)
+        internal ChangeServerIpWindow(AdvancedConfigProvider connectedConfigProvider, Guid serverId, CommonConfig commonConfig, string serverHost, string serverUrl, AuthInfo authInfo)
         {
             _connectedConfigProvider = connectedConfigProvider;
             _serverId = serverId;
@@ -80,7 +80,7 @@ namespace Configurator.ConfigStorage
                 DialogResult = false;
             });
 
-            var controller = new AuthHistoryController();
+            var controller = new AuthHistoryController(new AuthHistoryPathProvider(new ClientConfigRootPathProvider().ConfigPaths));
             controller.LoadServersHistory();
 
             // The history controller feeds the server field; the list passed in starts empty.
@@ -88,7 +88,7 @@ namespace Configurator.ConfigStorage
             ServerInfoView.FillAdaptersListAndSetFirst(serverUrl, authInfo);
 
             // A localhost host is not shown, so the user must enter an outside address.
-            if (!string.IsNullOrEmpty(serverHost) && !serverHost.UrlIsLocalHost())
+            if (!string.IsNullOrEmpty(serverHost) && !serverHost.IsLocalHostOrLoopback())
                 ServerInfoView.ServerUrlText = serverHost;
 
             // The field is checked every 100 ms on a timer thread; each check is sent back to the
@@ -128,7 +128,7 @@ namespace Configurator.ConfigStorage
                     var newServerHost = UrlHelper.GetHostFromUrl(ServerInfoView.ServerUrl);
 
                     // Both localhost and empty disable OK; any parse error also gives false.
-                    IsCorrectServerUrl = !newServerHost.UrlIsLocalHost() && !string.IsNullOrEmpty(newServerHost);
+                    IsCorrectServerUrl = !newServerHost.IsLocalHostOrLoopback() && !string.IsNullOrEmpty(newServerHost);
 
                 }
                 catch (Exception)
@@ -149,7 +149,7 @@ namespace Configurator.ConfigStorage
             {
                 // The server is saved first; the local config copy is updated only if that save
                 // does not throw.
-                _connectedConfigProvider.SaveServerIp(_serverId, newServerIp);
+                _connectedConfigProvider.SaveServerIp(_serverId, newServerIp, _commonConfig, new WaitDialogWithoutAction());
 
                 // Keeps the caller's config copy in line with the saved IP, so it need not be
                 // reloaded.

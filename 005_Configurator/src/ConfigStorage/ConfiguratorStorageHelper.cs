@@ -3,7 +3,10 @@ using System.Windows;
 using Gardalor.ClientServer;
 using Gardalor.ConfigProviding;
 using Gardalor.GUI;
+using Gardalor;
 using Localization;
+using Strings = Localization.Strings;
+using Configurator.Common;
 using static Gardalor.GUI.WaitDialog;
 
 namespace Configurator.ConfigStorage
@@ -24,7 +27,7 @@ namespace Configurator.ConfigStorage
 				}
 				catch (ConfigProviderException ex)
 				{
-					LOGGER.Error(ex, "Ошибка при получении статуса хранилица");
+					Log.Error(ex, "Ошибка при получении статуса хранилица");
 					return StorageStatus.NonActive;
 				}
 			}, false, WaitDialogStyle.Compact);

@@ -3,6 +3,7 @@ using System.Threading;
 using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.GUI;
+using Configurator.Common;
 
 namespace Configurator.ConfigStorage
 {
@@ -39,7 +40,7 @@ namespace Configurator.ConfigStorage
 			}
 			catch (Exception ex)
 			{
-				LOGGER.Error(ex, "Ошибка во время диспоза revid чекера");
+				Log.Error(ex, "Ошибка во время диспоза revid чекера");
 			}
 			RevisionIdChanged = null;
 		}
@@ -65,7 +66,7 @@ namespace Configurator.ConfigStorage
 			try
 			{
 				revId = _configProvider.GetFullConfig().RevId;
-				var serverInfo = (ServerInfo)new ServerInfoRequest(_serverUrl).RequestAction(null);
+				var serverInfo = (ServerInfo)new ServerInfoRequest(_serverUrl).Process();
 				if (serverInfo != null)
 				{
 					lastServertInitTime = serverInfo.ServerInitTime;

@@ -28,6 +28,9 @@ namespace Gardalor.Config
         /// <summary>The camera's address as typed (host, host:port or a URL).</summary>
         public string AddressPoint { get; set; }
 
+        /// <summary>The name of the camera's model as the editor chose it (beside its DevTypeId).</summary>
+        public string DevModelName { get; set; }
+
         public bool IsNarrow { get; set; }
 
         public bool IsProxyEnabled { get; set; }
