@@ -35,7 +35,7 @@ namespace Configurator
                 ProductEditions pe = LicenseCheckHelper.DetermineProductEdition(viewModel);
                 // The videowall status is shown only for the Professional and Enterprise product
                 // editions and stays collapsed otherwise.
-                VideowallEnabled.Visibility = (pe == ProductEditions.Professional || pe == ProductEditions.Enterprise ? Visibility.Visible : Visibility.Collapsed);
+                VideowallEnabled.Visibility = (pe == ProductEditions.Standard || pe == ProductEditions.Ultimate ? Visibility.Visible : Visibility.Collapsed);
                 VideowallEnabled.Text = viewModel.VideowallEnabled ? Videowall.VideowallLicEnabled : Videowall.VideowallLicDisabled;
             }
         }

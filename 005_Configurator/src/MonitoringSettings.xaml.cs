@@ -75,7 +75,7 @@ namespace Configurator
                 // "localHost:8889".
                 int port = UrlHelper.GetPortFromUrl(url, 8889);
 
-                string newMonitoringUrl = host.BuildUrl(port);
+                string newMonitoringUrl = GardalorUrlHelper.GetTcpUrl(host, port);
                 settings._monitoringInfo.MonitoringUrl = newMonitoringUrl;
                 settings.MonitoringAddressCorrect = true;
             }
@@ -268,7 +268,7 @@ namespace Configurator
             }
             catch (Exception exception)
             {
-                exception.SaveToLog("Ошибка при открытии окна настроек email мониторинга");
+                exception.LogException("Ошибка при открытии окна настроек email мониторинга");
             }
         }
 

@@ -195,7 +195,7 @@ namespace Configurator.Monitoring
             }
             catch (Exception ex)
             {
-                ex.ToLogFile("Ошибка при получении email настроек из мониторнга");
+                ex.LogException("Ошибка при получении email настроек из мониторнга");
                 return false;
             }
             return false;
@@ -278,7 +278,7 @@ namespace Configurator.Monitoring
             }
             catch (Exception ex)
             {
-                ex.ToLogFile("Ошибка при попытке сохранить email настройки в мониторинг");
+                ex.LogException("Ошибка при попытке сохранить email настройки в мониторинг");
             }
         }
 
@@ -287,7 +287,7 @@ namespace Configurator.Monitoring
             var monitoringUrl = _monitoringUrl;
             var host = UrlHelper.GetHostFromUrl(monitoringUrl);
             var port = UrlHelper.GetPortFromUrl(monitoringUrl, 8889);
-            return MonitoringUrlHelper.MakeMonitoringUrl(host, port);
+            return Gardalor.ServerAddressBuilder.GetCloudUrl(host, port);
         }
 
         private string GetPassHash()
