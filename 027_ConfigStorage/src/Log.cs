@@ -30,12 +30,3 @@ internal static class Log
         Instance.LogException(exception, message);
     }
 }
-
-/// <summary>Deep copies through the binary serialization that the configuration is kept with.</summary>
-internal static class ObjectCloner
-{
-    public static T DeepClone<T>(T value)
-    {
-        return (T)Gardalor.Util.SerializationHelper.Deserialize(Gardalor.Util.SerializationHelper.Serialize(value));
-    }
-}
