@@ -73,7 +73,7 @@ namespace Gardalor.Config
         }
 
         /// <summary>How many channels the layout shows.</summary>
-        public static int TypeCapacity(GridTypes type)
+        public static int TypeCapacity(this GridTypes type)
         {
             return type == GridTypes.Custom ? 64 : (int)type;
         }

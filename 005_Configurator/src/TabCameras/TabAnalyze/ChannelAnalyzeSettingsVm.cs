@@ -12,6 +12,7 @@ using GUISDK.GuiEngine;
 using GUISDK.Helpers;
 using GUISDK.Validators;
 using Localization;
+using Strings = Localization.Strings;
 using System.Collections.ObjectModel;
 using Gardalor.RealTimeFrameProviding;
 using Configurator.TabCameras.TabAnalyze.Perspective;

@@ -22,7 +22,7 @@ namespace Configurator.TabCameras.TabAnalyze
     private readonly IChannelServerProvider _channelServerProvider;
     private readonly ConfiguratorServerInfo _configuratorServerInfo;
     private readonly ICommonConfigReader _commonConfigReader;
-    private readonly FrameDecodingService _frameDecodingService;
+    private readonly IFrameDecodingService _frameDecodingService;
     private readonly IRtChannelsProvider _rtChannelsProvider;
 
     public PluginAnalyticItem(PluginDefinition pluginDefinition,
@@ -33,7 +33,7 @@ namespace Configurator.TabCameras.TabAnalyze
       bool isInternalMotionDetectorRequired,
       ICommonConfigReader commonConfigReader,
       IRtChannelsProvider rtChannelsProvider,
-      FrameDecodingService frameDecodingService,
+      IFrameDecodingService frameDecodingService,
       BasicCameraSettingsVm basicCameraSettingsVm,
       ConfiguratorServerInfo configuratorServerInfo) 
       : base(pluginDefinition, channelAnalyticsSettings, basicCameraSettingsVm, isPerspectiveRequired, isInternalMotionDetectorRequired)

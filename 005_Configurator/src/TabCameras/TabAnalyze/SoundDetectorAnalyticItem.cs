@@ -5,6 +5,7 @@ using Configurator.Common;
 using Configurator.TabCameras.CommonConfigLogic;
 using GUISDK.GuiEngine;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator.TabCameras.TabAnalyze
 {
@@ -63,6 +64,9 @@ namespace Configurator.TabCameras.TabAnalyze
             Gardalor.Analysis.SoundAnalysis.SoundDetectorParameters setts = null;
             if (ChannelAnalyticsSettings.SoundDetectorSettings != null)
                 setts = ChannelAnalyticsSettings.SoundDetectorSettings;
+            // A channel without stored settings gets the defaults, which the editor then edits in place.
+            if (setts == null)
+                ChannelAnalyticsSettings.SoundDetectorSettings = setts = new Gardalor.Analysis.SoundAnalysis.SoundDetectorParameters();
 
             var vm = new SoundDetectorSettigsEditorVm(Strings.Configurator.ChannelTab.SoundDetectorSettings,
                 ChannelAnalyticsSettings, _rtChannelsProvider, _frameDecodingService, _deviceInfoProvider, setts);

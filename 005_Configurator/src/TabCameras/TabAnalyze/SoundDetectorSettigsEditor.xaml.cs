@@ -99,6 +99,8 @@ namespace Configurator.TabCameras.TabAnalyze
                 _settings = new SoundDetectorParameters();
             }
             Loaded += OnLoaded;
+            // The meter's stream and distributor stop when the window closes.
+            Unloaded += (s, e) => Dispose();
         }
 
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
@@ -142,9 +144,9 @@ namespace Configurator.TabCameras.TabAnalyze
 
         private void SetAsyncDistributor()
         {
-            var dudInfo = new CommonAnalyzerInfo(Guid.NewGuid(), Gardalor.VideoRequiredTypes.Unknown, 1)
+            var dudInfo = new FrameDecodingOutput(Guid.NewGuid(), Gardalor.VideoRequiredTypes.Undefined, 1)
             {
-                DecodingInfo = { AdditionalDecodingInfo = _channelAnalyticsSettings.GetAdditionalDecodingInfo() }
+                RgbDescr = { AdditionalDecodingInfo = _channelAnalyticsSettings.GetAdditionalDecodingInfo() }
             };
 
 
@@ -159,9 +161,9 @@ namespace Configurator.TabCameras.TabAnalyze
             if (!capsMain && !capsAlt)
                 return;
 
-             // The main stream is preferred when both streams support sound.
-             var strType = capsMain ? ChannelStreamTypes.Main : ChannelStreamTypes.Sub;
-            var hdGardalorChl = _channelAnalyticsSettings.ChannelGeneralSettings as Gardalor.Channel;
+             // The main stream's sound is preferred when both streams support sound.
+             var strType = capsMain ? Gardalor.IpDevices.ChannelStreamTypes.MainSound : Gardalor.IpDevices.ChannelStreamTypes.AlternativeSound;
+            var hdGardalorChl = _channelAnalyticsSettings.ChannelGeneralSettings as ChannelGeneralSettings;
             if (hdGardalorChl == null)
                 throw new GardalorException("expected ChannelAnalyticsSettings");
 
@@ -202,7 +204,7 @@ namespace Configurator.TabCameras.TabAnalyze
 
         private void ShowLevel()
         {
-            RectLevel.Width = ValueToCoord(_level);
+            RectLevel.Width = Math.Max(0, ValueToCoord(_level));
         }
 
         protected void OnPropertyChanged(string propertyName)

@@ -16,10 +16,10 @@ namespace Configurator.TabCameras.TabAnalyze
 		public IChannelAnalyticsSettings ChannelAnalyticsSettings { get; }
 		public IRtChannelsProvider RtChannelsProvider { get; }
 		public IFrameDecodingService FrameDecodingService { get; }
-		public IDeviceInfoProvider DeviceInfoProvider { get; }
+		public IDevInfoProviderSettings DeviceInfoProvider { get; }
 		private readonly SoundDetectorParameters _originSoundDetectorSettings;	//есть вероятность, что в процессе редактирования профиля детектора звуковых событий потребуется отвергнуть изменения
 
-		public SoundDetectorSettigsEditorVm(string header, IChannelAnalyticsSettings channelAnalyticsSettings, IRtChannelsProvider rtChannelsProvider, IFrameDecodingService frameDecodingService, IDeviceInfoProvider deviceInfoProvider, SoundDetectorParameters originSoundDetectorSettings)
+		public SoundDetectorSettigsEditorVm(string header, IChannelAnalyticsSettings channelAnalyticsSettings, IRtChannelsProvider rtChannelsProvider, IFrameDecodingService frameDecodingService, IDevInfoProviderSettings deviceInfoProvider, SoundDetectorParameters originSoundDetectorSettings)
 			: base(header)
 		{
 			RtChannelsProvider = rtChannelsProvider;

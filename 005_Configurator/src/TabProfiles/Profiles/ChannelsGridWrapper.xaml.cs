@@ -12,6 +12,7 @@ using Configurator.Common;
 using GUISDK;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 using Point = System.Windows.Point;
 
 namespace Configurator.TabProfiles.Profiles
@@ -22,7 +23,7 @@ namespace Configurator.TabProfiles.Profiles
         /// Changing the grid type may pack channels from cells that drop out into free cells that
         /// stay.
         /// </summary>
-        public static readonly DependencyProperty CurrentGridTypeProperty = DependencyProperty.Register("CurrentGridType", typeof(GridTypes), typeof(ChannelsGridWrapper), new PropertyMetadata(GridTypes.Grid1, OnCurrentGridTypePropertyChanged));
+        public static readonly DependencyProperty CurrentGridTypeProperty = DependencyProperty.Register("CurrentGridType", typeof(GridTypes), typeof(ChannelsGridWrapper), new PropertyMetadata(GridTypes.GT_1x1, OnCurrentGridTypePropertyChanged));
 
         /// <summary>
         /// The default collection is one shared instance for every wrapper that never sets this
@@ -124,7 +125,7 @@ namespace Configurator.TabProfiles.Profiles
             int targetIndex = GetChannelIndex(targetPanel);
             int sourceIndex = GetChannelIndex(sourcePanel);
             // Moving into an empty cell only changes indexes; otherwise two channels trade places.
-            var swapMode = (targetPanel.Channel == null) ? SwapIndicesMode.SwapIndexes : SwapIndicesMode.SwapObjects;
+            var swapMode = (targetPanel.Channel == null) ? SwapIndicesMode.MoveTo : SwapIndicesMode.Swap;
 
             SecChannel tempChannel = sourcePanel.Channel;
             sourcePanel.Channel = targetPanel.Channel;
@@ -394,7 +395,7 @@ namespace Configurator.TabProfiles.Profiles
                 return;
             }
             int targetIndex = GetChannelIndex(targetChannelGridPanel);
-            var swapMode = (targetChannelGridPanel.Channel == null) ? SwapIndicesMode.SwapIndexes : SwapIndicesMode.SwapObjects;
+            var swapMode = (targetChannelGridPanel.Channel == null) ? SwapIndicesMode.MoveTo : SwapIndicesMode.Swap;
             SecChannel tempChannel = sourcePanel.Channel;
             sourcePanel.Channel = targetChannelGridPanel.Channel;
             targetChannelGridPanel.Channel = tempChannel;

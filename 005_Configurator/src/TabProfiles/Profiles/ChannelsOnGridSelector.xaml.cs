@@ -15,6 +15,8 @@ namespace Configurator.TabProfiles.Profiles
 			// Passes selection changes from the inner grid on to this control's subscribers.
 			ChannelsGridWrapper.SelectedChannelChanged += OnSelectedChannelChanged;
 			DataContextChanged += OnDataContextChanged;
+			// The grid's moves and swaps go to the view model's command.
+			ChannelsGridWrapper.ChannelsSwaped += (sender, args) => (DataContext as ChannelsOnGridSelectorVm)?.SwapChannelsCommand.Execute(args);
 		}
 
 		public event Action<Guid> SelectedChannelChanged;

@@ -9,6 +9,8 @@ namespace GUISDK.GuiEngine
         Ok = 1,
         /// <summary>The single button that closes the window (the servers tab's name for Ok).</summary>
         Close = Ok,
-        None = 2
+        None = 2,
+        /// <summary>The view brings its own controls; the presenter adds only OK (closing the window cancels).</summary>
+        Custom = 3
     }
 }

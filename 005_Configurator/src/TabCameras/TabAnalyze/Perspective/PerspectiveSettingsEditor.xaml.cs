@@ -310,7 +310,7 @@ namespace Configurator.TabCameras.TabAnalyze.Perspective
     internal class PerspectiveSettingsEditorViewModel : ViewModelWithOkCancelOptions
     {
         public PerspectiveSettingsEditorViewModel
-            (FrameDecodingService frameDecodingService, string title, 
+            (IFrameDecodingService frameDecodingService, string title, 
                 IChannelAnalyticsSettings channelAnalyticsSettings, 
                 IChannelsConfigReader channelsConfigReader,
                 PerspectiveInitialiseSettings settings)
@@ -322,7 +322,7 @@ namespace Configurator.TabCameras.TabAnalyze.Perspective
             PerspectiveInitialiseSettings = settings;
         }
 
-        public FrameDecodingService FrameDecodingService { get; }
+        public IFrameDecodingService FrameDecodingService { get; }
 
         public IChannelAnalyticsSettings ChannelAnalyticsSettings { get; }
         public IChannelsConfigReader ChannelsConfigReader { get; }
