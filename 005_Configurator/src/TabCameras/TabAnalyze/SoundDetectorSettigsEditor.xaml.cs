@@ -99,8 +99,8 @@ namespace Configurator.TabCameras.TabAnalyze
                 _settings = new SoundDetectorParameters();
             }
             Loaded += OnLoaded;
-            // The meter's stream and distributor stop when the window closes.
-            Unloaded += (s, e) => Dispose();
+            // The meter stops when the window closes; the live channel stays its provider's (it hands the same one on).
+            Unloaded += (s, e) => StopMeter();
         }
 
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
@@ -137,6 +137,13 @@ namespace Configurator.TabCameras.TabAnalyze
         public void Dispose()
         {
             _rtChannel?.Dispose();
+            _asyncDistributor?.DeleteCallback(AsyncDistrOnDecoded);
+            ((IDisposable)_asyncDistributor)?.Dispose();
+            _asyncDistributor = null;
+        }
+
+        private void StopMeter()
+        {
             _asyncDistributor?.DeleteCallback(AsyncDistrOnDecoded);
             ((IDisposable)_asyncDistributor)?.Dispose();
             _asyncDistributor = null;
