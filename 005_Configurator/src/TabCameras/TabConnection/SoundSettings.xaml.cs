@@ -50,8 +50,8 @@ namespace Configurator.TabCameras.TabConnection
 				Localization.Strings.Configurator.ChannelSettingsEditor.SoundCodecDetecting,
 				host => InitOutputSoundTransmitter(isActive),
 				false,
-				500,
-				true))
+				WaitDialogStyle.Progress,
+				500))
 			{
 				waitDialog.Run();
 			}
