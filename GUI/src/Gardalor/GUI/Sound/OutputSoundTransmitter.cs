@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Gardalor.Config;
@@ -146,19 +147,23 @@ namespace Gardalor.GUI.Sound
             _channel.CameraService.SendSound(frame);
         }
 
-        /// <summary>The wave-in number of the preferred capture device (its place in the capture devices' list), else the default (-1).</summary>
+        /// <summary>
+        /// The wave-in number of the preferred capture device, else the default (-1): wave-in names its devices by
+        /// the first 31 characters of the name that DirectSound lists them under.
+        /// </summary>
         private static int PreferredDevice()
         {
             var id = GUIcommon.SoundCaptureDevicePreferredId;
-            int index = 0;
-            foreach (var device in SoundCapturer.GetAvailableDevices())
+            var preferred = SoundCapturer.GetAvailableDevices().FirstOrDefault(d => d.DriverGuid != Guid.Empty && d.DriverGuid == id);
+            if (preferred == null)
+                return -1;
+            int count = waveInGetNumDevs();
+            for (int i = 0; i < count; i++)
             {
-                // The list begins with the system's default device (no guid), which has no wave-in number.
-                if (device.DriverGuid == Guid.Empty)
-                    continue;
-                if (device.DriverGuid == id)
-                    return index;
-                index++;
+                var caps = new WaveInCaps();
+                if (waveInGetDevCaps(i, ref caps, Marshal.SizeOf(typeof(WaveInCaps))) == 0 && !string.IsNullOrEmpty(caps.Name)
+                    && preferred.Description.StartsWith(caps.Name, StringComparison.Ordinal))
+                    return i;
             }
             return -1;
         }
@@ -183,6 +188,19 @@ namespace Gardalor.GUI.Sound
             public short Size;
         }
 
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct WaveInCaps
+        {
+            public short ManufacturerId;
+            public short ProductId;
+            public int DriverVersion;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+            public string Name;
+            public int Formats;
+            public short Channels;
+            public short Reserved;
+        }
+
         [StructLayout(LayoutKind.Sequential)]
         private struct WaveHeader
         {
@@ -195,6 +213,12 @@ namespace Gardalor.GUI.Sound
             public IntPtr Next;
             public IntPtr Reserved;
         }
+
+        [DllImport("winmm.dll")]
+        private static extern int waveInGetNumDevs();
+
+        [DllImport("winmm.dll", EntryPoint = "waveInGetDevCapsW", CharSet = CharSet.Unicode)]
+        private static extern int waveInGetDevCaps(int deviceId, ref WaveInCaps caps, int size);
 
         [DllImport("winmm.dll")]
         private static extern int waveInOpen(out IntPtr handle, int deviceId, ref WaveFormat format, IntPtr callback, IntPtr instance, int flags);
