@@ -51,6 +51,8 @@ namespace Gardalor.IpDevices
     [Flags]
     public enum ChannelStreamTypes
     {
+        /// <summary>No stream (a channel whose formats carry no sound has no sound stream).</summary>
+        None = 0,
         /// <summary>
         /// Flags, so one request can cover several streams, for example MainVideo|MainSound is 5.
         /// </summary>

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Gardalor;
+using Gardalor.GUI;
 using Configurator.TabCameras.TabMotionDetection;
 using GUISDK;
 using Localization;
@@ -46,12 +47,12 @@ namespace Configurator.TabCameras.TabConnection
         {
             // Fixed 4:3 aspect ratio passed to the test view, e.g. 1.333 for 640x480.
             const double ratio = 4.0 / 3;
-            var motionDetectionAndPtzTest = new MotionDetectionAndPtzTest(CameraFeatures.GetSecChannelOption());
-            var chFeaturesSettings = _ptzSettingsVm.CameraFeaturesSettings as ChannelCameraFeaturesSettings;
+            var motionDetectionAndPtzTest = new MotionDetectionAndPtzTest(CameraServiceFactory.GetInstance());
+            var chFeaturesSettings = _ptzSettingsVm.CameraFeaturesSettings as CameraFeaturesSettings;
             // Only channel-level feature settings carry a SecChannel; any other settings type
             // stops the test with an exception instead of opening an empty window.
             if (chFeaturesSettings == null)
-                throw new GardalorException("expected ChannelCameraFeaturesSettings");
+                throw new GardalorException("expected CameraFeaturesSettings");
             var secChannel = chFeaturesSettings.SecChannel;
             motionDetectionAndPtzTest.Initialize(secChannel, ratio, _ptzSettingsVm.FrameDecodingService, false);
             try
@@ -77,7 +78,7 @@ namespace Configurator.TabCameras.TabConnection
                     }
                     catch (Exception exception)
                     {
-                        TabConfigLog.Error(exception, "Error while dispose ptz testing");
+                        Log.Error(exception, "Error while dispose ptz testing");
                     }
                 });
             }

@@ -18,12 +18,12 @@ namespace Configurator.TabCameras.TabMotionDetection
 		/// <summary>
 		/// Camera SDK used to build a camera service for PTZ when the current channel has none yet.
 		/// </summary>
-		private readonly IpDeviceSdk _sdk;
+		private readonly Gardalor.IpDevices.Registration.DeviceRegistry _sdk;
 		private ChannelAnalyser _analyser;
 		private Gardalor.InputControllers.IInputController _inputController;
 		private Gardalor.GUI.InputControllers.InputControllerEventsReceiver _inputControllerEventsReceiver;
 		private bool _disposed;
-		public MotionDetectionAndPtzTest(IpDeviceSdk sdk)
+		public MotionDetectionAndPtzTest(Gardalor.IpDevices.Registration.DeviceRegistry sdk)
 		{
 			_sdk = sdk;
 			InitializeComponent();
@@ -63,7 +63,7 @@ namespace Configurator.TabCameras.TabMotionDetection
 		/// Width is fixed at 480 and height follows the frame proportion: for 4:3 (1.333) the
 		/// height is 360.
 		/// </summary>
-		internal async Task Initialize(Gardalor.Config.SecChannel chDef, double frameProportion, FrameDecodingService frameDecodingService, bool useMotonDetection)
+		internal async Task Initialize(Gardalor.Config.SecChannel chDef, double frameProportion, IFrameDecodingService frameDecodingService, bool useMotonDetection)
 		{
 			RtViewer.Width = 480.0;
 			RtViewer.Height = RtViewer.Width / frameProportion;

@@ -44,13 +44,13 @@ namespace Configurator.TabCameras.TabMotionDetection
             // opens.
             if (!_motionDetectionSettingsVm.ChannelMotionDetectionSettings.ChannelGeneralSettings.IsConfigured)
             {
-                GUIcommon.ShowInfo(Localization.Strings.Configurator.ChannelSettingsEditor.ChannelIsNotConfiguredError);
+                GUIcommon.ShowInfo(global::Localization.Strings.Configurator.ChannelSettingsEditor.ChannelIsNotConfiguredError);
                 return;
             }
 
             // The test view is fixed at 4:3 regardless of the camera's stream.
             var aspectRatio = 4.0/3.0;
-            var mdTest = new MotionDetectionAndPtzTest(ServiceProviderFactory.Create());
+            var mdTest = new MotionDetectionAndPtzTest(CameraServiceFactory.Create());
 
             // The test needs the concrete settings class for its SecChannel; any other
             // implementation is treated as an error.
@@ -68,7 +68,7 @@ namespace Configurator.TabCameras.TabMotionDetection
 
             try
             {
-                var dialog = new DialogWindow(this, Localization.Strings.Configurator.ChannelSettingsEditor.MotionDetectorCheckTitle, mdTest);
+                var dialog = new DialogWindow(this, global::Localization.Strings.Configurator.ChannelSettingsEditor.MotionDetectorCheckTitle, mdTest);
                 var type = typeof(DialogWindow);
                 // Class handlers apply to every DialogWindow and stay registered for the life of
                 // the process, so each test run adds another pair.
@@ -92,7 +92,7 @@ namespace Configurator.TabCameras.TabMotionDetection
                     }
                     catch (Exception ex)
                     {
-                        ExceptionLogger.Log(ex, "");
+                        Log.Error(ex, "");
                     }
                 });
             }

@@ -45,7 +45,7 @@ namespace Configurator.TabCameras.TestConnection
 		private FullScreenController _mainPreviewFullScreenController;
 		private FullScreenController _altPreviewFullScreenController;
 		private readonly string _cameraConnectionHelpPath = 
-			Path.Combine(IOHelper.Instance.Configurator7775Dir, 
+			Path.Combine(ConfiguratorVersions.GetCurrentExeDir(), 
 				String.Format("Languages\\{0}\\CamConnectionHelp.rtf", LocalizationManager.Instance.CurrentLanguage.Name));
 
 		#region Dependency properties region
@@ -136,12 +136,12 @@ namespace Configurator.TabCameras.TestConnection
 
 				if (chDef?.IsCamMDEnabled == true)
 				{
-					_channelMainPreview.CurChannel.StopReceivingFrames(ChannelStreamTypes.MotionVector);
+					_channelMainPreview.CurChannel.StopReceivingFrames(ChannelStreamTypes.MotionDetection);
 				}
 
 				if (chDef?.IsIOProcessingOn == true)
 				{
-					_channelMainPreview.CurChannel.StopReceivingFrames(ChannelStreamTypes.Contact);
+					_channelMainPreview.CurChannel.StopReceivingFrames(ChannelStreamTypes.IO);
 				}
 			}
 
@@ -199,7 +199,7 @@ namespace Configurator.TabCameras.TestConnection
 				_channelConnectionTestingVm, 
 				_channelConnectionTestingVm.PortAvailabilityCheckerFactory, 
 				_channelConnectionTestingVm.PortsDescriptionsProvider,
-				_channelConnectionTestingVm.ChannelConnectionSettings);
+				_channelConnectionTestingVm.ChannelConnectionSettings as ChannelConnectionSettings);
 			_deviceDiagnoster.OpenTestingResults += OpenTestingResults;
 			_deviceDiagnoster.DeviceTestingResultChanged += _channelConnectionTestingVm.ChangeTestResult;
 			StatisticView.DataContext = _deviceDiagnoster.StatisticViewModel;
@@ -282,7 +282,7 @@ namespace Configurator.TabCameras.TestConnection
 			}
 			catch (Exception e)
 			{
-				e.SendToLogWithoutUi();
+				e.LogException();
 			}
 		}
 
@@ -334,12 +334,12 @@ namespace Configurator.TabCameras.TestConnection
 
 			if (channelConnectionSettings.SecChannel.IsCamMDEnabled)
 			{
-				_channelMainPreview.CurChannel.StartReceivingFrames(ChannelStreamTypes.MotionVector);
+				_channelMainPreview.CurChannel.StartReceivingFrames(ChannelStreamTypes.MotionDetection);
 			}
 
 			if (channelConnectionSettings.GetCameraFeaturesSettings().IsIoProcessingActive == true)
 			{
-				_channelMainPreview.CurChannel.StartReceivingFrames(ChannelStreamTypes.Contact);
+				_channelMainPreview.CurChannel.StartReceivingFrames(ChannelStreamTypes.IO);
 			}
 
 			// Diagnostics are cleared before the event handler is attached and Start is called, so

@@ -195,6 +195,17 @@ namespace Gardalor.RealTimeFrameProviding
             }
         }
 
+        /// <summary>Stops the stream that StartReceivingFrames started; the queues stay attached.</summary>
+        public void StopReceivingFrames(ChannelStreamTypes streamType)
+        {
+            lock (_sync)
+            {
+                Stream stream;
+                if (_streams.TryGetValue(streamType, out stream))
+                    StopStream(streamType, stream);
+            }
+        }
+
         /// <summary>Stops every stream of the channel; the queues stay attached.</summary>
         public void FullStopReceivingFrames()
         {

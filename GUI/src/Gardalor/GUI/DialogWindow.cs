@@ -8,6 +8,8 @@ namespace Gardalor.GUI
     /// <summary>A styled dialog around a piece of content, with OK (DialogResult true) and Cancel below it.</summary>
     public class DialogWindow : McStyledWindow
     {
+        private readonly Button _cancel;
+
         public DialogWindow(DependencyObject owner, string title, UIElement content)
         {
             Title = title;
@@ -21,7 +23,7 @@ namespace Gardalor.GUI
 
             var ok = new Button { Content = "OK", MinWidth = 80, IsDefault = true };
             ok.Click += (s, e) => DialogResult = true;
-            var cancel = new Button { Content = "Cancel", MinWidth = 80, IsCancel = true, Margin = new Thickness(8, 0, 0, 0) };
+            var cancel = _cancel = new Button { Content = "Cancel", MinWidth = 80, IsCancel = true, Margin = new Thickness(8, 0, 0, 0) };
             var buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(8) };
             buttons.Children.Add(ok);
             buttons.Children.Add(cancel);
@@ -30,6 +32,13 @@ namespace Gardalor.GUI
             panel.Children.Add(buttons);
             panel.Children.Add(content);
             Content = panel;
+        }
+
+        /// <summary>Whether the Cancel button shows (a dialog that only shows something has OK alone).</summary>
+        public bool IsCancelButtonVisible
+        {
+            get { return _cancel.Visibility == Visibility.Visible; }
+            set { _cancel.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
         }
     }
 }
