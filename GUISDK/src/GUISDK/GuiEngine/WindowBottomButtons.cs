@@ -11,6 +11,8 @@ namespace GUISDK.GuiEngine
         Close = Ok,
         None = 2,
         /// <summary>A single Cancel button (a window that only shows something, such as a help text).</summary>
-        Cancel = 3
+        Cancel = 3,
+        /// <summary>The view brings its own controls; the presenter adds only OK (closing the window cancels).</summary>
+        Custom = 4
     }
 }
