@@ -88,6 +88,17 @@ public static class Logger
         CreateDefaultLogger().LogException(e, info);
     }
 
+    /// <summary>A line at the warning level of the default log.</summary>
+    public static void Warning(string info)
+    {
+        var logger = CreateDefaultLogger();
+        var mcLogger = logger as McLogger;
+        if (mcLogger != null)
+            mcLogger.LogWarning(info);
+        else
+            logger.LogInfo(info);
+    }
+
     /// <summary>LogError under the name the client programs call it.</summary>
     public static void Error(Exception e, string info)
     {
@@ -168,6 +179,8 @@ public static class Logger
         public void LogInfo(string info) { _log.Info(info); }
 
         public void LogError(string info) { _log.Error(info); }
+
+        public void LogWarning(string info) { _log.Warn(info); }
 
         public void LogException(Exception e, string info) { _log.Error(info, e); }
 

@@ -23,12 +23,7 @@ namespace Gardalor
         {
         }
 
-        public string GetServerEndpoint()
-        {
-            return GetServerUrl();
-        }
-
-        public ISessionCredentials CloneSessionCredentials()
+        public override ISessionCredentials CloneSessionCredentials()
         {
             var authInfo = AuthInfo ?? new AuthInfo();
             return new SysServerConnectInfos(ServerIp, ServerPort, authInfo.UserName, authInfo.Password, authInfo.UserType) { StorageUrl = StorageUrl };

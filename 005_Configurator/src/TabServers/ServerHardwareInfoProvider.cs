@@ -28,6 +28,25 @@ namespace Configurator.TabServers
             return ServerRequestSender.Send(new GetNetworkAdaptersRequest(_serverUrl, _authInfo)) as List<NetworkAdapterInfo>;
         }
 
+        /// <summary>
+        /// The machine's drives (List&lt;DriveHardware&gt;), after formatting the named one where asked; null when the
+        /// server sent none (a failed format). The server keeps a long format alive with KeepAliveEvent.
+        /// </summary>
+        public object SetDriveHardwares(DriveHardwareRequest.SetDriveHardwaresAction action, string driveName)
+        {
+            var request = new DriveHardwareRequest(_serverUrl, _authInfo, action, driveName) { TimeoutMs = 60000 };
+            using (var requestManager = new SrvRequestManager(request))
+            {
+                object answer;
+                while ((answer = requestManager.Receive()) != null)
+                {
+                    if (answer is List<DriveHardware>)
+                        return answer;
+                }
+            }
+            return null;
+        }
+
         /// <summary>The error of the request, or null when the server took the adapter's settings.</summary>
         public Exception ApplyNetworkAdapter(NetworkAdapterInfo adapterInfo)
         {

@@ -30,6 +30,10 @@ namespace Configurator.TabServers
     using System.Linq;
     using Configurator.Common;
     using GUISDK.Helpers;
+    using Gardalor.ConfigProviding;
+    using Gardalor.Common;
+    // The configurator's feature flags (global), not the server's of Gardalor.ClientServer.
+    using DisabledFeaturesInfo = global::DisabledFeaturesInfo;
     using ServerSettingsEditor_Strings = global::Localization.Strings.Configurator.ServerSettingsEditor;
     using ConfiguratorMain_Strings = global::Localization.Strings.Configurator.ConfiguratorMain;
     using Common_Strings = global::Localization.Strings.Common;
@@ -157,7 +161,7 @@ namespace Configurator.TabServers
                 Logger.Error(f1bmWgL0y70UjOcfwYGtA, "nvrdxssdl");
             }
         }
-        public ServerSettingsEditor(ServerCredentials credentials, bool? isReplicationServer, CommonConfig config, DisabledFeaturesInfo disabledFeaturesInfo) : this()
+        public ServerSettingsEditor(ISessionCredentials credentials, bool? isReplicationServer, CommonConfig config, DisabledFeaturesInfo disabledFeaturesInfo) : this()
         {
             this.Credentials = credentials;
             this._authInfo = credentials.GetAuthInfo();
@@ -240,7 +244,7 @@ namespace Configurator.TabServers
                     waitDialog = new WaitDialog(this, ServerSettingsEditor_Strings.DrivesHardwareInfoRequest,
                     delegate (IWaitDialogProgress host)
                     {
-                        return this._serverHardwareInfoProvider.SetDriveHardwares(DriveHardwareRequest.SetDriveHardwaresAction.ActionGet, string.Empty);
+                        return this._serverHardwareInfoProvider.SetDriveHardwares(DriveHardwareRequest.SetDriveHardwaresAction.GetHardwares, string.Empty);
                     });
                     waitDialog.Run();
                     this._diveHardwaresList = waitDialog.Result as List<DriveHardware>;
@@ -268,7 +272,7 @@ namespace Configurator.TabServers
                         waitDialog = new WaitDialog(this, ServerSettingsEditor_Strings.GetServerTimeRequest,
                     delegate (IWaitDialogProgress host)
                     {
-                        return this.ReceiveObj(new SetOrGetTimeRequest(credentials.GetServerUrl(), this._authInfo, SetOrGetTimeAction.ActionGet, DateTime.UtcNow.Ticks));
+                        return this.ReceiveObj(new SetOrGetTimeRequest(credentials.GetServerUrl(), this._authInfo, SetOrGetTimeAction.Get, DateTime.UtcNow.Ticks));
                     });
                         waitDialog.Run();
                         this._startMcTime = waitDialog.Result as McTimeStatus;
@@ -590,7 +594,7 @@ namespace Configurator.TabServers
             if (_adiList == null)
                 _serverSettings = null;
             if (_serverSettings != null)
-                _serverSettingsCopy = CloneHelper.DeepClone(_serverSettings);
+                _serverSettingsCopy = DeepCopyHelper.DeepCopy(_serverSettings);
 
             // Watchdog settings
             var notificationserver = new Gardalor.GUI.MessageBoxServiceProvider();
@@ -736,7 +740,7 @@ namespace Configurator.TabServers
                                         }
                                         return null;
                                     },
-                                        false, 5000, true);
+                                        false, WaitDialogStyle.Default, 5000);
                                     checkLogicDriveWaitDialog.Run();
 
                                     answer = checkLogicDriveWaitDialog.Result as CheckLogicDriveAnswer;
@@ -928,7 +932,7 @@ namespace Configurator.TabServers
 
             return true;
         }
-        private Exception ExecSrvCmd(CommandRequest commandObj)
+        private Exception ExecSrvCmd(ServerRequest commandObj)
         {
             Exception exceptionInThread = null;
             try
@@ -1007,7 +1011,7 @@ namespace Configurator.TabServers
             }
             GUIcommon.ShowInfo(ServerSettingsEditor_Strings.ConfigIsApplied);
             UpdateServerSettings(false);
-            _serverSettingsCopy = CloneHelper.DeepClone(_serverSettings);
+            _serverSettingsCopy = DeepCopyHelper.DeepCopy(_serverSettings);
             this.CloseServerSettingsEditor();
         }
         private void bEditNetworkDriveSettings_Click(object sender, RoutedEventArgs e)
@@ -1583,7 +1587,7 @@ namespace Configurator.TabServers
                 {
                     NetworkAdapterInfo adapterInfo = this._adaptersList[this.networkInterfaceComboBox.SelectedIndex];
                     // deep clone
-                    adapterInfo = CloneHelper.DeepClone(adapterInfo);
+                    adapterInfo = DeepCopyHelper.DeepCopy(adapterInfo);
                     if (this.modifyMethdComboBox.SelectedIndex == 0) // dhcp
                     {
                         adapterInfo.IsDhcpEnabled = true;
@@ -1762,7 +1766,7 @@ namespace Configurator.TabServers
                 WaitDialog waitDialog = new WaitDialog(this, ConfiguratorMain_Strings.ConnectingToServer,
                         delegate (IWaitDialogProgress host)
                         {
-                            return this._serverHardwareInfoProvider.SetDriveHardwares(DriveHardwareRequest.SetDriveHardwaresAction.ActionFormat, drive.Name);
+                            return this._serverHardwareInfoProvider.SetDriveHardwares(DriveHardwareRequest.SetDriveHardwaresAction.Format, drive.Name);
                         });
                 waitDialog.Run();
 
@@ -1792,7 +1796,7 @@ namespace Configurator.TabServers
                                     delegate (IWaitDialogProgress host)
                                     {
                                         return SrvRequestManager.ExecCommand(new NvrCommandsRequest(this._credentials.GetServerUrl(), this._authInfo,
-                                                NvrCommandsRequest.CommandType.ServiceRestart));
+                                                NvrCommandsRequest.CommandType.Restart));
                                     });
             waitDialog.Run();
             if (!(waitDialog.Result is Exception))
@@ -1809,7 +1813,7 @@ namespace Configurator.TabServers
                                     delegate (IWaitDialogProgress host)
                                     {
                                         return SrvRequestManager.ExecCommand(new NvrCommandsRequest(this._credentials.GetServerUrl(), this._authInfo,
-                                                NvrCommandsRequest.CommandType.MachineRestart));
+                                                NvrCommandsRequest.CommandType.Restart2));
                                     });
             waitDialog.Run();
             if (!(waitDialog.Result is Exception))
@@ -1863,7 +1867,7 @@ namespace Configurator.TabServers
                                             break;
                                         }
                                     }
-                                    else if (recevied is GetLogsRequest.Status && (GetLogsRequest.Status)recevied == GetLogsRequest.Status.archvingInProccess)
+                                    else if (recevied is GetLogsRequest.Status && (GetLogsRequest.Status)recevied == GetLogsRequest.Status.Preparing)
                                     {
                                         host.SetStatusText(ServerSettingsEditor_Strings.ArchivingLogsProcess);
                                     }
@@ -1891,7 +1895,7 @@ namespace Configurator.TabServers
             WaitDialog waitDialog = new WaitDialog(this, ServerSettingsEditor_Strings.GetNetworkAdaptersRequest,
             delegate (IWaitDialogProgress host)
             {
-                return this.ReceiveObj(new SetOrGetTimeRequest(this._credentials.GetServerUrl(), this._authInfo, SetOrGetTimeAction.ActionSet, DateTime.UtcNow.Ticks));
+                return this.ReceiveObj(new SetOrGetTimeRequest(this._credentials.GetServerUrl(), this._authInfo, SetOrGetTimeAction.Set, DateTime.UtcNow.Ticks));
             });
             waitDialog.Run();
             _startMcTime = waitDialog.Result as McTimeStatus;

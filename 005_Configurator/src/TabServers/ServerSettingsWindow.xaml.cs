@@ -104,7 +104,7 @@ namespace Configurator.TabServers
 		{
 			// A new editor is built on every attempt; a null ServerSettings means the connection
 			// failed and the current content is left in place so the retry button stays available.
-			var editor = new ServerSettingsEditor(_credentials, _isReplicationServer, _config, _disabledFeaturesInfo);
+			var editor = new ServerSettingsEditor(_credentials, _isReplicationServer, _config, _disabledFeaturesInfo as DisabledFeaturesInfo);
 
 			if (editor.ServerSettings == null)
 			{

@@ -231,6 +231,15 @@ namespace Gardalor.Config
     {
         public DriveType DriveType { get; set; } = DriveType.Fixed;
 
+        /// <summary>What the drive holds: the archive, the database, the emergency archive, a duplicate of the archive.</summary>
+        public bool EnableArchiveOnDrive { get; set; }
+
+        public bool EnableDatabaseOnDrive { get; set; }
+
+        public bool EmergencyDrive { get; set; }
+
+        public bool DuplicateDrive { get; set; }
+
         /// <summary>The drive's kind (the server host's name of DriveType).</summary>
         public DriveType Type => DriveType;
 

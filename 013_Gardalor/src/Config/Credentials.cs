@@ -46,7 +46,7 @@ namespace Gardalor.Config
     /// with what the configurator also keeps of the server (the storage's address, the machine of the main server).
     /// </summary>
     [Serializable]
-    public class Credentials : IUserCredentials, Gardalor.ConfigProviding.ServerCredentials
+    public class Credentials : IUserCredentials, Gardalor.ISessionCredentials
     {
         public const int DefaultPort = 8080;
 
@@ -158,6 +158,18 @@ namespace Gardalor.Config
         public AuthInfo GetAuthenticationToken()
         {
             return AuthInfo;
+        }
+
+        /// <summary>The server's address (http://ip:port/) that requests go to.</summary>
+        public string GetServerEndpoint()
+        {
+            return GetServerUrl();
+        }
+
+        /// <summary>A copy that a settings window points at one server without changing this login.</summary>
+        public virtual Gardalor.ISessionCredentials CloneSessionCredentials()
+        {
+            return (Credentials)GetCopy();
         }
 
         public IUserCredentials GetCopy()

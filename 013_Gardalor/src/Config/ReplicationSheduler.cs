@@ -10,6 +10,9 @@ namespace Gardalor.Config
     [Serializable]
     public class ReplicationSheduler
     {
+        /// <summary>Whether the server copies the archives by this schedule.</summary>
+        public bool IsActive { get; set; }
+
         public DateTime StartTime { get; set; }
         public double MaxDurationInHoursD { get; set; }
 

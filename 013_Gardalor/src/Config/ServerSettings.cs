@@ -26,12 +26,16 @@ namespace Gardalor.Config
             };
             IsServerRunNotAsSystem = source.IsServerRunNotAsSystem;
             LtvGorizontEdition = source.LtvGorizontEdition;
+            MelneDorEdition = source.MelneDorEdition;
             IsClientAutoUpdateEnabled = source.IsClientAutoUpdateEnabled;
             archiveDrivesList = new System.Collections.Generic.List<ArchiveDriveSettings>(source.archiveDrivesList);
         }
 
         /// <summary>Changes with each saved revision of the settings.</summary>
         public Guid VersionId { get; set; }
+
+        /// <summary>The edition of the server's product (the settings editor offers the recorders' functions by it).</summary>
+        public Gardalor.ClientServer.MelneDorEditions MelneDorEdition { get; set; }
 
         /// <summary>The port of the server's HTTP and client-server requests.</summary>
         public int ServerPort { get; set; }
@@ -49,5 +53,27 @@ namespace Gardalor.Config
 
         /// <summary>The drives that the archive is kept on.</summary>
         public System.Collections.Generic.List<ArchiveDriveSettings> archiveDrivesList { get; set; } = new System.Collections.Generic.List<ArchiveDriveSettings>();
+
+        /// <summary>Whether the archive's folder on a drive may be other than ArchiveDefaults.ArchivePath.</summary>
+        public bool IsArchivePathChangeable { get; set; }
+
+        /// <summary>Whether the server sends the channels' streams by multicast (on the adapter of MulticastInterfaceMacAddress).</summary>
+        public bool MulticastAllowed { get; set; }
+
+        /// <summary>How the server saves events (the settings editor's page binds to it).</summary>
+        public EventsSaveSettings EventsSaveSettings { get; set; } = new EventsSaveSettings();
+    }
+
+    /// <summary>The server's settings of saving events; no file names a member of them (the editor's page binds to them).</summary>
+    [Serializable]
+    public class EventsSaveSettings
+    {
+    }
+
+    /// <summary>What a new archive drive of the server settings starts with.</summary>
+    public static class ArchiveDefaults
+    {
+        /// <summary>The archive's folder on a drive (the server's own archive folder is named so too).</summary>
+        public const string ArchivePath = "Archive";
     }
 }

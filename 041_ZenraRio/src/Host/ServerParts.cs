@@ -843,27 +843,6 @@ internal static class ServerMetrics
     public static int ConcurrentDuplicatedCount;
 }
 
-/// <summary>The server's replication state: its thresholds, its archive's bounds and the other servers' archives.</summary>
-[Serializable]
-public class ReplicationInfo
-{
-    public Guid ServerId { get; set; }
-
-    public bool IsEnableManualReplication { get; set; }
-
-    public int ReplicationThreshold { get; set; }
-
-    public int ReplicationThresholdToMove { get; set; }
-
-    public DateTime FirstReplicationFrameTime { get; set; }
-
-    public DateTime LastReplicationFrameTime { get; set; }
-
-    public double SaveSpeedMBytesPerSecond { get; set; }
-
-    public Dictionary<Guid, Gardalor.Archiving.ArchiveServerInfo> ReplicationServerInfoMap { get; set; }
-}
-
 /// <summary>The licence manager of the server's clients, released after the start.</summary>
 public class LicenseManager
 {

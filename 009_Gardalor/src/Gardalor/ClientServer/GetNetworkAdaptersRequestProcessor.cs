@@ -18,14 +18,19 @@ namespace Gardalor.ClientServer
             {
                 if (adapter.OperationalStatus != OperationalStatus.Up || adapter.NetworkInterfaceType == NetworkInterfaceType.Loopback)
                     continue;
-                var addresses = adapter.GetIPProperties().UnicastAddresses
+                var properties = adapter.GetIPProperties();
+                var unicast = properties.UnicastAddresses
                     .Where(a => a.Address.AddressFamily == AddressFamily.InterNetwork || a.Address.AddressFamily == AddressFamily.InterNetworkV6)
-                    .Select(a => a.Address.ToString()).ToArray();
+                    .ToArray();
                 result.Add(new NetworkAdapterInfo
                 {
                     ServiceName = adapter.Name,
+                    Description = adapter.Description,
                     MacAddress = adapter.GetPhysicalAddress().ToString(),
-                    IpAddresses = addresses
+                    IpAddresses = unicast.Select(a => a.Address.ToString()).ToArray(),
+                    IpSubnets = unicast.Select(a => a.IPv4Mask == null ? string.Empty : a.IPv4Mask.ToString()).ToArray(),
+                    DefaultIpGateways = properties.GatewayAddresses.Select(g => g.Address.ToString()).ToArray(),
+                    DnsServers = properties.DnsAddresses.Select(d => d.ToString()).ToArray()
                 });
             }
             return result;

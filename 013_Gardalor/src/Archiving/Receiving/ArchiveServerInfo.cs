@@ -11,5 +11,19 @@ namespace Gardalor.Archiving
         public DateTime? MaxArchiveTime { get; set; }
 
         public string ServerName { get; set; }
+
+        /// <summary>The times of the first and last frames of each channel of the archive.</summary>
+        public System.Collections.Generic.List<ArchiveChannelTimeInfo> ChannelsInfo { get; set; } = new System.Collections.Generic.List<ArchiveChannelTimeInfo>();
+    }
+
+    /// <summary>The time of the first and last frames of a channel in a server's archive.</summary>
+    [Serializable]
+    public class ArchiveChannelTimeInfo
+    {
+        public Guid ChannelId { get; set; }
+
+        public DateTime? FirstFrameTime { get; set; }
+
+        public DateTime? LastFrameTime { get; set; }
     }
 }

@@ -15,6 +15,8 @@ namespace Gardalor.GUI
     /// <summary>The dialog as the running work sees it.</summary>
     public interface IWaitDialogProgress
     {
+        /// <summary>Shows another message in the box (from any thread).</summary>
+        void SetStatusText(string text);
     }
 
     /// <summary>How a wait dialog looks: message and bar, a small box, or the bar alone.</summary>
@@ -33,7 +35,8 @@ namespace Gardalor.GUI
     public class WaitDialog : IWaitDialogProgress, IDisposable
     {
         private readonly DependencyObject _owner;
-        private readonly string _message;
+        private string _message;
+        private TextBlock _messageText;
         private readonly WaitDialogAction _action;
         private readonly bool _canCancel;
         private readonly WaitDialogStyle _style;
@@ -94,6 +97,16 @@ namespace Gardalor.GUI
             }
         }
 
+        public void SetStatusText(string text)
+        {
+            _message = text;
+            var messageText = _messageText;
+            if (messageText != null)
+                messageText.Dispatcher.BeginInvoke(new Action(() => messageText.Text = text ?? string.Empty));
+            else if (_window != null)
+                _window.Dispatcher.BeginInvoke(new Action(() => _window.Title = text ?? string.Empty));
+        }
+
         public void Dispose()
         {
             if (_window != null && _window.IsVisible)
@@ -121,7 +134,7 @@ namespace Gardalor.GUI
 
             var panel = new StackPanel { Margin = new Thickness(_style == WaitDialogStyle.Compact ? 8 : 16) };
             if (_style != WaitDialogStyle.Progress)
-                panel.Children.Add(new TextBlock { Text = _message ?? string.Empty, Style = StyleDictionary.MainTextBlockStyle, Margin = new Thickness(0, 0, 0, 8) });
+                panel.Children.Add(_messageText = new TextBlock { Text = _message ?? string.Empty, Style = StyleDictionary.MainTextBlockStyle, Margin = new Thickness(0, 0, 0, 8) });
             else
                 window.Title = _message ?? string.Empty;
             panel.Children.Add(new ProgressBar { IsIndeterminate = true, Height = 8, MinWidth = _style == WaitDialogStyle.Compact ? 160 : 280 });

@@ -50,6 +50,15 @@ namespace Gardalor.ClientServer
         protected ServerRequestErrorException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
+    /// <summary>The server's configuration is not correct for the request.</summary>
+    [Serializable]
+    public class ServerIncorrectConfigException : GardalorException
+    {
+        public ServerIncorrectConfigException(string message) : base(message) { }
+
+        protected ServerIncorrectConfigException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+    }
+
     /// <summary>The server refuses the request because its archive's files are damaged.</summary>
     [Serializable]
     public class ServerArchiveFilesCorrupted : GardalorException

@@ -11,6 +11,8 @@ namespace Gardalor.ClientServer
     {
         /// <summary>The adapter's name (its connection).</summary>
         public string ServiceName { get; set; }
+        /// <summary>The adapter's description (its device).</summary>
+        public string Description { get; set; }
         public string MacAddress { get; set; }
         public bool? IsDhcpEnabled { get; set; }
         public string[] ConfIpAddresses { get; set; }
@@ -18,8 +20,11 @@ namespace Gardalor.ClientServer
         public string[] ConfDefaultIpGateways { get; set; }
         public string[] ConfDnsServers { get; set; }
 
-        /// <summary>The addresses the adapter has now.</summary>
+        /// <summary>The addresses the adapter has now, with their masks, gateways and DNS servers.</summary>
         public string[] IpAddresses { get; set; }
+        public string[] IpSubnets { get; set; }
+        public string[] DefaultIpGateways { get; set; }
+        public string[] DnsServers { get; set; }
     }
 
     /// <summary>Sets a network adapter of the server machine; the server then restarts.</summary>
@@ -35,7 +40,7 @@ namespace Gardalor.ClientServer
         public NetworkAdapterInfo AdapterInfo { get; set; }
     }
 
-    /// <summary>Asks for the drives of the server machine (List&lt;DriveHardwareInfo&gt;), or formats one and then asks.</summary>
+    /// <summary>Asks for the drives of the server machine (List&lt;DriveHardware&gt;), or formats one and then asks.</summary>
     [Serializable]
     public class DriveHardwareRequest : ServerRequest
     {
@@ -57,15 +62,25 @@ namespace Gardalor.ClientServer
         public string DriveName { get; set; }
     }
 
-    /// <summary>A drive of the server machine.</summary>
+    /// <summary>A drive of the server machine, with its partitions.</summary>
     [Serializable]
-    public class DriveHardwareInfo
+    public class DriveHardware
     {
         public string Name { get; set; }
+        public string Description { get; set; }
+        public List<DrivePartition> Partitions { get; set; }
         public string Format { get; set; }
         public bool IsReady { get; set; }
         public long TotalSize { get; set; }
         public long AvailableFreeSpace { get; set; }
+    }
+
+    /// <summary>A partition of a drive: where it is mounted, and whether the machine boots from it.</summary>
+    [Serializable]
+    public class DrivePartition
+    {
+        public string Mountpoint { get; set; }
+        public bool IsBoot { get; set; }
     }
 
     /// <summary>Sent now and then while a long job of a streamed request runs.</summary>

@@ -112,6 +112,12 @@ namespace Gardalor.ClientServer
             Bytes = bytes;
         }
 
+        /// <summary>A command without a file (a restart).</summary>
+        public NvrCommandsRequest(string serverUrl, AuthInfo authInfo, CommandType commandType)
+            : this(serverUrl, authInfo, commandType, null)
+        {
+        }
+
         public CommandType CommandType1 { get; set; }
 
         /// <summary>The licence file for UpdateLicense.</summary>

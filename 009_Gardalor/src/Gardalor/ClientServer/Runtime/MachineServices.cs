@@ -10,14 +10,22 @@ using Gardalor.ClientServer;
 /// <summary>The drives of the server machine: their list, and formatting one (Windows' format, NTFS, quick).</summary>
 public class DiskDriveService
 {
-    public List<DriveHardwareInfo> GetHardwares()
+    public List<DriveHardware> GetHardwares()
     {
+        string systemRoot = Path.GetPathRoot(Environment.SystemDirectory);
         return DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Fixed).Select(d =>
         {
-            var info = new DriveHardwareInfo { Name = d.Name, IsReady = d.IsReady };
+            // A logical drive is listed as one drive with its one partition.
+            var info = new DriveHardware
+            {
+                Name = d.Name,
+                IsReady = d.IsReady,
+                Partitions = new List<DrivePartition> { new DrivePartition { Mountpoint = d.Name, IsBoot = string.Equals(d.Name, systemRoot, StringComparison.OrdinalIgnoreCase) } }
+            };
             if (d.IsReady)
             {
                 info.Format = d.DriveFormat;
+                info.Description = d.VolumeLabel;
                 info.TotalSize = d.TotalSize;
                 info.AvailableFreeSpace = d.AvailableFreeSpace;
             }

@@ -59,14 +59,6 @@ namespace Gardalor.ClientServer
         public int MemoryLoadPercent { get; set; }
     }
 
-    /// <summary>The editions of the server's product.</summary>
-    public enum MelneDorEditions
-    {
-        Standard,
-        EditionLt,
-        EditionLt1
-    }
-
     /// <summary>What a client learns of a server: its identity, state, licence, configuration and archive.</summary>
     [Serializable]
     public class ServerInfo
@@ -78,7 +70,8 @@ namespace Gardalor.ClientServer
         public LtvGorizontEdition LtvGorizontEdition { get; set; }
         /// <summary>The edition of the server's product; the Lt editions keep the server's port.</summary>
         public MelneDorEditions MelneDorEdition { get; set; }
-        public bool IsClientAutoUpdateEnabled { get; set; }
+        /// <summary>Null from a server that does not tell it.</summary>
+        public bool? IsClientAutoUpdateEnabled { get; set; }
         public string ClientUpdateVersion { get; set; }
         public string IpDevicePackVersion { get; set; }
         public bool IsReplicationServer { get; set; }
@@ -202,6 +195,12 @@ namespace Gardalor.ClientServer
         {
             ServerSettings = serverSettings;
             ServerSettingsSchemaVersion = serverSettingsSchemaVersion;
+        }
+
+        /// <summary>The settings from a configurator of this build's schema version.</summary>
+        public ApplyServerSettingsRequest(string serverUrl, ServerSettings serverSettings, AuthInfo authInfo)
+            : this(serverUrl, authInfo, serverSettings, SchemaVersionProvider.GetSchemaVersion(typeof(ServerSettings)))
+        {
         }
 
         public ServerSettings ServerSettings { get; set; }
