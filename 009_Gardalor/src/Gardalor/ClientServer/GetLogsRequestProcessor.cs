@@ -208,7 +208,7 @@ namespace Gardalor.ClientServer
 					else
 						_lastSent = true;
 
-					if (_fs.Position == _fs.Length - 1)
+					if (_fs.Position == _fs.Length)
 						_lastSent = true;
 					_queue.Enqueue(new GetLogsRequest.Packet(offset, _lastSent, buffer));
 				}
