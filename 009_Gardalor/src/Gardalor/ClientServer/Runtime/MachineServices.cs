@@ -12,7 +12,8 @@ public class DiskDriveService
 {
     public List<DriveHardware> GetHardwares()
     {
-        string systemRoot = Path.GetPathRoot(Environment.SystemDirectory);
+        // The drive of the system's folder (on Linux, where there is none, the root).
+        string systemRoot = string.IsNullOrEmpty(Environment.SystemDirectory) ? "/" : Path.GetPathRoot(Environment.SystemDirectory);
         return DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Fixed).Select(d =>
         {
             // A logical drive is listed as one drive with its one partition.
