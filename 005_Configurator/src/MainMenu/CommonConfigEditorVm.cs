@@ -150,11 +150,10 @@ namespace Configurator.MainMenu
                 // the config copy.
                 CompleteCurrentSettingsBeforeClose();
 
-                // CurrentStage already holds the new value here, so this unsubscribes only when
-                // Servers is the new stage.
-                if (CurrentStage == ConfigStages.Servers && CurrentEditorVm != null)
+                // The closing servers editor no longer forwards camera moves.
+                if (CurrentEditorVm is ServersConfigEditorVm closingServersEditorVm)
                 {
-                    ((ServersConfigEditorVm)CurrentEditorVm).CameraChanged -= _configStagesCreator.NotifyCameraChanged;
+                    closingServersEditorVm.CameraChanged -= _configStagesCreator.NotifyCameraChanged;
                 }
 
                 StageChanged?.Invoke();
@@ -264,9 +263,9 @@ namespace Configurator.MainMenu
         {
             // Set before CurrentStage so the setter skips its own background editor build.
             _stageWasForcedCreated = true;
-            CurrentStage = ConfigStages.Servers;
+            CurrentStage = ConfigStages.ServersConfiguration;
             // The editor is built synchronously here so NotifyServerChanged can reach it at once.
-            CurrentEditorVm = _configStagesCreator.ChangeCurrentEditor(ConfigStages.Servers, this);
+            CurrentEditorVm = _configStagesCreator.ChangeCurrentEditor(ConfigStages.ServersConfiguration, this);
             ((ServersConfigEditorVm)CurrentEditorVm).NotifyServerChanged(serverId);
             _stageWasForcedCreated = false;
 
@@ -285,8 +284,8 @@ namespace Configurator.MainMenu
         private void OnCameraChanged(Guid cameraId)
         {
             _stageWasForcedCreated = true;
-            CurrentStage = ConfigStages.Cameras;
-            var channelsEditorVm = _configStagesCreator.ChangeCurrentEditor(ConfigStages.Cameras, this) as ChannelsConfigEditorVm;
+            CurrentStage = ConfigStages.ChannelsConfiguration;
+            var channelsEditorVm = _configStagesCreator.ChangeCurrentEditor(ConfigStages.ChannelsConfiguration, this) as ChannelsConfigEditorVm;
             // Guid.Empty only opens the Cameras section without selecting a camera.
             if (cameraId != Guid.Empty)
             {
@@ -326,7 +325,7 @@ namespace Configurator.MainMenu
 
         private void ChangeCurrentEditor()
         {
-            if (CurrentStage == ConfigStages.Servers)
+            if (CurrentStage == ConfigStages.ServersConfiguration)
             {
                 // Storage availability updates are forwarded only while the Servers editor is
                 // shown.
@@ -372,7 +371,7 @@ namespace Configurator.MainMenu
                 return;
             }
 
-            if (CurrentStage == ConfigStages.Servers)
+            if (CurrentStage == ConfigStages.ServersConfiguration)
             {
                 ((ServersConfigEditorVm)CurrentEditorVm).NotifyStorageAvailablityChanged(value);
             }
