@@ -9,18 +9,18 @@ namespace Configurator.TabCameras
     /// Routed commands for the channel tree. They are created once in the static constructor, with
     /// localized display text and a fixed name per command.
     /// </summary>
-    public class ChannelTreeCommands
+    public class ChannelsConfigEditorCommands
     {
         /// <summary>
         /// Each command name matches its property name, so bindings that look up a command by name
         /// resolve to the same object.
         /// </summary>
-        static ChannelTreeCommands()
+        static ChannelsConfigEditorCommands()
         {
-            OpenChannelsState = new RoutedUICommand(ChannelTab.OpenChannelsState, "OpenChannelsState", typeof (ChannelTreeCommands));
-            AddChannel = new RoutedUICommand(ChannelsConfigEditorStrings.AddChannelMenuItem, "AddChannel", typeof (ChannelTreeCommands));
-            CamDiscovery = new RoutedUICommand(ChannelsConfigEditorStrings.CameraSearchTitle, "CamDiscovery", typeof(ChannelTreeCommands));
-            AddSecObject = new RoutedUICommand(ChannelsConfigEditorStrings.AddSecurityObjectMenuItem, "AddSecObject", typeof(ChannelTreeCommands));
+            OpenChannelsState = new RoutedUICommand(ChannelTab.OpenChannelsState, "OpenChannelsState", typeof (ChannelsConfigEditorCommands));
+            AddChannel = new RoutedUICommand(ChannelsConfigEditorStrings.AddChannelMenuItem, "AddChannel", typeof (ChannelsConfigEditorCommands));
+            CamDiscovery = new RoutedUICommand(ChannelsConfigEditorStrings.CameraSearchTitle, "CamDiscovery", typeof(ChannelsConfigEditorCommands));
+            AddSecObject = new RoutedUICommand(ChannelsConfigEditorStrings.AddSecurityObjectMenuItem, "AddSecObject", typeof(ChannelsConfigEditorCommands));
         }
 
         public static RoutedUICommand CamDiscovery { get; }
