@@ -6,6 +6,7 @@ using System.Windows.Media;
 using Gardalor.Config;
 using Gardalor.DecodingProviding;
 using Gardalor.GUI.DecodedVideo;
+using Gardalor.GUI.Sound;
 using Gardalor.RealTimeFrameProviding;
 using Gardalor.Tour;
 
@@ -257,12 +258,16 @@ namespace Gardalor.GUI
     /// <summary>
     /// The live viewer of one channel (the configurator's camera previews): after Initialize, GoToChannel plays the
     /// channel that the params give (their real-time channel, else the one of their video source) through the decoded
-    /// video provider that the program handed the params (VideoViewerInitParamsDependencyInjector).
+    /// video provider that the program handed the params (VideoViewerInitParamsDependencyInjector), and the sound of
+    /// that stream when the params have it and the state applied turned the sound player on.
     /// </summary>
     public class RtViewer : UserControl, IPluginRtViewer
     {
         private readonly Grid _overlay = new Grid();
         private VideoViewerInitParams _initParams;
+        private SoundPlayerConfig _soundPlayerConfig;
+        private IDisposable _soundReceiving;
+        private LiveSoundPlayer _soundPlayer;
 
         public RtViewer()
         {
@@ -292,10 +297,31 @@ namespace Gardalor.GUI
                 VideoFrameViewer.DisplayMode = settings.DisplayMode;
         }
 
+        /// <summary>Takes the state's sound player (on or off, volume) for the channels played from now on.</summary>
+        public void ApplyState(VideoViewerState state)
+        {
+            if (state == null)
+                throw new ArgumentNullException("state");
+            var channelConfig = state.Config == null ? null : state.Config.ChannelConfig;
+            _soundPlayerConfig = channelConfig == null ? null : channelConfig.SoundPlayer;
+        }
+
+        /// <summary>The volume slider moved: the sound played takes its value (0 to 100).</summary>
+        public void VolumeSliderOnValueChanged(double volume)
+        {
+            int value = (int)Math.Round(volume);
+            if (_soundPlayerConfig != null)
+                _soundPlayerConfig.Volume = value;
+            var player = _soundPlayer;
+            if (player != null)
+                player.Volume = value;
+        }
+
         /// <summary>Plays the channel (Guid.Empty: nothing).</summary>
         public void GoToChannel(Guid channelId)
         {
             VideoFrameViewer.Clear();
+            StopSound();
             ChannelId = channelId;
             CurChannel = null;
             if (channelId == Guid.Empty || _initParams == null)
@@ -311,6 +337,39 @@ namespace Gardalor.GUI
             bool alternative = rtParams != null && rtParams.PreferableStreamType == PreferableStreamTypes.Alternative;
             var rotation = rtParams == null ? RotationModes.None : alternative ? rtParams.AltStreamRotationMode : rtParams.MainStreamRotationMode;
             VideoFrameViewer.ReceiveFrames(provider, CurChannel, alternative, rotation);
+            if (_soundPlayerConfig != null && _soundPlayerConfig.IsEnabled
+                && (alternative ? rtParams.HasAlternativeSoundStream : rtParams != null && rtParams.HasMainSoundStream))
+                StartSound(provider, alternative);
+        }
+
+        /// <summary>The sound of the stream played, to the speakers at the state's volume.</summary>
+        private void StartSound(DecodedVideoProvider provider, bool alternative)
+        {
+            var player = _soundPlayer = new LiveSoundPlayer(_soundPlayerConfig.Volume);
+            bool failed = false;
+            _soundReceiving = provider.SubscribeSound(CurChannel, alternative, (pcm, frame) =>
+            {
+                if (failed)
+                    return;
+                try
+                {
+                    player.Play(pcm, frame.SamplesPerSecond, frame.Channels);
+                }
+                catch (Exception e)
+                {
+                    // Logged once: the following portions would fail the same way.
+                    failed = true;
+                    Logger.LogException(e, "Playing the sound of channel " + ChannelId);
+                }
+            });
+        }
+
+        private void StopSound()
+        {
+            _soundReceiving?.Dispose();
+            _soundReceiving = null;
+            _soundPlayer?.Dispose();
+            _soundPlayer = null;
         }
 
         /// <summary>Shows or hides what is drawn over the video.</summary>
@@ -322,11 +381,13 @@ namespace Gardalor.GUI
         public void ClearViewer()
         {
             VideoFrameViewer.Clear();
+            StopSound();
         }
 
         public void Dispose()
         {
             VideoFrameViewer.Clear();
+            StopSound();
             CurChannel = null;
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Gardalor.Frames.Sound;
 using Gardalor.IpDevices;
 using Gardalor.Queues;
 using Gardalor.RealTimeFrameProviding;
@@ -59,8 +60,8 @@ namespace Gardalor.GUI.DecodedVideo
             }, decoder);
         }
 
-        /// <summary>The sound of the channel's main or alternative stream as 16-bit PCM with the sound frame's rate.</summary>
-        public IDisposable SubscribeSound(RealTimeCameraChannel channel, bool alternative, Action<IReferencedBytes> onPcm)
+        /// <summary>The sound of the channel's main or alternative stream as 16-bit PCM, with the sound frame it came from (its rate and channels).</summary>
+        public IDisposable SubscribeSound(RealTimeCameraChannel channel, bool alternative, Action<IReferencedBytes, RawSoundFrame> onPcm)
         {
             if (onPcm == null)
                 throw new ArgumentNullException("onPcm");
@@ -71,7 +72,7 @@ namespace Gardalor.GUI.DecodedVideo
                     return;
                 var pcm = converter.GetSoundFragment(frame);
                 if (pcm != null)
-                    onPcm(pcm);
+                    onPcm(pcm, (RawSoundFrame)frame.FrameWrapper.Frame);
             }, converter);
         }
 

@@ -19,6 +19,11 @@ namespace Gardalor.GUI
     /// <summary>A cell of a grid: its place and the channel it shows.</summary>
     public class GridCellConfig
     {
+        /// <summary>A cell of no place and no channel (a single viewer's state).</summary>
+        public GridCellConfig()
+        {
+        }
+
         public GridCellConfig(int placeIndex, Guid channelId)
         {
             PlaceIndex = placeIndex;
@@ -30,6 +35,9 @@ namespace Gardalor.GUI
         public Guid ChannelId { get; set; }
 
         public GridCellMode Mode { get; set; }
+
+        /// <summary>How the cell shows its channel (null: as the viewer does by default).</summary>
+        public GUIChannelConfig ChannelConfig { get; set; }
     }
 
     /// <summary>A channel shown in a grid and its place.</summary>

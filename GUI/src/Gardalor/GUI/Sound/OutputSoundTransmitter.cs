@@ -176,18 +176,6 @@ namespace Gardalor.GUI.Sound
 
         private const int WhdrDone = 1;
 
-        [StructLayout(LayoutKind.Sequential)]
-        private struct WaveFormat
-        {
-            public short FormatTag;
-            public short Channels;
-            public int SamplesPerSec;
-            public int AvgBytesPerSec;
-            public short BlockAlign;
-            public short BitsPerSample;
-            public short Size;
-        }
-
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         private struct WaveInCaps
         {
@@ -199,19 +187,6 @@ namespace Gardalor.GUI.Sound
             public int Formats;
             public short Channels;
             public short Reserved;
-        }
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct WaveHeader
-        {
-            public IntPtr Data;
-            public int BufferLength;
-            public int BytesRecorded;
-            public IntPtr User;
-            public int Flags;
-            public int Loops;
-            public IntPtr Next;
-            public IntPtr Reserved;
         }
 
         [DllImport("winmm.dll")]
