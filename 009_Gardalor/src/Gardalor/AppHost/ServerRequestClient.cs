@@ -35,6 +35,9 @@ namespace Gardalor.ClientServer
             web.Timeout = TimeoutMs;
             web.ReadWriteTimeout = TimeoutMs;
             web.ContentType = "application/octet-stream";
+            // The client's version, which processors with NeedSameVersion compare with the server's.
+            if (_request.ClientVersion == null)
+                _request.ClientVersion = ApplicationInfo.GetVersionInfo().GetFullVersion();
             var body = SerializationHelper.Serialize(_request);
             web.ContentLength = body.Length;
             using (var stream = web.GetRequestStream())
