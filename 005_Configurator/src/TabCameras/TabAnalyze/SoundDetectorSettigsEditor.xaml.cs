@@ -99,6 +99,8 @@ namespace Configurator.TabCameras.TabAnalyze
                 _settings = new SoundDetectorParameters();
             }
             Loaded += OnLoaded;
+            // The meter stops when the window closes; the live channel stays its provider's (it hands the same one on).
+            Unloaded += (s, e) => StopMeter();
         }
 
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
@@ -140,11 +142,18 @@ namespace Configurator.TabCameras.TabAnalyze
             _asyncDistributor = null;
         }
 
+        private void StopMeter()
+        {
+            _asyncDistributor?.DeleteCallback(AsyncDistrOnDecoded);
+            ((IDisposable)_asyncDistributor)?.Dispose();
+            _asyncDistributor = null;
+        }
+
         private void SetAsyncDistributor()
         {
-            var dudInfo = new CommonAnalyzerInfo(Guid.NewGuid(), Gardalor.VideoRequiredTypes.Unknown, 1)
+            var dudInfo = new FrameDecodingOutput(Guid.NewGuid(), Gardalor.VideoRequiredTypes.Undefined, 1)
             {
-                DecodingInfo = { AdditionalDecodingInfo = _channelAnalyticsSettings.GetAdditionalDecodingInfo() }
+                RgbDescr = { AdditionalDecodingInfo = _channelAnalyticsSettings.GetAdditionalDecodingInfo() }
             };
 
 
@@ -159,9 +168,9 @@ namespace Configurator.TabCameras.TabAnalyze
             if (!capsMain && !capsAlt)
                 return;
 
-             // The main stream is preferred when both streams support sound.
-             var strType = capsMain ? ChannelStreamTypes.Main : ChannelStreamTypes.Sub;
-            var hdGardalorChl = _channelAnalyticsSettings.ChannelGeneralSettings as Gardalor.Channel;
+             // The main stream's sound is preferred when both streams support sound.
+             var strType = capsMain ? Gardalor.IpDevices.ChannelStreamTypes.MainSound : Gardalor.IpDevices.ChannelStreamTypes.AlternativeSound;
+            var hdGardalorChl = _channelAnalyticsSettings.ChannelGeneralSettings as ChannelGeneralSettings;
             if (hdGardalorChl == null)
                 throw new GardalorException("expected ChannelAnalyticsSettings");
 
@@ -202,7 +211,7 @@ namespace Configurator.TabCameras.TabAnalyze
 
         private void ShowLevel()
         {
-            RectLevel.Width = ValueToCoord(_level);
+            RectLevel.Width = Math.Max(0, ValueToCoord(_level));
         }
 
         protected void OnPropertyChanged(string propertyName)
