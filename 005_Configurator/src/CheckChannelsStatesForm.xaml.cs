@@ -12,6 +12,7 @@ using Gardalor.Config;
 using Gardalor.GUI;
 using System.Text;
 using Microsoft.Win32;
+using Strings = Localization.Strings;
 
 namespace Configurator
 {
@@ -142,13 +143,13 @@ namespace Configurator
                         case VideoStreamFormats.H264:
                             cds.Format = "H.264";
                             break;
-                        case VideoStreamFormats.MJpeg:
+                        case VideoStreamFormats.MJPEG:
                             cds.Format = "MJPEG";
                             break;
                         case VideoStreamFormats.MPEG4_Part2:
                             cds.Format = "MPEG4 Part2";
                             break;
-                        case VideoStreamFormats.Null:
+                        case VideoStreamFormats.NotSelected:
                             cds.Format = Strings.Configurator.CheckChannelsStatesForm.StreamFormatNotSelected;
                             break;
                     }
@@ -204,7 +205,7 @@ namespace Configurator
         private void bExport_Click(object sender, RoutedEventArgs e)
         {
             SaveFileDialog dialog = new SaveFileDialog();
-            dialog.InitialDirectory = ConfiguratorMain.InitialPath;
+            dialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
             dialog.FileName = commonConfig.Name;
             dialog.DefaultExt = ".csv";
             dialog.Filter = Strings.Configurator.CheckChannelsStatesForm.ExportDialogFilter1 + "|*.csv|" +

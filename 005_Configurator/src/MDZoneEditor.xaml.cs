@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Windows.Media;
 using GUISDK.Plugins;
+using RegionSelector = GUISDK.Plugins.RegionSelector;
 using Gardalor;
 
 namespace Configurator
@@ -95,8 +96,8 @@ namespace Configurator
             this.RtViewerBorder.Child = this._rtViewer;
             this.RtViewerBorder.Visibility = Visibility.Visible;
 
-            VideoViewerInitParams.MainConfiguratorRtViewerInitParams initParams =
-                new VideoViewerInitParams.MainConfiguratorRtViewerInitParams(ConfiguratorMain.ChannelsConfigReader, chDef.MainStreamRotationMode);
+            TabCameras.MainConfiguratorRtViewerInitParams initParams =
+                new TabCameras.MainConfiguratorRtViewerInitParams(TabPlans.PlansEditorForHeatmapKostyl.ChannelsConfigReader, chDef.MainStreamRotationMode);
             _rtViewer.Initialize(initParams);
 
             var settings = new RtViewerSettings { DisplayMode = ChannelDisplayModes.ShowMini };
