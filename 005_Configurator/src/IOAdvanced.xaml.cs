@@ -184,15 +184,18 @@ namespace Configurator
         {
             _rtChannel = channel;
             if (_rtChannel.CameraService == null)
-                _rtChannel.CameraService = SDKCommon.ConstructCameraService(chDef);
+                _rtChannel.CameraService = CameraServiceFactory.GetInstance().ConstructCameraService(chDef);
             var dict = _rtChannel.CameraService.GetDigitalOutputsController();
-            _rtChannel.CommandProcessor.IpDeviceCommandsService.RegisterDeviceCommandsExecutorFactory(dict);
+            // The channel has a device-command processor only once a test view gave it one.
+            var commandProcessor = _rtChannel.CommandProcessor as ServerCommandProcessor ?? new ServerCommandProcessor(_rtChannel);
+            _rtChannel.CommandProcessor = commandProcessor;
+            commandProcessor.IpDeviceCommandsService.SetDigitalOutputsController(dict);
             _rtChannel.EventReceiver = new ServerEventReceiver(Guid.NewGuid());
-            _rtChannel.CommandProcessor.IpDeviceCommandsService.EventReceiver = _rtChannel.EventReceiver;
+            commandProcessor.IpDeviceCommandsService.EventReceiver = _rtChannel.EventReceiver;
             _rtChannel.AttachEventQueue(_id, _queue);
             // Asks for output capabilities only if the device type declares digital outputs. The
             // reply, a DigitalOutputsCapabilitiesEvent, starts the polling.
-            if ((SDKCommon.DeviceCommonDescriptor[chDef.DevTypeId].Capabilities & (long)CommonDeviceCapabilities.DigitalOutputs) != 0)
+            if ((CameraServiceFactory.GetInstance().DeviceTypes[chDef.DevTypeId].Capabilities & Gardalor.IpDevices.Registration.DevType_Capabilities.SupportsDigitalOutputs) != 0)
                 _rtChannel.ExecCommand(new GetCapabilitiesDigitalOutputCommand(), true);
         }
 

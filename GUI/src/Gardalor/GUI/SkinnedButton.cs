@@ -13,6 +13,8 @@ namespace Gardalor.GUI
     public class SkinnedButton : Border
     {
         private bool _isToggled;
+        private ImageSource _unpressedSkin;
+        private ImageSource _pressedSkin;
 
         public event EventHandler Pressed;
 
@@ -26,6 +28,28 @@ namespace Gardalor.GUI
 
         /// <summary>A press toggles the button instead of only clicking it.</summary>
         public bool IsToggable { get; set; }
+
+        /// <summary>The picture shown while the button is not toggled (none: the plain look).</summary>
+        public ImageSource UnpressedSkin
+        {
+            get { return _unpressedSkin; }
+            set
+            {
+                _unpressedSkin = value;
+                UpdateLook();
+            }
+        }
+
+        /// <summary>The picture shown while the button is toggled (none: the plain look).</summary>
+        public ImageSource PressedSkin
+        {
+            get { return _pressedSkin; }
+            set
+            {
+                _pressedSkin = value;
+                UpdateLook();
+            }
+        }
 
         /// <summary>The mouse holds the button down.</summary>
         public bool IsPressed { get; set; }
@@ -66,6 +90,9 @@ namespace Gardalor.GUI
         private void UpdateLook()
         {
             Background = _isToggled ? Brushes.DimGray : Brushes.WhiteSmoke;
+            var skin = _isToggled ? PressedSkin : UnpressedSkin;
+            if (skin != null)
+                Child = new Image { Source = skin };
         }
     }
 }
