@@ -193,7 +193,7 @@ namespace Configurator
         public void Initialize(ConfiguratorServerInfo configuratorServerInfo, CommonConfig commonConfig)
         {
             this.commonConfig = commonConfig;
-			this.currentUser = configuratorServerInfo.credentials.ToCredentials().UserName;
+			this.currentUser = configuratorServerInfo.credentials.AuthInfo.UserName;
             if (commonConfig != null)
             {
                 tvAllChannels.Items.Clear();

@@ -12,7 +12,7 @@ namespace Configurator
         /// Shares the localized texts of the maps editor; the name "MoveUp" and the owner type tell
         /// these commands apart from the template commands with the same text.
         /// </summary>
-        private static RoutedUICommand moveUp = new RoutedUICommand(MapsConfigEditor.MoveUp, "MoveUp", typeof(MapsTreeCommands));
+        private static RoutedUICommand moveUp = new RoutedUICommand(Localization.Strings.Configurator.MapsConfigEditor.MoveUp, "MoveUp", typeof(MapsTreeCommands));
         /// <summary>
         /// Команда "вверх"
         /// </summary>
@@ -25,7 +25,7 @@ namespace Configurator
         /// One static instance per command, so bindings in XAML and handlers in code refer to the
         /// same object.
         /// </summary>
-        private static RoutedUICommand moveDown = new RoutedUICommand(MapsConfigEditor.MoveDown, "MoveDown", typeof(MapsTreeCommands));
+        private static RoutedUICommand moveDown = new RoutedUICommand(Localization.Strings.Configurator.MapsConfigEditor.MoveDown, "MoveDown", typeof(MapsTreeCommands));
         /// <summary>
         /// Команда "вниз"
         /// </summary>
@@ -38,7 +38,7 @@ namespace Configurator
         /// Rename and Delete come with no key gestures; shortcuts must be added to the bindings
         /// where they are used.
         /// </summary>
-        private static RoutedUICommand rename = new RoutedUICommand(MapsConfigEditor.Rename, "Rename", typeof(MapsTreeCommands));
+        private static RoutedUICommand rename = new RoutedUICommand(Localization.Strings.Configurator.MapsConfigEditor.Rename, "Rename", typeof(MapsTreeCommands));
         /// <summary>
         /// Команда "переименовать"
         /// </summary>
@@ -47,7 +47,7 @@ namespace Configurator
             get { return rename; }
         }
 
-        private static RoutedUICommand delete = new RoutedUICommand(MapsConfigEditor.Delete, "Delete", typeof(MapsTreeCommands));
+        private static RoutedUICommand delete = new RoutedUICommand(Localization.Strings.Configurator.MapsConfigEditor.Delete, "Delete", typeof(MapsTreeCommands));
         /// <summary>
         /// Команда "удалить"
         /// </summary>

@@ -12,7 +12,7 @@ namespace Configurator
         /// The texts come from the maps editor strings, so a change there renames these commands
         /// too; the owner type keeps them distinct from MapsTreeCommands.
         /// </summary>
-        private static RoutedUICommand moveUp = new RoutedUICommand(MapsConfigEditor.MoveUp, "MoveUp", typeof(TemplatesTreeCommands));
+        private static RoutedUICommand moveUp = new RoutedUICommand(Localization.Strings.Configurator.MapsConfigEditor.MoveUp, "MoveUp", typeof(TemplatesTreeCommands));
         /// <summary>
         /// Команда "вверх"
         /// </summary>
@@ -24,7 +24,7 @@ namespace Configurator
         /// <summary>
         /// Static fields are created once per process and shared by every tree that binds them.
         /// </summary>
-        private static RoutedUICommand moveDown = new RoutedUICommand(MapsConfigEditor.MoveDown, "MoveDown", typeof(TemplatesTreeCommands));
+        private static RoutedUICommand moveDown = new RoutedUICommand(Localization.Strings.Configurator.MapsConfigEditor.MoveDown, "MoveDown", typeof(TemplatesTreeCommands));
         /// <summary>
         /// Команда "вниз"
         /// </summary>
@@ -33,7 +33,7 @@ namespace Configurator
             get { return moveDown; }
         }
 
-        private static RoutedUICommand rename = new RoutedUICommand(MapsConfigEditor.Rename, "Rename", typeof(TemplatesTreeCommands));
+        private static RoutedUICommand rename = new RoutedUICommand(Localization.Strings.Configurator.MapsConfigEditor.Rename, "Rename", typeof(TemplatesTreeCommands));
         /// <summary>
         /// Команда "переименовать"
         /// </summary>
@@ -46,7 +46,7 @@ namespace Configurator
         /// CommandBindings must target TemplatesTreeCommands.Delete, not the maps one; the two
         /// instances are different commands.
         /// </summary>
-        private static RoutedUICommand delete = new RoutedUICommand(MapsConfigEditor.Delete, "Delete", typeof(TemplatesTreeCommands));
+        private static RoutedUICommand delete = new RoutedUICommand(Localization.Strings.Configurator.MapsConfigEditor.Delete, "Delete", typeof(TemplatesTreeCommands));
         /// <summary>
         /// Команда "удалить"
         /// </summary>

@@ -29,7 +29,7 @@ namespace Configurator.TabProfiles
         {
             ContextMenuItems = new ObservableCollection<ContextMenuItem>();
             // Menu order is Delete first, then Rename, as added here.
-            var deleteContextItem = ContextMenuItem.CreateContextMenuItem(MapsConfigEditor.Delete, ContextMenuAction.Remove);
+            var deleteContextItem = ContextMenuItem.CreateContextMenuItem(Localization.Strings.Configurator.MapsConfigEditor.Delete, ContextMenuAction.Remove);
             deleteContextItem.ActionExecuted += OnContextMenuActionExecuted;
             ContextMenuItems.Add(deleteContextItem);
 

@@ -214,6 +214,26 @@ namespace Gardalor.Config
             SecMapsSwitchers.Remove(switcher);
         }
 
+        /// <summary>Moves the sequence one place up in the list of sequences.</summary>
+        public void MoveMapsSwitcherUp(SecMapsSwitcher switcher)
+        {
+            var index = SecMapsSwitchers.IndexOf(switcher);
+            if (index <= 0)
+                return;
+            SecMapsSwitchers.RemoveAt(index);
+            SecMapsSwitchers.Insert(index - 1, switcher);
+        }
+
+        /// <summary>Moves the sequence one place down in the list of sequences.</summary>
+        public void MoveMapsSwitcherDown(SecMapsSwitcher switcher)
+        {
+            var index = SecMapsSwitchers.IndexOf(switcher);
+            if (index < 0 || index >= SecMapsSwitchers.Count - 1)
+                return;
+            SecMapsSwitchers.RemoveAt(index);
+            SecMapsSwitchers.Insert(index + 1, switcher);
+        }
+
         /// <summary>Puts the channel in the cell of the profile (in place of where it stood there before).</summary>
         public void BindChannelToMap(Guid channelId, SecMap map, int index)
         {

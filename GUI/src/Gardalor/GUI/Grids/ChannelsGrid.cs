@@ -43,6 +43,24 @@ namespace Gardalor.GUI
             LayOutPanels();
         }
 
+        /// <summary>The layout as columns x rows ("2x2"), the caption of the grid type.</summary>
+        public string Description
+        {
+            get
+            {
+                int columns, rows;
+                GetDimensions(GridType, out columns, out rows);
+                return columns + "x" + rows;
+            }
+        }
+
+        /// <summary>Takes every panel out of the cells.</summary>
+        public void ClearGrid()
+        {
+            _panels.Clear();
+            LayOutPanels();
+        }
+
         private void LayOutPanels()
         {
             int columns, rows;
