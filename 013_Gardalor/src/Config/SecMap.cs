@@ -188,20 +188,12 @@ namespace Gardalor.Config
 
         public void MoveMapUp(SecMap map)
         {
-            var index = SecMaps.IndexOf(map);
-            if (index <= 0)
-                return;
-            SecMaps.RemoveAt(index);
-            SecMaps.Insert(index - 1, map);
+            MoveInList(SecMaps, map, -1);
         }
 
         public void MoveMapDown(SecMap map)
         {
-            var index = SecMaps.IndexOf(map);
-            if (index < 0 || index >= SecMaps.Count - 1)
-                return;
-            SecMaps.RemoveAt(index);
-            SecMaps.Insert(index + 1, map);
+            MoveInList(SecMaps, map, 1);
         }
 
         public void AddMapSwitcher(SecMapsSwitcher switcher)
@@ -217,21 +209,24 @@ namespace Gardalor.Config
         /// <summary>Moves the sequence one place up in the list of sequences.</summary>
         public void MoveMapsSwitcherUp(SecMapsSwitcher switcher)
         {
-            var index = SecMapsSwitchers.IndexOf(switcher);
-            if (index <= 0)
-                return;
-            SecMapsSwitchers.RemoveAt(index);
-            SecMapsSwitchers.Insert(index - 1, switcher);
+            MoveInList(SecMapsSwitchers, switcher, -1);
         }
 
         /// <summary>Moves the sequence one place down in the list of sequences.</summary>
         public void MoveMapsSwitcherDown(SecMapsSwitcher switcher)
         {
-            var index = SecMapsSwitchers.IndexOf(switcher);
-            if (index < 0 || index >= SecMapsSwitchers.Count - 1)
+            MoveInList(SecMapsSwitchers, switcher, 1);
+        }
+
+        /// <summary>Moves the item one place up (-1) or down (1); an item at the end it would leave, or not in the list, stays.</summary>
+        private static void MoveInList<T>(List<T> list, T item, int offset)
+        {
+            var index = list.IndexOf(item);
+            var newIndex = index + offset;
+            if (index < 0 || newIndex < 0 || newIndex >= list.Count)
                 return;
-            SecMapsSwitchers.RemoveAt(index);
-            SecMapsSwitchers.Insert(index + 1, switcher);
+            list.RemoveAt(index);
+            list.Insert(newIndex, item);
         }
 
         /// <summary>Puts the channel in the cell of the profile (in place of where it stood there before).</summary>
