@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Backend.Tests.ClientServer009;
+using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Common;
 using Gardalor.Config;
@@ -8,7 +12,8 @@ using Xunit;
 namespace Backend.Tests.Configurator005srvset
 {
     /// <summary>
-    /// The server settings editor's apply: it sends the settings that it read and edited back to the server
+    /// The server settings editor's requests. Its first, the server machine's drives that the archive may use (without
+    /// them the editor keeps no archive drives to apply), refused to a login that may not configure. Its apply: it sends the settings that it read and edited back to the server
     /// (ApplyServerSettingsRequest in the client's form, through SrvRequestManager.ExecCommand as its ExecSrvCmd does),
     /// which runs with them; settings of another revision than the server's are refused.
     /// </summary>
@@ -40,6 +45,24 @@ namespace Backend.Tests.Configurator005srvset
                 {
                     ServerContext.ServerSettings = null;
                 }
+            }
+        }
+
+        [Fact]
+        public void Drives_AreTheMachinesReadyFixedAndNetworkDrivesInMegabytes_AndAreRefusedToAWrongLogin()
+        {
+            using (var server = new TestServer())
+            {
+                var drives = (List<ArchiveDriveInfo>)SrvRequestManager.ReceiveObject(new DrivesInfoRequest(server.Url, TestServer.Credentials(TestServer.SuperUser, TestServer.SuperPassword)));
+                var machine = DriveInfo.GetDrives().Where(d => (d.DriveType == DriveType.Fixed || d.DriveType == DriveType.Network) && d.IsReady).ToList();
+                Assert.Equal(machine.Select(d => d.Name), drives.Select(d => d.Name));
+                foreach (var drive in drives)
+                {
+                    Assert.Equal((int)(machine.Single(d => d.Name == drive.Name).TotalSize / (1024 * 1024)), drive.TotalSize);
+                    Assert.True(drive.FreeSpace <= drive.TotalSize);
+                }
+
+                Assert.ThrowsAny<GardalorException>(() => SrvRequestManager.ReceiveObject(new DrivesInfoRequest(server.Url, TestServer.Credentials("operator", "wrong"))));
             }
         }
     }
