@@ -8,7 +8,7 @@ namespace Gardalor
     {
         public static T DeepClone<T>(T value)
         {
-            return (T)SerializationHelper.Deserialize(SerializationHelper.Serialize(value));
+            return ConstructionHelper.CreateNewInstance(value);
         }
     }
 

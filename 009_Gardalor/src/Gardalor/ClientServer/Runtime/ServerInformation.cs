@@ -346,7 +346,7 @@ public static class ObjectCopier
     /// <summary>A deep copy of a serializable object (through serialization).</summary>
     public static T DeepCopy<T>(T source)
     {
-        return (T)Gardalor.Util.SerializationHelper.Deserialize(Gardalor.Util.SerializationHelper.Serialize(source));
+        return Gardalor.ConstructionHelper.CreateNewInstance(source);
     }
 }
 
