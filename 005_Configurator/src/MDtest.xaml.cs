@@ -1,3 +1,9 @@
+extern alias ZenraRio;
+using ChannelAnalyser2 = ZenraRio::ChannelAnalyser2;
+using ImageCreator = ZenraRio::ImageCreator;
+using ImageResizer = ZenraRio::ImageResizer;
+using PreviewImageBuilder = ZenraRio::PreviewImageBuilder;
+using static ZenraRio::FrameDecodingServiceExtensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,8 +14,10 @@ using Gardalor.Analysis;
 using Gardalor.Archiving;
 using Gardalor.ClientServer;
 using Gardalor.Config;
+using Gardalor.ConfigAcquiring;
 using Gardalor.ConfigProviding;
 using Gardalor.GUI;
+using Gardalor.GUI.InputControllers;
 using Gardalor.InputControllers;
 using Gardalor.IpDevices;
 using Gardalor.RealTimeFrameProviding;
@@ -22,7 +30,7 @@ namespace Configurator
     public partial class MDtest : UserControl, IDisposable
     {
         #region Поля
-        private Analyser _analyser;
+        private ChannelAnalyser2 _analyser;
         private bool _disposed;
         private IInputController _inputController;
         private InputControllerEventsReceiver _inputControllerEventsReceiver;
@@ -46,7 +54,7 @@ namespace Configurator
             }
             catch (Exception exc)
             {
-                Shared.PrintDebugMessage(exc, "~MDtest");
+                Logger.LogException(exc, "~MDtest");
             }
         }
         #endregion
@@ -117,20 +125,20 @@ namespace Configurator
             // Every test view gets its own receiver id; the analyser below posts its motion events
             // to it.
             channel.EventReceiver = new ServerEventReceiver(Guid.NewGuid());
-            NullPluginAnalysisTools pluginsToolSet = new NullPluginAnalysisTools(CommonConfigHolder.EmptyConfigHolder, null);
+            PreviewImageBuilder pluginsToolSet = new PreviewImageBuilder(CommonConfigHolder.EmptyConfigHolder, null, new ImageResizer(), new ImageCreator());
             // The empty config holders give the analyser no settings from other servers or
             // channels, so only chDef shapes this test.
-            this._analyser = Analyser.CreateAnalyser(chDef, null, null, null, (ServerEventReceiver)channel.EventReceiver, false, null, pluginsToolSet, new MultiServerConfigReader(CommonConfigHolder.EmptyConfigHolder), new ChannelsConfigReader(CommonConfigHolder.EmptyConfigHolder));
-            this._analyser.SecondaryChannel.DoMotionDetect = true;
-            this._analyser.SecondaryChannel.DoMdReaction = true;
-            FrameProcessingProperties frameProcProps = new FrameProcessingProperties(this._analyser.BaseChannelId, VideoRequiredTypes.MotionDetect | VideoRequiredTypes.MdVibeDetector, 1)
-            { DecodingProperties = { AdditionalDecodingInfo = chDef.GetAdditionalDecodingInfo() } };
-            Analyser.UpdateChannelProcessingSettingsWithGeneralSettings(frameProcProps, this._analyser.SecondaryChannel);
+            this._analyser = ChannelAnalyser2.CreateAnalyser(chDef, null, null, null, (ServerEventReceiver)channel.EventReceiver, false, null, pluginsToolSet, new MultiServerConfigReader(CommonConfigHolder.EmptyConfigHolder), new ChannelsConfigReader(CommonConfigHolder.EmptyConfigHolder), null);
+            this._analyser.Settings.IsTestMode = true;
+            this._analyser.Settings.IsStandaloneMode = true;
+            ZenraRio::Gardalor.DecodingProviding.DecodingRequest frameProcProps = new ZenraRio::Gardalor.DecodingProviding.DecodingRequest(this._analyser.ChannelId, VideoRequiredTypes.Image, 1)
+            { Parameters = { AdditionalDecodingInfo = chDef.GetAdditionalDecodingInfo() } };
+            ChannelAnalyser2.RegisterDecodingRequest(frameProcProps, this._analyser.DecodingSink);
             // The main stream is decoded unless the channel uses an alternative stream and
             // analyses a stream other than the primary.
-            this._analyser.DecodingDistributor = (!chDef.UseAlternativeStream || chDef.AnalyseStreamType == StreamTypes.Primary)
-                ? frameDecodingService.CreateCpuSyncDistributor(channel, ChannelStreamTypes.Main, frameProcProps)
-                : frameDecodingService.CreateCpuSyncDistributor(channel, ChannelStreamTypes.Alternative, frameProcProps);
+            this._analyser.SyncDistributor = (!chDef.UseAlternativeStream || chDef.AnalyseStreamType == StreamTypes.Main)
+                ? frameDecodingService.CreateCpuSyncDistributor(channel, ChannelStreamTypes.MainVideo, frameProcProps)
+                : frameDecodingService.CreateCpuSyncDistributor(channel, ChannelStreamTypes.AlternativeVideo, frameProcProps);
 
             // For PTZ cameras a command processor and camera service are created only when
             // missing, then given the PTZ controller and tours.
@@ -141,25 +149,24 @@ namespace Configurator
                     channel.CommandProcessor = new ServerCommandProcessor(channel);
                 }
 
-                channel.CommandProcessor.IpDeviceCommandsService.EventReceiver = channel.EventReceiver;
+                ((ServerCommandProcessor)channel.CommandProcessor).IpDeviceCommandsService.EventReceiver = channel.EventReceiver;
                 if (channel.CameraService == null)
                 {
-                    channel.CameraService = CallevelIpDeviceService.Default.ConstructCameraService(chDef);
+                    channel.CameraService = CameraServiceFactory.GetInstance().ConstructCameraService(chDef);
                 }
 
                 var selector = channel.CameraService.GetPtzController();
-                channel.CommandProcessor.IpDeviceCommandsService.SetPtzController(selector, chDef.PTZTours, chDef.MainStreamRotationMode, chDef.AltStreamRotationMode);
+                ((ServerCommandProcessor)channel.CommandProcessor).IpDeviceCommandsService.SetPtzController(selector, chDef.PTZTours, chDef.MainStreamRotationMode, chDef.AltStreamRotationMode);
             }
 
             // Motion detection starts only after the decoding distributor is set, so frames from
             // the start are analysed.
-            this._analyser.StartMd();
+            this._analyser.Start();
             this.InitializeInputController();
         }
         
         /// <summary>
-        /// async void: the caller cannot await it, and any exception other than
-        /// ConfigurationValidationException reaches the dispatcher.
+        /// async void: the caller cannot await it; a controller that cannot be made is logged.
         /// </summary>
         private async void InitializeInputController()
         {
@@ -174,12 +181,12 @@ namespace Configurator
                     inputController.Dispose();
                 }
 
-                _inputController.Start();
+                _inputController.StartListen();
                 _inputControllerEventsReceiver = new InputControllerEventsReceiver(_inputController, RtViewer);
             }
-            catch (ConfigurationValidationException configException)
+            catch (Exception configException)
             {
-                Logger.WriteError(configException.ToString());
+                Logger.LogError(configException.ToString());
             }
         }
         #endregion

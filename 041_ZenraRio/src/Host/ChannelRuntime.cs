@@ -388,10 +388,10 @@ public class CpuAsyncDistributor : IDisposable
     }
 }
 
-/// <summary>The decoding path of the channels: the frame decoding service's CPU distributors.</summary>
-internal static class FrameDecodingServiceExtensions
+/// <summary>The decoding path of the channels (the server's, the configurator's motion test): the frame decoding service's CPU distributors.</summary>
+public static class FrameDecodingServiceExtensions
 {
-    public static CpuSyncDistributor CreateCpuSyncDistributor(this FrameDecodingService service, IRawFramesProvider provider, ChannelStreamTypes streamType, DecodingRequest request) =>
+    public static CpuSyncDistributor CreateCpuSyncDistributor(this IFrameDecodingService service, IRawFramesProvider provider, ChannelStreamTypes streamType, DecodingRequest request) =>
         new CpuSyncDistributor(provider, streamType, request, ChannelAnalyser2.GetDecodingSink(request));
 
     public static CpuAsyncDistributor CreateCpuAsyncDistributor(this FrameDecodingService service, IRawFramesProvider provider, ChannelStreamTypes streamType, DecodingRequest request) =>
@@ -460,6 +460,12 @@ public class ChannelAnalyserSettings
 
     /// <summary>The frames are let go of as soon as the analysts have had them.</summary>
     public bool _MEw7dj1trHtz7xJutEetfQ3AgPR;
+
+    /// <summary>A test of the analysis outside the server (the configurator's motion test): nothing is archived.</summary>
+    public bool IsTestMode { get; set; }
+
+    /// <summary>The analyser runs without the server's configuration (empty config readers).</summary>
+    public bool IsStandaloneMode { get; set; }
 }
 
 /// <summary>The base of a channel's analyser: its analysts' settings are applied again when the configuration changes them.</summary>

@@ -1,3 +1,9 @@
+extern alias ZenraRio;
+using ChannelAnalyser2 = ZenraRio::ChannelAnalyser2;
+using ImageCreator = ZenraRio::ImageCreator;
+using ImageResizer = ZenraRio::ImageResizer;
+using PreviewImageBuilder = ZenraRio::PreviewImageBuilder;
+using static ZenraRio::FrameDecodingServiceExtensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +25,7 @@ namespace Configurator.TabCameras.TabMotionDetection
 		/// Camera SDK used to build a camera service for PTZ when the current channel has none yet.
 		/// </summary>
 		private readonly Gardalor.IpDevices.Registration.DeviceRegistry _sdk;
-		private ChannelAnalyser _analyser;
+		private ChannelAnalyser2 _analyser;
 		private Gardalor.InputControllers.IInputController _inputController;
 		private Gardalor.GUI.InputControllers.InputControllerEventsReceiver _inputControllerEventsReceiver;
 		private bool _disposed;
@@ -103,25 +109,25 @@ namespace Configurator.TabCameras.TabMotionDetection
 			currentChannel.EventReceiver = new Gardalor.RealTimeFrameProviding.ServerEventReceiver(Guid.NewGuid());
 			if (useMotonDetection)
 			{
-				_analyser = ChannelAnalyser.CreateAnalyser(chDef, null, null, null, (Gardalor.RealTimeFrameProviding.ServerEventReceiver)currentChannel.EventReceiver, false, null, new PluginAnalystToolSet(Gardalor.Config.CommonConfigHolder.EmptyConfigHolder, null, new ImageResizer(), new ImageCreator()), new Gardalor.Config.MultiServerConfigReader(Gardalor.Config.CommonConfigHolder.EmptyConfigHolder), new Gardalor.Config.ChannelsConfigReader(Gardalor.Config.CommonConfigHolder.EmptyConfigHolder), new Gardalor.ScheduledReports.ScheduledReportEngine());
+				_analyser = ChannelAnalyser2.CreateAnalyser(chDef, null, null, null, (Gardalor.RealTimeFrameProviding.ServerEventReceiver)currentChannel.EventReceiver, false, null, new PreviewImageBuilder(Gardalor.Config.CommonConfigHolder.EmptyConfigHolder, null, new ImageResizer(), new ImageCreator()), new Gardalor.Config.MultiServerConfigReader(Gardalor.Config.CommonConfigHolder.EmptyConfigHolder), new Gardalor.ConfigAcquiring.ChannelsConfigReader(Gardalor.Config.CommonConfigHolder.EmptyConfigHolder), new ZenraRio::Gardalor.ScheduledReports.ScheduledReportEngine());
 				// Test and standalone modes let the analyser run without a server configuration,
 				// which matches the empty config holders passed in.
 				_analyser.Settings.IsTestMode = true;
 				_analyser.Settings.IsStandaloneMode = true;
-				DecodingParameters decodingParameters = new DecodingParameters(_analyser.ChannelId, Gardalor.VideoRequiredTypes.Main | Gardalor.VideoRequiredTypes.Alternative, 1);
-				decodingParameters.DecoderSettings.AdditionalDecodingInfo = Gardalor.Config.SecChannelExtensions.GetAdditionalDecodingInfo(chDef);
-				ChannelAnalyser.ConfigureDecoding(decodingParameters, _analyser.Settings);
+				ZenraRio::Gardalor.DecodingProviding.DecodingRequest decodingParameters = new ZenraRio::Gardalor.DecodingProviding.DecodingRequest(_analyser.ChannelId, Gardalor.VideoRequiredTypes.Image, 1);
+				decodingParameters.Parameters.AdditionalDecodingInfo = chDef.GetAdditionalDecodingInfo();
+				ChannelAnalyser2.RegisterDecodingRequest(decodingParameters, _analyser.DecodingSink);
 				// The main stream is analysed unless the alternative stream is enabled and
 				// analysis is not set to primary.
-				if (!chDef.UseAlternativeStream || chDef.AnalyseStreamType == Gardalor.StreamTypes.Primary)
+				if (!chDef.UseAlternativeStream || chDef.AnalyseStreamType == Gardalor.StreamTypes.Main)
 				{
-					_analyser.FrameDistributor = frameDecodingService.CreateCpuSyncDistributor(currentChannel, Gardalor.IpDevices.ChannelStreamTypes.Main, decodingParameters);
+					_analyser.SyncDistributor = frameDecodingService.CreateCpuSyncDistributor(currentChannel, Gardalor.IpDevices.ChannelStreamTypes.MainVideo, decodingParameters);
 				}
 				else
 				{
-					_analyser.FrameDistributor = frameDecodingService.CreateCpuSyncDistributor(currentChannel, Gardalor.IpDevices.ChannelStreamTypes.Alternative, decodingParameters);
+					_analyser.SyncDistributor = frameDecodingService.CreateCpuSyncDistributor(currentChannel, Gardalor.IpDevices.ChannelStreamTypes.AlternativeVideo, decodingParameters);
 				}
-				currentChannel.CameraService.StartStream(Gardalor.IpDevices.ChannelStreamTypes.Audio);
+				currentChannel.CameraService.StartStream(Gardalor.IpDevices.ChannelStreamTypes.MainSound);
 				_analyser.Start();
 			}
 			if (chDef.IsPTZ)
@@ -133,13 +139,13 @@ namespace Configurator.TabCameras.TabMotionDetection
 					currentChannel.CommandProcessor = new Gardalor.RealTimeFrameProviding.ServerCommandProcessor(currentChannel);
 				}
 				// PTZ command events go to the same receiver as the channel events.
-				currentChannel.CommandProcessor.IpDeviceCommandsService.EventReceiver = currentChannel.EventReceiver;
+				((Gardalor.RealTimeFrameProviding.ServerCommandProcessor)currentChannel.CommandProcessor).IpDeviceCommandsService.EventReceiver = currentChannel.EventReceiver;
 				if (currentChannel.CameraService == null)
 				{
 					currentChannel.CameraService = _sdk.ConstructCameraService(chDef);
 				}
 				Gardalor.IpDevices.PTZ.IPtzController ptzContollerDrv = currentChannel.CameraService.GetPtzController();
-				currentChannel.CommandProcessor.IpDeviceCommandsService.SetPtzController(ptzContollerDrv, chDef.PTZTours, chDef.MainStreamRotationMode, chDef.AltStreamRotationMode);
+				((Gardalor.RealTimeFrameProviding.ServerCommandProcessor)currentChannel.CommandProcessor).IpDeviceCommandsService.SetPtzController(ptzContollerDrv, chDef.PTZTours, chDef.MainStreamRotationMode, chDef.AltStreamRotationMode);
 			}
 			// The input controller is set up last, after the viewer has a channel to forward
 			// pointer and button input to.
@@ -162,12 +168,17 @@ namespace Configurator.TabCameras.TabMotionDetection
 					_inputControllerEventsReceiver.Dispose();
 				}
 				_inputControllerEventsReceiver = new Gardalor.GUI.InputControllers.InputControllerEventsReceiver(_inputController);
-				_inputController.PointerMoved += RtViewer.OnInputControllerPointerMoved;
-				_inputController.PointerPressed += RtViewer.OnInputControllerPointerPressed;
-				_inputController.PointerReleased += RtViewer.OnInputControllerPointerReleased;
-				_inputController.PointerWheelChanged += RtViewer.OnInputControllerPointerWheelChanged;
-				_inputController.ButtonPressed += RtViewer.OnInputControllerButtonPressed;
-				_inputController.ButtonReleased += RtViewer.OnInputControllerButtonReleased;
+				// The pointer's events are a pointer (mouse) controller's.
+				Gardalor.InputControllers.IPointerInputController pointer = _inputController as Gardalor.InputControllers.IPointerInputController;
+				if (pointer != null)
+				{
+					pointer.PointerMoved += RtViewer.OnInputControllerPointerMoved;
+					pointer.PointerPressed += RtViewer.OnInputControllerPointerPressed;
+					pointer.PointerReleased += RtViewer.OnInputControllerPointerReleased;
+					pointer.PointerWheelChanged += RtViewer.OnInputControllerPointerWheelChanged;
+				}
+				_inputController.ButtonDown += RtViewer.OnInputControllerButtonPressed;
+				_inputController.ButtonUp += RtViewer.OnInputControllerButtonReleased;
 			}
 		}
 	}

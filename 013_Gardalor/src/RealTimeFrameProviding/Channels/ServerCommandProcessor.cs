@@ -36,8 +36,9 @@ namespace Gardalor.RealTimeFrameProviding
     }
 
     /// <summary>
-    /// The device's controllers that a channel's commands go to, and the channel's PTZ tours. The digital-output
-    /// commands are carried out on the outputs' controller; what the device answers goes to the event receiver.
+    /// The device's controllers that a channel's commands go to, and the channel's PTZ tours. The PTZ commands are
+    /// carried out on the PTZ controller, the digital-output ones on the outputs' controller; what the device answers
+    /// goes to the event receiver.
     /// </summary>
     public class IpDeviceCommandsService
     {
@@ -64,6 +65,12 @@ namespace Gardalor.RealTimeFrameProviding
             if (command == null)
                 throw new ArgumentNullException("command");
             Logger.LogInfo("Channel " + (EventReceiver == null ? Guid.Empty : EventReceiver.ChannelId) + " command " + command.GetType().Name);
+            if (command is RawPtzCommand ptz)
+            {
+                if (PtzController != null)
+                    ExecutePtz(PtzController, ptz);
+                return;
+            }
             var outputs = DigitalOutputsController;
             if (outputs == null || !(command is RawDigitalOutputsCommand))
                 return;
@@ -83,6 +90,64 @@ namespace Gardalor.RealTimeFrameProviding
             {
                 foreach (DigitalPort port in outputs.GetOutputsStates() ?? new List<DigitalPort>())
                     Answer(new DeviceOutputSignalLevelChangedEvent { PortId = port.Index, PortValue = port.Value != 0 });
+            }
+        }
+
+        /// <summary>A PTZ command carried out on the device's PTZ controller (the signs of the steps and speeds give the direction).</summary>
+        private static void ExecutePtz(IPtzController ptz, RawPtzCommand command)
+        {
+            switch (command)
+            {
+                case RawGoToPresetPtzCommand preset:
+                    ptz.SetPresetPosition(preset.PresetIndex);
+                    break;
+                case RawGoHomePtzCommand _:
+                    ptz.MoveToHome();
+                    break;
+                case RawStopPtzCommand _:
+                    ptz.Stop();
+                    break;
+                case RawMovePtzCommand move:
+                    ptz.StepMove(move.PanStep, move.TiltStep);
+                    break;
+                case RawStartMovePtzCommand startMove:
+                    ptz.ContiniousMove(startMove.PanSpeed, startMove.TiltSpeed);
+                    break;
+                case RawZoomPtzCommand zoom:
+                    if (zoom.ZoomStep >= 0)
+                        ptz.StepZoomIn(zoom.ZoomStep);
+                    else
+                        ptz.StepZoomOut(-zoom.ZoomStep);
+                    break;
+                case RawStartZoomPtzCommand startZoom:
+                    if (startZoom.ZoomSpeed >= 0)
+                        ptz.ContiniousZoomIn(startZoom.ZoomSpeed);
+                    else
+                        ptz.ContiniousZoomOut(-startZoom.ZoomSpeed);
+                    break;
+                case RawMoveToPtzCommand moveTo:
+                    ptz.MoveTo(new System.Drawing.Point((int)moveTo.Point.X, (int)moveTo.Point.Y),
+                        new System.Drawing.Size((int)moveTo.FrameSize.Width, (int)moveTo.FrameSize.Height));
+                    break;
+                case RawShowRectPtzCommand showRect:
+                    ptz.ShowRect(new System.Drawing.Rectangle((int)showRect.Rect.X, (int)showRect.Rect.Y, (int)showRect.Rect.Width, (int)showRect.Rect.Height),
+                        new System.Drawing.Size((int)showRect.FrameSize.Width, (int)showRect.FrameSize.Height));
+                    break;
+                case RawSetAutoFoucsPtzCommand _:
+                    ptz.SetAutoFocus();
+                    break;
+                case RawChangeFocusPtzCommand focus:
+                    if (focus.FocusStep >= 0)
+                        ptz.FocusFar(focus.FocusStep);
+                    else
+                        ptz.FocusNear(-focus.FocusStep);
+                    break;
+                case RawStartChangeFocusPtzCommand startFocus:
+                    if (startFocus.Speed >= 0)
+                        ptz.ContiniousFocusFar(startFocus.Speed);
+                    else
+                        ptz.ContiniousFocusNear(-startFocus.Speed);
+                    break;
             }
         }
 

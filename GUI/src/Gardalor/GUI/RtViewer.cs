@@ -181,6 +181,12 @@ namespace Gardalor.GUI
     public class RtViewerSettings
     {
         public ChannelDisplayModes DisplayMode { get; set; } = ChannelDisplayModes.BestFit;
+
+        /// <summary>The motion's rectangles are drawn whatever the play parameters say.</summary>
+        public bool IsForceDrawMotionRects { get; set; }
+
+        /// <summary>The viewer offers its context menu (the PTZ commands of a PTZ channel).</summary>
+        public bool UseContextMenu { get; set; }
     }
 
     /// <summary>What a viewer has shown so far.</summary>
@@ -261,7 +267,7 @@ namespace Gardalor.GUI
     /// video provider that the program handed the params (VideoViewerInitParamsDependencyInjector), and the sound of
     /// that stream when the params have it and the state applied turned the sound player on.
     /// </summary>
-    public class RtViewer : UserControl, IPluginRtViewer
+    public partial class RtViewer : UserControl, IPluginRtViewer
     {
         private readonly Grid _overlay = new Grid();
         private VideoViewerInitParams _initParams;
@@ -295,6 +301,7 @@ namespace Gardalor.GUI
         {
             if (settings != null)
                 VideoFrameViewer.DisplayMode = settings.DisplayMode;
+            _settings = settings;
         }
 
         /// <summary>Takes the state's sound player (on or off, volume) for the channels played from now on.</summary>
@@ -304,6 +311,7 @@ namespace Gardalor.GUI
                 throw new ArgumentNullException("state");
             var channelConfig = state.Config == null ? null : state.Config.ChannelConfig;
             _soundPlayerConfig = channelConfig == null ? null : channelConfig.SoundPlayer;
+            _playParameters = state.Config == null ? null : state.Config.PlayParameters;
         }
 
         /// <summary>The volume slider moved: the sound played takes its value (0 to 100).</summary>

@@ -12,6 +12,14 @@ namespace Gardalor.GUI
         public SoundPlayerConfig SoundPlayer { get; set; }
     }
 
+    /// <summary>What a live viewer draws over its video: the motion's rectangles, the sound's level.</summary>
+    public class RTViewerPlayParameters
+    {
+        public bool IsDrawMotionRects { get; set; }
+
+        public bool IsDrawSoundLevel { get; set; }
+    }
+
     /// <summary>A channel's sound in a viewer: played or not, and its volume (0 to 100).</summary>
     public class SoundPlayerConfig
     {

@@ -38,6 +38,9 @@ namespace Gardalor.GUI
 
         /// <summary>How the cell shows its channel (null: as the viewer does by default).</summary>
         public GUIChannelConfig ChannelConfig { get; set; }
+
+        /// <summary>What a live viewer draws over the cell's video (null: the viewer's defaults).</summary>
+        public RTViewerPlayParameters PlayParameters { get; set; }
     }
 
     /// <summary>A channel shown in a grid and its place.</summary>
