@@ -21,8 +21,6 @@ namespace Gardalor.GUI
         /// <summary>A drag smaller than this (in the view's units) is a click: the camera turns to the point.</summary>
         private const double MinDragSize = 8;
 
-        private RtViewerSettings _settings;
-        private RTViewerPlayParameters _playParameters;
         private Key _ptzKey = Key.None;
         private PointerEventArg _pressed;
         private PointerEventArg _pointer;

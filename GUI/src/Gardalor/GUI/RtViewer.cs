@@ -301,7 +301,6 @@ namespace Gardalor.GUI
         {
             if (settings != null)
                 VideoFrameViewer.DisplayMode = settings.DisplayMode;
-            _settings = settings;
         }
 
         /// <summary>Takes the state's sound player (on or off, volume) for the channels played from now on.</summary>
@@ -311,7 +310,6 @@ namespace Gardalor.GUI
                 throw new ArgumentNullException("state");
             var channelConfig = state.Config == null ? null : state.Config.ChannelConfig;
             _soundPlayerConfig = channelConfig == null ? null : channelConfig.SoundPlayer;
-            _playParameters = state.Config == null ? null : state.Config.PlayParameters;
         }
 
         /// <summary>The volume slider moved: the sound played takes its value (0 to 100).</summary>
