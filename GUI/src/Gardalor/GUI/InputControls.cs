@@ -77,12 +77,14 @@ namespace Gardalor.GUI
         }
     }
 
-    /// <summary>A toggle button that the user can switch on but not off; only code switches it off.</summary>
+    /// <summary>A toggle button that the user cannot toggle while LockToggle is set (only code changes it then).</summary>
     public class LockableToggleButton : ToggleButton
     {
+        public bool LockToggle { get; set; }
+
         protected override void OnToggle()
         {
-            if (IsChecked != true)
+            if (!LockToggle)
                 base.OnToggle();
         }
     }
