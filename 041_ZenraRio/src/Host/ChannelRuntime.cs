@@ -461,10 +461,10 @@ public class ChannelAnalyserSettings
     /// <summary>The frames are let go of as soon as the analysts have had them.</summary>
     public bool _MEw7dj1trHtz7xJutEetfQ3AgPR;
 
-    /// <summary>A test of the analysis outside the server (the configurator's motion test): nothing is archived.</summary>
+    /// <summary>The analyser runs a test outside the server (the configurator's motion tests, which give it no archive writer).</summary>
     public bool IsTestMode { get; set; }
 
-    /// <summary>The analyser runs without the server's configuration (empty config readers).</summary>
+    /// <summary>The analyser runs without the server's configuration (the motion tests give it empty config readers).</summary>
     public bool IsStandaloneMode { get; set; }
 }
 
