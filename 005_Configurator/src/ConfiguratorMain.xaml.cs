@@ -6,7 +6,10 @@ using Gardalor.Config;
 using Gardalor.ConfigProviding;
 using Gardalor.GUI;
 using Gardalor.GUI.Authentication;
+using Gardalor.GUI.DecodedVideo;
 using Gardalor.RealTimeFrameProviding;
+using Gardalor.Util;
+using Configurator.ConnectToServer;
 using Gardalor.SelfDiagnostics.Handler;
 using Gardalor.SelfDiagnostics.Issues;
 using Configurator.ConfigStorage;
@@ -33,9 +36,9 @@ namespace Configurator
     /// <summary>
     /// Interaction logic for ConfiguratorMain.xaml
     /// </summary>
-    public partial class ConfiguratorMain : Window, IIssueDetector, IAuthorizationHandler, ILogHost
+    public partial class ConfiguratorMain : Window, IWpfWindow, IMcLoggable
     {
-        public static string InitialPath = GlobalHandler.GetDocumentFolderPath();
+        public static string InitialPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
         internal static FrameDecodingService FrameDecodingService { get; private set; }
         internal static DecodedVideoProvider DecodedVideoProvider { get; private set; }
         internal static DisabledFeaturesInfo DisabledFeaturesInfo { get; private set; }
@@ -50,24 +53,28 @@ namespace Configurator
 
         public bool SkipAskingBeforeClosing { get; set; }
 
+        /// <summary>The device type of the ONVIF cameras (the device registry's).</summary>
+        internal static readonly Guid Onvif_dev_type_id = DeviceHelper.OnvifDeviceGuid;
+
         public static bool IsFullVersion = true;
         public static bool IsClientVersion = true;
 
-        public event IssueHandler IssueHasBeenDetected;
-        public event IssueHandler IssueHasBeenResolvedItself;
+        public event Action<Gardalor.GUI.SelfDiagnostics.ClientIssue> IssueHasBeenDetected;
+        public event Action<Gardalor.GUI.SelfDiagnostics.ClientIssue> IssueHasBeenResolvedItself;
 
         public bool IsRunFromStandalone { get; set; }
 
-        public static IMcLogger Logger { get; } = McLoggerFactory.GetLogger("Configurator");
+        public static IMcLogger Logger { get; } = LogManager.GetLogger("Configurator");
         public CommonConfig CommonConfig => _commonConfig;
         private readonly DecodedVideoProviderCreator _decodedVideoProviderCreator;
-        private ConfigStorage.AdvancedConfigProvider _connectedConfigProvider;
+        private Common.AdvancedConfigProvider _connectedConfigProvider;
         private CommonConfig _commonConfig;
 
         public static ConfiguratorMain GetConfiguratorMain => _configuratorMain;
         private static ConfiguratorMain _configuratorMain;
 
         private readonly ConfiguratorSelfDiagnostics _selfDiagnostics;
+        private readonly AuthHistoryController _authHistoryController = new AuthHistoryController(new AuthHistoryPathProvider(new ClientConfigRootPathProvider().ConfigPaths));
 
         private bool _successCheckAuthorize;
         private Guid _serverId;
@@ -85,7 +92,7 @@ namespace Configurator
             FrameDecodingService frameDecodingService,
             DisabledFeaturesInfo disabledFeaturesInfo,
             IConfiguratorBehaviour configuratorBehaviour,
-            VideoRenderParams videoRenderParams,
+            IGlobalRenderService videoRenderParams,
             DecodedVideoProviderCreator decodedVideoProviderCreator,
             IActionSettingsControlFactory actionSettingsControlFactory,
             IChannelsConfigReader channelsConfigReader,
@@ -138,6 +145,9 @@ namespace Configurator
             _selfDiagnostics = new ConfiguratorSelfDiagnostics();
             _selfDiagnostics.Initialize();
             _selfDiagnostics.RegisterSelfForIssueQueueCheck<ConfiguratorMain>(this);
+            var issueRaiser = new Gardalor.GUI.SelfDiagnostics.IssueRaiser();
+            _selfDiagnostics.SubscribeToIssueUpdateChanged(issueRaiser);
+            IssueHasBeenDetected += issueRaiser.RaiseIssue;
 
             RtChannelsProvider = rtChannelsProvider;
             DisabledFeaturesInfo = disabledFeaturesInfo;
@@ -150,26 +160,16 @@ namespace Configurator
             ActionSettingsGuiControlProvider = new ActionSettingsGuiControlProvider(actionSettingsControlFactory);
             InitializeComponent();
             FreezesMonitor.Start(FreezesMonitorStartType.StartConfigurator);
-            this.ConfiguratorServerInfo = ConfiguratorModule.ConfiguratorServerInfo;
+            this.ConfiguratorServerInfo = new ConfiguratorServerInfo(Guid.Empty, new Credentials());
             _configuratorMain = this;
-            Title = ProductLim.GetProgramTitle(ProductLim.IdentifyingProduct.Configurator, ConfiguratorMainStrings.ProgramName);
+            Title = $"{ProgramInfoProvider.ProgramInfo.Class2Prefix} {ConfiguratorMainStrings.ProgramName} {ProgramInfoProvider.ProgramInfo.Release}".Trim();
 
             Hide();
             var parsedArgs = CommandLineArgs.Create();
             if (!string.IsNullOrEmpty(parsedArgs?.ServerIp) && parsedArgs.ServerPort != 0 && !string.IsNullOrEmpty(parsedArgs.UserName))
             {
                 var credentials =
-                    new Credentials
-                    {
-                        Authorization =
-                        {
-                            UserName = parsedArgs.UserName,
-                            Password = parsedArgs.PassHash,
-                            UserType = parsedArgs.IsExternalUser ? UserType.External : UserType.Standart
-                        },
-                        ServerPort = parsedArgs.ServerPort,
-                        ServerIp = parsedArgs.ServerIp
-                    };
+                    new Credentials(parsedArgs.ServerIp, parsedArgs.ServerPort, parsedArgs.UserName, parsedArgs.PasswordHash, parsedArgs.UserType);
                 IsRunFromStandalone = true;
                 _commonConfig = TryConnectToServer(credentials);
                 ConnectionStart(credentials, false);
@@ -181,12 +181,12 @@ namespace Configurator
             }
         }
 
-        public static Exception ExecSrvCmd(CommandRequest commandObj)
+        public static Exception ExecSrvCmd(ServerRequest commandObj)
         {
             Exception exc = null;
             try
             {
-                exc = ClientCommandExecuter.ExecSrvCmd(commandObj);
+                exc = RequestSender.SendRequest(commandObj);
                 if (exc != null)
                 {
                     throw exc;
@@ -226,7 +226,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                McLoggerFactory.ErrorException(ex, "");
+                LogManager.LogError(ex, "");
                 GUIcommon.ShowInfo(null, CommonStrings.MsgServerUnavailable);
             }
             return exc;
@@ -237,7 +237,7 @@ namespace Configurator
             object result = null;
             try
             {
-                result = ClientCommandExecuter.ReceiveObject(requestObj);
+                result = RequestSender.SendServerRequest(requestObj);
             }
             catch (ServerLicenseException)
             {
@@ -273,7 +273,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                McLoggerFactory.ErrorException(ex, "");
+                LogManager.LogError(ex, "");
                 GUIcommon.ShowInfo(null, CommonStrings.MsgServerUnavailable);
             }
             return result;
@@ -285,7 +285,7 @@ namespace Configurator
             _commonConfig = TryConnectToServer(credentials);
             if (_commonConfig == null)
             {
-                GUIcommon.ShowInfo(this, ConfigStorageErrors.ErrorGetServerInfo, credentials.GetUri());
+                GUIcommon.ShowInfo(this, ConfigStorageErrors.ErrorGetServerInfo, credentials.GetServerUrl());
                 Close();
                 return;
             }
@@ -295,9 +295,9 @@ namespace Configurator
         private bool IsInternalKostylUser(Credentials credentials)
         {
             return 
-                credentials.GetUri() == "http://demo.vendor.example:8080" &&
-                credentials.Authorization.UserName == "empty" &&
-                credentials.Authorization.UserType == UserType.Standart;
+                credentials.GetServerUrl() == "http://demo.vendor.example:8080" &&
+                credentials.AuthInfo.UserName == "empty" &&
+                credentials.AuthInfo.UserType == UserType.Standart;
         }
 
         public bool TryAuthorize(Credentials credentials)
@@ -328,8 +328,8 @@ namespace Configurator
             }
             try
             {
-                var serverUrl = credentials.GetUri();
-                _connectedConfigProvider = new ConfigStorage.AdvancedConfigProvider(serverUrl, credentials.Authorization, 2 * 60 * 1000);
+                var serverUrl = credentials.GetServerUrl();
+                _connectedConfigProvider = new Common.AdvancedConfigProvider(serverUrl, credentials.AuthInfo, 2 * 60 * 1000);
                 ConfiguratorServerInfo = new ConfiguratorServerInfo(_serverId, credentials, ConfiguratorServerInfo.CallevelGorizontEdition);
                 if (_serverId == Guid.Empty)
                 {
@@ -387,7 +387,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                McLoggerFactory.ErrorException(ex, "ConfiguratorMain.ConnectionStart");
+                LogManager.LogError(ex, "ConfiguratorMain.ConnectionStart");
                 GUIcommon.ShowInfo(this, ConfigStorageErrors.GetConfigIsNull);
             }
             if (_commonConfig == null)
@@ -402,21 +402,24 @@ namespace Configurator
                 }
                 return;
             }
-            var authUser = new CommonConfigAuthorizator(new ConfiguratorCommonConfigReader(), null).TryGetStandartAuthenticatedUserOrActiveDirectoryUserWithoutAuthentication(credentials.Authorization);
+            var configReader = new MainMenu.ConfiguratorCommonConfigReader();
+            configReader.SetCommonConfig(_commonConfig);
+            var authorizator = new Authorizator(configReader);
+            var authUser = authorizator.TryGetAuthenticatedUser(credentials.AuthInfo);
             if (authUser == null || !authUser.Group.CanConfigure ||
-                ConfiguratorWindow.IsSuperUserConfiguratorMode() && string.IsNullOrEmpty(_commonConfig.SuperUser))
+                authorizator.AuthenticateSuperUser(credentials.AuthInfo) && string.IsNullOrEmpty(_commonConfig.SuperUser))
             {
                 GUIcommon.ShowInfo(this, ConfiguratorMainStrings.UserHasNoRights);
                 RemovePlans(_commonConfig);
             }
             else
             {
-                McLoggerFactory.GetLogger("MultiServerActions").LogInfo($"подключились к {ConfiguratorServerInfo.credentials.GetUri()}, userName: {ConfiguratorServerInfo.credentials.Authorization.UserName}");
+                LogManager.GetLogger("MultiServerActions").LogInfo($"подключились к {ConfiguratorServerInfo.credentials.GetServerUrl()}, userName: {ConfiguratorServerInfo.credentials.AuthInfo.UserName}");
                 ShowCommonConfigEditorPage(_commonConfig, false);
             }
         }
 
-        public void WaitDialogWithTryCatchCustom(WaitDialog.WaitDialogAction action, Action actionIfSucess, FrameworkElement window, Credentials credentials, StorageStatus storageStatus)
+        public void WaitDialogWithTryCatchCustom(WaitDialogAction action, Action actionIfSucess, FrameworkElement window, Credentials credentials, StorageStatus storageStatus)
         {
             try
             {
@@ -425,7 +428,7 @@ namespace Configurator
             }
             catch (ConfigProviderLicenceException)
             {
-                var sll = new ConfigStorage.StorageLicenceLost(_connectedConfigProvider, this.ConfiguratorServerInfo.ServerId, credentials, storageStatus);
+                var sll = new StorageLicenceLost(_connectedConfigProvider, credentials, storageStatus, _authHistoryController, new Common.UserInteractiveService());
                 sll.ShowDialog();
             }
             catch (ConfigProviderException ex)
@@ -451,20 +454,13 @@ namespace Configurator
                 {
                     try
                     {
-                        using (var cmd = new ClientCommandExecuter(new ServerInfoRequest(credentials.GetUri())))
-                        {
-                            serverInfo = cmd.ReceiveObject() as ServerInfoEx;
-                            connectedServerCallevelGorizontProtocolVersion = cmd.CallevelGorizontProtocolVersion;
-                            connectedServerCallevelGorizontProductType = cmd.CallevelGorizontProductType;
-                        }
+                        serverInfo = new ServerConnector().TryGetServerInfo(credentials, out connectedServerCallevelGorizontProtocolVersion, out connectedServerCallevelGorizontProductType);
                     }
                     catch (Exception ex)
                     {
                         if (ex.GetType() == typeof(ServerConnectionException))
                         {
-                            var issue = new IssueFormBuilder(IssueCode.CantConnectToServer) { Source = ComponentType.Configurator };
-                            issue.AddParameter(credentials.GetUri());
-                            IssueHasBeenDetected?.Invoke(issue);
+                            IssueHasBeenDetected?.Invoke(new Gardalor.GUI.SelfDiagnostics.ClientIssue(credentials.GetServerUrl(), CommonStrings.MsgServerUnavailable));
                             GUIcommon.ShowInfo(this, CommonStrings.MsgServerUnavailable);
                         }
                         else
@@ -480,7 +476,7 @@ namespace Configurator
             {
                 return null;
             }
-            if (serverInfo.ServerState == ServerStates.Locked)
+            if (serverInfo.ServerState == ServerStates.Blocked)
             {
                 GUIcommon.InvokeIfRequired(() =>
                 {
@@ -518,14 +514,14 @@ namespace Configurator
                 ShowConnectToServerView(credentials);
                 return null;
             }
-            ProductLim.CheckProductCoherenceWithStorage(ProductLim.IdentifyingProduct.Configurator, connectedServerCallevelGorizontProductType, connectedServerCallevelGorizontProtocolVersion,
-                connectedServerCallevelGorizontProtocolVersion, AutoUpdateStrings.ClientIncorrectProtocolVersion, out var configuratorMsg);
+            var configuratorMsg = new ProductTypeComparer().GetComparationResult(new ProductTypeInfo(), connectedServerCallevelGorizontProductType, connectedServerCallevelGorizontProtocolVersion,
+                connectedServerCallevelGorizontProtocolVersion, AutoUpdateStrings.ClientIncorrectProtocolVersion).GetComparationResultMessage();
             if (configuratorMsg != string.Empty)
             {
                 GUIcommon.ShowInfo(this, configuratorMsg);
                 return null;
             }
-            if (serverInfo.ConfigurationProtocolVersion != ProductLim.IdentifyingProduct.Configurator.ProtocolVersion)
+            if (serverInfo.ConfigurationProtocolVersion != new ProductTypeInfo().GetConfigurationProtocolVersionNumber())
             {
                 _successCheckAuthorize = false;
                 GUIcommon.ShowInfo(this, ConfigStorageStrings.VersionsWrongConfServ);
@@ -542,7 +538,7 @@ namespace Configurator
                     bool installLicMode = CommandLineArgs.Create().InstallLicMode;
                     if (installLicMode)
                     {
-                        McLoggerFactory.GetDefaultLogger().LogInfo("Режим установки лицензии.");
+                        Logger.LogInfo("Режим установки лицензии.");
                     }
                     if (installLicMode
                         || GUIcommon.ConfirmDlg(this, ConfiguratorMainStrings.LicenceNotFoundConfDialog, ConfiguratorMainStrings.LicenceNotFoundConfDialogTitle)
@@ -561,10 +557,10 @@ namespace Configurator
             else
             {
                 _serverId = serverInfo.ServerId;
-                ConfiguratorServerInfo = new ConfiguratorServerInfo(_serverId, credentials, serverInfo.CallevelGorizontEdition);
+                ConfiguratorServerInfo = new ConfiguratorServerInfo(_serverId, credentials, serverInfo.LtvGorizontEdition);
             }
-            var serverUrl = credentials.GetUri();
-            var configProvider = new ConfigStorage.AdvancedConfigProvider(serverUrl, credentials.Authorization, 30 * 1000);
+            var serverUrl = credentials.GetServerUrl();
+            var configProvider = new Common.AdvancedConfigProvider(serverUrl, credentials.AuthInfo, 30 * 1000);
             try
             {
                 CommonConfig result = configProvider.GetFullConfig();
@@ -605,13 +601,13 @@ namespace Configurator
             bool authOk = false;
             new WaitDialog(null, ConfiguratorMainStrings.ConnectingToServer, host =>
             {
-                var res = ClientCommandExecuter.ExecSrvCmd(new CheckCanConfigureCommand(credentials.GetUri(), credentials.Authorization));
+                var res = RequestSender.SendRequest(new CheckCanConfigureCommand(credentials.GetServerUrl(), credentials.AuthInfo));
                 authOk = res == null;
                 if (res != null)
                 {
-                    if (res.IsTypeOrInnerException(typeof(ServerNotAuthentificatedException)) ||
-                        res.IsTypeOrInnerException(typeof(ConfigStorageAuthException)) ||
-                        res.IsTypeOrInnerException(typeof(ConfigProviderAuthException)))
+                    if (res.IsOfType(typeof(ServerNotAuthentificatedException)) ||
+                        res.IsOfType(typeof(ConfigStorageAuthException)) ||
+                        res.IsOfType(typeof(ConfigProviderAuthException)))
                     {
                         GUIcommon.ShowInfo(this, LicenseInstallWindowStrings.UserHasNoRightsToInstallLicence);
                     }
@@ -631,9 +627,9 @@ namespace Configurator
                     try
                     {
                         //пытаемся обратиться к серверу с нужными credentials, для проверки авторизации
-                        var requestObj = new SetOrGetTimeRequest(credentials.GetUri(), credentials.Authorization, SetOrGetTimeRequest.SetOrGetTimeAction.Get, 0);
+                        var requestObj = new SetOrGetTimeRequest(credentials.GetServerUrl(), credentials.AuthInfo, SetOrGetTimeRequest.SetOrGetTimeAction.Get, 0);
                         requestObj.TimeoutMs = 15 * 1000;
-                        using (new ClientCommandExecuter(requestObj)) { }
+                        ServerRequestSender.Send(requestObj, requestObj.TimeoutMs);
                         authIsCorrect = true;
                         return null;
                     }
@@ -667,17 +663,18 @@ namespace Configurator
         {
             ServersConfigEditor.GetServersConfigEditor?.StopServersUpdating();
             Hide();
-            var passInput = AuthenticationServiceFactory.Create();
-            var style = credentials == null ? new DialogWindowAuthenticationStyle(ConfigStorageStrings.ConfName)
-                : new DialogWindowAuthenticationStyle(ConfigStorageStrings.ConfName, credentials.GetUri());
-            if (passInput.Authenticate(this, this, style, ref credentials))
+            var passInput = new AuthenticationService(_authHistoryController, _selfDiagnostics);
+            var style = new AuthenticationWindowParameters(ConfigStorageStrings.ConfName, credentials?.GetServerUrl(), true, true);
+            bool authenticated;
+            while ((authenticated = passInput.Authenticate(this, style, ref credentials)) && !TryAuthorize(credentials))
             {
-                passInput.Dispose();
+            }
+            if (authenticated)
+            {
                 ConnectionStart(credentials);
             }
             else
             {
-                passInput.Dispose();
                 Close();
             }
         }
@@ -697,8 +694,8 @@ namespace Configurator
                 StagesControl.GetGeneralEditor.bSettingsApply.Visibility = Visibility.Collapsed;
                 return;
             }
-            var serverUrl = ConfiguratorServerInfo.credentials.GetUri();
-            _connectedConfigProvider = new ConfigStorage.AdvancedConfigProvider(serverUrl, ConfiguratorServerInfo.credentials.Authorization, 30 * 1000);
+            var serverUrl = ConfiguratorServerInfo.credentials.GetServerUrl();
+            _connectedConfigProvider = new Common.AdvancedConfigProvider(serverUrl, ConfiguratorServerInfo.credentials.AuthInfo, 30 * 1000);
             ServersConfigEditor.GetServersConfigEditor?.StartServersUpdating();
             if (cmnConfig != null)
             {
@@ -716,7 +713,7 @@ namespace Configurator
                 {
                     var ofd = new OpenFileDialog
                     {
-                        InitialDirectory = GlobalHandler.GetDocumentFolderPath(),
+                        InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
                         FileName = "",
                         DefaultExt = ".CmnConf",
                         Filter = ConfiguratorStartPageStrings.OpenConfigDialogFilter + "|*.CmnConf"
@@ -728,7 +725,7 @@ namespace Configurator
                         try
                         {
                             BinaryFormatter bFormatter = new BinaryFormatter();
-                            using (MemoryStream stream = new MemoryStream(ofd.FileName.ReadAllBytesWithCheckAndWaiting()))
+                            using (MemoryStream stream = new MemoryStream(File.ReadAllBytes(ofd.FileName)))
                             {
                                 _commonConfig = (CommonConfig)bFormatter.Deserialize(stream);
                             }
@@ -749,12 +746,12 @@ namespace Configurator
 
         private void RunInstallLicenceDialog(Credentials credentials)
         {
-            LicenseInstallerConstructor.CreateAndStart(IsVisible ? this : null, credentials.ServerIp, credentials.ServerPort, credentials.Authorization);
+            LicenseInstallerConstructor.CreateAndStart(credentials.ServerIp, credentials.ServerPort, credentials.AuthInfo);
         }
 
         private void OnUnblockServerRequest(object sender, EventArgs arg)
         {
-            var serverUrl = UriHelper.GetServerUri(ConfiguratorServerInfo.credentials.ServerIp, ConfiguratorServerInfo.credentials.ServerPort);
+            var serverUrl = ConfiguratorServerInfo.credentials.GetServerUrl();
             var wd = new WaitDialog(this, ServerSettingsEditorStrings.UnblockServerRequest, host =>
             {
                 return ExecSrvCmd(new UnblockServerRequest(serverUrl));
@@ -762,7 +759,7 @@ namespace Configurator
             wd.Run();
             if (wd.Result is Exception ex)
             {
-                McLoggerFactory.ErrorException(ex, "Не удалось разблокировать сервер");
+                LogManager.LogError(ex, "Не удалось разблокировать сервер");
                 GUIcommon.ShowInfo(this, ServerSettingsEditorStrings.UnblockServerFailed);
                 return;
             }
@@ -772,21 +769,21 @@ namespace Configurator
 
         private void RemovePlans(CommonConfig cmnConfig)
         {
-            if (Directory.Exists(Path.Combine(GlobalHandler.PlansImagesPathConfigurator, cmnConfig.Id.ToString())))
+            if (Directory.Exists(Path.Combine(AppPaths.PlansImagesPathConfigurator, cmnConfig.Id.ToString())))
             {
-                var fileNames = Directory.GetFiles(Path.Combine(GlobalHandler.PlansImagesPathConfigurator, cmnConfig.Id.ToString()));
+                var fileNames = Directory.GetFiles(Path.Combine(AppPaths.PlansImagesPathConfigurator, cmnConfig.Id.ToString()));
                 foreach (var fileName in fileNames)
                 {
                     if (Guid.TryParse(Path.GetFileName(fileName), out Guid imageId))
                     {
                         if (PlansCommonProcessor.GetPlansIndexByImageId(imageId, cmnConfig.Plans) < 0)
                         {
-                            fileName.DeleteFileWithCheckAndWaiting();
+                            FileHelper.DeleteFile(fileName);
                         }
                     }
                     else
                     {
-                        fileName.DeleteFileWithCheckAndWaiting();
+                        FileHelper.DeleteFile(fileName);
                     }
                 }
             }
@@ -794,8 +791,8 @@ namespace Configurator
 
         private bool ShowStorageIsLostVew(Credentials credentials, StorageStatus storageStatus)
         {
-            var sll = new ConfigStorage.StorageIsLostVew(_connectedConfigProvider, this.ConfiguratorServerInfo.ServerId,
-                credentials, storageStatus);
+            var sll = new StorageIsLostView(_connectedConfigProvider, this.ConfiguratorServerInfo.ServerId,
+                credentials, storageStatus, _authHistoryController, new Common.UserInteractiveService());
             Visibility = Visibility.Hidden;
             bool successfullyConnected = false;
             sll.SuccessfullyConnected += () =>

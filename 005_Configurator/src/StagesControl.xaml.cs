@@ -19,8 +19,10 @@ namespace Configurator
         /// </summary>
         private static StagesControl _generalEditor;
         private readonly List<LockableToggleButton> _buttonsGroup;
+        // The stage of each button, in the buttons' order.
+        private static readonly ConfigStages[] ButtonStages = { ConfigStages.ChannelEditor, ConfigStages.NodesEditor, ConfigStages.Permissions, ConfigStages.Plans, ConfigStages.Views, ConfigStages.SaveSettings };
         private ConfigStages currentStage;
-        private ConfigStages _currentStages;
+        private ConfigStages _currentStages = ConfigStages.ChannelEditor;
 
         public static StagesControl GetGeneralEditor { get { return _generalEditor; } }
 
@@ -28,8 +30,8 @@ namespace Configurator
         {
             InitializeComponent();
             _generalEditor = this;
-            // The list order must match the ConfigStages numbering, because stages are cast to
-            // indexes into this list and back.
+            // The list order must match ButtonStages, because stages are mapped to indexes into
+            // this list and back.
             _buttonsGroup = new List<LockableToggleButton>()
             {
                 bChannels,
@@ -75,7 +77,7 @@ namespace Configurator
                 Height = 720;
                 MessageControl.Visibility = Visibility.Visible;
             }
-            HelpControl.Visibility = HelpProvider.IsEnabled ? Visibility.Visible : Visibility.Collapsed;
+            HelpControl.Visibility = System.Windows.Input.ApplicationCommands.Help.CanExecute(null, this) ? Visibility.Visible : Visibility.Collapsed;
             
             bChannels.Focus();
         }
@@ -86,7 +88,7 @@ namespace Configurator
             {
                 // The setter checks and locks the matching button but leaves currentStage
                 // unchanged, so the getter keeps returning its default.
-                var btn = _buttonsGroup[(int)value];
+                var btn = _buttonsGroup[Array.IndexOf(ButtonStages, value)];
                 btn.IsChecked = true;
                 btn.LockToggle = true;
                 _currentStages = value;
@@ -115,18 +117,18 @@ namespace Configurator
             var checkedMode = StageChanged;
 	        
             // The stage is taken from the button's position in the list, which relies on the list
-            // order matching ConfigStages.
-            _currentStages = (ConfigStages) ind;
+            // order matching ButtonStages.
+            _currentStages = ButtonStages[ind];
 	        if (checkedMode != null)
-		        checkedMode(this, new EventArg<ConfigStages>((ConfigStages)ind));
+		        checkedMode(this, new EventArg<ConfigStages>(ButtonStages[ind]));
         }
         
         private void ButtonHelp_OnClick(object sender, RoutedEventArgs e)
         {
             // Help is opened for the button of the current stage.
-            var help = _buttonsGroup[(int)_currentStages];
-            if (help == null) HelpProvider.Executed(this, null);
-            HelpProvider.Executed(help, null);
+            var help = _buttonsGroup[Array.IndexOf(ButtonStages, _currentStages)];
+            if (help == null) System.Windows.Input.ApplicationCommands.Help.Execute(null, this);
+            System.Windows.Input.ApplicationCommands.Help.Execute(null, help);
         }
 
         public event EventHandler<EventArg<ConfigStages>> StageChanged;

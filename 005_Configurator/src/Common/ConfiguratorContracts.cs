@@ -28,6 +28,9 @@ namespace Configurator
     {
         /// <summary>Whether the channel editor keeps quiet about changed stream settings.</summary>
         bool SuppressWarningsInChannelSettingsEditor { get; }
+
+        /// <summary>The stages that the older shell's stages bar disables (null: none).</summary>
+        System.Collections.Generic.List<ConfigStages> DisabledConfigStages { get; }
     }
 
     /// <summary>The configurator's own behaviour: it warns.</summary>
@@ -36,6 +39,11 @@ namespace Configurator
         public bool SuppressWarningsInChannelSettingsEditor
         {
             get { return false; }
+        }
+
+        public System.Collections.Generic.List<ConfigStages> DisabledConfigStages
+        {
+            get { return null; }
         }
     }
 

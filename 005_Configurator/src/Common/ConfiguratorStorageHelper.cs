@@ -230,7 +230,7 @@ namespace Configurator.Common
             if (!attachedUnattachedConfig.FindUserByAuthInfo(attachableAuthInfo).Group.IsAdmin)
             {
                 ConfigProviderUtils.MergeActionLogger.LogError("Attachable authInfo haven't admin rights");
-                throw new ConfigProviderNoRigthsToConfigureException(ConfiguratorMain.UserHasNoRights);
+                throw new ConfigProviderNoRigthsToConfigureException(Localization.Strings.Configurator.ConfiguratorMain.UserHasNoRights);
             }
 
             waitDialog.StartLongOperation(MultiServersOperationsStrings.CheckIntegrity);

@@ -25,6 +25,7 @@ using GUISDK.Themes;
 using Localization;
 using Configurator.LicenseInstall;
 using Configurator.ServerUpdate;
+using AdvancedConfigProvider = Configurator.Common.AdvancedConfigProvider;
 
 namespace Configurator.ConfigStorage
 {
@@ -750,7 +751,7 @@ namespace Configurator.ConfigStorage
         /// Uses a separate provider for the selected server's own address, so the repair is sent to
         /// that server instead of the storage.
         /// </summary>
-        private WaitDialog.WaitDialogAction TryFixServer(SecServer server, string storageUrl)
+        private WaitDialogAction TryFixServer(SecServer server, string storageUrl)
         {
             return host =>
             {
@@ -842,7 +843,7 @@ namespace Configurator.ConfigStorage
             }, this);
         }
 
-        private WaitDialog.WaitDialogAction MakeServerMain(SecServer server)
+        private WaitDialogAction MakeServerMain(SecServer server)
         {
             return host =>
             {
@@ -892,7 +893,7 @@ namespace Configurator.ConfigStorage
         /// Runs inside the wait dialog. MeaninglessException here means the user cancelled, and in
         /// that case the server is not detached.
         /// </summary>
-        private WaitDialog.WaitDialogAction UnbindServer(SecServer server)
+        private WaitDialogAction UnbindServer(SecServer server)
         {
             return host =>
             {
