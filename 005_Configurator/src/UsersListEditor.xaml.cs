@@ -15,6 +15,7 @@ namespace Configurator
 	using Configurator.ActiveDirectory;
 	using GUISDK.Helpers;
 	using User = Gardalor.Config.User;
+	using Strings = Localization.Strings.Configurator;
 
 	/// <summary>
 	/// Контрол для редактирования пользователей, групп и прав доступа.
@@ -42,7 +43,7 @@ namespace Configurator
 			}
 
 			var edition = ConfiguratorMain.GetConfiguratorMain.ConfiguratorServerInfo.CallevelGorizontEdition;
-			if (!CallevelGorizontEditionCapabilities.IsSupportAdAuthenticate(edition))
+			if (!LtvGorizontEditionCapabilities.IsSupportAdAuthenticate(edition))
 			{
 				this.AddAdUserButton.Visibility = Visibility.Collapsed;
 			}
@@ -120,15 +121,12 @@ namespace Configurator
 
 		private void AddActiveDirecroryObject()
 		{
-			var selectWindow = new SelectDomainUserWindow
-			{
-				Owner = AncestorHelper.FindAncestor<Window>(this)
-			};
+			var selectWindow = new TabPermissions.ActiveDirectory.Views.SelectDomainUserWindow();
 
-			var viewModel = new ActiveDirectory.SelectDomainObjectsViewModel(selectWindow);
+			var viewModel = new TabPermissions.ActiveDirectory.ViewModel.SelectDomainObjectsViewModel(selectWindow);
 			selectWindow.DataContext = viewModel;
 
-			var selectResult = selectWindow.ShowDialog();
+			var selectResult = new DialogWindow(this, Strings.PermissionsEditor.Ad, selectWindow).ShowDialog();
 			if (selectResult != true)
 			{
 				return;

@@ -26,6 +26,9 @@ using Localization;
 using Configurator.LicenseInstall;
 using Configurator.ServerUpdate;
 using AdvancedConfigProvider = Configurator.Common.AdvancedConfigProvider;
+using Strings = Localization.Strings;
+using WaitDialogWithoutAction = Configurator.Common.WaitDialogWithoutAction;
+using UserInteractiveService = Configurator.Common.UserInteractiveService;
 
 namespace Configurator.ConfigStorage
 {
@@ -194,7 +197,7 @@ namespace Configurator.ConfigStorage
             TryFixSelectedServerCommand = new RelayCommand(TryFixSelectedServer);
             UpdateLicenseCommand = new RelayCommand(UpdateLicense);
             ConfigureSelectedServerCommand = new RelayCommand(ConfigureServer);
-            IsDemoVersion = SplashScreen.Licenses.NormalLicense.IsDemoVersion();
+            IsDemoVersion = LicenseCheckHelper.DetermineProductEdition(ConfiguratorMain.GetConfiguratorMain?.CommonConfig?.Servers.FirstOrDefault()?.LicParams) == ProductEditions.Demo;
             UpdateServersCommand = new RelayCommand(UpdateServers);
             OpenSelfDiagnosticsWindowCommand = new RelayCommand(OnOpenSelfDiagnosticsWindowCommand);
             
@@ -282,16 +285,16 @@ namespace Configurator.ConfigStorage
         
         private void OnOpenSelfDiagnosticsWindowCommand(object obj)
         {
-            var control = new IssuesMainControl();
+            var control = new IssueMainControl();
             var selectedServer = _selectedServer.GetSelectedServer();
             if (selectedServer == null) return;
             var url = selectedServer.GetServerUrl();
-            var issueHandler = new ConfiguratorSelfDiagnostics(
-                new NiceServerInfo(url, ConnectionSettings.GetCurrent().GetAuthInfo()).GetServer());
-            issueHandler.StartIssueChecking();
+            var issueHandler = new ConfiguratorSelfDiagnostics(DiagnosticsDependencyFactory.CreateConfiguratorDependenciesByUriInst(
+                new DiagnosticsCommandDependency(url, _configuratorServerInfo.credentials.GetServerUrl())));
+            issueHandler.Initialize();
             // The issue checking started above is stopped only after the dialog closes and the
             // view model is disposed.
-            using (var viewModel = new IssueMainControlViewModel(issueHandler, url))
+            using (var viewModel = new IssueMainControlViewModel(issueHandler, url, Strings.GUI.SelfDiagnostics.ConfiguratorWindowTitle, _configuratorServerInfo.credentials.GetServerUrl()))
             {
                 control.DataContext = viewModel;
 
@@ -311,7 +314,7 @@ namespace Configurator.ConfigStorage
                 window.ShowDialog();
             }
 
-            issueHandler.StopIssueChecking();
+            issueHandler.Dispose();
         }
 
         /// <summary>
@@ -329,7 +332,7 @@ namespace Configurator.ConfigStorage
                     }
                     catch (ConfigProviderException e)
                     {
-                        Logging.CoreLogger.LogExceptionWithTrace(e, "Ошибка при выставлении id хранилища.");
+                        LogManager.LogException(e, "Ошибка при выставлении id хранилища.");
                     }
 
                     return null;
@@ -373,8 +376,8 @@ namespace Configurator.ConfigStorage
 
             var authInfo = info.credentials.GetAuthInfo();
             // Restarts only when the licence installer returns true.
-            if (LicenseInstallerConstructor.CreateAndStart(GUIcommon.FindActiveWindow(), selectedServer.Ip,
-                selectedServer.Port, authInfo))
+            if (LicenseInstallerConstructor.CreateAndStart(selectedServer.Ip,
+                selectedServer.Port, authInfo) == LicenseInstallationStatus.Succeeded)
             {
                 RestartConfigurator(selectedServer.Id);
             }
@@ -412,16 +415,16 @@ namespace Configurator.ConfigStorage
             var confVw = this.FindAncestor<CommonConfigEditor>();
             confVw?.ConfiguratorHelp.HideHelp();
             var owner = this.FindAncestor<Window>();
-            var optionsWindow = new ServerSettingsWindow {Owner = owner};
+            var optionsWindow = new TabServers.ServerSettingsWindow {Owner = owner};
             optionsWindow.Title = owner != null ? owner.Title : string.Empty;
             var authInfo = _configuratorServerInfo.credentials.GetAuthInfo();
             optionsWindow.Initialize(selectedServer.Id, selectedServer.IsReplicationServer, _commonConfig,
-                new NiceServerInfo(
+                new Credentials(
                     selectedServer.Ip,
                     selectedServer.Port,
                     authInfo.UserName,
                     authInfo.Password,
-                    authInfo.UserType));
+                    authInfo.UserType), ConfiguratorMain.DisabledFeaturesInfo);
             optionsWindow.ShowDialog();
         }
 
@@ -470,7 +473,7 @@ namespace Configurator.ConfigStorage
                     // main server as disabled to subscribers; the loop keeps running and tries
                     // again on the next pass.
                     GUIcommon.BeginInvokeIfRequired(()=> MainServerIsEnabledChanged?.Invoke(false));
-                    Logging.CoreLogger.LogExceptionWithTrace(ex, "Ошибка в потоке обновления информации о серверах");
+                    LogManager.LogException(ex, "Ошибка в потоке обновления информации о серверах");
                 }
                 finally
                 {
@@ -577,8 +580,7 @@ namespace Configurator.ConfigStorage
             var issues = await ConfiguratorSelfDiagnostics.GetIssuesForUrl(server.GetServerUrl());
             if (issues != null)
             {
-                serverHasIssue = issues.Any(t =>
-                    t.SelfDiagnosticsIssueStatus != SelfDiagnosticsIssueStatus.NotAnIssue);
+                serverHasIssue = issues.Any();
             }
 
             GUIcommon.InvokeIfRequired(()=>
@@ -595,7 +597,7 @@ namespace Configurator.ConfigStorage
         /// </summary>
         private ServerInfo GetServerInfo(SecServer server)
         {
-            var servInfo = (ServerInfo) new ServerInfoRequest(server.GetServerUrl()).SendRequest();
+            var servInfo = (ServerInfo) new ServerInfoRequest(server.GetServerUrl()).Process();
             return servInfo == null || server.Id != servInfo.ServerId ? null : servInfo;
         }   
 
@@ -626,7 +628,7 @@ namespace Configurator.ConfigStorage
         {
             if (serverInfo != null)
             {
-                var confVersion = new Version(ConfigVersion.GetCurrent().GetConfigFileVersion());
+                var confVersion = new Version(ApplicationVersionInfo.GetInstance().GetFullVersion());
                 var serverVersion = new Version(serverInfo.ServerVersion);
                 // Only the minor numbers are compared. For example, a config at 3.5 and a server
                 // at 3.4 marks the server as out of date, while a server at 4.4 is also marked,
@@ -661,7 +663,7 @@ namespace Configurator.ConfigStorage
             if(serverInfo == null)
                 lbi.Foreground = _offBrush;
             else
-                lbi.Foreground = serverInfo.ServerState == ServerStates.OK ? _onBrush : _blockedBrush;
+                lbi.Foreground = serverInfo.ServerState == ServerStates.Started ? _onBrush : _blockedBrush;
             foreach (var c in sp.Children)
             {
                 if (c is Path && (c as Path).Name == "ServerIcon")
@@ -705,16 +707,16 @@ namespace Configurator.ConfigStorage
             {
                 switch (_connectedServers[selectedServer.Id])
                 {
-                    case ServerStates.OK:
+                    case ServerStates.Started:
                         SelectedServerConnectedStatus = ServerOnOffStatus.Connect;
                         break;
-                    case ServerStates.LicenceError:
+                    case ServerStates.LicenseError:
                         SelectedServerConnectedStatus = ServerOnOffStatus.LicenceError;
                         break;
-                    case ServerStates.FileStorageError:
+                    case ServerStates.ArchiveFilesCorrupted:
                         SelectedServerConnectedStatus = ServerOnOffStatus.ArchiveFilesCorrupted;
                         break;
-                    case ServerStates.ConfigIsNotConsistent:
+                    case ServerStates.ConfigError:
                         SelectedServerConnectedStatus = ServerOnOffStatus.IncorrectConfig;
                         break;
                     default:
@@ -738,7 +740,7 @@ namespace Configurator.ConfigStorage
                 var delt = (_serversConnectionsToStorageInfo[selectedServer.Id] - DateTime.UtcNow).TotalMinutes;
                 var isConnected = Math.Abs(delt) < 1;
                 SelectedServerStorageStatus = isConnected
-                    ? ServerStorageStatus.Slave
+                    ? ServerStorageStatus.Connect
                     : ServerStorageStatus.Disconnect;
             }
             else
@@ -759,7 +761,7 @@ namespace Configurator.ConfigStorage
                 var selectedServerProvider = new AdvancedConfigProvider(serverUrl,
                     _configuratorServerInfo.credentials.GetAuthInfo(),
                     60000);
-                selectedServerProvider.TryFixServer(server.Id, storageUrl, false);
+                selectedServerProvider.TryFixServer(server.Id, storageUrl, _commonConfig, new WaitDialogWithoutAction(), false);
                 if (!selectedServerProvider.GetStorageId().Equals(_storageId))
                 {
                     throw new GardalorException(Strings.Configurator.ConfigStorage.FailFixServerAddress);
@@ -778,7 +780,7 @@ namespace Configurator.ConfigStorage
         {
             var selectedServer = _selectedServer.GetSelectedServer();
             if (selectedServer == null) return;
-            var window = new ChangeServerIpWindow(_connectedConfigProvider, selectedServer.Id, _commonConfig, selectedServer.Ip, new ServerAddress(selectedServer.Ip, selectedServer.Port).AddressString, _configuratorServerInfo.credentials.GetAuthInfo())
+            var window = new ChangeServerIpWindow(_connectedConfigProvider, selectedServer.Id, _commonConfig, selectedServer.Ip, selectedServer.GetServerUrl(), _configuratorServerInfo.credentials.GetAuthInfo())
             {
                 Owner = GUIcommon.FindActiveWindow()
             };
@@ -819,7 +821,7 @@ namespace Configurator.ConfigStorage
 
             ConfiguratorStorageHelper.WaitDialogWithTryCatch(host =>
             {
-                _connectedConfigProvider.SaveServerPort(server.Id, newPort);
+                _connectedConfigProvider.SaveServerPort(server.Id, newPort, _commonConfig, new WaitDialogWithoutAction());
                 return null;
             }, () =>
             {
@@ -847,7 +849,7 @@ namespace Configurator.ConfigStorage
         {
             return host =>
             {
-                _connectedConfigProvider.MakeServerMain(server.Id);
+                _connectedConfigProvider.MakeServerMain(server.Id, _commonConfig, new WaitDialogWithoutAction(), new UserInteractiveService(), new TabServers.ServerOperationsExecutor());
                 return null;
             };
         }
@@ -906,7 +908,7 @@ namespace Configurator.ConfigStorage
                 {
                     throw new MeaninglessException();
                 }
-                _connectedConfigProvider.DetachServer(server.Id);
+                _connectedConfigProvider.DetachServer(server.Id, new WaitDialogWithoutAction());
                 
                 return null;
             };

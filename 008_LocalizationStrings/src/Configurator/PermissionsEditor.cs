@@ -6,6 +6,11 @@ namespace Localization.Strings.Configurator
     /// </summary>
     public static class PermissionsEditor
     {
+        public static string NewUserDefaultName => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.NewUserDefaultName");
+        public static string UserCreatingError => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.UserCreatingError");
+        public static string PasswordsMismatch => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.PasswordsMismatch");
+        public static string NoUsersSelected => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.NoUsersSelected");
+        public static string PasswordApplied => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.PasswordApplied");
         public static string ContextMenuAddUser => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ContextMenuAddUser");
         public static string ContextMenuCopyGroup => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ContextMenuCopyGroup");
         public static string ContextMenuEdit => LocalizationManager.Instance.Translate("Configurator.PermissionsEditor.ContextMenuEdit");

@@ -65,6 +65,19 @@ namespace Gardalor.Config
             return Users.Any(u => u.Id == userId);
         }
 
+        public bool UserExists(string userName)
+        {
+            return Users.Any(u => u.Name == userName);
+        }
+
+        /// <summary>Moves the user at one place of the list to another (the older users' list moves them up and down).</summary>
+        public void MoveUser(int fromIndex, int toIndex)
+        {
+            var user = Users[fromIndex];
+            Users.RemoveAt(fromIndex);
+            Users.Insert(toIndex, user);
+        }
+
         public bool UserGroupExists(Guid groupId)
         {
             return UserGroups.Any(g => g.Id == groupId);

@@ -55,6 +55,12 @@ namespace Gardalor.Config
             return true;
         }
 
+        /// <summary>Active Directory users may sign in (both editions: the permissions tab offers them everywhere).</summary>
+        public static bool IsSupportAdAuthenticate(LtvGorizontEdition edition)
+        {
+            return true;
+        }
+
         /// <summary>The server sets the machine's network adapters (the NVR only).</summary>
         public static bool IsSupportNetworkInterfaces(LtvGorizontEdition edition)
         {
