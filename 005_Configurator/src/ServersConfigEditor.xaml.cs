@@ -12,7 +12,9 @@ using System.Windows.Threading;
 using Gardalor.Config;
 using Gardalor.GUI;
 using Configurator.ConfigStorage;
-using Configurator.Settings;
+using AdvancedConfigProvider = Configurator.Common.AdvancedConfigProvider;
+using Strings = Localization.Strings;
+using GUISDK.Controls;
 using GUISDK.Themes;
 using Localization;
 
@@ -159,7 +161,7 @@ namespace Configurator
 			// the call returns, so the binding window opens only when the check passed.
 			ConfiguratorStorageHelper.WaitDialogWithTryCatch(host =>
 			{
-				if (!_connectedConfigProvider.CheckCurrentSystemOnLocalAddress())
+				if (!_connectedConfigProvider.TryFixStorageLocalAddressIfNeedAsync(_commonConfig))
 				{
 					GUIcommon.InvokeIfRequired(() =>
 					{
@@ -242,8 +244,8 @@ namespace Configurator
 		{
 			// сохранить пароль для того, чтобы забиндить новый сервер к системе
 			_connectedConfigProvider =
-				new AdvancedConfigProvider(_configuratorServerInfo.credentials.IsIpV6,
-					_configuratorServerInfo.credentials.GetPassword(), 60000);
+				new AdvancedConfigProvider(_configuratorServerInfo.credentials.ServerUrl,
+					_configuratorServerInfo.credentials.GetAuthInfo(), 60000);
 
 			ServerOptions.Initialize(this, _commonConfig, _configuratorServerInfo);
 
@@ -1259,7 +1261,7 @@ namespace Configurator
 							// result.
 							if (!BindChannel(ch, server.Id, false, false))
 							{
-								ErrorLogger.ErrLog("Ошибка при распределении каналов. Неожиданно закончились лицензии. oirdto84r8");
+								Logger.LogError("Ошибка при распределении каналов. Неожиданно закончились лицензии. oirdto84r8");
 								GUIcommon.ShowInfo(this, Strings.Configurator.ServersConfigEditor.AutoChannelsDistributionError, ch.Name, server.Name);
 								return;
 							}
@@ -1279,7 +1281,7 @@ namespace Configurator
 								var ch = FindChannel(secCh.Id).Tag as Channel;
 								if (!BindChannel(ch, reservedServer.Id, true, false))
 								{
-									ErrorLogger.ErrLog("Ошибка при распределении каналов. fuiw74fh");
+									Logger.LogError("Ошибка при распределении каналов. fuiw74fh");
 									GUIcommon.ShowInfo(this, Strings.Configurator.ServersConfigEditor.AutoReservedChannelsDistributionError, ch.Name, reservedServer.Name);
 									return;
 								}

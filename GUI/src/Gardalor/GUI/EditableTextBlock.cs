@@ -46,6 +46,9 @@ namespace Gardalor.GUI
             set { SetValue(TextWrappingProperty, value); }
         }
 
+        /// <summary>Raised after the user changed the text in place (the bound source already holds it).</summary>
+        public event System.EventHandler TextChanged;
+
         /// <summary>Whether the text may be edited at all.</summary>
         public bool IsEditable { get; set; }
 
@@ -68,9 +71,12 @@ namespace Gardalor.GUI
                 }
                 else
                 {
+                    var oldText = Text;
                     Text = _textBox.Text;
                     _textBox.Visibility = Visibility.Collapsed;
                     _textBlock.Visibility = Visibility.Visible;
+                    if (Text != oldText)
+                        TextChanged?.Invoke(this, System.EventArgs.Empty);
                 }
             }
         }
