@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.IO.Packaging;
 using System.Net.Http;
 using System.Windows;
@@ -24,6 +25,12 @@ using Configurator.VideoViewerInitParams;
 using Point = System.Windows.Point;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using Localization;
+using System.Reflection;
+using System.Windows.Markup;
+using GUI = Configurator.TabCameras.TabArchive;
+using ConnectionStatusView = Configurator.Diagnostic.ConnectionStatus.ConnectionStatusView;
+using PerspectiveSettingsEditor = Configurator.TabCameras.TabAnalyze.Perspective.PerspectiveSettingsEditor;
+using SoundDetectorSettigsEditor = Configurator.TabCameras.TabAnalyze.SoundDetectorSettigsEditor;
 namespace Configurator
 {
 	/// <summary>
@@ -300,5 +307,152 @@ namespace Configurator
 		private ScenarioControl ScScenarios;
 		private ComboBox CbTimeZones;
 		private BalloonTip ConnectionSettingToolTip;
+
+		/// <summary>
+		/// Named controls of the view that the slices use and the list above does not declare (the connection fields
+		/// checked for changes, the perspective switch under its older name, the sound detectors' list).
+		/// </summary>
+		private TextBox TbIP;
+		private TextBox TbHttpPort;
+		private TextBox TbhttpsPort;
+		private TextBox TbRtspPort;
+		private Button BrowseBtn;
+		private TextBox TbUser;
+		private TextBox TbPass;
+		private ComboBox CBConnectionType;
+		private CheckBox CbFoceSplitStreams;
+		private ComboBox CbModel;
+		private TextBox TbMainStreamQueryString;
+		private TextBox TbAltStreamQueryString;
+		private CheckBox cbPespectiveEditor;
+		private ListBox LbSoundDetectors;
+
+		private bool _contentLoaded;
+
+		/// <summary>
+		/// Loads the view. ChannelSettingsEditor.xaml has no x:Class (its named controls are declared above by hand,
+		/// and the markup compiler would declare them a second time): the view is loaded as this control's content,
+		/// each field gets the control of its name, and the handlers the slices name are joined here.
+		/// </summary>
+		public void InitializeComponent()
+		{
+			if (_contentLoaded)
+			{
+				return;
+			}
+			_contentLoaded = true;
+			var view = (FrameworkElement)Application.LoadComponent(new Uri("/LtvGorizontConfigurator;component/src/channelsettingseditor.xaml", UriKind.Relative));
+			Content = view;
+			ChannelSettingsEditorView = this;
+			var fields = ViewFields;
+			for (var i = 0; i < fields.Length; i++)
+			{
+				var control = view.FindName(fields[i].Name);
+				if (control != null)
+				{
+					((IComponentConnector)this).Connect(i, control);
+				}
+			}
+
+			DataContextChanged += UserControl_DataContextChanged;
+			ExpConSettings.KeyDown += expConSettings_KeyDown;
+			TbIp.TextChanged += TbIp_OnTextChanged;
+			TbIp.GotFocus += tbIp_GotFocus;
+			TbIp.LostFocus += tbIp_LostFocus;
+			TbIp.SourceUpdated += tbIp_SourceUpdated;
+			TpLogin.SourceUpdated += loginTextBox_SourceUpdated;
+			TbPass.SourceUpdated += passwordBox_SourceUpdated;
+			BSetupNetworkPorts.Click += bSetupNetworkPorts_Click;
+			PopupUnsupportedCameraHelp.MouseEnter += PopupUnsupportedCameraHelp_OnMouseEnter;
+			CbDevBrandName.SelectionChanged += cbDevBrandName_SelectionChanged;
+			CbDevBrandName.DropDownOpened += CamerasComboBox_OnDropDownOpened;
+			CbDevBrandName.DropDownClosed += CbDevBrandName_OnDropDownClosed;
+			CbDevModelNames.DropDownOpened += CamerasComboBox_OnDropDownOpened;
+			CbDevModelNames.DropDownClosed += CbDevModelNames_OnDropDownClosed;
+			CbModel.DropDownOpened += cbCamera_DropDownOpened;
+			CbIsMultiChannelServer.Click += CbIsMultiChannelServer_OnClick;
+			ChannelNumTxt.TextChanged += ChannelNumTxt_OnTextChanged;
+			CbIsUseDeviceArchive.Checked += cbIsUseDeviceArchive_Checked;
+			CbIsUseDeviceArchive.Unchecked += cbIsUseDeviceArchive_Unchecked;
+			CbDeviceArchiveSynchronization.Checked += CbDeviceArchiveSynchronizationChecked;
+			CbDeviceArchiveSynchronization.Unchecked += CbDeviceArchiveSynchronizationUnchecked;
+			CbIsOnlyRegistratorChannel.Checked += cbIsOnlyRegistratorChannel_Checked;
+			CbIsOnlyRegistratorChannel.Unchecked += cbIsOnlyRegistratorChannel_Unchecked;
+			CbPanoramicCamera.Checked += cbPanoramicCamera_Checked;
+			CbPanoramicCamera.Unchecked += cbPanoramicCamera_Unchecked;
+			CbPanoramaMode.SelectionChanged += cbPanoramaMode_SelectionChanged;
+			CbDevModelNames.SelectionChanged += cbDevModel_SelectionChanged;
+			ChbIsSoundOn.Click += chbIsSoundOn_Click;
+			ChbIsSoundOn.Unchecked += ChbIsSoundOn_OnUnchecked;
+			ChbIsSoundTransmitOn.Click += ChbIsSoundTransmitOn_OnClick;
+			BTransmitSound.Checked += bTransmitSound_CheckedUnchecked;
+			BTransmitSound.Unchecked += bTransmitSound_CheckedUnchecked;
+			BTransmitSoundPopupMenu.Click += bTransmitSoundPopupMenu_Click;
+			ChbIsPtz.Click += chbIsPTZ_Click;
+			ChbIsIoOn.Click += ChbIsIOOn_OnClick;
+			BTestIo.Click += bTestIO_Click;
+			BAdjustWasher.Click += bAdjustWasher_Click;
+			BOpenInBrowser.Click += bOpenInBrowser_Click;
+			BChangeCameraSettings.Click += bChangeCameraSettings_Click;
+			CbStreamTypes.SelectionChanged += cbStreamTypes_SelectionChanged;
+			ChbUseAltStream.Checked += chbUseAltStream_Checked;
+			ChbUseAltStream.Unchecked += chbUseAltStream_Unchecked;
+			ChbUseAltStream.Click += chbUseAltStream_Click;
+			BStreamQuery.Click += bStreamQuery_Click;
+			BStop.Click += bStop_Click;
+			UsePing.Click += CbUsePingClick;
+			BCamLog.Click += bCamLog_Click;
+			BCamHelp.Click += bCamHelp_Click;
+			CbStreamFormats.SelectionChanged += cbStreamFormats_SelectionChanged;
+			MainStreamVideoOptionsBtn.Click += MainStreamVideoOptionsBtn_Click;
+			CbAltStreamFormats.SelectionChanged += cbAltStreamFormats_SelectionChanged;
+			AltStreamVideoOptionsBtn.Click += AltStreamVideoOptionsBtn_Click;
+			SoundSlider.ValueChanged += soundSlider_ValueChanged;
+			ChbArcEnabled.Unchecked += chbArcEnabled_Unchecked;
+			CbArchiveStreamTypes.SelectionChanged += cbArchiveStreamTypes_SelectionChanged;
+			ConfigureRecordByScheduleBtn.Click += ConfigureRecordByScheduleBtn_Click;
+			MinDeepnessEditor.LostFocus += OnArchiveThinningSettingsFocusLost;
+			MaxDeepnessEditor.LostFocus += OnArchiveThinningSettingsFocusLost;
+			ArchiveThinningLayerSettingsEditor1.LostFocus += OnArchiveThinningSettingsFocusLost;
+			ArchiveThinningLayerSettingsEditor2.LostFocus += OnArchiveThinningSettingsFocusLost;
+			CheckBoxArchiveThinningEnabled.Checked += CheckBoxArchiveThinningEnabled_OnChecked;
+			CheckBoxArchiveThinningEnabled.Unchecked += CheckBoxArchiveThinningEnabled_OnChecked;
+			ExpAnalyzeSetting.Expanded += ExpAnalyzeSetting_OnExpanded;
+			CbAnalyseStreamTypes.SelectionChanged += cbAnalyseStreamTypes_SelectionChanged;
+			CbSoundDetector.Checked += CbSoundDetector_Checked;
+			ChbMDenabled.Unchecked += ChbMDenabled_OnUnchecked;
+			BmDtest.Click += bMDtest_Click;
+			ChbCamMDenabled.Click += chbCamMDenabled_Click;
+			RbMdBasicConfigMode.Checked += rbMdBasicConfigMode_Checked;
+			BSetupMdObjMinSize.Click += bSetupMdObjMinSize_Click;
+			DetectOptimizedRb.Checked += DetectOptimizedRB_Checked;
+			DetectOptimizedIFrameOnly.Checked += DetectOptimizedIFrameOnly_OnCheckedChanged;
+			DetectOptimizedIFrameOnly.Unchecked += DetectOptimizedIFrameOnly_OnCheckedChanged;
+			DetectFpsRb.Checked += DetectFpsRB_Checked;
+			BAddMdZone.Click += bAddMDZone_Click;
+			BDelDmZone.Click += bDelDMZone_Click;
+			LbZones.SelectionChanged += lbZones_SelectionChanged;
+			CbPerspectiveEditor.Checked += cbPespectiveEditor_Checked;
+			CbPerspectiveEditor.Unchecked += cbPespectiveEditor_UnChecked;
+			ChbIsFaceDetectorEnabled.Click += chbIsFaceDetectorEnabled_Click;
+			CbInteractiveSearchEnabled.Click += cbInteractiveSearchEnabled_Click;
+			CbInteractiveSearchEnabled.Unchecked += cbInteractiveSearchEnabled_Unchecked;
+			BSetupIxObjMinSize.Click += bSetupIxObjMinSize_Click;
+			BSetupIxObjMaxSize.Click += bSetupIxObjMaxSize_Click;
+			CbCameraPositions.SelectionChanged += cbCameraPosition_SelectionChanged;
+			CbUseAnalystsPlugins.Checked += CbUseAnalystsPlugins_OnChecked;
+			CbTimeZones.SelectionChanged += CbTimeZones_OnSelectionChanged;
+		}
+
+		/// <summary>The fields that may hold a control of the view; a connection id is an index in it.</summary>
+		private static readonly FieldInfo[] ViewFields = typeof(ChannelSettingsEditor)
+			.GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+			.Where(f => typeof(DependencyObject).IsAssignableFrom(f.FieldType) && !f.IsInitOnly)
+			.ToArray();
+
+		void IComponentConnector.Connect(int connectionId, object target)
+		{
+			ViewFields[connectionId].SetValue(this, target);
+		}
 	}
 }

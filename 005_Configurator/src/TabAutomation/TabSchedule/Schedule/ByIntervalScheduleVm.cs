@@ -4,6 +4,7 @@ using Localization.Strings.Configurator;
 
 namespace Configurator.TabAutomation.TabSchedule.Schedule
 {
+    using ScheduledTasksControl = Localization.Strings.Configurator.ScheduledTasksControl;
     sealed class ByIntervalScheduleVm : BaseScheduleVm
     {
         public ByIntervalScheduleVm(ScheduledByIntervalTask task) 

@@ -3,6 +3,7 @@ using Localization.Strings.Configurator;
 
 namespace Configurator.TabAutomation.TabSchedule.Schedule
 {
+    using ScheduledTasksControl = Localization.Strings.Configurator.ScheduledTasksControl;
     sealed class EveryDayScheduleVm : BaseScheduleVm
     {
         public EveryDayScheduleVm(ScheduledEveryDayTask task) 
