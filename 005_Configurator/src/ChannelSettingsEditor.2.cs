@@ -9,10 +9,8 @@ using Gardalor.Analysis;
 using Gardalor.ClientServer.ClientLib;
 using Gardalor.Config;
 using Gardalor.GUI;
-using Gardalor.GUI.Converters;
 using Configurator.TabCameras.NetworkPortsSetup;
 using Configurator.TabCameras.NetworkPortsSetup.Model;
-using arg = Gardalor.GUI.Common.PropertiesTreeView.PropertiesTreeViewItemEventArgs;
 using Gardalor.ClientServer;
 using System.Windows.Media.Animation;
 using Configurator.Diagnostic;
@@ -20,6 +18,7 @@ using Microsoft.Win32;
 using System.Xml.Serialization;
 using Configurator.Diagnostic.StatisticCollector;
 using System.Collections.Concurrent;
+using CommonTools.Indexator;
 
 namespace Configurator
 {

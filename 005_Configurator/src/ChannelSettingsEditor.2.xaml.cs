@@ -13,6 +13,7 @@ using Gardalor.Config;
 using Gardalor.GUI;
 using Gardalor.GUI.BalloonTips;
 using Configurator.TabCameras.NetworkPortsSetup;
+using AnalystPluginDefinition = global::PluginDefinition;
 using Configurator.TabCameras.NetworkPortsSetup.Model;
 using Gardalor.IpDevices;
 using Configurator.Diagnostic.StatisticCollector;
@@ -37,7 +38,7 @@ namespace Configurator
         {
             ListBoxItem plugUi = new ListBoxItem();
             StackPanel headerPanel = new StackPanel { Orientation = Orientation.Horizontal };
-            CheckBox cb = new CheckBox { Margin = new Thickness(4), Tag = plugDef, Content = plugDef.DisplayName };
+            CheckBox cb = new CheckBox { Margin = new Thickness(4), Tag = plugDef, Content = plugDef.Title };
             analystCheckBoxes.Add(cb);
 
             cb.Checked += (sender, evargs) =>
@@ -74,7 +75,7 @@ namespace Configurator
             
             Button settingsButton = null;
             Button clearSettingsButton = null;
-            if (plugDef.HasSettings)
+            if (plugDef.ShowProperties)
             {
                 clearSettingsButton = CreateClearSettingsButton(plugDef, cb);
 
@@ -93,7 +94,7 @@ namespace Configurator
                                              Converter = new BoolToVisibilityConverter()};
                 settingsButton.SetBinding(System.Windows.Controls.Button.VisibilityProperty, bind);
 
-                if (plugDef.IsSettingsObligatory)
+                if (plugDef.IsSettingsRequired)
                 {
                     // If plugin state is obligatory, then show red blinking settings button.
                     System.Windows.Media.Animation.DoubleAnimation doubleAnimation = new System.Windows.Media.Animation.DoubleAnimation();

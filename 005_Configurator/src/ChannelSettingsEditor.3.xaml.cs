@@ -20,7 +20,8 @@ using Gardalor.IpDevices.Registration;
 using Gardalor.RealTimeFrameProviding;
 using Configurator.Diagnostic;
 using Configurator.Diagnostic.StatisticCollector;
-using Configurator.VideoViewerInitParams;
+using Configurator.TabCameras;
+using ILoggable = Gardalor.IMcLoggable;
 using GUISDK.Helpers;
 using ChannelSettingsEditorStrings = Localization.Strings.Configurator.ChannelSettingsEditor;
 

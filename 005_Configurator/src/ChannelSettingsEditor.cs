@@ -29,6 +29,8 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Markup;
+using Gardalor.Queues;
+using StreamVideoOptions = Configurator.TabCameras.TabConnection.StreamVideoOptions;
 #endregion Using directives
 
 

@@ -11,17 +11,17 @@ using Gardalor;
 using Gardalor.Config;
 using Gardalor.GUI;
 using Gardalor.GUI.BalloonTips;
-using Gardalor.GUI.Converters;
 using Configurator.TabCameras.NetworkPortsSetup;
 using Configurator.TabCameras.NetworkPortsSetup.Model;
-using Gardalor.GUI.RtViewerInitParams;
+using static Gardalor.GUI.RtViewerInitParams;
 using Gardalor.GUI.Sound;
 using Gardalor.IpDevices;
 using CommonTools;
 using Configurator.Diagnostic;
 using Configurator.Diagnostic.StatisticCollector;
 using Configurator.Diagnostic.StatisticCollector.View;
-using Configurator.VideoViewerInitParams;
+using Configurator.TabCameras;
+using OutputSoundTransmiter = Gardalor.GUI.Sound.OutputSoundTransmitter;
 using Point = System.Windows.Point;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using Localization;
@@ -355,6 +355,7 @@ namespace Configurator
 			}
 
 			DataContextChanged += UserControl_DataContextChanged;
+			PortsDescriptionsChanged += (s, e) => _portsDescriptionsChanged?.Invoke();
 			ExpConSettings.KeyDown += expConSettings_KeyDown;
 			TbIp.TextChanged += TbIp_OnTextChanged;
 			TbIp.GotFocus += tbIp_GotFocus;
@@ -453,6 +454,30 @@ namespace Configurator
 		void IComponentConnector.Connect(int connectionId, object target)
 		{
 			ViewFields[connectionId].SetValue(this, target);
+		}
+
+		// The newer port check's interfaces (TabCameras/NetworkPortsSetup) take the channel; this editor answers for its own.
+		private Action _portsDescriptionsChanged;
+
+		INetworkPortAvailabilityChecker INetworkPortAvailabilityCheckerFactory.Create(SecChannel chDef)
+		{
+			return Create();
+		}
+
+		System.Collections.Generic.IEnumerable<NetworkPortDescription> INetworkPortsDescriptionsProvider.GetPortsDescriptions(SecChannel chDef, bool addHttpPortDescription)
+		{
+			return ConstructPortsDesciptions(addHttpPortDescription);
+		}
+
+		event Action INetworkPortsDescriptionsProvider.PortsDescriptionsChanged
+		{
+			add { _portsDescriptionsChanged += value; }
+			remove { _portsDescriptionsChanged -= value; }
+		}
+
+		void INetworkPortsDescriptionsProvider.RaisePortsDescriptionsChanged()
+		{
+			RaiseNetworkPortsDescriptionsChanged();
 		}
 	}
 }
