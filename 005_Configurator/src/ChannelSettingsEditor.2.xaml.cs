@@ -19,6 +19,7 @@ using Gardalor.IpDevices;
 using Configurator.Diagnostic.StatisticCollector;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator
 {
@@ -157,7 +158,7 @@ namespace Configurator
                     }
                     catch (Exception e)
                     {
-                        e.ToErrorLog(deserializeErr);
+                        e.LogException(deserializeErr);
                     }
 
 
@@ -252,7 +253,7 @@ namespace Configurator
                         }
                         catch (Exception ex)
                         {
-                            ex.ToErrorLog(serializeErr);
+                            ex.LogException(serializeErr);
                         }
                     }
                 };
@@ -376,7 +377,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                ex.ToErrorLog(@"fkgkdgdfgdgf");
+                ex.LogException(@"fkgkdgdfgdgf");
             }
 
         }
@@ -539,7 +540,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                ex.ToErrorLog(@"fddkfvmdkfmdkdv");
+                ex.LogException(@"fddkfvmdkfmdkdv");
             }
         }
 

@@ -145,14 +145,14 @@ namespace Configurator
                                                 }
                                                 catch (Exception lex)
                                                 {
-                                                    Catcher.ExceptionCatch(lex, string.Empty);
+                                                    ExceptionHandler.LogException(lex, string.Empty);
                                                     try
                                                     {
                                                         System.Diagnostics.Process.Start(uri);
                                                     }
                                                     catch (Exception exception)
                                                     {
-                                                        Catcher.ExceptionCatch(exception, string.Empty);
+                                                        ExceptionHandler.LogException(exception, string.Empty);
                                                     }
                                                 }
                                             }
@@ -166,7 +166,7 @@ namespace Configurator
                     {
                         // A failure while building the link only loses the link. The rest of the
                         // tooltip is still built.
-                        Catcher.ExceptionCatch(linkException, "didfjkkfgkdfkkdf");
+                        ExceptionHandler.LogException(linkException, "didfjkkfgkdfkkdf");
                     }
                 }
 
@@ -188,7 +188,7 @@ namespace Configurator
                                           }
                                           catch (Exception lex)
                                           {
-                                              Catcher.ExceptionCatch(lex, "mkdfjutrutgfkk");
+                                              ExceptionHandler.LogException(lex, "mkdfjutrutgfkk");
                                           }
                                       };
                 dontShowAgainCheckBox.Unchecked += (s, a) =>
@@ -199,7 +199,7 @@ namespace Configurator
                                             }
                                             catch (Exception lex)
                                             {
-                                                Catcher.ExceptionCatch(lex, "mkdfjutrutgfkk");
+                                                ExceptionHandler.LogException(lex, "mkdfjutrutgfkk");
                                             }
                                         };
                 DockPanel.SetDock(dontShowAgainCheckBox, Dock.Top);
@@ -299,7 +299,7 @@ namespace Configurator
             {
                 // On failure the code behaves like the cancel button: it resets the warning state
                 // and runs the stream query directly.
-                Catcher.ExceptionCatch(ex, "bfdfdgfdvfmfddfkmkd");
+                ExceptionHandler.LogException(ex, "bfdfdgfdvfmfddfkmkd");
                 ShowChangedStreamWarningReset();
                 ConnectionSettingToolTipQueryStreamBtnClick(this, new RoutedEventArgs());
             }
@@ -353,7 +353,7 @@ namespace Configurator
             }
             catch (Exception lex)
             {
-                Catcher.ExceptionCatch(lex, "flfvmdfkmdf");
+                ExceptionHandler.LogException(lex, "flfvmdfkmdf");
             }
 
             // The zone and perspective editors show their own video and must be stopped along with
@@ -519,7 +519,7 @@ namespace Configurator
                 }
                 catch (Exception lex)
                 {
-                    Catcher.ExceptionCatch(lex, "flfvmdfkmdf");
+                    ExceptionHandler.LogException(lex, "flfvmdfkmdf");
                 }
 
                 // The resolution-mismatch flag is reset after every query, so the wrong-resolution
@@ -531,7 +531,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                Catcher.ExceptionCatch(ex, "Ошибка при тестировании камеры");
+                ExceptionHandler.LogException(ex, "Ошибка при тестировании камеры");
             }
             finally
             {
@@ -804,7 +804,7 @@ namespace Configurator
 
                         // The channel state snapshot is taken after the controls are filled, so
                         // the initial values do not count as changes.
-                        _chState.SetCurState(_chDef);
+                        _chState.Reset(_chDef);
 
                         isInitializing = false;
                     }

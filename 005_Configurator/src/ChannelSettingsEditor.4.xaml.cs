@@ -23,7 +23,9 @@ using Gardalor.RealTimeFrameProviding;
 using Configurator.Diagnostic.StatisticCollector;
 using GUISDK;
 using GUISDK.Plugins;
+using RegionSelector = GUISDK.Plugins.RegionSelector;
 using Localization;
+using Strings = Localization.Strings;
 using Microsoft.Win32;
 using Timer = System.Timers.Timer;
 namespace Configurator
@@ -67,7 +69,7 @@ namespace Configurator
             {
                 // Failing to subscribe only disables sound-level detection; the rest of the editor
                 // keeps working.
-                LogHelper.LogHandledException(exc, "Не удалось подписаться на поток звука");
+                ExceptionHandler.LogException(exc, "Не удалось подписаться на поток звука");
             }
         }
 
@@ -126,7 +128,7 @@ namespace Configurator
                 }
                 // A model with no resolution list of its own gets every VideoResolutions value,
                 // parsed from the enum names.
-                if (!ServerRefInfoProvider.Get().DevTypesResolutions.TryGetValue(guid, out var resolutions))
+                if (!CameraServiceFactory.GetInstance().AllResolutionsForModels.TryGetValue(guid, out var resolutions))
                 {
                     _resolutionsList = new List<Resolution>();
                     Array enumValues = typeof(VideoResolutions).GetEnumValues();
@@ -142,7 +144,7 @@ namespace Configurator
                 }
                 // The indexer throws if the GUID is missing from the reference map, so every
                 // selectable model must be registered there.
-                DevType_RegInfo devType_RegInfo = ServerRefInfoProvider.Get().DevTypeRefInfoMap[guid];
+                DevType_RegInfo devType_RegInfo = CameraServiceFactory.GetInstance().DevTypeReferences[guid];
                 if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerCapability_Is_MultiChannel_Server_DVR))
                 {
                     CbIsMultiChannelServer.Content = Strings.Configurator.ChannelSettingsEditor.IsVideoServerDVR;
@@ -233,7 +235,7 @@ namespace Configurator
                         // channel's stored values override matching keys and keep keys the model
                         // does not describe. Example: defaults {1:80, 2:554} merged with stored
                         // {2:8554, 5:9000} gives {1:80, 2:8554, 5:9000}.
-                        Dictionary<int, ExternalNetworkPortInfo> dictionary = ServerRefInfoProvider.Get().DevTypeRefInfoMap[_chDef.DevTypeId].ExternalNetworkPortDescriptors.ToDictionary((ExternalNetworkPortDescriptor descriptor) => descriptor.PortKey, (ExternalNetworkPortDescriptor descriptor) => new ExternalNetworkPortInfo(descriptor.DefaultValue, disabled: false));
+                        Dictionary<int, ExternalNetworkPortInfo> dictionary = CameraServiceFactory.GetInstance().DevTypeReferences[_chDef.DevTypeId].ExternalNetworkPortDescriptors.ToDictionary((ExternalNetworkPortDescriptor descriptor) => descriptor.PortKey, (ExternalNetworkPortDescriptor descriptor) => new ExternalNetworkPortInfo(descriptor.DefaultValue, disabled: false));
                         if (_chDef.ExternalNetworkPorts != null)
                         {
                             foreach (KeyValuePair<int, ExternalNetworkPortInfo> externalNetworkPort in _chDef.ExternalNetworkPorts)
@@ -284,7 +286,7 @@ namespace Configurator
                     SpPanoramicSettings.Visibility = Visibility.Visible;
                     CbPanoramaMode.Items.Clear();
                     CbPanoramaMode.SelectedIndex = -1;
-                    if (ServerRefInfoProvider.Get().PanoramicModes.TryGetValue(devType_RegInfo.DeviceTypeGuid, out var panoramicModes))
+                    if (CameraServiceFactory.GetInstance().PanoramicModes.TryGetValue(devType_RegInfo.DeviceTypeGuid, out var panoramicModes))
                     {
                         bool hasAreaNumberMode = panoramicModes.Any((PanoramicMode panoramicMode) => panoramicMode is PanoramicModeAreaNumber);
                         // The mode can be changed only when there are several modes, or a single
@@ -368,7 +370,7 @@ namespace Configurator
                 bool supportsSoundTransmit = false;
                 // Capabilities are combined over every stream format of the model: a feature
                 // counts as supported if any format offers it.
-                foreach (MediaStream_RegInfo streamInfo in ServerRefInfoProvider.Get().RtfrReferences[guid].Values)
+                foreach (MediaStream_RegInfo streamInfo in CameraServiceFactory.GetInstance().RtfrReferences[guid].Values)
                 {
                     if ((streamInfo.Capabilities.SupportedStreamTypes & (ChannelStreamTypes.MainSoundStream | ChannelStreamTypes.AlternativeSoundStream)) != 0)
                     {
@@ -423,7 +425,7 @@ namespace Configurator
                 // H264, MJPEG, MPEG4, and both streams get the same list.
                 if (_chDef.OnvifSettings?.DeviceCaps == null)
                 {
-                    foreach (KeyValuePair<VideoStreamFormats, MediaStream_RegInfo> streamFormat in ServerRefInfoProvider.Get().RtfrReferences[guid])
+                    foreach (KeyValuePair<VideoStreamFormats, MediaStream_RegInfo> streamFormat in CameraServiceFactory.GetInstance().RtfrReferences[guid])
                     {
                         ChannelStreamTypes supportedStreamTypes = streamFormat.Value.Capabilities.SupportedStreamTypes;
                         if ((supportedStreamTypes & ChannelStreamTypes.MainStream) != 0)
@@ -579,7 +581,7 @@ namespace Configurator
                 }
                 catch (Exception exc)
                 {
-                    LogHelper.LogHandledException(exc, "fdkldlglfgngln,ln,lfgn");
+                    ExceptionHandler.LogException(exc, "fdkldlglfgngln,ln,lfgn");
                 }
             }
             BuildDeviceParametersMap();
@@ -592,11 +594,11 @@ namespace Configurator
             {
                 // The indexer lookup needs the stored stream format to be present for the model;
                 // the selection logic above makes sure it is.
-                NetworkConnectionTypes connectionType = ServerRefInfoProvider.Get().RtfrReferences[_chDef.DevTypeId][_chDef.MainStreamSettings.StreamFormat].ConnectionType;
+                NetworkConnectionTypes connectionType = CameraServiceFactory.GetInstance().RtfrReferences[_chDef.DevTypeId][_chDef.MainStreamSettings.StreamFormat].ConnectionType;
                 TbMainConType.Text = connectionType.GetConnectionDescription();
                 if (_chDef.UseAlternativeStream)
                 {
-                    connectionType = ServerRefInfoProvider.Get().RtfrReferences[_chDef.DevTypeId][_chDef.AlternativeStreamSettings.StreamFormat].ConnectionType;
+                    connectionType = CameraServiceFactory.GetInstance().RtfrReferences[_chDef.DevTypeId][_chDef.AlternativeStreamSettings.StreamFormat].ConnectionType;
                     TbAltConType.Text = connectionType.GetConnectionDescription();
                 }
             }

@@ -10,6 +10,7 @@ using Configurator.Diagnostic.StatisticCollector;
 using Configurator.TabCameras.NetworkPortsSetup;
 using Configurator.TabCameras.NetworkPortsSetup.Model;
 using Localization;
+using Strings = Localization.Strings;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -158,7 +159,7 @@ namespace Configurator
                     }
                     catch (Exception ex)
                     {
-                        ex.HandleException("");
+                        ex.LogException("");
                     }
                 }, null);
             }
@@ -318,7 +319,7 @@ namespace Configurator
                 }
                 catch (Exception ex)
                 {
-                    ex.HandleException(string.Empty);
+                    ex.LogException(string.Empty);
                 }
             }
         }
@@ -464,7 +465,7 @@ namespace Configurator
                     }
                     catch (Exception ex)
                     {
-                        ex.HandleException(string.Empty);
+                        ex.LogException(string.Empty);
                         MessageBox.Show(Strings.Configurator.ChannelSettingsEditor.CameraSettingsChangeFailed, Strings.Configurator.ChannelSettingsEditor.Error,
                             MessageBoxButton.OK, MessageBoxImage.Hand);
                     }
@@ -601,7 +602,7 @@ namespace Configurator
                     }
                     catch (Exception e)
                     {
-                        e.HandleException("fguibgfmbfgklkb");
+                        e.LogException("fguibgfmbfgklkb");
                     }
                 });
                 var unlockTipLifeMode = new RoutedEventHandler((s, ev) =>
@@ -612,7 +613,7 @@ namespace Configurator
                     }
                     catch (Exception e)
                     {
-                        e.HandleException("gttffgtfguibgfmbfgklkb");
+                        e.LogException("gttffgtfguibgfmbfgklkb");
                     }
                 });
 
@@ -661,7 +662,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                ex.HandleException("fvifdmmkfdkd");
+                ex.LogException("fvifdmmkfdkd");
             }
         }
 
@@ -834,7 +835,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                ex.HandleException("{8915ADD8-2B3D-407B-8D07-0728A25C955A}");
+                ex.LogException("{8915ADD8-2B3D-407B-8D07-0728A25C955A}");
             }
         }
     }

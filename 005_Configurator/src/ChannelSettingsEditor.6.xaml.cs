@@ -118,7 +118,7 @@ namespace Configurator
                     }
                     catch (Exception ex)
                     {
-                        ExceptionLogger.Log(ex, "doiodsdf");
+                        ExceptionHandler.LogException(ex, "doiodsdf");
                     }
                     rs.Initialize(_chDef.ArchiveSheduleWeekIntervals);
                     var dlg = new SelectActionTemplate { Title = ChannelSettingsEditorStrings.RecordBySheduleTitle, SubTitle = _chDef.Name + " (" + _chDef.Ip + ")", TemplateContent = rs };
@@ -204,7 +204,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                ExceptionLogger.Log(ex, "fdmdfkdbk");
+                ExceptionHandler.LogException(ex, "fdmdfkdbk");
             }
 
             /// To update the value of ConnectionSettingToolTip.ActualHeight
@@ -278,7 +278,7 @@ namespace Configurator
                     }
                     catch (Exception ex)
                     {
-                        ExceptionLogger.Log(ex, "dfjfvdfk");
+                        ExceptionHandler.LogException(ex, "dfjfvdfk");
                     }
                 });
             });
@@ -419,7 +419,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                ExceptionLogger.Log(ex, "fdsikfdfdkfd");
+                ExceptionHandler.LogException(ex, "fdsikfdfdkfd");
             }
         }
 
@@ -440,7 +440,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                ExceptionLogger.Log(ex, "kuyagw3r87aw3");
+                ExceptionHandler.LogException(ex, "kuyagw3r87aw3");
             }
         }
 
@@ -619,7 +619,7 @@ namespace Configurator
                     }
                     catch (Exception ex)
                     {
-                        ExceptionLogger.Log(ex, "fguibgfmbfgklkb");
+                        ExceptionHandler.LogException(ex, "fguibgfmbfgklkb");
                     }
                 };
                 RoutedEventHandler onMouseLeave = (s, ev) =>
@@ -630,7 +630,7 @@ namespace Configurator
                     }
                     catch (Exception ex)
                     {
-                        ExceptionLogger.Log(ex, "gttffgtfguibgfmbfgklkb");
+                        ExceptionHandler.LogException(ex, "gttffgtfguibgfmbfgklkb");
                     }
                 };
                 _tips.Add(BalloonTip.TryShow(CbAnalyseStreamTypes, warning, SystemIcons.Information, 500, 7000, CanShowImportantTooltips,
@@ -670,7 +670,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                ExceptionLogger.Log(ex, "Ошибка при определении кодека для передачи звука");
+                ExceptionHandler.LogException(ex, "Ошибка при определении кодека для передачи звука");
                 BTransmitSound.IsChecked = false;
                 return;
             }
@@ -750,14 +750,14 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                ExceptionLogger.Log(ex, string.Empty);
+                ExceptionHandler.LogException(ex, string.Empty);
                 try
                 {
                     System.Diagnostics.Process.Start(url);
                 }
                 catch (Exception exx)
                 {
-                    ExceptionLogger.Log(exx, string.Empty);
+                    ExceptionHandler.LogException(exx, string.Empty);
                 }
             }
         }

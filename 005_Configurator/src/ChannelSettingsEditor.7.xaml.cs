@@ -39,6 +39,7 @@ using UserControl = System.Windows.Controls.UserControl;
 using CommonTools;
 using Configurator.Diagnostic.StatisticCollector;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator
 {

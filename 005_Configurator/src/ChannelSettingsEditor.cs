@@ -153,7 +153,7 @@ namespace Configurator
                                                                             }
                                                                             catch (Exception ex)
                                                                             {
-                                                                                ConfiguratorExceptionFilter.Process(ex, "fmdfmnsdujfskdfj");
+                                                                                ExceptionHandler.LogException(ex, "fmdfmnsdujfskdfj");
                                                                             }
                                                                         },
                                                                         Dispatcher.CurrentDispatcher);
@@ -283,7 +283,7 @@ namespace Configurator
                         }
                         catch (Exception ex)
                         {
-                            ConfiguratorExceptionFilter.Process(ex, "Не удалось десериализовать объект настроек");
+                            ExceptionHandler.LogException(ex, "Не удалось десериализовать объект настроек");
                         }
 
                         var changedSettings = plug.SetSettings(pluginSettings);
@@ -320,7 +320,7 @@ namespace Configurator
                         }
                         catch (Exception ex)
                         {
-                            ConfiguratorExceptionFilter.Process(ex, "Не удалось сериализовать объект настроек");
+                            ExceptionHandler.LogException(ex, "Не удалось сериализовать объект настроек");
                         }
                     };
                 }

@@ -456,6 +456,21 @@ namespace Configurator
 			ViewFields[connectionId].SetValue(this, target);
 		}
 
+		/// <summary>Whether the connection fields' change handlers are still to be joined (once, for the first channel).</summary>
+		private bool isInitializing = true;
+
+		/// <summary>
+		/// After a connection field changed: when the channel now differs from its snapshot in what needs a new stream
+		/// test, the changed-stream warning is shown.
+		/// </summary>
+		private void checkChannelStateOnChanges()
+		{
+			if (ShowChangedStreamSettingsWarningIsShould())
+			{
+				ShowChangedStreamSettingsWarning();
+			}
+		}
+
 		// The newer port check's interfaces (TabCameras/NetworkPortsSetup) take the channel; this editor answers for its own.
 		private Action _portsDescriptionsChanged;
 
