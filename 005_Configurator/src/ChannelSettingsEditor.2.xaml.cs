@@ -13,11 +13,13 @@ using Gardalor.Config;
 using Gardalor.GUI;
 using Gardalor.GUI.BalloonTips;
 using Configurator.TabCameras.NetworkPortsSetup;
+using AnalystPluginDefinition = global::PluginDefinition;
 using Configurator.TabCameras.NetworkPortsSetup.Model;
 using Gardalor.IpDevices;
 using Configurator.Diagnostic.StatisticCollector;
 using GUISDK.Helpers;
 using Localization;
+using Strings = Localization.Strings;
 
 namespace Configurator
 {
@@ -37,7 +39,7 @@ namespace Configurator
         {
             ListBoxItem plugUi = new ListBoxItem();
             StackPanel headerPanel = new StackPanel { Orientation = Orientation.Horizontal };
-            CheckBox cb = new CheckBox { Margin = new Thickness(4), Tag = plugDef, Content = plugDef.DisplayName };
+            CheckBox cb = new CheckBox { Margin = new Thickness(4), Tag = plugDef, Content = plugDef.Title };
             analystCheckBoxes.Add(cb);
 
             cb.Checked += (sender, evargs) =>
@@ -74,7 +76,7 @@ namespace Configurator
             
             Button settingsButton = null;
             Button clearSettingsButton = null;
-            if (plugDef.HasSettings)
+            if (plugDef.ShowProperties)
             {
                 clearSettingsButton = CreateClearSettingsButton(plugDef, cb);
 
@@ -93,7 +95,7 @@ namespace Configurator
                                              Converter = new BoolToVisibilityConverter()};
                 settingsButton.SetBinding(System.Windows.Controls.Button.VisibilityProperty, bind);
 
-                if (plugDef.IsSettingsObligatory)
+                if (plugDef.IsSettingsRequired)
                 {
                     // If plugin state is obligatory, then show red blinking settings button.
                     System.Windows.Media.Animation.DoubleAnimation doubleAnimation = new System.Windows.Media.Animation.DoubleAnimation();
@@ -156,7 +158,7 @@ namespace Configurator
                     }
                     catch (Exception e)
                     {
-                        e.ToErrorLog(deserializeErr);
+                        e.LogException(deserializeErr);
                     }
 
 
@@ -251,7 +253,7 @@ namespace Configurator
                         }
                         catch (Exception ex)
                         {
-                            ex.ToErrorLog(serializeErr);
+                            ex.LogException(serializeErr);
                         }
                     }
                 };
@@ -375,7 +377,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                ex.ToErrorLog(@"fkgkdgdfgdgf");
+                ex.LogException(@"fkgkdgdfgdgf");
             }
 
         }
@@ -538,7 +540,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                ex.ToErrorLog(@"fddkfvmdkfmdkdv");
+                ex.LogException(@"fddkfvmdkfmdkdv");
             }
         }
 

@@ -6,7 +6,11 @@ using Gardalor.IpDevices.Registration;
 using Gardalor.RealTimeFrameProviding;
 using GUISDK.Helpers;
 using Configurator.Diagnostic;
+using Configurator.Diagnostic.StatisticCollector;
+using Configurator.TabCameras.NetworkPortsSetup;
+using Configurator.TabCameras.NetworkPortsSetup.Model;
 using Localization;
+using Strings = Localization.Strings;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -155,7 +159,7 @@ namespace Configurator
                     }
                     catch (Exception ex)
                     {
-                        ex.HandleException("");
+                        ex.LogException("");
                     }
                 }, null);
             }
@@ -315,7 +319,7 @@ namespace Configurator
                 }
                 catch (Exception ex)
                 {
-                    ex.HandleException(string.Empty);
+                    ex.LogException(string.Empty);
                 }
             }
         }
@@ -461,7 +465,7 @@ namespace Configurator
                     }
                     catch (Exception ex)
                     {
-                        ex.HandleException(string.Empty);
+                        ex.LogException(string.Empty);
                         MessageBox.Show(Strings.Configurator.ChannelSettingsEditor.CameraSettingsChangeFailed, Strings.Configurator.ChannelSettingsEditor.Error,
                             MessageBoxButton.OK, MessageBoxImage.Hand);
                     }
@@ -598,7 +602,7 @@ namespace Configurator
                     }
                     catch (Exception e)
                     {
-                        e.HandleException("fguibgfmbfgklkb");
+                        e.LogException("fguibgfmbfgklkb");
                     }
                 });
                 var unlockTipLifeMode = new RoutedEventHandler((s, ev) =>
@@ -609,7 +613,7 @@ namespace Configurator
                     }
                     catch (Exception e)
                     {
-                        e.HandleException("gttffgtfguibgfmbfgklkb");
+                        e.LogException("gttffgtfguibgfmbfgklkb");
                     }
                 });
 
@@ -658,7 +662,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                ex.HandleException("fvifdmmkfdkd");
+                ex.LogException("fvifdmmkfdkd");
             }
         }
 
@@ -831,7 +835,7 @@ namespace Configurator
             }
             catch (Exception ex)
             {
-                ex.HandleException("{8915ADD8-2B3D-407B-8D07-0728A25C955A}");
+                ex.LogException("{8915ADD8-2B3D-407B-8D07-0728A25C955A}");
             }
         }
     }

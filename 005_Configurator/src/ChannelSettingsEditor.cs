@@ -29,6 +29,8 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Markup;
+using Gardalor.Queues;
+using StreamVideoOptions = Configurator.TabCameras.TabConnection.StreamVideoOptions;
 #endregion Using directives
 
 
@@ -151,7 +153,7 @@ namespace Configurator
                                                                             }
                                                                             catch (Exception ex)
                                                                             {
-                                                                                ConfiguratorExceptionFilter.Process(ex, "fmdfmnsdujfskdfj");
+                                                                                ExceptionHandler.LogException(ex, "fmdfmnsdujfskdfj");
                                                                             }
                                                                         },
                                                                         Dispatcher.CurrentDispatcher);
@@ -281,7 +283,7 @@ namespace Configurator
                         }
                         catch (Exception ex)
                         {
-                            ConfiguratorExceptionFilter.Process(ex, "Не удалось десериализовать объект настроек");
+                            ExceptionHandler.LogException(ex, "Не удалось десериализовать объект настроек");
                         }
 
                         var changedSettings = plug.SetSettings(pluginSettings);
@@ -318,7 +320,7 @@ namespace Configurator
                         }
                         catch (Exception ex)
                         {
-                            ConfiguratorExceptionFilter.Process(ex, "Не удалось сериализовать объект настроек");
+                            ExceptionHandler.LogException(ex, "Не удалось сериализовать объект настроек");
                         }
                     };
                 }
