@@ -35,7 +35,7 @@ namespace Configurator
     /// <summary>
     /// Interaction logic for ChannelsConfigEditor.xaml
     /// </summary>
-    public partial class ChannelsConfigEditor : UserControl, IMcLoggerInfo, IDisposable
+    public partial class ChannelsConfigEditor : UserControl, IMcLoggable, IDisposable
     {
         private CommonConfig _cmnConf;
         private ChannelsConfig _chConf;
@@ -62,7 +62,7 @@ namespace Configurator
         private ScrollViewer _mScrollViewer;
         private ChannelsConfig _bufferChConfig;
 
-        public ChannelsConfigEditor(IFrameDecodingManager frameDecodingService)
+        public ChannelsConfigEditor(FrameDecodingService frameDecodingService)
         {
             InitializeComponent();
 
@@ -188,7 +188,7 @@ namespace Configurator
             get { return ConfiguratorMain.Logger; }
         }
 
-        #region IMcLoggerInfo Members
+        #region IMcLoggable Members
 
         public string GetFormattedLogStr(string info)
         {
@@ -238,7 +238,7 @@ namespace Configurator
         public void Initialize(ConfiguratorServerInfo configuratorServerInfo, CommonConfig commonConfig)
         {
             _configuratorServerInfo = configuratorServerInfo;
-            _currentUser = configuratorServerInfo.credentials.CreateCredentialObj().UserName;
+            _currentUser = configuratorServerInfo.credentials.UserName;
             _cmnConf = commonConfig;
             _behaviour = ConfiguratorMain.ConfiguratorBehaviour;
             if (commonConfig != null)
@@ -802,14 +802,14 @@ namespace Configurator
             if (_lastSecChannel == null)
             {
                 sc = new SecChannel();
-                if (DevicePlugins2.UdpDeviceDrv.Models.Count == 1)
+                if (CameraServiceFactory.GetDeviceStructure().ModelsByManufacturer.Count == 1)
                 {
-                    sc.DevTypeId = DevicePlugins2.UdpDeviceDrv.Models.Values.First().First();
+                    sc.DevTypeId = CameraServiceFactory.GetDeviceStructure().ModelsByManufacturer.Values.First().First();
                 }
             }
             else
             {
-                sc = _lastSecChannel.CopyConfiguration<SecChannel>();
+                sc = ObjectCloner.DeepClone(_lastSecChannel);
                 sc.Id = Guid.NewGuid();
                 sc.Name = string.Empty;
 
@@ -841,7 +841,7 @@ namespace Configurator
                 sc.AddZone(md);
             }
 
-            foreach (EventDescription curEventDescription in DevicePlugins2.UdpDeviceDrv.EventDescriptions.Values)
+            foreach (EventDescription curEventDescription in CameraServiceFactory.GetInstance().EventDescriptions.Values)
             {
                 if (curEventDescription.NotUseInScenarios)
                     continue;
@@ -1277,7 +1277,7 @@ namespace Configurator
             }
         }
 
-        T GetItemAtLocation<T>(Point location)
+        T GetItemAtLocation<T>(Point location) where T : DependencyObject
         {
             return GUIcommon.GetItemAtLocation<T>(location, chTree);
         }
@@ -1827,7 +1827,7 @@ namespace Configurator
             {
                 if (channel.EventHandlers.Count == 0)
                 {
-                    var eventAlgs = DevicePlugins2.UdpDeviceDrv.EventDescriptions;
+                    var eventAlgs = CameraServiceFactory.GetInstance().EventDescriptions;
                     foreach (EventDescription curEventDescription in eventAlgs.Values)
                     {
                         if (curEventDescription.NotUseInScenarios)

@@ -816,7 +816,7 @@ namespace Configurator
                 var hasEventFieldDescriptionsWithConditions = false;
 
                 int counter = 0;
-                foreach (var fieldDescriptions in SingletoneLocator.ServiceProvider
+                foreach (var fieldDescriptions in PluginManager.Instance
                                                                    .EventDescriptions[eventId].FieldsDescription.Values)
                 {
                     if ((counter++ >= 4) && !string.IsNullOrEmpty(fieldDescriptions.GUIName) &&
@@ -1263,7 +1263,7 @@ namespace Configurator
                 // added to the screen or the model.
                 sa.Action = System.Activator.CreateInstance(aType) as IAction;
 
-                ActionsAndTriggersDependencyInjection.Instance.InjectDependencies(
+                ActionDependencyInjector.InjectDependencies(
                         sa.Action as InternalAction);
 
                 if (sa.Action is EnableRecAction)

@@ -6,14 +6,16 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Gardalor;
 using Gardalor.Config;
 using Gardalor.GUI;
-using Gardalor.IpDevices.AbstractComponent;
+using RtfStreamTypes = Gardalor.IpDevices.ChannelStreamTypes;
 using Gardalor.RealTimeFrameProviding;
 using Gardalor.Schedule;
 using Gardalor.Scenario;
 using Gardalor.Util;
-using GUI;
+using Configurator.TabCameras.TabArchive;
+using GUISDK.Controls;
 
 namespace Configurator
 {
@@ -139,7 +141,7 @@ namespace Configurator
             if (ConfiguratorMain.DisabledFeaturesInfo.ArchiveThinningDisabled)
                 ArchiveThinningPanel.Visibility = Visibility.Collapsed;
 
-            scScenarios.Initialize(ConfigEnvironment.CurrentEnvironment.ServerActionTypes.Values);
+            scScenarios.Initialize(PluginManager.Instance.ServerActionTypes.Values);
 
             if (!ConfiguratorMain.IsFullVersion)
             {
@@ -169,15 +171,15 @@ namespace Configurator
             {
                 Id = Guid.Empty,
                 DevTypeId = new Guid("B499B4C5-4109-475d-8F08-341A5A5E70BD"),
-                MainStreamSettings = { StreamFormat = VideoStreamFormats.NotUsed },
-                AlternativeStreamSettings = { StreamFormat = VideoStreamFormats.NotUsed }
+                MainStreamSettings = { StreamFormat = VideoStreamFormats.NotSelected },
+                AlternativeStreamSettings = { StreamFormat = VideoStreamFormats.NotSelected }
             };
 
             _streamFormatsList.Clear();
             // The format list comes from the template's device type, not from the real cameras. A
             // format picked here is applied to a camera only if that camera's device type also
             // lists it.
-            foreach (var camInfo in ConfigEnvironment.CurrentEnvironment.RtfrReferences[_chDef.DevTypeId].Keys)
+            foreach (var camInfo in CameraServiceFactory.GetInstance().RtfrReferences[_chDef.DevTypeId].Keys)
                 _streamFormatsList.Add(camInfo);
 
             DataContext = _chDef;
@@ -413,7 +415,7 @@ namespace Configurator
             // The shared scenarios are cloned before the scenario editor gets the live dictionary.
             // Without this, later edits would also change the snapshot, and Modify mode could no
             // longer see which actions were removed.
-            _sharedScenarios = _chDef.EventHandlers.Clone();
+            _sharedScenarios = ObjectCloner.DeepClone(_chDef.EventHandlers);
             scScenarios.ChannelId = _chDef.Id;
             scScenarios.EventHandlers = _chDef.EventHandlers;
             scScenarios.CommonCfg = cmnCfg;
@@ -602,7 +604,7 @@ namespace Configurator
                 }
                 else if (result.MainStreamFormat != ch.MainStreamSettings.StreamFormat)
                 {
-                    result.MainStreamFormat = VideoStreamFormats.NotUsed;
+                    result.MainStreamFormat = VideoStreamFormats.NotSelected;
                 }
 
                 if (result.AltStreamFormat == null)
@@ -611,7 +613,7 @@ namespace Configurator
                 }
                 else if (result.AltStreamFormat != ch.AlternativeStreamSettings.StreamFormat)
                 {
-                    result.AltStreamFormat = VideoStreamFormats.NotUsed;
+                    result.AltStreamFormat = VideoStreamFormats.NotSelected;
                 }
 
                 // IsUseDXVA is compared with == true/false, so a channel with a null value sets
@@ -956,7 +958,7 @@ namespace Configurator
 
                 // The list is cloned so the counters hold the clone's task instances, not the
                 // channel's own instances.
-                var t = ch.SheduledTasksList.Clone();
+                var t = ObjectCloner.DeepClone(ch.SheduledTasksList);
                 // Cleared for each channel, so a task listed twice on one channel adds one, not
                 // two. For example, 3 channels with task X, one listing it twice, give X a count
                 // of 3.
@@ -979,7 +981,7 @@ namespace Configurator
                     }
                 }
 
-                var s = ch.EventHandlers.Clone();
+                var s = ObjectCloner.DeepClone(ch.EventHandlers);
                 foreach (KeyValuePair<Guid, List<ScenarioAction>> eventAActions in s)
                 {
                     Dictionary<ScenarioAction, int> cntrActions;
@@ -1092,9 +1094,9 @@ namespace Configurator
 
             // The format changes only when the template and the channel both have a real format
             // and the channel's device type offers it. A channel with NotUsed keeps NotUsed.
-            if (srcStreamSettings.StreamFormat != VideoStreamFormats.NotUsed &&
-                dstStreamSettings.StreamFormat != VideoStreamFormats.NotUsed &&
-                ConfigEnvironment.CurrentEnvironment.RtfrReferences[dst.DevTypeId].ContainsKey(srcStreamSettings.StreamFormat))
+            if (srcStreamSettings.StreamFormat != VideoStreamFormats.NotSelected &&
+                dstStreamSettings.StreamFormat != VideoStreamFormats.NotSelected &&
+                CameraServiceFactory.GetInstance().RtfrReferences[dst.DevTypeId].ContainsKey(srcStreamSettings.StreamFormat))
             {
                 dstStreamSettings.StreamFormat = srcStreamSettings.StreamFormat;
             }
@@ -1106,9 +1108,9 @@ namespace Configurator
                 srcStreamSettings = src.AlternativeStreamSettings;
                 dstStreamSettings = dst.AlternativeStreamSettings;
 
-                if (srcStreamSettings.StreamFormat != VideoStreamFormats.NotUsed &&
-                    dstStreamSettings.StreamFormat != VideoStreamFormats.NotUsed &&
-                    ConfigEnvironment.CurrentEnvironment.RtfrReferences[dst.DevTypeId].ContainsKey(srcStreamSettings.StreamFormat))
+                if (srcStreamSettings.StreamFormat != VideoStreamFormats.NotSelected &&
+                    dstStreamSettings.StreamFormat != VideoStreamFormats.NotSelected &&
+                    CameraServiceFactory.GetInstance().RtfrReferences[dst.DevTypeId].ContainsKey(srcStreamSettings.StreamFormat))
                 {
                     dstStreamSettings.StreamFormat = srcStreamSettings.StreamFormat;
                 }
@@ -1118,26 +1120,26 @@ namespace Configurator
             bool dstCapsIsIoSupported = false;
             bool dstCapsIsOutputSoundSupported = false;
 
-            if (ConfigEnvironment.CurrentEnvironment.RtfrReferences.ContainsKey(dst.DevTypeId))
+            if (CameraServiceFactory.GetInstance().RtfrReferences.ContainsKey(dst.DevTypeId))
             {
-                foreach (var si in ConfigEnvironment.CurrentEnvironment.RtfrReferences[dst.DevTypeId].Values)
+                foreach (var si in CameraServiceFactory.GetInstance().RtfrReferences[dst.DevTypeId].Values)
                 {
                     // Sound is counted as supported when any stream reference of the device type
                     // carries main or alternative video.
-                    if ((si.Capabilities.SupportedStreamTypes & (RtfStreamTypes.VideoMain | RtfStreamTypes.VideoAlternative)) != 0)
+                    if ((si.Capabilities.SupportedStreamTypes & (RtfStreamTypes.MainVideo | RtfStreamTypes.AlternativeVideo)) != 0)
                         dstCapsIsSoundSupported = true;
 
                     if ((si.Capabilities.SupportedStreamTypes & RtfStreamTypes.IO) != 0)
                         dstCapsIsIoSupported = true;
 
-                    if ((si.Capabilities.SupportedStreamTypes & RtfStreamTypes.AudioOutput) != 0)
+                    if ((si.Capabilities.SupportedStreamTypes & RtfStreamTypes.OutputSound) != 0)
                         dstCapsIsOutputSoundSupported = true;
                 }
             }
 
             // Audio output also needs a codec on the device type, or the transmit flag is left
             // alone.
-            dstCapsIsOutputSoundSupported = dstCapsIsOutputSoundSupported && (ConfigEnvironment.CurrentEnvironment.DevTypes[dst.DevTypeId].SupportedOutputSoundCodec != null);
+            dstCapsIsOutputSoundSupported = dstCapsIsOutputSoundSupported && (CameraServiceFactory.GetInstance().DevTypes[dst.DevTypeId].SupportedOutputSoundCodec != null);
 
             if (chbIsIOOn.IsChecked != null && dstCapsIsIoSupported)
                 dst.IsIOProcessingOn = chbIsIOOn.IsChecked.Value;
@@ -1191,7 +1193,7 @@ namespace Configurator
                 // Each channel gets its own clone of the intervals, so later edits to one channel
                 // do not reach the others. With null intervals the channel keeps its own schedule.
                 if (_chDef.ArchiveSheduleWeekIntervals != null)
-                    dst.ArchiveSheduleWeekIntervals = _chDef.ArchiveSheduleWeekIntervals.Clone();
+                    dst.ArchiveSheduleWeekIntervals = ObjectCloner.DeepClone(_chDef.ArchiveSheduleWeekIntervals);
             }
 
             if (chbSoundRecEnabled.IsChecked != null)
@@ -1240,11 +1242,11 @@ namespace Configurator
 
                 // The camera's own detector is set only when the device type offers a TempAnal
                 // stream. Otherwise the flag is left as it was.
-                if (ConfigEnvironment.CurrentEnvironment.RtfrReferences.ContainsKey(dst.DevTypeId))
+                if (CameraServiceFactory.GetInstance().RtfrReferences.ContainsKey(dst.DevTypeId))
                 {
-                    foreach (var si in ConfigEnvironment.CurrentEnvironment.RtfrReferences[dst.DevTypeId].Values)
+                    foreach (var si in CameraServiceFactory.GetInstance().RtfrReferences[dst.DevTypeId].Values)
                     {
-                        if ((si.Capabilities.SupportedStreamTypes & (RtfStreamTypes.TempAnal)) != 0)
+                        if ((si.Capabilities.SupportedStreamTypes & (RtfStreamTypes.MotionDetection)) != 0)
                         {
                             mdEnabled = true;
 
@@ -1336,7 +1338,7 @@ namespace Configurator
         /// </summary>
         void ApplyScheduleTasksToChannelMakeEqual(SecChannel src, SecChannel dst)
         {
-            dst.SheduledTasksList = src.SheduledTasksList.Clone();
+            dst.SheduledTasksList = ObjectCloner.DeepClone(src.SheduledTasksList);
         }
 
         /// <summary>
@@ -1369,7 +1371,7 @@ namespace Configurator
                 foreach (ScenarioAction action in eventActions.Value)
                 {
                     List<ScenarioAction> actions;
-                    ScenarioAction actionClone = action.Clone();
+                    ScenarioAction actionClone = action.CloneJson();
 
                     // An action aimed at the template's placeholder id is pointed at the
                     // destination channel. Actions aimed at other channels keep their targets.
@@ -1397,7 +1399,7 @@ namespace Configurator
         /// </summary>
         void ApplyScenariosToChannelMakeEqual(SecChannel src, SecChannel dst)
         {
-            dst.EventHandlers = src.EventHandlers.Clone();
+            dst.EventHandlers = ObjectCloner.DeepClone(src.EventHandlers);
 
             foreach (var eventActions in dst.EventHandlers.Values)
             {
@@ -1420,17 +1422,13 @@ namespace Configurator
         }
 
         /// <summary>
-        /// Applies the action to every channel that TraverseTree finds under CurSecObject, with the
+        /// Applies the action to every channel under CurSecObject (its sub-objects' included), with the
         /// template always as the source.
         /// </summary>
         void ApplyActionToAllChannels(Action<SecChannel, SecChannel> action)
         {
-            Dictionary<Guid, SecChannel> all;
-            Dictionary<Guid, SecObject> allNames;
-            ChannelsConfig.TraverseTree(CurSecObject, out allNames, out all);
-
             // ReSharper disable once LoopCanBePartlyConvertedToQuery
-            foreach (var ch in all.Values)
+            foreach (var ch in CurSecObject.GetAllChannels())
             {
                 action(_chDef, ch);
             }
@@ -1483,7 +1481,7 @@ namespace Configurator
 
             // The snapshot is taken again after applying, so the next Modify compares against what
             // the channels now share.
-            _sharedTasks = _chDef.SheduledTasksList.Clone();
+            _sharedTasks = ObjectCloner.DeepClone(_chDef.SheduledTasksList);
         }
 
         private void bApplyScenarioTasks_Click(object sender, RoutedEventArgs e)
@@ -1499,7 +1497,7 @@ namespace Configurator
                 ApplyActionToAllChannels(ApplyScenariosToChannelMakeEqual);
             }
 
-            _sharedScenarios = _chDef.EventHandlers.Clone();
+            _sharedScenarios = ObjectCloner.DeepClone(_chDef.EventHandlers);
         }
 
         private void cbAlternativeStreamFormats_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -1525,7 +1523,7 @@ namespace Configurator
                     return;
                 }
 
-            using (var sh = new RecordingShedule())
+            using (var sh = new RecordingSchedule())
             {
                 try
                 {
@@ -1539,7 +1537,8 @@ namespace Configurator
                     Log.LogError(ex, "doiodsdf");
                 }
 
-                sh.Initialize(_chDef.ArchiveSheduleWeekIntervals);
+                var vm = new RecordingScheduleVm(Localization.Strings.Configurator.ChannelSettingsEditor.RecordBySheduleTitle) { InitialWeekIntervals = _chDef.ArchiveSheduleWeekIntervals };
+                sh.DataContext = vm;
                 var dv = new SelectActionTemplate
                 {
                     Title = Localization.Strings.Configurator.ChannelSettingsEditor.RecordBySheduleTitle,
@@ -1557,7 +1556,7 @@ namespace Configurator
                 // Only a confirmed dialog changes the template's intervals. Channels change only
                 // when the archive Apply button is pressed.
                 if (dlg.ShowDialog() == true)
-                    _chDef.ArchiveSheduleWeekIntervals = sh.ResultSheduleWeekIntervals;
+                    _chDef.ArchiveSheduleWeekIntervals = vm.ResultSheduleWeekIntervals;
             }
         }
 

@@ -25,6 +25,24 @@ public static class ExceptionReportingExtensions
         Logger.LogException(e, info);
     }
 
+    /// <summary>Logs the exception caught around a step that the older configurator screens go on after.</summary>
+    public static void CatchWithLogError(this Exception e, string info)
+    {
+        Logger.LogException(e, info);
+    }
+
+    /// <summary>Logs the exception to the logger of the part that caught it.</summary>
+    public static void CatchWithLogError(this Exception e, IMcLoggable owner, string info)
+    {
+        owner.LogError(e, info);
+    }
+
+    /// <summary>Logs the exception at the warning level (a fault the screen goes on without).</summary>
+    public static void WarnEx(this Exception e, string info)
+    {
+        Logger.Warning(info + " " + e);
+    }
+
     /// <summary>Logs a COM failure (e.g. of the directory services) with its error code.</summary>
     public static void LogComException(this System.Runtime.InteropServices.COMException e)
     {

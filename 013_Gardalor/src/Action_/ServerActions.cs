@@ -123,6 +123,16 @@ namespace Gardalor.Action_
         }
     }
 
+    /// <summary>Adds the event to the events log (the default action of a doorphone's call events).</summary>
+    [Serializable]
+    public class AddToEventsLogAction : ServerAction
+    {
+        public override string Description
+        {
+            get { return "Add to events log"; }
+        }
+    }
+
     /// <summary>Raises an alarm on the channel.</summary>
     [Serializable]
     [System.Runtime.InteropServices.Guid("56CC80A6-2A02-4756-8400-954DD2938B47")]

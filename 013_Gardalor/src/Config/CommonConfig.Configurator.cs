@@ -17,6 +17,10 @@ namespace Gardalor.Config
         /// <summary>The revision this one was saved over.</summary>
         public Guid PrevRevId { get; set; }
 
+        /// <summary>The edition of the system the configuration was last checked against (the servers' licences; the
+        /// older shell's check sets it, the camera editors read it).</summary>
+        public SystemEditions SystemEdition { get; set; }
+
         /// <summary>How many times the configurator has applied this configuration.</summary>
         public int RevNum { get; set; }
 

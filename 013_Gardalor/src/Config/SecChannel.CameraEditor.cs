@@ -26,6 +26,9 @@ namespace Gardalor.Config
         /// <summary>Where the camera looks from (the index of the analytics' camera positions).</summary>
         public int CameraPositionIndex { get; set; }
 
+        /// <summary>The time zone the device's clock keeps (the older camera and site editors set it).</summary>
+        public TimeZoneInfo DeviceTimeZone { get; set; }
+
         /// <summary>The archive's playback speeds offered for the channel.</summary>
         public List<double> ArchivePlaybackSpeeds { get; set; } = new List<double> { 0.25, 0.5, 1, 2, 4, 8 };
 
@@ -52,18 +55,33 @@ namespace Gardalor.Config
     [Serializable]
     public class ArchiveThinningSettings
     {
-        public ArchiveThinningLayer Layer1 { get; set; } = new ArchiveThinningLayer();
+        public ArchiveThinningLayerSettings Layer1 { get; set; } = new ArchiveThinningLayerSettings();
 
-        public ArchiveThinningLayer Layer2 { get; set; } = new ArchiveThinningLayer();
+        public ArchiveThinningLayerSettings Layer2 { get; set; } = new ArchiveThinningLayerSettings();
     }
 
     /// <summary>A thinning layer: recordings older than MaxDeepnessInDays keep RequiredFps frames a second.</summary>
     [Serializable]
-    public class ArchiveThinningLayer
+    public class ArchiveThinningLayerSettings
     {
+        public ArchiveThinningLayerSettings()
+        {
+        }
+
+        public ArchiveThinningLayerSettings(bool? layerEnabled, double maxDeepnessInDays, double minDeepnessInDays, double requiredFps)
+        {
+            LayerEnabled = layerEnabled;
+            MaxDeepnessInDays = maxDeepnessInDays;
+            MinDeepnessInDays = minDeepnessInDays;
+            RequiredFps = requiredFps;
+        }
+
         public bool? LayerEnabled { get; set; }
 
         public double MaxDeepnessInDays { get; set; }
+
+        /// <summary>The depth of the archive the layer starts at (the older site editor's group value).</summary>
+        public double MinDeepnessInDays { get; set; }
 
         public double RequiredFps { get; set; }
     }

@@ -57,7 +57,7 @@ namespace Gardalor.Util
             }
         }
 
-        public static byte[] TrySerialize(object obj)
+        public static byte[] TrySerialize(this object obj)
         {
             try
             {

@@ -6,6 +6,8 @@ using Localization.Strings.Configurator;
 
 namespace Configurator.TabAutomation.TabScenario
 {
+    using ScenarioControl = Localization.Strings.Configurator.ScenarioControl;
+
     /// <summary>
     /// Класс для проверки соответствия настроек для канала и назначенных ему сущностей.
     /// </summary>

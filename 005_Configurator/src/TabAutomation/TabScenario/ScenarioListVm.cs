@@ -269,7 +269,7 @@ namespace Configurator.TabAutomation.TabScenario
             // followed by the action name.
             var captionTitleMessage = sa.Action is MobilePushServiceAction ? 
                 ChannelSettingsEditor.MobilePushScenarioActionHintCaption :
-                string.Format(ScenarioControl.ActionSettings + " " + actionName);
+                string.Format(Localization.Strings.Configurator.ScenarioControl.ActionSettings + " " + actionName);
             
             // The same handler runs for OK and cancel, so the list is rebuilt and the selection
             // restored either way.

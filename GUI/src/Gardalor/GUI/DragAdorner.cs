@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
+using System.Windows.Shapes;
 
 namespace Gardalor.GUI
 {
@@ -19,6 +20,16 @@ namespace Gardalor.GUI
             _content = content;
             IsHitTestVisible = false;
             AddVisualChild(content);
+        }
+
+        /// <summary>With useVisualBrush, shows a picture of the element (which stays where it is in its tree, as the
+        /// old camera tree's dragged item does) instead of the element itself; at the opacity given.</summary>
+        public DragAdorner(UIElement adornedElement, UIElement content, bool useVisualBrush, double opacity)
+            : this(adornedElement, useVisualBrush
+                ? new Rectangle { Width = content.RenderSize.Width, Height = content.RenderSize.Height, Fill = new VisualBrush(content) }
+                : content)
+        {
+            _content.Opacity = opacity;
         }
 
         public double LeftOffset
