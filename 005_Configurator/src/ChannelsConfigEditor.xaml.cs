@@ -188,7 +188,7 @@ namespace Configurator
             get { return ConfiguratorMain.Logger; }
         }
 
-        #region IMcLoggable Members
+        #region IMcLoggerInfo Members
 
         public string GetFormattedLogStr(string info)
         {
