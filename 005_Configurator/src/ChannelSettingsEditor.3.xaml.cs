@@ -384,11 +384,11 @@ namespace Configurator
                 SecChannel ch = _channelMainPreview.CurChannel?.ChDef;
                 if (ch?.IsCamMDEnabled ?? false)
                 {
-                    _channelMainPreview.CurChannel.StopReceivingFrames(ChannelStreamTypes.RobotPctMotionDetection);
+                    _channelMainPreview.CurChannel.StopReceivingFrames(ChannelStreamTypes.MotionDetection);
                 }
                 if (ch?.IsIOProcessingOn ?? false)
                 {
-                    _channelMainPreview.CurChannel.StopReceivingFrames(ChannelStreamTypes.IODevice);
+                    _channelMainPreview.CurChannel.StopReceivingFrames(ChannelStreamTypes.IO);
                 }
             }
 
@@ -696,14 +696,14 @@ namespace Configurator
                             if (params1[0] !=DeviceParameters.None)
                             {
                                 Dictionary<VideoStreamFormats, DeviceParameters> map;
-                                if (_deviceParametersMap.ContainsKey(StreamTypes.MainVideo))
+                                if (_deviceParametersMap.ContainsKey(StreamTypes.Main))
                                 {
-                                    map = _deviceParametersMap[StreamTypes.MainVideo];
+                                    map = _deviceParametersMap[StreamTypes.Main];
                                 }
                                 else
                                 {
                                     map = new Dictionary<VideoStreamFormats, DeviceParameters>();
-                                    _deviceParametersMap.Add(StreamTypes.MainVideo, map);
+                                    _deviceParametersMap.Add(StreamTypes.Main, map);
                                 }
                                 // Dictionary.Add throws on a second entry for the same stream
                                 // format.
@@ -712,14 +712,14 @@ namespace Configurator
                             if (params1.Length > 1 && params1[1] !=DeviceParameters.None)
                             {
                                 Dictionary<VideoStreamFormats, DeviceParameters> map;
-                                if (_deviceParametersMap.ContainsKey(StreamTypes.AlternativeVideo))
+                                if (_deviceParametersMap.ContainsKey(StreamTypes.Alternative))
                                 {
-                                    map = _deviceParametersMap[StreamTypes.AlternativeVideo];
+                                    map = _deviceParametersMap[StreamTypes.Alternative];
                                 }
                                 else
                                 {
                                     map = new Dictionary<VideoStreamFormats, DeviceParameters>();
-                                    _deviceParametersMap.Add(StreamTypes.AlternativeVideo, map);
+                                    _deviceParametersMap.Add(StreamTypes.Alternative, map);
                                 }
                                 map.Add(mrInfo.StreamFormat, params1[1]);
                             }
@@ -877,11 +877,11 @@ namespace Configurator
             _channelMainPreview.CurChannel.CommandProcessor = new ServerCommandProcessor(_channelMainPreview.CurChannel);
             if (ch.IsCamMDEnabled)
             {
-                _channelMainPreview.CurChannel.StartReceivingFrames(ChannelStreamTypes.RobotPctMotionDetection);
+                _channelMainPreview.CurChannel.StartReceivingFrames(ChannelStreamTypes.MotionDetection);
             }
             if (ch.IsIOProcessingOn)
             {
-                _channelMainPreview.CurChannel.StartReceivingFrames(ChannelStreamTypes.IODevice);
+                _channelMainPreview.CurChannel.StartReceivingFrames(ChannelStreamTypes.IO);
             }
 
             PerspectiveEditor.StartVideo(_chDef);

@@ -24,6 +24,7 @@ using Configurator.Diagnostic.StatisticCollector;
 using GUISDK;
 using GUISDK.Plugins;
 using RegionSelector = GUISDK.Plugins.RegionSelector;
+using StreamVideoOptions = Configurator.TabCameras.TabConnection.StreamVideoOptions;
 using Localization;
 using Strings = Localization.Strings;
 using Microsoft.Win32;
@@ -145,15 +146,15 @@ namespace Configurator
                 // The indexer throws if the GUID is missing from the reference map, so every
                 // selectable model must be registered there.
                 DevType_RegInfo devType_RegInfo = CameraServiceFactory.GetInstance().DevTypeReferences[guid];
-                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerCapability_Is_MultiChannel_Server_DVR))
+                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.DeviceIsDvr))
                 {
                     CbIsMultiChannelServer.Content = Strings.Configurator.ChannelSettingsEditor.IsVideoServerDVR;
                 }
-                else if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerCapability_Is_MultiChannel_Server))
+                else if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.SupportsCamerasAndServers))
                 {
                     CbIsMultiChannelServer.Content = Strings.Configurator.ChannelSettingsEditor.IsVideoServer;
                 }
-                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerCapability_HasInternalArchive))
+                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.SupportsArchive))
                 {
                     _chDef.ArchivePlaybackSpeeds = devType_RegInfo.ArchivePlaybackSpeeds?.ToList();
                     CbIsUseDeviceArchive.Visibility = Visibility.Visible;
@@ -174,7 +175,7 @@ namespace Configurator
                     {
                         CbDeviceArchiveSynchronizationUnchecked(this, new RoutedEventArgs());
                     }
-                    CbIsOnlyRegistratorChannel.Visibility = (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerCapability_Is_MultiChannel_Server_DVR) ? Visibility.Visible : Visibility.Collapsed);
+                    CbIsOnlyRegistratorChannel.Visibility = (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.DeviceIsDvr) ? Visibility.Visible : Visibility.Collapsed);
                     _chDef.DeviceStorageType = devType_RegInfo.StorageType;
                     if (_chDef.DeviceStorageType.HasFlag(DeviceStorageType.DVR))
                     {
@@ -192,8 +193,8 @@ namespace Configurator
                         // anything else aborts the whole model switch.
                         throw new GardalorException("Не указан тип архива устройства, поддерживающего внутренний архив");
                     }
-                    CbSdVideoCorrectionEnabled.Visibility = (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerCapability_StorageVideoCorrectionEnabled) ? Visibility.Visible : Visibility.Collapsed);
-                    CbSdVideoStabilizationEnabled.Visibility = (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerCapability_StorageVideoStabilizationEnabled) ? Visibility.Visible : Visibility.Collapsed);
+                    CbSdVideoCorrectionEnabled.Visibility = (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.SupportsSDVideoCorrection) ? Visibility.Visible : Visibility.Collapsed);
+                    CbSdVideoStabilizationEnabled.Visibility = (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.SupportsSDVideoStabilization) ? Visibility.Visible : Visibility.Collapsed);
                     SpDeviceArchiveSettings.Visibility = Visibility.Visible;
                 }
                 else
@@ -226,7 +227,7 @@ namespace Configurator
                     _chDef.ChannelNum = 0;
                     ChannelNumTxt.GetBindingExpression(TextBox.TextProperty)?.UpdateTarget();
                 }
-                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.HasExternalNetworkPorts))
+                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ExternalNetworkPortsRequired))
                 {
                     BSetupNetworkPorts.Visibility = Visibility.Visible;
                     if (_chDef != null)
@@ -260,7 +261,7 @@ namespace Configurator
                     // than null.
                     _chDef.ExternalNetworkPorts = new Dictionary<int, ExternalNetworkPortInfo>();
                 }
-                if (!devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.DeviceCapability_Supports_PTZ))
+                if (!devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.SupportsPtz))
                 {
                     ChbIsPtz.IsEnabled = false;
                     _chDef.IsPTZ = false;
@@ -271,7 +272,7 @@ namespace Configurator
                     ChbIsPtz.IsEnabled = true;
                 }
                 DevType_Capabilities capabilities = devType_RegInfo.Capabilities;
-                if (capabilities.HasFlag(DevType_Capabilities.ServerCapability_Is_MultiChannel_Server))
+                if (capabilities.HasFlag(DevType_Capabilities.SupportsCamerasAndServers))
                 {
                     SpVideoServerSettings.IsEnabled = true;
                 }
@@ -281,7 +282,7 @@ namespace Configurator
                     CbIsMultiChannelServer.IsChecked = false;
                     SpVideoServerSettings.IsEnabled = false;
                 }
-                if (capabilities.HasFlag(DevType_Capabilities.HasPanoramicMode))
+                if (capabilities.HasFlag(DevType_Capabilities.SupportsPanoramicCameras))
                 {
                     SpPanoramicSettings.Visibility = Visibility.Visible;
                     CbPanoramaMode.Items.Clear();
@@ -372,19 +373,19 @@ namespace Configurator
                 // counts as supported if any format offers it.
                 foreach (MediaStream_RegInfo streamInfo in CameraServiceFactory.GetInstance().RtfrReferences[guid].Values)
                 {
-                    if ((streamInfo.Capabilities.SupportedStreamTypes & (ChannelStreamTypes.MainSoundStream | ChannelStreamTypes.AlternativeSoundStream)) != 0)
+                    if ((streamInfo.Capabilities.SupportedStreamTypes & (ChannelStreamTypes.MainSound | ChannelStreamTypes.AlternativeSound)) != 0)
                     {
                         supportsSound = true;
                     }
-                    if ((streamInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.IxStream) != 0)
+                    if ((streamInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.IO) != 0)
                     {
                         supportsIo = true;
                     }
-                    if ((streamInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.VMDStream) != 0)
+                    if ((streamInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.MotionDetection) != 0)
                     {
                         supportsCamMd = true;
                     }
-                    if ((streamInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.SoundStream) != 0)
+                    if ((streamInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.OutputSound) != 0)
                     {
                         supportsSoundTransmit = true;
                     }
@@ -428,7 +429,7 @@ namespace Configurator
                     foreach (KeyValuePair<VideoStreamFormats, MediaStream_RegInfo> streamFormat in CameraServiceFactory.GetInstance().RtfrReferences[guid])
                     {
                         ChannelStreamTypes supportedStreamTypes = streamFormat.Value.Capabilities.SupportedStreamTypes;
-                        if ((supportedStreamTypes & ChannelStreamTypes.MainStream) != 0)
+                        if ((supportedStreamTypes & ChannelStreamTypes.MainVideo) != 0)
                         {
                             _streamMainFormatsList.Add(streamFormat.Key);
                             if (!observableCollection.Contains(streamFormat.Key))
@@ -436,7 +437,7 @@ namespace Configurator
                                 observableCollection.Add(streamFormat.Key);
                             }
                         }
-                        if ((supportedStreamTypes & ChannelStreamTypes.AlternativeStream) != 0)
+                        if ((supportedStreamTypes & ChannelStreamTypes.AlternativeVideo) != 0)
                         {
                             _streamAltFormatsList.Add(streamFormat.Key);
                             if (!observableCollection.Contains(streamFormat.Key))
@@ -460,11 +461,11 @@ namespace Configurator
                     }
                     if (_chDef.OnvifSettings.DeviceCaps.Mpeg4Configuration != null)
                     {
-                        _streamMainFormatsList.Add(VideoStreamFormats.MPEG4);
-                        _streamAltFormatsList.Add(VideoStreamFormats.MPEG4);
+                        _streamMainFormatsList.Add(VideoStreamFormats.MPEG4_Part2);
+                        _streamAltFormatsList.Add(VideoStreamFormats.MPEG4_Part2);
                     }
                 }
-                WpStreamTypeSettings.IsEnabled = capabilities.HasFlag(DevType_Capabilities.ServerCapability_AltStream);
+                WpStreamTypeSettings.IsEnabled = capabilities.HasFlag(DevType_Capabilities.SupportsAlternativeVideoStream);
                 if (!WpStreamTypeSettings.IsEnabled)
                 {
                     ChbUseAltStream.IsChecked = false;
@@ -529,7 +530,7 @@ namespace Configurator
                     // first format offered.
                     _chDef.AlternativeStreamSettings.StreamFormat = ((_streamAltFormatsList.Count > 0) ? _streamAltFormatsList[0] : VideoStreamFormats.NotSelected);
                 }
-                if (capabilities.HasFlag(DevType_Capabilities.SupportsSprayer))
+                if (capabilities.HasFlag(DevType_Capabilities.SupportsWasherAdjusting))
                 {
                     if (_chDef.WasherParameters == null)
                     {

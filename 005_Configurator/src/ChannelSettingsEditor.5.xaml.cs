@@ -216,7 +216,7 @@ namespace Configurator
                     case VideoStreamFormats.MJPEG:
                         currentStreamFormatEncoderResolutionsMap = _chDef.OnvifSettings.DeviceCaps.MjpegConfiguration.VideoEncoderResolutionsMap;
                         break;
-                    case VideoStreamFormats.MPEG4:
+                    case VideoStreamFormats.MPEG4_Part2:
                         currentStreamFormatEncoderResolutionsMap = _chDef.OnvifSettings.DeviceCaps.Mpeg4Configuration.VideoEncoderResolutionsMap;
                         break;
                 }
@@ -267,7 +267,7 @@ namespace Configurator
             var streamOptions = isMainStream ? _mainStreamOptions : _altStreamOptions;
 
             //Если выбранный формат потока не null
-            if (streamSettings.StreamFormat != VideoStreamFormats.EmptyFormat)
+            if (streamSettings.StreamFormat != VideoStreamFormats.NotSelected)
             {
                 // This indexer has no fallback: a device type or format missing from the registry
                 // throws here.

@@ -26,6 +26,8 @@ using GUISDK;
 using GUISDK.Helpers;
 using Localization.Strings.Configurator;
 using ChannelSettingsEditorStrings = Localization.Strings.Configurator.ChannelSettingsEditor;
+using RecordingSchedule = Configurator.TabCameras.TabArchive.RecordingSchedule;
+using RecordingScheduleVm = Configurator.TabCameras.TabArchive.RecordingScheduleVm;
 using Point = System.Windows.Point;
 
 namespace Configurator
@@ -61,9 +63,9 @@ namespace Configurator
             {
                 // Turning on the alternative stream also switches analysis to it. The combo index
                 // is then derived from the stored value, where 0 means main and 1 means alt.
-                _chDef.AnalyseStreamType = StreamTypes.StreamAltData;
+                _chDef.AnalyseStreamType = StreamTypes.Alternative;
 
-                CbAnalyseStreamTypes.SelectedIndex = (_chDef.AnalyseStreamType == StreamTypes.StreamMainData) ? 0 : 1;
+                CbAnalyseStreamTypes.SelectedIndex = (_chDef.AnalyseStreamType == StreamTypes.Main) ? 0 : 1;
             }
             else if (ChbUseAltStream.IsChecked == false)
             {
@@ -105,7 +107,7 @@ namespace Configurator
         private void ConfigureRecordByScheduleBtn_Click(object sender, RoutedEventArgs e)
         {
             if (_chDef != null)
-                using (var rs = new RecordingShedule())
+                using (var rs = new RecordingSchedule())
                 {
                     try
                     {
@@ -120,11 +122,12 @@ namespace Configurator
                     {
                         ExceptionHandler.LogException(ex, "doiodsdf");
                     }
-                    rs.Initialize(_chDef.ArchiveSheduleWeekIntervals);
+                    var vm = new RecordingScheduleVm(ChannelSettingsEditorStrings.RecordBySheduleTitle) { InitialWeekIntervals = _chDef.ArchiveSheduleWeekIntervals };
+                    rs.DataContext = vm;
                     var dlg = new SelectActionTemplate { Title = ChannelSettingsEditorStrings.RecordBySheduleTitle, SubTitle = _chDef.Name + " (" + _chDef.Ip + ")", TemplateContent = rs };
                     
                     if (new DialogWindow(this, ChannelSettingsEditorStrings.RecordBySheduleWndTitle, dlg) { Background = GUIcommon.McGray, MinWidth = 640, MinHeight = 260 }.ShowDialog() == true)
-                        _chDef.ArchiveSheduleWeekIntervals = rs.ResultSheduleWeekIntervals;
+                        _chDef.ArchiveSheduleWeekIntervals = vm.ResultSheduleWeekIntervals;
                 }
         }
 
@@ -303,7 +306,7 @@ namespace Configurator
 
         private void MainStreamVideoOptionsBtn_Click(object sender, RoutedEventArgs e)
         {
-            _mainStreamOptions.UpdateProfiles(_chDef, StreamTypes.StreamMainData);
+            _mainStreamOptions.UpdateProfiles(_chDef, StreamTypes.Main);
 
             var wnd = new Window
             {
@@ -342,7 +345,7 @@ namespace Configurator
 
         private void AltStreamVideoOptionsBtn_Click(object sender, RoutedEventArgs e)
         {
-            _altStreamOptions.UpdateProfiles(_chDef, StreamTypes.StreamAltData);
+            _altStreamOptions.UpdateProfiles(_chDef, StreamTypes.Alternative);
 
             var wnd = new Window
             {
@@ -570,7 +573,7 @@ namespace Configurator
                 // With the alternative stream on, analysing the main stream with no analysis
                 // consumer produces one warning. Analysing the alternative stream while search,
                 // face detection or analysts are used produces the other.
-                if (_chDef.AnalyseStreamType == StreamTypes.StreamMainData)
+                if (_chDef.AnalyseStreamType == StreamTypes.Main)
                 {
                     if (!_chDef.IsInteractiveSearchEnabled &&
                         !_chDef.IsFaceDetectorEnabled &&
@@ -685,7 +688,7 @@ namespace Configurator
             if (_chDef != null)
             {
                 var mainIsSelected = (CbArchiveStreamTypes.SelectedIndex == 0);
-                _chDef.ArchiveStreamType = mainIsSelected ? StreamTypes.StreamMainData : StreamTypes.StreamAltData;
+                _chDef.ArchiveStreamType = mainIsSelected ? StreamTypes.Main : StreamTypes.Alternative;
                 // Choosing the main archive stream also clears AllowChangeArchiveStream. The
                 // checkbox is refreshed because the model was changed directly, and it is hidden
                 // for the main stream.

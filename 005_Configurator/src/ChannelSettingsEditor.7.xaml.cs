@@ -164,7 +164,7 @@ namespace Configurator
                 // For devices that support cameras, the box is re-checked unless the user confirms
                 // the concurrent-access warning. The sender check keeps this prompt from firing
                 // when the change did not come from the checkbox itself.
-                if (DevInfoMixer.Instance[_chDef.DevTypeId].Capabilities.HasFlag( DevType_Capabilities.DevtypeSupportCams )
+                if (DevInfoMixer.Instance[_chDef.DevTypeId].Capabilities.HasFlag( DevType_Capabilities.SupportsCameras )
                     && sender is CheckBox)
                 {
                     // Declining the dialog puts the checkmark back, which raises Checked again and
@@ -575,8 +575,8 @@ namespace Configurator
             }
 
             // Alternative stream rotation counts only when the alternative stream is in use.
-            bool rotationUsed = ( _chDef.MainStreamRotationMode != RotationModes.Disable )
-                                || ( _chDef.UseAlternativeStream && ( _chDef.AltStreamRotationMode != RotationModes.Disable ) );
+            bool rotationUsed = ( _chDef.MainStreamRotationMode != RotationModes.None )
+                                || ( _chDef.UseAlternativeStream && ( _chDef.AltStreamRotationMode != RotationModes.None ) );
 
             bool analystsUsed = _chDef.AttachedAnalysts.Any() || _chDef.IsFaceDetectorEnabled;
             bool tasksUsed = _chDef.IsIndexatorEnabled || _chDef.IsInteractiveSearchEnabled;

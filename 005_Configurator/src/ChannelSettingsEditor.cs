@@ -31,6 +31,8 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Markup;
 using Gardalor.Queues;
 using StreamVideoOptions = Configurator.TabCameras.TabConnection.StreamVideoOptions;
+using OutputSoundTransmiter = Gardalor.GUI.Sound.OutputSoundTransmitter;
+using PerspectiveSettingsEditorViewModel = Configurator.TabCameras.TabAnalyze.Perspective.PerspectiveSettingsEditorViewModel;
 #endregion Using directives
 
 

@@ -64,13 +64,13 @@ namespace Configurator.SettingsValidator
             _analyseTempValidator = new AnalyseTempValidator(channelMotionDetectionSettings, false);
             _analyseTempValidator.ValidationStatusChanged += OnValidationStatusChanged;
 
-            _ipValidator = new StringValidator(ChannelSettingsEditor.DeviceAddressNotSpecified);
+            _ipValidator = new StringValidator(Localization.Strings.Configurator.ChannelSettingsEditor.DeviceAddressNotSpecified);
             _ipValidator.ValidationStatusChanged += OnValidationStatusChanged;
 
             _serverValidator = new ChannelBindingToServerValidator(channelToServersBinding, false);
             _serverValidator.ValidationStatusChanged += OnValidationStatusChanged;
 
-            _modelValidator = new GuidValidator(ChannelSettingsEditor.ModelNotSelected);
+            _modelValidator = new GuidValidator(Localization.Strings.Configurator.ChannelSettingsEditor.ModelNotSelected);
             _modelValidator.ValidationStatusChanged += OnValidationStatusChanged;
         }
 

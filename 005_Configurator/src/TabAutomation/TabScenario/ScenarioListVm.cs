@@ -268,7 +268,7 @@ namespace Configurator.TabAutomation.TabScenario
             // Push actions get their own caption; every other action gets a settings caption
             // followed by the action name.
             var captionTitleMessage = sa.Action is MobilePushServiceAction ? 
-                ChannelSettingsEditor.MobilePushScenarioActionHintCaption :
+                Localization.Strings.Configurator.ChannelSettingsEditor.MobilePushScenarioActionHintCaption :
                 string.Format(Localization.Strings.Configurator.ScenarioControl.ActionSettings + " " + actionName);
             
             // The same handler runs for OK and cancel, so the list is rebuilt and the selection

@@ -24,7 +24,7 @@ namespace Gardalor.GUI.Sound
         private const int BufferMs = 100;
         private const int BuffersCount = 4;
 
-        private readonly Guid _channelId;
+        private Guid _channelId;
         private readonly IFrameDecodingService _frameDecodingService;
         private readonly IRtChannelsProvider _rtChannelsProvider;
         private RealTimeCameraChannel _channel;
@@ -39,6 +39,13 @@ namespace Gardalor.GUI.Sound
             _rtChannelsProvider = rtChannelsProvider;
         }
 
+        /// <summary>A transmitter for the channel that Reintialize gets (the older camera editor keeps one for its channels).</summary>
+        public OutputSoundTransmitter(IFrameDecodingService frameDecodingService, IServerForChannelResolver serverForChannelResolver,
+            IRtChannelsProvider rtChannelsProvider)
+            : this(Guid.Empty, frameDecodingService, rtChannelsProvider)
+        {
+        }
+
         public static OutputSoundTransmitter CreateOutputSoundTransmitter(Guid channelId, IFrameDecodingService frameDecodingService,
             IServerForChannelResolver serverForChannelResolver, IRtChannelsProvider rtChannelsProvider)
         {
@@ -48,6 +55,7 @@ namespace Gardalor.GUI.Sound
         /// <summary>Finds the camera's live channel (the given one, else the provider's) and the codec that its speaker takes.</summary>
         public void Reintialize(SecChannel channel, RealTimeCameraChannel rtChannel, bool isRestart, bool isAlternative)
         {
+            _channelId = channel.Id;
             _channel = rtChannel ?? _rtChannelsProvider.GetRealTimeCameraChannel(channel.Id);
             if (_channel == null)
                 throw new GardalorException("No live channel for " + channel.Id);
