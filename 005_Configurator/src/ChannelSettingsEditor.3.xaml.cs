@@ -686,7 +686,7 @@ namespace Configurator
             {
                 // The indexer throws if the device type is not registered. The exception is not
                 // caught here.
-                foreach (MediaStream_RegInfo mrInfo in GardalorSDK.Instance.RtfrReferences[_chDef.DevTypeId].Values)
+                foreach (MediaStream_RegInfo mrInfo in CameraServiceFactory.GetInstance().RtfrReferences[_chDef.DevTypeId].Values)
                 {
                     if (mrInfo.Capabilities.SupportedDeviceParameters != null)
                     {
@@ -898,7 +898,7 @@ namespace Configurator
             SubStreamParameters ssp = null;
             // The registry is indexed by device type and then by stream format. A missing entry
             // throws.
-            MediaStream_RegInfo rInfo = GardalorSDK.Instance.RtfrReferences[ch.DevTypeId]
+            MediaStream_RegInfo rInfo = CameraServiceFactory.GetInstance().RtfrReferences[ch.DevTypeId]
                 [ch.MainStreamSettings.StreamFormat];
             if ((rInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.Main) != 0)
             {
@@ -907,7 +907,7 @@ namespace Configurator
             }
             else if (ChbUseAltStream.IsChecked == true)
             {
-                rInfo = GardalorSDK.Instance.RtfrReferences[ch.DevTypeId]
+                rInfo = CameraServiceFactory.GetInstance().RtfrReferences[ch.DevTypeId]
                     [ch.AlternativeStreamSettings.StreamFormat];
                 if ((rInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.Alternative) !=0)
                 {

@@ -23,6 +23,7 @@ using Gardalor.RealTimeFrameProviding;
 using Configurator.Diagnostic.StatisticCollector;
 using GUISDK;
 using GUISDK.Plugins;
+using GUISDK.Helpers;
 using RegionSelector = GUISDK.Plugins.RegionSelector;
 using StreamVideoOptions = Configurator.TabCameras.TabConnection.StreamVideoOptions;
 using Localization;
@@ -550,14 +551,14 @@ namespace Configurator
                     _mainStreamOptions = null;
                 }
                 _mainStreamOptions = new StreamVideoOptions();
-                _mainStreamOptions.Initialize(_chDef, isMainOption: true, _resolutionsList, CbDevBrandName.SelectedValue as string);
+                _mainStreamOptions.Initialize(new ChannelConnectionSettings(_chDef), isMainStream: true, _resolutionsList, CbDevBrandName.SelectedValue as string);
                 if (_altStreamOptions != null)
                 {
                     _altStreamOptions.DataContext = null;
                     _altStreamOptions = null;
                 }
                 _altStreamOptions = new StreamVideoOptions();
-                _altStreamOptions.Initialize(_chDef, isMainOption: false, _resolutionsList, CbDevBrandName.SelectedValue as string);
+                _altStreamOptions.Initialize(new ChannelConnectionSettings(_chDef), isMainStream: false, _resolutionsList, CbDevBrandName.SelectedValue as string);
                 try
                 {
                     // The selection handler is called directly when the value is unchanged,
@@ -590,22 +591,22 @@ namespace Configurator
             // edit.
             BChangeCameraSettings.Visibility = ((_deviceParametersMap.Count > 0) ? Visibility.Visible : Visibility.Collapsed);
             ResetStatisticHolder();
-            ClearPreview(clearPorts: true);
+            ClearPreview(true);
             if (_chDef != null && _chDef.IsConfigured)
             {
                 // The indexer lookup needs the stored stream format to be present for the model;
                 // the selection logic above makes sure it is.
                 NetworkConnectionTypes connectionType = CameraServiceFactory.GetInstance().RtfrReferences[_chDef.DevTypeId][_chDef.MainStreamSettings.StreamFormat].ConnectionType;
-                TbMainConType.Text = connectionType.GetConnectionDescription();
+                TbMainConType.Text = connectionType.GetLocalizedDescription();
                 if (_chDef.UseAlternativeStream)
                 {
                     connectionType = CameraServiceFactory.GetInstance().RtfrReferences[_chDef.DevTypeId][_chDef.AlternativeStreamSettings.StreamFormat].ConnectionType;
-                    TbAltConType.Text = connectionType.GetConnectionDescription();
+                    TbAltConType.Text = connectionType.GetLocalizedDescription();
                 }
             }
             ShowStreamRotationWarningIfNecessary();
             _allowShowImportantTooltips = allowShowTooltips;
-            ShowImportantTooltips(force: true);
+            ShowImportantTooltips(true);
         }
 
         private void bSetupMdObjMinSize_Click(object sender, RoutedEventArgs e)

@@ -306,7 +306,7 @@ namespace Configurator
 
         private void MainStreamVideoOptionsBtn_Click(object sender, RoutedEventArgs e)
         {
-            _mainStreamOptions.UpdateProfiles(_chDef, StreamTypes.Main);
+            _mainStreamOptions.UpdateProfiles(new ChannelConnectionSettings(_chDef), StreamTypes.Main);
 
             var wnd = new Window
             {
@@ -339,13 +339,13 @@ namespace Configurator
             // The shared options control is detached from the window and the template after
             // closing, so the same instance can be hosted again on the next click.
             wnd.Content = null;
-            dlg.ClearContent();
+            dlg.TemplateContent = null;
             ClearPreview(false);
         }
 
         private void AltStreamVideoOptionsBtn_Click(object sender, RoutedEventArgs e)
         {
-            _altStreamOptions.UpdateProfiles(_chDef, StreamTypes.Alternative);
+            _altStreamOptions.UpdateProfiles(new ChannelConnectionSettings(_chDef), StreamTypes.Alternative);
 
             var wnd = new Window
             {
@@ -374,7 +374,7 @@ namespace Configurator
             wnd.ShowDialog();
 
             wnd.Content = null;
-            dlg.ClearContent();
+            dlg.TemplateContent = null;
             ClearPreview(false);
         }
 
@@ -566,7 +566,7 @@ namespace Configurator
             // Capability bit 4 of the device type gates the warning. The device type is looked up
             // by DevTypeId, and Guid.Empty returns early.
             const long osdCapability = 4L;
-            var capsValue = DeviceTypesTable.Instance.Data[_chDef.DevTypeId].Capabilities;
+            var capsValue = CameraServiceFactory.GetInstance().DevTypes[_chDef.DevTypeId].Capabilities;
             if (_chDef.UseAlternativeStream &&
                 (((long)capsValue & osdCapability) != 0))
             {

@@ -26,7 +26,7 @@ namespace Configurator
         /// configuration warnings; built once when the class is first used.
         /// </summary>
         private static readonly string DisableConfiguratorWarningsFilePath = System.IO.Path.Combine(
-            AppPaths.GetDataDirectory(),
+            AppPaths.DataFolder,
             "DisableConfiguratorWarnings");
 
         private void LoadMotionDetectorZones()

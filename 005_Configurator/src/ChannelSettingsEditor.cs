@@ -72,7 +72,7 @@ namespace Configurator
         /// </summary>
         private readonly List<BalloonTip> _tips = new List<BalloonTip>();
 
-        private readonly string _cameraConnectionHelpPath = Path.Combine(HelpTools.LanguagesRoot, $"Languages\\{Localization.LocalizationManager.Instance.CurrentLanguage.Name}\\CamConnectionHelp.rtf");
+        private readonly string _cameraConnectionHelpPath = Path.Combine(ConfiguratorVersions.GetCurrentExeDir(), $"Languages\\{Localization.LocalizationManager.Instance.CurrentLanguage.Name}\\CamConnectionHelp.rtf");
         #endregion Поля
         #region Конструктор
         public ChannelSettingsEditor(FrameDecodingService frameDecodingService)
@@ -88,7 +88,7 @@ namespace Configurator
             _outputSoundTransmiter = new OutputSoundTransmiter(frameDecodingService, ConfiguratorMain.ChannelsConfigReader.ServerForChannelResolver, ConfiguratorMain.RtChannelsProvider);
 
             Diagnoster = new DeviceDiagnoster(this, this, this);
-            Diagnoster.ConnectionStatusViewModel.OpenJournalButtonClick += () => bCamLog_Click(this, null);
+            Diagnoster.ConnectionStatusViewModel.OpenJournal += () => bCamLog_Click(this, null);
             PerspectiveEditor.DataContext = new PerspectiveSettingsEditorViewModel(frameDecodingService);
 
             var vmStatus = Diagnoster.ConnectionStatusViewModel;
