@@ -237,7 +237,7 @@ namespace Configurator
                         // channel's stored values override matching keys and keep keys the model
                         // does not describe. Example: defaults {1:80, 2:554} merged with stored
                         // {2:8554, 5:9000} gives {1:80, 2:8554, 5:9000}.
-                        Dictionary<int, ExternalNetworkPortInfo> dictionary = CameraServiceFactory.GetInstance().DevTypeReferences[_chDef.DevTypeId].ExternalNetworkPortDescriptors.ToDictionary((ExternalNetworkPortDescriptor descriptor) => descriptor.PortKey, (ExternalNetworkPortDescriptor descriptor) => new ExternalNetworkPortInfo(descriptor.DefaultValue, disabled: false));
+                        Dictionary<int, ExternalNetworkPortInfo> dictionary = CameraServiceFactory.GetInstance().DevTypeReferences[_chDef.DevTypeId].ExternalNetworkPortDescriptors.ToDictionary((ExternalNetworkPortDescriptor descriptor) => descriptor.PortKey, (ExternalNetworkPortDescriptor descriptor) => new ExternalNetworkPortInfo(descriptor.DefaultValue, isExternallyDefined: false));
                         if (_chDef.ExternalNetworkPorts != null)
                         {
                             foreach (KeyValuePair<int, ExternalNetworkPortInfo> externalNetworkPort in _chDef.ExternalNetworkPorts)

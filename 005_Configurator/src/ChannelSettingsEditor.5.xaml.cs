@@ -271,7 +271,7 @@ namespace Configurator
             {
                 // This indexer has no fallback: a device type or format missing from the registry
                 // throws here.
-                MediaStream_RegInfo mediaStreamInfo = RFRegistry.Instance.RtfrReferences[_chDef.DevTypeId][streamSettings.StreamFormat];
+                MediaStream_RegInfo mediaStreamInfo = CameraServiceFactory.GetInstance().RtfrReferences[_chDef.DevTypeId][streamSettings.StreamFormat];
 
                 ResetStatisticHolder();
                 ClearPreview(false);
@@ -432,7 +432,7 @@ namespace Configurator
             // selection throws here.
             var model = (ComboBoxItem)CbDevModelNames.SelectedItem;
             var devTypeId = (Guid)model.Tag;
-            var devInfo = RFRegistry.Instance.DevTypes[devTypeId];
+            var devInfo = CameraServiceFactory.GetInstance().DevTypes[devTypeId];
             var editor = new CameraSettingsEditor(_resolutionsList, _deviceParametersMap, (devInfo.Capabilities & DriverCapabilities.SetRuntimeConfigSupported) != 0)
             {
                 StreamTypes = CbStreamTypes.ItemsSource as ObservableCollection<string>,
@@ -453,7 +453,7 @@ namespace Configurator
                 {
                     try
                     {
-                        if (!RFRegistry.Instance.DevTypes[devTypeId].SetDeviceParameters(_chDef.ExtractConnectionParameters(), editor.Result))
+                        if (!CameraServiceFactory.GetInstance().DevTypes[devTypeId].SetDeviceParameters(_chDef.ExtractConnectionParameters(), editor.Result))
                         {
                             // A false result is turned into an exception so that failures and
                             // thrown errors share one reporting path.
@@ -677,12 +677,12 @@ namespace Configurator
             {
                 var brandName = (string) e.AddedItems[0];
                 // This throws if the brand is not in the registry map.
-                List<Guid> modelNamesToBrand = RFRegistry.Instance.ModelNamesToBrandNames[brandName];
+                List<Guid> modelNamesToBrand = CameraServiceFactory.GetDeviceStructure().ModelsByManufacturer[brandName];
                 var itemsList = new List<ComboBoxItem>(modelNamesToBrand.Count);
                 itemsList.AddRange(
                     modelNamesToBrand.Select(modelId => new ComboBoxItem
                     {
-                        Content = RFRegistry.Instance.ModelIdToModelName[modelId],
+                        Content = CameraServiceFactory.GetDeviceStructure().ModelNames[modelId],
                         Tag = modelId
                     }));
                 // Model names are sorted ordinally, so the order is case-sensitive and does not

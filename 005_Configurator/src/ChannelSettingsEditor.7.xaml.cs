@@ -164,7 +164,7 @@ namespace Configurator
                 // For devices that support cameras, the box is re-checked unless the user confirms
                 // the concurrent-access warning. The sender check keeps this prompt from firing
                 // when the change did not come from the checkbox itself.
-                if (DevInfoMixer.Instance[_chDef.DevTypeId].Capabilities.HasFlag( DevType_Capabilities.SupportsCameras )
+                if (CameraServiceFactory.GetInstance().DevTypes[_chDef.DevTypeId].Capabilities.HasFlag( DevType_Capabilities.SupportsCameras )
                     && sender is CheckBox)
                 {
                     // Declining the dialog puts the checkmark back, which raises Checked again and
@@ -281,7 +281,7 @@ namespace Configurator
             // an empty list is returned. The RTSP and HTTP entries are then skipped as well.
             try
             {
-                var externalNetworkPortDescriptors = DevInfoMixer.Instance[_chDef.DevTypeId].ExternalNetworkPortDescriptors;
+                var externalNetworkPortDescriptors = CameraServiceFactory.GetInstance().DevTypes[_chDef.DevTypeId].ExternalNetworkPortDescriptors;
 
                 if (externalNetworkPortDescriptors != null)
                 {

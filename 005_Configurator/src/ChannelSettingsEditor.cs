@@ -117,7 +117,7 @@ namespace Configurator
 
             #region Проинициализируем список производители
             // Загрузим список производителей поддерживаемых устройств
-            var devBrandNames = new List<string>(MetaInfoDescriptions.GetInstance().DevBrandNames.Keys);
+            var devBrandNames = new List<string>(CameraServiceFactory.GetDeviceStructure().ModelsByManufacturer.Keys);
 
             devBrandNames.Sort(new BrandNameComparer());
 
@@ -166,7 +166,7 @@ namespace Configurator
             CbUseAnalystsPlugins.Tag = checkBoxes;
             chbUseAltStream_Unchecked(null, null);
 
-            foreach (var analyst in MetaInfoDescriptions.GetInstance().Analysts.Values) 
+            foreach (var analyst in PluginManager.Instance.AvailableAnalystPlugins.Values) 
             {
                 if (!MetaInfoDescriptions.GetInstance().AllAnalystsMetaInfo.ContainsKey(analyst.PluginType.GUID))
                 {
@@ -179,7 +179,7 @@ namespace Configurator
                 ProcessAnalystPlugin(infoServ, checkBoxes, "Не удалось десериализовать объект настроек", "Не удалось сериализовать объект настроек");
             }
 
-            if (MetaInfoDescriptions.GetInstance().Analysts.Count == 0)
+            if (PluginManager.Instance.AvailableAnalystPlugins.Count == 0)
             {
                 CbUseAnalystsPlugins.Visibility = Visibility.Collapsed;
                 LbAnalystList.Visibility = Visibility.Collapsed;
