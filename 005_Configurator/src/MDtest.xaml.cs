@@ -166,7 +166,8 @@ namespace Configurator
         }
         
         /// <summary>
-        /// async void: the caller cannot await it; a controller that cannot be made is logged.
+        /// async void: the caller cannot await it, and any exception other than
+        /// ConfigurationValidationException reaches the dispatcher.
         /// </summary>
         private async void InitializeInputController()
         {
@@ -184,7 +185,7 @@ namespace Configurator
                 _inputController.StartListen();
                 _inputControllerEventsReceiver = new InputControllerEventsReceiver(_inputController, RtViewer);
             }
-            catch (Exception configException)
+            catch (ConfigurationValidationException configException)
             {
                 Logger.LogError(configException.ToString());
             }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
@@ -24,5 +25,10 @@ namespace Gardalor.GUI.InputControllers
             var controllers = new List<IInputController> { new ObjectsMouseInputController(settings.View) };
             return Task.FromResult(controllers);
         }
+    }
+
+    /// <summary>The input controllers' configuration does not hold (the old motion test logs it and goes on without a controller).</summary>
+    public class ConfigurationValidationException : Exception
+    {
     }
 }
