@@ -32,6 +32,7 @@ using System.Windows.Markup;
 using Gardalor.Queues;
 using StreamVideoOptions = Configurator.TabCameras.TabConnection.StreamVideoOptions;
 using OutputSoundTransmiter = Gardalor.GUI.Sound.OutputSoundTransmitter;
+using EventProcessMetaInfo = Configurator.TabAutomation.ExternalSystems.EventProcessorInfo;
 using PerspectiveSettingsEditorViewModel = Configurator.TabCameras.TabAnalyze.Perspective.PerspectiveSettingsEditorViewModel;
 #endregion Using directives
 
@@ -187,7 +188,7 @@ namespace Configurator
             #endregion
             #region Настроим плагины обработки событий
             var evProcCheckBoxes = new List<CheckBox>();
-            foreach (EventProcessMetaInfo ep in MetaInfoDescriptions.GetInstance().EventProcessorsMetaInfo.Values)
+            foreach (EventProcessMetaInfo ep in new Configurator.TabAutomation.ExternalSystems.EventProcessorsProvider().GetEventProcessors())
             {
                 var itemLayout = new ListBoxItem
                                     {
@@ -196,7 +197,7 @@ namespace Configurator
 
                 var item = new StackPanel {Orientation = Orientation.Horizontal};
 
-                var chbPlugin = new CheckBox {Margin = new Thickness(4), Tag = ep, Content = ep.DisplayedEventProcessorName };
+                var chbPlugin = new CheckBox {Margin = new Thickness(4), Tag = ep, Content = ep.DisplayName };
                 evProcCheckBoxes.Add(chbPlugin);
                 chbPlugin.Checked += (sender, evargs) =>
                                         {
@@ -228,7 +229,7 @@ namespace Configurator
                                         };
 
                 Button  btListener = null;
-                if (ep.EventProcessorSettingsEditor)
+                if (ep.ShowProperties)
                 {
                     btListener = new Button { Margin = new Thickness(2, 2, 0, 2) };
                     Image imageListener = new Image
@@ -337,7 +338,7 @@ namespace Configurator
                         
             LbEventProcessorsList.Tag = evProcCheckBoxes;
 
-            if (MetaInfoDescriptions.GetInstance().EventProcessorsMetaInfo.Count == 0)
+            if (PluginManager.Instance.EventProcessors.Count == 0)
             {
                 ExpEventProcessorsSettings.Visibility = Visibility.Collapsed;
             }
@@ -345,7 +346,7 @@ namespace Configurator
             #endregion
 
             // Инициализируем вкладку настроек сценария
-            ScScenarios.Initialize(MetaInfoDescriptions.GetInstance().ServerActionTypes.Values);
+            ScScenarios.Initialize(PluginManager.Instance.ServerActionTypes.Values);
 
             #region Скрыть ненужные настройки для версий Client и ДемоРМ
 

@@ -471,6 +471,21 @@ namespace Configurator
 			}
 		}
 
+		/// <summary>
+		/// Compares the sizes of the tested streams: false while one is still unknown; else notes whether the alternative
+		/// stream is bigger than the main one (the wrong-resolution warning).
+		/// </summary>
+		private bool CheckResolution()
+		{
+			if (_chState.MainStreamWidth == 0 || _chState.AlternativeStreamWidth == 0)
+			{
+				return false;
+			}
+			_chState.IsAltResolutionBiggerThanMain = _chState.AlternativeStreamWidth * _chState.AlternativeStreamHeight
+				> _chState.MainStreamWidth * _chState.MainStreamHeight;
+			return true;
+		}
+
 		// The newer port check's interfaces (TabCameras/NetworkPortsSetup) take the channel; this editor answers for its own.
 		private Action _portsDescriptionsChanged;
 
