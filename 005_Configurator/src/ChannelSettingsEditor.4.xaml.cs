@@ -26,6 +26,8 @@ using GUISDK.Plugins;
 using GUISDK.Helpers;
 using RegionSelector = GUISDK.Plugins.RegionSelector;
 using StreamVideoOptions = Configurator.TabCameras.TabConnection.StreamVideoOptions;
+using ChannelDecodingParams = Gardalor.FrameDecodingOutput;
+using IPushFrameLocationDistributor = Gardalor.DecodingSystem.CpuAsyncFrameDistributor;
 using Localization;
 using Strings = Localization.Strings;
 using Microsoft.Win32;
@@ -54,8 +56,8 @@ namespace Configurator
                     // fed, repeated calls do nothing.
                     if (!SoundDetectorEditor.DistributerInitialized)
                     {
-                        ChannelDecodingParams arg = new ChannelDecodingParams(Guid.NewGuid(), VideoRequiredTypes.Final, 1);
-                        arg.DecodingSettings.AdditionalDecodingInfo = ch.GetAdditionalDecodingInfo();
+                        ChannelDecodingParams arg = new ChannelDecodingParams(Guid.NewGuid(), VideoRequiredTypes.Undefined, 1);
+                        arg.RgbDescr.AdditionalDecodingInfo = ch.GetAdditionalDecodingInfo();
                         // The sound is taken from the channel currently shown in the main preview,
                         // using the sound stream type picked for this editor.
                         IPushFrameLocationDistributor distributerAudio = ConfiguratorMain.FrameDecodingService.CreateCpuAsyncDistributor(_channelMainPreview.CurChannel, _soundStreamType, arg);

@@ -11,6 +11,7 @@ using Configurator.TabCameras.NetworkPortsSetup;
 using Configurator.TabCameras.NetworkPortsSetup.Model;
 using Localization;
 using Strings = Localization.Strings;
+using VideoViewer = Gardalor.GUI.RtViewer;
 using System;
 using System.Collections;
 using System.Collections.Generic;

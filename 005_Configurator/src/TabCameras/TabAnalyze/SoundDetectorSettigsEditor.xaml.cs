@@ -142,6 +142,25 @@ namespace Configurator.TabCameras.TabAnalyze
             _asyncDistributor = null;
         }
 
+        /// <summary>Whether a distributor feeds the meter (the older camera editor hands its own in).</summary>
+        public bool DistributerInitialized => _asyncDistributor != null;
+
+        /// <summary>Feeds the meter from the given distributor instead of its own (the older camera editor's).</summary>
+        public void SetAsyncDistributor(IAsyncDistributor asyncDistributor)
+        {
+            if (asyncDistributor == null)
+                return;
+            StopMeter();
+            _asyncDistributor = asyncDistributor;
+            _asyncDistributor.AddCpuCallback(AsyncDistrOnDecoded);
+        }
+
+        /// <summary>Stops the meter and disposes its distributor.</summary>
+        public void Clear()
+        {
+            StopMeter();
+        }
+
         private void StopMeter()
         {
             _asyncDistributor?.DeleteCallback(AsyncDistrOnDecoded);
