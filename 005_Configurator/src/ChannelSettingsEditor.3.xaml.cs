@@ -693,7 +693,7 @@ namespace Configurator
                         DeviceParameters[] params1 = mrInfo.Capabilities.SupportedDeviceParameters;
                         if (params1.Length > 0)
                         {
-                            if (params1[0] !=DeviceParameters.None)
+                            if (params1[0] !=DeviceParameters.Null)
                             {
                                 Dictionary<VideoStreamFormats, DeviceParameters> map;
                                 if (_deviceParametersMap.ContainsKey(StreamTypes.Main))
@@ -709,7 +709,7 @@ namespace Configurator
                                 // format.
                                 map.Add(mrInfo.StreamFormat, params1[0]);
                             }
-                            if (params1.Length > 1 && params1[1] !=DeviceParameters.None)
+                            if (params1.Length > 1 && params1[1] !=DeviceParameters.Null)
                             {
                                 Dictionary<VideoStreamFormats, DeviceParameters> map;
                                 if (_deviceParametersMap.ContainsKey(StreamTypes.Alternative))

@@ -138,7 +138,7 @@ namespace Configurator
                     Array enumValues = typeof(VideoResolutions).GetEnumValues();
                     foreach (object enumValue in enumValues)
                     {
-                        Resolution resolution = DeviceCapsExtractor.ParseResolution(enumValue.ToString());
+                        Resolution resolution = Resolution.FromString(enumValue.ToString());
                         _resolutionsList.Add(resolution);
                     }
                 }
