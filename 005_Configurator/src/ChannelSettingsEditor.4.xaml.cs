@@ -218,7 +218,7 @@ namespace Configurator
                 }
                 // If both flags are set, this check comes first, so ChannelNumIgnored wins and the
                 // channel number ends up as 0.
-                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.DeviceCapability_Demands_Manual_SoftStreaming_Channel) && _chDef.ChannelNum < 1)
+                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerStartChannelFromOne) && _chDef.ChannelNum < 1)
                 {
                     _chDef.ChannelNum = 1;
                     // The channel number is changed on the model behind the binding, so the text

@@ -86,7 +86,7 @@ namespace Configurator
             FrameDecodingService = frameDecodingService;
             InitializeComponent();
 
-            _outputSoundTransmiter = new OutputSoundTransmiter(frameDecodingService, ConfiguratorMain.ChannelsConfigReader.ServerForChannelResolver, ConfiguratorMain.RtChannelsProvider);
+            _outputSoundTransmiter = new OutputSoundTransmiter(frameDecodingService, Gardalor.Config.ConfigProviding.ServerForChannelResolverHolder.ServerForChannelResolver, ConfiguratorMain.RtChannelsProvider);
 
             Diagnoster = new DeviceDiagnoster(this, this, this);
             Diagnoster.ConnectionStatusViewModel.OpenJournal += () => bCamLog_Click(this, null);
