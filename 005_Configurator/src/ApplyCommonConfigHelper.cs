@@ -7,6 +7,8 @@ using Localization;
 using Gardalor.GUI;
 using Gardalor.ClientServer;
 using Gardalor.Config;
+using Gardalor;
+using Strings = Localization.Strings;
 
 namespace Configurator
 {
@@ -65,8 +67,8 @@ namespace Configurator
 			try
 			{
 				var storageCredentials = _configuratorServerInfo.credentials;
-				var advancedConfigProvider = new Configurator.ConfigStorage.AdvancedConfigProvider(storageCredentials.GetStorageServerAddress(),
-					storageCredentials.GetConfigStoragePort(), 60000);
+				var advancedConfigProvider = new Configurator.Common.AdvancedConfigProvider(storageCredentials.GetServerUrl(),
+					storageCredentials.AuthInfo, 60000);
 				advancedConfigProvider.GetTimedServersConnectionsInfo();
 				return false;
 			}
@@ -83,13 +85,13 @@ namespace Configurator
 		{
 			try
 			{
-				bool client = Process.GetProcessesByName(GardalorElementsRunner.ClientBinName).Any();
-				bool standalone = Process.GetProcessesByName(GardalorElementsRunner.ClientStandaloneBinName).Any();
+				bool client = Process.GetProcessesByName(ConfiguratorConstants.Client).Any();
+				bool standalone = Process.GetProcessesByName(ConfiguratorConstants.Standalone).Any();
 				return client || standalone;
 			}
 			catch (Exception e)
 			{
-				e.LogInColor("askodaksdpkpqedksakdpas");
+				LogManager.LogException(e, "askodaksdpkpqedksakdpas");
 				return false;
 			}
 		}

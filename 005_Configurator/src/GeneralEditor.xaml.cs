@@ -151,23 +151,23 @@ namespace Configurator
             // on every Initialize.
             var multicastGroupIntervals = new List<string> { "224.2.2.1-224.2.250.100" };
             _commonConfig.MulticastGroupIntervals = multicastGroupIntervals;
-            var multicastGroupHelper = new MulticastGroupHelper(_commonConfig.MulticastGroupIntervals);
+            var multicastGroupHelper = new TabApplying.MulticastGroupGenerator(_commonConfig.MulticastGroupIntervals);
             foreach (SecChannel channel in _commonConfig.ChannelsConfig.SecChannels.Where(
                 x => x.MulticastEnabled))
             {
                 // A group that passes the helper's check is recorded as taken. Any other group is
                 // replaced by a free one. If the helper finds no free group, the channel keeps its
                 // old group and the duplicate check later reports it.
-                if (multicastGroupHelper.CheckMulticastGroup(channel.MulticastGroup))
+                if (multicastGroupHelper.IsFreeInnerAddress(channel.MulticastGroup))
                 {
-                    multicastGroupHelper.AddMulticastGroup(channel.MulticastGroup);
+                    multicastGroupHelper.RemoveSelectedAddress(channel.MulticastGroup);
                 }
                 else
                 {
                     // Only GetFreeMulticastGroup sets this value. It is used only when that call
                     // returns true.
                     string group = string.Empty;
-                    if (multicastGroupHelper.GetFreeMulticastGroup(out group))
+                    if (multicastGroupHelper.TryReserveFreeAddress(out group))
                     {
                         channel.MulticastGroup = group;
                     }
@@ -413,7 +413,7 @@ namespace Configurator
                 }
                 catch (Exception ex)
                 {
-                    ExceptionLogger.LogException(ex, "fdllgllfg;;fg");
+                    LogManager.LogException(ex, "fdllgllfg;;fg");
                 }
             }
 
@@ -426,7 +426,7 @@ namespace Configurator
                 ChannelBindings binding = _commonConfig.ChannelsBindings[channelId];
                 SecChannel secChannel = _commonConfig.ChannelsConfig.GetChannel(channelId);
 
-                if (secChannel.Name.IsIncorrectName())
+                if (string.IsNullOrWhiteSpace(secChannel.Name) || !IsValidName(secChannel.Name))
                 {
                     AddError(string.Format(Localization.Strings.Configurator.GeneralEditor.UncorrectChannelName,
                                            secChannel.Name));
@@ -497,8 +497,7 @@ namespace Configurator
                 if (!secChannel.IsDisabled && secChannel.ArchiveEnabled)
                 {
                     if (
-                        (secChannel.ArchiveMode == ChannelArchiveModes.OnMotionDetector ||
-                         secChannel.ArchiveMode == ChannelArchiveModes.BothAlarmAndMD) &&
+                        secChannel.ArchiveMode == ChannelArchiveModes.MdOn &&
                         (!secChannel.IsMotionDetectorEnabled && (!secChannel.SoundDetectorEnable || !secChannel.IsSoundOn)))
                     {
                         AddWarning(string.Format(
@@ -1170,7 +1169,7 @@ namespace Configurator
             return settings.Alerts[0].PCUsingDeprecatedSettings;
         }
 
-        private void bApplyConfig_Click(object sender, RoutedEventArgs e)
+        private async void bApplyConfig_Click(object sender, RoutedEventArgs e)
         {
             // ApplyConfig calls this handler directly and skips the disabled button, so the error
             // count has to be checked again here.
@@ -1191,10 +1190,10 @@ namespace Configurator
                 AncestorHelper.FindAncestor<ConfiguratorMain>(
                     this);
 
-            var applyCommonConfigLogic = new ApplyCommonConfigLogic(mainWnd, _configuratorServerInfo, _commonConfig);
+            var applyCommonConfigLogic = new TabApplying.ApplyCommonConfigLogic(_configuratorServerInfo, _commonConfig, new Common.UserInteractiveService());
             // The local copy and help are updated only on success, but the apply time label below
             // is refreshed either way.
-            if (applyCommonConfigLogic.StartApplying())
+            if (await applyCommonConfigLogic.StartApplyingAsync())
             {
                 // Обновим его копию
                 var edit = AncestorHelper.FindAncestor<CommonConfigEditor>(this);
@@ -1214,8 +1213,8 @@ namespace Configurator
         /// </summary>
         private void bCheckServers_Click(object sender, RoutedEventArgs e)
         {
-            var checkServersForm = new CheckServersStatesForm();
-            checkServersForm.StartChecking(_commonConfig);
+            var title = Localization.Strings.Configurator.CheckServersStatesForm.WindowTitle;
+            var checkServersForm = new Gardalor.GUI.DialogWindow(this, title, new TabServers.CheckServersStates { DataContext = new TabServers.CheckServersStatesVm(title, _commonConfig) }) { IsCancelButtonVisible = false };
             checkServersForm.ShowDialog();
         }
 

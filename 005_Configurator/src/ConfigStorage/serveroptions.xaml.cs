@@ -935,7 +935,7 @@ namespace Configurator.ConfigStorage
             // The revision ids are taken before the save so that a change afterwards shows the
             // server has synced.
             var singleServerConfigId = _connectedConfigProvider.GetSingleServerCommonConfigInfo().RevId;
-            var multiServerBackupConfigId = _connectedConfigProvider.GetMultiServerBackupCommonConfigInfo().BackupRevid;
+            var multiServerBackupConfigId = _connectedConfigProvider.GetStorageConfigInfo().RevId;
 
             AdvancedConfigProvider unbindingServerProvider = new AdvancedConfigProvider(unbindingServer.GetServerUrl(), _configuratorServerInfo.credentials.GetAuthInfo(),
                 60000);
@@ -969,7 +969,7 @@ namespace Configurator.ConfigStorage
                 try
                 {
                     var unbindingServerConfigId = unbindingServerProvider.GetSingleServerCommonConfigInfo().RevId;
-                    var unbindingServerBackupConfigId = unbindingServerProvider.GetMultiServerBackupCommonConfigInfo().BackupRevid;
+                    var unbindingServerBackupConfigId = unbindingServerProvider.GetStorageConfigInfo().RevId;
                     // Both ids have to change before the wait ends early; if they never change,
                     // the loop just runs out after 5 tries and detaching goes ahead.
                     if (unbindingServerConfigId != singleServerConfigId &&

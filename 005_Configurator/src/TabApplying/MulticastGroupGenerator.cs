@@ -32,6 +32,13 @@ namespace Configurator.TabApplying
             return TryParse(address, out value) && _intervals.Any(i => value >= i.Item1 && value <= i.Item2);
         }
 
+        /// <summary>Whether the address lies in one of the ranges and is still free.</summary>
+        public bool IsFreeInnerAddress(string address)
+        {
+            uint value;
+            return IsInnerAddress(address) && TryParse(address, out value) && !_taken.Contains(value);
+        }
+
         /// <summary>Takes the address out of the free ones.</summary>
         public void RemoveSelectedAddress(string address)
         {

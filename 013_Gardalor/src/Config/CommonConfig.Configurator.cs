@@ -55,6 +55,12 @@ namespace Gardalor.Config
             return Users.FirstOrDefault(u => u.Id == userId);
         }
 
+        /// <summary>The name of the server of this id; null when the configuration has none.</summary>
+        public string GetServerName(Guid serverId)
+        {
+            return GetServer(serverId)?.Name;
+        }
+
         /// <summary>The user of the login's name whose password hash is the login's; null when none.</summary>
         public User FindUserByAuthInfo(AuthInfo authInfo)
         {
@@ -265,6 +271,12 @@ namespace Gardalor.Config
 
     public partial class SecChannel
     {
+        /// <summary>A device type is chosen and the camera has an address (the older editors' check of a channel).</summary>
+        public bool IsConfigured
+        {
+            get { return DevTypeId != Guid.Empty && !string.IsNullOrEmpty(AddressPoint); }
+        }
+
         /// <summary>The multicast group (address) that the channel's streams are sent to when MulticastEnabled.</summary>
         public string MulticastGroup { get; set; }
 
