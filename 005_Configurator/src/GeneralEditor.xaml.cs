@@ -1,3 +1,4 @@
+extern alias Tracker002;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -792,11 +793,11 @@ namespace Configurator
                                         // result is expected to be null, which leaves
                                         // isUsingPeopleCounting false.
                                         currSecChannel.AnalystsSettings.TryGetValue(module, out bytes);
-                                        var trackerSettings = (Gardalor.Analysis.TrackerNS.ChannelSettings)SerializationHelper.TryDeserialize(bytes);
+                                        var trackerSettings = (Tracker002::ChannelSettings)SerializationHelper.TryDeserialize(bytes);
                                         // Only the first alert decides whether people counting is
                                         // in use. Any other alerts are ignored.
                                         if (trackerSettings != null && trackerSettings.Alerts != null && trackerSettings.Alerts.Count != 0
-                                            && trackerSettings.Alerts[0].PCMethod != PeopleCountingMethod.None)
+                                            && trackerSettings.Alerts[0].PCMethod != Tracker002::PeopleCountingMethod.None)
                                         {
                                             isUsingPeopleCounting = true;
                                         }
@@ -1161,7 +1162,7 @@ namespace Configurator
                 return false;
             }
 
-            var settings = (ChannelSettings)SerializationHelper.TryDeserialize(bytes);
+            var settings = (Tracker002::ChannelSettings)SerializationHelper.TryDeserialize(bytes);
             if (settings == null || settings.Alerts == null || settings.Alerts.Count == 0)
                 return false;
 

@@ -46,7 +46,10 @@ public enum PeopleCountingMethod
     SinglePeopleInChannel,
 
     /// <summary>The crossings are told apart by entry and exit signs.</summary>
-    EntryAndExitSigns
+    EntryAndExitSigns,
+
+    /// <summary>No people counting (the configurator's check of a tracker's alert).</summary>
+    None
 }
 
 /// <summary>Which way across the counting line is entering: the line's first direction, or the other one.</summary>
@@ -65,6 +68,9 @@ public class AlertSettings
     public AlertType Type;
 
     public PeopleCountingMethod PCMethod;
+
+    /// <summary>The alert still holds the people counter's deprecated settings (the configurator warns before applying).</summary>
+    public bool PCUsingDeprecatedSettings;
 
     /// <summary>The counting line's two ends, in fractions of the frame.</summary>
     public List<System.Windows.Point> Points = new List<System.Windows.Point>();
