@@ -638,7 +638,7 @@ namespace Configurator
             // 14-я проверка - Перепроверим лицензионные ограничения напоследок
             foreach (SecServer server in _commonConfig.Servers)
             {
-                foreach (string errorMessage in LicenseCheckHelper.GetLicErrorsForServer(server.LicParams,
+                foreach (string errorMessage in TabApplying.LicenseErrorChecker.GetLicErrorsForServer(server.LicParams,
                     _commonConfig, server.Id))
                 {
                     AddError(errorMessage);

@@ -156,19 +156,27 @@ namespace Configurator.TabApplying
         {
             foreach (var server in _config.Servers)
             {
-                var used = LicenseCheckHelper.GetUsedLicParams(_config, server.Id);
-                if (used.MaxCameras > server.LicParams.MaxCameras)
-                    AddError(string.Format("{0}: {1}", server.Name, Strings.Configurator.GeneralEditor.ChannelsCountLimit));
-                foreach (var module in Modules)
-                {
-                    var allowed = module.Item1(server.LicParams);
-                    var inUse = module.Item1(used);
-                    if (inUse > allowed)
-                        AddError(string.Format("{0}: {1}", server.Name, string.Format(module.Item2(), allowed, inUse)));
-                }
+                foreach (var error in GetLicErrorsForServer(server.LicParams, _config, server.Id))
+                    AddError(error);
             }
             // Channels without a server must fit the licences that the servers have left.
             _autoBinder.CheckUnbindedChannels();
+        }
+
+        /// <summary>The limits of the server's licence that its channels pass (the older apply page asks them server by server).</summary>
+        public static IEnumerable<string> GetLicErrorsForServer(LicParams licParams, CommonConfig config, Guid serverId)
+        {
+            var serverName = config.GetServerName(serverId);
+            var used = LicenseCheckHelper.GetUsedLicParams(config, serverId);
+            if (used.MaxCameras > licParams.MaxCameras)
+                yield return string.Format("{0}: {1}", serverName, Strings.Configurator.GeneralEditor.ChannelsCountLimit);
+            foreach (var module in Modules)
+            {
+                var allowed = module.Item1(licParams);
+                var inUse = module.Item1(used);
+                if (inUse > allowed)
+                    yield return string.Format("{0}: {1}", serverName, string.Format(module.Item2(), allowed, inUse));
+            }
         }
 
         private string ServerName(Guid serverId)
