@@ -20,12 +20,13 @@ namespace Configurator
     {
         private const int CheckIntervalMs = 1000;
         private const int FreezeLimitMs = 5000;
+        private static readonly object Sync = new object();
         private static Thread _thread;
 
         public static void Start(FreezesMonitorStartType startType)
         {
             var dispatcher = Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher;
-            lock (typeof(FreezesMonitor))
+            lock (Sync)
             {
                 if (_thread != null)
                     return;
@@ -45,8 +46,11 @@ namespace Configurator
                 if (!answered.Wait(FreezeLimitMs))
                 {
                     logger.LogInfo($"{startType}: the UI thread has not answered for {FreezeLimitMs} ms");
-                    answered.Wait();
-                    logger.LogInfo($"{startType}: the UI thread answered again after {watch.ElapsedMilliseconds} ms");
+                    while (!answered.Wait(FreezeLimitMs) && !dispatcher.HasShutdownStarted)
+                    {
+                    }
+                    if (answered.IsSet)
+                        logger.LogInfo($"{startType}: the UI thread answered again after {watch.ElapsedMilliseconds} ms");
                 }
                 Thread.Sleep(CheckIntervalMs);
             }
