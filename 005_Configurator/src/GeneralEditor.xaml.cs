@@ -356,8 +356,8 @@ namespace Configurator
 
                     // This indexer lookup on DeviceTypes is inside the try, so an error from it
                     // for one channel is logged instead of ending the whole check.
-                    if ((PluginManager.Instance.DeviceTypes[channel.DevTypeId].Capabilities & CapabilitiesType.Axis
-                        ) == CapabilitiesType.Axis)
+                    if ((PluginManager.Instance.DeviceTypes[channel.DevTypeId].Capabilities & Gardalor.IpDevices.Registration.DevType_Capabilities.SupportsAlternativeVideoStream
+                        ) == Gardalor.IpDevices.Registration.DevType_Capabilities.SupportsAlternativeVideoStream)
                     {
                         if (!channel.UseAlternativeStream)
                         {
