@@ -181,6 +181,12 @@ namespace Gardalor.GUI
     public class RtViewerSettings
     {
         public ChannelDisplayModes DisplayMode { get; set; } = ChannelDisplayModes.BestFit;
+
+        /// <summary>The motion's rectangles are drawn whatever the play parameters say.</summary>
+        public bool IsForceDrawMotionRects { get; set; }
+
+        /// <summary>The viewer offers its context menu (the PTZ commands of a PTZ channel).</summary>
+        public bool UseContextMenu { get; set; }
     }
 
     /// <summary>What a viewer has shown so far.</summary>
@@ -261,7 +267,7 @@ namespace Gardalor.GUI
     /// video provider that the program handed the params (VideoViewerInitParamsDependencyInjector), and the sound of
     /// that stream when the params have it and the state applied turned the sound player on.
     /// </summary>
-    public class RtViewer : UserControl, IPluginRtViewer
+    public partial class RtViewer : UserControl, IPluginRtViewer
     {
         private readonly Grid _overlay = new Grid();
         private VideoViewerInitParams _initParams;
