@@ -23,7 +23,11 @@ using Gardalor.RealTimeFrameProviding;
 using Configurator.Diagnostic.StatisticCollector;
 using GUISDK;
 using GUISDK.Plugins;
+using GUISDK.Helpers;
 using RegionSelector = GUISDK.Plugins.RegionSelector;
+using StreamVideoOptions = Configurator.TabCameras.TabConnection.StreamVideoOptions;
+using ChannelDecodingParams = Gardalor.FrameDecodingOutput;
+using IPushFrameLocationDistributor = Gardalor.DecodingSystem.CpuAsyncFrameDistributor;
 using Localization;
 using Strings = Localization.Strings;
 using Microsoft.Win32;
@@ -52,8 +56,8 @@ namespace Configurator
                     // fed, repeated calls do nothing.
                     if (!SoundDetectorEditor.DistributerInitialized)
                     {
-                        ChannelDecodingParams arg = new ChannelDecodingParams(Guid.NewGuid(), VideoRequiredTypes.Final, 1);
-                        arg.DecodingSettings.AdditionalDecodingInfo = ch.GetAdditionalDecodingInfo();
+                        ChannelDecodingParams arg = new ChannelDecodingParams(Guid.NewGuid(), VideoRequiredTypes.Undefined, 1);
+                        arg.RgbDescr.AdditionalDecodingInfo = ch.GetAdditionalDecodingInfo();
                         // The sound is taken from the channel currently shown in the main preview,
                         // using the sound stream type picked for this editor.
                         IPushFrameLocationDistributor distributerAudio = ConfiguratorMain.FrameDecodingService.CreateCpuAsyncDistributor(_channelMainPreview.CurChannel, _soundStreamType, arg);
@@ -145,15 +149,15 @@ namespace Configurator
                 // The indexer throws if the GUID is missing from the reference map, so every
                 // selectable model must be registered there.
                 DevType_RegInfo devType_RegInfo = CameraServiceFactory.GetInstance().DevTypeReferences[guid];
-                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerCapability_Is_MultiChannel_Server_DVR))
+                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.DeviceIsDvr))
                 {
                     CbIsMultiChannelServer.Content = Strings.Configurator.ChannelSettingsEditor.IsVideoServerDVR;
                 }
-                else if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerCapability_Is_MultiChannel_Server))
+                else if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.SupportsCamerasAndServers))
                 {
                     CbIsMultiChannelServer.Content = Strings.Configurator.ChannelSettingsEditor.IsVideoServer;
                 }
-                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerCapability_HasInternalArchive))
+                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.SupportsArchive))
                 {
                     _chDef.ArchivePlaybackSpeeds = devType_RegInfo.ArchivePlaybackSpeeds?.ToList();
                     CbIsUseDeviceArchive.Visibility = Visibility.Visible;
@@ -174,7 +178,7 @@ namespace Configurator
                     {
                         CbDeviceArchiveSynchronizationUnchecked(this, new RoutedEventArgs());
                     }
-                    CbIsOnlyRegistratorChannel.Visibility = (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerCapability_Is_MultiChannel_Server_DVR) ? Visibility.Visible : Visibility.Collapsed);
+                    CbIsOnlyRegistratorChannel.Visibility = (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.DeviceIsDvr) ? Visibility.Visible : Visibility.Collapsed);
                     _chDef.DeviceStorageType = devType_RegInfo.StorageType;
                     if (_chDef.DeviceStorageType.HasFlag(DeviceStorageType.DVR))
                     {
@@ -192,8 +196,8 @@ namespace Configurator
                         // anything else aborts the whole model switch.
                         throw new GardalorException("Не указан тип архива устройства, поддерживающего внутренний архив");
                     }
-                    CbSdVideoCorrectionEnabled.Visibility = (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerCapability_StorageVideoCorrectionEnabled) ? Visibility.Visible : Visibility.Collapsed);
-                    CbSdVideoStabilizationEnabled.Visibility = (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ServerCapability_StorageVideoStabilizationEnabled) ? Visibility.Visible : Visibility.Collapsed);
+                    CbSdVideoCorrectionEnabled.Visibility = (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.SupportsSDVideoCorrection) ? Visibility.Visible : Visibility.Collapsed);
+                    CbSdVideoStabilizationEnabled.Visibility = (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.SupportsSDVideoStabilization) ? Visibility.Visible : Visibility.Collapsed);
                     SpDeviceArchiveSettings.Visibility = Visibility.Visible;
                 }
                 else
@@ -226,7 +230,7 @@ namespace Configurator
                     _chDef.ChannelNum = 0;
                     ChannelNumTxt.GetBindingExpression(TextBox.TextProperty)?.UpdateTarget();
                 }
-                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.HasExternalNetworkPorts))
+                if (devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.ExternalNetworkPortsRequired))
                 {
                     BSetupNetworkPorts.Visibility = Visibility.Visible;
                     if (_chDef != null)
@@ -235,7 +239,7 @@ namespace Configurator
                         // channel's stored values override matching keys and keep keys the model
                         // does not describe. Example: defaults {1:80, 2:554} merged with stored
                         // {2:8554, 5:9000} gives {1:80, 2:8554, 5:9000}.
-                        Dictionary<int, ExternalNetworkPortInfo> dictionary = CameraServiceFactory.GetInstance().DevTypeReferences[_chDef.DevTypeId].ExternalNetworkPortDescriptors.ToDictionary((ExternalNetworkPortDescriptor descriptor) => descriptor.PortKey, (ExternalNetworkPortDescriptor descriptor) => new ExternalNetworkPortInfo(descriptor.DefaultValue, disabled: false));
+                        Dictionary<int, ExternalNetworkPortInfo> dictionary = CameraServiceFactory.GetInstance().DevTypeReferences[_chDef.DevTypeId].ExternalNetworkPortDescriptors.ToDictionary((ExternalNetworkPortDescriptor descriptor) => descriptor.PortKey, (ExternalNetworkPortDescriptor descriptor) => new ExternalNetworkPortInfo(descriptor.DefaultValue, isExternallyDefined: false));
                         if (_chDef.ExternalNetworkPorts != null)
                         {
                             foreach (KeyValuePair<int, ExternalNetworkPortInfo> externalNetworkPort in _chDef.ExternalNetworkPorts)
@@ -260,7 +264,7 @@ namespace Configurator
                     // than null.
                     _chDef.ExternalNetworkPorts = new Dictionary<int, ExternalNetworkPortInfo>();
                 }
-                if (!devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.DeviceCapability_Supports_PTZ))
+                if (!devType_RegInfo.Capabilities.HasFlag(DevType_Capabilities.SupportsPtz))
                 {
                     ChbIsPtz.IsEnabled = false;
                     _chDef.IsPTZ = false;
@@ -271,7 +275,7 @@ namespace Configurator
                     ChbIsPtz.IsEnabled = true;
                 }
                 DevType_Capabilities capabilities = devType_RegInfo.Capabilities;
-                if (capabilities.HasFlag(DevType_Capabilities.ServerCapability_Is_MultiChannel_Server))
+                if (capabilities.HasFlag(DevType_Capabilities.SupportsCamerasAndServers))
                 {
                     SpVideoServerSettings.IsEnabled = true;
                 }
@@ -281,7 +285,7 @@ namespace Configurator
                     CbIsMultiChannelServer.IsChecked = false;
                     SpVideoServerSettings.IsEnabled = false;
                 }
-                if (capabilities.HasFlag(DevType_Capabilities.HasPanoramicMode))
+                if (capabilities.HasFlag(DevType_Capabilities.SupportsPanoramicCameras))
                 {
                     SpPanoramicSettings.Visibility = Visibility.Visible;
                     CbPanoramaMode.Items.Clear();
@@ -372,19 +376,19 @@ namespace Configurator
                 // counts as supported if any format offers it.
                 foreach (MediaStream_RegInfo streamInfo in CameraServiceFactory.GetInstance().RtfrReferences[guid].Values)
                 {
-                    if ((streamInfo.Capabilities.SupportedStreamTypes & (ChannelStreamTypes.MainSoundStream | ChannelStreamTypes.AlternativeSoundStream)) != 0)
+                    if ((streamInfo.Capabilities.SupportedStreamTypes & (ChannelStreamTypes.MainSound | ChannelStreamTypes.AlternativeSound)) != 0)
                     {
                         supportsSound = true;
                     }
-                    if ((streamInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.IxStream) != 0)
+                    if ((streamInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.IO) != 0)
                     {
                         supportsIo = true;
                     }
-                    if ((streamInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.VMDStream) != 0)
+                    if ((streamInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.MotionDetection) != 0)
                     {
                         supportsCamMd = true;
                     }
-                    if ((streamInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.SoundStream) != 0)
+                    if ((streamInfo.Capabilities.SupportedStreamTypes & ChannelStreamTypes.OutputSound) != 0)
                     {
                         supportsSoundTransmit = true;
                     }
@@ -428,7 +432,7 @@ namespace Configurator
                     foreach (KeyValuePair<VideoStreamFormats, MediaStream_RegInfo> streamFormat in CameraServiceFactory.GetInstance().RtfrReferences[guid])
                     {
                         ChannelStreamTypes supportedStreamTypes = streamFormat.Value.Capabilities.SupportedStreamTypes;
-                        if ((supportedStreamTypes & ChannelStreamTypes.MainStream) != 0)
+                        if ((supportedStreamTypes & ChannelStreamTypes.MainVideo) != 0)
                         {
                             _streamMainFormatsList.Add(streamFormat.Key);
                             if (!observableCollection.Contains(streamFormat.Key))
@@ -436,7 +440,7 @@ namespace Configurator
                                 observableCollection.Add(streamFormat.Key);
                             }
                         }
-                        if ((supportedStreamTypes & ChannelStreamTypes.AlternativeStream) != 0)
+                        if ((supportedStreamTypes & ChannelStreamTypes.AlternativeVideo) != 0)
                         {
                             _streamAltFormatsList.Add(streamFormat.Key);
                             if (!observableCollection.Contains(streamFormat.Key))
@@ -460,11 +464,11 @@ namespace Configurator
                     }
                     if (_chDef.OnvifSettings.DeviceCaps.Mpeg4Configuration != null)
                     {
-                        _streamMainFormatsList.Add(VideoStreamFormats.MPEG4);
-                        _streamAltFormatsList.Add(VideoStreamFormats.MPEG4);
+                        _streamMainFormatsList.Add(VideoStreamFormats.MPEG4_Part2);
+                        _streamAltFormatsList.Add(VideoStreamFormats.MPEG4_Part2);
                     }
                 }
-                WpStreamTypeSettings.IsEnabled = capabilities.HasFlag(DevType_Capabilities.ServerCapability_AltStream);
+                WpStreamTypeSettings.IsEnabled = capabilities.HasFlag(DevType_Capabilities.SupportsAlternativeVideoStream);
                 if (!WpStreamTypeSettings.IsEnabled)
                 {
                     ChbUseAltStream.IsChecked = false;
@@ -529,7 +533,7 @@ namespace Configurator
                     // first format offered.
                     _chDef.AlternativeStreamSettings.StreamFormat = ((_streamAltFormatsList.Count > 0) ? _streamAltFormatsList[0] : VideoStreamFormats.NotSelected);
                 }
-                if (capabilities.HasFlag(DevType_Capabilities.SupportsSprayer))
+                if (capabilities.HasFlag(DevType_Capabilities.SupportsWasherAdjusting))
                 {
                     if (_chDef.WasherParameters == null)
                     {
@@ -549,14 +553,14 @@ namespace Configurator
                     _mainStreamOptions = null;
                 }
                 _mainStreamOptions = new StreamVideoOptions();
-                _mainStreamOptions.Initialize(_chDef, isMainOption: true, _resolutionsList, CbDevBrandName.SelectedValue as string);
+                _mainStreamOptions.Initialize(new ChannelConnectionSettings(_chDef), isMainStream: true, _resolutionsList, CbDevBrandName.SelectedValue as string);
                 if (_altStreamOptions != null)
                 {
                     _altStreamOptions.DataContext = null;
                     _altStreamOptions = null;
                 }
                 _altStreamOptions = new StreamVideoOptions();
-                _altStreamOptions.Initialize(_chDef, isMainOption: false, _resolutionsList, CbDevBrandName.SelectedValue as string);
+                _altStreamOptions.Initialize(new ChannelConnectionSettings(_chDef), isMainStream: false, _resolutionsList, CbDevBrandName.SelectedValue as string);
                 try
                 {
                     // The selection handler is called directly when the value is unchanged,
@@ -589,22 +593,22 @@ namespace Configurator
             // edit.
             BChangeCameraSettings.Visibility = ((_deviceParametersMap.Count > 0) ? Visibility.Visible : Visibility.Collapsed);
             ResetStatisticHolder();
-            ClearPreview(clearPorts: true);
+            ClearPreview(true);
             if (_chDef != null && _chDef.IsConfigured)
             {
                 // The indexer lookup needs the stored stream format to be present for the model;
                 // the selection logic above makes sure it is.
                 NetworkConnectionTypes connectionType = CameraServiceFactory.GetInstance().RtfrReferences[_chDef.DevTypeId][_chDef.MainStreamSettings.StreamFormat].ConnectionType;
-                TbMainConType.Text = connectionType.GetConnectionDescription();
+                TbMainConType.Text = connectionType.GetLocalizedDescription();
                 if (_chDef.UseAlternativeStream)
                 {
                     connectionType = CameraServiceFactory.GetInstance().RtfrReferences[_chDef.DevTypeId][_chDef.AlternativeStreamSettings.StreamFormat].ConnectionType;
-                    TbAltConType.Text = connectionType.GetConnectionDescription();
+                    TbAltConType.Text = connectionType.GetLocalizedDescription();
                 }
             }
             ShowStreamRotationWarningIfNecessary();
             _allowShowImportantTooltips = allowShowTooltips;
-            ShowImportantTooltips(force: true);
+            ShowImportantTooltips(true);
         }
 
         private void bSetupMdObjMinSize_Click(object sender, RoutedEventArgs e)

@@ -11,6 +11,7 @@ using Configurator.TabCameras.NetworkPortsSetup;
 using Configurator.TabCameras.NetworkPortsSetup.Model;
 using Localization;
 using Strings = Localization.Strings;
+using VideoViewer = Gardalor.GUI.RtViewer;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -216,7 +217,7 @@ namespace Configurator
                     case VideoStreamFormats.MJPEG:
                         currentStreamFormatEncoderResolutionsMap = _chDef.OnvifSettings.DeviceCaps.MjpegConfiguration.VideoEncoderResolutionsMap;
                         break;
-                    case VideoStreamFormats.MPEG4:
+                    case VideoStreamFormats.MPEG4_Part2:
                         currentStreamFormatEncoderResolutionsMap = _chDef.OnvifSettings.DeviceCaps.Mpeg4Configuration.VideoEncoderResolutionsMap;
                         break;
                 }
@@ -267,11 +268,11 @@ namespace Configurator
             var streamOptions = isMainStream ? _mainStreamOptions : _altStreamOptions;
 
             //Если выбранный формат потока не null
-            if (streamSettings.StreamFormat != VideoStreamFormats.EmptyFormat)
+            if (streamSettings.StreamFormat != VideoStreamFormats.NotSelected)
             {
                 // This indexer has no fallback: a device type or format missing from the registry
                 // throws here.
-                MediaStream_RegInfo mediaStreamInfo = RFRegistry.Instance.RtfrReferences[_chDef.DevTypeId][streamSettings.StreamFormat];
+                MediaStream_RegInfo mediaStreamInfo = CameraServiceFactory.GetInstance().RtfrReferences[_chDef.DevTypeId][streamSettings.StreamFormat];
 
                 ResetStatisticHolder();
                 ClearPreview(false);
@@ -432,7 +433,7 @@ namespace Configurator
             // selection throws here.
             var model = (ComboBoxItem)CbDevModelNames.SelectedItem;
             var devTypeId = (Guid)model.Tag;
-            var devInfo = RFRegistry.Instance.DevTypes[devTypeId];
+            var devInfo = CameraServiceFactory.GetInstance().DevTypes[devTypeId];
             var editor = new CameraSettingsEditor(_resolutionsList, _deviceParametersMap, (devInfo.Capabilities & DriverCapabilities.SetRuntimeConfigSupported) != 0)
             {
                 StreamTypes = CbStreamTypes.ItemsSource as ObservableCollection<string>,
@@ -453,7 +454,7 @@ namespace Configurator
                 {
                     try
                     {
-                        if (!RFRegistry.Instance.DevTypes[devTypeId].SetDeviceParameters(_chDef.ExtractConnectionParameters(), editor.Result))
+                        if (!CameraServiceFactory.GetInstance().DevTypes[devTypeId].SetDeviceParameters(_chDef.ExtractConnectionParameters(), editor.Result))
                         {
                             // A false result is turned into an exception so that failures and
                             // thrown errors share one reporting path.
@@ -677,12 +678,12 @@ namespace Configurator
             {
                 var brandName = (string) e.AddedItems[0];
                 // This throws if the brand is not in the registry map.
-                List<Guid> modelNamesToBrand = RFRegistry.Instance.ModelNamesToBrandNames[brandName];
+                List<Guid> modelNamesToBrand = CameraServiceFactory.GetDeviceStructure().ModelsByManufacturer[brandName];
                 var itemsList = new List<ComboBoxItem>(modelNamesToBrand.Count);
                 itemsList.AddRange(
                     modelNamesToBrand.Select(modelId => new ComboBoxItem
                     {
-                        Content = RFRegistry.Instance.ModelIdToModelName[modelId],
+                        Content = CameraServiceFactory.GetDeviceStructure().ModelNames[modelId],
                         Tag = modelId
                     }));
                 // Model names are sorted ordinally, so the order is case-sensitive and does not

@@ -31,6 +31,9 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Markup;
 using Gardalor.Queues;
 using StreamVideoOptions = Configurator.TabCameras.TabConnection.StreamVideoOptions;
+using OutputSoundTransmiter = Gardalor.GUI.Sound.OutputSoundTransmitter;
+using EventProcessMetaInfo = Configurator.TabAutomation.ExternalSystems.EventProcessorInfo;
+using PerspectiveSettingsEditorViewModel = Configurator.TabCameras.TabAnalyze.Perspective.PerspectiveSettingsEditorViewModel;
 #endregion Using directives
 
 
@@ -70,7 +73,7 @@ namespace Configurator
         /// </summary>
         private readonly List<BalloonTip> _tips = new List<BalloonTip>();
 
-        private readonly string _cameraConnectionHelpPath = Path.Combine(HelpTools.LanguagesRoot, $"Languages\\{Localization.LocalizationManager.Instance.CurrentLanguage.Name}\\CamConnectionHelp.rtf");
+        private readonly string _cameraConnectionHelpPath = Path.Combine(ConfiguratorVersions.GetCurrentExeDir(), $"Languages\\{Localization.LocalizationManager.Instance.CurrentLanguage.Name}\\CamConnectionHelp.rtf");
         #endregion Поля
         #region Конструктор
         public ChannelSettingsEditor(FrameDecodingService frameDecodingService)
@@ -86,7 +89,7 @@ namespace Configurator
             _outputSoundTransmiter = new OutputSoundTransmiter(frameDecodingService, ConfiguratorMain.ChannelsConfigReader.ServerForChannelResolver, ConfiguratorMain.RtChannelsProvider);
 
             Diagnoster = new DeviceDiagnoster(this, this, this);
-            Diagnoster.ConnectionStatusViewModel.OpenJournalButtonClick += () => bCamLog_Click(this, null);
+            Diagnoster.ConnectionStatusViewModel.OpenJournal += () => bCamLog_Click(this, null);
             PerspectiveEditor.DataContext = new PerspectiveSettingsEditorViewModel(frameDecodingService);
 
             var vmStatus = Diagnoster.ConnectionStatusViewModel;
@@ -115,7 +118,7 @@ namespace Configurator
 
             #region Проинициализируем список производители
             // Загрузим список производителей поддерживаемых устройств
-            var devBrandNames = new List<string>(MetaInfoDescriptions.GetInstance().DevBrandNames.Keys);
+            var devBrandNames = new List<string>(CameraServiceFactory.GetDeviceStructure().ModelsByManufacturer.Keys);
 
             devBrandNames.Sort(new BrandNameComparer());
 
@@ -164,7 +167,7 @@ namespace Configurator
             CbUseAnalystsPlugins.Tag = checkBoxes;
             chbUseAltStream_Unchecked(null, null);
 
-            foreach (var analyst in MetaInfoDescriptions.GetInstance().Analysts.Values) 
+            foreach (var analyst in PluginManager.Instance.AvailableAnalystPlugins.Values) 
             {
                 if (!MetaInfoDescriptions.GetInstance().AllAnalystsMetaInfo.ContainsKey(analyst.PluginType.GUID))
                 {
@@ -177,7 +180,7 @@ namespace Configurator
                 ProcessAnalystPlugin(infoServ, checkBoxes, "Не удалось десериализовать объект настроек", "Не удалось сериализовать объект настроек");
             }
 
-            if (MetaInfoDescriptions.GetInstance().Analysts.Count == 0)
+            if (PluginManager.Instance.AvailableAnalystPlugins.Count == 0)
             {
                 CbUseAnalystsPlugins.Visibility = Visibility.Collapsed;
                 LbAnalystList.Visibility = Visibility.Collapsed;
@@ -185,7 +188,7 @@ namespace Configurator
             #endregion
             #region Настроим плагины обработки событий
             var evProcCheckBoxes = new List<CheckBox>();
-            foreach (EventProcessMetaInfo ep in MetaInfoDescriptions.GetInstance().EventProcessorsMetaInfo.Values)
+            foreach (EventProcessMetaInfo ep in new Configurator.TabAutomation.ExternalSystems.EventProcessorsProvider().GetEventProcessors())
             {
                 var itemLayout = new ListBoxItem
                                     {
@@ -194,7 +197,7 @@ namespace Configurator
 
                 var item = new StackPanel {Orientation = Orientation.Horizontal};
 
-                var chbPlugin = new CheckBox {Margin = new Thickness(4), Tag = ep, Content = ep.DisplayedEventProcessorName };
+                var chbPlugin = new CheckBox {Margin = new Thickness(4), Tag = ep, Content = ep.DisplayName };
                 evProcCheckBoxes.Add(chbPlugin);
                 chbPlugin.Checked += (sender, evargs) =>
                                         {
@@ -226,7 +229,7 @@ namespace Configurator
                                         };
 
                 Button  btListener = null;
-                if (ep.EventProcessorSettingsEditor)
+                if (ep.ShowProperties)
                 {
                     btListener = new Button { Margin = new Thickness(2, 2, 0, 2) };
                     Image imageListener = new Image
@@ -335,7 +338,7 @@ namespace Configurator
                         
             LbEventProcessorsList.Tag = evProcCheckBoxes;
 
-            if (MetaInfoDescriptions.GetInstance().EventProcessorsMetaInfo.Count == 0)
+            if (PluginManager.Instance.EventProcessors.Count == 0)
             {
                 ExpEventProcessorsSettings.Visibility = Visibility.Collapsed;
             }
@@ -343,7 +346,7 @@ namespace Configurator
             #endregion
 
             // Инициализируем вкладку настроек сценария
-            ScScenarios.Initialize(MetaInfoDescriptions.GetInstance().ServerActionTypes.Values);
+            ScScenarios.Initialize(PluginManager.Instance.ServerActionTypes.Values);
 
             #region Скрыть ненужные настройки для версий Client и ДемоРМ
 
