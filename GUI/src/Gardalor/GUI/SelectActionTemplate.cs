@@ -45,5 +45,11 @@ namespace Gardalor.GUI
             get { return _content.Content as FrameworkElement; }
             set { _content.Content = value; }
         }
+
+        /// <summary>Takes the content out (so that it can be shown elsewhere after the dialog).</summary>
+        public void ClearContent()
+        {
+            _content.Content = null;
+        }
     }
 }
