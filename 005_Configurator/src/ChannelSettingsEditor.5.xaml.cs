@@ -12,6 +12,7 @@ using Configurator.TabCameras.NetworkPortsSetup.Model;
 using Localization;
 using Strings = Localization.Strings;
 using VideoViewer = Gardalor.GUI.RtViewer;
+using CameraSettingsEditor = Configurator.TabCameras.TabConnection.CameraSettingsEditor;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -434,7 +435,7 @@ namespace Configurator
             var model = (ComboBoxItem)CbDevModelNames.SelectedItem;
             var devTypeId = (Guid)model.Tag;
             var devInfo = CameraServiceFactory.GetInstance().DevTypes[devTypeId];
-            var editor = new CameraSettingsEditor(_resolutionsList, _deviceParametersMap, (devInfo.Capabilities & DriverCapabilities.SetRuntimeConfigSupported) != 0)
+            var editor = new CameraSettingsEditor(_resolutionsList, _deviceParametersMap, (devInfo.Capabilities & DevType_Capabilities.DeviceParametersFormatIndependent) != 0)
             {
                 StreamTypes = CbStreamTypes.ItemsSource as ObservableCollection<string>,
             };
