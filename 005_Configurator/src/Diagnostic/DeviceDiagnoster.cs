@@ -42,6 +42,15 @@ namespace Configurator.Diagnostic
         /// </summary>
         private volatile bool _terminated = true;
 
+        /// <summary>
+        /// The older camera editor's diagnoster: one for the channels it shows in turn. Its port checker factory and
+        /// descriptions provider answer for the editor's current channel, so the channel handed on here is an empty one.
+        /// </summary>
+        public DeviceDiagnoster(IPingSenderFactory pingerFactory, INetworkPortAvailabilityCheckerFactory networkPortAvailabilityCheckerFactory, INetworkPortsDescriptionsProvider descriptionsProvider)
+            : this(pingerFactory, networkPortAvailabilityCheckerFactory, descriptionsProvider, new ChannelConnectionSettings(new Gardalor.Config.SecChannel()))
+        {
+        }
+
         public DeviceDiagnoster(IPingSenderFactory pingerFactory, INetworkPortAvailabilityCheckerFactory networkPortAvailabilityCheckerFactory, INetworkPortsDescriptionsProvider descriptionsProvider, ChannelConnectionSettings channelConnectionSettings)
         {
             if (pingerFactory == null)
