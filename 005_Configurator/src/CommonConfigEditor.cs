@@ -15,7 +15,7 @@ namespace Configurator
     /// editor of the chosen stage below, each editor made on the given configuration when its stage is chosen. The
     /// older plans editor (Plans/PlansEditor) is left out of the build, so the plans stage shows no editor.
     /// </summary>
-    public class CommonConfigEditor : UserControl, IDisposable
+    public class CommonConfigEditor : UserControl, IDisposable, ICloseableContent
     {
         private readonly FrameDecodingService _frameDecodingService;
         private readonly DisabledFeaturesInfo _disabledFeaturesInfo;
@@ -116,6 +116,9 @@ namespace Configurator
                     break;
             }
         }
+
+        /// <summary>The shell's window closes unless the chosen stage's editor refuses.</summary>
+        public bool CanBeClosed => (_stageContent.Content as ICloseableContent)?.CanBeClosed ?? true;
 
         public void Dispose()
         {
