@@ -148,6 +148,8 @@ namespace Configurator
             var issueRaiser = new Gardalor.GUI.SelfDiagnostics.IssueRaiser();
             _selfDiagnostics.SubscribeToIssueUpdateChanged(issueRaiser);
             IssueHasBeenDetected += issueRaiser.RaiseIssue;
+            _authHistoryController.LoadServersHistory();
+            _authHistoryController.InitializeEncryption();
 
             RtChannelsProvider = rtChannelsProvider;
             DisabledFeaturesInfo = disabledFeaturesInfo;
