@@ -20,6 +20,8 @@ using Configurator.Diagnostic.StatisticCollector;
 using GUISDK.Helpers;
 using Localization;
 using Strings = Localization.Strings;
+using SettingsHost = Configurator.TabCameras.TabAnalyze.SettingsHost;
+using AppBuilderSdk;
 
 namespace Configurator
 {
@@ -179,21 +181,20 @@ namespace Configurator
                     string hostUrlString;
 
                     if (_configuratorServerInfo == null || (srv != null && srv.Id != _configuratorServerInfo.ServerId))
-                        hostUrlString = _cmnConf.GetServerUrlByChannelId(_chDef.Id);
+                        hostUrlString = srv?.GetServerUrl();
                     else
-                        hostUrlString = TemporaryApi.GetUniversalAccessPointFromStrings(_configuratorServerInfo.credentials.UrlIp,
-                                                                                        _configuratorServerInfo.credentials.UrlPath);
+                        hostUrlString = _configuratorServerInfo.credentials.GetServerUrl();
 
                     if (_configuratorServerInfo != null)
                         ai = _configuratorServerInfo.credentials.ToAuthInfo();
                     
-                    var chanInfo = new HostChannelInfo(new SecChannelDescription(_chDef),          // ChannelSecDescript
-                                                       new SecObjectDescription(_cmnConf.ChannelsConfig.RootSecObject));  // ChannelsHubSecDescript
+                    var chanInfo = new HostChannelInfo(_chDef,          // ChannelSecDescript
+                                                       _cmnConf.ChannelsConfig.RootSecObject);  // ChannelsHubSecDescript
                     var settingsHost = new SettingsHost(hostUrlString, ai, // for editor
                                                         anPluinDef.PluginType.GUID,
-                                                        chanInfo);
-                    var chout = new DecodingChannelParams(settingsHost.Id, Gardalor.VideoRequiredTypes.all, 1);
-                    chout.DecoderSpecificParams.AdditionalDecodingInfo = _chDef.GetAdditionalDecodingInfo();
+                                                        chanInfo, _cmnConf);
+                    var chout = new Gardalor.FrameDecodingOutput(settingsHost.Id, Gardalor.VideoRequiredTypes.all, 1);
+                    chout.RgbDescr.AdditionalDecodingInfo = _chDef.GetAdditionalDecodingInfo();
                     var frameProccessingSvc = ConfiguratorMain.FrameDecodingService;
                     using (var distributor = frameProccessingSvc.CreateCpuAsyncDistributor(CurChannel, streamType, chout))
                     {
@@ -349,7 +350,7 @@ namespace Configurator
 
         private void SetAnalyzeSettingsVisibility()
         {
-            if (!MelneDorEditionCapabilities.IsSupportAnalyze(_configuratorServerInfo.MelneDorEdition))
+            if (!LtvGorizontEditionCapabilities.IsSupportAnalyze(_configuratorServerInfo.MelneDorEdition))
             {
                 WpFaceDetector.Visibility = Visibility.Collapsed;
                 WpFaceDetectorSettings.Visibility = Visibility.Collapsed;

@@ -169,13 +169,13 @@ namespace Configurator
 
             foreach (var analyst in PluginManager.Instance.AvailableAnalystPlugins.Values) 
             {
-                if (!MetaInfoDescriptions.GetInstance().AllAnalystsMetaInfo.ContainsKey(analyst.PluginType.GUID))
+                if (!PluginManager.Instance.AvailableClientPlugins.ContainsKey(analyst.PluginType.GUID))
                 {
                     ProcessAnalystPlugin(analyst, checkBoxes, "Не удалось десериализовать объект настроек", "Не удалось сериализовать объект настроек");
                 }
             }
             // Добавляем инфобослуживания отдельно так как у них нет возможности получать настройки по тому же пути что и для обычных плагинов
-            foreach (var infoServ in MetaInfoDescriptions.GetInstance().AllAnalystsMetaInfo.Values)
+            foreach (var infoServ in PluginManager.Instance.AvailableClientPlugins.Values)
             {
                 ProcessAnalystPlugin(infoServ, checkBoxes, "Не удалось десериализовать объект настроек", "Не удалось сериализовать объект настроек");
             }

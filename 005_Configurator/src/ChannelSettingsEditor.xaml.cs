@@ -159,7 +159,7 @@ namespace Configurator
 		/// </summary>
 		internal Popup PopupUnsupportedCameraHelp;
 		private Label LDevBrandName;
-		private ComboBox CbDevBrandName;
+		private EditableComboBox CbDevBrandName;
 		private StackPanel SpVideoServerSettings;
 		private CheckBox CbIsMultiChannelServer;
 		private TextBox ChannelNumTxt;
@@ -176,7 +176,7 @@ namespace Configurator
 		private StackPanel SpAreaNum;
 		private TextBox TbAreaNum;
 		private Label LDevModelNames;
-		private ComboBox CbDevModelNames;
+		private EditableComboBox CbDevModelNames;
 		private CheckBox ChbIsSoundOn;
 		private AnimatedImage AiSoundWave;
 		private CheckBox ChbIsSoundTransmitOn;

@@ -14,6 +14,9 @@ namespace Gardalor
         Image = 2,
 
         /// <summary>One picture at a time as RGB24 (the analysis plug-ins' settings).</summary>
-        OneRgb24 = 4
+        OneRgb24 = 4,
+
+        /// <summary>Every picture above (the older camera editor's settings host for the analysis plug-ins).</summary>
+        all = RawImageData | Image | OneRgb24
     }
 }

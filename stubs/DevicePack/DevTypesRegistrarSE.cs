@@ -45,4 +45,17 @@ namespace Gardalor.IpDevices.Registration
             public static readonly Guid UidLast = new Guid("5d3c1a70-2b8e-4f61-9c0a-7e14d2b83f13");
         }
     }
+
+    /// <summary>The ids of single device types that the camera editors name (this stand-in's fixed GUIDs).</summary>
+    public static class DevTypeInfo
+    {
+        /// <summary>The RTSP camera whose media port the device's own check does not report.</summary>
+        public static readonly Guid K_VEXLA_RTSP_CAM = new Guid("5d3c1a70-2b8e-4f61-9c0a-7e14d2b83f14");
+    }
+
+    /// <summary>The device pack's information on a camera model: whether its maker verified it with the program.</summary>
+    public class CamInfo
+    {
+        public bool IsVerified { get; set; }
+    }
 }

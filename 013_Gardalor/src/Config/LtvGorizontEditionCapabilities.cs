@@ -61,6 +61,12 @@ namespace Gardalor.Config
             return true;
         }
 
+        /// <summary>The server runs the analysts (the software edition; the recorder, licensed as the free edition, does not).</summary>
+        public static bool IsSupportAnalyze(LtvGorizontEdition edition)
+        {
+            return edition != LtvGorizontEdition.Nvr;
+        }
+
         /// <summary>The server sets the machine's network adapters (the NVR only).</summary>
         public static bool IsSupportNetworkInterfaces(LtvGorizontEdition edition)
         {

@@ -20,9 +20,22 @@ namespace Gardalor.Config
         public string AlternativeStreamResolutionToken { get; set; }
     }
 
+    /// <summary>How the server connects to a channel's camera (the older camera editor's first choice is Fast).</summary>
+    public enum ChannelConnectionType
+    {
+        /// <summary>The device's own connection.</summary>
+        Default = 0,
+        Fast = 1
+    }
+
     /// <summary>The settings of a channel's camera that the configurator's camera editors set.</summary>
     public partial class SecChannel
     {
+        public ChannelConnectionType ConnectionType { get; set; }
+
+        /// <summary>The main and alternative streams are taken from the camera apart, even where it could send them together.</summary>
+        public bool ForceSplitStreams { get; set; }
+
         private Dictionary<int, ExternalNetworkPortInfo> _externalNetworkPorts = new Dictionary<int, ExternalNetworkPortInfo>();
 
         /// <summary>The camera's address as typed (host, host:port or a URL).</summary>

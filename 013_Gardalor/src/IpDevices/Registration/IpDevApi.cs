@@ -162,6 +162,12 @@ namespace Gardalor.IpDevices.Registration
         /// Устройство поддерживает домофон.
         /// </summary>
         SupportsDoorphone = 0x00100000,
+
+        /// <summary>The device's own archive can be synchronized into the server's archive (the editor turns it on for a newly chosen model).</summary>
+        DeviceArchivingSynchronization_Supported = 0x00200000,
+
+        /// <summary>The device takes no channel number (the editor sets it to 0).</summary>
+        ServerCapability_ChannelNumIgnored = 0x00400000,
     }
 
 	/// <summary>

@@ -73,7 +73,7 @@ namespace Configurator.TabCameras.TabAnalyze.Perspective
             _rtViewer.Dispose();
         }
 
-        private void StopVideo()
+        internal void StopVideo()
         {
             _rtViewer?.ClearViewer();
             _rtViewer?.Dispose();
@@ -95,6 +95,9 @@ namespace Configurator.TabCameras.TabAnalyze.Perspective
                 return;
 
             _vm = vm;
+            // The older camera editor's view model holds no channel: it sets Settings and calls StartVideo(SecChannel).
+            if (_vm.PerspectiveInitialiseSettings == null)
+                return;
 
             // Lines are placed before the video starts, using the canvas size known at this
             // moment.
@@ -147,6 +150,24 @@ namespace Configurator.TabCameras.TabAnalyze.Perspective
             // first at the same z-index.
             InitializeHeightLine(_firstHeightLine);
             InitializeHeightLine(_secondHeightLine);
+        }
+
+        /// <summary>The settings that the lines show and the drags write (the older camera editor sets them per channel).</summary>
+        public PerspectiveInitialiseSettings Settings
+        {
+            get { return _settings; }
+            set { OnSettingsChanged(value); }
+        }
+
+        /// <summary>
+        /// The older camera editor's form: one editor for the channels it shows in turn; the viewer's reader as
+        /// its MdZoneEditor takes it.
+        /// </summary>
+        internal void StartVideo(SecChannel channel)
+        {
+            _vm = new PerspectiveSettingsEditorViewModel(_vm?.FrameDecodingService, string.Empty, new ChannelAnalyticsSettings(channel),
+                TabPlans.PlansEditorForHeatmapKostyl.ChannelsConfigReader, channel.PerspectiveSettings);
+            StartVideo();
         }
 
         private void StartVideo()
@@ -320,6 +341,12 @@ namespace Configurator.TabCameras.TabAnalyze.Perspective
             ChannelAnalyticsSettings = channelAnalyticsSettings;
             ChannelsConfigReader = channelsConfigReader;
             PerspectiveInitialiseSettings = settings;
+        }
+
+        /// <summary>The older camera editor's form: the channel and its settings come later (StartVideo(SecChannel), Settings).</summary>
+        public PerspectiveSettingsEditorViewModel(IFrameDecodingService frameDecodingService)
+            : this(frameDecodingService, string.Empty, null, null, null)
+        {
         }
 
         public IFrameDecodingService FrameDecodingService { get; }
