@@ -8,19 +8,11 @@ namespace AppBuilderSdk
 {
     public static class AppBuilderApi
     {
-        private static readonly object Sync = new object();
         private static IUserCredentials _credentials;
-
-        /// <summary>The login given last (null before the first Initialize).</summary>
-        public static IUserCredentials Credentials
-        {
-            get { lock (Sync) return _credentials; }
-        }
 
         public static void Initialize(IUserCredentials credentials)
         {
-            lock (Sync)
-                _credentials = credentials;
+            _credentials = credentials;
         }
     }
 }
