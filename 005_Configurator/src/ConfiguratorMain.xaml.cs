@@ -16,6 +16,7 @@ using Configurator.ConfigStorage;
 using Configurator.LicenseInstall;
 using Microsoft.Win32;
 using System;
+using System.Threading.Tasks;
 using System.ComponentModel;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -36,7 +37,7 @@ namespace Configurator
     /// <summary>
     /// Interaction logic for ConfiguratorMain.xaml
     /// </summary>
-    public partial class ConfiguratorMain : Window, IWpfWindow, IMcLoggable
+    public partial class ConfiguratorMain : Window, IWpfWindow, IMcLoggable, IConfiguratorSwitch
     {
         public static string InitialPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
         internal static FrameDecodingService FrameDecodingService { get; private set; }
@@ -280,6 +281,18 @@ namespace Configurator
             }
             return result;
         }
+
+        /// <summary>The newer windows' way back to the start (IConfiguratorSwitch): the older shell connects again with the login.</summary>
+        public Task ReConnectAsync(IUserCredentials credentials, bool needLogin)
+        {
+            TryRestart((Credentials)credentials);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>The login history, and the login over it with the self-diagnostics, that the newer windows take.</summary>
+        internal AuthHistoryController AuthHistoryController => _authHistoryController;
+
+        internal AuthenticationService CreateAuthenticationService() => new AuthenticationService(_authHistoryController, _selfDiagnostics);
 
         public void TryRestart(Credentials credentials)
         {

@@ -13,6 +13,7 @@ using Gardalor.Config;
 using Gardalor.GUI;
 using Configurator.ConfigStorage;
 using AdvancedConfigProvider = Configurator.Common.AdvancedConfigProvider;
+using BindSystemWindow = Configurator.TabServers.ListServers.BindSystemWindow;
 using Strings = Localization.Strings;
 using GUISDK.Controls;
 using GUISDK.Themes;
@@ -181,7 +182,9 @@ namespace Configurator
 			if (!successCheck)
 				return;
 
-			new BindSystemWindow(_connectedConfigProvider, _configuratorServerInfo.credentials, false)
+			var shell = ConfiguratorMain.GetConfiguratorMain;
+			new BindSystemWindow(_connectedConfigProvider, false, _commonConfig, shell.AuthHistoryController, shell.CreateAuthenticationService(),
+				new Common.UserInteractiveService(), new Common.WaitDialogWithoutAction(), _configuratorServerInfo, shell)
 			{
 				Owner = GUIcommon.FindActiveWindow()
 			}.ShowDialog();

@@ -10,6 +10,7 @@ using Gardalor.Archiving;
 using Gardalor.Config;
 using Gardalor.RealTimeFrameProviding;
 using Localization.Strings.Configurator;
+using ScenarioControl = Localization.Strings.Configurator.ScenarioControl;
 using Xunit;
 
 namespace Backend.Tests.Configurator005auto
