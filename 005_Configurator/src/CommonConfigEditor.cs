@@ -12,8 +12,7 @@ namespace Configurator
 {
     /// <summary>
     /// The older shell's page (ConfiguratorMain's content): the stages bar on top, the help band under it and the
-    /// editor of the chosen stage below, each editor made on the given configuration when its stage is chosen. The
-    /// older plans editor (Plans/PlansEditor) is left out of the build, so the plans stage shows no editor.
+    /// editor of the chosen stage below, each editor made on the given configuration when its stage is chosen.
     /// </summary>
     public class CommonConfigEditor : UserControl, IDisposable, ICloseableContent
     {
@@ -103,6 +102,11 @@ namespace Configurator
                     var usersEditor = new UsersListEditor();
                     usersEditor.Reinitialize(new ObservableCollection<UserGroup>(_commonConfig.UserGroups), _commonConfig);
                     _stageContent.Content = usersEditor;
+                    break;
+                case ConfigStages.Plans:
+                    var plansEditor = new Plans.PlansEditor();
+                    plansEditor.Initialize(_configuratorServerInfo, _commonConfig);
+                    _stageContent.Content = plansEditor;
                     break;
                 case ConfigStages.Views:
                     var mapsEditor = new MapsConfigEditor();

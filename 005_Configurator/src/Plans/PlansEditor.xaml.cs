@@ -15,15 +15,19 @@ using Gardalor;
 using Gardalor.Config;
 using Gardalor.GUI;
 using Configurator.Plans;
+using Configurator.TabPlans;
 using Strings = Localization.Strings;
 using MessageBoxImage = System.Windows.MessageBoxImage;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 using Image = System.Windows.Controls.Image;
+using McMessageBox = GUISDK.Controls.McMessageBox;
+using McMessageBoxButton = GUISDK.Controls.McMessageBoxButton;
+using MessageBoxType = GUISDK.Controls.MessageBoxType;
 
 namespace Configurator.Plans
 {
-    public partial class PlansEditor : UserControl
+    public partial class PlansEditor : UserControl, IPlansImageEditorHost
     {
         private CommonConfig _commonConfig;
         private AuthInfo _currentUserAuthInfo;
@@ -40,7 +44,7 @@ namespace Configurator.Plans
         private readonly List<PlanTreeViewItem> _planTreeViewItems = new List<PlanTreeViewItem>();
         private readonly List<ChannelTreeViewItem> _channelTreeViewItems = new List<ChannelTreeViewItem>();
         private bool _treeItemContextMenuSelectingNew = true;
-        private ConfiguratorServerInfo _connectedServerInfo = new ConfiguratorServerInfo(Guid.Empty, UserManager.GetDefaultStandard());
+        private ConfiguratorServerInfo _connectedServerInfo = new ConfiguratorServerInfo(Guid.Empty, new Credentials());
         public static RoutedCommand AddNewPlanCommand = new RoutedCommand();
         public static RoutedCommand SavePlanCommand = new RoutedCommand();
         public static RoutedCommand RenamePlanCommand = new RoutedCommand();
@@ -160,7 +164,6 @@ namespace Configurator.Plans
                 {
                     // The canvas state is stored before the existing camera is removed, so the
                     // replacement can be undone.
-                    PlansImageEditor.MemorizeCanvas(false);
 
                     var toRemove = new List<UIElement>();
                     var children = PlansImageEditor.DrawingCanvas.Children.OfType<CameraContentControl>();
@@ -396,7 +399,8 @@ namespace Configurator.Plans
             // override it.
             _commonConfig.Plans[0].Name = "   " + Strings.Configurator.PlansEditor.RootPlan + "    ";
             FillChannelsTreeView();
-            PlansImageEditor.Initialize(connectedServerInfo, _commonConfig, this);
+            PlansImageEditor.Initialize(_commonConfig.FindUserByAuthInfo(_currentUserAuthInfo), _commonConfig, this, PlansEditorForHeatmapKostyl.DecodedVideoProviderCreator,
+                PlansEditorForHeatmapKostyl.ChannelsConfigReader, PlansEditorForHeatmapKostyl.RtChannelsProvider, PlansEditorForHeatmapKostyl.PluginClientTool);
             PlansTree_Build_New();
             // Count above 1 means at least one real plan exists besides the root. A coordinate
             // link needs two real plans, which is why that button needs Count above 2.
@@ -488,10 +492,12 @@ namespace Configurator.Plans
             return false;
         }
 
+        bool IPlansImageEditorHost.IsAllowedThisChannel(SecChannel secChannel, User curUser) => IsAllowedThisChannel(secChannel, _currentUserAuthInfo);
+
         public bool IsAllowedThisChannel(SecChannel secChannel, AuthInfo curUser)
         {
             var allGroups = _commonConfig.ChannelsBindings;
-            var currentUser = _commonConfig.TryGetStandartAuthenticatedUserOrActiveDirectoryUserWithoutAuthentication(curUser);
+            var currentUser = _commonConfig.FindUserByAuthInfo(curUser);
             // A channel is allowed unless the user's group is forbidden both live and in the
             // archive. Being forbidden in only one of the two still leaves the channel visible.
             if (!allGroups[secChannel.Id].ForbiddenGroupsRT.Contains(currentUser.Group) ||
@@ -701,7 +707,7 @@ namespace Configurator.Plans
                             if (_commonConfig.Plans.Count < 3)
                             {
                                 PlansImageEditor.AddCoordLinkButton.IsEnabled = false;
-                                PlansImageEditor.PointerButton.IsChecked = true;
+                                PlansImageEditor.IsLinksAddingChecked = false;
                             }
                         }
                     }
@@ -716,7 +722,6 @@ namespace Configurator.Plans
             if (_commonConfig.Plans.Count > 1 && _curTreeItemNew != 0)
             {
                 PlansImageEditor.Close();
-                PlansImageEditor.CancelEraseRect();
                 PlansImageEditor.CancelSecondCoordLink();
                 var panel = (StackPanel)_planTreeViewItems[GetTreeViewItemById_New(_commonConfig.Plans[_currentPlanNumber].Id)].Header;
                 var name = "";
@@ -732,9 +737,9 @@ namespace Configurator.Plans
                 if (_currentPlanNumber != 0)
                 {
                     PlansImageEditor.CanvasInitialState();
-                    PlansConfigProcessor.SavePlan(_commonConfig.Plans[_currentPlanNumber], PlansImageEditor.DrawingCanvas, 
+                    PlansConfigProcessor.SavePlan(_commonConfig.Plans[_currentPlanNumber], PlansImageEditor.NeedToSavePlan ? PlansImageEditor.CurrentPlanImage : null, 
                                                   Convert.ToDouble(PlansImageEditor.PlanHeight), 
-                                                  Convert.ToDouble(PlansImageEditor.PlanWidth), name, !PlansImageEditor.NeedToSavePlan, 100);
+                                                  Convert.ToDouble(PlansImageEditor.PlanWidth), name);
                 }
             }
         }
@@ -814,7 +819,6 @@ namespace Configurator.Plans
                 SelectTreeItemByPlansId_New(path.Id);
             }
 
-            PlansImageEditor.Canvas1_Resize();
             PlansImageEditor.LoadMode = false;
         }
 
@@ -1132,7 +1136,6 @@ namespace Configurator.Plans
             if (PlansTreeView.SelectedValue != null && !_loading && !PlansImageEditor.LoadMode)
             {
 
-                PlansImageEditor.RelScale = 1;
                 // The outgoing plan is saved only when the canvas has been laid out with a
                 // non-zero size. Saving an unmeasured canvas would store zero dimensions.
                 if (PlansImageEditor.DrawingCanvas.ActualHeight > 0 && PlansImageEditor.DrawingCanvas.ActualWidth > 0)
@@ -1231,7 +1234,7 @@ namespace Configurator.Plans
                     }
                     catch (COMException exception)
                     {
-                        exception.DisplayError("Ошибка во время перетаскивания планов в дереве");
+                        McMessageBox.Show(this, exception.Message, "Ошибка во время перетаскивания планов в дереве", McMessageBoxButton.OK, MessageBoxType.Error);
                     }
                 }
             }
@@ -1393,7 +1396,7 @@ namespace Configurator.Plans
             string? name = null;
             Guid channelId = Guid.Empty;
             int inputNumber = 1;
-            if (SensorOrRelayToCameraBinderHelper.ShowAdjustingDialog(this, _chConf, ElementTypeToAdjust.Sensor, ref name, ref channelId, ref inputNumber))
+            if (SensorOrRelayToCameraBinderHelper.ShowAdjustingDialog(this, _chConf, TabPlans.ElementTypeToAdjust.Sensor, ref name, ref channelId, ref inputNumber))
             {
                 if (!_commonConfig.Plans[_currentPlanNumber].Sensors.Any(x => x.ChannelId == channelId && x.InputNumber == inputNumber) ||
                     McMessageBox.Show(this, Strings.Configurator.PlansEditor.SensorAlreadyAddedText, Strings.Configurator.PlansEditor.SensorAlreadyAddedCaption, McMessageBoxButton.YesNo, MessageBoxType.Warning) == MessageBoxResult.Yes)
@@ -1410,7 +1413,7 @@ namespace Configurator.Plans
             string? name = null;
             Guid channelId = Guid.Empty;
             int outputNumber = 1;
-            if (SensorOrRelayToCameraBinderHelper.ShowAdjustingDialog(this, _chConf, ElementTypeToAdjust.Relay, ref name, ref channelId, ref outputNumber))
+            if (SensorOrRelayToCameraBinderHelper.ShowAdjustingDialog(this, _chConf, TabPlans.ElementTypeToAdjust.Relay, ref name, ref channelId, ref outputNumber))
             {
                 if (!_commonConfig.Plans[_currentPlanNumber].Relays.Any(x => x.ChannelId == channelId && x.OutputNumber == outputNumber) ||
                     McMessageBox.Show(this, Strings.Configurator.PlansEditor.SensorAlreadyAddedText, Strings.Configurator.PlansEditor.SensorAlreadyAddedCaption, McMessageBoxButton.YesNo, MessageBoxType.Warning) == MessageBoxResult.Yes)

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using Gardalor.GUI;
+using PlansImageEditor = Configurator.TabPlans.PlansImageEditor;
 
 namespace Configurator.Plans
 {

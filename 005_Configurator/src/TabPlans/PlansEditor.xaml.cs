@@ -20,7 +20,7 @@ using Strings = Localization.Strings;
 
 namespace Configurator.TabPlans
 {
-    public partial class PlansEditor
+    public partial class PlansEditor : IPlansImageEditorHost
     {
         CommonConfig _commonConfig;
         ChannelsConfig _chConf;

@@ -47,6 +47,8 @@ namespace Configurator.TabPlans
         private bool _coordPlanWasChoosed;
         public bool CameraDrag;
         public bool LoadMode;
+        /// <summary>The plan's image goes with the older plans editor's next save (Plans/PlansEditor; its size window sets it).</summary>
+        public bool NeedToSavePlan;
         private bool _secondCoordLinkFlag;
         private bool _stillSecondCoordLink;
         private ChannelsConfig _chConf;
@@ -79,7 +81,7 @@ namespace Configurator.TabPlans
         private readonly ChannelPopup _popupChannel = new ChannelPopup();
         private readonly DispatcherTimer _popupTimer = new DispatcherTimer();
         private bool _newCoordLink;
-        private PlansEditor _plansEditor;
+        private IPlansImageEditorHost _plansEditor;
         private double _popupInitHorOffset;
         private double _popupInitVerOffset;
         private bool _popupShow;
@@ -268,7 +270,7 @@ namespace Configurator.TabPlans
         }
 
         //инициализация
-        public void Initialize(User authorizedUser, CommonConfig config, PlansEditor plansSettings, Gardalor.GUI.DecodedVideo.IDecodedVideoProviderCreator decodedVideoProviderCreator, IChannelsConfigReader channelsConfigReader, IRtChannelsProvider rtChannelsProvider, IPluginClientToolSet pluginClientTool)
+        public void Initialize(User authorizedUser, CommonConfig config, IPlansImageEditorHost plansSettings, Gardalor.GUI.DecodedVideo.IDecodedVideoProviderCreator decodedVideoProviderCreator, IChannelsConfigReader channelsConfigReader, IRtChannelsProvider rtChannelsProvider, IPluginClientToolSet pluginClientTool)
         {
             _rtChannelsProvider = rtChannelsProvider;
             _channelsConfigReader = channelsConfigReader;
@@ -1019,7 +1021,7 @@ namespace Configurator.TabPlans
         /// <summary>
         /// Удаление выделенного в настоящий момент элемента
         /// </summary>
-        private void DeleteElement(object element)
+        internal void DeleteElement(object element = null)
         {
             // Works on _currentUnderlinedObject; the argument is not read.
             if (_currentUnderlinedObject == null)
@@ -1066,6 +1068,13 @@ namespace Configurator.TabPlans
         }
 
 
+        /// <summary>The older plans editor (Plans/PlansEditor) hands on its key presses: Delete removes the underlined element.</summary>
+        internal void UserControl_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Delete)
+                DeleteElement();
+        }
+
         public void RemoveCamera(Guid channelId)
         {
             // Removes the camera, its editable quadrangle and every live picture of that channel.
@@ -1100,7 +1109,7 @@ namespace Configurator.TabPlans
         /// <summary>
         /// Выделяет объект в превью и запоминает его значение
         /// </summary> 
-        private void UnderlineElement(object sender)
+        internal void UnderlineElement(object sender)
         {
             var contentControl = sender as ContentControl;
             if (contentControl != null)
@@ -1406,7 +1415,7 @@ namespace Configurator.TabPlans
         /// <summary>
         /// Метод создания датчика на плане в его выделенной позиции
         /// </summary>
-        private PlansCameraSensor CreateSensor(string name, Guid channelId, int inputNumber)
+        internal PlansCameraSensor CreateSensor(string name, Guid channelId, int inputNumber)
         {
             // New sensors are placed at the centre of the canvas.
             return _commonConfig.Plans[CurrentPlanNum].CreateSensor(DrawingCanvas.ActualWidth/2,
@@ -1417,7 +1426,7 @@ namespace Configurator.TabPlans
         /// <summary>
         /// Метод создания реле на плане в его выделенной позиции
         /// </summary>
-        private PlansCameraRelay CreateRelay(string name, Guid channelId, int inputNumber)
+        internal PlansCameraRelay CreateRelay(string name, Guid channelId, int inputNumber)
         {
             // New relays are placed at the centre of the canvas.
             return _commonConfig.Plans[CurrentPlanNum].CreateRelay(DrawingCanvas.ActualWidth/2,
@@ -1817,7 +1826,7 @@ namespace Configurator.TabPlans
 
         #endregion
 
-        private CoordLinkControl DrawCoordLink(double abs, double ord, int linkId)
+        internal CoordLinkControl DrawCoordLink(double abs, double ord, int linkId)
         {
             var control = new CoordLinkControl
             {
@@ -1928,7 +1937,7 @@ namespace Configurator.TabPlans
         /// <summary>
         /// Приведение объектов к исходному состоянию, к каждому делается перерасчет TopLeft и прочих параметров
         /// </summary>
-        private void CanvasInitialState()
+        internal void CanvasInitialState()
         {
             ClearObj();
             // Scales positions by default size over current size: a canvas of 1280 shrinking to

@@ -238,7 +238,7 @@ namespace Gardalor.Config
 
     /// <summary>A camera's input or output placed on a plan.</summary>
     [Serializable]
-    public abstract class PlansUserControl : ICloneable
+    public abstract class PlansUserControl : ICloneable, System.ComponentModel.INotifyPropertyChanged
     {
         public int id;
         public double abscissa;
@@ -248,8 +248,25 @@ namespace Gardalor.Config
         public double height;
 
         public Guid PlanId { get; set; }
-        public Guid ChannelId { get; set; }
+        private Guid _channelId;
+
+        /// <summary>The camera it belongs to; a change is told (the older plans editor moves its tree node).</summary>
+        public Guid ChannelId
+        {
+            get { return _channelId; }
+            set
+            {
+                if (_channelId == value)
+                    return;
+                _channelId = value;
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(ChannelId)));
+            }
+        }
+
         public string Name { get; set; }
+
+        [field: NonSerialized]
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         public object Clone()
         {
