@@ -162,11 +162,8 @@ namespace Configurator.Plans
 
                 if (result == MessageBoxResult.Yes)
                 {
-                    // The canvas state is stored before the existing camera is removed, so the
-                    // replacement can be undone.
-
                     var toRemove = new List<UIElement>();
-                    var children = PlansImageEditor.DrawingCanvas.Children.OfType<CameraContentControl>();
+                    var children = PlansImageEditor.DrawingCanvas.Children.OfType<TabPlans.CameraContentControl>();
                     foreach (var cameraContentControl in children)
                     {
                         if (cameraContentControl.PlanElementId == plansCamera.id)
@@ -737,7 +734,7 @@ namespace Configurator.Plans
                 if (_currentPlanNumber != 0)
                 {
                     PlansImageEditor.CanvasInitialState();
-                    PlansConfigProcessor.SavePlan(_commonConfig.Plans[_currentPlanNumber], PlansImageEditor.NeedToSavePlan ? PlansImageEditor.CurrentPlanImage : null, 
+                    PlansConfigProcessor.SavePlan(_commonConfig.Plans[_currentPlanNumber], PlansImageEditor.CurrentPlanImage, 
                                                   Convert.ToDouble(PlansImageEditor.PlanHeight), 
                                                   Convert.ToDouble(PlansImageEditor.PlanWidth), name);
                 }
@@ -915,12 +912,12 @@ namespace Configurator.Plans
             // redraw is not recorded as an edit.
             foreach (var child in drawingCanvas.Children)
             {
-                if (child is CoordLinkControl coordLinkControl)
+                if (child is TabPlans.CoordLinkControl coordLinkControl)
                 {
                     toRemove.Add(coordLinkControl);
                 }
 
-                if (child is CameraContentControl cameraContentControl)
+                if (child is TabPlans.CameraContentControl cameraContentControl)
                 {
                     toRemove.Add(cameraContentControl);
                 }

@@ -47,7 +47,7 @@ namespace Configurator.TabPlans
         private bool _coordPlanWasChoosed;
         public bool CameraDrag;
         public bool LoadMode;
-        /// <summary>The plan's image goes with the older plans editor's next save (Plans/PlansEditor; its size window sets it).</summary>
+        /// <summary>The plan's image was made anew (the older plans editor's size window sets it); the plans' saves take the image always.</summary>
         public bool NeedToSavePlan;
         private bool _secondCoordLinkFlag;
         private bool _stillSecondCoordLink;
