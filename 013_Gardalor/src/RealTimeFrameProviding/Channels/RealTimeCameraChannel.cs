@@ -132,25 +132,29 @@ namespace Gardalor.RealTimeFrameProviding
 
         public void DetachFrameQueue(ChannelStreamTypes streamType, Guid queueId)
         {
+            var toStop = new List<ChannelStreamTypes>();
             lock (_sync)
             {
                 Stream stream;
                 if (_streams.TryGetValue(streamType, out stream) && stream.Queues.Remove(queueId))
-                    StopIfUnused(streamType, stream);
+                    StopIfUnused(streamType, stream, toStop);
             }
+            StopOnCamera(toStop);
         }
 
         /// <summary>Detaches the queue from every stream it is attached to.</summary>
         public void FullDetachFrameQueue(Guid queueId)
         {
+            var toStop = new List<ChannelStreamTypes>();
             lock (_sync)
             {
                 foreach (var pair in _streams)
                 {
                     if (pair.Value.Queues.Remove(queueId))
-                        StopIfUnused(pair.Key, pair.Value);
+                        StopIfUnused(pair.Key, pair.Value, toStop);
                 }
             }
+            StopOnCamera(toStop);
         }
 
         /// <summary>The stream starts when a queue is attached (now, if one is).</summary>
@@ -175,12 +179,14 @@ namespace Gardalor.RealTimeFrameProviding
         /// <summary>The stream never runs on this channel (it stops if it runs).</summary>
         public void DisableStreamType(ChannelStreamTypes streamType)
         {
+            var toStop = new List<ChannelStreamTypes>();
             lock (_sync)
             {
                 Stream stream = GetStream(streamType);
                 stream.Disabled = true;
-                StopStream(streamType, stream);
+                StopStream(streamType, stream, toStop);
             }
+            StopOnCamera(toStop);
         }
 
         /// <summary>Starts the stream now, with or without queues.</summary>
@@ -198,22 +204,26 @@ namespace Gardalor.RealTimeFrameProviding
         /// <summary>Stops the stream that StartReceivingFrames started; the queues stay attached.</summary>
         public void StopReceivingFrames(ChannelStreamTypes streamType)
         {
+            var toStop = new List<ChannelStreamTypes>();
             lock (_sync)
             {
                 Stream stream;
                 if (_streams.TryGetValue(streamType, out stream))
-                    StopStream(streamType, stream);
+                    StopStream(streamType, stream, toStop);
             }
+            StopOnCamera(toStop);
         }
 
         /// <summary>Stops every stream of the channel; the queues stay attached.</summary>
         public void FullStopReceivingFrames()
         {
+            var toStop = new List<ChannelStreamTypes>();
             lock (_sync)
             {
                 foreach (var pair in _streams)
-                    StopStream(pair.Key, pair.Value);
+                    StopStream(pair.Key, pair.Value, toStop);
             }
+            StopOnCamera(toStop);
         }
 
         /// <summary>True when a queue has been attached to the stream for at least the given time.</summary>
@@ -255,21 +265,42 @@ namespace Gardalor.RealTimeFrameProviding
             State.SetStreamState(streamType, StreamState.Active);
         }
 
-        private void StopIfUnused(ChannelStreamTypes streamType, Stream stream)
+        private void StopIfUnused(ChannelStreamTypes streamType, Stream stream, List<ChannelStreamTypes> toStop)
         {
             if (_stopUnusedStreams && stream.Queues.Count == 0 && !stream.Explicit)
-                StopStream(streamType, stream);
+                StopStream(streamType, stream, toStop);
         }
 
-        private void StopStream(ChannelStreamTypes streamType, Stream stream)
+        /// <summary>Marks the stream stopped and notes it in toStop, for StopOnCamera after the lock is let go.</summary>
+        private void StopStream(ChannelStreamTypes streamType, Stream stream, List<ChannelStreamTypes> toStop)
         {
             stream.Explicit = false;
             if (!stream.Running)
                 return;
             stream.Running = false;
             State.SetStreamState(streamType, StreamState.Stopped);
-            if (_cameraService != null)
-                _cameraService.StopStream(streamType);
+            toStop.Add(streamType);
+        }
+
+        /// <summary>
+        /// Stops the noted streams on the camera, outside the lock: the camera's stop waits for its grabber, which may
+        /// be waiting for the lock to hand on a frame. A stream that a queue started again meanwhile is started again.
+        /// </summary>
+        private void StopOnCamera(List<ChannelStreamTypes> toStop)
+        {
+            ICameraServiceProvider cameraService = CameraService;
+            if (cameraService == null)
+                return;
+            foreach (var streamType in toStop)
+            {
+                cameraService.StopStream(streamType);
+                lock (_sync)
+                {
+                    Stream stream;
+                    if (_streams.TryGetValue(streamType, out stream) && stream.Running && _cameraService == cameraService)
+                        cameraService.StartStream(streamType);
+                }
+            }
         }
 
         private void OnNewRawFrame(object sender, NewRawFrameEventArgs e)
@@ -407,17 +438,19 @@ namespace Gardalor.RealTimeFrameProviding
         public void Dispose()
         {
             ICameraServiceProvider cameraService;
+            var toStop = new List<ChannelStreamTypes>();
             lock (_sync)
             {
                 if (_disposed)
                     return;
                 foreach (var pair in _streams)
-                    StopStream(pair.Key, pair.Value);
+                    StopStream(pair.Key, pair.Value, toStop);
                 _disposed = true;
                 _streams.Clear();
                 _eventQueues.Clear();
                 cameraService = _cameraService;
             }
+            StopOnCamera(toStop);
             DisposeEventProcessors();
             CameraService = null;
             EventReceiver = null;
