@@ -91,7 +91,8 @@ namespace Backend.Tests.Plugins15
                 database.Add(1, now.AddMinutes(-10), Guid.NewGuid(), "1");
 
                 var processor = Start(database, factory, events);
-                Waiting.For(() => { lock (events) return events.Count >= 2; });
+                // The pass saves the rows sent after it has raised them all.
+                Waiting.For(() => { lock (events) lock (factory.Files.Saved) return events.Count >= 2 && factory.Files.Saved.Count > 0; });
                 processor.Dispose();
 
                 var first = (OrionRecognizedEvent)events[0];
