@@ -725,7 +725,7 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
         var detector = _motionDetector ?? (_motionDetector = new BlockMotionDetector());
         var motionMap = detector.Detect(image.Width, image.Height, 0, image.Stride, image.Data, image.Timestamp);
         if (analysts.Any(a => a.Analyst.NeedBackground))
-            _background = BlockMotionDetector.UpdateBackground(_background, image);
+            _background = BlockMotionDetector.UpdateBackground(_background, image, motionMap);
         foreach (var running in analysts)
         {
             var analyst = running.Analyst;
@@ -936,14 +936,28 @@ public class BlockMotionDetector : MotionDetector
         return new MotionMap(map, objects);
     }
 
-    /// <summary>A running average of the frames (weight 1/16 for each new one); the first frame starts it.</summary>
-    public static BackgroundImage UpdateBackground(BackgroundImage background, ImageData image)
+    /// <summary>
+    /// The background: the pixels that do not move in the frame (outside the motion map's objects) are the background
+    /// (IsBackground) and go into a running average of the frames (weight 1/16 for each new one); moving ones are not
+    /// learnt. The first frame starts it.
+    /// </summary>
+    public static BackgroundImage UpdateBackground(BackgroundImage background, ImageData image, MotionMap motionMap)
     {
-        if (background == null || background.Background == null || background.Background.Data.Length != image.Data.Length)
-            return new BackgroundImage { Background = ImageData.GetDeepCopy(image) };
+        bool first = background == null || background.Background == null || background.Background.Data.Length != image.Data.Length;
+        if (first)
+            background = new BackgroundImage { Background = ImageData.GetDeepCopy(image), IsBackground = new bool[image.Width * image.Height] };
+        var map = motionMap == null ? null : motionMap.motionObjectMap;
         var data = background.Background.Data;
-        for (int i = 0; i < data.Length; i++)
-            data[i] = (byte)((data[i] * 15 + image.Data[i]) >> 4);
+        for (int y = 0; y < image.Height; y++)
+            for (int x = 0; x < image.Width; x++)
+            {
+                bool still = map == null || map[y * map.GetLength(0) / image.Height, x * map.GetLength(1) / image.Width] == 0;
+                background.IsBackground[y * image.Width + x] = still;
+                if (first || !still)
+                    continue;
+                for (int i = y * image.Stride + x * 3, end = i + 3; i < end; i++)
+                    data[i] = (byte)((data[i] * 15 + image.Data[i]) >> 4);
+            }
         background.Background.Timestamp = image.Timestamp;
         return background;
     }

@@ -10,6 +10,7 @@ using Gardalor.ClientServer;
 using Gardalor.RealTimeFrameProviding;
 using Gardalor.Util;
 using SmokeFireDetectorLogic;
+using Tampering.Common;
 using Xunit;
 
 namespace Backend.Tests.MainServer041
@@ -49,8 +50,7 @@ namespace Backend.Tests.MainServer041
         {
             using (var folder = new ServerFolder())
             {
-                foreach (var file in new[] { "016_SmokeFireDetectorLogic.dll", "051_FireDetectorLogics.dll", "051_FireDetectorLogics.dll.config", "libsfd64.so",
-                             "040_hnmC6TeB8rrQBVXJqCUJVGA0THFb.dll", "Tampering.Common.dll" })
+                foreach (var file in new[] { "016_SmokeFireDetectorLogic.dll", "051_FireDetectorLogics.dll", "051_FireDetectorLogics.dll.config", "libsfd64.so" })
                     folder.AddPlugin(file);
                 Directory.CreateDirectory(Path.Combine(folder.Path, "Plugins", "SmokeFireDetector", "Resources", "SmokeClassifier"));
                 var flames = Path.Combine(folder.Path, "flames");
@@ -60,17 +60,69 @@ namespace Backend.Tests.MainServer041
                 WriteScene(Path.Combine(flames, "3.jpg"), Color.FromArgb(180, 100, 50));
                 var fire = folder.AddChannel(flames, FireAnalyst);
                 fire.AnalystsSettings[FireAnalyst] = SerializationHelper.Serialize(new SmokeFireDetectorSettings { DetectFire = true, FireLogicType = FireLogicType.FastAlarm });
-                var covered = folder.AddChannel("cover", TamperingAnalyst);
                 using (var server = new LicensedServer(folder))
                 {
                     Assert.Equal(new[] { "SmokeFireAnalyst" }, server.Server.Analysts(fire.Id));
-                    Assert.Equal(new[] { "TamperingAnalyst" }, server.Server.Analysts(covered.Id));
                     var watch = Stopwatch.StartNew();
                     while (!server.Server.ArchivedEvents(fire.Id).Contains("FireAlarmEvent") && watch.Elapsed < TimeSpan.FromSeconds(20))
                         Thread.Sleep(200);
                     Assert.Contains("FireAlarmEvent", server.Server.ArchivedEvents(fire.Id));
-                    Assert.True(server.Server.AnalysedFrames(covered.Id) > 0);
                 }
+            }
+        }
+
+        [Fact]
+        public void The_tampering_alert_of_a_covered_lens_reaches_the_archive_of_events_and_a_glare_raises_none()
+        {
+            using (var folder = new ServerFolder())
+            {
+                folder.AddPlugin("040_hnmC6TeB8rrQBVXJqCUJVGA0THFb.dll");
+                folder.AddPlugin("Tampering.Common.dll");
+                var coveredFile = Path.Combine(folder.Path, "covered.jpg");
+                var glareFile = Path.Combine(folder.Path, "glare.jpg");
+                WriteScene(coveredFile, null);
+                WriteScene(glareFile, null);
+                var covered = folder.AddChannel(coveredFile, TamperingAnalyst);
+                covered.AnalystsSettings[TamperingAnalyst] = SerializationHelper.Serialize(new TamperingSettings { Enum = TamperingType.CameraCovered });
+                var glare = folder.AddChannel(glareFile, TamperingAnalyst);
+                using (var server = new LicensedServer(folder))
+                {
+                    Assert.Equal(new[] { "TamperingAnalyst" }, server.Server.Analysts(covered.Id));
+                    Assert.True(WaitFor(() => server.Server.AnalysedFrames(covered.Id) > 0 && server.Server.AnalysedFrames(glare.Id) > 0));
+                    // The analysts look for tampering 15 s after they started (before their first frame), against the background learnt by then.
+                    Thread.Sleep(16000);
+                    Replace(coveredFile, file => WriteFlat(file, Color.FromArgb(12, 12, 12)));
+                    Replace(glareFile, file => WriteScene(file, Color.White));
+                    long glareFrames = server.Server.AnalysedFrames(glare.Id);
+                    Assert.True(WaitFor(() => server.Server.ArchivedEvents(covered.Id).Contains("TamperingAlertEvent")));
+                    Assert.True(WaitFor(() => server.Server.AnalysedFrames(glare.Id) > glareFrames + 30));
+                    Assert.Empty(server.Server.ArchivedEvents(glare.Id));
+                }
+            }
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(30))
+                Thread.Sleep(200);
+            return condition();
+        }
+
+        /// <summary>The camera's picture file changes at once (a frame is never read half written).</summary>
+        private static void Replace(string file, Action<string> write)
+        {
+            write(file + ".new.jpg");
+            File.Replace(file + ".new.jpg", file, null);
+        }
+
+        private static void WriteFlat(string file, Color color)
+        {
+            using (var bitmap = new Bitmap(640, 480, PixelFormat.Format24bppRgb))
+            {
+                using (var graphics = Graphics.FromImage(bitmap))
+                    graphics.Clear(color);
+                bitmap.Save(file, ImageFormat.Jpeg);
             }
         }
 
