@@ -99,18 +99,11 @@ namespace Gardalor.Analysis
 {
     /// <summary>
     /// The perspective of a camera for the analytics: two points of the frame (X, Y) with the height of a person standing
-    /// there (H), all as fractions of the frame.
+    /// there (H), all as fractions of the frame; the channel's analysts get it as their environment's perspective.
     /// </summary>
     [Serializable]
-    public class PerspectiveInitialiseSettings
+    public class PerspectiveInitialiseSettings : BasePerspectiveInitialiseSettings
     {
-        public double X1 { get; set; }
-        public double Y1 { get; set; }
-        public double H1 { get; set; }
-        public double X2 { get; set; }
-        public double Y2 { get; set; }
-        public double H2 { get; set; }
-
         /// <summary>The two points and heights on a canvas of the size.</summary>
         public void GetScreenCoords(Size size, out Point firstPoint, out double firstHeight, out Point secondPoint, out double secondHeight)
         {
@@ -121,7 +114,7 @@ namespace Gardalor.Analysis
         }
 
         /// <summary>Takes the two points and heights drawn on a canvas of the size.</summary>
-        public void SetSettings(Size size, Point firstPoint, double firstHeight, Point secondPoint, double secondHeight)
+        public override void SetSettings(Size size, Point firstPoint, double firstHeight, Point secondPoint, double secondHeight)
         {
             if (size.Width <= 0 || size.Height <= 0)
                 return;

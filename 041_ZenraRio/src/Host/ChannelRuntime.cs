@@ -643,7 +643,11 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
                 _eventReceiver.ReceiveEvent(rawEvent);
             };
             analyst.ReplaceMotionDetector = detector => _motionDetector = detector;
-            var environment = new PluginEnvironment { pluginSettings = GetSettings(analystId) };
+            var environment = new PluginEnvironment
+            {
+                pluginSettings = GetSettings(analystId),
+                channelSettings = new AnalystEnvironment { perspectiveSettings = ChannelConfig().PerspectiveSettings }
+            };
             analyst.Initialize(_channel.Id, _toolSet, environment);
             return new RunningAnalyst(analystId, analyst);
         }
@@ -663,12 +667,18 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
         }
     }
 
+    /// <summary>The channel as the configuration holds it now (the configurator's settings of it).</summary>
+    private SecChannel ChannelConfig()
+    {
+        var full = _channelsConfigReader.FindChannelConfig(_channel.Id);
+        return full == null ? _channel : full.ChDef;
+    }
+
     /// <summary>The analyst's settings: the channel's (SecChannel.AnalystsSettings) and the general ones of the configuration.</summary>
     private PluginSettings GetSettings(Guid analystId)
     {
         var settings = new PluginSettings();
-        var full = _channelsConfigReader.FindChannelConfig(_channel.Id);
-        var chDef = full == null ? _channel : full.ChDef;
+        var chDef = ChannelConfig();
         byte[] bytes;
         if (chDef.AnalystsSettings.TryGetValue(analystId, out bytes))
             settings.channelSpecificSettings = Gardalor.Util.SerializationHelper.TryDeserialize(bytes);

@@ -4,6 +4,7 @@ using System.Windows;
 using Backend.Tests.Analysts14;
 using Backend.Tests.MainServer041;
 using CrowdCounter.Common;
+using Gardalor.Analysis;
 using Gardalor.Util;
 using Xunit;
 
@@ -33,6 +34,27 @@ namespace Backend.Tests.CrowdCounter007
                     Assert.True(HostRun.WaitForEvent(server, channel.Id, "CrowdCountAlertEvent"));
                     Assert.Contains("CrowdCountEvent", server.Server.ArchivedEvents(channel.Id));
                 }
+            }
+        }
+
+        [Fact]
+        public void The_perspective_set_on_the_channel_reaches_the_analyst()
+        {
+            using (var folder = new ServerFolder())
+            {
+                folder.AddPlugin("CrowdCounter.Common.dll");
+                folder.AddPlugin("007_part.dll");
+                var channel = folder.AddChannel(string.Empty, CrowdAnalyst);
+                // Without a perspective the moving square's edges count for a few dozen people; with people a
+                // five-hundredth of the frame high, for hundreds.
+                channel.AnalystsSettings[CrowdAnalyst] = SerializationHelper.Serialize(new CrowdCounterSettings
+                {
+                    DetectionAreas = new List<DetectZoneDef> { new DetectZoneDef { Name = "all", Zone = new Rect(0, 0, 1, 1), CntMed = 200, CntMax = 200 } }
+                });
+                channel.PerspectiveEnable = true;
+                channel.PerspectiveSettings = new PerspectiveInitialiseSettings { X1 = 0.5, Y1 = 0, H1 = 0.002, X2 = 0.5, Y2 = 1, H2 = 0.002 };
+                using (var server = new LicensedServer(folder))
+                    Assert.True(HostRun.WaitForEvent(server, channel.Id, "CrowdCountAlertEvent"));
             }
         }
     }
