@@ -89,7 +89,7 @@ public class ActivityMonitoringAnalyst : VideoAnalyst
 
                 // Обновляем параметры каждой зоны на новые
                 foreach (var tZoneData in _monitoringZone)
-                    tZoneData.InitZone(motionMap.Width, motionMap.Height);
+                    tZoneData.InitZone(motionMap.Width, motionMap.Height, imageData.Timestamp);
             }
         }
 
@@ -218,16 +218,17 @@ public class ActivityMonitoringAnalyst : VideoAnalyst
 
     #region Вспомогательные методы
     /// <summary>
-    /// The order matters: LastMotionTime must be set before GetActivityState, which compares it for
-    /// exact equality with this timestamp.
+    /// The order matters: LastMotionTime must be set before GetActivityState, which measures the time
+    /// without motion from it.
     /// </summary>
     private static void ProcessZone(MonitoringZone zone, MotionMap motionMap, DateTime motionMapTimestamp)
     {
+        var motion = 0.0;
         // если карта движения определена
         if (motionMap != null)
         {
             // проверить, есть ли движение в текущем кадре в данной зоне
-            var motion = IsMovementPresented(motionMap, zone);
+            motion = IsMovementPresented(motionMap, zone);
 
             // если в текущем кадре в зоне было движение
             if (motion > 0)
@@ -235,7 +236,7 @@ public class ActivityMonitoringAnalyst : VideoAnalyst
         }
 
         // вычислить новое состояние. При этом обновляются внутренние состояния зоны.
-        zone.ActivityState = GetActivityState(zone, motionMapTimestamp);
+        zone.ActivityState = GetActivityState(zone, motionMapTimestamp, motion > 0);
     }
 
 
@@ -299,13 +300,15 @@ public class ActivityMonitoringAnalyst : VideoAnalyst
     /// </summary>
     /// <param name="zone">Зона анализа</param>
     /// <param name="currentTime">Время, для которого нужно получить состояние зоны</param>
+    /// <param name="motion">В зоне было движение в текущем кадре</param>
     /// <returns>Состояние зоны</returns>
-    private static Activity GetActivityState(MonitoringZone zone, DateTime currentTime)
+    private static Activity GetActivityState(MonitoringZone zone, DateTime currentTime, bool motion)
     {
-        // Active only if motion was stamped with this exact timestamp. NotActive while the time
-        // since then is under InactiveTime. Otherwise WaitingForInactivity. With InactiveTime of
-        // 10 s, a zone whose last motion was 12 s ago is WaitingForInactivity.
-        return zone.LastMotionTime == currentTime ? Activity.Active
+        // Active only with motion in this frame (the zone's start, the first frame's time, is not
+        // motion). NotActive while the time since the last motion is under InactiveTime. Otherwise
+        // WaitingForInactivity. With InactiveTime of 10 s, a zone whose last motion was 12 s ago is
+        // WaitingForInactivity.
+        return motion ? Activity.Active
             : currentTime - zone.LastMotionTime < zone.InactiveTime ? Activity.NotActive
             : Activity.WaitingForInactivity;
     }

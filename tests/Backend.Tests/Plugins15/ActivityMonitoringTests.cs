@@ -88,6 +88,21 @@ namespace Backend.Tests.Plugins15
         }
 
         [Fact]
+        public void AZoneWithoutMotionCountsItsInactiveTimeFromTheFirstFrame()
+        {
+            var events = new List<Tuple<RawEvent, bool>>();
+            var analyst = CreateAnalyst(LeftHalf(TimeSpan.FromSeconds(10)), events);
+
+            analyst.Process(Frame(T0), Motion(-1, 0), null);
+            analyst.Process(Frame(T0.AddSeconds(9)), Motion(-1, 0), null);
+            Assert.DoesNotContain(events, e => e.Item1 is ActivityMonitoringInactiveEvent || e.Item1 is ActivityMonitoringActiveEvent);
+            Assert.Equal((int)Activity.NotActive, events.Select(e => e.Item1).OfType<ActivityMonitoringReportEvent>().Single().ZoneActivity);
+
+            analyst.Process(Frame(T0.AddSeconds(11)), Motion(-1, 0), null);
+            Assert.True(events.Single(e => e.Item1 is ActivityMonitoringInactiveEvent).Item2);
+        }
+
+        [Fact]
         public void NoMapYetMeansNoEvents()
         {
             var events = new List<Tuple<RawEvent, bool>>();

@@ -25,7 +25,7 @@ namespace ActivityMonitoring.Common
             set { _activityState = value; }
         }
 
-        /// <summary>Time of the last frame with motion in the zone.</summary>
+        /// <summary>Time of the last frame with motion in the zone; until then, the first frame's time (InitZone).</summary>
         public DateTime LastMotionTime
         {
             get { return _lastMotionTime; }
@@ -58,10 +58,15 @@ namespace ActivityMonitoring.Common
             }
         }
 
-        /// <summary>Lays the zone over a motion map of that size (see ZoneBase.InitPixelMap).</summary>
-        public void InitZone(int width, int height)
+        /// <summary>
+        /// Lays the zone over a motion map of that size (see ZoneBase.InitPixelMap), the first time at the first frame's
+        /// time, from which the zone's time without motion counts.
+        /// </summary>
+        public void InitZone(int width, int height, DateTime frameTime)
         {
             InitPixelMap(width, height);
+            if (_lastMotionTime == DateTime.MinValue)
+                _lastMotionTime = frameTime;
         }
 
         /// <summary>A copy with its own grid, for settings that are edited apart from the original.</summary>
