@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
+using Gardalor.GUI.InputControllers;
 using Gardalor.InputControllers;
 using InputControllers.Microdigital.PelcoD;
 using Xunit;
@@ -87,6 +89,27 @@ namespace Backend.Tests.Plugins15
                 Assert.Equal(5, keys[0]);
                 Assert.Equal(5, controller.CameraIndex);
             }
+        }
+
+        /// <summary>A plug-in's service that finds one keyboard.</summary>
+        private sealed class OneKeyboardService : IInputControllerService
+        {
+            public static readonly PelcoDController Found = new PelcoDController(Guid.NewGuid(), new ComPortConfig());
+
+            public Task<IEnumerable<IInputController>> FindDevicesAsync(bool isRunningOnMainMonitor = true)
+            {
+                return Task.FromResult<IEnumerable<IInputController>>(new[] { Found });
+            }
+        }
+
+        [Fact]
+        public void TheClientMakesTheControllersThatTheRegisteredServicesFind()
+        {
+            var host = new TestPluginHost();
+            new MicrodigitalInputControllersPlugin().Initialize(host);
+            // The finder's search of the keyboards' serial ports (WMI) finds none here.
+            var services = host.Of("InputControllerService").Concat(new[] { typeof(OneKeyboardService) });
+            Assert.Same(OneKeyboardService.Found, Assert.Single(InputControllerFactory.FindServicesControllers(services).Result));
         }
 
         [Fact]

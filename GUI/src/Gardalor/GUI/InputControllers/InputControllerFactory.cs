@@ -17,13 +17,41 @@ namespace Gardalor.GUI.InputControllers
         public FrameworkElement View { get; private set; }
     }
 
-    /// <summary>Makes the input controllers of a view: the mouse over it (ObjectsMouseInputController).</summary>
+    /// <summary>
+    /// Makes the input controllers of a view: the mouse over it (ObjectsMouseInputController) and the devices that the
+    /// input-controller services registered by the plug-ins find (PluginManager.InputControllerServices).
+    /// </summary>
     public static class InputControllerFactory
     {
-        public static Task<List<IInputController>> CreateControllers(InputControllerFactorySettings settings)
+        public static async Task<List<IInputController>> CreateControllers(InputControllerFactorySettings settings)
         {
             var controllers = new List<IInputController> { new ObjectsMouseInputController(settings.View) };
-            return Task.FromResult(controllers);
+            controllers.AddRange(await FindServicesControllers(PluginManager.Instance.InputControllerServices));
+            return controllers;
+        }
+
+        /// <summary>
+        /// The controllers of the devices that each service (a type of IInputControllerService) finds; a service that finds
+        /// none, or fails (logged in the client's log), gives none.
+        /// </summary>
+        public static async Task<List<IInputController>> FindServicesControllers(IEnumerable<Type> services)
+        {
+            var controllers = new List<IInputController>();
+            foreach (var type in services)
+            {
+                try
+                {
+                    var service = (IInputControllerService)Activator.CreateInstance(type, true);
+                    var found = await service.FindDevicesAsync();
+                    if (found != null)
+                        controllers.AddRange(found);
+                }
+                catch (Exception e)
+                {
+                    PluginManager.Instance.LogManager?.LogException(e, "Input controller service " + type.FullName + " failed");
+                }
+            }
+            return controllers;
         }
     }
 
