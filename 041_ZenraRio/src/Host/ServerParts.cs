@@ -51,10 +51,12 @@ public class ArchiveStore : IService
     public ArchiveDriveContext GetDriveContext() => new ArchiveDriveContext(ArchivePath);
 }
 
-/// <summary>Lists the processes of a name.</summary>
+/// <summary>The server's process service: lists the processes of a name, starts a program.</summary>
 public class ProcessLister
 {
     public Process[] GetProcesses(ProcessNameFilter filter) => Process.GetProcessesByName(filter.Name);
+
+    public Process Start(ProcessStartInfo startInfo) => Process.Start(startInfo);
 }
 
 public class ProcessNameFilter
@@ -293,6 +295,16 @@ public class SecurityManager : IService
     }
 
     public void Configure(IAuthorizator authorizator) => _authorizator = authorizator;
+
+    /// <summary>A configuration saved for this server: each hub tells its listeners (the server host applies it).</summary>
+    public void RaiseSingleServerConfigChanged(SingleServerConfig config)
+    {
+        ServerConfigHub[] hubs;
+        lock (_hubs)
+            hubs = _hubs.Values.ToArray();
+        foreach (var hub in hubs)
+            hub.RaiseSingleServerConfigChanged(config);
+    }
 }
 
 /// <summary>
@@ -608,32 +620,113 @@ public class _jP04Fvtj0TUgnampO9f8QeuD8qi : WatchDogServer, StreamHub
     public string Describe() => "archive " + _archivePath;
 }
 
-/// <summary>The server's event sinks: where its events go out besides the clients (the alert senders of the configuration).</summary>
+/// <summary>
+/// What the server runs beside itself and tells of each new configuration: its mobile gateway. Made on first use
+/// (GetServerEventsSink), started at the end of the server's start, told of each change of the configuration, ended at
+/// the server's stop.
+/// </summary>
 public abstract class ServerEventsSink : IDisposable
 {
+    /// <summary>The configuration changed: the gateway reads it again.</summary>
     public abstract void RePopulateSenders(CommonConfig config);
 
+    /// <summary>Starts the gateway; false when it cannot be started.</summary>
     public abstract bool HasFeatureEnabled();
 
+    /// <summary>Ends the gateway.</summary>
     public abstract void Dispose();
 }
 
-/// <summary>The event sink of the archive's machines (the server's machine ids).</summary>
+/// <summary>
+/// The mobile gateway (053_TalroRel.exe beside the program) as the server runs it: started through the server's
+/// process service with the gateway settings that the server runs with and this server's id (-settings, the
+/// serialized GatewaySettings in base64, -serverid), sent a GatewayApplyCommonConfigRequest when the configuration
+/// changes (it then reads the config storage's backup again), ended with the server.
+/// </summary>
 public class ArchiveEventsSink : ServerEventsSink
 {
-    private readonly List<Guid> _machines;
-    private CommonConfig _config;
+    public const string GatewayExeName = "053_TalroRel.exe";
 
+    private readonly object _sync = new object();
+    private readonly ProcessLister _processLister;
+    private Process _gateway;
+    private int _port;
+
+    /// <summary>The server hands its machines' ids (the gateway needs none) and its process service.</summary>
     public ArchiveEventsSink(IEnumerable<Guid> machines, ProcessLister processLister)
     {
-        _machines = machines.ToList();
+        _processLister = processLister;
     }
 
-    public override void RePopulateSenders(CommonConfig config) => _config = config;
+    public override bool HasFeatureEnabled()
+    {
+        var settings = ServerContext.ServerSettings?.GatewaySettings;
+        var program = Path.Combine(AppPaths.GetAppDirectory(), GatewayExeName);
+        lock (_sync)
+        {
+            if (_gateway != null && !_gateway.HasExited)
+                return true;
+            if (settings == null || !File.Exists(program))
+            {
+                ErrorLog.LogWarning("The gateway is not started: " + (settings == null ? "no gateway settings" : "no " + program));
+                return false;
+            }
+            var arguments = "-settings " + Convert.ToBase64String(Gardalor.Util.SerializationHelper.Serialize(settings)) + " -serverid " + ServerContext.GetServerId();
+            _gateway = _processLister.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false, WorkingDirectory = AppPaths.GetAppDirectory(), RedirectStandardOutput = true });
+            // The gateway writes its own log; what it prints is read and dropped.
+            _gateway.OutputDataReceived += (sender, e) => { };
+            _gateway.BeginOutputReadLine();
+            _port = settings.Port;
+            return true;
+        }
+    }
 
-    public override bool HasFeatureEnabled() => _config != null && _machines.Count > 0;
+    public override void RePopulateSenders(CommonConfig config)
+    {
+        int port;
+        lock (_sync)
+        {
+            if (_gateway == null || _gateway.HasExited)
+                return;
+            port = _port;
+        }
+        var request = new Gardalor.Config.ConfigProviding.GatewayApplyCommonConfigRequest(Gardalor.ClientServer.ServicesProvider.GetServerConfigUpdateServiceUrl("127.0.0.1", port));
+        Task.Run(() =>
+        {
+            try
+            {
+                using (var client = new Gardalor.ClientServer.ServerRequestClient(request))
+                    client.Exec();
+            }
+            catch (Exception e)
+            {
+                ErrorLog.LogException(e, "The gateway did not take the new configuration");
+            }
+        });
+    }
 
-    public override void Dispose() => _config = null;
+    public override void Dispose()
+    {
+        lock (_sync)
+        {
+            if (_gateway == null)
+                return;
+            try
+            {
+                if (!_gateway.HasExited)
+                {
+                    _gateway.Kill();
+                    _gateway.WaitForExit(10000);
+                }
+            }
+            catch (InvalidOperationException)
+            {
+                // It ended by itself in between.
+            }
+            _gateway.Dispose();
+            _gateway = null;
+        }
+    }
 }
 
 /// <summary>The alert senders of the configuration (mail, messenger ...), as the server host starts and refreshes them.</summary>

@@ -83,8 +83,11 @@ internal static class AppInfo
     /// <summary>Whether the program was started as a numbered instance (it then names its console after the number).</summary>
     public static bool IsReady() => Environment.UserInteractive;
 
-    /// <summary>The licence status of the edition: no licence is installed, so the check fails.</summary>
-    public static bool CheckLicenseStatus() => false;
+    /// <summary>
+    /// Whether the licence's status bars what it licenses (the server starts its gateway only when it does not): no
+    /// licence is installed, so it does.
+    /// </summary>
+    public static bool CheckLicenseStatus() => true;
 
     /// <summary>Whether the licence's edition matches the running product: without a licence it does not.</summary>
     public static bool IsProductEditionValid() => false;
