@@ -138,7 +138,8 @@ internal class ConfigStorageService : IConfigSource, IConfigWriter, IConfigStora
 
     /// <summary>
     /// Stores the configuration when it was edited from the stored revision (else ConfigStorageConfigurationSaveException:
-    /// someone saved in between); it gets a new revision and time, and is backed up.
+    /// someone saved in between); it gets a new revision and time, is backed up and handed to the server's store
+    /// (IServerConfigWriter: the running server applies it).
     /// </summary>
     public void SaveConfig(CommonConfig newConfig)
     {
@@ -150,8 +151,9 @@ internal class ConfigStorageService : IConfigSource, IConfigWriter, IConfigStora
             newConfig.PrevRevId = newConfig.RevId;
             newConfig.RevId = Guid.NewGuid();
             newConfig.TimeStamp = DateTime.UtcNow;
-            _writer.SaveSingleServerConfig(new SingleServerConfig(newConfig));
+            // The backup first: the server that the writer hands the configuration to tells its gateway, which reads the backup.
             MakeBackup(newConfig);
+            _writer.SaveSingleServerConfig(new SingleServerConfig(newConfig));
             var sessions = _services.TryResolve(typeof(IConfigSession)) as IConfigSession;
             if (sessions != null)
                 sessions.ApplyConfigBytes(ConfigZipper.GetZippedConfig(newConfig));

@@ -98,12 +98,12 @@ public class ProviderSettings : ProductSubmodule
     }
 }
 
-/// <summary>The server's settings as the config storage saves them.</summary>
+/// <summary>The server's settings and configuration as the config storage saves them (a saved configuration reaches the running server).</summary>
 public class ServerSettings2 : ProductSubmodule
 {
     public override void RegisterServices(IServiceRegistrator serviceRegistrator, IEnvironment environment)
     {
-        serviceRegistrator.RegisterType<IServerConfigWriter, ServerConfigStorage>();
+        serviceRegistrator.RegisterType<IServerConfigWriter, ServerConfigWriter>();
     }
 }
 

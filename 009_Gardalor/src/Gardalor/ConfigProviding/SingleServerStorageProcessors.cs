@@ -9,7 +9,7 @@ namespace Gardalor.ConfigProviding
     // its own storage, its configuration is the one it keeps (ISingleServerConfigReader / IServerConfigWriter).
 
     /// <summary>Who may read or change the stored configuration: the super user, or a user who may configure and is not blocked.</summary>
-    internal static class StorageAccess
+    public static class StorageAccess
     {
         public static void CheckCanConfigure(IAuthorizator authorizator, AuthInfo authInfo)
         {
@@ -109,7 +109,8 @@ namespace Gardalor.ConfigProviding
 
     /// <summary>
     /// Stores the configuration when it was edited from the stored revision (else ConfigStorageConfigurationSaveException:
-    /// someone saved in between); the stored one gets a new revision and time.
+    /// someone saved in between); the stored one gets a new revision and time. A server with the config storage (027)
+    /// serves the request with the storage's save instead (its backup, the hand-off to the running server).
     /// </summary>
     [RequestProcessorRegInfo(NeedAuth = true, NeedConfig = false, NeedLicense = false, NeedSameVersion = false, CanExecuteWhenIncorrectState = true)]
     internal class SaveConfigRequestProcessor : SingleObjectRequestProcessor<SaveConfigRequest, CommonConfigInfo>
