@@ -51,8 +51,9 @@ public class CoreServicesModule : ProductSubmodule
 	}
 	public override void RegisterRequestProcessors(IRequestProcessorRegistrator a, IEnvironment f)
 	{
-		// Only one processor is registered here, the one that receives pushed server update
-		// packets.
+		// The server's own processors: the one that receives pushed server update packets, and a
+		// channel's live statistics (which the gateway asks for).
 		a.RegisterProcessor<PushServerUpdatePacketRequestProcessor>();
+		a.RegisterProcessor<ChannelStatisticsRequestProcessor>();
 	}
 }

@@ -9,8 +9,10 @@ namespace Gardalor.RealTimeFrameProviding.Statistics
     /// What a live stream brought lately (the frames of the last ten seconds as they came): rate, frame and
     /// key-frame intervals. A snapshot: it does not change afterwards.
     /// </summary>
+    [Serializable]
     public class StreamStatistics
     {
+        [Serializable]
         internal struct Sample
         {
             public DateTime ArrivalUtc;
@@ -81,7 +83,8 @@ namespace Gardalor.RealTimeFrameProviding.Statistics
         public Int32Size Size { get; private set; }
     }
 
-    /// <summary>The statistics of the streams of a live channel, by stream type.</summary>
+    /// <summary>The statistics of the streams of a live channel, by stream type (a server sends them to its gateway).</summary>
+    [Serializable]
     public class ChannelStatistics
     {
         private readonly Dictionary<ChannelStreamTypes, StreamStatistics> _streams;
