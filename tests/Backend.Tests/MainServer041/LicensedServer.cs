@@ -63,12 +63,15 @@ namespace Backend.Tests.MainServer041
             private zenrario::AuthorizedSession _session;
             private IRtChannelsController _channels;
             private zenrario::ChannelAnalysersController _analysers;
+            private zenrario::ICommonConfigController _config;
+            private IServiceLocator _locator;
+            private zenrario::ServerEventsSink _gateway;
 
             public void Start(int port)
             {
                 var worker = ApplicationWorker.Create(new zenrario::ServerInstallationModule(), new ProductServerBuilder(new Z(), new Gardalor.Config.ConfigAcquiring.Retrival.ProductInfo("ZenraRio")), new ProductSubmodule[0]);
-                var locator = worker.ServiceLocator;
-                var config = locator.Resolve<zenrario::ICommonConfigController>();
+                var locator = _locator = worker.ServiceLocator;
+                var config = _config = locator.Resolve<zenrario::ICommonConfigController>();
                 config.LoadConfig();
                 // As the server does once its licence holds: its settings (the gateway's port among them) for the processors.
                 ServerContext.SetNewServerSettings((ServerSettings)SerializationHelper.Deserialize(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "ServerSettings.cfg"))));
@@ -84,7 +87,10 @@ namespace Backend.Tests.MainServer041
                     locator.Resolve<FrameDecodingService>(), config);
                 archive.SetArchiveEnabled(zenrario::ArchiveManager._kzu2LTZpAehCNi4a6YFgWmzhcpZ, true);
                 _analysers = locator.Resolve<zenrario::ChannelAnalysersController>();
-                _analysers.InitializeAnalysersFabric(archive, archive, locator.Resolve<zenrario::SecurityManager>().GetConfigHub(port));
+                var hub = locator.Resolve<zenrario::SecurityManager>().GetConfigHub(port);
+                // As InitializeSingleServerConfig: a configuration saved for the server is applied to it (OnSingleServerConfigChanged).
+                hub.SingleServerConfigChanged += saved => config.SetCommonConfig(saved.Config);
+                _analysers.InitializeAnalysersFabric(archive, archive, hub);
                 RealTimeCameraChannel.RunEventProcessorsThreads();
                 foreach (var channel in config.CommonConfig.GetMyChannels(serverId))
                 {
@@ -94,6 +100,17 @@ namespace Backend.Tests.MainServer041
                 _session = new zenrario::AuthorizedSession(port, 0, string.Empty, locator.Resolve<IAuthorizator>());
                 if (!_session.Start())
                     throw new InvalidOperationException("The server's port " + port + " is taken");
+            }
+
+            /// <summary>
+            /// As StartServer ends once the licence holds: the server's gateway started beside it (GetServerEventsSink,
+            /// HasFeatureEnabled) and told of each new configuration (ConfigChangedProcessing); false when it could not start.
+            /// </summary>
+            public bool StartGateway()
+            {
+                _gateway = new zenrario::ArchiveEventsSink(ServerContext.ServerSettings.GetMachineGuids(), _locator.Resolve<zenrario::ArchiveStore>().GetProcessLister());
+                _config.CommonConfigChanged += () => _gateway.RePopulateSenders(_config.CommonConfig);
+                return _gateway.HasFeatureEnabled();
             }
 
             /// <summary>The names of the events of the channel in the server's archive of events.</summary>
@@ -115,6 +132,7 @@ namespace Backend.Tests.MainServer041
             public void Stop()
             {
                 _session?.Stop();
+                _gateway?.Dispose();
                 // As the server's stop (ServerHost.Release): the analysers are told to stop before the channels go.
                 _analysers?.BeginStop();
                 _analysers?.StopProcessing();
