@@ -1191,7 +1191,7 @@ namespace Configurator
                 AncestorHelper.FindAncestor<ConfiguratorMain>(
                     this);
 
-            var applyCommonConfigLogic = new TabApplying.ApplyCommonConfigLogic(_configuratorServerInfo, _commonConfig, new Common.UserInteractiveService());
+            var applyCommonConfigLogic = new TabApplying.ApplyCommonConfigLogic(_configuratorServerInfo, _commonConfig, new Common.UserInteractiveService(), new Common.WaitDialogWithoutAction());
             // The local copy and help are updated only on success, but the apply time label below
             // is refreshed either way.
             if (await applyCommonConfigLogic.StartApplyingAsync())

@@ -16,13 +16,15 @@ namespace Configurator.TabApplying
         private readonly CommonConfig _commonConfig;
         private readonly IUserInteractiveService _userInteractiveService;
         private readonly ConfiguratorServerInfo _configuratorServerInfo;
+        private readonly IWaitDialog _waitDialog;
 
         public event System.Action<CommonConfig> ConfigUpdated;
 
         public ApplyCommonConfigLogic(ConfiguratorServerInfo configuratorServerInfo, CommonConfig commonConfig,
-            IUserInteractiveService userInteractiveService)
+            IUserInteractiveService userInteractiveService, IWaitDialog waitDialog)
         {
             _configuratorServerInfo = configuratorServerInfo;
+            _waitDialog = waitDialog;
             _commonConfig = commonConfig;
             _userInteractiveService = userInteractiveService;
         }
@@ -47,7 +49,7 @@ namespace Configurator.TabApplying
 
         private bool ApplyConfig()
         {
-            var waitDialog = new WaitDialogWithoutAction();
+            var waitDialog = _waitDialog;
             waitDialog.ShowAndRun(3, MultiServersOperationsStrings.PlanSaving, true, "");
 
             var credentials = _configuratorServerInfo.Credentials;

@@ -281,7 +281,7 @@ namespace Configurator.TabApplying
 				this._isApplying = true;
 				// The revision number is raised before sending, even if applying then fails.
 				this.CommonConfig.RevNum++;
-				ApplyCommonConfigLogic applyCommonConfigLogic = new ApplyCommonConfigLogic(this._configuratorServerInfo, this.CommonConfig, this._userInteractiveService);
+				ApplyCommonConfigLogic applyCommonConfigLogic = new ApplyCommonConfigLogic(this._configuratorServerInfo, this.CommonConfig, this._userInteractiveService, new WaitDialogWithoutAction());
 				applyCommonConfigLogic.ConfigUpdated += this.OnConfigUpdated;
 				Action startConfigUpdated = this.StartConfigUpdated;
 				if (startConfigUpdated != null)

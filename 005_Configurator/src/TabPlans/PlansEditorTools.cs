@@ -221,7 +221,10 @@ namespace Configurator.TabPlans
         /// <summary>
         /// These tables are static, shared by every plan and keyed by the plan's ImageId.
         /// </summary>
-        public static Dictionary<Guid, BitmapSource> BitmapSources = new Dictionary<Guid, BitmapSource>();
+        public static Dictionary<Guid, BitmapSource> BitmapSources
+        {
+            get { return Bitmaps.Sources; }
+        }
 
         public static Dictionary<Guid, byte[]> ImageArrays = new Dictionary<Guid, byte[]>();
 
@@ -230,6 +233,12 @@ namespace Configurator.TabPlans
         /// saved.
         /// </summary>
         public static Dictionary<Guid, Guid> ImagesToSave = new Dictionary<Guid, Guid>();
+
+        /// <summary>The pictures stand apart from the class's fields: the apply reads ImagesToSave and ImageArrays without the WPF types.</summary>
+        private static class Bitmaps
+        {
+            public static readonly Dictionary<Guid, BitmapSource> Sources = new Dictionary<Guid, BitmapSource>();
+        }
 
 
         public static Plan Clone(Plan originPlan)

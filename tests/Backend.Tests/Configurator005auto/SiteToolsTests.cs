@@ -31,7 +31,7 @@ namespace Backend.Tests.Configurator005auto
             unset.SheduledTasksList.Add(new ScheduledOnceOnlyTask("c", null));
             site.channels.Add(gate);
             site.channels.Add(unset);
-            var messages = new Messages();
+            var messages = new Backend.Tests.Configurator005b.UserMessages();
 
             var vm = new AutomationVmForSecObject(config, null, null, messages, null, true);
             vm.SelectedItem = new ChannelTreeViewModel(site, TreeItemType.Object);
@@ -48,32 +48,6 @@ namespace Backend.Tests.Configurator005auto
             vm.ClearAllScenarioCommand.Execute(null);
             Assert.Empty(gate.EventHandlers);
             Assert.Equal(new[] { MainMenuStrings.Success, MainMenuStrings.Success }, messages.Shown);
-        }
-
-        private class Messages : IUserInteractiveService
-        {
-            public readonly List<string> Shown = new List<string>();
-            public void ShowInfo(string message) { Shown.Add(message); }
-            public bool CanDeleteElement() => true;
-            public bool CanRemoveUser(string userName) => true;
-            public bool CanRemoveUserGroup(string groupName, bool hasUsers, bool botIntegrationExists) => true;
-            public bool CanCloseWithoutSavingConfig() => true;
-            public bool CanCloseAfterConfigApplyingIsDone() => true;
-            public bool CanOpenServerSettingsWithoutSavingFullConfig() => true;
-            public bool CanMakeServerMain(string newServerUrl) => true;
-            public bool CanDoOperationRequiringRestart() => true;
-            public bool CanUnblockServer() => true;
-            public bool CanDetachServerWhenDetachedServerUnavailable() => true;
-            public bool CanDetachServerWithUnsavedState() => true;
-            public bool CanDetachServerWithChannels(int mainCount, int reservedCount, int replicatedCount) => true;
-            public bool CanDetachChannelFromServer() => true;
-            public bool CanDetachChannelFromServer(string channelName, string bindingType) => true;
-            public bool CanDetachAllChannelsFromServers(int mainChannelsCount, int reservedChannelsCount) => true;
-            public bool CanDetachAllReplicationChannelsFromServers(int replicationChannelsCount) => true;
-            public bool CanDistributeCamerasBetweenServersAutomatically() => true;
-            public bool CanDistributeCamerasBetweenReservedServersAutomatically() => true;
-            public bool CanTurnOffSyncDeviceArchiveAndMc() => true;
-            public bool CanSaveWithSomeUnavaliablePortsForCamera() => true;
         }
     }
 }

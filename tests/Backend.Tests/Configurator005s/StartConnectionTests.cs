@@ -71,9 +71,8 @@ namespace Backend.Tests.Configurator005s
         }
 
         /// <summary>The start window's view model with the real connector, and the user's side recorded.</summary>
-        private sealed class Start : IAuthentificationGetter, IUserInteractiveService, IWaitDialog
+        private sealed class Start : Configurator005b.UserMessages, IAuthentificationGetter
         {
-            public readonly List<string> Shown = new List<string>();
             public readonly Resolver Resolver = new Resolver();
             public int LoginsAsked;
 
@@ -94,36 +93,6 @@ namespace Backend.Tests.Configurator005s
             }
 
             public void SaveLastCredentials(AuthHistoryController authHistoryController) { }
-
-            public void ShowInfo(string message) => Shown.Add(message);
-            public bool CanDeleteElement() => false;
-            public bool CanRemoveUser(string userName) => false;
-            public bool CanRemoveUserGroup(string groupName, bool hasUsers, bool botIntegrationExists) => false;
-            public bool CanCloseWithoutSavingConfig() => false;
-            public bool CanCloseAfterConfigApplyingIsDone() => false;
-            public bool CanOpenServerSettingsWithoutSavingFullConfig() => false;
-            public bool CanMakeServerMain(string newServerUrl) => false;
-            public bool CanDoOperationRequiringRestart() => false;
-            public bool CanUnblockServer() => false;
-            public bool CanDetachServerWhenDetachedServerUnavailable() => false;
-            public bool CanDetachServerWithUnsavedState() => false;
-            public bool CanDetachServerWithChannels(int mainCount, int reservedCount, int replicatedCount) => false;
-            public bool CanDetachChannelFromServer() => false;
-            public bool CanDetachChannelFromServer(string channelName, string bindingType) => false;
-            public bool CanDetachAllChannelsFromServers(int mainChannelsCount, int reservedChannelsCount) => false;
-            public bool CanDetachAllReplicationChannelsFromServers(int replicationChannelsCount) => false;
-            public bool CanDistributeCamerasBetweenServersAutomatically() => false;
-            public bool CanDistributeCamerasBetweenReservedServersAutomatically() => false;
-            public bool CanTurnOffSyncDeviceArchiveAndMc() => false;
-            public bool CanSaveWithSomeUnavaliablePortsForCamera() => false;
-
-            public void Show(bool topmost = false) { }
-            public void ShowAndRun(int stepsCount, string message, bool canCancel = false, string details = "") { }
-            public void PrepareForLongOperations(int stepsCount, string message) { }
-            public void StartLongOperation(string message) { }
-            public void Hide() { }
-            public void ReShow() { }
-            public void Close() { }
         }
 
         /// <summary>What the configurator offers for a server it cannot use as it is: recorded, and nothing resolved.</summary>

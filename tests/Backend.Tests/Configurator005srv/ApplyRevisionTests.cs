@@ -1,6 +1,10 @@
 using Gardalor;
 using System;
+using System.Threading.Tasks;
 using Backend.Tests.ClientServer009;
+using Backend.Tests.Configurator005b;
+using Configurator;
+using Configurator.TabApplying;
 using Gardalor.ClientServer;
 using Gardalor.Config;
 using Gardalor.ConfigProviding;
@@ -10,13 +14,14 @@ using Xunit;
 namespace Backend.Tests.Configurator005srv
 {
     /// <summary>
-    /// The apply's push of the config to the server (009's single-server storage processors): after the save, the apply
-    /// takes the stored revision only when the storage tells that it was saved over the configurator's own revision.
+    /// The apply's push of the config to the server (ApplyCommonConfigLogic against 009's single-server storage processors):
+    /// the plans, then the config; after the save, the apply takes the stored revision only when the storage tells that it
+    /// was saved over the configurator's own revision.
     /// </summary>
     public class ApplyRevisionTests
     {
         [Fact]
-        public void Apply_TheSavedRevisionTellsTheRevisionItWasSavedOver_AStaleCopyIsRefused()
+        public async Task Apply_PushesTheConfigAndTakesTheStoredRevision_AStaleCopyIsRefusedAndTold()
         {
             using (var server = new TestServer())
             {
@@ -25,20 +30,34 @@ namespace Backend.Tests.Configurator005srv
                 server.Services[typeof(ISingleServerConfigReader)] = storage;
                 server.Services[typeof(IServerConfigWriter)] = storage;
                 server.Config.RevId = Guid.NewGuid();
-                var sender = new ConfigProviderRequestSender(server.Url, TestServer.Credentials(TestServer.SuperUser, TestServer.SuperPassword), 10000);
+                var login = new Credentials("127.0.0.1", server.Port, TestServer.Credentials(TestServer.SuperUser, TestServer.SuperPassword));
+                var sender = new ConfigProviderRequestSender(server.Url, login.AuthInfo, 10000);
                 var config = sender.GetFullConfig();
                 var applied = config.RevId;
+                config.Name = "Applied";
+                config.Plans = null;
+                var messages = new UserMessages();
+                var logic = new ApplyCommonConfigLogic(new ConfiguratorServerInfo(Guid.NewGuid(), login), config, messages, messages);
+                CommonConfig updated = null;
+                logic.ConfigUpdated += c => updated = c;
 
-                config.CheckChannelBindingsInConfig();
-                sender.SaveConfig(config);
+                Assert.True(await logic.StartApplyingAsync());
 
-                var info = sender.GetStorageConfigInfo();
-                Assert.Equal(applied, info.PrevRevId);
-                Assert.NotEqual(applied, info.RevId);
-                Assert.Equal(info.RevId, sender.GetFullConfig().RevId);
-                // A second configurator still holding the applied revision is refused.
-                config.RevId = applied;
-                Assert.Throws<Gardalor.ConfigProviderException>(() => sender.SaveConfig(config));
+                Assert.Same(config, updated);
+                Assert.Equal("Applied", server.Config.Name);
+                Assert.Equal(Guid.Empty, Assert.Single(server.Config.Plans).Id);   // the root plan, made for a config without plans
+                Assert.NotEqual(applied, config.RevId);
+                Assert.Equal(server.Config.RevId, config.RevId);
+                Assert.Equal(applied, config.PrevRevId);
+                Assert.Empty(messages.Shown);
+
+                // A second configurator still holding the applied revision is refused, and its user told.
+                var stale = sender.GetFullConfig();
+                stale.RevId = applied;
+                stale.Name = "Lost";
+                Assert.False(await new ApplyCommonConfigLogic(new ConfiguratorServerInfo(Guid.NewGuid(), login), stale, messages, messages).StartApplyingAsync());
+                Assert.Single(messages.Shown);
+                Assert.Equal("Applied", server.Config.Name);
             }
         }
 
