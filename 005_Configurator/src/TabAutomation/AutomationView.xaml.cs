@@ -47,7 +47,10 @@ namespace Configurator.TabAutomation
             // Channels use AutomationTab; other tree items use the tab control of
             // AutomationViewForSecObject.
             _automationVm.SelectionChanged((ChannelTreeViewModel)item);
-            if (item.TreeItemType == TreeItemType.Channel)
+            var isChannel = item.TreeItemType == TreeItemType.Channel;
+            AutomationTab.Visibility = isChannel ? Visibility.Visible : Visibility.Collapsed;
+            AutomationViewForSecObject.Visibility = isChannel ? Visibility.Collapsed : Visibility.Visible;
+            if (isChannel)
             {
                 CheckTabControl(AutomationTab);
             }

@@ -117,7 +117,7 @@ namespace Configurator.TabAutomation
         public void SelectionChanged(ChannelTreeViewModel item)
         {
             SelectedItem = item;
-            if (item.TreeItemType == TreeItemType.CameraChannel)
+            if (item.TreeItemType == TreeItemType.Channel)
             {
                 FillSecChannel(item);
             }

@@ -22,7 +22,7 @@ namespace Configurator.TabAutomation.ExternalSystems
 			if (!_contentLoaded)
 			{
 				_contentLoaded = true;
-				Application.LoadComponent(this, new System.Uri("/BravaTix;component/tabautomation/externalsystems/externalsystemssettings.xaml", System.UriKind.Relative));
+				Application.LoadComponent(this, new System.Uri("/LtvGorizontConfigurator;component/src/tabautomation/externalsystems/externalsystemssettings.xaml", System.UriKind.Relative));
 			}
 		}
 

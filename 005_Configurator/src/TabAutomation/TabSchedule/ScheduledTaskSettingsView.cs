@@ -24,7 +24,8 @@ namespace Configurator.TabAutomation.TabSchedule
 			if (!_contentLoaded)
 			{
 				_contentLoaded = true;
-				Application.LoadComponent(this, new System.Uri("/BravaTix;component/tabautomation/tabschedule/scheduledtasksettingsview.xaml", System.UriKind.Relative));
+				Application.LoadComponent(this, new System.Uri("/LtvGorizontConfigurator;component/src/tabautomation/tabschedule/scheduledtasksettingsview.xaml", System.UriKind.Relative));
+				Configurator.Common.CarriedViewConnections.Connect(this, "TaskDescription", "Button1");
 			}
 		}
 

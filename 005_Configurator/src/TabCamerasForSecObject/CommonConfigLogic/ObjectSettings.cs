@@ -36,9 +36,7 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
 
             ChannelToServersBinding = new MultiChannelToServersBinding(commonConfig, secChannels, channelServerProvider);
             ChannelAnalyticsSettings = new MultiChannelAnalyticsSettings(secChannels);
-            // The event processors section is built without the channel list, so it does not edit
-            // these channels.
-            ChannelEventProcessorsSettings = new MultiChannelEventProcessorsSettings();
+            ChannelEventProcessorsSettings = new MultiChannelEventProcessorsSettings(secChannels);
         }
 
         public MultiChannelGeneralSettings ChannelGeneralSettings { get; }
