@@ -16,7 +16,7 @@ namespace Configurator
         /// The pack URI resolves to a XAML file compiled into the named assembly; renaming that
         /// assembly or moving the file breaks every lookup here.
         /// </summary>
-        private readonly Uri _source = new Uri("pack://application:,,,/BravaTix;component/ConfigStorage/ServersTabResources.xaml",UriKind.RelativeOrAbsolute);
+        private readonly Uri _source = new Uri("pack://application:,,,/LtvGorizontConfigurator;component/src/ConfigStorage/ServersTabResources.xaml",UriKind.RelativeOrAbsolute);
 
         public Path ServerIcon()
         {

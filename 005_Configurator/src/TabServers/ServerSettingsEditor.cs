@@ -2040,12 +2040,29 @@ namespace Configurator.TabServers
 				return;
 			}
 			_contentLoaded = true;
-			System.Uri resourceLocater = new System.Uri("/BravaTix;component/tabservers/serversettingseditor.xaml", System.UriKind.Relative);
+			System.Uri resourceLocater = new System.Uri("/LtvGorizontConfigurator;component/src/tabservers/serversettingseditor.xaml", System.UriKind.Relative);
 			
 			#line 1 "..\..\..\TabServers\ServerSettingsEditor.xaml"
 			System.Windows.Application.LoadComponent(this, resourceLocater);
 			
 			#line default
+			Configurator.Common.CarriedViewConnections.Connect(this, "Tabs", "ArchiveOptionsTab", "LvDrives",
+				"lvDrivesErrorsTxt", "lvDrivesFixErrorInfoTxt", "bEditNetworkDriveSettings", "TabNetworkSettings",
+				"pnSslPortSettings", "tbSslPort", "cbPortOpeningEnabled", "cbUpnpEnabled", "cbRTSPEnabled", "tbRtspPort",
+				"cbRTSPMjpegEnabled", "OnvifServerEnabledCheckBox", "OnvifServerPasswordBox", "cbMulticastEnable",
+				"cmbMulticastInterface", "CbAllowMobileClients", "MobileServerExtraSettings", "NvrSettingsTab", "NvrUpdatePanel",
+				"UpdateServerArchiveBox", "UpdateServerArchiveSelectBtn", "UpdateServerStart", "NvrNetwrokPanel",
+				"networkInterfaceComboBox", "NetworkRefreshButton", "IpTextBox", "MaskTextBox", "DefGatewayTextBox",
+				"DnsAdressTextBox", "MacAdressTextBox", "modifyMethdComboBox", "ConfIpTextBox", "ConfMaskTextBox",
+				"ConfDefGatewayTextBox", "ConfDnsAdressTextBox", "ApplyNetworkBtn", "NvrDrivesHardwarePanel", "NvrPhysicalDrives",
+				"NvrFormatDrive", "NvrLogicDrives", "NvrTimePanel", "RemoteTimeBox", "LocalTimeBox", "TimeSyncBtn",
+				"NvrOtherPanel", "RestartServiceBtn", "RestartComputerBtn", "LogsServerStart", "ReplicationTab",
+				"ReplicationPanel", "RelicationStatusTxt", "ReplicationSpeedTxt", "ReplicationStart", "ReplicationStop",
+				"ReplicationRefresh", "ReplicationFirstFrameTime", "ReplicationNowTime", "ReplicationGraphicsPanel",
+				"ReplicationFirstFrameTimeTxt", "ReplicationLastFrameTimeTxt", "ReplicationOtherServersFirstFrameTime",
+				"ReplicationOtherServersNowTime", "ReplicationOtherServersGraphicsPanel", "WatchdogSettingsTab",
+				"WatchdogSettingsView", "OtherSettings", "ClientAutoUpdate", "ClientUpdateAvailabilityStatus",
+				"ClientAutoUpdateEnabled", "BApplyConfig");
 			#line hidden
 		}
 		
