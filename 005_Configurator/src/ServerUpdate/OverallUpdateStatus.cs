@@ -26,6 +26,9 @@ namespace Configurator.ServerUpdate
 
         public string UploadedUpdateVersion { get; set; }
 
+        /// <summary>When the uploaded update's packages were made (MinValue while none is uploaded).</summary>
+        public DateTime UploadedUpdateDate { get; set; }
+
         public IEnumerable<ServerUpdateInfo> ServersUpdateInfo { get; set; }
 
         public Dictionary<Guid, int> DownloadUpdateProgress { get; set; }

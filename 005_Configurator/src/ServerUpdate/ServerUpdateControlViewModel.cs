@@ -122,6 +122,12 @@ namespace Configurator.ServerUpdate
 			return _serverUpdateModel.GetServerIpById(serverId);
 		}
 
+		/// <summary>Whether the server is the system's config storage (the id this screen was opened with).</summary>
+		public bool IsStorageServer(Guid serverId)
+		{
+			return serverId == _storageId;
+		}
+
 		/// <summary>
 		/// Marshals the model's status into the bound property through
 		/// Dispatcher.CurrentDispatcher, which is the dispatcher of whichever thread raises the

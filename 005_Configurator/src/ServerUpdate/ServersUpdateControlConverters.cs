@@ -54,12 +54,22 @@ namespace Configurator.ServerUpdate
         }
     }
 
-    /// <summary>Marks the storage server with the column's caption.</summary>
-    internal class LocalizedIsStorageServerConverter : ValueConverter<bool, string>
+    /// <summary>Marks the storage server (of the screen's view model and the row's server id) with the column's caption.</summary>
+    internal class LocalizedIsStorageServerConverter : MultiValueConverter<ServerUpdateControlViewModel, Guid?, string>
     {
-        protected override string Convert(bool value)
+        protected override string Convert(ServerUpdateControlViewModel value1, Guid? value2)
         {
-            return value ? ServerUpdateStrings.IsStorage : string.Empty;
+            return value1 != null && value2 != null && value1.IsStorageServer(value2.Value) ? ServerUpdateStrings.IsStorage : string.Empty;
+        }
+    }
+
+    /// <summary>A row's progress of sending the update to its server (of the overall status and the row's server id).</summary>
+    internal class ServerUploadProgressConverter : MultiValueConverter<OverallUpdateStatus, Guid?, int>
+    {
+        protected override int Convert(OverallUpdateStatus value1, Guid? value2)
+        {
+            var serverStatus = value1 != null && value2 != null ? value1.GetOneServerUpdateStatus(value2.Value) : null;
+            return serverStatus == null ? 0 : serverStatus.UpdateProgress;
         }
     }
 

@@ -37,6 +37,7 @@ namespace Configurator.ServerUpdate
         private readonly ServerUpdatePacketSender _serverUpdatePacketSender;
 
         private readonly UpdatePacketPreparer _updatePacketPreparer;
+        private readonly string _preparedUpdatePackagesFolder;
         private readonly UpdateUnpacker _updateUnpacker;
         private readonly ServerEditions _currentServerEdition;
 
@@ -65,6 +66,7 @@ namespace Configurator.ServerUpdate
 
             var commonFolderInstallation = Path.Combine(SettingsProvider.GetPathToUpdatesFolder(), "CommonInstallerFiles");
             var preparedUpdatePackagesFolder = Path.Combine(SettingsProvider.GetPathToUpdatesFolder(), "PreparedUpdatePackages");
+            _preparedUpdatePackagesFolder = preparedUpdatePackagesFolder;
 
             // The edition comes only from whether the authorized server name contains "ultra",
             // ignoring case.
@@ -203,6 +205,7 @@ namespace Configurator.ServerUpdate
                 UpdateUploadProgress = _updateUploadProgress,
                 ServersUpdateInfo = new List<ServerUpdateInfo>(_serversUpdateInfoDict.Values),
                 UploadedUpdateVersion = _uploadedUpdateVersion,
+                UploadedUpdateDate = _updateUploadState == UpdateUploadStates.Uploaded ? Directory.GetLastWriteTime(_preparedUpdatePackagesFolder) : DateTime.MinValue,
                 DownloadUpdateProgress = new Dictionary<Guid, int>(_downloadUpdateProgress)
             };
         }
