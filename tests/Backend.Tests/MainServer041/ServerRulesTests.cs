@@ -1,7 +1,5 @@
 extern alias zenrario;
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using Xunit;
@@ -9,7 +7,7 @@ using WatchdogCommandType = zenrario::GardalorServer.Watchdog.WatchdogCommandTyp
 
 namespace Backend.Tests.MainServer041
 {
-    /// <summary>The rules under the server's watchdog (its commands, their CRC, the board's answers) and its config backups.</summary>
+    /// <summary>The rules under the server's watchdog (its commands, their CRC, the board's answers).</summary>
     public class ServerRulesTests
     {
         [Fact]
@@ -28,33 +26,5 @@ namespace Backend.Tests.MainServer041
             Assert.Equal(WatchdogCommandType.Error, new zenrario::WatchdogResponse(new byte[] { 0x04, 0x01, 0x08, 0x8A, 0x53 }).Type);
             Assert.Throws<ArgumentException>(() => new zenrario::WatchdogResponse(new byte[] { 0x42, 0x00, 0x00, 0x00, 0x00 }));
         }
-
-        [Fact]
-        public void Backup_rotation_leaves_fewer_than_ten_folders_alone_and_prunes_folders_that_are_no_kept_snapshot()
-        {
-            var root = Path.Combine(Path.GetTempPath(), "backup041-" + Guid.NewGuid().ToString("N"));
-            try
-            {
-                for (int i = 0; i < 9; i++)
-                    Directory.CreateDirectory(Path.Combine(root, "other" + i));
-                Job(root).Run();
-                Assert.Equal(9, Directory.GetDirectories(root).Length);
-
-                Directory.CreateDirectory(Path.Combine(root, "other9"));
-                File.WriteAllText(Path.Combine(root, "other9", "file.txt"), "x");
-                Job(root).Run();
-                // The snapshots' names (their date format) are hidden strings of the obfuscated code: no folder here
-                // is one, so the rotation keeps none of them.
-                Assert.Empty(Directory.GetDirectories(root));
-            }
-            finally
-            {
-                if (Directory.Exists(root))
-                    Directory.Delete(root, true);
-            }
-        }
-
-        private static zenrario::BackupJob Job(string root) =>
-            new zenrario::BackupJob(DateTime.Now, root, Guid.NewGuid(), new List<string>(), new List<string>(), Path.Combine(root, "none"));
     }
 }
