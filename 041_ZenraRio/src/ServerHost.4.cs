@@ -446,7 +446,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         CheckAuthorization( GetAuthorizatorHolder( sdkContext ), port, Module.y<string>( 4225013149u ) );
 
         OnvifService onvifService = CreateOnvifService( _authorizator, GetOnvifSettings( ServerSettings ) );
-        eventBridge = CreateOnvifServer( archiveWriter, powerMonitor, _authorizator, _channelsConfigReader, mjpegEnabled, port, 30000 );
+        eventBridge = CreateOnvifServer( archiveWriter, powerMonitor, onvifService, _channelsConfigReader, mjpegEnabled, port, 30000 );
         StartOnvifServer( eventBridge );
     }
 

@@ -1,3 +1,8 @@
+// The names under which the server host's files call the client-server library's ONVIF server: its authorizator
+// (the server's, with the ONVIF user), its configuration and its group of service hosts.
+global using OnvifService = OnvifAuthorizator;
+global using RtspServer = OnvifServerConfig;
+global using RtspServerHost = OnvifServiceHostGroup;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,52 +57,6 @@ public class EventBridge : IDisposable
         _service?.Dispose();
         _service = null;
     }
-}
-
-/// <summary>The ONVIF side of the server's authorization: the server's authorizator with the ONVIF settings.</summary>
-public class OnvifService
-{
-    public OnvifService(IAuthorizator authorizator, OnvifServerSettings settings)
-    {
-        Authorizator = authorizator;
-        Settings = settings;
-    }
-
-    public IAuthorizator Authorizator { get; private set; }
-
-    public OnvifServerSettings Settings { get; private set; }
-}
-
-/// <summary>
-/// The server's ONVIF server (device and media services for the server's channels). The client-server library's ONVIF
-/// services are not in the build (their data contracts are missing), so the host only keeps its settings.
-/// </summary>
-public class RtspServer
-{
-    public RtspServer(int soapHandlingQueueLimit, int soapHandlingThreadsCount, Guid serverId, RTSPServerSettings rtspSettings, string password,
-        IChannelsConfigReader channelsConfigReader, Gardalor.RealTimeFrameProviding.IRtChannelsController rtChannelsController)
-    {
-        ServerId = serverId;
-        RtspSettings = rtspSettings;
-    }
-
-    public Guid ServerId { get; private set; }
-
-    public RTSPServerSettings RtspSettings { get; private set; }
-}
-
-public class RtspServerHost : IDisposable
-{
-    private RtspServerHost(RtspServer server)
-    {
-        Server = server;
-    }
-
-    public RtspServer Server { get; private set; }
-
-    public static RtspServerHost Create(RtspServer server) => new RtspServerHost(server);
-
-    public void Dispose() => Server = null;
 }
 
 namespace Gardalor.Upnp.Interfaces

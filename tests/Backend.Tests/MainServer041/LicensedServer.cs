@@ -2,6 +2,7 @@ extern alias zenrario;
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Gardalor;
 using Gardalor.Archiving;
 using Gardalor.ClientServer;
@@ -18,8 +19,8 @@ namespace Backend.Tests.MainServer041
     /// domain whose base is a server folder, the server's container is built by the app host with the server's module,
     /// and what InitializeServer and StartServer do once the licence is valid is done with the server's own services:
     /// the licence's parameters (ValidateLicense), the state of a started server, the configuration loaded, the channel analysers' factory on an archive, each
-    /// channel added and started (RealTimeChannelsManager), the channels' event processors running, and the network
-    /// session on the server's port.
+    /// channel added and started (RealTimeChannelsManager), the channels' event processors running, the server host's RTSP
+    /// and ONVIF servers when its settings enable them, and the network session on the server's port.
     /// </summary>
     public sealed class LicensedServer : IDisposable
     {
@@ -63,15 +64,17 @@ namespace Backend.Tests.MainServer041
             private zenrario::AuthorizedSession _session;
             private IRtChannelsController _channels;
             private zenrario::ChannelAnalysersController _analysers;
+            private readonly Z _host = new Z();
 
             public void Start(int port)
             {
-                var worker = ApplicationWorker.Create(new zenrario::ServerInstallationModule(), new ProductServerBuilder(new Z(), new Gardalor.Config.ConfigAcquiring.Retrival.ProductInfo("ZenraRio")), new ProductSubmodule[0]);
+                var worker = ApplicationWorker.Create(new zenrario::ServerInstallationModule(), new ProductServerBuilder(_host, new Gardalor.Config.ConfigAcquiring.Retrival.ProductInfo("ZenraRio")), new ProductSubmodule[0]);
                 var locator = worker.ServiceLocator;
                 var config = locator.Resolve<zenrario::ICommonConfigController>();
                 config.LoadConfig();
                 // As the server does once its licence holds: its settings (the gateway's port among them) for the processors.
-                ServerContext.SetNewServerSettings((ServerSettings)SerializationHelper.Deserialize(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "ServerSettings.cfg"))));
+                var settings = (ServerSettings)SerializationHelper.Deserialize(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "ServerSettings.cfg")));
+                ServerContext.SetNewServerSettings(settings);
                 locator.Resolve<zenrario::ConfigControllerKey>().LicenseParameters = new LicParams();
                 var states = locator.Resolve<zenrario::ServerStatesManager>();
                 states.SetAndSaveState(ServerStates.Started);
@@ -91,9 +94,31 @@ namespace Backend.Tests.MainServer041
                     _channels.AddRtChannel(channel.Id);
                     _channels.StartRtChannel(channel.Id);
                 }
+                StartStreamingServers(locator, settings, serverId, port);
                 _session = new zenrario::AuthorizedSession(port, 0, string.Empty, locator.Resolve<IAuthorizator>());
                 if (!_session.Start())
                     throw new InvalidOperationException("The server's port " + port + " is taken");
+            }
+
+            /// <summary>
+            /// As InitializeServer does once the licence holds, on the server host itself: its RTSP server (StartSyncService) and
+            /// its ONVIF server (StartWebServer), each when the settings enable it, with what Construct and the start give the host.
+            /// </summary>
+            private void StartStreamingServers(IServiceLocator locator, ServerSettings settings, Guid serverId, int port)
+            {
+                const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+                void Set(string field, object value) => typeof(Z).GetField(field, Private).SetValue(_host, value);
+                Set("_serverSettings", settings);
+                Set("port", port);
+                Set("instanceId", serverId);
+                Set("archiveStore", locator.Resolve<zenrario::ArchiveStore>());
+                Set("_authorizator", locator.Resolve<IAuthorizator>());
+                Set("_channelsConfigReader", locator.Resolve<IChannelsConfigReader>());
+                Set("powerMonitor", locator.Resolve<FrameDecodingService>());
+                Set("archiveWriter", locator.Resolve<zenrario::ArchiveWriter>());
+                Set("rtChannelController", _channels);
+                typeof(Z).GetMethod("StartSyncService", Private).Invoke(_host, null);
+                typeof(Z).GetMethod("StartWebServer", Private).Invoke(_host, null);
             }
 
             /// <summary>The names of the events of the channel in the server's archive of events.</summary>
@@ -115,6 +140,11 @@ namespace Backend.Tests.MainServer041
             public void Stop()
             {
                 _session?.Stop();
+                // As the server's stop (ServerHost.Release): its RTSP and ONVIF servers go.
+                var rtsp = (zenrario::EventBridge)typeof(Z).GetField("eventBridge", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_host);
+                if (rtsp != null)
+                    Z.DisposeOnvifServer(rtsp);
+                _host.DisposeBase();
                 // As the server's stop (ServerHost.Release): the analysers are told to stop before the channels go.
                 _analysers?.BeginStop();
                 _analysers?.StopProcessing();

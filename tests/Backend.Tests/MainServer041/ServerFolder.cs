@@ -38,6 +38,9 @@ namespace Backend.Tests.MainServer041
 
         public string Path { get; private set; }
 
+        /// <summary>The server's settings that WriteConfig writes, with the server's port and the gateway's.</summary>
+        public ServerSettings Settings { get; } = new ServerSettings();
+
         public int Port { get; private set; }
 
         /// <summary>The port of the mobile gateway beside the server (its settings name it; the server's /data relays from it).</summary>
@@ -68,7 +71,9 @@ namespace Backend.Tests.MainServer041
             Config.NotifyChannelsConfigChanged();   // the channels' bindings to their server, as the configurator gives them
             File.WriteAllBytes(System.IO.Path.Combine(folder, "CommonConfig.cfg"), SerializationHelper.Serialize(Config));
             File.WriteAllBytes(System.IO.Path.Combine(folder, "ServerId.cfg"), SerializationHelper.Serialize(ServerId.ToString()));
-            File.WriteAllBytes(System.IO.Path.Combine(folder, "ServerSettings.cfg"), SerializationHelper.Serialize(new ServerSettings { ServerPort = Port, GatewaySettings = new GatewaySettings { Port = GatewayPort } }));
+            Settings.ServerPort = Port;
+            Settings.GatewaySettings = new GatewaySettings { Port = GatewayPort };
+            File.WriteAllBytes(System.IO.Path.Combine(folder, "ServerSettings.cfg"), SerializationHelper.Serialize(Settings));
         }
 
         public string ReadLog()
