@@ -176,7 +176,10 @@ internal class RtspRequestHandler
     if (play == null) throw new RtspException("Can't parse Play command");
     if (!CheckAndSetCSeq(play, ref _seqIn)) throw new RtspException("Can't parse Play command: Incorrect CSeq.");
 
-    var source = _device.OpenStream(play.Url, _memoryManager, authInfo);
+    // A client sends PLAY to the Content-Base of DESCRIBE, the URL with "/" after it: its channel is found on the URL
+    // without it, as SETUP finds it on the URL without its track.
+    var url = play.Url.TrimEnd('/');
+    var source = _device.OpenStream(url, _memoryManager, authInfo);
     if (source == null) throw new RtspException("Can't parse Play command: Source not found.");
 
     // PLAY is accepted only after a SETUP has issued a session number, and only with that same
@@ -201,7 +204,7 @@ internal class RtspRequestHandler
       var ti = new PlayResponse.RtpInfo(track, timestamp, sequenceNumber);
       trackInfo.Add(ti);
     }
-    var range = _device.GetLastLogin(play.Url, authInfo);
+    var range = _device.GetLastLogin(url, authInfo);
     var responseText = play.CreateResponse(trackInfo, range);
 
     RtspLog.WriteDebug("RTSP");

@@ -40,12 +40,14 @@ namespace Backend.Tests.ClientServer009
                     Assert.Contains("m=video 0 RTP/AVP 26", describe);
                     Assert.Contains("a=control:trackID=0", describe);
 
-                    string setup = Exchange(stream, "SETUP " + url + "/trackID=0 RTSP/1.0\r\nCSeq: 2\r\n" + login +
+                    // As a standard client does: SETUP on the Content-Base with the track's control, PLAY on the Content-Base.
+                    string contentBase = Regex.Match(describe, @"Content-Base: *(\S+)").Groups[1].Value;
+                    string setup = Exchange(stream, "SETUP " + contentBase + "trackID=0 RTSP/1.0\r\nCSeq: 2\r\n" + login +
                                                     "Transport: RTP/AVP/TCP;unicast;interleaved=4-5\r\n\r\n");
                     string session = Regex.Match(setup, @"Session: *(\d+)").Groups[1].Value;
                     Assert.NotEmpty(session);
 
-                    string play = Exchange(stream, "PLAY " + url + " RTSP/1.0\r\nCSeq: 3\r\n" + login + "Session: " + session + "\r\n\r\n");
+                    string play = Exchange(stream, "PLAY " + contentBase + " RTSP/1.0\r\nCSeq: 3\r\n" + login + "Session: " + session + "\r\n\r\n");
                     Assert.StartsWith("RTSP/1.0 200 OK", play);
 
                     // Interleaved packets on channel 4: RTP version 2, JPEG (26), the picture's size in blocks of 8 (32×16, 4:2:0).
