@@ -136,6 +136,7 @@ public partial class ServerHost : AnalyserBase, IServerLifecycle, IChannelHost, 
 				{
 					_serverSettings = GenerateServerSettings(eventLogger);
 				}
+				ServerContext.SetNewServerSettings(_serverSettings);
 			}
 			// Port reservation is attempted when settings are still missing or when port opening
 			// is explicitly enabled; a null flag skips it.
