@@ -131,7 +131,7 @@ internal class PtzRequestProcessor : PtzProcessorBase
 				StopPtzTimers[ChannelId].Dispose();
 			// The stop carries the caller's priority and token so the camera accepts it on behalf
 			// of the same user.
-			StopPtzCommand stopPtzCommand = new StopPtzCommand { PtzPriorityLevel = CurrentUser.Group.PtzPriority, PtzPriorityToken = CurrentUser.Id };
+			StopPtzCommand stopPtzCommand = new StopPtzCommand { PtzPriorityLevel = CurrentUser.Group?.PtzPriority ?? PtzPriorityLevel.NotUse, PtzPriorityToken = CurrentUser.Id };
 			StopPtzTimer timer = new StopPtzTimer("StopPtz on channelid=" + ChannelId, () => _rtChannel.ExecCommand(stopPtzCommand));
 			StopPtzTimers[ChannelId] = timer;
 			int stopPtzTimeout;
@@ -201,7 +201,7 @@ internal class PtzRequestProcessor : PtzProcessorBase
 			result = ProcessingDataObjToBytesWithParsingError(eventPreset.PresetsNames, _responseFormat);
 
 		if (channelEvent is PtzPriorityLevelStateEvent eventPriorityLevelState)
-			result = ProcessingDataObjToBytesWithParsingError(CurrentUser.Group.PtzPriority >= eventPriorityLevelState.PriorityLevel, _responseFormat);
+			result = ProcessingDataObjToBytesWithParsingError((CurrentUser.Group?.PtzPriority ?? PtzPriorityLevel.NotUse) >= eventPriorityLevelState.PriorityLevel, _responseFormat);
 
 		// No matching event, or an event of another type, means nothing to send.
 		if (result == null)
@@ -310,7 +310,7 @@ internal class PtzRequestProcessor : PtzProcessorBase
 		// competing operators.
 		if (ptzCommand != null)
 		{
-			ptzCommand.PtzPriorityLevel = CurrentUser.Group.PtzPriority;
+			ptzCommand.PtzPriorityLevel = CurrentUser.Group?.PtzPriority ?? PtzPriorityLevel.NotUse;
 			ptzCommand.PtzPriorityToken = CurrentUser.Id;
 		}
 
@@ -458,7 +458,7 @@ internal class PtzRequestProcessor : PtzProcessorBase
 
 	private bool CheckPreconditions()
 	{
-		if (!CurrentUser.Group.CanPTZ)
+		if (CurrentUser.Group != null && !CurrentUser.Group.CanPTZ)
 		{
 			WriteError("User is not allowed to access PTZ");
 			return false;
