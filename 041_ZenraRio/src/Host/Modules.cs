@@ -25,6 +25,7 @@ public class BaseSettings : ProductSubmodule
     {
         requestProcessorRegistrator.AddRequestProcessorsFromAssembly(typeof(RequestProcessorDispatcher).Assembly);
         requestProcessorRegistrator.RegisterProcessor<AdditionalPluginInfoRequestProcessor>();
+        requestProcessorRegistrator.RegisterProcessor<ReplicationInfoRequestProcessor>();
     }
 
     public override void RegisterServices(IServiceRegistrator serviceRegistrator, IEnvironment environment)
