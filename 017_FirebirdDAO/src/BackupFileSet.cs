@@ -320,9 +320,9 @@ internal class BackupFileSet
         }
         string sEx = Path.GetExtension(DatabasePath);
 
-        // GetExtension already includes the dot, so the pattern holds two dots, as in
-        // "*..fb.BKP*".
-        FileInfo[] aFiles = fi.Directory.GetFiles($"*.{sEx}.BKP*");
+        // GetExtension already includes the dot, so the pattern is "*.fb.BKP*": the backups of
+        // every database with this extension.
+        FileInfo[] aFiles = fi.Directory.GetFiles($"*{sEx}.BKP*");
         if (aFiles.Length == 0)
         {
             return true;

@@ -213,6 +213,7 @@ public class ArchiveManager : ArchiveWriter, IArchiveManager, ArchiveSynchronize
     {
         lock (_sync)
             _state = ArchiveSystemState.Stopped;
+        _backups?.Stop();
     }
 
     public bool WaitForStop(int timeoutMs) => GetState() == ArchiveSystemState.Stopped;
@@ -250,10 +251,14 @@ public class ArchiveManager : ArchiveWriter, IArchiveManager, ArchiveSynchronize
     {
     }
 
+    /// <summary>The archive that the server's start made (its id and start time stay); a new one only when it has none.</summary>
     public Guid CreateArchive(DateTime time, bool flag, ArchiveTypes type)
     {
-        _config.ArchiveId = Guid.NewGuid();
-        _config.NewArchiveStartTime = time;
+        if (_config.ArchiveId == Guid.Empty)
+        {
+            _config.ArchiveId = Guid.NewGuid();
+            _config.NewArchiveStartTime = time;
+        }
         return _config.ArchiveId;
     }
 
