@@ -2,7 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Gardalor;
@@ -469,7 +472,8 @@ public class ServerEventArchive : IArchiveEventsReader
         }
     }
 
-    public List<ArchivedEvent> Find(ICollection<Guid> channels, Guid eventTypeId, Func<EventCategories, bool> category, DateTime? from, DateTime? to)
+    public List<ArchivedEvent> Find(ICollection<Guid> channels, Guid eventTypeId, Func<EventCategories, bool> category, DateTime? from, DateTime? to,
+        RawQueryOptions queryOptions = null)
     {
         lock (_events)
         {
@@ -477,8 +481,61 @@ public class ServerEventArchive : IArchiveEventsReader
                                       && (eventTypeId == Guid.Empty || e.RawEvent.GetType().GUID == eventTypeId)
                                       && category(e.EventCategory)
                                       && (!from.HasValue || e.RawEvent.EventTime >= from.Value)
-                                      && (!to.HasValue || e.RawEvent.EventTime <= to.Value)).ToList();
+                                      && (!to.HasValue || e.RawEvent.EventTime <= to.Value)
+                                      && (queryOptions == null || queryOptions.Comparisons.All(group => group.Any(item => Meets(e.RawEvent, item))))).ToList();
         }
+    }
+
+    /// <summary>
+    /// Whether the event's field that the comparison names (by the order of its EventFieldSaveableOrScenariesUsable, as
+    /// the reports number them) meets it; a comparison of a field that the event has not leaves it in. A query's groups
+    /// must all be met, each by one of its comparisons.
+    /// </summary>
+    private static bool Meets(RawEvent rawEvent, RawQueryOptionsItem item)
+    {
+        var field = FieldOf(rawEvent.GetType(), item.ColIndex);
+        if (field == null)
+            return true;
+        var value = field.GetValue(rawEvent);
+        if (value is char[] chars)
+            value = new string(chars);
+        var data = item.Data is Enum ? (object)Convert.ToInt64(item.Data) : item.Data;
+        if (item.DbDataComparisonTypes == ArchiveDbDataComparisonTypes.Like)
+        {
+            var pattern = "^" + Regex.Escape(Convert.ToString(data, CultureInfo.InvariantCulture)).Replace("%", ".*").Replace("_", ".") + "$";
+            return value != null && Regex.IsMatch(Convert.ToString(value is Enum ? Convert.ToInt64(value) : value, CultureInfo.InvariantCulture), pattern);
+        }
+        int order;
+        if (value is string text)
+            order = string.CompareOrdinal(text, Convert.ToString(data, CultureInfo.InvariantCulture));
+        else if (value is Enum)
+            order = Convert.ToInt64(value).CompareTo(Convert.ToInt64(data));
+        else if (value is IConvertible && data is IConvertible)
+            order = Comparer.Default.Compare(value, Convert.ChangeType(data, value.GetType(), CultureInfo.InvariantCulture));
+        else
+            order = Equals(value, data) ? 0 : 1;
+        switch (item.DbDataComparisonTypes)
+        {
+            case ArchiveDbDataComparisonTypes.Equal: return order == 0;
+            case ArchiveDbDataComparisonTypes.NotEqual: return order != 0;
+            case ArchiveDbDataComparisonTypes.Smaller: return order < 0;
+            case ArchiveDbDataComparisonTypes.SmallerOrEqual: return order <= 0;
+            case ArchiveDbDataComparisonTypes.Bigger: return order > 0;
+            case ArchiveDbDataComparisonTypes.BiggerOrEqual: return order >= 0;
+            default: return true;
+        }
+    }
+
+    private static FieldInfo FieldOf(Type eventType, int order)
+    {
+        for (var type = eventType; type != null; type = type.BaseType)
+        {
+            var field = type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                .FirstOrDefault(f => f.GetCustomAttribute<EventFieldSaveableOrScenariesUsable>(true)?.Order == order);
+            if (field != null)
+                return field;
+        }
+        return null;
     }
 
     public List<EventTypeInfo> GetEventTypes(bool? onlyUnifiedLogEvents, bool isOnlyWithGuiName)
@@ -492,7 +549,8 @@ public class ServerEventArchive : IArchiveEventsReader
     public FindSpecialEventsResult FindSpecialEvents(SpecialEventsSearchParams searchParams)
     {
         var found = Find(searchParams.SelectedChannels.Items, searchParams.SelectedEventTypeId,
-            c => searchParams.SelectedCategories.All || searchParams.SelectedCategories.Items.Contains(c), searchParams.StartTime, searchParams.FinishTime);
+            c => searchParams.SelectedCategories.All || searchParams.SelectedCategories.Items.Contains(c), searchParams.StartTime, searchParams.FinishTime,
+            searchParams.QueryOptions);
         DateTime? first;
         lock (_events)
             first = _events.Count == 0 ? (DateTime?)null : _events[0].RawEvent.EventTime;
@@ -540,7 +598,8 @@ public class ServerArchiveReader : ArchiveReader, IArchiveBounds
         events = archive == null
             ? new List<IArchiveEvent>()
             : archive.Find(options.SelectedChannels.Items, options.SelectedEventTypeId,
-                c => options.SelectedCategories.All || options.SelectedCategories.Items.Contains(c), options.StartTime, options.FinishTime).Cast<IArchiveEvent>().ToList();
+                c => options.SelectedCategories.All || options.SelectedCategories.Items.Contains(c), options.StartTime, options.FinishTime,
+                options.QueryOptions).Cast<IArchiveEvent>().ToList();
         return events.Count;
     }
 
