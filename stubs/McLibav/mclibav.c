@@ -3,7 +3,8 @@
  * IppDecoderNative / McLibavNative call. Written from those calls over Debian's libavcodec and libswscale:
  * a decoder per handle, one packet in (SetInputBuffer), one picture out (Decode), the picture read back as
  * it is (GetDecoderBackBufferUnsafe) or converted to the format and size set by SetOutFrameFormat
- * (FillOutBuffer). Codec ids and pixel formats are FFmpeg's own numbers. Return 0 = success.
+ * (FillOutBuffer). Codec ids and pixel formats are FFmpeg's own numbers. Return 0 = success; Decode returns 1
+ * while the decoder holds its pictures back (no picture yet).
  */
 #include <stdlib.h>
 #include <string.h>
@@ -101,12 +102,10 @@ int Decode(void **handle)
     if (res < 0)
         return -2;
     res = avcodec_receive_frame(d->ctx, d->frame);
-    if (res == AVERROR(EAGAIN)) {
-        /* a decoder that holds pictures back: drain it for this one packet */
-        avcodec_send_packet(d->ctx, NULL);
-        res = avcodec_receive_frame(d->ctx, d->frame);
-        avcodec_flush_buffers(d->ctx);
-    }
+    d->has_picture = 0;
+    /* a decoder that holds pictures back (B-frames) keeps the packet: its picture comes with a later one */
+    if (res == AVERROR(EAGAIN))
+        return 1;
     if (res < 0)
         return -3;
     d->has_picture = 1;
