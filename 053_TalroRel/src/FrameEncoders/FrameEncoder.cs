@@ -4,14 +4,12 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Threading;
 using Gardalor;
 using Gardalor.Config;
 using Gardalor.Frames.Video;
 using Gardalor.Queues;
 using Gardalor.RealTimeFrameProviding;
-using GorizontSdk.Codec.Videodecoder;
 
 namespace TalroRel.FrameEncoders
 {
@@ -47,7 +45,7 @@ namespace TalroRel.FrameEncoders
     /// <summary>
     /// Transcodes a channel's video into JPEG frames for the gateway's clients. The frames come from VideoQueue
     /// (filled by the subclass: a live channel, or archive frames), are decoded (MJPEG with GDI+, H.264 with the
-    /// codec SDK's decoder), turned by RotationMode, scaled to fit ResolutionX x ResolutionY (never up) and encoded
+    /// decoder service's McLibav decoder), turned by RotationMode, scaled to fit ResolutionX x ResolutionY (never up) and encoded
     /// as JPEG; each subscribed queue gets the frames at its own frame rate, under the encoder's overall limit.
     /// An MJPEG frame that needs no scaling or turning is passed on as it came when allowOriginalMjpeg is set.
     /// Until a key frame arrives (WaitForIFrame) nothing is decoded; with OnlyIFrames only key frames are.
@@ -67,7 +65,7 @@ namespace TalroRel.FrameEncoders
         private readonly int _globalFpsLimit;
         private readonly bool _allowOriginalMjpeg;
         private readonly Dictionary<Guid, Subscriber> _subscribers = new Dictionary<Guid, Subscriber>();
-        private readonly H264Decoder _h264Decoder = new H264Decoder();
+        private readonly VideoFrameDecoder _h264Decoder = new VideoFrameDecoder(new DecoderService());
         private readonly DependentFrameQueue _videoQueue;
         private Thread _thread;
         private volatile bool _disposed;
@@ -177,6 +175,8 @@ namespace TalroRel.FrameEncoders
                     Logger.LogException(e, "FrameEncoder " + Id);
                 }
             }
+            // The decoder is made and used on this thread only.
+            _h264Decoder.Dispose();
         }
 
         private void Encode(FrameRef frame)
@@ -238,11 +238,13 @@ namespace TalroRel.FrameEncoders
             }
             if (wrapper.IsH264())
             {
-                var picture = _h264Decoder.Decode(data.Buffer, data.Offset, data.Length);
+                // The key frames' parameter sets come in SpecInitData or in front of their data; a decoder that
+                // holds its pictures back (B-frames) gives this frame's picture with a later one.
+                var picture = _h264Decoder.Decode(wrapper.Frame);
                 if (picture == null)
                     return null;
                 SetOriginalSize(picture.Width, picture.Height);
-                using (var source = ToBitmap(picture.Width, picture.Height, picture.Luma))
+                using (var source = ImageDataProcessor.ToBitmap(picture))
                     return Transform(source);
             }
             if (!_unsupportedLogged)
@@ -292,21 +294,6 @@ namespace TalroRel.FrameEncoders
                     }
                 }
             }
-        }
-
-        private static Bitmap ToBitmap(int width, int height, byte[] luma)
-        {
-            var bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb);
-            var bits = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
-            var row = new byte[bits.Stride];
-            for (int y = 0; y < height; y++)
-            {
-                for (int x = 0; x < width; x++)
-                    row[3 * x] = row[3 * x + 1] = row[3 * x + 2] = luma[y * width + x];
-                Marshal.Copy(row, 0, bits.Scan0 + y * bits.Stride, bits.Stride);
-            }
-            bitmap.UnlockBits(bits);
-            return bitmap;
         }
 
         public void Dispose()

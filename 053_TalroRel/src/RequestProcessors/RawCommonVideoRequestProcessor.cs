@@ -7,8 +7,6 @@ using Gardalor.Config;
 using Gardalor.Archiving;
 using Gardalor.NewArchive;
 using Gardalor.RealTimeFrameProviding;
-using GorizontSdk.Codec.Videodecoder;
-using GorizontSdk.Codec.Videodecoder.Types;
 using Localization;
 
 namespace TalroRel.RequestProcessors
