@@ -2,6 +2,8 @@
 // from its Plugins folder. It registers the device type "StandIn / Picture camera" (its id below) with an MJPEG stream,
 // and its camera service (a 060 CameraServiceProvider) gives the main and alternative video streams JPEG frames, 10 a
 // second, made from the channel's address (SecChannel.Ip):
+//   - a .h264 file (H.264 Annex B, one slice a picture): its pictures in turn, over and over, as H.264 frames; a key
+//     frame's SPS and PPS in its SpecInitData (as recorded frames hand them);
 //   - a folder or a .jpg file: the folder's JPEG files in turn (the file over and over);
 //   - "color:RRGGBB": a picture of that colour, with a little noise;
 //   - "cover": a dark, flat picture (a covered lens);
@@ -16,6 +18,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using Gardalor;
 using Gardalor.Config;
+using Gardalor.Frames;
 using Gardalor.Frames.Video;
 using Gardalor.IpDevices;
 using Gardalor.IpDevices.Registration;
@@ -48,6 +51,12 @@ namespace StandInCamera
             {
                 DeviceTypeGuid = DeviceTypeId,
                 StreamFormat = VideoStreamFormats.MJPEG,
+                Capabilities = new MediaStream_Capabilities { SupportedStreamTypes = ChannelStreamTypes.MainVideo | ChannelStreamTypes.AlternativeVideo },
+            });
+            host.RegisterMediaStreamInfo(new MediaStream_RegInfo
+            {
+                DeviceTypeGuid = DeviceTypeId,
+                StreamFormat = VideoStreamFormats.H264,
                 Capabilities = new MediaStream_Capabilities { SupportedStreamTypes = ChannelStreamTypes.MainVideo | ChannelStreamTypes.AlternativeVideo },
             });
         }
@@ -93,7 +102,7 @@ namespace StandInCamera
         }
     }
 
-    /// <summary>A stream of JPEG frames made from the channel's address, 10 a second.</summary>
+    /// <summary>A stream of JPEG (or H.264) frames made from the channel's address, 10 a second.</summary>
     public class PictureStream : SubStream
     {
         private const int FrameIntervalMs = 100;
@@ -103,6 +112,7 @@ namespace StandInCamera
         private readonly Random _random = new Random(1);
         private volatile bool _closed;
         private int _frameNumber;
+        private List<RawFrame> _h264Frames;
 
         public PictureStream(string address, int width, int height)
             : base(new RealTimeFrameGrabber())
@@ -112,7 +122,8 @@ namespace StandInCamera
             _height = height;
         }
 
-        protected override bool IsEndOfStream => _closed;
+        /// <summary>A picture camera's stream never ends by itself: a closed stream is connected again (SubStream.Stop ends it).</summary>
+        protected override bool IsEndOfStream => false;
 
         protected override bool IsDeviceConnected() => true;
 
@@ -122,7 +133,7 @@ namespace StandInCamera
         {
             while (!_closed)
             {
-                OnFrame(new RawMJPEGFrame(new ReferencedBytes(NextJpeg())) { TimeStamp = DateTime.UtcNow });
+                OnFrame(_address.EndsWith(".h264", StringComparison.OrdinalIgnoreCase) ? NextH264() : new RawMJPEGFrame(new ReferencedBytes(NextJpeg())) { TimeStamp = DateTime.UtcNow });
                 Thread.Sleep(FrameIntervalMs);
             }
         }
@@ -161,6 +172,55 @@ namespace StandInCamera
                 return Encode((x, y) => Color.FromArgb(12, 12, 12));
             int side = _height / 4, left = (number * 8) % (_width - side), top = _height / 2 - side / 2;
             return Encode((x, y) => x >= left && x < left + side && y >= top && y < top + side ? Color.White : Color.FromArgb(96, 96, 96));
+        }
+
+        /// <summary>The file's next picture as an H.264 frame (a copy: each frame's bytes go their own way).</summary>
+        private RawFrame NextH264()
+        {
+            if (_h264Frames == null)
+                _h264Frames = ReadH264(File.ReadAllBytes(_address));
+            var frame = _h264Frames[_frameNumber++ % _h264Frames.Count];
+            var data = frame.UndecodedRefData;
+            var bytes = new byte[data.Length];
+            Buffer.BlockCopy(data.Buffer, data.Offset, bytes, 0, bytes.Length);
+            var key = frame as RawH264IFrame;
+            RawFrame copy = key != null ? new RawH264IFrame(new ReferencedBytes(bytes), key.SpecInitData) : (RawFrame)new RawH264PFrame(new ReferencedBytes(bytes));
+            copy.TimeStamp = DateTime.UtcNow;
+            return copy;
+        }
+
+        /// <summary>The pictures of an Annex B stream: each slice with the units before it; SPS and PPS go to the key frame's SpecInitData.</summary>
+        private static List<RawFrame> ReadH264(byte[] stream)
+        {
+            var starts = new List<int>();
+            for (int i = 0; i + 2 < stream.Length; i++)
+            {
+                if (stream[i] == 0 && stream[i + 1] == 0 && stream[i + 2] == 1)
+                    starts.Add(i + 3);
+            }
+            var frames = new List<RawFrame>();
+            var spec = new MemoryStream();
+            var units = new MemoryStream();
+            for (int k = 0; k < starts.Count; k++)
+            {
+                int end = k + 1 < starts.Count ? starts[k + 1] - 3 : stream.Length;
+                while (end > starts[k] && stream[end - 1] == 0)
+                    end--;
+                int type = stream[starts[k]] & 0x1F;
+                var target = type == 7 || type == 8 ? spec : units;
+                target.Write(new byte[] { 0, 0, 0, 1 }, 0, 4);
+                target.Write(stream, starts[k], end - starts[k]);
+                if (type != 1 && type != 5)
+                    continue;
+                var data = new ReferencedBytes(units.ToArray());
+                frames.Add(type == 5 ? new RawH264IFrame(data, spec.ToArray()) : (RawFrame)new RawH264PFrame(data));
+                units.SetLength(0);
+                if (type == 5)
+                    spec.SetLength(0);
+            }
+            if (frames.Count == 0)
+                throw new InvalidDataException("No H.264 picture in " + stream.Length + " bytes");
+            return frames;
         }
 
         private Color Noisy(Color color)
