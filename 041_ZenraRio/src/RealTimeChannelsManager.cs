@@ -545,6 +545,8 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
         }
 
         channel.ArchiveConroller = videoStreamAnalyser.GetArchiveController();
+        // The channel records while its archive is on (its archive queues are attached below); clients read it in its state.
+        channel.State.ArchiveRec = chDef.ArchiveEnabled;
         // Every stream starts with auto start disabled; StartRtChannel enables only the streams
         // the configuration asks for.
         channel.DisableAutoStart(ChannelStreamTypes.MainVideo);

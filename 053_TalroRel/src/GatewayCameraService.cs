@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using Gardalor;
 using Gardalor.ClientServer;
 using Gardalor.Config;
@@ -12,6 +11,7 @@ using Gardalor.IpDevices.IO;
 using Gardalor.IpDevices.PTZ;
 using Gardalor.IpDevices.Storage.Archive;
 using Gardalor.RealTimeFrameProviding;
+using Gardalor.RtInfoProviding;
 
 namespace TalroRel
 {
@@ -19,7 +19,9 @@ namespace TalroRel
     /// The camera of a gateway channel: its streams come from the channel's main server, as proxied live streams
     /// (ProxyServerStreamedRequest with a ProxyRequest for the main or alternative video or sound), under the
     /// user's credentials. A stream whose server cannot be reached or breaks off is asked for again every five
-    /// seconds until it is stopped. The gateway neither sends sound to the camera nor steers it.
+    /// seconds until it is stopped. The channel's events and recording state come from the server's info channel
+    /// (InfoChannelsHolder): the state goes to ChannelState, each event is raised as the camera's. The gateway
+    /// neither sends sound to the camera nor steers it.
     /// </summary>
     internal class GatewayCameraService : ICameraServiceProvider
     {
@@ -30,9 +32,9 @@ namespace TalroRel
         private readonly ConnectionParameters _connectionParameters;
         private readonly SubStreamParameters _subStreamParameters;
         private readonly AuthInfo _authInfo;
-        private readonly Dictionary<ChannelStreamTypes, StreamWorker> _streams = new Dictionary<ChannelStreamTypes, StreamWorker>();
-        private readonly IMcLogger _logger = Logger.CreateLogger("GatewayCameraService");
+        private readonly Dictionary<ChannelStreamTypes, ServerAnswersReader> _streams = new Dictionary<ChannelStreamTypes, ServerAnswersReader>();
         private readonly Guid _requesterId = Guid.NewGuid();
+        private RtChannelState _channelState;
 
         public GatewayCameraService(IServerForChannelResolver serverForChannelResolver, IMultiServerConfigReader multiServerConfigReader,
             ConnectionParameters connectionParameters, SubStreamParameters subStreamParameters, AuthInfo authInfo)
@@ -42,11 +44,24 @@ namespace TalroRel
             _connectionParameters = connectionParameters;
             _subStreamParameters = subStreamParameters;
             _authInfo = authInfo;
+            InfoChannelsHolder.ChannelEventReceived += OnInfoChannelEvent;
         }
 
         public event NewRawFrameEventHandler NewRawFrame;
 
         public event NewRawEventHandler NewEvent;
+
+        /// <summary>The state of the channel that this camera serves: its recording state is the server's.</summary>
+        public RtChannelState ChannelState
+        {
+            get { return _channelState; }
+            set
+            {
+                _channelState = value;
+                if (value != null)
+                    value.ArchiveRec = InfoChannelsHolder.IsArchiveRecording(_connectionParameters.Id);
+            }
+        }
 
         public IAsyncResult BeginGetCapabilities(AsyncCallback callback, object state)
         {
@@ -71,7 +86,8 @@ namespace TalroRel
             {
                 if (_streams.ContainsKey(channelStreamType))
                     return;
-                var worker = new StreamWorker(this, channelStreamType);
+                var worker = new ServerAnswersReader("Gateway stream " + _connectionParameters.Id + " " + channelStreamType,
+                    () => CreateStreamRequest(channelStreamType), answer => OnAnswer(channelStreamType, answer), RetryDelayMs);
                 _streams.Add(channelStreamType, worker);
                 worker.Start();
             }
@@ -79,7 +95,7 @@ namespace TalroRel
 
         public void StopStream(ChannelStreamTypes channelStreamType)
         {
-            StreamWorker worker;
+            ServerAnswersReader worker;
             lock (_streams)
             {
                 if (!_streams.TryGetValue(channelStreamType, out worker))
@@ -111,11 +127,24 @@ namespace TalroRel
 
         public void Release()
         {
+            InfoChannelsHolder.ChannelEventReceived -= OnInfoChannelEvent;
             List<ChannelStreamTypes> streams;
             lock (_streams)
                 streams = new List<ChannelStreamTypes>(_streams.Keys);
             foreach (var stream in streams)
                 StopStream(stream);
+        }
+
+        private void OnInfoChannelEvent(Guid channelId, RawEvent rawEvent, bool archiveRec)
+        {
+            if (channelId != _connectionParameters.Id)
+                return;
+            var state = _channelState;
+            if (state != null)
+                state.ArchiveRec = archiveRec;
+            var handler = NewEvent;
+            if (rawEvent != null && handler != null)
+                handler(this, new NewEventEventArgs(rawEvent));
         }
 
         private void OnFrame(ChannelStreamTypes streamType, RawFrame frame)
@@ -125,76 +154,25 @@ namespace TalroRel
                 handler(this, new NewRawFrameEventArgs(streamType, frame));
         }
 
-        /// <summary>One stream taken from the server on its own thread.</summary>
-        private class StreamWorker
+        /// <summary>The request of the stream, to the channel's server as the configuration names it.</summary>
+        private ServerRequest CreateStreamRequest(ChannelStreamTypes streamType)
         {
-            private readonly GatewayCameraService _owner;
-            private readonly ChannelStreamTypes _streamType;
-            private readonly ManualResetEvent _stopped = new ManualResetEvent(false);
-            private ServerRequestClient _client;
+            var channelId = _connectionParameters.Id;
+            var server = _serverForChannelResolver.GetServerForChannel(channelId);
+            if (server == null)
+                throw new GardalorException("The configuration names no server for channel " + channelId);
+            var url = ServicesProvider.GetServerConfigUpdateServiceUrl(server.Ip, server.Port);
+            bool isVideo = streamType == ChannelStreamTypes.MainVideo || streamType == ChannelStreamTypes.AlternativeVideo;
+            bool isAlternative = streamType == ChannelStreamTypes.AlternativeVideo || streamType == ChannelStreamTypes.AlternativeSound;
+            return new ProxyServerStreamedRequest(url, new ProxyRequest(url, channelId, _authInfo, _requesterId, isVideo, isAlternative));
+        }
 
-            public StreamWorker(GatewayCameraService owner, ChannelStreamTypes streamType)
-            {
-                _owner = owner;
-                _streamType = streamType;
-            }
-
-            public void Start()
-            {
-                new Thread(Run) { IsBackground = true, Name = "Gateway stream " + _owner._connectionParameters.Id + " " + _streamType }.Start();
-            }
-
-            public void Stop()
-            {
-                _stopped.Set();
-                var client = _client;
-                if (client != null)
-                    client.Dispose();
-            }
-
-            private void Run()
-            {
-                var channelId = _owner._connectionParameters.Id;
-                string lastError = null;
-                while (!_stopped.WaitOne(0))
-                {
-                    try
-                    {
-                        var server = _owner._serverForChannelResolver.GetServerForChannel(channelId);
-                        if (server == null)
-                            throw new GardalorException("The configuration names no server for channel " + channelId);
-                        var url = ServicesProvider.GetServerConfigUpdateServiceUrl(server.Ip, server.Port);
-                        bool isVideo = _streamType == ChannelStreamTypes.MainVideo || _streamType == ChannelStreamTypes.AlternativeVideo;
-                        bool isAlternative = _streamType == ChannelStreamTypes.AlternativeVideo || _streamType == ChannelStreamTypes.AlternativeSound;
-                        var request = new ProxyServerStreamedRequest(url, new ProxyRequest(url, channelId, _owner._authInfo, _owner._requesterId, isVideo, isAlternative));
-                        using (_client = new ServerRequestClient(request))
-                        {
-                            foreach (var answer in _client.ReadAnswers())
-                            {
-                                if (_stopped.WaitOne(0))
-                                    return;
-                                var frameRef = answer as FrameRef;
-                                var frame = frameRef != null ? frameRef.FrameWrapper.Frame : answer as RawFrame;
-                                if (frame != null)
-                                    _owner.OnFrame(_streamType, frame);
-                                lastError = null;
-                            }
-                        }
-                    }
-                    catch (Exception e)
-                    {
-                        // One log line for each new kind of failure, not one every retry.
-                        if (!_stopped.WaitOne(0) && e.Message != lastError)
-                            _owner._logger.LogException(e, "Stream " + _streamType + " of channel " + channelId + " from its server");
-                        lastError = e.Message;
-                    }
-                    finally
-                    {
-                        _client = null;
-                    }
-                    _stopped.WaitOne(RetryDelayMs);
-                }
-            }
+        private void OnAnswer(ChannelStreamTypes streamType, object answer)
+        {
+            var frameRef = answer as FrameRef;
+            var frame = frameRef != null ? frameRef.FrameWrapper.Frame : answer as RawFrame;
+            if (frame != null)
+                OnFrame(streamType, frame);
         }
     }
 

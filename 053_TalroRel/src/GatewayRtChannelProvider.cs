@@ -118,6 +118,8 @@ namespace TalroRel
                     new ChannelsConfigReader(_commonConfigReader))
             };
 
+            ((GatewayCameraService)rtCameraChannel.CameraService).ChannelState = rtCameraChannel.State;
+
             rtCameraChannel.EventReceiver.
                 ApplyChannelEventTypes(ChannelEventTypes.All ^ ChannelEventTypes.ConnectToSourceLost);
 

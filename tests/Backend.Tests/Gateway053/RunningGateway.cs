@@ -24,10 +24,13 @@ namespace Backend.Tests.Gateway053
         private readonly string _savedBackup = BackupFile + ".test-saved";
         private Process _process;
 
-        public RunningGateway(CommonConfig config, Guid serverId, string extraModule = null, int port = 0)
+        /// <param name="serverFolder">The folder of the main server beside which the gateway runs: the gateway takes its Config (the server's settings) and Plugins.</param>
+        public RunningGateway(CommonConfig config, Guid serverId, string extraModule = null, int port = 0, string serverFolder = null)
         {
             Folder = Path.Combine(Path.GetTempPath(), "gateway053-" + Guid.NewGuid().ToString("N"));
             CopyDirectory(GatewayBuildFolder, Folder);
+            foreach (var sub in serverFolder == null ? new string[0] : new[] { "Config", "Plugins" })
+                CopyDirectory(Path.Combine(serverFolder, sub), Path.Combine(Folder, sub));
             if (extraModule != null)
             {
                 Directory.CreateDirectory(Path.Combine(Folder, "Modules"));

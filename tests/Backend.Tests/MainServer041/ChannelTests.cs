@@ -20,7 +20,7 @@ namespace Backend.Tests.MainServer041
     /// </summary>
     public class ChannelTests
     {
-        private static readonly Guid FireAnalyst = new Guid("F41B3543-2738-4D8B-9FCE-E2399A7E9220");
+        internal static readonly Guid FireAnalyst = new Guid("F41B3543-2738-4D8B-9FCE-E2399A7E9220");
         private static readonly Guid TamperingAnalyst = new Guid("37ea4b56-949b-4ab7-b8a7-80eb116bf56d");
 
         [Fact]
@@ -75,7 +75,7 @@ namespace Backend.Tests.MainServer041
         }
 
         /// <summary>A 640x480 grey checkerboard with a 160x120 patch of the colour at (320, 240).</summary>
-        private static void WriteScene(string file, Color? patch)
+        internal static void WriteScene(string file, Color? patch)
         {
             using (var bitmap = new Bitmap(640, 480, PixelFormat.Format24bppRgb))
             {

@@ -112,6 +112,9 @@ namespace Backend.Tests.MainServer041
             public long AnalysedFrames(Guid channelId) =>
                 zenrario::ChannelAnalyser2.All.Where(a => a.ChannelId == channelId).Sum(a => a.StatusSnapshot.AnalysedFrames);
 
+            /// <summary>The live streams that the server's clients (the gateway) take from it now.</summary>
+            public int LiveStreamRequests() => StreamedRequestProcessor<ProxyServerStreamedRequest, FrameRef>.ActiveSRProcessors;
+
             public void Stop()
             {
                 _session?.Stop();

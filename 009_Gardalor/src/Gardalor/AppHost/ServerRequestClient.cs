@@ -10,7 +10,7 @@ namespace Gardalor.ClientServer
     /// <summary>
     /// Sends a typed request to the server of its ServerUrl (a POST of the serialized request, as the dispatcher
     /// reads it) and reads the answer frames (length, serialized object). An exception in the answer is the
-    /// server's refusal: it is thrown.
+    /// server's refusal: it is thrown; a KeepAliveEvent is skipped.
     /// </summary>
     public class ServerRequestClient : IDisposable
     {
@@ -58,6 +58,9 @@ namespace Gardalor.ClientServer
                 var refusal = answer as Exception;
                 if (refusal != null)
                     throw refusal;
+                // What keeps a silent streamed answer alive is no answer.
+                if (answer is KeepAliveEvent)
+                    continue;
                 yield return answer;
             }
         }

@@ -123,12 +123,16 @@ namespace Gardalor.ClientServer
     /// A processor whose answer is a stream of objects: _Initialize starts the work, then the base repeatedly
     /// calls _PrepareDataForSending and sends what queueReader holds (at most MaxSentObjects per round) until
     /// _WorkDone is true and the queue is empty, or the client goes away; _Release runs at the end in any case.
+    /// While nothing comes to send, a KeepAliveEvent goes now and then: a client that left makes it fail.
     /// </summary>
     public abstract class StreamedRequestProcessor<TRequest, TResponse> : RequestProcessor<TRequest>
         where TRequest : ServerRequest
     {
         /// <summary>How long a round waits for data before it checks again.</summary>
         private const int WaitTimeoutMs = 100;
+
+        /// <summary>How long the answer may stay silent before a KeepAliveEvent goes.</summary>
+        private const int KeepAliveIntervalMs = 2000;
 
         /// <summary>The size of the answer queues of the streamed processors.</summary>
         protected const int DataQueueSize = 64;
@@ -153,6 +157,7 @@ namespace Gardalor.ClientServer
                 _Initialize(request);
                 using (var writer = new ChunkedWriter(OutputStream, 5, 0))
                 {
+                    int lastSent = Environment.TickCount;
                     while (true)
                     {
                         _PrepareDataForSending(request);
@@ -168,6 +173,15 @@ namespace Gardalor.ClientServer
                         }
                         if (_WorkDone && (queueReader == null || !queueReader.HasData))
                             return;
+                        if (sentAny)
+                            lastSent = Environment.TickCount;
+                        else if (unchecked(Environment.TickCount - lastSent) >= KeepAliveIntervalMs)
+                        {
+                            // Writing to a client that closed its side fails (at the latest on the second write).
+                            if (!SendObject(writer, new KeepAliveEvent()))
+                                return;
+                            lastSent = Environment.TickCount;
+                        }
                         if (!sentAny && queueReader != null)
                             queueReader.GetWaitHandle().WaitOne(WaitTimeoutMs);
                     }
