@@ -13,15 +13,11 @@ using Gardalor.Config;
 [RawRequestProcessorRegInfo(RequestName = "autovprs_export", NeedAuth = true, RequestProcessorType = typeof(AutoVprsExportRequestProcessor))]
 internal class AutoVprsExportRequestProcessor : HttpRequestProcessorBase
 {
-	private readonly ServerSource _serverSource;
-	private readonly ServerStateProvider _serverStateHolder;
 	private readonly ServerProvidingService _serverProvidingService;
 	private volatile bool _isFirstRecord = true;
 
-	public AutoVprsExportRequestProcessor(ServerProvidingService serverProvidingService, ServerSource serverSource, ServerStateProvider serverStateProvider)
+	public AutoVprsExportRequestProcessor(ServerProvidingService serverProvidingService)
 	{
-		_serverSource = serverSource;
-		_serverStateHolder = serverStateProvider;
 		_serverProvidingService = serverProvidingService;
 	}
 	
@@ -113,7 +109,7 @@ internal class AutoVprsExportRequestProcessor : HttpRequestProcessorBase
 				return;
 			}
 
-			if (_serverStateHolder.GetServerState() != ServerStates.Working)
+			if (ServerContext.GetServerState() != ServerStates.Started)
 			{
 				FinalResponse("Server state is not active");
 				return;
@@ -156,7 +152,7 @@ internal class AutoVprsExportRequestProcessor : HttpRequestProcessorBase
 				}
 			}
 
-			if (!CameraServiceFactory.GetCommonConfig().EventDescriptions.ContainsKey(
+			if (!AnalyticsRegistry.GetEventCatalog().EventDescriptions.ContainsKey(
 					NumberplateExportTask.NumberplateEventDescriptionId))
 			{
 				ServerLogger.LogWarning(this, "Не найдено событие распознавания автомобильного номера. Возможно на сервер не установлен модуль распознавания автономеров.");
@@ -166,7 +162,7 @@ internal class AutoVprsExportRequestProcessor : HttpRequestProcessorBase
 
 			_isFirstRecord = true;
 
-			var visitor = new NumberplateExportTask(_serverSource.GetMyServerId(), channelId, startTime, finishTime, 200,
+			var visitor = new NumberplateExportTask(ServerContext.GetServerId(), channelId, startTime, finishTime, 200,
 				result =>
 				{
 					var response = FormatResult(result, _isFirstRecord);

@@ -30,3 +30,17 @@ internal static class Log
         Instance.LogException(exception, message);
     }
 }
+
+/// <summary>The messages of a processor in the config storage's log, with the processor that tells them.</summary>
+internal static class ServerLogger
+{
+    public static void LogInfo(object sender, string message)
+    {
+        Log.Instance.LogInfo(sender + ": " + message);
+    }
+
+    public static void LogWarning(object sender, string message)
+    {
+        Log.Instance.LogError(sender + ": " + message);
+    }
+}

@@ -48,6 +48,8 @@ public class CoreServicesModule : ProductSubmodule
 		a.RegisterType<ConfigControllerKey, ConfigControllerValue>();
 		a.RegisterType<ChannelRegistry, WatchdogService>();
 		a.RegisterType<UpdateKey, UpdateValue>();
+		// The configuration as the plug-ins read it, for the server's own uses of the plug-ins' code (the plate export).
+		a.RegisterType<IPluginsConfigReader, ServerPluginsConfigReader>();
 	}
 	public override void RegisterRequestProcessors(IRequestProcessorRegistrator a, IEnvironment f)
 	{

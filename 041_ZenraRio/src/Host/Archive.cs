@@ -488,6 +488,9 @@ public class ServerEventArchive : IArchiveEventsReader
     {
         var found = Find(searchParams.SelectedChannels.Items, searchParams.SelectedEventTypeId,
             c => searchParams.SelectedCategories.All || searchParams.SelectedCategories.Items.Contains(c), searchParams.StartTime, searchParams.FinishTime);
+        // A page of them, oldest first (newest first when the search is not from the beginning).
+        found = (searchParams.IsSearchFromBegin ? found.OrderBy(e => e.RawEvent.EventTime) : found.OrderByDescending(e => e.RawEvent.EventTime))
+            .Skip(searchParams.Offset).Take(searchParams.Limit > 0 ? searchParams.Limit : int.MaxValue).ToList();
         DateTime? first;
         lock (_events)
             first = _events.Count == 0 ? (DateTime?)null : _events[0].RawEvent.EventTime;

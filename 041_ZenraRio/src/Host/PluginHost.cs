@@ -139,6 +139,12 @@ public class PluginHost : IPluginHost, IPluginAppInfo, IMcLogMgr, IJsonConverter
                 _logger.LogException(e, "Plug-in " + type.FullName + " did not start");
             }
         }
+        // The events that the assembly defines, in the server's catalog of events (which the processors that name events read).
+        foreach (var type in GetLoadableTypes(assembly).Where(t => !t.IsAbstract && typeof(RawEvent).IsAssignableFrom(t)))
+        {
+            var name = (EventLocalizedName)Attribute.GetCustomAttribute(type, typeof(EventLocalizedName));
+            AnalyticsRegistry.GetEventCatalog().EventDescriptions[type.GUID] = new EventDescription { GUID = type.GUID, GUIName = name == null ? type.Name : LocalizationManager.Instance.Translate(name.Value) };
+        }
     }
 
     /// <summary>Whether the type implements IPlugin; a type whose interfaces cannot load (WPF under Mono) is none.</summary>

@@ -104,6 +104,9 @@ namespace Backend.Tests.MainServer041
                     : archive.Find(new[] { channelId }, Guid.Empty, c => true, null, null).Select(e => e.RawEvent.GetType().Name).ToArray();
             }
 
+            /// <summary>Puts an event of the channel into the server's archive of events, where the channel's events go.</summary>
+            public void ArchiveEvent(Guid channelId, RawEvent rawEvent) => zenrario::ServerEventArchive.Instance.Add(new CoreEvent(channelId, rawEvent, EventCategories.Info, null));
+
             /// <summary>The analysts running on the channel (their type names).</summary>
             public string[] Analysts(Guid channelId) =>
                 zenrario::ChannelAnalyser2.All.Where(a => a.ChannelId == channelId).SelectMany(a => a.Analysts).Select(a => a.GetType().Name).ToArray();

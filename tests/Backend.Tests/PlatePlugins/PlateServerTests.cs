@@ -113,7 +113,7 @@ namespace Backend.Tests.PlatePlugins
         /// The plug-ins' configuration folder of the server (its CommonApplicationConfigPath/AutoVPRS), where the Firebird
         /// server, under its own user, writes the car database (README: "Car database of the plate plug-ins").
         /// </summary>
-        private static void CarDatabaseFolder()
+        internal static void CarDatabaseFolder()
         {
             var config = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "CallevelGorizontConfig", "AutoVPRS")).FullName;
             using (var chmod = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("chmod", "777 \"" + config + "\"") { UseShellExecute = false }))
