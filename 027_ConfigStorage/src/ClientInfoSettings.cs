@@ -30,14 +30,16 @@ internal class ClientInfoSettings : IService
 /// <summary>
 /// What the server provides to the config storage's processors: its own configuration and id
 /// (SingleServerConfigReader), the storage's configuration (ConfigProvider, with the configurations cut for each
-/// user) and the configuration as the clients see it (ClientDataProvider).
+/// user), the configuration as the clients see it (ClientDataProvider) and where the storage is (RedirectService).
 /// </summary>
 internal class ServerProvidingService : IService
 {
     /// <summary>The users' configurations (IConfigSession) are taken from the services when first asked for: they need this service themselves.</summary>
-    public ServerProvidingService(Gardalor.ConfigProviding.ISingleServerConfigReader singleServerConfigReader, IConfigSource configSource, IServiceLocator services)
+    public ServerProvidingService(Gardalor.ConfigProviding.ISingleServerConfigReader singleServerConfigReader, IConfigSource configSource, IServiceLocator services,
+        ConfigStorage.StorageProviding.RedirectService redirectService)
     {
         SingleServerConfigReader = singleServerConfigReader;
+        RedirectService = redirectService;
         ConfigProvider = new StorageConfigProvider(configSource, () => services.Resolve<IConfigSession>());
         ClientDataProvider = configSource;
     }
@@ -47,6 +49,9 @@ internal class ServerProvidingService : IService
     public StorageConfigProvider ConfigProvider { get; private set; }
 
     public IConfigSource ClientDataProvider { get; private set; }
+
+    /// <summary>Where the system's storage is, and the storage requests handed on to it.</summary>
+    public ConfigStorage.StorageProviding.RedirectService RedirectService { get; private set; }
 }
 
 /// <summary>The storage's configuration, whole or as one user receives it.</summary>

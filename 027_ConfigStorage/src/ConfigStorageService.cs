@@ -172,12 +172,18 @@ internal class ConfigStorageService : IConfigSource, IConfigWriter, IConfigStora
         ChangeServer(serverId, server => server.LicParams = param);
     }
 
-    /// <summary>Adds the servers, channels (under the root object, with their bindings), groups and users of another system that this one lacks.</summary>
+    /// <summary>
+    /// Adds the servers, channels (under the root object, with their bindings), groups and users of another system that
+    /// this one lacks; a server of that system that is in this one already refuses it (ConfigStorageServerAlreadyExistsException).
+    /// </summary>
     public void AttachSystemAndSaveConfig(CommonConfig attachableConfig, User executingUser)
     {
         lock (Sync)
         {
             var config = GetConfig();
+            var present = attachableConfig.Servers.FirstOrDefault(s => config.HasServer(s.Id));
+            if (present != null)
+                throw new ConfigStorageServerAlreadyExistsException("The server " + present.Name + " (" + present.Id + ") is in the system already");
             foreach (var server in attachableConfig.Servers.Where(s => !config.HasServer(s.Id)))
                 config.Servers.Add(server);
             foreach (var group in attachableConfig.UserGroups.Where(g => config.UserGroups.All(own => own.Id != g.Id)))

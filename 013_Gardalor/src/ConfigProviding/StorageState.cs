@@ -97,4 +97,34 @@ namespace Gardalor.ConfigProviding
         {
         }
     }
+
+    /// <summary>The config storage refused a user who may not configure the system.</summary>
+    [Serializable]
+    public class ConfigStorageNoRigthsToConfigureException : ConfigStorageException
+    {
+        public ConfigStorageNoRigthsToConfigureException(string message)
+            : base(message)
+        {
+        }
+
+        protected ConfigStorageNoRigthsToConfigureException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A server of the system that is attached to the storage is already in the storage's system.</summary>
+    [Serializable]
+    public class ConfigStorageServerAlreadyExistsException : ConfigStorageException
+    {
+        public ConfigStorageServerAlreadyExistsException(string message)
+            : base(message)
+        {
+        }
+
+        protected ConfigStorageServerAlreadyExistsException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
 }

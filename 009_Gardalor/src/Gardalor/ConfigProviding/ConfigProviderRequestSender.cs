@@ -5,6 +5,7 @@ using Gardalor.ClientServer;
 using Gardalor.ClientServer.Videowall;
 using Gardalor.Config;
 using Gardalor.ConfigProviding.Requests;
+using Gardalor.ConfigProviding.Requests.ConfigWriter;
 
 namespace Gardalor.ConfigProviding
 {
@@ -131,7 +132,7 @@ namespace Gardalor.ConfigProviding
 
         public ServerAttachmentStatus ReceiveServerAttachmentStatus(Guid serverId)
         {
-            return (ServerAttachmentStatus)Send(new ServerAttachmentStatusRequest(ServerUrl, AuthInfo, serverId));
+            return ((Box<ServerAttachmentStatus>)Send(new ServerAttachmentStatusRequest(ServerUrl, AuthInfo, serverId))).Value;
         }
 
         public VideowallConfig GetVideowallConfig()

@@ -147,18 +147,6 @@ namespace Gardalor.ConfigProviding.Requests
         public DeactivateStorageRequest(string serverUrl, AuthInfo authInfo) : base(serverUrl, authInfo) { }
     }
 
-    /// <summary>Merges another system's configuration into the storage's.</summary>
-    [Serializable]
-    public class AttachSystemToStorageRequest : ServerRequest
-    {
-        public AttachSystemToStorageRequest(string serverUrl, AuthInfo authInfo, CommonConfig attachedConfig) : base(serverUrl, authInfo)
-        {
-            AttachedConfig = attachedConfig;
-        }
-
-        public CommonConfig AttachedConfig { get; set; }
-    }
-
     /// <summary>Tells a server where its system's storage is (asked with the system's super user).</summary>
     [Serializable]
     public class ModifyStorageLocationRequest : ServerRequest
@@ -181,18 +169,6 @@ namespace Gardalor.ConfigProviding.Requests
         public string InitiatorName { get; set; }
     }
 
-    /// <summary>Whether a server is attached to the storage's system. Answer: ServerAttachmentStatus.</summary>
-    [Serializable]
-    public class ServerAttachmentStatusRequest : ServerRequest
-    {
-        public ServerAttachmentStatusRequest(string serverUrl, AuthInfo authInfo, Guid serverId) : base(serverUrl, authInfo)
-        {
-            ServerId = serverId;
-        }
-
-        public Guid ServerId { get; set; }
-    }
-
     /// <summary>The video-wall configuration of the system (Config null: read it; else store it). Answer: VideowallConfig.</summary>
     [Serializable]
     public class VideowallConfigRequest : ServerRequest
@@ -206,6 +182,31 @@ namespace Gardalor.ConfigProviding.Requests
     }
 }
 
+namespace Gardalor.ConfigProviding.Requests.ConfigWriter
+{
+    /// <summary>Merges another system's configuration into the storage's (refused when one of its servers is in the storage's system).</summary>
+    [Serializable]
+    public class AttachSystemToStorageRequest : ServerRequest
+    {
+        public AttachSystemToStorageRequest(string serverUrl, AuthInfo authInfo, CommonConfig attachedConfig) : base(serverUrl, authInfo)
+        {
+            AttachedConfig = attachedConfig;
+        }
+
+        public CommonConfig AttachedConfig { get; set; }
+    }
+}
+
+namespace Gardalor.ClientServer.FaceRecognitionLicense
+{
+    /// <summary>The largest face database that the licences of the system's servers allow. Answer: int.</summary>
+    [Serializable]
+    public class FaceRecognDatabaseSizeRequest : ServerRequest
+    {
+        public FaceRecognDatabaseSizeRequest(string serverUrl, AuthInfo authInfo) : base(serverUrl, authInfo) { }
+    }
+}
+
 namespace Gardalor.ClientServer
 {
     /// <summary>Whether a server belongs to the storage's system.</summary>
@@ -214,6 +215,30 @@ namespace Gardalor.ClientServer
     {
         NotAttached,
         Attached
+    }
+
+    /// <summary>Whether a server is attached to the storage's system. Answer: Box of ServerAttachmentStatus.</summary>
+    [Serializable]
+    public class ServerAttachmentStatusRequest : ServerRequest
+    {
+        public ServerAttachmentStatusRequest(string serverUrl, AuthInfo authInfo, Guid serverId) : base(serverUrl, authInfo)
+        {
+            ServerId = serverId;
+        }
+
+        public Guid ServerId { get; set; }
+    }
+
+    /// <summary>A value as the one answer object of a streamed request, whose answers are objects (a value type is boxed in it).</summary>
+    [Serializable]
+    public class Box<T>
+    {
+        public Box(T value)
+        {
+            Value = value;
+        }
+
+        public T Value { get; private set; }
     }
 
     /// <summary>Sends a typed request and waits for its first answer; a refusal of the server is thrown.</summary>
