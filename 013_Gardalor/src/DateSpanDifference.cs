@@ -25,5 +25,18 @@ namespace Gardalor
     {
         /// <summary>Debug mode: the gateway's video routes skip the user's access checks. Off unless a program sets it.</summary>
         public static bool DebugModeActivated { get; set; }
+
+        /// <summary>The folder of the server's program.</summary>
+        public static string GetServerFolder()
+        {
+            return Gardalor.Util.DirUtils.GetBaseDirectory();
+        }
+
+        /// <summary>The name of the server's process, as the system lists it.</summary>
+        public static string GetServerProcessName()
+        {
+            using (var process = System.Diagnostics.Process.GetCurrentProcess())
+                return process.ProcessName;
+        }
     }
 }

@@ -47,6 +47,7 @@ public class CoreServicesModule : ProductSubmodule
 		a.RegisterType<ICommonConfigController, CommonConfig2>();
 		a.RegisterType<ConfigControllerKey, ConfigControllerValue>();
 		a.RegisterType<ChannelRegistry, WatchdogService>();
+		a.RegisterType<IWatchdogService, WatchdogService>();
 		a.RegisterType<UpdateKey, UpdateValue>();
 		// The configuration as the plug-ins read it, for the server's own uses of the plug-ins' code (the plate export).
 		a.RegisterType<IPluginsConfigReader, ServerPluginsConfigReader>();

@@ -10,7 +10,7 @@ using Gardalor.RealTimeFrameProviding;
 using Gardalor.Util.TaskUtility;
 using GardalorServer.Watchdog;
 
-internal class WatchdogService : IDisposable, IService, ChannelRegistry
+internal class WatchdogService : IDisposable, IService, ChannelRegistry, IWatchdogService
 {
     private const int SendCommandIntervalMillis = 15000;
     
@@ -128,6 +128,16 @@ internal class WatchdogService : IDisposable, IService, ChannelRegistry
 
         m_logger.LogInfo($"{nameof(WatchdogService)}. Session is stopped");
     }
+
+    /// <summary>The watchdog's session, as the server's update stops it before and starts it after (IWatchdogService).</summary>
+    public Task StartMonitoring() => StartAsync();
+
+    public Task StopMonitoring() => StopSessionAsync();
+
+    public string GetStatus() => m_transport == null ? "Stopped" : "Started on " + m_transport.GetEndpoint();
+
+    /// <summary>The board is reached through the server's own session (GetOrCreateSession), not through a channel.</summary>
+    public IWatchdogChannel OpenChannel(string address) => throw new NotSupportedException("The watchdog is reached through its session on " + address);
 
     public string FindWatchdogPort()
     {

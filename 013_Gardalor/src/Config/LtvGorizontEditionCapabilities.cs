@@ -12,7 +12,7 @@ namespace Gardalor.Config
 
     /// <summary>
     /// The edition of this server (appSettings "Edition", Software when not set) and the functions that each edition
-    /// offers: restarting the machine, installing a licence file, the drives' hardware and the network through
+    /// offers: restarting the machine, installing a licence file, updating the server, the drives' hardware and the network through
     /// the client belong to the recorder; logs and UPnP are offered by both.
     /// </summary>
     public static class LtvGorizontEditionCapabilities
@@ -36,6 +36,12 @@ namespace Gardalor.Config
         }
 
         public static bool IsSupportInstallLicence(LtvGorizontEdition edition)
+        {
+            return edition == LtvGorizontEdition.Nvr;
+        }
+
+        /// <summary>The server takes an update package from the client and updates itself (the recorder only).</summary>
+        public static bool IsSupportUpdate(LtvGorizontEdition edition)
         {
             return edition == LtvGorizontEdition.Nvr;
         }

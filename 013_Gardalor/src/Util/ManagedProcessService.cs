@@ -21,12 +21,23 @@ namespace Gardalor.Util
         Process[] GetProcessesByParams(ManagedProcessParams processParams);
     }
 
-    /// <summary>The processes of an executable, by its name without the extension (as the system names them).</summary>
+    /// <summary>The processes of an executable, by its name without the extension (as the system names them), and their start.</summary>
     public class ManagedProcessService : IManagedProcessService
     {
         public Process[] GetProcessesByParams(ManagedProcessParams processParams)
         {
             return Process.GetProcessesByName(Path.GetFileNameWithoutExtension(processParams.ExeName));
+        }
+
+        /// <summary>The same as GetProcessesByParams, under the name that the server's update calls.</summary>
+        public Process[] GetProcessesByName(ManagedProcessParams processParams)
+        {
+            return GetProcessesByParams(processParams);
+        }
+
+        public void StartProcess(ProcessStartInfo startInfo)
+        {
+            Process.Start(startInfo).Dispose();
         }
     }
 

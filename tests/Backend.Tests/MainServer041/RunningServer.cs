@@ -12,16 +12,20 @@ namespace Backend.Tests.MainServer041
     {
         private Process _process;
 
-        public RunningServer(ServerFolder folder)
+        public RunningServer(ServerFolder folder, params string[] environment)
         {
             Folder = folder;
             folder.WriteConfig();
-            _process = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(folder.Path, "041_ZenraRio.exe") + "\"")
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(folder.Path, "041_ZenraRio.exe") + "\"")
             {
                 UseShellExecute = false,
                 WorkingDirectory = folder.Path,
                 RedirectStandardOutput = true,
-            });
+            };
+            // NAME=value pairs of the server's environment.
+            foreach (var variable in environment)
+                start.EnvironmentVariables[variable.Substring(0, variable.IndexOf('='))] = variable.Substring(variable.IndexOf('=') + 1);
+            _process = Process.Start(start);
             _process.OutputDataReceived += (sender, e) => { };
             _process.BeginOutputReadLine();
             var deadline = DateTime.UtcNow.AddSeconds(40);
@@ -34,6 +38,8 @@ namespace Backend.Tests.MainServer041
         }
 
         public ServerFolder Folder { get; private set; }
+
+        public bool HasExited => _process.HasExited;
 
         public string BaseUrl => "http://127.0.0.1:" + Folder.Port;
 

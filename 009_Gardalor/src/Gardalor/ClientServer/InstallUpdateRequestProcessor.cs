@@ -229,7 +229,7 @@ namespace Gardalor.ClientServer
 		{
 			get
 			{
-				return $"-sourcefolder \"{Path.Combine(_updaterPath, UpdaterNewVersionFolderName)}\" -backupfolder \"{Path.Combine(_updaterPath, UpdaterBackupVersionFolderName)}\" -destinationfolder \"{ServerEnvironment.GetServerFolder()}\" -pname \"{Path.Combine(ServerEnvironment.GetServerFolder(), UpdaterConstants.ServerProcessName)}\" {(string.IsNullOrEmpty(_platformEnvironmentService.GetAllUserAndroidDataStorageFolder()) ? string.Empty : $"-pargs \"{_platformEnvironmentService.GetAllUserAndroidDataStorageFolder()}\"")} -pwait \"{ServerEnvironment.GetServerProcessName()}\"";
+				return $"-nvrmode -sourcefolder \"{Path.Combine(_updaterPath, UpdaterNewVersionFolderName)}\" -backupfolder \"{Path.Combine(_updaterPath, UpdaterBackupVersionFolderName)}\" -destinationfolder \"{ServerEnvironment.GetServerFolder()}\" -pname \"{Path.Combine(ServerEnvironment.GetServerFolder(), UpdaterConstants.ServerProcessName)}\" {(string.IsNullOrEmpty(_platformEnvironmentService.GetAllUserAndroidDataStorageFolder()) ? string.Empty : $"-pargs \"{_platformEnvironmentService.GetAllUserAndroidDataStorageFolder()}\"")} -pwait \"{ServerEnvironment.GetServerProcessName()}\"";
 			}
 		}
 
@@ -251,7 +251,7 @@ namespace Gardalor.ClientServer
 				}
                 Directory.CreateDirectory(_updaterPath);
 
-			    if (!Util.DirectoryHelper.TryCopyDirectory( ServerEnvironment.GetServerFolder(), Path.Combine(_updaterPath, UpdaterBackupVersionFolderName)))
+			    if (!UpdaterCommon.FileUtils.CopyFolder( ServerEnvironment.GetServerFolder(), Path.Combine(_updaterPath, UpdaterBackupVersionFolderName)))
 			    {
                     _logger.LogInfo($"Ошибка при содании папки с бэкапом ({Path.Combine( _updaterPath, UpdaterBackupVersionFolderName )}), все равно продолжаем обновление");
 			    }
@@ -346,12 +346,12 @@ namespace Gardalor.ClientServer
 
 			//Запускаем срабатывание Watchdog с отменой сигнализации о его выполнении.
 			//Завершение работы сервера происходит в отдельном потоке, чтобы не было проблем с корректным закрытием TCP сессии согласно конечного автомата
-			System.Threading.Tasks.Task.Run( () => _appTerminator.Terminate( PlatformDependent.TerminationOptions.None ) );
+			System.Threading.Tasks.Task.Run( () => _appTerminator.Terminate( PlatformDependent.TerminationOptions.Exit ) );
 		}
 
 		protected override Exception _ValidateRequestSafe( InstallUpdateRequest request )
 		{
-			if ( !Config.CallevelGorizontEditionCapabilities.IsSupportUpdate( Config.CallevelGorizontEditionCapabilities.GetCurrentServerEdition() ) )
+			if ( !Config.LtvGorizontEditionCapabilities.IsSupportUpdate( Config.LtvGorizontEditionCapabilities.GetCurrentServerEdition() ) )
 			{
 				return new Exception("Обновление версии не поддерживается.");
 			}

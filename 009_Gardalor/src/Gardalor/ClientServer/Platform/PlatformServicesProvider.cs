@@ -76,6 +76,16 @@ namespace Gardalor.ClientServer
             return new SystemConfigurationService();
         }
 
+        public PlatformEnvironmentService OpenEnvironmentService()
+        {
+            return new PlatformEnvironmentService();
+        }
+
+        public ManagedProcessService OpenManagedProcessService()
+        {
+            return new ManagedProcessService();
+        }
+
         public Gardalor.PlatformDependent.SystemDeviceInfo.SystemServices GetServices()
         {
             return new Gardalor.PlatformDependent.SystemDeviceInfo.SystemServices();
@@ -94,6 +104,22 @@ namespace Gardalor.ClientServer
         public DriveInfo CreateADiskObject(string path)
         {
             return new DriveInfo(Path.GetPathRoot(path));
+        }
+    }
+
+    /// <summary>What the platform that the server runs on gives an update of the server.</summary>
+    public class PlatformEnvironmentService
+    {
+        /// <summary>The folder of the data of all users of an Android box; empty on a computer, which has none.</summary>
+        public string GetAllUserAndroidDataStorageFolder()
+        {
+            return string.Empty;
+        }
+
+        /// <summary>The extension of the update packages (archives of binaries) that this platform unpacks.</summary>
+        public string GetBinaryArchiveExtension()
+        {
+            return "zip";
         }
     }
 
