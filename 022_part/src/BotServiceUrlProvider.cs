@@ -1,4 +1,4 @@
-internal class BotServiceUrlProvider : ServerServiceBase, Gardalor.IService
+internal class BotServiceUrlProvider : Gardalor.IService
 {
     private const string BotUrlFileName = "BotUrl";
     private const string DefaultBotUrl = "https://botservice.example/";
@@ -18,7 +18,7 @@ internal class BotServiceUrlProvider : ServerServiceBase, Gardalor.IService
                 return this._botUrl;
             }
 
-            string dataPath = System.IO.Path.Combine(AppPaths.GetDataDirectory(), BotUrlFileName);
+            string dataPath = System.IO.Path.Combine(AppPaths.DataFolder, BotUrlFileName);
             if (!System.IO.File.Exists(dataPath))
             {
                 this._botUrl = DefaultBotUrl;
@@ -35,7 +35,7 @@ internal class BotServiceUrlProvider : ServerServiceBase, Gardalor.IService
             catch (System.Exception ex)
             {
                 // Any read failure falls back to the default.
-                LogManager.GetLogger("MessengerBotService").LogException(ex, string.Format("Could not read bot service url from file. Use {0}", DefaultBotUrl));
+                Logger.CreateLogger("MessengerBotService").LogException(ex, string.Format("Could not read bot service url from file. Use {0}", DefaultBotUrl));
 
                 this._botUrl = DefaultBotUrl;
             }

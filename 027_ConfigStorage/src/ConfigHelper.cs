@@ -2,7 +2,6 @@ using Gardalor.Config;
 using System.Collections.Generic;
 using System.Linq;
 using Gardalor.ClientServer;
-using Gardalor.ClientServerCommon;
 using System;
 using Gardalor.Monitoring;
 using System.Net.Http;
@@ -59,7 +58,7 @@ public static class ConfigHelper
                 var fullUrl = GetRequestAddress(path, user, pass);
                 using (var task = client.GetAsync(fullUrl))
                 {
-                    var monitoringStructure = JsonHelper.DeserializeFromString<MonitoringStructureInfo>(task.Result.Content.ReadAsStringAsync().Result);
+                    var monitoringStructure = Newtonsoft.Json.JsonConvert.DeserializeObject<MonitoringStructureInfo>(task.Result.Content.ReadAsStringAsync().Result);
 
                     var servers = new HashSet<Guid>();
                     foreach(var server in monitoringStructure.Servers)

@@ -59,5 +59,22 @@ namespace Backend.Tests.Bot022
             config.AllowRTchannel(vault.Id, guards);
             Assert.Empty(result.UserGroups.Single(g => g.Name == "Guards").ForbiddenRealtimeChannels);
         }
+
+        [Fact]
+        public void The_bot_service_s_url_is_the_data_folder_s_BotUrl_file_else_the_default()
+        {
+            var file = System.IO.Path.Combine(AppPaths.DataFolder, "BotUrl");
+            Assert.Equal("https://botservice.example/", new BotServiceUrlProvider().BotUrl);
+            System.IO.Directory.CreateDirectory(AppPaths.DataFolder);
+            System.IO.File.WriteAllText(file, "https://bot.test/");
+            try
+            {
+                Assert.Equal("https://bot.test/", new BotServiceUrlProvider().BotUrl);
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
+        }
     }
 }

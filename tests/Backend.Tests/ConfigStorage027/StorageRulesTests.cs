@@ -104,6 +104,38 @@ namespace Backend.Tests.ConfigStorage027
             }
         }
 
+        [Fact]
+        public void TheWatchedServersThatTheMonitoringCloudNoLongerListsAreTheDeletedOnes()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var kept = Guid.NewGuid();
+            var lost = Guid.NewGuid();
+            var config = new CommonConfig();
+            config.MonitoringInfo.MonitoringUrl = "127.0.0.1:" + port;
+            config.MonitoringInfo.MonitoringUserName = "watcher";
+            config.MonitoringInfo.MonitoringPass = "abc";
+            config.MonitoringInfo.ServerForMonitoring.AddRange(new[] { kept, lost });
+            using (var cloud = new HttpListener())
+            {
+                cloud.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                cloud.Start();
+                var asked = cloud.GetContextAsync().ContinueWith(received =>
+                {
+                    var answer = System.Text.Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(new Gardalor.Monitoring.MonitoringStructureInfo(Guid.NewGuid(),
+                        new System.Collections.Generic.List<Gardalor.Monitoring.MonitoringServerInfo> { new Gardalor.Monitoring.MonitoringServerInfo { ServerId = kept } })));
+                    received.Result.Response.OutputStream.Write(answer, 0, answer.Length);
+                    received.Result.Response.Close();
+                    return received.Result.Request.Url.PathAndQuery;
+                });
+
+                Assert.Equal(new[] { lost }, cs027::ConfigHelper.GetDeletedServersFromMonitoring(config));
+                Assert.Equal("/api/GetAllInfo?login=watcher&pass=a9993e364706816aba3e25717850c26c9cd0d89d", asked.Result);
+            }
+        }
+
         private Guid NewChannel()
         {
             var created = _server.Send("POST", "/configure/channels", "admin", new[]
