@@ -30,8 +30,7 @@ namespace Gardalor.ClientServer
         private readonly SubStreamParameters _subStreamParameters;
         private readonly AuthInfo _authInfo;
         private readonly Guid _requesterId = Guid.NewGuid();
-        private readonly Dictionary<ChannelStreamTypes, StreamReader> _streams = new Dictionary<ChannelStreamTypes, StreamReader>();
-        private readonly IMcLogger _logger = Logger.CreateLogger("ProxyCameraService");
+        private readonly Dictionary<ChannelStreamTypes, ServerAnswersReader> _streams = new Dictionary<ChannelStreamTypes, ServerAnswersReader>();
 
         public ProxyCameraServiceProvider(IServerForChannelResolver serverForChannelResolver, IMultiServerConfigReader multiServerConfigReader,
             ConnectionParameters connectionParameters, SubStreamParameters subStreamParameters, AuthInfo authInfo)
@@ -79,7 +78,10 @@ namespace Gardalor.ClientServer
             {
                 if (_streams.ContainsKey(channelStreamType))
                     return;
-                var reader = new StreamReader(this, channelStreamType, isVideo);
+                bool isAlternative = channelStreamType == ChannelStreamTypes.AlternativeVideo || channelStreamType == ChannelStreamTypes.AlternativeSound;
+                var reader = new ServerAnswersReader("Stream " + channelStreamType + " of channel " + _connectionParameters.Id + " from its server",
+                    () => new ProxyRequest(GetServerUrl(), _connectionParameters.Id, _authInfo, _requesterId, isVideo, isAlternative),
+                    answer => OnAnswer(channelStreamType, answer), RetryDelayMs);
                 _streams.Add(channelStreamType, reader);
                 reader.Start();
             }
@@ -87,7 +89,7 @@ namespace Gardalor.ClientServer
 
         public void StopStream(ChannelStreamTypes channelStreamType)
         {
-            StreamReader reader;
+            ServerAnswersReader reader;
             lock (_streams)
             {
                 if (!_streams.TryGetValue(channelStreamType, out reader))
@@ -135,83 +137,14 @@ namespace Gardalor.ClientServer
             return ServicesProvider.GetServerConfigUpdateServiceUrl(server.Ip, server.Port);
         }
 
-        private void OnFrame(ChannelStreamTypes streamType, RawFrame frame)
+        private void OnAnswer(ChannelStreamTypes streamType, object answer)
         {
+            var frameRef = answer as FrameRef;
+            var frame = frameRef != null ? frameRef.FrameWrapper.Frame : answer as RawFrame;
+            // The server keeps an idle sound stream open with empty frames.
             var handler = NewRawFrame;
-            if (handler != null)
+            if (frame != null && frame.UndecodedRefData != null && frame.UndecodedRefData.Length > 0 && handler != null)
                 handler(this, new NewRawFrameEventArgs(streamType, frame));
-        }
-
-        /// <summary>One stream read from the server on its own thread.</summary>
-        private sealed class StreamReader
-        {
-            private readonly ProxyCameraServiceProvider _owner;
-            private readonly ChannelStreamTypes _streamType;
-            private readonly bool _isVideo;
-            private readonly ManualResetEvent _stopped = new ManualResetEvent(false);
-            private ServerRequestClient _client;
-
-            public StreamReader(ProxyCameraServiceProvider owner, ChannelStreamTypes streamType, bool isVideo)
-            {
-                _owner = owner;
-                _streamType = streamType;
-                _isVideo = isVideo;
-            }
-
-            public void Start()
-            {
-                new Thread(Run) { IsBackground = true, Name = "Proxy stream " + _owner._connectionParameters.Id + " " + _streamType }.Start();
-            }
-
-            public void Stop()
-            {
-                _stopped.Set();
-                var client = _client;
-                if (client != null)
-                    client.Dispose();
-            }
-
-            private void Run()
-            {
-                var channelId = _owner._connectionParameters.Id;
-                bool isAlternative = _streamType == ChannelStreamTypes.AlternativeVideo || _streamType == ChannelStreamTypes.AlternativeSound;
-                string lastError = null;
-                while (!_stopped.WaitOne(0))
-                {
-                    try
-                    {
-                        var url = _owner.GetServerUrl();
-                        var request = new ProxyRequest(url, channelId, _owner._authInfo, _owner._requesterId, _isVideo, isAlternative);
-                        // A live stream has no end: the read waits as long as the server sends nothing.
-                        using (_client = new ServerRequestClient(request) { TimeoutMs = Timeout.Infinite })
-                        {
-                            foreach (var answer in _client.ReadAnswers())
-                            {
-                                if (_stopped.WaitOne(0))
-                                    return;
-                                var frameRef = answer as FrameRef;
-                                var frame = frameRef != null ? frameRef.FrameWrapper.Frame : answer as RawFrame;
-                                // The server keeps an idle sound stream open with empty frames.
-                                if (frame != null && frame.UndecodedRefData != null && frame.UndecodedRefData.Length > 0)
-                                    _owner.OnFrame(_streamType, frame);
-                                lastError = null;
-                            }
-                        }
-                    }
-                    catch (Exception e)
-                    {
-                        // One log line for each new kind of failure, not one every retry.
-                        if (!_stopped.WaitOne(0) && e.Message != lastError)
-                            _owner._logger.LogException(e, "Stream " + _streamType + " of channel " + channelId + " from its server");
-                        lastError = e.Message;
-                    }
-                    finally
-                    {
-                        _client = null;
-                    }
-                    _stopped.WaitOne(RetryDelayMs);
-                }
-            }
         }
     }
 }
