@@ -144,8 +144,8 @@ namespace Backend.Tests.Updater006
                 // A file that cannot be opened counts as locked: a link to nothing.
                 var link = Path.Combine(nvr, "backup", "locked.dll");
                 System.Diagnostics.Process.Start("ln", $"-s {box.Root}/nothing {link}").WaitForExit();
+                // A fresh home: the RunOnce key does not exist yet.
                 var runOnce = Path.Combine(box.Root, "home", ".mono", "registry", "CurrentUser", "software", "microsoft", "windows", "currentversion", "runonce");
-                Directory.CreateDirectory(runOnce);
 
                 Assert.Equal(0, box.Run(NvrArgs(nvr)));
                 Assert.Equal("v1", File.ReadAllText(Path.Combine(nvr, "server", "server.dll")));

@@ -111,7 +111,7 @@ namespace ZendeBex.Updaters
             try
             {
                 //set our updater to start after reboot
-                RegistryKey rk = Registry.CurrentUser.OpenSubKey(RegistryKeyUtil.GetSoftwareKey("Microsoft\\Windows\\CurrentVersion\\RunOnce", RegistryKeyLocation.Default), RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
+                RegistryKey rk = Registry.CurrentUser.CreateSubKey(RegistryKeyUtil.GetSoftwareKey("Microsoft\\Windows\\CurrentVersion\\RunOnce", RegistryKeyLocation.Default), RegistryKeyPermissionCheck.ReadWriteSubTree);
                 if (rk == null)
                 {
                     throw new Exception("Не удалось создать ключ в реестре. Причина неизвестна.");
