@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -43,6 +45,29 @@ namespace Backend.Tests.Updater006
                 Assert.True(box.JournalHas($"{ClientInstaller} /verysilent /DIR={box.Client}"));
                 // The quoted user name came through whole.
                 Assert.True(box.JournalHas("MelneDor.exe -server 127.0.0.1 -port 8080 -user \"Иван Петров\" -ph 0a1b -usertype 1 -noautoupdate"));
+            }
+        }
+
+        [Fact]
+        public void ClientUpdateWithVersionEndsAHelperRunningFromTheClientFolderWhileOtherProcessesEnd()
+        {
+            using (var box = new UpdaterSandbox(ClientInstaller))
+            {
+                // Processes that end one after another, every 50 ms for 15 s, so that some end while the updater
+                // scans the processes; then a helper that runs from the client folder.
+                var ending = Enumerable.Range(1, 300).Select(i => Process.Start("sleep", (i * 0.05).ToString(CultureInfo.InvariantCulture))).ToList();
+                File.Copy("/bin/sleep", Path.Combine(box.Client, "helper"));
+                var helper = Process.Start(Path.Combine(box.Client, "helper"), "600");
+                try
+                {
+                    Assert.Equal(0, box.Run(NewRunName() + " -clientupdate -version 1.10 " + ClientArgs(box)));
+                    Assert.True(helper.WaitForExit(10000));
+                }
+                finally
+                {
+                    foreach (var process in ending.Concat(new[] { helper }).Where(p => !p.HasExited))
+                        process.Kill();
+                }
             }
         }
 

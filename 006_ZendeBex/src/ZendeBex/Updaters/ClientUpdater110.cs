@@ -241,7 +241,7 @@ namespace ZendeBex.Updaters
                         }
                         catch (Exception ex)
                         {
-                            Logger.WriteToLog("Ошибка при обработке процесса: " + p.ProcessName + ". " + ex.Message);
+                            Logger.WriteToLog("Ошибка при обработке процесса: " + p.Id + ". " + ex.Message);
                             p.Dispose();
                         }
                     }
