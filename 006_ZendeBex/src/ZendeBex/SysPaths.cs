@@ -97,9 +97,9 @@ namespace ZendeBex
         /// </summary>
         public static string[] ShortcutsPath
         {
-            // Returns every top-level Start Menu folder whose name starts with the brand; this
-            // throws if the Programs folder is missing.
-            get { return Directory.GetDirectories(SystemShortcutsPath, string.Format("{0}*", Brand), SearchOption.TopDirectoryOnly); }
+            // Returns every top-level Start Menu folder whose name starts with the brand; none
+            // when the Programs folder is missing.
+            get { return Directory.Exists(SystemShortcutsPath) ? Directory.GetDirectories(SystemShortcutsPath, string.Format("{0}*", Brand), SearchOption.TopDirectoryOnly) : new string[0]; }
         }
 
         /// <summary>
