@@ -2,7 +2,8 @@
 // Windows tools (sc, reg.exe, cmd, shutdown) and the client or server that the updater starts again. None of them
 // can run here. It is copied into an update package under an installer's or a program's name, and path/ holds
 // scripts that start it under a tool's name. It writes one line to the journal (OUTSIDE_PROGRAMS_JOURNAL, else
-// outside-programs.log beside it): the name it was started under and its arguments. Then it exits with 0.
+// outside-programs.log beside it): the name it was started under and its arguments. Then it exits with 0, except as
+// reg.exe, which exports or imports a registry key (RegistryFile.cs) and exits with its code.
 using System;
 using System.IO;
 using System.Linq;
@@ -41,7 +42,7 @@ namespace UpdateOutsidePrograms
                 stream.Flush();
                 stream.Unlock(0, 1);
             }
-            return 0;
+            return name == "reg.exe" ? RegistryFile.Run(args) : 0;
         }
     }
 }

@@ -220,9 +220,7 @@ namespace Backend.Tests.Updater006
             Directory.CreateDirectory(Path.Combine(server, "plugins"));
             File.WriteAllText(Path.Combine(server, "server.dll"), "v1");
             File.WriteAllText(Path.Combine(server, "plugins", "p.dll"), "v1");
-            box.WriteRegistryValue(ServerUninstallKey, "InstallLocation", server);
-            // The Start Menu folder that the shortcuts are backed up from, as it stands on Windows.
-            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Microsoft\Windows\Start Menu\Programs"));
+            box.WriteRegistryValues(ServerUninstallKey, "InstallLocation", server, "DisplayVersion", "1.0");
             return server;
         }
 
@@ -240,16 +238,19 @@ namespace Backend.Tests.Updater006
                 Assert.True(File.Exists(Path.Combine(backup, "CallevelGorizontUpdater.exe")));
                 var journal = box.JournalLines;
                 Assert.Equal("sc stop CallevelGorizontServer", journal.First());
-                Assert.Contains(journal, l => l.StartsWith("reg.exe export "));
+                Assert.Contains("\"DisplayVersion\"=\"1.0\"", File.ReadAllText(Path.Combine(backup, "Registry", "RegistryBackup3_x64.reg")));
                 Assert.Equal(new[] { ServerInstaller + " /verysilent", "sc start CallevelGorizontServer" }, journal.Skip(journal.Length - 2));
 
                 // The new version, then the revert by the updater that the backup holds.
                 File.WriteAllText(Path.Combine(server, "server.dll"), "v2");
+                box.WriteRegistryValues(ServerUninstallKey, "InstallLocation", server, "DisplayVersion", "2.0");
                 File.Delete(box.Journal);
                 Assert.Equal(0, box.Run("-serverrevert", Path.Combine(backup, "CallevelGorizontUpdater.exe")));
 
                 Assert.Equal("v1", File.ReadAllText(Path.Combine(server, "server.dll")));
-                Assert.Equal(new[] { "sc stop CallevelGorizontServer", "sc start CallevelGorizontServer" }, box.JournalLines);
+                Assert.Contains("type=\"string\">1.0<", box.ReadRegistryValues(ServerUninstallKey));
+                Assert.Equal("sc stop CallevelGorizontServer", box.JournalLines.First());
+                Assert.Equal("sc start CallevelGorizontServer", box.JournalLines.Last());
                 Assert.Equal("0", File.ReadAllText(UpdaterSandbox.ExitCodeFile));
             }
         }

@@ -84,12 +84,14 @@ namespace Backend.Tests.Updater006
             return File.ReadAllText(file);
         }
 
-        /// <summary>Writes a string value into Mono's registry (HKLM) as Mono stores it: a folder per key.</summary>
-        public void WriteRegistryValue(string key, string name, string value)
+        /// <summary>Writes the string values (name, value, name, value …) of a key into Mono's registry (HKLM) as Mono
+        /// stores them: a folder per key.</summary>
+        public void WriteRegistryValues(string key, params string[] namesAndValues)
         {
             var dir = Path.Combine(new[] { Registry, "LocalMachine" }.Concat(key.ToLowerInvariant().Split('\\')).ToArray());
             Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "values.xml"), $"<values>\n<value name=\"{name}\"\ntype=\"string\">{value}</value>\n</values>\n");
+            var values = Enumerable.Range(0, namesAndValues.Length / 2).Select(i => $"<value name=\"{namesAndValues[2 * i]}\"\ntype=\"string\">{namesAndValues[2 * i + 1]}</value>\n");
+            File.WriteAllText(Path.Combine(dir, "values.xml"), "<values>\n" + string.Concat(values) + "</values>\n");
         }
 
         public string ReadRegistryValues(string key)

@@ -131,7 +131,7 @@ namespace ZendeBex.Utils
             {
                 // Returns the result of the launch; launch failures are rethrown with a message
                 // naming the view.
-                return _processService.LaunchManagedProgram(RegExUtilPath, string.Format(@"export {0} {1} /reg:32", regName, exportFilePath), true);
+                return _processService.LaunchManagedProgram(RegExUtilPath, string.Format(@"export ""{0}"" ""{1}"" /reg:32", regName, exportFilePath), true);
             }
             catch (Exception e)
             {
@@ -148,7 +148,7 @@ namespace ZendeBex.Utils
         {
             try
             {
-                return _processService.LaunchManagedProgram(RegExUtilPath, string.Format(@"export {0} {1} /reg:64", regName, exportFilePath), true);
+                return _processService.LaunchManagedProgram(RegExUtilPath, string.Format(@"export ""{0}"" ""{1}"" /reg:64", regName, exportFilePath), true);
             }
             catch (Exception e)
             {
@@ -165,7 +165,7 @@ namespace ZendeBex.Utils
         {
             try
             {                              
-                return _processService.LaunchManagedProgram(RegExUtilPath, string.Format(@"import {0} /reg:32", importFilePath), true);
+                return _processService.LaunchManagedProgram(RegExUtilPath, string.Format(@"import ""{0}"" /reg:32", importFilePath), true);
             }
             catch (Exception e)
             {
@@ -182,7 +182,7 @@ namespace ZendeBex.Utils
         {
             try
             {
-                return _processService.LaunchManagedProgram(RegExUtilPath, string.Format(@"import {0} /reg:64", importFilePath), true);
+                return _processService.LaunchManagedProgram(RegExUtilPath, string.Format(@"import ""{0}"" /reg:64", importFilePath), true);
             }
             catch (Exception e)
             {
