@@ -145,7 +145,7 @@ namespace Backend.Tests.Programs010
             }
         }
 
-        private sealed class Collector : IArchiveFramesDistributor
+        internal sealed class Collector : IArchiveFramesDistributor
         {
             public readonly List<Gardalor.RealTimeFrameProviding.FrameRef> Frames = new List<Gardalor.RealTimeFrameProviding.FrameRef>();
             public readonly System.Threading.ManualResetEvent Ended = new System.Threading.ManualResetEvent(false);
