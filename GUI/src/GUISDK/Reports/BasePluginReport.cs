@@ -118,7 +118,7 @@ namespace GUISDK.Reports
         }
 
         /// <summary>Shows a message over the window of the given element.</summary>
-        protected void ShowInfo(Visual owner, string message)
+        protected void ShowInfo(DependencyObject owner, string message)
         {
             _dispatcher.Invoke(new Action(() => McMessageBox.ShowInfo(owner, message)));
         }
