@@ -47,12 +47,16 @@ public class CoreServicesModule : ProductSubmodule
 		a.RegisterType<ICommonConfigController, CommonConfig2>();
 		a.RegisterType<ConfigControllerKey, ConfigControllerValue>();
 		a.RegisterType<ChannelRegistry, WatchdogService>();
+		a.RegisterType<IWatchdogService, WatchdogService>();
 		a.RegisterType<UpdateKey, UpdateValue>();
+		// The configuration as the plug-ins read it, for the server's own uses of the plug-ins' code (the plate export).
+		a.RegisterType<IPluginsConfigReader, ServerPluginsConfigReader>();
 	}
 	public override void RegisterRequestProcessors(IRequestProcessorRegistrator a, IEnvironment f)
 	{
-		// Only one processor is registered here, the one that receives pushed server update
-		// packets.
+		// The server's own processors: the one that receives pushed server update packets, and a
+		// channel's live statistics (which the gateway asks for).
 		a.RegisterProcessor<PushServerUpdatePacketRequestProcessor>();
+		a.RegisterProcessor<ChannelStatisticsRequestProcessor>();
 	}
 }

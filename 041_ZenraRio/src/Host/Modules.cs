@@ -25,6 +25,7 @@ public class BaseSettings : ProductSubmodule
     {
         requestProcessorRegistrator.AddRequestProcessorsFromAssembly(typeof(RequestProcessorDispatcher).Assembly);
         requestProcessorRegistrator.RegisterProcessor<AdditionalPluginInfoRequestProcessor>();
+        requestProcessorRegistrator.RegisterProcessor<ReplicationInfoRequestProcessor>();
     }
 
     public override void RegisterServices(IServiceRegistrator serviceRegistrator, IEnvironment environment)
@@ -98,12 +99,12 @@ public class ProviderSettings : ProductSubmodule
     }
 }
 
-/// <summary>The server's settings as the config storage saves them.</summary>
+/// <summary>The server's settings and configuration as the config storage saves them (a saved configuration reaches the running server).</summary>
 public class ServerSettings2 : ProductSubmodule
 {
     public override void RegisterServices(IServiceRegistrator serviceRegistrator, IEnvironment environment)
     {
-        serviceRegistrator.RegisterType<IServerConfigWriter, ServerConfigStorage>();
+        serviceRegistrator.RegisterType<IServerConfigWriter, ServerConfigWriter>();
     }
 }
 
