@@ -65,6 +65,24 @@ namespace Gardalor.Schedule
         protected virtual void CopyLists(ScheduledTask copy)
         {
         }
+
+        /// <summary>Whether a run of the task falls after the first local time and not after the second.</summary>
+        public virtual bool IsDueBetween(DateTime afterLocal, DateTime untilLocal)
+        {
+            for (var day = afterLocal.Date; day <= untilLocal.Date; day = day.AddDays(1))
+            {
+                var run = day + LocalStartDateTime.TimeOfDay;
+                if (run > afterLocal && run <= untilLocal && run >= LocalStartDateTime && RunsOn(day))
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>Whether the task runs on the day (at the start's time of day); by default only on the start's day.</summary>
+        protected virtual bool RunsOn(DateTime day)
+        {
+            return day == LocalStartDateTime.Date;
+        }
     }
 
     /// <summary>Runs once, at the start time.</summary>
@@ -92,6 +110,11 @@ namespace Gardalor.Schedule
         public override string DescrForLog
         {
             get { return base.DescrForLog + ", every " + DayInterval + " day(s)"; }
+        }
+
+        protected override bool RunsOn(DateTime day)
+        {
+            return (day - LocalStartDateTime.Date).Days % Math.Max(1, DayInterval) == 0;
         }
     }
 
@@ -128,6 +151,13 @@ namespace Gardalor.Schedule
         protected override void CopyLists(ScheduledTask copy)
         {
             ((ScheduledEveryWeekTask)copy)._days = new List<DayOfWeek>(_days);
+        }
+
+        /// <summary>A chosen day of a week counted from the start's week (from Monday) by WeekInterval.</summary>
+        protected override bool RunsOn(DateTime day)
+        {
+            var firstMonday = LocalStartDateTime.Date.AddDays(-(((int)LocalStartDateTime.DayOfWeek + 6) % 7));
+            return _days.Contains(day.DayOfWeek) && (day - firstMonday).Days / 7 % Math.Max(1, WeekInterval) == 0;
         }
     }
 
@@ -175,6 +205,11 @@ namespace Gardalor.Schedule
             ((ScheduledEveryMonthTask)copy)._months = new List<int>(_months);
             ((ScheduledEveryMonthTask)copy)._days = new List<int>(_days);
         }
+
+        protected override bool RunsOn(DateTime day)
+        {
+            return _months.Contains(day.Month) && (_days.Contains(day.Day) || (_days.Contains(32) && day.Day == DateTime.DaysInMonth(day.Year, day.Month)));
+        }
     }
 
     /// <summary>Runs every Interval units (seconds, minutes or hours) from the start time.</summary>
@@ -219,6 +254,17 @@ namespace Gardalor.Schedule
         public override string DescrForLog
         {
             get { return base.DescrForLog + ", every " + IntervalS + " s"; }
+        }
+
+        /// <summary>The runs are the start and every IntervalS seconds after it.</summary>
+        public override bool IsDueBetween(DateTime afterLocal, DateTime untilLocal)
+        {
+            if (IntervalS == 0 || untilLocal < LocalStartDateTime)
+                return false;
+            if (afterLocal < LocalStartDateTime)
+                return true;
+            var next = LocalStartDateTime.AddSeconds((Math.Floor((afterLocal - LocalStartDateTime).TotalSeconds / IntervalS) + 1) * IntervalS);
+            return next <= untilLocal;
         }
     }
 }
