@@ -72,6 +72,11 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
     /// </summary>
     private readonly object _syncRoot = new object();
 
+    /// <summary>
+    /// Runs the channels' scenario actions and scheduled tasks on the server
+    /// </summary>
+    private readonly ScenarioRunner _scenarioRunner;
+
     #endregion
 
     #region Events
@@ -136,6 +141,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
         _channelsConfigReader = new ChannelsConfigReader(_commonConfigController);
 
         _rtChannels = new Dictionary<Guid, RealTimeCameraChannel>();
+        _scenarioRunner = new ScenarioRunner(this, channelAnalysersesController);
     }
 
     #endregion   
@@ -475,6 +481,7 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
         if (!IsReplicationMode())
         {
             channel.EventHandlers = chDef.EventHandlers;
+            channel.ScenarioActionRunner = _scenarioRunner.Run;
 
             ICameraServiceProvider cameraService;
 

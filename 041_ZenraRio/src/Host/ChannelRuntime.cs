@@ -150,12 +150,34 @@ namespace Gardalor.ScheduledReports
 {
     /// <summary>
     /// The engine of the scheduled reports that the analysts make (each analyst's own GenerateReportAsync), in the
-    /// namespace that its callers name (ChannelAnalyserFactory's using, 005's MotionDetectionAndPtzTest). Its callers
-    /// only create it and hand it to the channel analysers: what asks it for a report (the schedule's send-report
-    /// action, ISendScheduledReportAction, and the server's schedule runner) is held by no part.
+    /// namespace that its callers name (ChannelAnalyserFactory's using, 005's MotionDetectionAndPtzTest). The factory
+    /// hands it to each channel analyser it makes, which gives it its channel; the server's send-report action asks it
+    /// for a channel's report of an analyst.
     /// </summary>
     public class ScheduledReportEngine
     {
+        private readonly Dictionary<Guid, ChannelAnalyser2> _channels = new Dictionary<Guid, ChannelAnalyser2>();
+
+        /// <summary>The analyser whose analysts make the channel's reports (the last one made for the channel).</summary>
+        public void AddChannel(ChannelAnalyser2 analyser)
+        {
+            lock (_channels)
+                _channels[analyser.ChannelId] = analyser;
+        }
+
+        /// <summary>The report of the channel's analyst (by its id) for the settings' form and period.</summary>
+        public System.Threading.Tasks.Task<IScheduledReportResult> GenerateReportAsync(Guid channelId, Guid analystId, IScheduledReportSettings settings,
+            CancellationToken token)
+        {
+            ChannelAnalyser2 analyser;
+            lock (_channels)
+                _channels.TryGetValue(channelId, out analyser);
+            var generator = analyser == null ? null
+                : analyser.Analysts.OfType<IScheduledReportGenerator>().FirstOrDefault(a => a.GetType().GUID == analystId);
+            if (generator == null)
+                throw new GardalorException("Channel " + channelId + " runs no analyst " + analystId + " that makes reports");
+            return generator.GenerateReportAsync(settings, token);
+        }
     }
 }
 
@@ -539,8 +561,17 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
         ServerEventReceiver serverEventReceiver, bool isReserved, IReplicationArchiveProvider replicationArchiveProvider, IPluginAnalystToolSet pluginAnalystToolSet,
         IMultiServerConfigReader multiServerConfigReader, IChannelsConfigReader channelsConfigReader, ScheduledReportEngine scheduledReportEngine)
     {
-        return new ChannelAnalyser2(secChannel, archiveWriter, serverEventReceiver, pluginAnalystToolSet, channelsConfigReader) { IsReserved = isReserved };
+        var analyser = new ChannelAnalyser2(secChannel, archiveWriter, serverEventReceiver, pluginAnalystToolSet, channelsConfigReader)
+        {
+            IsReserved = isReserved,
+            ScheduledReportEngine = scheduledReportEngine,
+        };
+        scheduledReportEngine?.AddChannel(analyser);
+        return analyser;
     }
+
+    /// <summary>The engine that asks the channel's analysts for their scheduled reports (the factory's, one for the server's analysers).</summary>
+    public ScheduledReportEngine ScheduledReportEngine { get; private set; }
 
     #region Counters of all analysers
 
