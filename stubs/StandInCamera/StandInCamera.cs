@@ -53,13 +53,14 @@ namespace StandInCamera
         }
     }
 
-    /// <summary>The camera of a channel: its two video streams.</summary>
+    /// <summary>The camera of a channel: its two video streams and its outputs (StandInOutputs.cs).</summary>
     public class StandInCameraService : CameraServiceProvider
     {
         public StandInCameraService(ConnectionParameters connection)
         {
             AddSubStream(ChannelStreamTypes.MainVideo, new PictureStream(connection.Address, 320, 240));
             AddSubStream(ChannelStreamTypes.AlternativeVideo, new PictureStream(connection.Address, 160, 120));
+            AddSubStream(ChannelStreamTypes.IO, new OutputsStream(rawEvent => OnNewEvent(new NewEventEventArgs(rawEvent))));
         }
 
         public override IAsyncResult BeginGetCapabilities(AsyncCallback callback, object state)
