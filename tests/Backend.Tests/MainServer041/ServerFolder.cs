@@ -29,6 +29,7 @@ namespace Backend.Tests.MainServer041
             CopyDirectory(BuildFolder, Path);
             Port = FreePort();
             GatewayPort = FreePort();
+            Settings = new ServerSettings { ServerPort = Port, GatewaySettings = new GatewaySettings { Port = GatewayPort } };
             Config = new CommonConfig { Id = Guid.NewGuid(), RevId = Guid.NewGuid(), Name = "server test", SuperUser = "admin", SuperPass = MD5Helper.MD5HashWithCheckEmpty("admin") };
             Config.Servers.Add(new SecServer { Id = ServerId, Name = "main", Ip = "127.0.0.1", Port = Port });
             var group = new UserGroup { Id = Guid.NewGuid(), Name = "operators", CanGetTranscodedVideoFromMobileServer = true, CanReceiveMainStream = true };
@@ -42,6 +43,9 @@ namespace Backend.Tests.MainServer041
 
         /// <summary>The port of the mobile gateway beside the server (its settings name it; the server's /data relays from it).</summary>
         public int GatewayPort { get; private set; }
+
+        /// <summary>The server's settings that WriteConfig writes (its port and the gateway's).</summary>
+        public ServerSettings Settings { get; private set; }
 
         /// <summary>Adds a channel of this server on the stand-in camera, with the analysts attached to it.</summary>
         public SecChannel AddChannel(string input, params Guid[] analysts)
@@ -68,7 +72,7 @@ namespace Backend.Tests.MainServer041
             Config.NotifyChannelsConfigChanged();   // the channels' bindings to their server, as the configurator gives them
             File.WriteAllBytes(System.IO.Path.Combine(folder, "CommonConfig.cfg"), SerializationHelper.Serialize(Config));
             File.WriteAllBytes(System.IO.Path.Combine(folder, "ServerId.cfg"), SerializationHelper.Serialize(ServerId.ToString()));
-            File.WriteAllBytes(System.IO.Path.Combine(folder, "ServerSettings.cfg"), SerializationHelper.Serialize(new ServerSettings { ServerPort = Port, GatewaySettings = new GatewaySettings { Port = GatewayPort } }));
+            File.WriteAllBytes(System.IO.Path.Combine(folder, "ServerSettings.cfg"), SerializationHelper.Serialize(Settings));
         }
 
         public string ReadLog()
