@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -43,6 +45,29 @@ namespace Backend.Tests.Updater006
                 Assert.True(box.JournalHas($"{ClientInstaller} /verysilent /DIR={box.Client}"));
                 // The quoted user name came through whole.
                 Assert.True(box.JournalHas("MelneDor.exe -server 127.0.0.1 -port 8080 -user \"Иван Петров\" -ph 0a1b -usertype 1 -noautoupdate"));
+            }
+        }
+
+        [Fact]
+        public void ClientUpdateWithVersionEndsAHelperRunningFromTheClientFolderWhileOtherProcessesEnd()
+        {
+            using (var box = new UpdaterSandbox(ClientInstaller))
+            {
+                // Processes that end one after another, every 50 ms for 15 s, so that some end while the updater
+                // scans the processes; then a helper that runs from the client folder.
+                var ending = Enumerable.Range(1, 300).Select(i => Process.Start("sleep", (i * 0.05).ToString(CultureInfo.InvariantCulture))).ToList();
+                File.Copy("/bin/sleep", Path.Combine(box.Client, "helper"));
+                var helper = Process.Start(Path.Combine(box.Client, "helper"), "600");
+                try
+                {
+                    Assert.Equal(0, box.Run(NewRunName() + " -clientupdate -version 1.10 " + ClientArgs(box)));
+                    Assert.True(helper.WaitForExit(10000));
+                }
+                finally
+                {
+                    foreach (var process in ending.Concat(new[] { helper }).Where(p => !p.HasExited))
+                        process.Kill();
+                }
             }
         }
 
@@ -144,8 +169,8 @@ namespace Backend.Tests.Updater006
                 // A file that cannot be opened counts as locked: a link to nothing.
                 var link = Path.Combine(nvr, "backup", "locked.dll");
                 System.Diagnostics.Process.Start("ln", $"-s {box.Root}/nothing {link}").WaitForExit();
+                // A fresh home: the RunOnce key does not exist yet.
                 var runOnce = Path.Combine(box.Root, "home", ".mono", "registry", "CurrentUser", "software", "microsoft", "windows", "currentversion", "runonce");
-                Directory.CreateDirectory(runOnce);
 
                 Assert.Equal(0, box.Run(NvrArgs(nvr)));
                 Assert.Equal("v1", File.ReadAllText(Path.Combine(nvr, "server", "server.dll")));
@@ -195,9 +220,7 @@ namespace Backend.Tests.Updater006
             Directory.CreateDirectory(Path.Combine(server, "plugins"));
             File.WriteAllText(Path.Combine(server, "server.dll"), "v1");
             File.WriteAllText(Path.Combine(server, "plugins", "p.dll"), "v1");
-            box.WriteRegistryValue(ServerUninstallKey, "InstallLocation", server);
-            // The Start Menu folder that the shortcuts are backed up from, as it stands on Windows.
-            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Microsoft\Windows\Start Menu\Programs"));
+            box.WriteRegistryValues(ServerUninstallKey, "InstallLocation", server, "DisplayVersion", "1.0");
             return server;
         }
 
@@ -215,16 +238,19 @@ namespace Backend.Tests.Updater006
                 Assert.True(File.Exists(Path.Combine(backup, "CallevelGorizontUpdater.exe")));
                 var journal = box.JournalLines;
                 Assert.Equal("sc stop CallevelGorizontServer", journal.First());
-                Assert.Contains(journal, l => l.StartsWith("reg.exe export "));
+                Assert.Contains("\"DisplayVersion\"=\"1.0\"", File.ReadAllText(Path.Combine(backup, "Registry", "RegistryBackup3_x64.reg")));
                 Assert.Equal(new[] { ServerInstaller + " /verysilent", "sc start CallevelGorizontServer" }, journal.Skip(journal.Length - 2));
 
                 // The new version, then the revert by the updater that the backup holds.
                 File.WriteAllText(Path.Combine(server, "server.dll"), "v2");
+                box.WriteRegistryValues(ServerUninstallKey, "InstallLocation", server, "DisplayVersion", "2.0");
                 File.Delete(box.Journal);
                 Assert.Equal(0, box.Run("-serverrevert", Path.Combine(backup, "CallevelGorizontUpdater.exe")));
 
                 Assert.Equal("v1", File.ReadAllText(Path.Combine(server, "server.dll")));
-                Assert.Equal(new[] { "sc stop CallevelGorizontServer", "sc start CallevelGorizontServer" }, box.JournalLines);
+                Assert.Contains("type=\"string\">1.0<", box.ReadRegistryValues(ServerUninstallKey));
+                Assert.Equal("sc stop CallevelGorizontServer", box.JournalLines.First());
+                Assert.Equal("sc start CallevelGorizontServer", box.JournalLines.Last());
                 Assert.Equal("0", File.ReadAllText(UpdaterSandbox.ExitCodeFile));
             }
         }
