@@ -150,12 +150,34 @@ namespace Gardalor.ScheduledReports
 {
     /// <summary>
     /// The engine of the scheduled reports that the analysts make (each analyst's own GenerateReportAsync), in the
-    /// namespace that its callers name (ChannelAnalyserFactory's using, 005's MotionDetectionAndPtzTest). Its callers
-    /// only create it and hand it to the channel analysers: what asks it for a report (the schedule's send-report
-    /// action, ISendScheduledReportAction, and the server's schedule runner) is held by no part.
+    /// namespace that its callers name (ChannelAnalyserFactory's using, 005's MotionDetectionAndPtzTest). The factory
+    /// hands it to each channel analyser it makes, which gives it its channel; the server's send-report action asks it
+    /// for a channel's report of an analyst.
     /// </summary>
     public class ScheduledReportEngine
     {
+        private readonly Dictionary<Guid, ChannelAnalyser2> _channels = new Dictionary<Guid, ChannelAnalyser2>();
+
+        /// <summary>The analyser whose analysts make the channel's reports (the last one made for the channel).</summary>
+        public void AddChannel(ChannelAnalyser2 analyser)
+        {
+            lock (_channels)
+                _channels[analyser.ChannelId] = analyser;
+        }
+
+        /// <summary>The report of the channel's analyst (by its id) for the settings' form and period.</summary>
+        public System.Threading.Tasks.Task<IScheduledReportResult> GenerateReportAsync(Guid channelId, Guid analystId, IScheduledReportSettings settings,
+            CancellationToken token)
+        {
+            ChannelAnalyser2 analyser;
+            lock (_channels)
+                _channels.TryGetValue(channelId, out analyser);
+            var generator = analyser == null ? null
+                : analyser.Analysts.OfType<IScheduledReportGenerator>().FirstOrDefault(a => a.GetType().GUID == analystId);
+            if (generator == null)
+                throw new GardalorException("Channel " + channelId + " runs no analyst " + analystId + " that makes reports");
+            return generator.GenerateReportAsync(settings, token);
+        }
     }
 }
 
@@ -539,8 +561,17 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
         ServerEventReceiver serverEventReceiver, bool isReserved, IReplicationArchiveProvider replicationArchiveProvider, IPluginAnalystToolSet pluginAnalystToolSet,
         IMultiServerConfigReader multiServerConfigReader, IChannelsConfigReader channelsConfigReader, ScheduledReportEngine scheduledReportEngine)
     {
-        return new ChannelAnalyser2(secChannel, archiveWriter, serverEventReceiver, pluginAnalystToolSet, channelsConfigReader) { IsReserved = isReserved };
+        var analyser = new ChannelAnalyser2(secChannel, archiveWriter, serverEventReceiver, pluginAnalystToolSet, channelsConfigReader)
+        {
+            IsReserved = isReserved,
+            ScheduledReportEngine = scheduledReportEngine,
+        };
+        scheduledReportEngine?.AddChannel(analyser);
+        return analyser;
     }
+
+    /// <summary>The engine that asks the channel's analysts for their scheduled reports (the factory's, one for the server's analysers).</summary>
+    public ScheduledReportEngine ScheduledReportEngine { get; private set; }
 
     #region Counters of all analysers
 
@@ -643,7 +674,11 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
                 _eventReceiver.ReceiveEvent(rawEvent);
             };
             analyst.ReplaceMotionDetector = detector => _motionDetector = detector;
-            var environment = new PluginEnvironment { pluginSettings = GetSettings(analystId) };
+            var environment = new PluginEnvironment
+            {
+                pluginSettings = GetSettings(analystId),
+                channelSettings = new AnalystEnvironment { perspectiveSettings = ChannelConfig().PerspectiveSettings }
+            };
             analyst.Initialize(_channel.Id, _toolSet, environment);
             return new RunningAnalyst(analystId, analyst);
         }
@@ -663,12 +698,18 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
         }
     }
 
+    /// <summary>The channel as the configuration holds it now (the configurator's settings of it).</summary>
+    private SecChannel ChannelConfig()
+    {
+        var full = _channelsConfigReader.FindChannelConfig(_channel.Id);
+        return full == null ? _channel : full.ChDef;
+    }
+
     /// <summary>The analyst's settings: the channel's (SecChannel.AnalystsSettings) and the general ones of the configuration.</summary>
     private PluginSettings GetSettings(Guid analystId)
     {
         var settings = new PluginSettings();
-        var full = _channelsConfigReader.FindChannelConfig(_channel.Id);
-        var chDef = full == null ? _channel : full.ChDef;
+        var chDef = ChannelConfig();
         byte[] bytes;
         if (chDef.AnalystsSettings.TryGetValue(analystId, out bytes))
             settings.channelSpecificSettings = Gardalor.Util.SerializationHelper.TryDeserialize(bytes);
@@ -725,7 +766,7 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
         var detector = _motionDetector ?? (_motionDetector = new BlockMotionDetector());
         var motionMap = detector.Detect(image.Width, image.Height, 0, image.Stride, image.Data, image.Timestamp);
         if (analysts.Any(a => a.Analyst.NeedBackground))
-            _background = BlockMotionDetector.UpdateBackground(_background, image);
+            _background = BlockMotionDetector.UpdateBackground(_background, image, motionMap);
         foreach (var running in analysts)
         {
             var analyst = running.Analyst;
@@ -936,14 +977,28 @@ public class BlockMotionDetector : MotionDetector
         return new MotionMap(map, objects);
     }
 
-    /// <summary>A running average of the frames (weight 1/16 for each new one); the first frame starts it.</summary>
-    public static BackgroundImage UpdateBackground(BackgroundImage background, ImageData image)
+    /// <summary>
+    /// The background: the pixels that do not move in the frame (outside the motion map's objects) are the background
+    /// (IsBackground) and go into a running average of the frames (weight 1/16 for each new one); moving ones are not
+    /// learnt. The first frame starts it.
+    /// </summary>
+    public static BackgroundImage UpdateBackground(BackgroundImage background, ImageData image, MotionMap motionMap)
     {
-        if (background == null || background.Background == null || background.Background.Data.Length != image.Data.Length)
-            return new BackgroundImage { Background = ImageData.GetDeepCopy(image) };
+        bool first = background == null || background.Background == null || background.Background.Data.Length != image.Data.Length;
+        if (first)
+            background = new BackgroundImage { Background = ImageData.GetDeepCopy(image), IsBackground = new bool[image.Width * image.Height] };
+        var map = motionMap == null ? null : motionMap.motionObjectMap;
         var data = background.Background.Data;
-        for (int i = 0; i < data.Length; i++)
-            data[i] = (byte)((data[i] * 15 + image.Data[i]) >> 4);
+        for (int y = 0; y < image.Height; y++)
+            for (int x = 0; x < image.Width; x++)
+            {
+                bool still = map == null || map[y * map.GetLength(0) / image.Height, x * map.GetLength(1) / image.Width] == 0;
+                background.IsBackground[y * image.Width + x] = still;
+                if (first || !still)
+                    continue;
+                for (int i = y * image.Stride + x * 3, end = i + 3; i < end; i++)
+                    data[i] = (byte)((data[i] * 15 + image.Data[i]) >> 4);
+            }
         background.Background.Timestamp = image.Timestamp;
         return background;
     }
