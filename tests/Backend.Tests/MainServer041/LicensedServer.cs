@@ -173,6 +173,13 @@ namespace Backend.Tests.MainServer041
                 _analysers?.BeginStop();
                 _analysers?.StopProcessing();
                 _channels?.RemoveAllRtChannels();
+                // As the server's process end: the cameras of the live streams that its clients (the gateway) still take stop
+                // too; a camera's grabber left running would be aborted by the domain's unload inside its native calls.
+                var live = (System.Collections.Generic.Dictionary<Guid, RealTimeCameraChannel>)Type.GetType("ConfigStorage.RequestProcessors.ProxyServerLiveStreamedRequestProcessor, 027_ConfigStorage")
+                    .GetField("ChannelsMap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                lock (live)
+                    foreach (var channel in live.Values)
+                        channel.Dispose();
                 RealTimeCameraChannel.StopEventProcessorsThreads();
             }
         }
