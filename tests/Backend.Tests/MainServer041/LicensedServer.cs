@@ -24,15 +24,15 @@ namespace Backend.Tests.MainServer041
     /// </summary>
     public sealed class LicensedServer : IDisposable
     {
-        private AppDomain _domain;
-
         public LicensedServer(ServerFolder folder)
         {
             Folder = folder;
             folder.WriteConfig();
             File.Copy(typeof(LicensedServer).Assembly.Location, Path.Combine(folder.Path, Path.GetFileName(typeof(LicensedServer).Assembly.Location)), true);
-            _domain = AppDomain.CreateDomain("server041", null, new AppDomainSetup { ApplicationBase = folder.Path + Path.DirectorySeparatorChar });
-            Server = (Runner)_domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
+            // The domain is never unloaded, its server stopped: Mono's unload of a domain whose sockets and threads are still
+            // winding down (aborting them in native calls) crashes the test host now and then.
+            var domain = AppDomain.CreateDomain("server041", null, new AppDomainSetup { ApplicationBase = folder.Path + Path.DirectorySeparatorChar });
+            Server = (Runner)domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
             Server.Start(folder.Port);
         }
 
@@ -44,18 +44,10 @@ namespace Backend.Tests.MainServer041
 
         public void Dispose()
         {
-            try
-            {
-                // Not Server?.Stop(): that compiles to a non-virtual call, which Mono runs on the proxy in this domain.
-                if (Server != null)
-                    Server.Stop();
-            }
-            finally
-            {
-                if (_domain != null)
-                    AppDomain.Unload(_domain);
-                _domain = null;
-            }
+            // Not Server?.Stop(): that compiles to a non-virtual call, which Mono runs on the proxy in this domain.
+            if (Server != null)
+                Server.Stop();
+            Server = null;
         }
 
         /// <summary>The server's side, in its own domain.</summary>

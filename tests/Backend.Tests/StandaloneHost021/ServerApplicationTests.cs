@@ -73,25 +73,20 @@ namespace Backend.Tests.StandaloneHost021
             {
                 folder.WriteConfig();
                 File.Copy(typeof(Host).Assembly.Location, Path.Combine(folder.Path, Path.GetFileName(typeof(Host).Assembly.Location)), true);
+                // As the licensed server's harness: the domain is not unloaded, since Mono's unload of a domain whose sockets
+                // and threads are still winding down crashes the test host now and then.
                 var domain = AppDomain.CreateDomain("standalone021", null, new AppDomainSetup { ApplicationBase = folder.Path + Path.DirectorySeparatorChar });
-                try
+                var host = (Host)domain.CreateInstanceAndUnwrap(typeof(Host).Assembly.FullName, typeof(Host).FullName);
+                host.Start();
+                string status = null;
+                var deadline = DateTime.UtcNow.AddSeconds(40);
+                while (DateTime.UtcNow < deadline && (status == null || !status.Contains("CurrentState Error")))
                 {
-                    var host = (Host)domain.CreateInstanceAndUnwrap(typeof(Host).Assembly.FullName, typeof(Host).FullName);
-                    host.Start();
-                    string status = null;
-                    var deadline = DateTime.UtcNow.AddSeconds(40);
-                    while (DateTime.UtcNow < deadline && (status == null || !status.Contains("CurrentState Error")))
-                    {
-                        Thread.Sleep(300);
-                        status = Status(folder.Port);
-                    }
-                    host.Stop();
-                    Assert.Contains("CurrentState Error", status);
+                    Thread.Sleep(300);
+                    status = Status(folder.Port);
                 }
-                finally
-                {
-                    AppDomain.Unload(domain);
-                }
+                host.Stop();
+                Assert.Contains("CurrentState Error", status);
             }
         }
     }
