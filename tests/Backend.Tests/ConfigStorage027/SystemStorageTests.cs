@@ -38,5 +38,22 @@ namespace Backend.Tests.ConfigStorage027
                 Assert.Throws<ConfigStorageServerAlreadyExistsException>(() => sender.SendAttachSystemToStorage(attached));
             }
         }
+
+        [Fact]
+        public void A_server_told_where_the_storage_is_answers_the_storage_servers_id_and_address()
+        {
+            using (var storageFolder = new ServerFolder())
+            using (var serverFolder = new ServerFolder())
+            using (var storage = new LicensedServer(storageFolder))
+            using (var server = new LicensedServer(serverFolder))
+            {
+                var super = AuthInfo.CreateFromStrings("admin", MD5Helper.MD5HashWithCheckEmpty("admin"));
+                var sender = new ConfigProviderRequestSender(server.ServerUrl, super);
+                sender.ModifyStorageLocation(super, storage.ServerUrl, storageFolder.ServerId, "test");
+
+                Assert.Equal(storageFolder.ServerId, sender.GetStorageId());
+                Assert.Equal(storage.ServerUrl, sender.GetStorageUrl(false));
+            }
+        }
     }
 }
