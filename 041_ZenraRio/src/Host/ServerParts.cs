@@ -686,8 +686,14 @@ public class ArchiveEventsSink : ServerEventsSink
         int port;
         lock (_sync)
         {
-            if (_gateway == null || _gateway.HasExited)
+            if (_gateway == null)
                 return;
+            // Ended (on a first start the storage has no backup until the first save): started again, it reads the new one.
+            if (_gateway.HasExited)
+            {
+                HasFeatureEnabled();
+                return;
+            }
             port = _port;
         }
         var request = new Gardalor.Config.ConfigProviding.GatewayApplyCommonConfigRequest(Gardalor.ClientServer.ServicesProvider.GetServerConfigUpdateServiceUrl("127.0.0.1", port));

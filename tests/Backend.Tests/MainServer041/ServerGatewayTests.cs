@@ -18,8 +18,9 @@ namespace Backend.Tests.MainServer041
 {
     /// <summary>
     /// The server behind its licence check (LicensedServer): a configuration that a client saves reaches the running
-    /// server; the mobile gateway that the server runs beside itself starts, hears of each saved configuration and ends
-    /// with the server; the server answers a channel's live statistics (which the gateway asks for a frame rate).
+    /// server; the mobile gateway that the server runs beside itself starts (on a first start, with no backup of the config
+    /// storage yet, at the first save), hears of each saved configuration and ends with the server; the server answers a
+    /// channel's live statistics (which the gateway asks for a frame rate).
     /// </summary>
     public class ServerGatewayTests
     {
@@ -75,6 +76,28 @@ namespace Backend.Tests.MainServer041
 
                     Assert.True(WaitFor(() => ChannelStatus(folder.GatewayPort, added.Id).Contains("IsExist=\"true\"")),
                         "The gateway does not know the saved channel: " + ChannelStatus(folder.GatewayPort, added.Id));
+                }
+            }
+        }
+
+        [Fact]
+        public void On_a_first_start_the_gateway_runs_after_the_first_save()
+        {
+            using (var folder = new ServerFolder())
+            {
+                folder.AddChannel(string.Empty);
+                using (var server = new LicensedServer(folder))
+                {
+                    // A first start: the config storage has no backup before the first save, and the gateway ends at once.
+                    File.Delete(RunningGateway.BackupFile);
+                    Assert.True(server.Server.StartGateway(), "The server did not start its gateway");
+                    Assert.True(WaitFor(() => folder.ReadLog().Contains("TalroRel: release")), "The gateway did not end: " + folder.ReadLog());
+                    Thread.Sleep(1000);   // its process ends just after
+                    var sender = new ConfigProviderRequestSender(server.ServerUrl, Admin, 20000);
+
+                    sender.SaveConfig(sender.GetFullConfig());
+
+                    Assert.True(WaitFor(() => Answers(folder.GatewayPort)), "The gateway does not answer after the first save: " + folder.ReadLog());
                 }
             }
         }
