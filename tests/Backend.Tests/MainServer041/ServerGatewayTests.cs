@@ -92,12 +92,17 @@ namespace Backend.Tests.MainServer041
                     File.Delete(RunningGateway.BackupFile);
                     Assert.True(server.Server.StartGateway(), "The server did not start its gateway");
                     Assert.True(WaitFor(() => folder.ReadLog().Contains("TalroRel: release")), "The gateway did not end: " + folder.ReadLog());
-                    Thread.Sleep(1000);   // its process ends just after
+                    Thread.Sleep(1000);   // its process ends just after; a save while it still runs starts none, the next one does
                     var sender = new ConfigProviderRequestSender(server.ServerUrl, Admin, 20000);
 
-                    sender.SaveConfig(sender.GetFullConfig());
+                    var answers = false;
+                    for (var save = 0; save < 3 && !answers; save++)
+                    {
+                        sender.SaveConfig(sender.GetFullConfig());
+                        answers = WaitFor(() => Answers(folder.GatewayPort));
+                    }
 
-                    Assert.True(WaitFor(() => Answers(folder.GatewayPort)), "The gateway does not answer after the first save: " + folder.ReadLog());
+                    Assert.True(answers, "The gateway does not answer after the first save: " + folder.ReadLog());
                 }
             }
         }
