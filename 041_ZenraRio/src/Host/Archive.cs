@@ -598,11 +598,13 @@ public class ServerArchiveReader : ArchiveReader, IArchiveBounds
     public override int FindSpecialEvents(FindSpecialEventsOptions options, out List<IArchiveEvent> events)
     {
         var archive = ServerEventArchive.Instance;
-        events = archive == null
-            ? new List<IArchiveEvent>()
+        var found = archive == null
+            ? new List<ArchivedEvent>()
             : archive.Find(options.SelectedChannels.Items, options.SelectedEventTypeId,
                 c => options.SelectedCategories.All || options.SelectedCategories.Items.Contains(c), options.StartTime, options.FinishTime,
-                options.QueryOptions).Cast<IArchiveEvent>().ToList();
+                options.QueryOptions);
+        events = (options.IsSearchFromBegin ? found.OrderBy(e => e.RawEvent.EventTime) : found.OrderByDescending(e => e.RawEvent.EventTime))
+            .Skip(options.Offset).Take(options.Limit > 0 ? options.Limit : int.MaxValue).Cast<IArchiveEvent>().ToList();
         return events.Count;
     }
 

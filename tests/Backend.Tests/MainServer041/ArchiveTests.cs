@@ -9,14 +9,16 @@ using Backend.Tests.ArchiveDb017;
 using FirebirdSql.Data.FirebirdClient;
 using Gardalor;
 using Gardalor.Archiving;
+using Gardalor.ClientServer;
 using Gardalor.Config;
+using Gardalor.NewArchive;
 using Gardalor.RealTimeFrameProviding;
 using Gardalor.Util;
 using Xunit;
 
 namespace Backend.Tests.MainServer041
 {
-    /// <summary>The server's archive: the backups of its database file, and the search of its events by a report's query.</summary>
+    /// <summary>The server's archive: the backups of its database file, and the search of its events by a report's query and page.</summary>
     [Collection("ServerContext009")]
     public class ArchiveTests
     {
@@ -55,6 +57,28 @@ namespace Backend.Tests.MainServer041
             {
                 FbConnection.ClearAllPools();
                 try { Directory.Delete(folder, true); } catch (IOException) { }
+            }
+        }
+
+        [Fact]
+        public void A_report_pages_through_the_server_s_events()
+        {
+            using (var folder = new ServerFolder())
+            using (var server = new LicensedServer(folder))
+            {
+                var channel = Guid.NewGuid();
+                server.Server.ArchiveEvent(channel, new ServerStartedEvent { EventTime = DateTime.UtcNow.AddMinutes(-2) });
+                server.Server.ArchiveEvent(channel, new ServerStoppingEvent { EventTime = DateTime.UtcNow.AddMinutes(-1) });
+                string[] Page(int offset)
+                {
+                    // As the clients ask (ServerArchiveEventsReader): one event a page, oldest first.
+                    var options = new FindSpecialEventsOptions(new[] { channel }.ToSelectedItemsStrict(), Guid.Empty, SelectedItems<EventCategories>.CreateAll(),
+                        null, null, true, offset, 1, null, ArchiveTypes.Main, null);
+                    using (var client = new ServerRequestClient(new SpecialEventsRequest(server.ServerUrl, new AuthInfo("admin", MD5Helper.MD5HashWithCheckEmpty("admin")), options)) { TimeoutMs = 20000 })
+                        return client.ReadAnswers().OfType<FindSpecialEventsResult>().SelectMany(r => r.Events).Select(e => e.RawEvent.GetType().Name).ToArray();
+                }
+                Assert.Equal(new[] { "ServerStartedEvent" }, Page(0));
+                Assert.Equal(new[] { "ServerStoppingEvent" }, Page(1));
             }
         }
 
