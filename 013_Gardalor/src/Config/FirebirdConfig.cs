@@ -17,7 +17,6 @@ namespace Gardalor.Config
             Password = "masterkey";
             IsLocalDatabaseStorage = true;
             ConnectionTimeoutSeconds = 15;
-            Pooling = true;
             MaxPoolSize = 100;
             ServiceName = "FirebirdServerDefaultInstance";
         }

@@ -38,15 +38,26 @@ namespace Backend.Tests.MainServer041
                 File.WriteAllBytes(obsolete, new byte[1]);
                 var config = new ArchiveConfig { ArchiveId = Guid.NewGuid() };
                 config.FirebirdConfig.Password = FirebirdServer.Password;
-                config.FirebirdConfig.Pooling = false;
                 config.FirebirdConfig.DatabaseStoragePath = database;
                 var id = config.ArchiveId;
                 var archive = new zenrario::ArchiveManager(config, false, new zenrario::ArchiveDriveContext(folder), new FrameDecodingService(), null);
                 archive.Start();
                 try
                 {
-                    Assert.True(SpinWait.SpinUntil(() => File.Exists(database + ".BKP1") && !File.Exists(database + ".RST") && !File.Exists(obsolete), 90000));
+                    // A backup is kept when its restore test ends well: the restored copy made, checked and gone.
+                    bool Kept(string backup)
+                    {
+                        var restored = false;
+                        return SpinWait.SpinUntil(() => File.Exists(backup), 90000)
+                            && SpinWait.SpinUntil(() => (restored |= File.Exists(database + ".RST")) && !File.Exists(database + ".RST") || !File.Exists(backup), 60000)
+                            && File.Exists(backup);
+                    }
+                    Assert.True(Kept(database + ".BKP1") && !File.Exists(obsolete));
                     Assert.Equal(id, archive.CurrentArchive.ArchiveId);
+                    // A day on, the next backup: its restore test replaces the copy that the first one checked.
+                    File.SetLastWriteTimeUtc(database + ".BKP1", DateTime.UtcNow.AddDays(-2));
+                    File.SetCreationTimeUtc(database + ".BKP1", DateTime.UtcNow.AddDays(-2));
+                    Assert.True(Kept(database + ".BKP2"));
                 }
                 finally
                 {
