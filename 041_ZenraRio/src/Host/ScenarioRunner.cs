@@ -145,6 +145,7 @@ internal class ScenarioRunner
             {
                 _recordingUntil.Remove(channel.ChannelId);
                 archive.IsRecording = on;
+                channel.State.ArchiveRec = on && channel.ChDef.ArchiveEnabled;
                 return;
             }
             if (archive.IsRecording && !timed)
@@ -152,6 +153,7 @@ internal class ScenarioRunner
             var end = DateTime.UtcNow.AddMilliseconds(intervalMs);
             _recordingUntil[channel.ChannelId] = timed && until > end ? until : end;
             archive.IsRecording = true;
+            channel.State.ArchiveRec = channel.ChDef.ArchiveEnabled;
         }
         Task.Delay(intervalMs).ContinueWith(task =>
         {
@@ -161,7 +163,7 @@ internal class ScenarioRunner
                 if (_recordingUntil.TryGetValue(channel.ChannelId, out until) && until <= DateTime.UtcNow)
                 {
                     _recordingUntil.Remove(channel.ChannelId);
-                    archive.IsRecording = false;
+                    archive.IsRecording = channel.State.ArchiveRec = false;
                 }
             }
         });
