@@ -8,6 +8,8 @@
 //   - "color:RRGGBB": a picture of that colour, with a little noise;
 //   - "cover": a dark, flat picture (a covered lens);
 //   - anything else (empty too): a grey picture with a bright square that moves across it.
+// Its outputs are in StandInOutputs.cs; its inputs change their level when SetInput is called (a hand on the camera's
+// input), and the camera reports it as a camera does (InputSignalLevelChangedDeviceEvent).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -21,6 +23,7 @@ using Gardalor.Config;
 using Gardalor.Frames;
 using Gardalor.Frames.Video;
 using Gardalor.IpDevices;
+using Gardalor.IpDevices.Events;
 using Gardalor.IpDevices.Registration;
 using Gardalor.RealTimeFrameProviding;
 
@@ -62,7 +65,7 @@ namespace StandInCamera
         }
     }
 
-    /// <summary>The camera of a channel: its two video streams and its outputs (StandInOutputs.cs).</summary>
+    /// <summary>The camera of a channel: its two video streams, its outputs (StandInOutputs.cs) and its inputs.</summary>
     public class StandInCameraService : CameraServiceProvider
     {
         public StandInCameraService(ConnectionParameters connection)
@@ -71,6 +74,9 @@ namespace StandInCamera
             AddSubStream(ChannelStreamTypes.AlternativeVideo, new PictureStream(connection.Address, 160, 120));
             AddSubStream(ChannelStreamTypes.IO, new OutputsStream(rawEvent => OnNewEvent(new NewEventEventArgs(rawEvent))));
         }
+
+        /// <summary>The input's new level, reported as the camera's event.</summary>
+        public void SetInput(int portId, bool level) => OnNewEvent(new NewEventEventArgs(new InputSignalLevelChangedDeviceEvent(portId, level ? 1 : 0)));
 
         public override IAsyncResult BeginGetCapabilities(AsyncCallback callback, object state)
         {

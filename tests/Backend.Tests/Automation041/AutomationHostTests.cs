@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -8,8 +10,11 @@ using Backend.Tests.MainServer041;
 using Backend.Tests.PeopleCounting044;
 using CommonTools.ScheduledReports;
 using CrowdCounter.Common;
+using Gardalor;
 using Gardalor.Action_;
+using Gardalor.ClientServer;
 using Gardalor.Config;
+using Gardalor.RealTimeFrameProviding;
 using Gardalor.Scenario;
 using Gardalor.Schedule;
 using Gardalor.ScheduledReports;
@@ -51,6 +56,41 @@ namespace Backend.Tests.Automation041
                 {
                     Assert.True(HostRun.WaitForEvent(server, gate.Id, "CrowdCountAlertEvent", 40));
                     Assert.True(HostRun.WaitForEvent(server, gate.Id, "DeviceOutputSignalLevelChangedEvent"));
+                }
+            }
+        }
+
+        [Fact]
+        public void A_camera_s_input_runs_its_scenario_its_output_does_not_and_clients_read_the_recording_that_tasks_and_scenarios_switch()
+        {
+            using (var folder = new ServerFolder())
+            {
+                var camera = folder.AddChannel("cover");
+                camera.IsIOProcessingOn = true;
+                var log = folder.AddChannel("cover");
+                var output = new ScheduledByIntervalTask("output", "output on") { Unit = ScheduledByIntervalTask.IntervalUnit.Second, Interval = 1 };
+                output.Actions.Add(new SetCameraOutputAction { PortID = 1, Value = 1 });
+                var stop = new ScheduledOnceOnlyTask("stop", "recording off") { LocalStartDateTime = DateTime.Now.AddSeconds(20) };
+                stop.Actions.Add(new DisableRecAction());
+                camera.SheduledTasksList.AddRange(new ScheduledTask[] { output, stop });
+                camera.EventHandlers[typeof(DeviceInputSignalLevelChangedEvent).GUID] = new List<ScenarioAction>
+                {
+                    On(log, new AddToEventsLogAction()),
+                    On(camera, new EnableRecAction { TimeInterval = 2000 }),
+                };
+                using (var server = new LicensedServer(folder))
+                using (var info = new ServerRequestClient(new InfoChannelRequest(server.ServerUrl, new AuthInfo("admin", MD5Helper.MD5HashWithCheckEmpty("admin")))) { TimeoutMs = 30000 })
+                {
+                    // What the server's clients (the gateway) read of the camera: its events and whether it records.
+                    var events = info.ReadAnswers().OfType<InfoChannelEvent>().Where(e => e.ChannelId == camera.Id).GetEnumerator();
+                    Assert.True(Next(events, e => e.GetRawEvent() is DeviceOutputSignalLevelChangedEvent));
+                    Assert.True(Next(events, e => !e.ArchiveRec));
+                    server.Server.SetCameraInput(camera.Id, 0, true);
+                    Assert.True(Next(events, e => e.GetRawEvent() is DeviceInputSignalLevelChangedEvent));
+                    Assert.True(Next(events, e => e.ArchiveRec));
+                    Assert.True(Next(events, e => !e.ArchiveRec));
+                    Assert.True(HostRun.WaitForEvent(server, log.Id, "DeviceInputSignalLevelChangedEvent"));
+                    Assert.DoesNotContain("DeviceOutputSignalLevelChangedEvent", server.Server.ArchivedEvents(log.Id));
                 }
             }
         }
@@ -119,6 +159,18 @@ namespace Backend.Tests.Automation041
             var scenarioAction = new ScenarioAction { Action = action };
             scenarioAction.ChannelIdList.Add(channel.Id);
             return scenarioAction;
+        }
+
+        /// <summary>Reads the events until one fits; false when none does within 40 seconds.</summary>
+        private static bool Next(IEnumerator<InfoChannelEvent> events, Func<InfoChannelEvent, bool> fits)
+        {
+            var watch = Stopwatch.StartNew();
+            while (watch.Elapsed < TimeSpan.FromSeconds(40) && events.MoveNext())
+            {
+                if (fits(events.Current))
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>The rows of the mail's CSV report (its base64 attachment report.csv).</summary>

@@ -141,6 +141,13 @@ namespace Backend.Tests.MainServer041
             /// <summary>Puts an event of the channel into the server's archive of events, where the channel's events go.</summary>
             public void ArchiveEvent(Guid channelId, RawEvent rawEvent) => zenrario::ServerEventArchive.Instance.Add(new CoreEvent(channelId, rawEvent, EventCategories.Info, null));
 
+            /// <summary>The input of the channel's stand-in camera changes its level (StandInCameraService.SetInput).</summary>
+            public void SetCameraInput(Guid channelId, int portId, bool level)
+            {
+                var camera = _channels.GetRealTimeCameraChannel(channelId).CameraService;
+                camera.GetType().GetMethod("SetInput").Invoke(camera, new object[] { portId, level });
+            }
+
             /// <summary>The analysts running on the channel (their type names).</summary>
             public string[] Analysts(Guid channelId) =>
                 zenrario::ChannelAnalyser2.All.Where(a => a.ChannelId == channelId).SelectMany(a => a.Analysts).Select(a => a.GetType().Name).ToArray();
