@@ -16,7 +16,7 @@ namespace Backend.Tests.ConfigStorage027
     public class SystemStorageTests
     {
         [Fact]
-        public void A_system_attached_through_a_server_of_the_system_is_in_the_storage_and_its_servers_status_is_read_back()
+        public void A_server_told_where_the_storage_is_answers_its_id_and_address_and_a_system_attached_through_it_is_in_the_storage()
         {
             using (var storageFolder = new ServerFolder())
             using (var serverFolder = new ServerFolder())
@@ -26,6 +26,8 @@ namespace Backend.Tests.ConfigStorage027
                 var super = AuthInfo.CreateFromStrings("admin", MD5Helper.MD5HashWithCheckEmpty("admin"));
                 var sender = new ConfigProviderRequestSender(server.ServerUrl, super);
                 sender.ModifyStorageLocation(super, storage.ServerUrl, storageFolder.ServerId, "test");
+                Assert.Equal(storageFolder.ServerId, sender.GetStorageId());
+                Assert.Equal(storage.ServerUrl, sender.GetStorageUrl(false));
                 var attached = new CommonConfig { Id = Guid.NewGuid(), RevId = Guid.NewGuid(), Name = "attached system" };
                 var attachedServerId = Guid.NewGuid();
                 attached.Servers.Add(new SecServer { Id = attachedServerId, Name = "attached", Ip = "127.0.0.1", Port = 1 });
@@ -36,23 +38,6 @@ namespace Backend.Tests.ConfigStorage027
                 Assert.Equal(ServerAttachmentStatus.Attached, sender.ReceiveServerAttachmentStatus(storageFolder.ServerId));
                 Assert.Equal(ServerAttachmentStatus.NotAttached, sender.ReceiveServerAttachmentStatus(serverFolder.ServerId));
                 Assert.Throws<ConfigStorageServerAlreadyExistsException>(() => sender.SendAttachSystemToStorage(attached));
-            }
-        }
-
-        [Fact]
-        public void A_server_told_where_the_storage_is_answers_the_storage_servers_id_and_address()
-        {
-            using (var storageFolder = new ServerFolder())
-            using (var serverFolder = new ServerFolder())
-            using (var storage = new LicensedServer(storageFolder))
-            using (var server = new LicensedServer(serverFolder))
-            {
-                var super = AuthInfo.CreateFromStrings("admin", MD5Helper.MD5HashWithCheckEmpty("admin"));
-                var sender = new ConfigProviderRequestSender(server.ServerUrl, super);
-                sender.ModifyStorageLocation(super, storage.ServerUrl, storageFolder.ServerId, "test");
-
-                Assert.Equal(storageFolder.ServerId, sender.GetStorageId());
-                Assert.Equal(storage.ServerUrl, sender.GetStorageUrl(false));
             }
         }
     }
