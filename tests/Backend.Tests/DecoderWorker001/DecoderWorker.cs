@@ -92,6 +92,27 @@ namespace Backend.Tests.DecoderWorker001
             }
         }
 
+        /// <summary>A uniform mid-grey JPEG of the given size (multiples of 8) in 4:4:4 YCbCr: every block has DC 0
+        /// and no AC, coded with one-symbol Huffman tables as 2 zero bits.</summary>
+        public static byte[] GreyJpeg444(int width, int height)
+        {
+            var jpeg = new MemoryStream();
+            jpeg.Write(new byte[] { 0xFF, 0xD8, 0xFF, 0xDB, 0, 67, 0 }, 0, 7);
+            for (int i = 0; i < 64; i++)
+                jpeg.WriteByte(1);
+            jpeg.Write(new byte[] { 0xFF, 0xC0, 0, 17, 8, (byte)(height >> 8), (byte)height, (byte)(width >> 8), (byte)width,
+                3, 1, 0x11, 0, 2, 0x11, 0, 3, 0x11, 0 }, 0, 19);
+            var dht = new byte[40];
+            new byte[] { 0xFF, 0xC4, 0, 38, 0x00, 1 }.CopyTo(dht, 0);
+            new byte[] { 0x10, 1 }.CopyTo(dht, 22);
+            jpeg.Write(dht, 0, dht.Length);
+            jpeg.Write(new byte[] { 0xFF, 0xDA, 0, 12, 3, 1, 0, 2, 0, 3, 0, 0, 63, 0 }, 0, 14);
+            int scanBytes = width / 8 * (height / 8) * 3 * 2 / 8;
+            jpeg.Write(new byte[scanBytes], 0, scanBytes);
+            jpeg.Write(new byte[] { 0xFF, 0xD9 }, 0, 2);
+            return jpeg.ToArray();
+        }
+
         public int WaitForExit()
         {
             Assert.True(Process.WaitForExit(20000), "the worker did not end");

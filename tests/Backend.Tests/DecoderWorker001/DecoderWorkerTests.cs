@@ -49,6 +49,22 @@ namespace Backend.Tests.DecoderWorker001
         }
 
         [Fact]
+        public void Jpeg444IsDecodedToYuv420ThatFitsTheOutput()
+        {
+            using (var worker = new DecoderWorker())
+            using (var output = worker.StartSession())
+            {
+                byte[] frame = worker.Decode(output, DecoderWorker.GreyJpeg444(1280, 720));
+                Assert.Equal(1280, BitConverter.ToInt32(frame, 0));
+                Assert.Equal(720, BitConverter.ToInt32(frame, 4));
+                Assert.Equal(8 + 1280 * 720 * 3 / 2, frame.Length);
+                Assert.InRange(frame[8 + 1280 * 360], 126, 130);
+                worker.Send(DecoderWorker.CloseProcess, Guid.Empty);
+                Assert.Equal(0, worker.WaitForExit());
+            }
+        }
+
+        [Fact]
         public void WorkerWithoutItsCommandPoolEndsWithMinusOne()
         {
             using (var worker = new DecoderWorker(makePool: false))

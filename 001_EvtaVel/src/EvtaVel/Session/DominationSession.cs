@@ -136,7 +136,7 @@ namespace EvtaVel.Session
                             int outWidth = _decompressInfo.image_width;
                             int outHeight = _decompressInfo.image_height;
 
-                            AllocInternalBuffer(outWidth, outHeight, _decompressInfo.jpeg_color_space);
+                            AllocInternalBuffer(outWidth, outHeight, JColorSpace.JcsYuvh2V2);
 
                             // Header layout of every output frame: bytes 0-3 hold the width and
                             // bytes 4-7 the height, in the machine's byte order.
