@@ -315,6 +315,9 @@ public abstract class TrackerAnalystBase : VideoAnalyst
         if (tracker != null)
         {
             tracker.Release();
+            tracker.RecognitionComplete -= ValneNixerRecognitionComplete;
+            tracker.CountChanged -= OnCountChanged;
+            tracker = null;
         }
     }
 

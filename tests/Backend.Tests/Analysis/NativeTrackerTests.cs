@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Backend.Tests.CrowdCounter007;
+using Backend.Tests.PeopleCounting044;
+using Gardalor;
 using Gardalor.Analysis;
 using Gardalor.RealTimeFrameProviding;
 using Xunit;
@@ -50,6 +53,29 @@ namespace Backend.Tests.Analysis
             Assert.Equal(new[] { 1 }, counts);
 
             tracker.Release();
+        }
+
+        [Fact]
+        public void AnalystInitializedAgainTracksWithAWorkingTracker()
+        {
+            var analyst = new PeopleCountingPlugin();
+            var configReader = InterfaceFake<IPluginsConfigReader>.Create();
+            var toolSet = InterfaceFake<IPluginAnalystToolSet>.Create((name, args) => name == "get_ConfigReader" ? configReader : null);
+            var environment = new PluginEnvironment { pluginSettings = new PluginSettings { channelSpecificSettings = LineCrossingTests.Settings() } };
+            var t = new DateTime(2020, 1, 1);
+            MotionMap Track()
+            {
+                analyst.Tracker.Detect(W, H, 0, W * 3, Frame(-1, 0), t = t.AddMilliseconds(100));
+                analyst.Tracker.Detect(W, H, 0, W * 3, Frame(16, 16), t = t.AddMilliseconds(100));
+                return analyst.Tracker.Detect(W, H, 0, W * 3, Frame(24, 16), t = t.AddMilliseconds(100));
+            }
+
+            analyst.Initialize(Guid.NewGuid(), toolSet, environment);
+            Assert.NotNull(Track());
+            // The channel is set up again on the same analyst.
+            analyst.Initialize(Guid.NewGuid(), toolSet, environment);
+            Assert.NotNull(Track());
+            analyst.StopTracker();
         }
     }
 }
