@@ -20,7 +20,7 @@ class FireEventVisualiser : SmokeFireVisualiserBase
 
     public override string PossibleEventName => Strings.Plugins.SmokeFireDetector.PossibleFireEventName;
 
-    public override DrawingVisual Visual => _visual;
+    public override DrawingVisual Visual => base._visual;
 
     public FireEventVisualiser(Guid pluginId) : base(pluginId)
     {
@@ -67,10 +67,14 @@ class FireEventVisualiser : SmokeFireVisualiserBase
     }
 
     /// <summary>
-    /// Casts _menuAction, which is null when fire detection is off in settings.
+    /// Does nothing when fire detection is off in settings, as no menu action exists then.
     /// </summary>
     protected override void ShowEvents()
     {
+        if (_menuAction == null)
+        {
+            return;
+        }
         ((MenuItem)_menuAction).IsChecked = true;
         OnShowEventChecked(null);
     }

@@ -20,7 +20,7 @@ class SmokeEventVisualiser : SmokeFireVisualiserBase
 
     public override string PossibleEventName => Strings.Plugins.SmokeFireDetector.PossibleSmokeEventName;
 
-    public override DrawingVisual Visual => _visual;
+    public override DrawingVisual Visual => base._visual;
 
     public SmokeEventVisualiser(Guid pluginId) : base(pluginId)
     {
@@ -66,10 +66,14 @@ class SmokeEventVisualiser : SmokeFireVisualiserBase
     }
 
     /// <summary>
-    /// Casts _menuAction, which is null when smoke detection is off in settings.
+    /// Does nothing when smoke detection is off in settings, as no menu action exists then.
     /// </summary>
     protected override void ShowEvents()
     {
+        if (_menuAction == null)
+        {
+            return;
+        }
         ((MenuItem)_menuAction).IsChecked = true;
         OnShowEventChecked(null);
     }
