@@ -152,12 +152,11 @@ namespace Configurator
 
 			// проверяем на сервере наличие планов
 			ids = configProvider.GetNonExistedPlans(ids) as List<Guid>;
-			// When the server's answer is null or not a List<Guid>, the method returns without
-			// uploading anything. The exception object is created but not thrown.
+			// When the server's answer is null or not a List<Guid>, an exception is thrown and
+			// nothing is uploaded.
 			if (ids == null)
 			{
-				new Exception("Error occurred diring asking server for necessary images");
-				return;
+				throw new Exception("Error occurred diring asking server for necessary images");
 			}
 
 			// сохраняем только недостающие планы на сервере
