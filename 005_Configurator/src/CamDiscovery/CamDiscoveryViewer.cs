@@ -161,12 +161,12 @@ namespace Configurator.CamDiscovery
             if (sender != null && (sender as CheckBox).DataContext != null)
             {
                 var devInfo = (sender as CheckBox).DataContext as CallevelGorizontDevInfo;
-                // A device on another subnet needs confirmation. Only OK keeps it selected; the No
-                // or None result clears it.
+                // A device on another subnet needs confirmation. Only OK keeps it selected; any
+                // other result clears it.
                 if (devInfo.AnotherSubnet && devInfo.Selected)
                 {
                     var result = McMessageBox.Show(this, Strings.AnotherSubnetMessageBody, Strings.AnotherSubnetMessageTitle, McMessageBoxButton.OKCancel, MessageBoxType.SystemModal);
-                    if (result == MessageBoxResult.No || result == MessageBoxResult.None)
+                    if (result != MessageBoxResult.OK)
                     {
                         devInfo.Selected = false;
                     }
