@@ -247,9 +247,9 @@ namespace Configurator.CamDiscovery.DiscoveryProcessing
                 }
 
                 string onvifMediaPath;
-                // AdditionalParameters is only set when the source had parameters; otherwise this
-                // line throws into the catch.
-                if (AdditionalParameters.TryGetValue("OnvifMediaPath", out onvifMediaPath))
+                // AdditionalParameters is only set when the source had parameters; otherwise the
+                // lookup is skipped.
+                if (AdditionalParameters != null && AdditionalParameters.TryGetValue("OnvifMediaPath", out onvifMediaPath))
                 {
                     if (!string.IsNullOrEmpty(onvifMediaPath))
                     {
