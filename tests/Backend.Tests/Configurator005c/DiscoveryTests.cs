@@ -54,6 +54,21 @@ namespace Backend.Tests.Configurator005c
         }
 
         [Fact]
+        public void Discovery_RepeatReport_MergesBothItsNewParametersAndItsOnvifSupport()
+        {
+            var presented = new List<PresentationDeviceInformation>();
+            var manager = new VerificationManager(presented.Add);
+
+            manager.TryToVerifyDevice(Found("10.0.0.6", brand: "ACME"));
+            manager.TryToVerifyDevice(Found("10.0.0.6", brand: "ACME", supportsOnvif: true, mac: "00:11:22:33:44:66", onvifPort: 8000));
+
+            var device = presented.Last();
+            Assert.Equal("00:11:22:33:44:66", device.AdditionalParameters["Mac"]);
+            Assert.True(device.SupportsOnvif);
+            Assert.Equal(8000, device.Ports["OnvifPort"].Value);
+        }
+
+        [Fact]
         public void Discovery_LinkLocalAddress_JoinsTheDeviceWithTheSameMac_OrIsDropped()
         {
             var presented = new List<PresentationDeviceInformation>();

@@ -196,10 +196,10 @@ namespace Configurator.CamDiscovery.DiscoveryProcessing
                         return;
                     }
 
-                    // Short-circuit OR: when parameters merge, the ONVIF merge does not run for
-                    // this report.
+                    // Non-short-circuit OR: both the parameter merge and the ONVIF merge always run
+                    // for this report.
                     if (CheckAndMergeAdditionalParameters(currentVerifiedDeviceInformation, newVerifiedDeviceInformation)
-                        || CheckAndMergeOnvifInformation(currentVerifiedDeviceInformation, newVerifiedDeviceInformation))
+                        | CheckAndMergeOnvifInformation(currentVerifiedDeviceInformation, newVerifiedDeviceInformation))
                     {
                         PresentDevice(currentVerifiedDeviceInformation);
                     }
