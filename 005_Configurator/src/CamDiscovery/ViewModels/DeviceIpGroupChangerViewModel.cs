@@ -193,6 +193,7 @@ namespace Configurator.CamDiscovery.ViewModels
                     // range and gateway match.
                     UnicastIPAddressInformation adapterAddress =
                         adapterProperties.UnicastAddresses.FirstOrDefault(x =>
+                            x.Address.AddressFamily == AddressFamily.InterNetwork &&
                             (IpHelper.ConvertIpToInt(x.Address) & IpHelper.ConvertIpToInt(x.IPv4Mask))
                             == (IpHelper.ConvertIpToInt(activeGateway.Address) & IpHelper.ConvertIpToInt(x.IPv4Mask)));
 
