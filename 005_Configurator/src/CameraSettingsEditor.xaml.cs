@@ -110,6 +110,7 @@ namespace Configurator
 			if (resStrings.Count > 0)
 			{
 				cbStreamFormats.ItemsSource = resStrings;
+				pStreamFormatParam.IsEnabled = true;
 				subParams.StreamType = selectedType;
 
 				if (cbStreamFormats.SelectedIndex != 0)
