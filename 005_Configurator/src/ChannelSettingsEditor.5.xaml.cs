@@ -130,16 +130,15 @@ namespace Configurator
                 var window = new DialogWindow(this, Strings.Configurator.ChannelSettingsEditor.MotionDetectorCheckTitle, mdTest);
                 // Принудительно перенаправляем события в RtViewer, чтобы нормально заработало управление PTZ с клавиатуры
                 var windowType = typeof(DialogWindow);
-                // RegisterClassHandler applies to every DialogWindow and cannot be undone. Each
-                // test run therefore adds another handler for the process lifetime, and older
-                // handlers keep their captured mdTest.
-                EventManager.RegisterClassHandler(windowType, Keyboard.PreviewKeyDownEvent, new KeyEventHandler(
+                // The handlers are attached to this dialog instance only, so they go away with it
+                // and do not keep mdTest alive afterwards.
+                window.AddHandler(Keyboard.PreviewKeyDownEvent, new KeyEventHandler(
                     (s, a) =>
                     {
                         var viewer = (VideoViewer) mdTest.RtViewer;
                         viewer.OnKeyDown(s, a);
                     }));
-                EventManager.RegisterClassHandler(windowType, Keyboard.PreviewKeyUpEvent, new KeyEventHandler(
+                window.AddHandler(Keyboard.PreviewKeyUpEvent, new KeyEventHandler(
                     (s, a) =>
                     {
                         var viewer = (VideoViewer) mdTest.RtViewer;
