@@ -1856,6 +1856,16 @@ namespace Configurator
                             scActions.Add(_onrAction);
                         }
 
+                        if (curEventDescription.ActionsByDefault.Any(x => x is EventDisableRecordingByDefault))
+                        {
+                            ScenarioAction _disableRecAction = new ScenarioAction();
+                            _disableRecAction.OwnerChannelId = channel.Id;
+                            _disableRecAction.ChannelIdList.Add(channel.Id);
+                            _disableRecAction.UseBroadcast = false;
+                            _disableRecAction.Action = new DisableRecAction(RecordInitiatorTypes.ByTrigger);
+                            scActions.Add(_disableRecAction);
+                        }
+
                         if (curEventDescription.ActionsByDefault.Any(x => x is EventAddToDoorphoneLogByDefault))
                         {
                             ScenarioAction _doorphoneRecACtion = new ScenarioAction();
