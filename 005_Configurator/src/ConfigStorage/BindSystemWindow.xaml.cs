@@ -73,6 +73,7 @@ namespace Configurator.ConfigStorage
 			this._timerServerFinder.Interval = 100;
 			this._timerServerFinder.Elapsed += this.CheckIsCorrectServerUrl;
 			this._timerServerFinder.Start();
+			this.Closed += (s, e) => this._timerServerFinder.Dispose();
 		}
 
 		private void CloseWindow(object o)
