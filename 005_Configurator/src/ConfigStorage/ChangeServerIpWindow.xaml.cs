@@ -96,10 +96,16 @@ namespace Configurator.ConfigStorage
             _timerServerFinder.Interval = 100;
             _timerServerFinder.Elapsed += CheckIsCorrectServerUrl;
             _timerServerFinder.Start();
+
+            Closed += (s, e) =>
+            {
+                _timerServerFinder.Stop();
+                _timerServerFinder.Dispose();
+            };
         }
 
         /// <summary>
-        /// The timer is never stopped when the window closes.
+        /// The timer is stopped and disposed when the window closes.
         /// </summary>
         private readonly Timer _timerServerFinder = new Timer();
         public void SetServerHost(string serverHost)
