@@ -203,7 +203,17 @@ namespace Configurator.ConfigStorage
 				// LongRunning gives the blocking request its own thread instead of tying up a pool
 				// thread.
 				return Task<List<NetworkAdapterInfo>>.Factory.StartNew(() =>
-					(List<NetworkAdapterInfo>)ServerRequestWrapper.Send(new GetNetworkAdaptersRequest(serverUrl, authInfo)),
+				{
+					try
+					{
+						return (List<NetworkAdapterInfo>)ServerRequestWrapper.Send(new GetNetworkAdaptersRequest(serverUrl, authInfo));
+					}
+					catch (Exception ex)
+					{
+						LoggingHelper.Write(ex, "Ошибка при получении списка адаптеров сервера");
+						return null;
+					}
+				},
 					TaskCreationOptions.LongRunning);
 			}
 			catch (Exception ex)
