@@ -210,11 +210,11 @@ namespace Configurator
                     , userInteractiveService
                     , authenticationService);
 
-            // Showing happens only when the window is becoming active and is hidden now; every
-            // other case, including becoming active while already visible, takes the hide path.
+            // Becoming active shows the window, or keeps it shown if already visible; becoming
+            // inactive takes the hide path.
             _mainWindowVm.IsActiveChanged += (isVisible) =>
             {
-                if (isVisible && !_mainWindow.IsVisible)
+                if (isVisible)
                 {
                     _mainWindow.Show();
                     _mainWindow.ShowInTaskbar = true;
