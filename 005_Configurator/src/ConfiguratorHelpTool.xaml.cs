@@ -22,7 +22,12 @@ namespace Configurator
             DependencyProperty.Register("ButtonText", typeof(String), typeof(ConfiguratorHelpTool), new PropertyMetadata(String.Empty));
 
         public static readonly DependencyProperty ButtonActionProperty =
-            DependencyProperty.Register("ButtonAction", typeof(Action<object>), typeof(ConfiguratorHelpTool), new PropertyMetadata(null));
+            DependencyProperty.Register("ButtonAction", typeof(Action<object>), typeof(ConfiguratorHelpTool), new PropertyMetadata(null, OnButtonActionChanged));
+
+        private static void OnButtonActionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((ConfiguratorHelpTool)d).ButtonCommand = e.NewValue == null ? null : new RelayCommand((Action<object>)e.NewValue, delegate { return true; });
+        }
 
         /// <summary>
         /// Whoever sets ButtonAction through its CLR setter causes this property to be overwritten.
@@ -58,7 +63,7 @@ namespace Configurator
                 SetValue(ButtonActionProperty, value);
                 // Setting ButtonAction also replaces ButtonCommand with a command that can always
                 // execute. XAML bindings that set the dependency property directly skip this
-                // setter, so in that case no command is built.
+                // setter, so in that case the property changed callback builds the command.
                 ButtonCommand = new RelayCommand(value, delegate { return true; });
             }
         }
