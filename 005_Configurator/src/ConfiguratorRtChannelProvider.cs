@@ -42,8 +42,8 @@ namespace Configurator
         public bool IsRealTimeCameraChannelExist(Guid channelId)
         {
             // Exists only if the held channel is this camera; the initial channel has no
-            // definition yet, so this call throws before any camera has been requested.
-            return _rtChannel != null && _rtChannel.ChDef.Id == channelId;
+            // definition yet, so this call returns false before any camera has been requested.
+            return _rtChannel != null && _rtChannel.ChDef != null && _rtChannel.ChDef.Id == channelId;
         }
 
         public RealTimeCameraChannel GetRealTimeCameraChannel(Guid channelId)
