@@ -93,12 +93,21 @@ namespace Configurator.ConnectToServer
 
         /// <summary>
         /// async void: the adapter lookup runs after the constructor returns and rewrites the third
-        /// option's text from host name to address once it completes. Nothing catches an exception
-        /// from the awaited task, and an empty or null adapter list keeps the host name.
+        /// option's text from host name to address once it completes. An exception from the awaited
+        /// task is logged and, like an empty or null adapter list, keeps the host name.
         /// </summary>
         private async void GetAdapterAddressAsync(Credentials credentials)
         {
-            List<NetworkAdapterInfo> serverNetworkAdapters = await ReceiveServerNetworkAdaptersAsync(credentials.StorageUrl, credentials.AuthInfo);
+            List<NetworkAdapterInfo> serverNetworkAdapters;
+            try
+            {
+                serverNetworkAdapters = await ReceiveServerNetworkAdaptersAsync(credentials.StorageUrl, credentials.AuthInfo);
+            }
+            catch (Exception e)
+            {
+                Logger.LogError(e, "Ошибка при получении списка адаптеров сервера");
+                return;
+            }
             if (serverNetworkAdapters != null && serverNetworkAdapters.Count > 0)
             {
                 string ipAdderess = string.Empty; 
