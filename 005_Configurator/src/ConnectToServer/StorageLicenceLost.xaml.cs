@@ -154,7 +154,16 @@ namespace Configurator.ConnectToServer
 		/// </summary>
 		private async void GetAdapterAddressAsync(ServerCredentials credentials)
 		{
-			List<NetworkAdapterInfo> networkAdapterInfoCollection = await ReceiveServerNetworkAdaptersAsync(credentials.GetServerUrl(), credentials.GetAuthInfo());
+			List<NetworkAdapterInfo> networkAdapterInfoCollection;
+			try
+			{
+				networkAdapterInfoCollection = await ReceiveServerNetworkAdaptersAsync(credentials.GetServerUrl(), credentials.GetAuthInfo());
+			}
+			catch (Exception e)
+			{
+				ErrorLogger.LogError(e, @"Ошибка при получении списка адаптеров сервера");
+				return;
+			}
 			if (networkAdapterInfoCollection == null || networkAdapterInfoCollection.Count <= 0)
 			{
 				return;
