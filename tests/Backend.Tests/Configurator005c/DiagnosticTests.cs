@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Configurator.Diagnostic;
 using Configurator.Diagnostic.ConnectionStatus;
+using Configurator.Diagnostic.LogVisualizer.ViewModel;
 using Configurator.Diagnostic.StatisticCollector;
 using Configurator.Diagnostic.StatisticCollector.Model;
 using Configurator.Diagnostic.StatisticCollector.ViewModel;
@@ -95,6 +96,24 @@ namespace Backend.Tests.Configurator005c
             finally
             {
                 open.Stop();
+            }
+        }
+
+        [Fact]
+        public void PortsList_IgnoresTheResultOfAPortThatHasNoRow()
+        {
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            var ports = new Ports(((IPEndPoint)closed.LocalEndpoint).Port);
+            closed.Stop();
+            var camera = new SecChannel { Id = Guid.NewGuid(), AddressPoint = "127.0.0.1" };
+            var checker = new NetworkPortsCollectionAvailabilityChecker(ports, camera);
+            using (var list = new PortsCheckerViewModel(checker, ports, new ChannelConnectionSettings(camera)))
+            {
+                ports.RaisePortsDescriptionsChanged();
+                list.Clear();
+                checker.CheckNetworkPortsAvailibility(ports.GetPortsDescriptions(camera, true));
+                Assert.Empty(list.PortsStatus);
             }
         }
 

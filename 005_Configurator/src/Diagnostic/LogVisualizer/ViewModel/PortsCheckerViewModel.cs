@@ -77,10 +77,14 @@ namespace Configurator.Diagnostic.LogVisualizer.ViewModel
 
         private void OnPortChecked(object sender, NetworkPortCheckedEventArgs networkPortCheckedEventArgs)
         {
-            // Rows are matched by localized port name, so names must be unique in the list. Single
-            // throws if a checked port has no row, for example after Clear, or if two rows share a
-            // name.
-            var currentPort = PortsStatus.Single(x => x.ActionName == networkPortCheckedEventArgs.PortDescription.LocalizedPortName);
+            // Rows are matched by localized port name, so names must be unique in the list. A result
+            // for a port with no row, for example after Clear, is ignored; if two rows share a name
+            // only the first is updated.
+            var currentPort = PortsStatus.FirstOrDefault(x => x.ActionName == networkPortCheckedEventArgs.PortDescription.LocalizedPortName);
+            if (currentPort == null)
+            {
+                return;
+            }
             currentPort.IsSuccess = networkPortCheckedEventArgs.IsPortAvailable;
         }
 
