@@ -200,22 +200,29 @@ namespace Configurator.Diagnostic.LogVisualizer.ViewModel
         /// </summary>
         private void ProcessDeviceConnectionAttemptEvent(DeviceConnectionAttemptEvent connectionAttempt)
         {
+            var added = false;
             foreach (var streamType in StreamTypesToEnumerableStreamTypeConverter.Convert(connectionAttempt.StreamTypesMask))
             {
                 var streamName = StreamTypeToNameConverter.Convert(streamType);
                 lock (_lockObj)
                 {
-                    // A stream seen for the first time gets a neutral entry that is not marked as
-                    // processing. No change notification is raised here, so the view catches up on
-                    // the next AddOrChange or Clear.
+                    // A stream seen for the first time gets a new entry that is marked as
+                    // processing. The change notification is raised after the loop, outside the
+                    // lock.
                     if (!_streamTypesToActions.TryGetValue(streamType, out var action))
                     {
-                        _streamTypesToActions.Add(streamType, new CurrentActionViewModel(streamName, ""));
+                        _streamTypesToActions.Add(streamType, new CurrentActionViewModel(streamName, "") { IsProccessing = true });
+                        added = true;
                         continue;
                     }
 
                     action.IsProccessing = true;
                 }
+            }
+
+            if (added)
+            {
+                OnPropertyChanged(nameof(StreamTypesActions));
             }
         }
 
