@@ -156,27 +156,31 @@ namespace Gardalor.ActiveDirectory
 		{
 			var searchFoundUsers = new List<ActiveDirectorySearchObject>();
 
-			DirectorySearcher searcher = _directorySearchBehavior.PrepareSearch();
+			using (DirectorySearcher searcher = _directorySearchBehavior.PrepareSearch())
+			{
+				SearchResultCollection results;
+				try
+				{
+					results = searcher.FindAll();
+				}
+				catch (System.Runtime.InteropServices.COMException e)
+				{
+					e.LogComException();
+					return searchFoundUsers;
+				}
+				catch (Exception e)
+				{
+					e.LogException();
+					return searchFoundUsers;
+				}
 
-			SearchResultCollection results;
-			try
-			{
-				results = searcher.FindAll();
-			}
-			catch (System.Runtime.InteropServices.COMException e)
-			{
-				e.LogComException();
-				return searchFoundUsers;
-			}
-			catch (Exception e)
-			{
-				e.LogException();
-				return searchFoundUsers;
-			}
-
-			foreach (SearchResult res in results.OfType<SearchResult>())
-			{
-				searchFoundUsers.Add(_directorySearchBehavior.GetUserFromResult(res));
+				using (results)
+				{
+					foreach (SearchResult res in results.OfType<SearchResult>())
+					{
+						searchFoundUsers.Add(_directorySearchBehavior.GetUserFromResult(res));
+					}
+				}
 			}
 
 			return searchFoundUsers;
