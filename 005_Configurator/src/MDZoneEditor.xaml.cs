@@ -86,6 +86,9 @@ namespace Configurator
             _chDef = chDef;
             // The old viewer is removed before the check, so with no decoding service the border
             // is left empty.
+            this._rtViewer?.ClearViewer();
+            this._rtViewer?.Dispose();
+            this._rtViewer = null;
             RtViewerBorder.Child = null;
             if (this.FrameDecodingService == null)
             {
