@@ -66,9 +66,11 @@ namespace Configurator
             // releasing objects twice.
             if (!_disposed)
             {
-                // Throws if Initialize never ran, since _analyser is only set there; the finalizer
-                // logs that case.
-                this._analyser.Dispose();
+                // Skipped if Initialize never ran, since _analyser is only set there.
+                if (this._analyser != null)
+                {
+                    this._analyser.Dispose();
+                }
                 // The viewer is a WPF element, so it is disposed on its dispatcher thread; from
                 // the finalizer this is only queued.
                 GUIcommon.BeginInvokeIfRequired(new Action(() => RtViewer.Dispose()));
