@@ -137,7 +137,8 @@ namespace Configurator.MainMenu.SettingsChange
         /// </summary>
         private async Task SettingsUpdatingAsync()
         {
-            while (!_updatingIsTerminated)
+            var ownThread = Thread.CurrentThread;
+            while (!_updatingIsTerminated && ownThread == Volatile.Read(ref _checkSettingsThread))
             {
                 try
                 {
