@@ -537,6 +537,7 @@ namespace Configurator
             if (map == null)
                 return;
             this.commonConfig.RemoveMapSwitcher(map);
+            lbMapsInSwitcher.Items.Clear();
             this.mapsSwitchers.Remove(map);
         }
 
