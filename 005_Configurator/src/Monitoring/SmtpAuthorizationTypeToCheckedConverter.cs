@@ -17,7 +17,11 @@ namespace Configurator.Monitoring
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return (SmtpAuthorizationType)parameter;
+            if (value is bool && (bool)value)
+            {
+                return (SmtpAuthorizationType)parameter;
+            }
+            return Binding.DoNothing;
         }
     }
 }
