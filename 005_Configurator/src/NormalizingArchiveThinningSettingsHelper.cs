@@ -29,8 +29,8 @@ namespace Configurator
             // The check always compares second against first, whichever editor raised the event.
             if (secondLayerFps > firstLayerFps)
             {
-                // The written value uses the invariant culture, so it contains a dot. That dot is
-                // turned back into a comma on the next parse.
+                // The written value uses the invariant culture, so it contains a dot. The next
+                // parse reads it with the invariant culture as well.
                 otherEditor.FpsText.Text = AdjustFpsProperty(miniSender).ToString(CultureInfo.InvariantCulture);
             }
         }       
@@ -38,9 +38,9 @@ namespace Configurator
         private static double AdjustFpsProperty(ArchiveThinningLayerSettingsEditor settingsEditor)
         {
             double layerFps;
-            // Dots are turned into commas before parsing with the current culture. Text that
+            // Commas are turned into dots before parsing with the invariant culture. Text that
             // cannot be parsed becomes 0.001 rather than failing.
-            if (!Double.TryParse(settingsEditor.FpsText.Text.Replace('.', ','), out layerFps))
+            if (!Double.TryParse(settingsEditor.FpsText.Text.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out layerFps))
             {
                 layerFps = 0.001;
             }
