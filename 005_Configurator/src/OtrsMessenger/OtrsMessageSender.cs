@@ -25,6 +25,7 @@ namespace Configurator.OtrsMessenger
         /// user's own messages.
         /// </summary>
         private readonly List<int> _responseArticles = new List<int>();
+        private readonly object _sendLock = new object();
 
         public OtrsMessageSender(OtrsProvider otrsProvider)
         {
@@ -38,13 +39,16 @@ namespace Configurator.OtrsMessenger
 
         private void SendMessageSync(Message message)
         {
-            if (_ticketId == -1)
+            lock (_sendLock)
             {
-                CreateNewMessageSync(message);
-            }
-            else
-            {
-                _otrsProvider.UpdateTicket(_ticketId, message.Text);
+                if (_ticketId == -1)
+                {
+                    CreateNewMessageSync(message);
+                }
+                else
+                {
+                    _otrsProvider.UpdateTicket(_ticketId, message.Text);
+                }
             }
         }
 
@@ -100,9 +104,14 @@ namespace Configurator.OtrsMessenger
             var tick = _otrsProvider.GetTicket(_ticketId);
             foreach (var article in tick.Articles)
             {
-                if (!_responseArticles.Contains(article.ArticleId))
+                bool isNew;
+                lock (_responseArticles)
                 {
-                    _responseArticles.Add(article.ArticleId);
+                    isNew = !_responseArticles.Contains(article.ArticleId);
+                    if (isNew) _responseArticles.Add(article.ArticleId);
+                }
+                if (isNew)
+                {
 
                     // The sender is the customer user ID when present, otherwise From.
                     var userIdStr = string.IsNullOrWhiteSpace(article.CustomerUserId) ? article.From : article.CustomerUserId;
