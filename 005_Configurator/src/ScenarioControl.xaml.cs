@@ -94,9 +94,9 @@ namespace Configurator
             lbActionsList.Items.Clear();
 
             // These two event ids get no action editor unless MotionStartEndEventEnabled is set on
-            // the current channel. The warning panel is shown instead. This branch expects
-            // ChannelId to resolve to a channel.
-            if (new[] { new Guid("EB0BB455-B85F-4AC4-851F-F30A11797579"), new Guid("E4B1F78D-35D6-4092-9FD8-72E66DE82E01") }.Contains(gEventId) && !CommonCfg.ChannelsConfig.GetChannel(ChannelId).MotionStartEndEventEnabled)
+            // the current channel. The warning panel is shown instead. When ChannelId does not
+            // resolve to a channel, the action editor is shown.
+            if (new[] { new Guid("EB0BB455-B85F-4AC4-851F-F30A11797579"), new Guid("E4B1F78D-35D6-4092-9FD8-72E66DE82E01") }.Contains(gEventId) && CommonCfg.ChannelsConfig.GetChannel(ChannelId)?.MotionStartEndEventEnabled == false)
             {
                 gActionsPanel.Visibility = Visibility.Hidden;
                 gActionsWarningPanel.Visibility = Visibility.Visible;
@@ -210,9 +210,9 @@ namespace Configurator
 
                 #region выбор соответствующего типу значения контрола для задания значения параметра
 
-                // A new condition takes the field's default value, so the editors below have
-                // something to show.
-                if (sCondition.Value == null)
+                // A new condition, or one switched to another field, takes the field's default
+                // value, so the editors below have something to show.
+                if (sCondition.Value == null || (a.RemovedItems != null && a.RemovedItems.Count > 0))
                 {
                     sCondition.Value = fieldDescription.DefaultValue;
                 }
