@@ -285,14 +285,16 @@ namespace Configurator
 
 		private void CheckEveryDaySettings()
 		{
+			int dayInterval;
 			if (parentWizard != null)
-				parentWizard.CanGoNextPage = !String.IsNullOrEmpty(everydayNumBox.Text);
+				parentWizard.CanGoNextPage = int.TryParse(everydayNumBox.Text, out dayInterval);
 		}
 
 		private void CheckEveryWeekSettings()
 		{
+			int weekInterval;
 			if (parentWizard != null)
-				parentWizard.CanGoNextPage = (sundayBox.IsChecked.Value || mondayCheckBox.IsChecked.Value || tuesdayBox.IsChecked.Value || wednesdayBox.IsChecked.Value || thursdayBox.IsChecked.Value || fridayBox.IsChecked.Value || saturdayBox.IsChecked.Value) && !String.IsNullOrEmpty(everyweekNumBox.Text);
+				parentWizard.CanGoNextPage = (sundayBox.IsChecked.Value || mondayCheckBox.IsChecked.Value || tuesdayBox.IsChecked.Value || wednesdayBox.IsChecked.Value || thursdayBox.IsChecked.Value || fridayBox.IsChecked.Value || saturdayBox.IsChecked.Value) && int.TryParse(everyweekNumBox.Text, out weekInterval);
 		}
 
 		private void CheckRunByIntervalSettings()

@@ -253,21 +253,21 @@ namespace Configurator.TabAutomation.TabSchedule
 
         private void CheckEveryDaySettings()
         {
+            int dayInterval;
             if (_parentWizard != null)
             {
-                // Only checks for non-empty text; the parse in Apply relies on the FilteredTextBox
-                // keeping the input numeric.
-                _parentWizard.CanGoNextPage = !String.IsNullOrEmpty(EverydayNumBox.Text);
+                _parentWizard.CanGoNextPage = int.TryParse(EverydayNumBox.Text, out dayInterval);
             }
         }
 
         /// <summary>
-        /// Next is allowed only when the week interval is non-empty and at least one weekday is
+        /// Next is allowed only when the week interval is a number and at least one weekday is
         /// checked.
         /// </summary>
         private void CheckEveryWeekSettings()
         {
-            if (_parentWizard != null && !String.IsNullOrEmpty(EveryweekNumBox.Text))
+            int weekInterval;
+            if (_parentWizard != null && int.TryParse(EveryweekNumBox.Text, out weekInterval))
             {
                 var weekSelectorBoxes = WeeksSelector.ItemsSource;
                 var atLeastOneDayChecked = false;
