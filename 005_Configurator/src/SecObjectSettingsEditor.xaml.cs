@@ -47,6 +47,7 @@ namespace Configurator
             public VideoStreamFormats? MainStreamFormat;
             public VideoStreamFormats? AltStreamFormat;
             public TimeZoneInfo DeviceTimeZone;
+            public bool DeviceTimeZoneMixed;
             public GroupFlag GroupSoundOn;
             public GroupFlag GroupAllowDxva;
             public GroupFlag GroupSoundTransmitOn;
@@ -947,13 +948,14 @@ namespace Configurator
                     }
                 }
 
-                if (result.DeviceTimeZone == null)
+                if (result.DeviceTimeZone == null && !result.DeviceTimeZoneMixed)
                 {
                     result.DeviceTimeZone = ch.DeviceTimeZone;
                 }
-                else if (result.DeviceTimeZone.Id != ch.DeviceTimeZone.Id)
+                else if (result.DeviceTimeZone != null && result.DeviceTimeZone.Id != ch.DeviceTimeZone.Id)
                 {
                     result.DeviceTimeZone = null;
+                    result.DeviceTimeZoneMixed = true;
                 }
 
                 // The list is cloned so the counters hold the clone's task instances, not the
