@@ -46,8 +46,8 @@ namespace Configurator.ServerUpdate.Gui
         {
             // The wrapper reads and writes the value as a string, while the dependency property
             // holds an int.
-            get { return (string) GetValue(UpdateUploadProgressProperty); }
-            set { SetValue(UpdateUploadProgressProperty, value); }
+            get { return GetValue(UpdateUploadProgressProperty).ToString(); }
+            set { SetValue(UpdateUploadProgressProperty, int.Parse(value)); }
         }
 
         // ReSharper disable once MemberCanBePrivate.Global - нельзя, используется в теле xaml
