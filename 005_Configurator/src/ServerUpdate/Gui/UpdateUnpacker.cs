@@ -37,6 +37,11 @@ namespace Configurator.ServerUpdate.Gui
 
         private readonly object _lockObj = new object();
 
+        /// <summary>
+        /// Сигнал о том, что поток распаковки полностью завершился.
+        /// </summary>
+        private readonly ManualResetEventSlim _unpackFinished = new ManualResetEventSlim(true);
+
         private UpdateUnpackActions _currentAction;
         private bool _mustRunUnpackAfterCancel;
         private string _commonInstallerFilePath;
@@ -95,6 +100,7 @@ namespace Configurator.ServerUpdate.Gui
                 {
                     _currentAction = UpdateUnpackActions.Updating;
                     _mustRunUnpackAfterCancel = false;
+                    _unpackFinished.Reset();
                 }
             }
             UnpackCommonInstaller(commonInstallerFilePath);
@@ -126,6 +132,7 @@ namespace Configurator.ServerUpdate.Gui
         private void RunUnpackAfterCancelIfNeed()
         {
             _logger.LogInfo("Сразу после отмены распаковки начинаем новую.");
+            _unpackFinished.Wait();
             lock (_lockObj)
             {
                 if (!_mustRunUnpackAfterCancel)
@@ -136,6 +143,7 @@ namespace Configurator.ServerUpdate.Gui
 
                 _currentAction = UpdateUnpackActions.Updating;
                 _mustRunUnpackAfterCancel = false;
+                _unpackFinished.Reset();
             }
             // Runs on a pool thread, so CancelUnpack does not block on the new unpack, and its
             // results arrive only through the events.
@@ -216,6 +224,7 @@ namespace Configurator.ServerUpdate.Gui
                         }
                     }
                 }
+                _unpackFinished.Set();
             }
             
         }
@@ -242,6 +251,11 @@ namespace Configurator.ServerUpdate.Gui
                 }
                 // Cleared even when the tool had already exited, so a later cancel does not touch
                 // a finished process.
+                _unpackProcess = null;
+            }
+            catch (InvalidOperationException)
+            {
+                _logger.LogInfo("Утилита распаковки уже завершилась, поэтому останавливать нечего.");
                 _unpackProcess = null;
             }
             finally
