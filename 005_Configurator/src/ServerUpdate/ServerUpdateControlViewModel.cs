@@ -129,13 +129,12 @@ namespace Configurator.ServerUpdate
 		}
 
 		/// <summary>
-		/// Marshals the model's status into the bound property through
-		/// Dispatcher.CurrentDispatcher, which is the dispatcher of whichever thread raises the
-		/// event.
+		/// Marshals the model's status into the bound property through the timer's dispatcher,
+		/// which is the dispatcher of the thread that created this view model.
 		/// </summary>
 		private void _serverUpdateModel_UpdateStatusChanged(OverallUpdateStatus status)
 		{
-			Dispatcher.CurrentDispatcher.Invoke(
+			_updateStatusTimer.Dispatcher.Invoke(
 				() =>
 				{
 					CurrentUpdateStatus = status;
@@ -186,7 +185,7 @@ namespace Configurator.ServerUpdate
 				}
 			}
 			// Runs whether the transfer succeeded or failed, so the grid reflects the outcome.
-			CurrentUpdateStatus = _serverUpdateModel.GetUpdateStatus();
+			UpdateStatusTimerOnTick(this, EventArgs.Empty);
 		}
 
 		private async void OnInstallUpdateToServerCommand(object o)
@@ -217,7 +216,7 @@ namespace Configurator.ServerUpdate
 			{
 				_logger.LogException(exc, string.Format("Не удалось установить обновление на конечный сервер {0} ({1}).", serverIp, serverId));
 			}
-			CurrentUpdateStatus = _serverUpdateModel.GetUpdateStatus();
+			UpdateStatusTimerOnTick(this, EventArgs.Empty);
 		}
 
 		private void OnBreakCommandToServerCommand(object o)
@@ -249,7 +248,7 @@ namespace Configurator.ServerUpdate
 			{
 				_logger.LogException(exc, string.Format("Не удалось прервать команду обновления сервера: {0}.", serverId));
 			}
-			CurrentUpdateStatus = _serverUpdateModel.GetUpdateStatus();
+			UpdateStatusTimerOnTick(this, EventArgs.Empty);
 		}
 
 		private async void OnRevertUpdateToServerCommand(object o)
@@ -293,7 +292,7 @@ namespace Configurator.ServerUpdate
 			{
 				_logger.LogException(exc, string.Format("Не удалось произвести откат сервера: {0} ({1}).", serverIp, serverId));
 			}
-			CurrentUpdateStatus = _serverUpdateModel.GetUpdateStatus();
+			UpdateStatusTimerOnTick(this, EventArgs.Empty);
 		}
 
 		/// <summary>
@@ -334,6 +333,10 @@ namespace Configurator.ServerUpdate
 			{
 				_logger.LogException(exc, "Не удалось произвести аплоад пакета обновления на сервер.");
 				_serverUpdateUserResponse.LoadUpdatePacketErrorOccured(exc.UnpackUpdatingError);
+			}
+			catch (Exception exc)
+			{
+				_logger.LogException(exc, "Не удалось произвести аплоад пакета обновления на сервер.");
 			}
 		}
 
