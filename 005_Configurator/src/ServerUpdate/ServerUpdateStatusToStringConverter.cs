@@ -83,7 +83,7 @@ namespace Configurator.ServerUpdate
 				case ServerUpdateStates.Revert:
 					return ServerUpdate.StatusReverting;
 				default:
-					throw new ArgumentOutOfRangeException(nameof(serverUpdateInfo.ServerUpdateState), serverUpdateInfo.ServerUpdateState, null);
+					return ServerUpdate.StatusError;
 			}
 		}
 
