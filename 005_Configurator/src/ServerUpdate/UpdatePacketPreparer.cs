@@ -238,7 +238,21 @@ namespace Configurator.ServerUpdate
 
             foreach (var packageFile in restPacketsFiles)
             {
-                var updatePackageMetadata = UpdatePackageMetadataFile.GetPackageMetadataOrNull(packageFile);
+                UpdatePackageMetadata updatePackageMetadata;
+                try
+                {
+                    updatePackageMetadata = UpdatePackageMetadataFile.GetPackageMetadataOrNull(packageFile);
+                }
+                catch (Exception ex)
+                {
+                    Logger?.LogException(ex, "Ошибка при идентификации формата пакета обновления при начальном поиске.");
+                    return false;
+                }
+
+                if (updatePackageMetadata == null)
+                {
+                    return false;
+                }
 
                 if (updatePackageMetadata.Version != packageMetadata.Version)
                 {
@@ -274,9 +288,8 @@ namespace Configurator.ServerUpdate
 
         private void OnCanceledPreparing()
         {
-            // Clearing runs in the background, so PreparingCanceled can fire before the folder is
-            // empty.
-            Task.Factory.StartNew(ClearDestinationFolder);
+            // Clearing finishes before PreparingCanceled fires.
+            ClearDestinationFolder();
             if (PreparingCanceled != null)
             {
                 PreparingCanceled();
