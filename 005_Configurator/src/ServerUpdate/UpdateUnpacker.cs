@@ -47,6 +47,10 @@ namespace Configurator.ServerUpdate
         /// </summary>
         private bool _mustRunUnpackAfterCancel;
         /// <summary>
+        /// True from the moment an unpack run is started until that run has finished.
+        /// </summary>
+        private bool _isUnpackRunning;
+        /// <summary>
         /// Only the path from the most recent request made during a cancel is kept.
         /// </summary>
         private string _commonInstallerFilePath;
@@ -105,6 +109,7 @@ namespace Configurator.ServerUpdate
                 }
                 CurrentUpdatingState = UnpackUpdatingState.Updating;
                 _mustRunUnpackAfterCancel = false;
+                _isUnpackRunning = true;
             }
             
             // Runs synchronously on the caller's thread and reports through events rather than
@@ -177,6 +182,10 @@ namespace Configurator.ServerUpdate
             _logger.LogInfo("Сразу после отмены распаковки начинаем новую.");
             lock (_lockObj)
             {
+                while (_isUnpackRunning)
+                {
+                    Monitor.Wait(_lockObj);
+                }
                 if (!_mustRunUnpackAfterCancel)
                 {
                     CurrentUpdatingState = UnpackUpdatingState.Idle;
@@ -184,6 +193,7 @@ namespace Configurator.ServerUpdate
                 }
                 CurrentUpdatingState = UnpackUpdatingState.Updating;
                 _mustRunUnpackAfterCancel = false;
+                _isUnpackRunning = true;
             }
             Task.Run(() => UnpackCommonInstaller(_commonInstallerFilePath));
         }
@@ -246,8 +256,8 @@ namespace Configurator.ServerUpdate
             finally
             {
 
-                // After a cancel the state is left to RunUnpackAfterCancelIfNeed, which may
-                // already have moved on to a queued unpack.
+                // After a cancel the state is left to RunUnpackAfterCancelIfNeed, which starts
+                // a queued unpack only after this run has finished.
                 if (!isCancelled)
                 {
                     lock (_lockObj)
@@ -258,8 +268,14 @@ namespace Configurator.ServerUpdate
                         {
                             CurrentUpdatingState = UnpackUpdatingState.Idle;
                             _mustRunUnpackAfterCancel = false;
+                            _unpackProcess = null;
                         }
                     }
+                }
+                lock (_lockObj)
+                {
+                    _isUnpackRunning = false;
+                    Monitor.PulseAll(_lockObj);
                 }
             }
         }
