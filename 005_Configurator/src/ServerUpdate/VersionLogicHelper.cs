@@ -20,10 +20,11 @@ namespace Configurator.ServerUpdate
         /// </returns>
         public static bool CanUpdateToVersion(Version serverVersion, Version updateVersion)
         {
-            // Major and Minor are checked separately, and Build and Revision never count. Example:
-            // from server 2.3, update 2.3.5 is allowed; 2.2 is not, and neither is 3.1, because
-            // Minor 1 < 3.
-            return updateVersion.Major >= serverVersion.Major && updateVersion.Minor >= serverVersion.Minor;
+            // Major is checked first, then Minor, and Build and Revision never count. Example:
+            // from server 2.3, update 2.3.5 is allowed; 2.2 is not, while 3.1 is, because
+            // Major 3 > 2.
+            return updateVersion.Major > serverVersion.Major
+                || (updateVersion.Major == serverVersion.Major && updateVersion.Minor >= serverVersion.Minor);
         }
 
         /// <summary>

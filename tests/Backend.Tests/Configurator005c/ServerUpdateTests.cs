@@ -97,6 +97,13 @@ namespace Backend.Tests.Configurator005c
             Assert.False(Preparer().SearchReadyPackages());
         }
 
+        [Fact]
+        public void AServerCanBeUpdatedToANewerMajorVersion_WhoseMinorIsLower()
+        {
+            Assert.True(VersionLogicHelper.CanUpdateToVersion("2.3", "3.1"));
+            Assert.False(VersionLogicHelper.CanUpdateToVersion("3.1", "2.3"));
+        }
+
         /// <summary>An installer as the stand-in of innounp reads it (a zip of the installer's files).</summary>
         private string WriteInstaller(string appName, string version)
         {
