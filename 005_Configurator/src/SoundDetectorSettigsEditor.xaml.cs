@@ -130,7 +130,7 @@ namespace Configurator
         }
         private void ShowLevel()
         {
-            RectLevel.Width = ValueToCoord(_level);
+            RectLevel.Width = _level > 1 ? ValueToCoord(_level) : 0;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
