@@ -83,11 +83,11 @@ namespace Configurator
         }
         public ConfigStages CurrentStage
         {
-            get { return currentStage; }
+            get { return _currentStages; }
             set
             {
-                // The setter checks and locks the matching button but leaves currentStage
-                // unchanged, so the getter keeps returning its default.
+                // The setter checks and locks the matching button and records the stage
+                // that the getter returns.
                 var btn = _buttonsGroup[Array.IndexOf(ButtonStages, value)];
                 btn.IsChecked = true;
                 btn.LockToggle = true;
