@@ -21,11 +21,10 @@ namespace Configurator.TabApplying
             // Удаление старых групп устаревшего формата
             foreach (var channel in config.ChannelsConfig.SecChannels.Where(x => x.MulticastEnabled))
             {
-                // Only channels with multicast on are visited. An address outside the range is
-                // removed; an address inside it is replaced by a free one.
-                if (!groupGenerator.IsInnerAddress(channel.MulticastGroup))
+                // Only channels with multicast on are visited. A free address inside the range is
+                // kept and taken; an address outside it, or one already given, is replaced by a free one.
+                if (groupGenerator.IsFreeInnerAddress(channel.MulticastGroup))
                 {
-                    // Удаление устаревших адресов SH, не попадающих в текущий диапазон.
                     groupGenerator.RemoveSelectedAddress(channel.MulticastGroup);
                 }
                 else if (groupGenerator.TryReserveFreeAddress(out var freeAddress))

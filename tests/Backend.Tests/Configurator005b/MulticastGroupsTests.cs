@@ -28,11 +28,11 @@ namespace Backend.Tests.Configurator005b
             MulticastHelper.SetChannelsMulticastGroups(config);
 
             Assert.Equal(new[] { "224.2.2.1-224.2.250.250" }, config.MulticastGroupIntervals);
-            var given = new[] { a, b, c }.Select(ch => ch.MulticastGroup).ToList();
-            Assert.Equal(3, given.Distinct().Count());
+            var given = new[] { a, b, c, outside }.Select(ch => ch.MulticastGroup).ToList();
+            Assert.Equal(4, given.Distinct().Count());
             var generator = new MulticastGroupGenerator(config.MulticastGroupIntervals);
             Assert.All(given, g => Assert.True(generator.IsInnerAddress(g)));
-            Assert.Equal("225.1.1.1", outside.MulticastGroup);
+            Assert.Equal("224.2.2.9", c.MulticastGroup);
             Assert.Equal("224.2.2.7", off.MulticastGroup);
         }
     }
