@@ -245,7 +245,9 @@ namespace Configurator.TabAutomation
 
         private void AddNewScenarioActionToAllCamerasInObject(object o)
         {
-            // A scenario and an action must both be selected first; a null selection throws here.
+            // A scenario and an action must both be selected first; otherwise nothing is added.
+            if (SelectedActionItem == null || SelectedScenarioItem == null)
+                return;
             var actionType = SelectedActionItem.ActionType;
             var scenarioActionForAdd = new ScenarioAction();
             try
