@@ -382,10 +382,10 @@ namespace Configurator.TabAutomation.TabScenario
                     {
                         TextBox valueBox;
                         // Children[0] always exists: the panel starts with the default text box
-                        // and every branch swaps exactly one child. An existing TextBox is reused,
-                        // so each change of field adds another TextChanged handler to it. All of
-                        // those handlers keep writing into Value.
-                        if (!(valueSelectorPanel.Children[0] is TextBox))
+                        // and every branch swaps exactly one child. An existing TextBox is reused
+                        // only on the first selection; a change of field gets a new TextBox, so
+                        // only one TextChanged handler writes into Value.
+                        if (!(valueSelectorPanel.Children[0] is TextBox) || (a.RemovedItems != null && a.RemovedItems.Count > 0))
                         {
                             valueBox = new TextBox
                             {
@@ -527,7 +527,7 @@ namespace Configurator.TabAutomation.TabScenario
                     else if (hasBool)
                     {
                         ComboBox valueBox;
-                        if (!(valueSelectorPanel.Children[0] is ComboBox))
+                        if (!(valueSelectorPanel.Children[0] is ComboBox) || (a.RemovedItems != null && a.RemovedItems.Count > 0))
                         {
                             valueBox = new ComboBox
                             {
