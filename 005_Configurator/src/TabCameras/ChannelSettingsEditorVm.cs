@@ -199,11 +199,19 @@ namespace Configurator.TabCameras
         private void ReCreateArchiveSettings()
         {
             ArchiveSettingsEditorVm.ValidationResultChanged -= OnValidationResultChanged;
+            if (ConnectionSettingsVm != null)
+            {
+                ConnectionSettingsVm.GeneralServerChanged -= ArchiveSettingsEditorVm.NotifyAboutGeneralServerChanged;
+            }
             ArchiveSettingsEditorVm = _camerasViewModelsFactory.CreateArchiveSettingsEditorVm(
                 _channelSettings, 
                 BasicCameraSettingsVm,
                 _deviceInfoProvider);
             ArchiveSettingsEditorVm.ValidationResultChanged += OnValidationResultChanged;
+            if (ConnectionSettingsVm != null)
+            {
+                ConnectionSettingsVm.GeneralServerChanged += ArchiveSettingsEditorVm.NotifyAboutGeneralServerChanged;
+            }
 
             // ConfigureArchiveEcxecuted is subscribed on the new instance but never detached from
             // the replaced one.
@@ -271,6 +279,10 @@ namespace Configurator.TabCameras
             {
                 MotionDetectionSettingsVm.ValidationResultChanged -= OnValidationResultChanged;
                 MotionDetectionSettingsVm.SettingsForAnalyzeChanged -= OnSettingsForAnalyzeChanged;
+                if (ConnectionSettingsVm != null)
+                {
+                    ConnectionSettingsVm.SelectedVideoStreamFormatChanged -= MotionDetectionSettingsVm.NotifySelectedVideoStreamFormatChanged;
+                }
             }
 
             MotionDetectionSettingsVm = _camerasViewModelsFactory.CreateMotionDetectionSettingsVm(
@@ -280,6 +292,10 @@ namespace Configurator.TabCameras
 
             MotionDetectionSettingsVm.SettingsForAnalyzeChanged += OnSettingsForAnalyzeChanged;
             MotionDetectionSettingsVm.ValidationResultChanged += OnValidationResultChanged;
+            if (ConnectionSettingsVm != null)
+            {
+                ConnectionSettingsVm.SelectedVideoStreamFormatChanged += MotionDetectionSettingsVm.NotifySelectedVideoStreamFormatChanged;
+            }
         }
 
         /// <summary>
@@ -355,7 +371,7 @@ namespace Configurator.TabCameras
 
             ConnectionSettingsVm.TestableSettingsChanged += ChannelTabVmOnTestableSettingsChanged;
             // These handlers are bound to the current archive and motion detection instances.
-            // After those are recreated, the connection view model still notifies the old ones.
+            // After those are recreated, the recreate methods move the handlers to the new ones.
             ConnectionSettingsVm.GeneralServerChanged += ArchiveSettingsEditorVm.NotifyAboutGeneralServerChanged;
 
             ConnectionSettingsVm.SelectedVideoStreamFormatChanged += MotionDetectionSettingsVm.NotifySelectedVideoStreamFormatChanged;
