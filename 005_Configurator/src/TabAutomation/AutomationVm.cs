@@ -43,12 +43,6 @@ namespace Configurator.TabAutomation
             AutomationVmForSecObject = new AutomationVmForSecObject(config, actionSettingsControlFactory, windowPresenter, userInteractiveService, 
                 _pluginClientToolSet, canUserModifyCameras);
             AutomationVmForSecObject.MoveInCameraRequested += MoveInCamera;
-            // FinishLoading may be null, and it is called at most once, at the end of the
-            // constructor.
-            if (FinishLoading != null)
-            {
-                FinishLoading();
-            }
         }
 
         public Action FinishLoading { get; private set; }

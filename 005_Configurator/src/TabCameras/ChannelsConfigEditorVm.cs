@@ -62,9 +62,6 @@ namespace Configurator.TabCameras
             // this view model alive.
             _commonConfigEditorVm.StageChanged += OnStageChanged;
             InitialCameraId = Guid.Empty;
-            // Called last, after every property is assigned, so the loading callback sees a fully
-            // initialized view model.
-            FinishLoading?.Invoke();
         }
 
         public void Dispose()

@@ -96,9 +96,6 @@ namespace Configurator.TabPermissions
             this.BotUserListVm = permissionsViewModelsFactory.CreateBotUserListVm(this._botServiceMonitoringVm);
 
             this.FinishLoading = finishLoading;
-            // Invoked once, after every child view model exists, so the caller can rely on a fully
-            // built instance.
-            this.FinishLoading?.Invoke();
         }
 
         /// <summary>

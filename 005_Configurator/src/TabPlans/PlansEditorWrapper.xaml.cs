@@ -32,10 +32,6 @@ namespace Configurator.TabPlans
             ChannelsConfigReader = channelsConfigReader;
             PluginClientToolSet = pluginClientTool;
             RtChannelsProvider = rtChannelsProvider;
-
-            // The wrapper calls FinishLoading again after it initializes the editor, so this
-            // callback can run more than once.
-            FinishLoading?.Invoke();
         }
 
         public void Dispose()

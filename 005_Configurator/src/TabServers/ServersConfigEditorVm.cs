@@ -22,9 +22,6 @@ namespace Configurator.TabServers
             ServersViewModelsFactory = serversViewModelsFactory;
             FinishLoading = finishLoading;
             InitialSelectedServerId = Guid.Empty;
-            // FinishLoading is invoked here and invoked again by the wrapper once loading
-            // completes, so callers must tolerate two calls.
-            FinishLoading?.Invoke();
         }
 
         public void Dispose()
