@@ -37,7 +37,7 @@ namespace Configurator.TabCameras
 
             // For the alternative button the value is inverted, so checking it (true with main =
             // false) gives Alternative, and unchecking it gives Main.
-            if (main != value)
+            if (!main)
             {
                 value = !value;
             }
