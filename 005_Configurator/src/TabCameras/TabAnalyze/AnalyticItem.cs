@@ -138,8 +138,8 @@ namespace Configurator.TabCameras.TabAnalyze
         public PluginDefinition PluginDefinition { get; }
 
         /// <summary>
-        /// pluginDefinition may be null for built-in items. SetActivity reads ShowProperties just
-        /// before it, so a null here fails.
+        /// pluginDefinition may be null for built-in items. The constructor and SetActivity allow
+        /// for a null here.
         /// </summary>
         public AnalyticItem(PluginDefinition pluginDefinition, IChannelAnalyticsSettings channelAnalyticsSettings, BasicCameraSettingsVm basicCameraSettingsVm, bool isPerspectiveRequired, bool isInternalMotionDetectorRequired)
         {
@@ -148,7 +148,7 @@ namespace Configurator.TabCameras.TabAnalyze
             _basicCameraSettingsVm = basicCameraSettingsVm;
             IsPerspectiveRequired = isPerspectiveRequired;
             IsInternalMotionDetectorRequired = isInternalMotionDetectorRequired;
-            AreSettingsEnabled = PluginDefinition.ShowProperties;
+            AreSettingsEnabled = PluginDefinition?.ShowProperties == true;
             SetActivity();
         }
 
@@ -158,7 +158,7 @@ namespace Configurator.TabCameras.TabAnalyze
             // special licence, then the motion detector requirement, then perspective.
             if (_basicCameraSettingsVm.IsPersee)
             {
-                if (PluginDefinition.PluginType != null && PluginDefinition.PluginType.GUID == Guid.Parse("19E81851-F745-4F71-AE70-1D4B7BC3900B"))
+                if (PluginDefinition?.PluginType != null && PluginDefinition.PluginType.GUID == Guid.Parse("19E81851-F745-4F71-AE70-1D4B7BC3900B"))
                 {
                     SetVisibleAndActiveButDisabled();
                     return;
@@ -174,7 +174,7 @@ namespace Configurator.TabCameras.TabAnalyze
                 return;
             }
 
-            if (PluginDefinition.PluginType != null && PluginDefinition.PluginType.GUID == Guid.Parse("19E81851-F745-4F71-AE70-1D4B7BC3900B"))
+            if (PluginDefinition?.PluginType != null && PluginDefinition.PluginType.GUID == Guid.Parse("19E81851-F745-4F71-AE70-1D4B7BC3900B"))
             {
                 SetFullDisabled();
                 return;
