@@ -20,6 +20,7 @@ namespace Configurator.TabCameras.TabAnalyze
     public static readonly DependencyProperty MaxIxObjHeightProperty = DependencyProperty.Register("MaxIxObjHeight", typeof (float), typeof (InteractiveSearchSettings), new PropertyMetadata(0.0f));
     private IChannelAnalyticsSettings _channelAnalyticsSettings;
     private readonly List<CamPosition> _camPositions = new List<CamPosition>();
+    private int? _selectedCameraPositionIndex;
 
     public bool MixtureDistributionEnable
     {
@@ -76,6 +77,8 @@ namespace Configurator.TabCameras.TabAnalyze
         _channelAnalyticsSettings.MaxIxObjHeight = MaxIxObjHeight;
         _channelAnalyticsSettings.IsIndexatorActive = IsIndexatorEnabled;
         _channelAnalyticsSettings.MixtureDistributionEnabled = MixtureDistributionEnable;
+        if (_selectedCameraPositionIndex.HasValue)
+          _channelAnalyticsSettings.CameraPositionIndex = _selectedCameraPositionIndex.Value;
       };
       _channelAnalyticsSettings = vm.ChannelAnalyticsSettings;
       MinIxObjHeight = _channelAnalyticsSettings.MinIxObjHeight;
@@ -171,7 +174,7 @@ namespace Configurator.TabCameras.TabAnalyze
     {
       if (_channelAnalyticsSettings == null || CbCameraPositions.SelectedIndex < 0)
         return;
-      _channelAnalyticsSettings.CameraPositionIndex = (int) _camPositions[CbCameraPositions.SelectedIndex].Cps;
+      _selectedCameraPositionIndex = (int) _camPositions[CbCameraPositions.SelectedIndex].Cps;
     }
   }
 }
