@@ -104,9 +104,9 @@ namespace Configurator.TabCameras.TabArchive
 			}
 
 			double dayInDoubleFormat;
-			// Dots become commas before parsing with the current culture, so "1.5" reads as 1.5
-			// only where the comma is the decimal separator; a failed parse gives 0.
-			double.TryParse(Days.Text.Replace(".", ","), out dayInDoubleFormat);
+			// Commas become dots before parsing with the invariant culture, so "1,5" and "1.5"
+			// both read as 1.5; a failed parse gives 0.
+			double.TryParse(Days.Text.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out dayInDoubleFormat);
 
 			// A negative result shows as "0" in the box, while Current still gets the negative
 			// number and so reads as "no value".
@@ -131,7 +131,7 @@ namespace Configurator.TabCameras.TabArchive
 			double dayInDoubleFormat;
 			// On leaving the box unfinished text such as "3." is parsed at last; empty or
 			// unparsable text gives 0 here, not -1.
-			double.TryParse(Days.Text.Replace(".", ","), out dayInDoubleFormat);
+			double.TryParse(Days.Text.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out dayInDoubleFormat);
 			var receivedDaysValue = dayInDoubleFormat;
 			Current = receivedDaysValue;
 		}
