@@ -62,6 +62,7 @@ namespace Configurator.TabCameras.TabArchive
             var vm = DataContext as RecordingScheduleVm;
             if (vm == null)
                 return;
+            Loaded -= OnLoaded;
             var weekIntervals = vm.InitialWeekIntervals;
             Initialize(weekIntervals);
             // Set after Initialize, because Initialize creates the instance the view model must
