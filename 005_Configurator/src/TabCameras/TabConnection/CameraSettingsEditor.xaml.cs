@@ -128,6 +128,7 @@ namespace Configurator.TabCameras.TabConnection
             
             if (formatValues.Count != 0)
             {
+                PStreamFormatParam.IsEnabled = true;
                 CbStreamFormats.ItemsSource = formatValues;
                 _subParams.StreamType = type;
                 // Setting index 0 only raises SelectionChanged when the index changes; if it was
