@@ -243,7 +243,18 @@ namespace Configurator.TabCameras.TabConnection
             {
                 return;
             }
+            var oldRtChannel = _rtChannel;
             _rtChannel = RealTimeCameraChannelCreator.CreateRtChannel(rtChannelsProvider, ipCh.SecChannel);
+            // The provider hands back the same live channel while the camera is unchanged; only a
+            // replaced one is released.
+            if (oldRtChannel != null)
+            {
+                oldRtChannel.DetachEventQueue(_id);
+                if (oldRtChannel != _rtChannel)
+                {
+                    oldRtChannel.Dispose();
+                }
+            }
             // The preview's channel has a device-command processor only once a test view gave it one.
             var commandProcessor = _rtChannel.CommandProcessor as ServerCommandProcessor ?? new ServerCommandProcessor(_rtChannel);
             _rtChannel.CommandProcessor = commandProcessor;
@@ -338,6 +349,10 @@ namespace Configurator.TabCameras.TabConnection
             int portNumber = _outputButtons.IndexOf(button) + 1;
             int portValue = button.IsToggled ? 1 : 0;
             var command = new SetDigitalOutputCommand(portNumber, portValue);
+            if (_rtChannel == null)
+            {
+                return;
+            }
             _rtChannel.ExecCommand(command, true);           
         }
 
