@@ -209,6 +209,7 @@ namespace Configurator.TabCameras.TabConnection
             _windowPresenter = windowPresenter;
             _userInteractiveService = userInteractiveService;
             ChannelConnectionSettings = channelConnectionSettings;
+            bool storedIsIpv6Active = channelConnectionSettings.IsIpv6Active;
             BasicCameraSettingsVm = basicCameraSettingsVm;
             BasicCameraSettingsVm.BasicCameraSettingsChanged += NotifyBasicCameraSettingsChanged;
 
@@ -254,7 +255,7 @@ namespace Configurator.TabCameras.TabConnection
             Password = ChannelConnectionSettings.Password;
             IpTypesList = new ObservableCollection<string>() { "IPv4", "IPv6" };
             // Runs after Ip, so the stored IPv6 flag wins over the type guessed from the address.
-            SelectedIpTypeIndex = ChannelConnectionSettings.IsIpv6Active ? Ipv6Index : Ipv4Index;
+            SelectedIpTypeIndex = storedIsIpv6Active ? Ipv6Index : Ipv4Index;
 
             // Nothing can have subscribed yet inside the constructor, so this invocation never
             // reaches a handler.
