@@ -219,6 +219,8 @@ namespace Configurator.TabCameras.TabConnection
                     {
                         _panoramicMode = new PanoramicModeAreaNumber(1);
                     }
+                    if (CurrentPanoramicMode == null && PanoramicModeList?.Count > 0)
+                        PanoramicModeIndex = 0;
                     AreaNumberEnabled = true;
                 }
                 else
