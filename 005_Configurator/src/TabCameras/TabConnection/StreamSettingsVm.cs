@@ -324,8 +324,9 @@ namespace Configurator.TabCameras.TabConnection
             }
 
             // Token fixing runs only for ONVIF channels that already have a resolution for this
-            // stream. Other channels skip to the events.
-            if (ChannelConnectionSettings.OnvifSettings != null && streamResolution != null)
+            // stream and known device capabilities. Other channels skip to the events.
+            if (ChannelConnectionSettings.OnvifSettings != null && streamResolution != null &&
+                ChannelConnectionSettings.OnvifSettings.DeviceCaps != null)
             {
                 string newAvailableResolutionToken = null;
                 Dictionary<string, List<OnvifVideoSourceResolution>> codecResolutions = null;

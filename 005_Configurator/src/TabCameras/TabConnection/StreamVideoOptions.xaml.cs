@@ -110,7 +110,7 @@ namespace Configurator.TabCameras.TabConnection
 				tempRes.Add(ConvertResolutionToStringSpecial(resolution.Width, resolution.Height));
 			}
 
-			if (_channelConnectionSettings.OnvifSettings == null)
+			if (_channelConnectionSettings.OnvifSettings?.DeviceCaps == null)
 			{
 				_resolutionsList = tempRes;
 			}
