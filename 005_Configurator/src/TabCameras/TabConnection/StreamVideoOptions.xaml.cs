@@ -669,7 +669,7 @@ namespace Configurator.TabCameras.TabConnection
 					mediaPath = $"/{mediaPath}";
 				}
 
-				additionalParamsCollection.Add($"{MediaPathKey}=\"{mediaPath}\"");
+				additionalParamsCollection.Add($"{MediaPathKey}=\"{mediaPath.Replace("%", "%25").Replace("&", "%26").Replace("+", "%2B")}\"");
 			}
 
 			// Index 0 is automatic transport selection, and no rtsptransport key is written for
