@@ -43,7 +43,7 @@ namespace Configurator.TabCameras.TabConnection
             _ptzSettingsVm = args.NewValue as PtzSettingsVm;
         }
 
-        private void StartTestPtz(object sender, RoutedEventArgs e)
+        private async void StartTestPtz(object sender, RoutedEventArgs e)
         {
             // Fixed 4:3 aspect ratio passed to the test view, e.g. 1.333 for 640x480.
             const double ratio = 4.0 / 3;
@@ -54,7 +54,17 @@ namespace Configurator.TabCameras.TabConnection
             if (chFeaturesSettings == null)
                 throw new GardalorException("expected CameraFeaturesSettings");
             var secChannel = chFeaturesSettings.SecChannel;
-            motionDetectionAndPtzTest.Initialize(secChannel, ratio, _ptzSettingsVm.FrameDecodingService, false);
+            try
+            {
+                await motionDetectionAndPtzTest.Initialize(secChannel, ratio, _ptzSettingsVm.FrameDecodingService, false);
+            }
+            catch (Exception exception)
+            {
+                // A test that fails to start is logged and its window is not opened.
+                Log.Error(exception, "Error while starting ptz testing");
+                motionDetectionAndPtzTest.Dispose();
+                return;
+            }
             try
             {
                 var dw = new DialogWindow(this, Strings.Configurator.ChannelSettingsEditor.PtzCheckTitle, motionDetectionAndPtzTest);

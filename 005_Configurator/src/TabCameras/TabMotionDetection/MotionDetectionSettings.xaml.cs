@@ -38,7 +38,7 @@ namespace Configurator.TabCameras.TabMotionDetection
         /// <summary>
         /// Opens a modal live test window that runs the motion detector on this channel's video.
         /// </summary>
-        private void StartTestMotionDetector(object sender, RoutedEventArgs e)
+        private async void StartTestMotionDetector(object sender, RoutedEventArgs e)
         {
             // The test needs a configured channel; without one the user gets a notice and nothing
             // opens.
@@ -61,21 +61,29 @@ namespace Configurator.TabCameras.TabMotionDetection
                 throw new GardalorException("expected ChannelMotionDetectionSettings");
 
             var channelSettingForCheck = setup.SecChannel;
-            mdTest.Initialize(channelSettingForCheck,
-                aspectRatio,
-                _motionDetectionSettingsVm.FrameDecodingService,
-                true);
+            try
+            {
+                await mdTest.Initialize(channelSettingForCheck,
+                    aspectRatio,
+                    _motionDetectionSettingsVm.FrameDecodingService,
+                    true);
+            }
+            catch (Exception ex)
+            {
+                // A test that fails to start is logged and its window is not opened.
+                Log.Error(ex, "Error while starting motion detector testing");
+                mdTest.Dispose();
+                return;
+            }
 
             try
             {
                 var dialog = new DialogWindow(this, global::Localization.Strings.Configurator.ChannelSettingsEditor.MotionDetectorCheckTitle, mdTest);
-                var type = typeof(DialogWindow);
-                // Class handlers apply to every DialogWindow and stay registered for the life of
-                // the process, so each test run adds another pair.
-                EventManager.RegisterClassHandler(type, Keyboard.PreviewKeyDownEvent,
-                    new KeyEventHandler((s, a) => { mdTest.RtViewer.OnKeyDown(s, a); }));
-                EventManager.RegisterClassHandler(type, Keyboard.PreviewKeyUpEvent,
-                    new KeyEventHandler((s, a) => { mdTest.RtViewer.OnKeyUp(s, a); }));
+                // Key handlers are attached to this dialog only and go away with it.
+                dialog.PreviewKeyDown +=
+                    new KeyEventHandler((s, a) => { mdTest.RtViewer.OnKeyDown(s, a); });
+                dialog.PreviewKeyUp +=
+                    new KeyEventHandler((s, a) => { mdTest.RtViewer.OnKeyUp(s, a); });
                 dialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 dialog.IsCancelButtonVisible = false;
                 dialog.ShowDialog();
