@@ -160,6 +160,7 @@ namespace Configurator.TabCamerasForSecObject
         {
             IsLoading = true;
             IsApplying = true;
+            var applied = true;
             await System.Threading.Tasks.Task.Run(() =>
             {
                 try
@@ -180,11 +181,12 @@ namespace Configurator.TabCamerasForSecObject
                 catch (Exception e)
                 {
                     e.Log("error while apply settings on all channels");
+                    applied = false;
                 }
             });
             IsLoading = false;
             IsApplying = false;
-            return true;
+            return applied;
         }
 
         private void UpdateSubChannelState()
