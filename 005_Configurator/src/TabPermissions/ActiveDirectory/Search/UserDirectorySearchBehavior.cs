@@ -31,15 +31,15 @@ namespace Configurator.TabPermissions.ActiveDirectory.Search
 
 		public override ActiveDirectorySearchObject GetUserFromResult(SearchResult result)
 		{
-			// The returned value is discarded, so the account name plays no part in the result.
-			SearchResultHelper.GetProperty<string>(result, SamAccountNameField, string.Empty);
+			// The account name stands in when the principal name is missing.
+			string accountName = SearchResultHelper.GetProperty<string>(result, SamAccountNameField, string.Empty);
 			string principalName = SearchResultHelper.GetProperty<string>(result, UserPrincipalNameField, string.Empty);
 			string accountDisplayName = SearchResultHelper.GetProperty<string>(result, DisplaynameField, string.Empty);
 			string description = SearchResultHelper.GetProperty<string>(result, DescriptionFieldName, string.Empty);
 			string sid = SearchResultHelper.GetBinaryPropertyAsString(result);
 			// The user is identified by principal name with an empty domain; a missing principal
-			// name yields an empty identifier.
-			return new ActiveDirectorySearchFoundUser(new ActiveDirectoryUser(principalName, string.Empty, sid), accountDisplayName)
+			// name falls back to the account name.
+			return new ActiveDirectorySearchFoundUser(new ActiveDirectoryUser(string.IsNullOrEmpty(principalName) ? accountName : principalName, string.Empty, sid), accountDisplayName)
 			{
 				Description = description
 			};
