@@ -201,7 +201,12 @@ namespace Configurator.TabPermissions.BotService
                 return false;
             }
             _waitDialog.StartLongOperation(Strings.ChangePassword);
-            var code = int.Parse(ConfirmationCodeVm.ConfirmationCode);
+            if (!int.TryParse(ConfirmationCodeVm.ConfirmationCode, out var code))
+            {
+                _waitDialog.Close();
+                _userInteractiveService.ShowInfo(Strings.ResponseError.ValidateConfirmationCodeBadRequest);
+                return false;
+            }
             var updatePasswordResponse = await _botServiceClient.UpdatePassword(credentials, code);
             if (!_errorResponseHandler.HandleErrors(updatePasswordResponse, null, null, null, null, null, null, Strings.ResponseError.ChangePasswordNotModified,
                 Strings.ResponseError.ValidateConfirmationCodeBadRequest, Strings.ResponseError.ValidateConfirmationCodeConditionsFailed, null)) return true;
