@@ -144,6 +144,7 @@ namespace Configurator.TabPermissions.BotService
             if (!_isAuthorizingCompleted)
             {
                 IsAuthorized = false;
+                return;
             }
             var proxySettings = _config.BotServiceSettings.ProxySettings;
             var botSettings = new BotServiceSettings(credentials, systemToken, proxySettings);
