@@ -267,7 +267,12 @@ namespace Configurator.TabPermissions.BotService
         private async Task<bool> ValidateConfirmationCodeAsync(string confirmationCode)
         {
             _waitDialog.StartLongOperation(Localization.Strings.Configurator.BotService.CheckConfirmationCode);
-            var code = int.Parse(confirmationCode);
+            if (!int.TryParse(confirmationCode, out var code))
+            {
+                _waitDialog.Close();
+                _userInteractiveService.ShowInfo(ResponseError.ValidateConfirmationCodeBadRequest);
+                return false;
+            }
             var response = await _botServiceClient.ValidateConfirmationCodeAsync(Login, code);
             var faultDetected = _errorResponseHandler.HandleErrors(response, badRequestMessage: ResponseError.ValidateConfirmationCodeBadRequest, conditionFailedMessage: ResponseError.ValidateConfirmationCodeConditionsFailed);
             if (faultDetected)
