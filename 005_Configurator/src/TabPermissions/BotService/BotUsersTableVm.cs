@@ -110,6 +110,8 @@ namespace Configurator.TabPermissions.BotService
 
         private async void InviteUserAgainAsync(object obj)
         {
+            try
+            {
             _waitDialog.Show();
             _waitDialog.PrepareForLongOperations(1, string.Empty);
             _waitDialog.StartLongOperation(Localization.Strings.Configurator.BotService.SendInvite);
@@ -122,6 +124,7 @@ namespace Configurator.TabPermissions.BotService
                 Messengers = new List<MessengerItem>()
             };
 
+            if (BotUserItem.Messengerlist != null)
             foreach (var messenger in BotUserItem.Messengerlist)
             {
                 userWithAccount.Messengers.Add(new MessengerItem { MessengerType = messenger.MessengerType, State = messenger.State});
@@ -137,6 +140,12 @@ namespace Configurator.TabPermissions.BotService
             }
             _waitDialog.Close();
             _userInteractiveService.ShowInfo(Localization.Strings.Configurator.BotService.UserSuccessfullyInvitedMessage);
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex, ex.Message);
+                _waitDialog.Close();
+            }
         }
 
         private void FillBotServiceInfoViewModels()
