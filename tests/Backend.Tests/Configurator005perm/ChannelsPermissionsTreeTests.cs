@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Configurator.TabPermissions;
+using Configurator.TabPermissions.Cameras;
 using Gardalor.Config;
 using Xunit;
 
@@ -95,6 +96,18 @@ namespace Backend.Tests.Configurator005perm
             Assert.True(door.IsRealTimeChecked);
             root.UpdateCheckBoxes(true);
             Assert.True(door.IsOnePermission);
+        }
+
+        [Fact]
+        public void A_group_whose_camera_flags_match_no_choice_still_opens_with_none_chosen()
+        {
+            // Add and remove without modify is none of the five choices.
+            var group = new UserGroup { Id = Guid.NewGuid(), CanConfigureChannels = true, CanAddCameras = true, CanRemoveChannels = true };
+
+            var stage = new EditableConfiguringCamerasTreeVm(new CommonConfig(), group, new DisabledFeaturesInfo());
+
+            Assert.Equal(5, stage.ChannelsConfigureRights.Count);
+            Assert.Null(stage.SelectedChannelsConfigureRight);
         }
     }
 }

@@ -55,7 +55,7 @@ namespace Configurator.TabPermissions.Cameras
         {
             // The combobox right is written before the per-camera list, and is written even when
             // there is no tree to read.
-            SelectedChannelsConfigureRight.SystemRight.SaveRightAction(true, _userGroup);
+            SelectedChannelsConfigureRight?.SystemRight.SaveRightAction(true, _userGroup);
             var allNodes = PermissionsTreeBuilder?.GetAllNodes<EditablePermissionsForChannelsTreeViewModel>();
             // With no tree built or no channel nodes, the per-camera configure rights are left as
             // they were.
@@ -95,11 +95,11 @@ namespace Configurator.TabPermissions.Cameras
                 ChannelsConfigureRights.Add(right);
             }
 
-            // First throws if no item reads as checked. The four flags must match exactly one of
+            // No item is selected if none reads as checked. The four flags match at most one of
             // the five combinations below; for example, add and remove without modify matches
             // none.
             SelectedChannelsConfigureRight =
-                ChannelsConfigureRights.First(right => right.IsChecked.HasValue && right.IsChecked.Value);
+                ChannelsConfigureRights.FirstOrDefault(right => right.IsChecked.HasValue && right.IsChecked.Value);
         }
 
         /// <summary>
