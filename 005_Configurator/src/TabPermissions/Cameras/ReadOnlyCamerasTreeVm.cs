@@ -68,11 +68,14 @@ namespace Configurator.TabPermissions.Cameras
 
         private void OpenChannelPermissionsEditor(Guid channelId)
         {
+            if (_currentGroup == null)
+                return;
+
             var singleChannelVm = new SingleChannelPermissionsEditor(_config, _disabledFeaturesInfo, _windowPresenter);
             // Rebuilds with the last selected id, which may differ from the group the editor was
             // opened for.
             singleChannelVm.SettingsApplied += () => ReBuildTree(LastSelectedGroupId);
-            // Throws if no group was found by the last rebuild.
+            // Nothing is opened above if no group was found by the last rebuild.
             singleChannelVm.OpenEditor(channelId, _currentGroup.Id);
         }
     }

@@ -54,7 +54,7 @@ namespace Configurator.TabPermissions.SystemTree
 		public void InitializeReadonlyTree(Guid currentGroupId)
 		{
 			// An unknown group id leaves the tree unbuilt; _currentGroup stays null and a later
-			// edit request would fail on its Id.
+			// edit request opens nothing.
 			_currentGroup = _config.GetGroupById(currentGroupId);
 			if (_currentGroup == null)
 			{
@@ -73,7 +73,7 @@ namespace Configurator.TabPermissions.SystemTree
 		{
 			// Headers and other content that are not a SystemRight open no editor.
 			var right = permissionTreeViewModel.ModelContent as SystemRight;
-			if (right == null)
+			if (right == null || _currentGroup == null)
 			{
 				return;
 			}
