@@ -264,7 +264,6 @@ namespace Configurator.TabPermissions.Masters
                     foreach (var user in _selectDomainUserViewModel.GetSelectedObjects())
                     {
                         AddNewUser(user);
-                        UserAdded?.Invoke(user.Id);
                     }
                 }
                 else
@@ -317,7 +316,10 @@ namespace Configurator.TabPermissions.Masters
             catch (Exception ex)
             {
                 CommonConfig.CommonConfigLogger.LogDebugException(ex, "Ошибка при создании пользователя");
+                return;
             }
+
+            UserAdded?.Invoke(user.Id);
         }
 
         protected override bool CanProcessOk(object o)
