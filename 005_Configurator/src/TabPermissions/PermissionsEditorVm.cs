@@ -659,7 +659,10 @@ namespace Configurator.TabPermissions
                     this.CopyGroup(selectedItem);
                     break;
                 case ContextMenuAction.AddUser:
-                    this.AddUser(null);
+                    var groupForNewUser = selectedItem.IsGroup
+                        ? this._config.GetGroupById(selectedItem.Id)
+                        : this._config.Users.FirstOrDefault(u => u.Id == selectedItem.Id)?.Group;
+                    this.OpenUserEditingWindow(new User(), false, groupForNewUser);
                     break;
             }
 
