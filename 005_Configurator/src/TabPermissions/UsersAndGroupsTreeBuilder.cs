@@ -108,6 +108,8 @@ namespace Configurator.TabPermissions
 			var oldParent = GetUserTreeItemById(userId).Parent;
 			var updatedUserGroupTreeItem = CreateUserTreeItem(user);
 			UpdateUserTreeItem(oldParent, newParent, updatedUserGroupTreeItem);
+			if (!_isJuniorAdminDisabled)
+				UpdateAdminUserItems();
 		}
 
 		/// <summary>
