@@ -426,8 +426,9 @@ namespace Configurator.TabPlans
         private void ClearBranch_New(Guid id)
         {
             int i = PlansCommonProcessor.GetPlansIndexById(id, _commonConfig.Plans);
-            for (int j = 0; j < _commonConfig.Plans[i].Children.Count; j++)
-                ClearBranch_New(_commonConfig.Plans[i].Children[j]);
+            Plan branchPlan = _commonConfig.Plans[i];
+            for (int j = 0; j < branchPlan.Children.Count; j++)
+                ClearBranch_New(branchPlan.Children[j]);
             // The index is looked up again because removing the children has shifted the positions
             // in Plans.
             ClearPlan_New(id);
