@@ -95,7 +95,7 @@ namespace Configurator.TabPlans
             if (DataContext == null) { return; }
             _viewModel = (PlansEditorVm)DataContext;
 
-            if (_loaded && !_initialized)
+            if (_loaded)
             {
                 Initialize();
             }
