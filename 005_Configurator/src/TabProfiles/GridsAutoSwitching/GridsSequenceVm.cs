@@ -86,14 +86,16 @@ namespace Configurator.TabProfiles.GridsAutoSwitching
         }
 
         /// <summary>
-        /// Removes every sequence entry showing this profile, but only one matching map, since
-        /// List.Remove drops the first match.
+        /// Removes every sequence entry showing this profile together with the map at the same
+        /// index.
         /// </summary>
         public void RemoveGridProfile(GridProfileVm gridProfileVm)
         {
             foreach (var oneGridInSequenceVm in GridsSequence.Where(oneGridInSequenceVm => oneGridInSequenceVm.SelectedGridItem == gridProfileVm).ToList())
             {
+                int index = GridsSequence.IndexOf(oneGridInSequenceVm);
                 GridsSequence.Remove(oneGridInSequenceVm);
+                SecMapsSwitcher.Maps.RemoveAt(index);
             }
 
             // Runs even when no sequence entry matched; RemoveMap returns early if the map is
@@ -214,6 +216,7 @@ namespace Configurator.TabProfiles.GridsAutoSwitching
             // is picked before removal while neighbours can still be found.
             SelectedItem = GridsSequence.NextOrDefault(toRemove) ?? GridsSequence.PreviousOrDefault(toRemove);
 
+            int removedIndex = GridsSequence.IndexOf(toRemove);
             GridsSequence.Remove(toRemove);
             GridProfileVm gridProfileVm = toRemove.SelectedGridItem;
             if (gridProfileVm == null)
@@ -221,9 +224,9 @@ namespace Configurator.TabProfiles.GridsAutoSwitching
                 return;
             }
 
-            // Removes the first map with matching content rather than the one at this index, which
-            // differs when a profile appears twice.
-            RemoveMap(gridProfileVm.SecMap);
+            // Removes the map at this entry's index, so both lists stay aligned even when a
+            // profile appears twice.
+            SecMapsSwitcher.Maps.RemoveAt(removedIndex);
         }
 
         private void OnItemSecMapChanged(OneGridInSequenceVm sender, GridProfileVm gridProfileVm)
