@@ -79,9 +79,11 @@ namespace Configurator.TabProfiles
           .Where(gridProfileVm => gridProfileVm != null)
           .ToList();
 
-        var profileItemVm = new ProfileItemVm(new GridsSequenceVm(secMapsSwitcher, gridProfiles, _avaliableProfileGridsReadOnly)) { ProfileItemContextMenuVm = new ProfileItemContextMenuVm() };
-        // Sequences loaded here get no NewProfileGridRequested handler; only ones made by
-        // CreateProfileTour do.
+        var gridsSequenceVm = new GridsSequenceVm(secMapsSwitcher, gridProfiles, _avaliableProfileGridsReadOnly);
+        var profileItemVm = new ProfileItemVm(gridsSequenceVm) { ProfileItemContextMenuVm = new ProfileItemContextMenuVm() };
+        // Sequences loaded here get the same NewProfileGridRequested handler as ones made by
+        // CreateProfileTour.
+        gridsSequenceVm.NewProfileGridRequested += CreateProfileGrid;
         profileItemVm.ProfileItemContextMenuVm.ContextMenuActionExecuted += OnGridsSequenceContextMenuActionExecuted;
         Items.Add(profileItemVm);
       }
