@@ -38,8 +38,7 @@ namespace Configurator.TabProfiles.Profiles
         private readonly ChannelsGridWrapperDragAndDropHelper _dragAndDropHelper;
         private readonly Dictionary<int, ChannelGridPanel> _indexedChannelGridPanels = new Dictionary<int, ChannelGridPanel>();
         /// <summary>
-        /// Static, so the last wrapper to receive IndexesToChannels decides what OnDrop looks up in
-        /// every wrapper.
+        /// Static, so it holds the collection last given to any wrapper.
         /// </summary>
         private static ObservableCollection<IndexToSecChannel> _indexToChannelVms;
 
@@ -207,7 +206,7 @@ namespace Configurator.TabProfiles.Profiles
                     wrapper.AddChannelOnGrid(indexedChannel.Index, indexedChannel.SecChannel);
                 }
             }
-            // Saved for OnDrop to find the source index of a dragged channel.
+            // Keeps the collection last given to any wrapper.
             _indexToChannelVms = newIndexesToChannelsPropertyValue;
         }
 
@@ -240,26 +239,26 @@ namespace Configurator.TabProfiles.Profiles
         }
 
         /// <summary>
-        /// New items are placed before old ones are cleared, so a Replace at the same index ends up
-        /// with an empty cell.
+        /// Old items are cleared before new ones are placed, so a Replace or Move at the same index
+        /// keeps the new channel.
         /// </summary>
         private void OnIndexesToChannelsCollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
         {
-            var newItems = args.NewItems;
-            if (newItems != null)
-            {
-                foreach (var indexedChannel in newItems.Cast<IndexToSecChannel>())
-                {
-                    AddChannelOnGrid(indexedChannel.Index, indexedChannel.SecChannel);
-                }
-            }
-
             var oldItems = args.OldItems;
             if (oldItems != null)
             {
                 foreach (var indexedChannel in oldItems.Cast<IndexToSecChannel>())
                 {
                     RemoveChannelFromGrid(indexedChannel.Index);
+                }
+            }
+
+            var newItems = args.NewItems;
+            if (newItems != null)
+            {
+                foreach (var indexedChannel in newItems.Cast<IndexToSecChannel>())
+                {
+                    AddChannelOnGrid(indexedChannel.Index, indexedChannel.SecChannel);
                 }
             }
         }
@@ -385,8 +384,12 @@ namespace Configurator.TabProfiles.Profiles
             // even when the drop then returns early.
             treeViewModel.IsChecked = true;
 
-            // Single throws unless exactly one entry has the dragged channel's Id.
-            var sourceIndexedChannel = _indexToChannelVms.Single(channelVm => channelVm.SecChannel.Id == treeViewModel.Description.Id);
+            // Looks up this wrapper's own collection; nothing happens if the dragged channel is not in it.
+            var sourceIndexedChannel = IndexesToChannels?.SingleOrDefault(channelVm => channelVm.SecChannel.Id == treeViewModel.Description.Id);
+            if (sourceIndexedChannel == null)
+            {
+                return;
+            }
             int sourceIndex = sourceIndexedChannel.Index;
             ChannelGridPanel sourcePanel = _indexedChannelGridPanels[sourceIndex];
             var targetChannelGridPanel = targetPanel as ChannelGridPanel;
@@ -409,8 +412,8 @@ namespace Configurator.TabProfiles.Profiles
         private void ChannelsGridWrapper_OnSizeChanged(object sender, SizeChangedEventArgs e)
         {
             // The 10 and 40 are fixed margins taken off the space the wrapper has.
-            double width = AllGrid.ActualWidth - 10;
-            double height = AllGrid.ActualHeight - Grid2.ActualHeight - Grid1.ActualHeight - 40;
+            double width = Math.Max(0, AllGrid.ActualWidth - 10);
+            double height = Math.Max(0, AllGrid.ActualHeight - Grid2.ActualHeight - Grid1.ActualHeight - 40);
 
             double proportionalHeight = width * ProportionIndex;
             // Height-limited: height fills and width is height*16/9; for example width 1600,
