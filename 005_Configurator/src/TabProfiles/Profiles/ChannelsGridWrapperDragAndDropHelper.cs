@@ -86,7 +86,7 @@ namespace Configurator.TabProfiles.Profiles
 				return;
 			}
 
-			var currentPoint = e.GetPosition(null);
+			var currentPoint = e.GetPosition(_channelsGridWrapper);
 			var diff = _dragStartPointRelativeGrigControl - currentPoint;
 
 			if (!(e.LeftButton == MouseButtonState.Pressed &&
