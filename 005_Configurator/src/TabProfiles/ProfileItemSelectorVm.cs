@@ -186,7 +186,7 @@ namespace Configurator.TabProfiles
 
     void CreateProfileGrid()
     {
-      var gridType = GridTypes.Custom;
+      var gridType = GridProfileVm.DefaultGridType;
       // Number is the count of items of this kind plus one; after deletes it can repeat an
       // existing name, e.g. two profiles, delete the first, the new one is again "2".
       var name = Localization.Strings.Configurator.MapsConfigEditor.NewProfileDefaultName

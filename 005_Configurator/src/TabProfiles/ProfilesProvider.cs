@@ -115,7 +115,7 @@ namespace Configurator.TabProfiles
     /// <returns>Новый профиль сеток</returns>
     public SecMap CreateNewSecMap(string name, GridTypes gridType)
     {
-      var secMap = new SecMap { Name = name };
+      var secMap = new SecMap { Name = name, GridType = gridType };
 
       _commonConfig.AddMap(secMap);
 
