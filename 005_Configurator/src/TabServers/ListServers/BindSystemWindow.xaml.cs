@@ -127,6 +127,9 @@ namespace Configurator.TabServers.ListServers
         /// </summary>
         private void OnClosed(object sender, EventArgs eventArgs)
         {
+            _timerServerFinder.Stop();
+            _timerServerFinder.Elapsed -= CheckIsCorrectServerUrl;
+            _timerServerFinder.Dispose();
             Owner.Effect = null;
             Owner.IsEnabled = true;
         }
