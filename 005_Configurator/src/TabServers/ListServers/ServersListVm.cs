@@ -209,7 +209,7 @@ namespace Configurator.TabServers.ListServers
             try
             {
                 ServerItemVm serverItemVm =
-                        Servers.FirstOrDefault(server => server.SecServer.Id == serverId);
+                        Servers.FirstOrDefault(server => !server.IsHeader && server.SecServer.Id == serverId);
                 serverItemVm?.SetServerState(fullServerState);
                 ServerStateChanged?.Invoke();
             }
