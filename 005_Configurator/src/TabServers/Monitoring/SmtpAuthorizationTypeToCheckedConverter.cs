@@ -22,7 +22,9 @@ namespace Configurator.TabServers.Monitoring
 
 		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
-			return (SmtpAuthorizationType)parameter;
+			if (value is bool && (bool) value)
+				return (SmtpAuthorizationType)parameter;
+			return Binding.DoNothing;
 		}
 	}
 }
