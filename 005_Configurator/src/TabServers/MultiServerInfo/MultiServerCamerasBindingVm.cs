@@ -124,6 +124,7 @@ namespace Configurator.TabServers.MultiServerInfo
 			Invoking.BeginInvokeIfRequired(
 				() =>
 				{
+					CameraBindingItems.Clear();
 					foreach (CameraBindingItemVm item in items)
 						CameraBindingItems.Add(item);
 				});
