@@ -165,8 +165,8 @@ namespace Configurator.TabServers.OneServerInfo
             // A DataContext of another type leaves the field null, and then every handler returns
             // without touching the model.
             _replicationScheduleEditorVm = DataContext as ReplicationScheduleEditorVm;
-            // Reapplies the combo selection for the new model. When the index actually changes,
-            // DaysComboBox_SelectionChanged reloads the displayed fields from that model.
+            // Reapplies the combo selection for the new model, then DaysComboBox_SelectionChanged
+            // reloads the displayed fields from that model even if the index did not change.
             if (IsNotOneShedulerForAllDaysOfWeak != null)
             {
                 if (IsNotOneShedulerForAllDaysOfWeak.IsChecked == true)
@@ -182,6 +182,10 @@ namespace Configurator.TabServers.OneServerInfo
                     {
                         DaysComboBox.SelectedIndex = 0;
                     }
+                }
+                if (DaysComboBox != null)
+                {
+                    DaysComboBox_SelectionChanged(DaysComboBox, null);
                 }
             }
         }
@@ -218,47 +222,53 @@ namespace Configurator.TabServers.OneServerInfo
             }
 
             ReplicationSheduler replicationSheduler = _replicationScheduleEditorVm.ReplicationSheduler;
+            double maxDuration;
+            if (!double.TryParse(MaxDurationInHoursD.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out maxDuration)
+                && !double.TryParse(MaxDurationInHoursD.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out maxDuration))
+            {
+                return;
+            }
             // The index chooses which set of fields receives the values, using the same mapping as
             // DaysComboBox_SelectionChanged. The two methods must stay in step.
             if (DaysComboBox.SelectedIndex < 0)
             {
                 replicationSheduler.StartTime = Convert.ToDateTime(StartTime.Value);
-                replicationSheduler.MaxDurationInHoursD = Convert.ToDouble(MaxDurationInHoursD.Text);
+                replicationSheduler.MaxDurationInHoursD = maxDuration;
             }
             else if (DaysComboBox.SelectedIndex == 0)
             {
                 replicationSheduler.StartTime1 = Convert.ToDateTime(StartTime.Value);
-                replicationSheduler.MaxDurationInHoursD1 = Convert.ToDouble(MaxDurationInHoursD.Text);
+                replicationSheduler.MaxDurationInHoursD1 = maxDuration;
             }
             else if (DaysComboBox.SelectedIndex == 1)
             {
                 replicationSheduler.StartTime2 = Convert.ToDateTime(StartTime.Value);
-                replicationSheduler.MaxDurationInHoursD2 = Convert.ToDouble(MaxDurationInHoursD.Text);
+                replicationSheduler.MaxDurationInHoursD2 = maxDuration;
             }
             else if (DaysComboBox.SelectedIndex == 2)
             {
                 replicationSheduler.StartTime3 = Convert.ToDateTime(StartTime.Value);
-                replicationSheduler.MaxDurationInHoursD3 = Convert.ToDouble(MaxDurationInHoursD.Text);
+                replicationSheduler.MaxDurationInHoursD3 = maxDuration;
             }
             else if (DaysComboBox.SelectedIndex == 3)
             {
                 replicationSheduler.StartTime4 = Convert.ToDateTime(StartTime.Value);
-                replicationSheduler.MaxDurationInHoursD4 = Convert.ToDouble(MaxDurationInHoursD.Text);
+                replicationSheduler.MaxDurationInHoursD4 = maxDuration;
             }
             else if (DaysComboBox.SelectedIndex == 4)
             {
                 replicationSheduler.StartTime5 = Convert.ToDateTime(StartTime.Value);
-                replicationSheduler.MaxDurationInHoursD5 = Convert.ToDouble(MaxDurationInHoursD.Text);
+                replicationSheduler.MaxDurationInHoursD5 = maxDuration;
             }
             else if (DaysComboBox.SelectedIndex == 5)
             {
                 replicationSheduler.StartTime6 = Convert.ToDateTime(StartTime.Value);
-                replicationSheduler.MaxDurationInHoursD6 = Convert.ToDouble(MaxDurationInHoursD.Text);
+                replicationSheduler.MaxDurationInHoursD6 = maxDuration;
             }
             else if (DaysComboBox.SelectedIndex == 6)
             {
                 replicationSheduler.StartTime7 = Convert.ToDateTime(StartTime.Value);
-                replicationSheduler.MaxDurationInHoursD7 = Convert.ToDouble(MaxDurationInHoursD.Text);
+                replicationSheduler.MaxDurationInHoursD7 = maxDuration;
             }
         }
 
@@ -276,16 +286,21 @@ namespace Configurator.TabServers.OneServerInfo
             // red border and warning in their last state.
             if (!string.IsNullOrEmpty(DaysTextBox.Text) && !string.IsNullOrEmpty(HourTextBox.Text))
             {
-                // Dots become commas so that, for example, "1.5" parses as 1.5 under a culture
-                // whose decimal separator is a comma. Under a dot culture the comma would be read
-                // as a group separator instead.
-                var daysString = DaysTextBox.Text.Replace('.', ',');
-                var hourString = HourTextBox.Text.Replace('.', ',');
+                // Commas become dots so that, for example, "1,5" parses as 1.5 under the invariant
+                // culture, whatever the current culture's decimal separator is.
+                var daysString = DaysTextBox.Text.Replace(',', '.');
+                var hourString = HourTextBox.Text.Replace(',', '.');
 
                 // Archive days are converted to hours before comparing. For example, 2 days = 48
                 // h, so 50 viewing hours triggers the warning and 48 does not.
-                var daysInHours = Convert.ToDouble(daysString) * 24;
-                var hours = Convert.ToDouble(hourString);
+                double days;
+                double hours;
+                if (!double.TryParse(daysString, NumberStyles.Float, CultureInfo.InvariantCulture, out days)
+                    || !double.TryParse(hourString, NumberStyles.Float, CultureInfo.InvariantCulture, out hours))
+                {
+                    return;
+                }
+                var daysInHours = days * 24;
 
                 if (daysInHours < hours)
                 {
