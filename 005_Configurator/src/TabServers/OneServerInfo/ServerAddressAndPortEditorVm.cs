@@ -175,7 +175,16 @@ namespace Configurator.TabServers.OneServerInfo
 			// adapter list is not loaded.
 			if ((Address ==  null) || !Port.HasValue)
 				return;
-			var networkAdapters = await GetNetworkAdaptersAsync();
+			List<NetworkAdapterInfo> networkAdapters;
+			try
+			{
+				networkAdapters = await GetNetworkAdaptersAsync();
+			}
+			catch (Exception ex)
+			{
+				ex.Log(Localization.Strings.ConfigStorage.Errors.ErrorWhileReceivingNetoworkAdapters);
+				return;
+			}
 			var sortedAddressed = NetworkAdapterAddressProcessor.GetSortedAddresses(networkAdapters);
 			FillNetworkAdaptersAddresses(sortedAddressed);
 			UpdateAdapterAvailablility();
@@ -207,6 +216,8 @@ namespace Configurator.TabServers.OneServerInfo
 		{
 			// Compares the saved URL with the one built from the form, so only a real change
 			// triggers save and restart.
+			if (_server == null)
+				return;
 			var editedServer = _commonConfig.Servers.FirstOrDefault(a => a.Id == _server.Id);
 			if (editedServer == null)
 				return;
