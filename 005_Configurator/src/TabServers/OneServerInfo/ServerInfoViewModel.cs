@@ -310,6 +310,8 @@ namespace Configurator.TabServers.OneServerInfo
         private async Task<bool> CheckServerExistInConfig()
         {
             SecServer server = ServerItemVm.SecServer;
+            if (server == null)
+                return false;
             ServerState serverState;
 
             // The wait dialog covers only the state query; it is closed before any message box
