@@ -1729,7 +1729,7 @@ namespace Configurator.TabServers
                 DriveHardware drive = this._diveHardwaresList[this.NvrPhysicalDrives.SelectedIndex];
 
                 // check boot part && disk in use
-                foreach (var partition in drive.Partitions)
+                foreach (var partition in drive.Partitions ?? Enumerable.Empty<DrivePartition>())
                 {
                     if (partition.IsBoot)
                     {
@@ -1987,7 +1987,7 @@ namespace Configurator.TabServers
                     comboBox.SelectedIndex = 0;
                     return;
                 }
-                NetworkAdapterInfo adapterInfo1 = _adaptersList.FirstOrDefault(x => x.MacAddress.Equals(selectedMacAddress));
+                NetworkAdapterInfo adapterInfo1 = _adaptersList.FirstOrDefault(x => string.Equals(x.MacAddress, selectedMacAddress));
                 if (adapterInfo1 != null)
                     comboBox.SelectedIndex = _adaptersList.IndexOf(adapterInfo1);
                 if (comboBox.SelectedIndex < 0)
