@@ -430,6 +430,8 @@ namespace Configurator
         /// </summary>
         private void cbContinueType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (!(DataContext is PtzTour))
+                return;
             (DataContext as PtzTour).ContinueType =
                 cbContinueType.SelectedIndex == 1 ? PtzTourContinueType.FromCurrent : PtzTourContinueType.Cycle;
         }
