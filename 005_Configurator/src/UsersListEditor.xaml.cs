@@ -174,7 +174,13 @@ namespace Configurator
 				return;
 			}
 
-			// Trimmed, so untouched filler text becomes an empty password.
+			// Untouched filler text means no new password was entered.
+			if (PasswordBox.Password == "      ")
+			{
+				return;
+			}
+
+			// Surrounding spaces are trimmed before the password is applied.
 			string newPassword = PasswordBox.Password.Trim();
 			currentUser.ApplyPassword(newPassword);
 			GUIcommon.ShowInfo(this, Strings.PermissionsEditor.PasswordApplied);
