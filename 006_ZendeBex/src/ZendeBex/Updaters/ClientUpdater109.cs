@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Diagnostics;
 using System.Threading;
 using System.Linq;
+using System.Runtime.InteropServices;
 using ZendeBex.Localization;
 using ZendeBex.Utils;
 using CommonTools.RegistryKey;
@@ -33,9 +34,20 @@ namespace ZendeBex.Updaters
             RestartWithWindow(args, mutex);
         }
 
+        [DllImport("kernel32.dll")]
+        private static extern IntPtr GetConsoleWindow();
+
         private static bool IsRunningWithoutWindow()
         {
-            return Process.GetCurrentProcess().StartInfo.CreateNoWindow;
+            try
+            {
+                return GetConsoleWindow() == IntPtr.Zero;
+            }
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+            {
+                // Outside Windows there is no console window to ask for; the updater goes on as it was started.
+                return false;
+            }
         }
 
         private static void RestartWithWindow(string[] args, Mutex mutex)
