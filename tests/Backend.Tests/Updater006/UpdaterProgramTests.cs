@@ -49,6 +49,18 @@ namespace Backend.Tests.Updater006
         }
 
         [Fact]
+        public void ClientUpdateInstallsNet461WhereOnlyNet46IsInstalled()
+        {
+            const string netInstaller = "NDP461-KB3102436-x86-x64-AllOS-ENU.exe";
+            using (var box = new UpdaterSandbox(ClientInstaller, netInstaller))
+            {
+                box.WriteRegistryValues(@"Software\Microsoft\NET Framework Setup\NDP\v4\Full", "Release", "393295");
+                Assert.Equal(0, box.Run(NewRunName() + " -clientupdate -version 1.10 " + ClientArgs(box)));
+                Assert.True(box.JournalHas(netInstaller + " /passive /norestart"));
+            }
+        }
+
+        [Fact]
         public void ClientUpdateWithVersionEndsAHelperRunningFromTheClientFolderWhileOtherProcessesEnd()
         {
             using (var box = new UpdaterSandbox(ClientInstaller))

@@ -74,9 +74,9 @@ namespace ZendeBex.Utils
                 Logger.WriteToLog("Ошибка при определении установленной версии Net " + e);
                 return false;
             }
-            // 393295 is the lowest Release value that counts as installed here; anything below it
+            // 394254 is the lowest Release value that counts as installed here; anything below it
             // triggers an install.
-            return version >= 393295;
+            return version >= 394254;
         }
 
         /// <summary>
