@@ -123,7 +123,7 @@ public class DensityDetector : CrowdDetector
 	    int borderLineSize = (int)
 		    perspectiveProvider.HeightOnLine(frameBottom, measureOnLineFromBorder, 0);
 	    if (borderLineSize <= 0) return _rectDiVExpo;
-	    var bottomRect = new Rectangle(0, measureOnLineFromBorder, frameHeight, borderLineSize);
+	    var bottomRect = new Rectangle(0, measureOnLineFromBorder, frame.Width, borderLineSize);
 	    var someList = divider.FromRectToInterator(bottomRect);
 	    int bottomLinePixels = someList.Count;
 
@@ -131,7 +131,7 @@ public class DensityDetector : CrowdDetector
 	    int midFrameHeight = (int)
 		    perspectiveProvider.HeightOnLine(frameBottom, midFrame, 0);
 	    if (midFrameHeight <= 0) return _rectDiVExpo;
-	    var midFrameRect = new Rectangle(0, midFrame, frameHeight, midFrameHeight);
+	    var midFrameRect = new Rectangle(0, midFrame, frame.Width, midFrameHeight);
 	    someList = divider.FromRectToInterator(midFrameRect);
 	    int midFramePixels = someList.Count;
 
