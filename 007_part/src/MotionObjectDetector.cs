@@ -109,7 +109,7 @@ public class MotionObjectDetector : CrowdDetector
 		double partPixCount = ob.ObjectPixelsCount * (partSquare / objSquare);
 		double peoplePresence = partPixCount / twoPeopleHeight;
 		double emptyspace = (ob.MaxX - ob.MinX) * (ob.MaxY - ob.MinY);
-		double fullness = partPixCount / emptyspace;
+		double fullness = ob.ObjectPixelsCount / emptyspace;
 		peoplePresence *= FullnessJam(fullness);
 		// A partial overlap still counts as one person; larger values are truncated.
 		return peoplePresence < 1 ? 1 : (int)peoplePresence;

@@ -34,6 +34,18 @@ namespace Backend.Tests.CrowdCounter007
         }
 
         [Fact]
+        public void An_object_across_two_zones_shares_its_people_between_them()
+        {
+            var detector = new MotionObjectDetector();
+            var zones = Zones(new System.Windows.Rect(0, 0, 0.5, 1), new System.Windows.Rect(0.5, 0, 0.5, 1), new System.Windows.Rect(0, 0, 1, 1));
+            var map = Map(new Rectangle(20, 5, 40, 50));
+
+            var counts = detector.CalcResult(Frame(), map, zones, new PerspectiveMapper(null), CrowdCounterMode.FullPixelsInBoxDetect, null);
+
+            Assert.InRange(counts[0] + counts[1], counts[2] - 1, counts[2] + 1);
+        }
+
+        [Fact]
         public void Perspective_makes_far_objects_count_for_more_people()
         {
             var detector = new MotionObjectDetector();
