@@ -262,7 +262,7 @@ internal class ExportArchiveCommandProcessor
         if (exportArchiveFileStream != null)
         {
           string fileName =
-            $"{from.ToString("dd-MM-yyyy_hh:mm:ss")}-{to.ToString("dd-MM-yyyy_hh:mm:ss")}.mp4";
+            $"{from.ToString("dd-MM-yyyy_HH:mm:ss")}-{to.ToString("dd-MM-yyyy_HH:mm:ss")}.mp4";
           SendFile(
             exportArchiveFileStream,
             fileName);
