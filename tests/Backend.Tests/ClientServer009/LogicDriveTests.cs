@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Gardalor;
 using Gardalor.Archiving;
 using Gardalor.ClientServer;
@@ -56,6 +57,23 @@ namespace Backend.Tests.ClientServer009
                 // The server's settings now hold the drive (under another name): its file says it is added already.
                 ServerContext.ServerSettings.archiveDrivesList.Add(new ArchiveDriveSettings { DriveName = "elsewhere", DriveId = added.newDriveId });
                 Assert.Equal(Result.DriveAdditionNotRequired, Check(server, drive, Kind.Add).checkLogicDriveAnswerResult);
+            }
+        }
+
+        [Fact]
+        public void CheckThatFailsOnTheServerStillEnds()
+        {
+            using (var server = new TestServer())
+            {
+                ServerContext.ServerSettings = new ServerSettings();
+                // A file stands where the drive's folder is to be made.
+                Directory.CreateDirectory(_root);
+                File.WriteAllText(Path.Combine(_root, "Archive"), "");
+                var drive = new ArchiveDriveSettings { DriveName = _root, Path = "Archive" };
+
+                var check = Task.Run(() => server.Send(Request(server, drive, Kind.Add, TestServer.SuperUser, TestServer.SuperPassword)));
+
+                Assert.True(check.Wait(30000));
             }
         }
 

@@ -48,6 +48,7 @@ namespace Gardalor.ClientServer
             catch (Exception exc)
             {
                 Logger.LogException(exc, "CheckLogicDriveRequestProcesor WorkFunc");                
+                _finished = true;
             }
         }
 
