@@ -154,7 +154,7 @@ namespace Gardalor.ClientServer
             // 100000 is passed as the maximum fragment count, like MaxObjectsNum in the interval
             // request.
             VideoFragment[] correctFragments = global::ArchiveFragments.GetFragments(request.ChannelId, from, to, 100000, request.ArchiveType);
-            if(!correctFragments.Any())
+            if(correctFragments == null || !correctFragments.Any())
                 return;
             // The rough list is replaced only when the exact lookup returns something.
             videoFragments.Clear();
