@@ -90,6 +90,7 @@ namespace Gardalor.ClientServer
 				_updaterApp = UpdaterApp;
 				if (!WriteUpdateFile(request))
 				{
+					StartWatchdogTask();
 					return;
 				}
 				if ( !request.IsLastPacket )
@@ -103,10 +104,15 @@ namespace Gardalor.ClientServer
 				ExtractZip();
 				if ( !CheckExistance() )
 				{
+					StartWatchdogTask();
 					return;
 				}
 
 				LaunchUpdate();
+				if ( !_isSuccess )
+				{
+					StartWatchdogTask();
+				}
 			}
 			catch (Exception ex)
 			{
