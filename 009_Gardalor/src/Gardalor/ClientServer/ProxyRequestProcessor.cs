@@ -160,6 +160,7 @@ namespace Gardalor.ClientServer
 				else
 				{
 					GetPairedRequestProcessor(ProxyVideoProcessors)?.SwitchSoundOff();
+					channel.FullDetachFrameQueue(_id);
 					lock (RequestProcessorsLocker)
 						ProxySoundProcessors.Remove(_proxyRequest.RequesterId);
 				}
