@@ -50,8 +50,8 @@ namespace Gardalor.ClientServer
                 var ctrlr = global::ServerContext.GetArchiveStatistics();
 
                 List<IArchiveEvent> events;
-                // Stays null when the request names no channels, so only an explicit channel list
-                // is filtered.
+                // Stays null only when a superuser names no channels. Other users must name the
+                // channels, and only those are filtered.
                 List<Guid> allowedChannelIds = null;
 
                 var options = request.Options;
@@ -78,6 +78,11 @@ namespace Gardalor.ClientServer
                     // Enumerated here, so the per-channel authorization checks run once, before
                     // the search.
                     allowedChannelIds.AddRange(correctedChannelIds);
+                }
+                else if (!_authorizator.AuthenticateSuperUser(request.AuthInfo))
+                {
+                    // Without a channel list only a superuser may search every channel.
+                    return;
                 }
 
                 var newOptions = new FindSpecialEventsOptions(allowedChannelIds.ToSelectedItemsStrict(),
