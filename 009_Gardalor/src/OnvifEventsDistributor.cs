@@ -43,6 +43,7 @@ internal partial class OnvifEventDistributor : IDisposable
     private volatile int _channelsChangedTickCount;
     private volatile bool _disposed;
     private readonly ManualResetEvent _subscribersPresentEvent = new ManualResetEvent(false);
+    private readonly object _subscriberLock = new object();
 
     /// <summary>
     /// Starts its own worker thread, which polls the channel queues and raises EventReceived while
@@ -86,22 +87,28 @@ internal partial class OnvifEventDistributor : IDisposable
 
     public void AddSubscriber()
     {
-        // Only the change from zero to one subscriber signals the worker.
-        var count = _subscriberCount == 0;
-        _subscriberCount++;
-        if (count)
+        lock (_subscriberLock)
         {
-            _subscribersPresentEvent.Set();
+            // Only the change from zero to one subscriber signals the worker.
+            var count = _subscriberCount == 0;
+            _subscriberCount++;
+            if (count)
+            {
+                _subscribersPresentEvent.Set();
+            }
         }
     }
 
     public void RemoveSubscriber()
     {
-        _subscriberCount--;
-        // At zero the worker blocks again at its next idle check.
-        if (_subscriberCount == 0)
+        lock (_subscriberLock)
         {
-            _subscribersPresentEvent.Reset();
+            _subscriberCount--;
+            // At zero the worker blocks again at its next idle check.
+            if (_subscriberCount == 0)
+            {
+                _subscribersPresentEvent.Reset();
+            }
         }
     }
 
