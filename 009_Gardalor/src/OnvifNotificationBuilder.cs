@@ -106,7 +106,7 @@ internal class OnvifNotificationBuilder
 			}
 		}
 
-		return value.ToString();
+		return value?.ToString() ?? string.Empty;
 	}
 
 	private NotificationMessageModel GetNotificationMessageModel(CoreEvent coreEvent)
