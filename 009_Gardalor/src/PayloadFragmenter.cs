@@ -17,10 +17,10 @@ internal class PayloadFragmenter
         var currentOffset = 0;
         using (var retval = new ReferencedList<RtpPacket>())
         {
-            // A NAL unit shorter than bytesPerPacket goes whole into one packet. A longer one is
-            // split into FU-A fragments: its header byte is dropped and rebuilt from the two-byte
-            // FU header.
-            if (nu.Length >= bytesPerPacket)
+            // A NAL unit that fits into one fragment's size goes whole into one packet, as a lone
+            // FU-A fragment may not be sent. A longer one is split into FU-A fragments: its header
+            // byte is dropped and rebuilt from the two-byte FU header.
+            if (nu.Length > bytesPerPacket + 1)
             {
                 var nalHeaderByte = nu[currentOffset++];
                 var nri = (byte) (nalHeaderByte & 0xE0);
@@ -46,7 +46,7 @@ internal class PayloadFragmenter
                         else if (currentOffset + bytesPerPacket >= nu.Length)
                         {
                             // The last fragment gets the end bit 0x40. isEndOfFile turns true only
-                            // here and only when sendAll, so earlier fragments never carry it.
+                            // on the last fragment and only when sendAll, so earlier fragments never carry it.
                             rtpPacketPayload[header2++] = fuIndicator;
                             rtpPacketPayload[header2++] = (byte) (0x40 | type);
 

@@ -71,6 +71,20 @@ namespace Backend.Tests.ClientServer009
             Assert.StartsWith("RTSP/1.0 401 Unauthorized", decision.Response.Serialize());
         }
 
+        [Fact]
+        public void NalUnitOfOnePacketsSizeEndsTheFrameWithTheMarker()
+        {
+            ushort sequence = 0;
+            var nal = new byte[1440];
+            nal[0] = 0x65;
+            using (var packets = PayloadFragmenter.FragmentIntoPackets(new BytesMemoryManager(1 << 20, 65536), new ReferencedBytes(nal), ref sequence, 0))
+            {
+                var packet = Assert.Single(packets);
+                Assert.True(packet.Marker);
+                Assert.Equal(nal.Length, packet.Payload.Length);
+            }
+        }
+
         private sealed class FakeSession : IRequestSession
         {
             public FakeSession()
