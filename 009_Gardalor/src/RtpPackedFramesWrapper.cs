@@ -56,7 +56,7 @@ class RtpPackedFramesWrapper : IDisposable, IReferencedData
         if (IsDisposed)
             throw new ObjectDisposedException("Rtsp gfdmfdmlaadl");
 
-        return new RtpPackedFramesWrapper(FrameType, rtpPackets.CreateReferencedListCopy());
+        return new RtpPackedFramesWrapper(FrameType, rtpPackets);
     }
 
     /// <summary>
