@@ -65,6 +65,12 @@ internal class RtspSourceStorage : IDisposable, ICredentialSessionFactory, ILast
                 }
 
                 _isDisposed = true;
+                foreach (RtspSource source in _dictionarySource.Keys.ToList())
+                {
+                    source.SourceChanged -= OnChannelRemoved;
+                    source.Dispose();
+                }
+
                 _dictionarySource.Clear();
             }
         }
