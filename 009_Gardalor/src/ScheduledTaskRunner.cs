@@ -46,7 +46,7 @@ internal class ScheduledTaskRunner : IDisposable
         long nowTicks = DateTime.UtcNow.Ticks;
         TimeSpan remaining = TimeSpan.FromTicks(dueTimeTicks - nowTicks);
         // The fraction is truncated: a due time 20,000,000 ticks ahead gives 2000 ms.
-        return (long) remaining.TotalMilliseconds;
+        return Math.Max(0L, (long) remaining.TotalMilliseconds);
     }
 
     private async void OnTimer(object state)
