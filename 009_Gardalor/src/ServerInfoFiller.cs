@@ -56,7 +56,7 @@ public class ServerInfoFiller
             serverInfo.IsClientAutoUpdateEnabled = ServerContext.ServerSettings.IsClientAutoUpdateEnabled;
         }
 
-        serverInfo.UnavailableConfigSynchronization = _serverStatusService.IsAvailable;
+        serverInfo.UnavailableConfigSynchronization = !_serverStatusService.IsAvailable;
         serverInfo.ServerInitTime = ServerContext.GetServerInitTime();
         serverInfo.ServerState = ServerContext.GetServerState();
         serverInfo.ServerArchiveProblemsDescription = ServerContext.GetServerArchiveProblemsDescription();
