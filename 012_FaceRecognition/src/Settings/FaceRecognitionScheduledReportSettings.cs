@@ -72,6 +72,7 @@ namespace FaceRecognition.Settings
             _showOnlyRecognizedFaces = settings.ShowOnlyRecognizedFaces;
             _groups = new List<FaceGroup>(settings.Groups);
             _reportPeriod = new ReportPeriod(settings.Period.EndTimeUtc, settings.Period.PeriodLength);
+            _scheduledReportType = settings.ScheduledReportType;
         }
 
         #region Equals
@@ -152,7 +153,7 @@ namespace FaceRecognition.Settings
             unchecked
             {
                 int hashCode = ShowOnlyRecognizedFaces.GetHashCode();
-                hashCode = (hashCode * 397) ^ (Groups != null ? Groups.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (Groups != null ? Groups.Aggregate(0, (h, g) => (h * 397) ^ (g != null ? g.Id.GetHashCode() : 0)) : 0);
                 hashCode = (hashCode * 397) ^ (Period != null ? Period.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (int)ScheduledReportType;
                 return hashCode;
