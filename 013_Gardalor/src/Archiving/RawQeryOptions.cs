@@ -114,8 +114,10 @@ namespace Gardalor.Archiving
             // emptied Comparisons list.
             _maxCompareOrder = 0;
             Limit = null;
+            Offset = null;
             Comparisons.Clear();
             OrderByMap.Clear();
+            UpdateMap.Clear();
         }
 
         /// <summary>
