@@ -42,6 +42,7 @@ namespace Gardalor
                 if (_isUsed) return false;
 
                 _data.Fill(filledData);
+                _isUsed = true;
                 return true;
             }
         }
