@@ -137,10 +137,10 @@ namespace Gardalor.RealTimeFrameProviding
 		#endregion
 
 		/// <summary>
-		/// Метод, вызывающийся для десериализации перед OnDeserialized.
+		/// Метод, вызывающийся после десериализации.
 		/// </summary>
 		/// <param name="context">Контекст.</param>
-		[OnDeserializing]
+		[OnDeserialized]
 		void OnDeserializingMethod(StreamingContext context)
 		{
 			// Инициализируем поля, которые могут отсутствовать в сериализованном файле и быть проинциализированы в конструкторе по умолчанию.
