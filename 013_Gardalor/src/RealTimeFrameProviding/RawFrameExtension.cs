@@ -126,10 +126,11 @@ namespace Gardalor.RealTimeFrameProviding
                     return false;
                 }
 
-                // Any independent frame after the first makes the list fail.
+                // An independent frame after the first restarts the chain.
                 if (!frame.IsDependentFrame())
                 {
-                    return false;
+                    prevFrame = frame;
+                    continue;
                 }
 
                 // A dependent frame must name the previous frame's Id; a missing PrevFrameId
