@@ -203,9 +203,9 @@ namespace Gardalor
         /// <param name="cnt"></param>
         public void DelConsumers(int cnt)
         {
-            // Decrements by one whatever cnt is; the buffer is returned only when the count
+            // Decrements by cnt; the buffer is returned only when the count
             // reaches exactly zero.
-            if(Interlocked.Decrement(ref ConsumersCount) == 0)
+            if(Interlocked.Add(ref ConsumersCount, -cnt) == 0)
                 ReleaseData();
         }
         #endregion
