@@ -55,6 +55,17 @@ namespace Backend.Tests.ActivityClient015
         }
 
         [Fact]
+        public void AZoneDrawnAfterEveryZoneWasRemovedGetsTheDefaultInactiveTime()
+        {
+            var viewModel = new ActivityMonitoring.Client.GUI.AnalystSettingsViewModel(new ActivityMonitoringSettings(), Guid.NewGuid());
+            var zone = new GUISDK.ZoneBase();
+
+            viewModel.OnAddNewZoneAction(zone);
+
+            Assert.Equal(ActivityMonitoringSettings.DefaultInactiveTime, viewModel.GetSettings().MonitoringZones.Single(z => z.Id == zone.Id).InactiveTime);
+        }
+
+        [Fact]
         public void ReportOffersTheZonesOfTheAnalystsChannelsAndAsksForTheChosenOnesOverWholeDays()
         {
             var config = new CommonConfig();

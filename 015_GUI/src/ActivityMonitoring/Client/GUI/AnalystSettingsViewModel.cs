@@ -37,9 +37,11 @@ namespace ActivityMonitoring.Client.GUI
 
         public void OnAddNewZoneAction(GUISDK.ZoneBase newZoneBase)
         {
-            // A new zone reuses the last zone's inactivity timeout, so this throws when the list
-            // is empty.
-            TimeSpan ts = _settings.MonitoringZones[_settings.MonitoringZones.Count-1].InactiveTime;
+            // A new zone reuses the last zone's inactivity timeout, or the default settings' one
+            // when the list is empty.
+            TimeSpan ts = _settings.MonitoringZones.Count > 0
+                ? _settings.MonitoringZones[_settings.MonitoringZones.Count-1].InactiveTime
+                : ActivityMonitoringSettings.DefaultInactiveTime;
 
             var newMonitoringZone = new MonitoringZone
             {
