@@ -64,7 +64,7 @@ class ActivityReportExporter
 
             int index = 1;
 
-            int rowCountMax = 0;
+            int rowCountMax = 3;
 
             // Zone number index (from 1) owns columns 2*index-1 and 2*index; zone 3 uses columns 5
             // and 6. Rows 2 and 3 hold name and headers, intervals start at row 4.
@@ -94,8 +94,8 @@ class ActivityReportExporter
                         ws.Cells[rowCount, index * 2].Value = t.End.ToLocalTime();
                     }
                     // rowCountMax tracks the deepest interval row over all zones so the totals sit
-                    // below every column; with no intervals anywhere it stays 0 and totals land in
-                    // rows 1 and 2.
+                    // below every column; with no intervals anywhere it stays at the header row 3
+                    // and totals land in rows 4 and 5.
                     if (rowCount > rowCountMax)
                         rowCountMax = rowCount;
                     rowCount++;

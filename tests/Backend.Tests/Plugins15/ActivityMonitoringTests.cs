@@ -192,6 +192,31 @@ namespace Backend.Tests.Plugins15
         }
 
         [Fact]
+        public void AReportWithoutIntervalsKeepsItsTitleAndZoneNamesAboveTheTotals()
+        {
+            var state = new ActivityReportState { DateTimeFrom = T0, DateTimeTo = T0.AddHours(1) };
+            state.Devices.Add(Guid.NewGuid());
+            state.Zones.Add(new ReportZone { Id = Guid.NewGuid(), Name = "Till" });
+            var data = ActivityReportBuilder.BuildGraphHandler(state, new Archive(), new Context());
+
+            var path = Path.Combine(Path.GetTempPath(), "activity-" + Guid.NewGuid() + ".xlsx");
+            try
+            {
+                new ActivityReportExporter(data).SaveReportToXls(path);
+                using (var package = new ExcelPackage(new FileInfo(path)))
+                {
+                    var sheet = package.Workbook.Worksheets.Single();
+                    Assert.Equal("Till", sheet.Cells[2, 1].Value);
+                    Assert.Equal(Localization.Strings.Plugins.ActivityMonitoring.XLSRepTotal, sheet.Cells[4, 1].Value);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void ReportPagesThroughTheArchiveAThousandEventsAtATime()
         {
             var zoneId = Guid.NewGuid();
