@@ -646,9 +646,9 @@ internal static class ArchiveFileNames
     internal const string HeaderCopyFileName = "copy.hdr";
     internal const string DatabaseExtension = "db3";
     /// <summary>
-    /// Exact journal file name as the constant holds it, spaces included; matching against it is by
+    /// Exact journal file name as the constant holds it; matching against it is by
     /// whole name, so trimming or reformatting the value stops it from matching.
     /// </summary>
-    internal const string JournalFileName = "db3 - journal";
+    internal const string JournalFileName = "db3-journal";
     internal const string ReplicationFolderName = "replication";
 }

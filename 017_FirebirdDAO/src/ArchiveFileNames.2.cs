@@ -7,10 +7,6 @@ internal static class ArchiveFileNames
     internal const string HeaderExtension = "hdr";
     internal const string HeaderCopyExtension = "copy.hdr";
     internal const string DatabaseExtension = "db3";
-    /// <summary>
-    /// The journal extension is spelled with spaces around the dash, and any name match must use
-    /// exactly this form.
-    /// </summary>
-    internal const string JournalExtension = "db3 - journal";
+    internal const string JournalExtension = "db3-journal";
     internal const string ReplicationExtension = "replication";
 }

@@ -12,7 +12,7 @@ internal static class ArchiveFileNames
 
     internal const string DatabaseExtension = "db3";
 
-    internal const string JournalName = "db3 - journal";
+    internal const string JournalName = "db3-journal";
 
     internal const string ReplicationFileName = "replication";
 }

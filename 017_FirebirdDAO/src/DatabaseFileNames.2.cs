@@ -7,10 +7,6 @@ internal static class DatabaseFileNames
     internal const string HeaderFile = "hdr";
     internal const string HeaderCopyFile = "copy.hdr";
     internal const string Db3File = "db3";
-    /// <summary>
-    /// The spaces around the hyphen are part of the name, so matching files on disk depends on them
-    /// staying exactly as written.
-    /// </summary>
-    internal const string Db3JournalFile = "db3 - journal";
+    internal const string Db3JournalFile = "db3-journal";
     internal const string ReplicationFile = "replication";
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Fixed names of the database files and folder. The journal name contains spaces.
+/// Fixed names of the database files and folder.
 /// </summary>
 internal static class DatabaseFileNames
 {
@@ -9,7 +9,7 @@ internal static class DatabaseFileNames
 
 	internal const string DatabaseFileName = "db3";
 
-	internal const string JournalFileName = "db3 - journal";
+	internal const string JournalFileName = "db3-journal";
 
 	internal const string ReplicationFolderName = "replication";
 }

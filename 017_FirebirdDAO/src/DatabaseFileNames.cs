@@ -7,9 +7,6 @@ static class DatabaseFileNames
     internal const string HeaderFileName = "hdr";
     internal const string BackupHeaderFileName = "copy.hdr";
     internal const string DatabaseFileName = "db3";
-    /// <summary>
-    /// The spaces around the dash are part of the name.
-    /// </summary>
-    internal const string JournalFileName = "db3 - journal";
+    internal const string JournalFileName = "db3-journal";
     internal const string ReplicationFolderName = "replication";
 }
