@@ -114,6 +114,7 @@ class FirebirdBackupTask : BackupTaskBase // Класс для работы с �
         if (!result)
         {
             filePart.SetOffline(0);
+            return false;
         }
 
         filePart.SetOnline(0);
