@@ -376,7 +376,7 @@ namespace Recar2.Core
         /// </summary>
         private static double IntersectFactor(Point[] region1, Point[] region2)
         {
-            if (region1.Length == 0 || region2.Length == 0)
+            if (region1 == null || region2 == null || region1.Length == 0 || region2.Length == 0)
             {
                 return 0;
             }
