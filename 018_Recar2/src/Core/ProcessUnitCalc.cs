@@ -112,7 +112,7 @@ namespace Recar2.Core
             }
 
             PlateVariant[] variants = PlateVariant.NoVariants;
-            if (hasMotion && !matrix.IsEmpty)
+            if (hasMotion && matrix?.IsEmpty == false)
             {
                 AdvanceStageTo(ProcessUnitStage.Locate); //зона константная известна
 
