@@ -12,7 +12,7 @@ namespace Recar2.Core
 	{
 		public IList<int> Channels
 		{
-			get { return _list.Keys.ToArray(); }
+			get { lock (_list) { return _list.Keys.ToArray(); } }
 		}
 
 		private readonly IDictionary<int, List<QueueFrameInfo>> _list = new Dictionary<int, List<QueueFrameInfo>>();
@@ -108,10 +108,13 @@ namespace Recar2.Core
 
 		public void Clear(int channelId)
 		{
-			// Runs without the lock, unlike the other members.
-			if (_list.ContainsKey(channelId))
+			// Runs under the lock, like the other members.
+			lock (_list)
 			{
-				_list[channelId].Clear();
+				if (_list.ContainsKey(channelId))
+				{
+					_list[channelId].Clear();
+				}
 			}
 		}
 
