@@ -120,13 +120,13 @@ namespace Recar2.Core
             // Если переподключение началось, то процедура будет выполняться до тех пор, пока соединение не будет полностью отстановлено
             while(Difference > Parameters.UpdateMatrixTimeout)
             {
-                if (UserCancel) break;
+                if (UserCancel || IsDisposed) break;
                 Reconnect();
                 await Task.Delay(Parameters.ReconnectionTimeout).ConfigureAwait(false);
             }
 
             // Соединение не оборвется, если появился в наличии кадр
-            if (VideoChannelContext.VideoSource != null && VideoChannelContext.VideoSource.State != VideoSourceState.Closed && Difference < Parameters.UpdateMatrixTimeout)
+            if (!IsDisposed && VideoChannelContext.VideoSource != null && VideoChannelContext.VideoSource.State != VideoSourceState.Closed && Difference < Parameters.UpdateMatrixTimeout)
             {
                 PublishSignalReceivedEvent();
                 SetVideoChannelLastFrameWathchTimerState(VideoChannelLastFrameWathchTimerState.On);
@@ -138,7 +138,7 @@ namespace Recar2.Core
 
         private void CyclicReconnect(object state)
         {
-            if (!UserCyclicCancel)
+            if (!UserCyclicCancel && !IsDisposed)
             {
                 Log.Info($"{VideoChannelContext.VideoChannelName}: Reconnection began");
                 // Cyclic reconnection restarts the source even while frames are arriving normally.
