@@ -109,7 +109,7 @@ public class BaseClient
         var uncorrectUsers = new List<string>();
         foreach (var user in CommonConfig.Users)
         {
-            if (string.IsNullOrWhiteSpace(user.Name))
+            if (!string.IsNullOrWhiteSpace(user.Name))
             {
                 if (NameValidator.IsIncorrectUserName(user.Name))
                     SendError(NotificationInitiatorType.UserOrGroup, string.Format(Strings.Configurator.GeneralEditor.IncorrectUsername, user.Name));
