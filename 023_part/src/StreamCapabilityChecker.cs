@@ -190,12 +190,12 @@ internal class StreamCapabilityChecker
     }
 
     /// <summary>
-    /// No unknown-type guard here: a type the lookup does not find makes this throw.
+    /// A type the lookup does not find gives the default storage type.
     /// </summary>
     public DeviceStorageType GetStorageType(Guid  devTypeId)
     {
         var devTypeRegInfo = _devTypeLookup.FindDevTypeInfo(devTypeId);
-        return devTypeRegInfo.StorageType;
+        return devTypeRegInfo == null ? default(DeviceStorageType) : devTypeRegInfo.StorageType;
     }
 
     public bool HasCapabilityBit131072(Guid  devTypeId)

@@ -98,5 +98,11 @@ namespace Backend.Tests.Libraries16
             Assert.Equal(string.Empty, capabilities.GetDeviceBrandName(unknown));
             Assert.Empty(capabilities.GetPanoramicModes(unknown));
         }
+
+        [Fact]
+        public void An_unknown_device_type_has_no_storage_type()
+        {
+            Assert.Equal(default(DeviceStorageType), new DeviceCapabilities(Registry()).GetDeviceStorageType(Guid.NewGuid()));
+        }
     }
 }
