@@ -52,15 +52,14 @@ public class TrajectoryBuilder : ITrajectoryProvider
         get { return smoothed; }
         set
         {
-            // A change of mode only rebuilds the path. Parts already built keep the interpolator
-            // they were created with.
+            // A change of mode rebuilds the parts and the path with the new interpolator.
             if (value != this.smoothed)
             {
                 this.smoothed = value;
                 this.interpolator = this.CreateInterpolator();
                 if (this.samples != null)
                 {
-                    this.BuildPath();
+                    this.Rebuild();
                 }
             }
         }
@@ -371,8 +370,7 @@ public class TrajectoryBuilder : ITrajectoryProvider
     private void BuildPath()
     {
         this.path = new TrajectoryPath();
-        // Parts must be built first. It throws if Smoothed is set after samples exist but parts
-        // are still null.
+        // Parts must be built first.
         if (this.parts.Parts.Count == 0)
         {
             return;
