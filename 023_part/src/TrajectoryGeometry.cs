@@ -43,7 +43,8 @@ internal static class TrajectoryGeometry
         System.Windows.Point corner;
         if (from.X - to.X > 0.0d)
         {
-            // Equal X or equal Y makes one leg zero, so the ratio becomes infinite or NaN.
+            // Equal X or equal Y makes one leg zero, so the ratio becomes infinite or NaN; the
+            // corner time is then the end of the span.
             ratio = dx / dy;
             corner = new System.Windows.Point(to.X, from.Y);
         }
@@ -55,7 +56,7 @@ internal static class TrajectoryGeometry
         return new TrajectoryPoint()
         {
             Position = corner,
-            Time = startTime + System.TimeSpan.FromMilliseconds((int)(ratio * (endTime - startTime).TotalMilliseconds / (ratio + 1.0d)))
+            Time = startTime + System.TimeSpan.FromMilliseconds((int)(double.IsInfinity(ratio) || double.IsNaN(ratio) ? (endTime - startTime).TotalMilliseconds : ratio * (endTime - startTime).TotalMilliseconds / (ratio + 1.0d)))
         };
     }
 
