@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 using FaceRecognition.Common;
@@ -35,7 +36,12 @@ internal class FaceRecognitionService : IFaceRecognitionService, IDisposable
 	/// Счётчик для изменяющихся параметров (минимальный и максимальный размер лица), добавляемый к имени конфигурационного файла.
 	/// Необходим для предотвращения блокировки файлов в процессе записи.
 	/// </summary>
-	private int _configCounter;
+	private static int _configCounter;
+
+	/// <summary>
+	/// Признак того, что экземпляр захватил общий сервис
+	/// </summary>
+	private bool _acquired;
 
 	/// <summary>
 	/// Признак доступности модуля
@@ -117,6 +123,7 @@ internal class FaceRecognitionService : IFaceRecognitionService, IDisposable
 		// Every instance acquires the shared service here and releases it in Dispose, so the two
 		// calls must stay paired.
 		_service.Acquire();
+		_acquired = true;
 
 		var directory = new DirectoryInfo(_configDirectory);
 		// Removes every file whose name starts with the prefix, including ones written earlier
@@ -146,7 +153,11 @@ internal class FaceRecognitionService : IFaceRecognitionService, IDisposable
 	/// </summary>
 	public void Dispose()
 	{
-		_service?.Release();
+		if (_acquired)
+		{
+			_acquired = false;
+			_service?.Release();
+		}
 	}
 
 	/// <summary>
@@ -167,7 +178,7 @@ internal class FaceRecognitionService : IFaceRecognitionService, IDisposable
 		{
 			// Each call gets a new file name, so a file that is already written and in use is
 			// never rewritten.
-			_configCounter++;
+			var configNumber = Interlocked.Increment(ref _configCounter);
 			var doc = XDocument.Load(defaultConfig);
 
 			var minsize = doc.Root.Element("min_size");
@@ -186,7 +197,7 @@ internal class FaceRecognitionService : IFaceRecognitionService, IDisposable
 				maxsize.Value = ((int) (_settings.ChannelSettings.MaxFaceSize * Math.Max(_frameWidth, _frameHeight))).ToString();
 			}
 
-			var fileName = string.Format("{0}{1}.xml", _configPrefix, _configCounter);
+			var fileName = string.Format("{0}{1}.xml", _configPrefix, configNumber);
 			// UTF8Encoding(false) writes the file without a byte order mark.
 			using (var xmlTextWriter = new XmlTextWriter(Path.Combine(_configDirectory, fileName), new UTF8Encoding(false)))
 			{
