@@ -203,13 +203,37 @@ internal class AutoVprsExportRequestProcessor : HttpRequestProcessorBase
 	{
 		return $"{(b ? "[\r\n" : ",\r\n\r\n")}{{\r\n" +
 			$"\t\"TimeUtc\" : \"{a.TimeUtc.ToString(ExportTimeFormats.NormalDateTimeFormat)}\",\r\n" +
-			$"\t\"Numberplate\" : \"{a.PlateText}\",\r\n" +
-			$"\t\"LastName\" : \"{a.LastName}\",\r\n" +
-			$"\t\"FirstName\" : \"{a.FirstName}\",\r\n" +
-			$"\t\"PatronymicName\" : \"{a.Patronymic}\",\r\n" +
-			$"\t\"Group\" : \"{a.Groups}\",\r\n" +
-			$"\t\"Direction\" : \"{a.Direction}\"\r\n" +
+			$"\t\"Numberplate\" : \"{EscapeJson(a.PlateText)}\",\r\n" +
+			$"\t\"LastName\" : \"{EscapeJson(a.LastName)}\",\r\n" +
+			$"\t\"FirstName\" : \"{EscapeJson(a.FirstName)}\",\r\n" +
+			$"\t\"PatronymicName\" : \"{EscapeJson(a.Patronymic)}\",\r\n" +
+			$"\t\"Group\" : \"{EscapeJson(a.Groups)}\",\r\n" +
+			$"\t\"Direction\" : \"{EscapeJson(a.Direction)}\"\r\n" +
 			"}";
+	}
+
+	private static string EscapeJson(object value)
+	{
+		var s = Convert.ToString(value) ?? string.Empty;
+		var sb = new StringBuilder(s.Length);
+		foreach (var ch in s)
+		{
+			switch (ch)
+			{
+				case '"': sb.Append("\\\""); break;
+				case '\\': sb.Append("\\\\"); break;
+				case '\n': sb.Append("\\n"); break;
+				case '\r': sb.Append("\\r"); break;
+				case '\t': sb.Append("\\t"); break;
+				default:
+					if (ch < ' ')
+						sb.Append("\\u").Append(((int)ch).ToString("x4", CultureInfo.InvariantCulture));
+					else
+						sb.Append(ch);
+					break;
+			}
+		}
+		return sb.ToString();
 	}
 
 	private static string FormatClosing()
