@@ -468,7 +468,7 @@ internal static class ConfigExtensions
         }
 
         // удаляем объекты, к которым не привязано ни одного канала
-        foreach (var objId in config.SecObjects.Where((secObj) => { return (secObj.ChannelsCount == 0); }).Select((secObj) => { return secObj.Id; }).ToList())
+        foreach (var objId in config.SecObjects.Where((secObj) => { return (secObj.ChannelsCount == 0 && secObj.Id != config.RootSecObject.Id); }).Select((secObj) => { return secObj.Id; }).ToList())
         {
             config.RemoveSecObject(objId);
         }
@@ -498,8 +498,11 @@ internal static class ConfigExtensions
                         commonConfig.GetPlanById(child).Parent = plan.Parent;
 
                         Plan parentPlan = commonConfig.GetPlanById(plan.Parent);
-                        parentPlan.Children.Add(child);
-                        parentPlan.Children.Remove(plan.Id);
+                        if (parentPlan != null)
+                        {
+                            parentPlan.Children.Add(child);
+                            parentPlan.Children.Remove(plan.Id);
+                        }
                     }
                 }
             }

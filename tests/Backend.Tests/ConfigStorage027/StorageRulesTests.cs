@@ -65,6 +65,31 @@ namespace Backend.Tests.ConfigStorage027
         }
 
         [Fact]
+        public void TheChildOfAForbiddenTopPlanIsLeftAtTheTopOfTheUsersConfiguration()
+        {
+            var writer = _server.Services.Resolve<cs027::IConfigWriter>();
+            var top = new Plan("Top");
+            var floor = new Plan("Floor") { Parent = top.Id };
+            top.Children.Add(floor.Id);
+            var config = ConfigStorageServer.StoredConfig();
+            config.Plans = new System.Collections.Generic.List<Plan> { top, floor };
+            config.GetGroupById(ConfigStorageServer.OperatorGroupId).ForbiddenPlans.Add(top.Id);
+            writer.SaveConfig(config);
+            try
+            {
+                var cut = _server.Services.Resolve<cs027::IConfigSession>().TryGetConfigForUser(AuthInfo.CreateFromStrings("operator", MD5Helper.MD5HashWithCheckEmpty("secret")), string.Empty, true);
+                Assert.Equal(Guid.Empty, Assert.Single(cut.Plans).Parent);
+            }
+            finally
+            {
+                config = ConfigStorageServer.StoredConfig();
+                config.Plans.Clear();
+                config.GetGroupById(ConfigStorageServer.OperatorGroupId).ForbiddenPlans.Remove(top.Id);
+                writer.SaveConfig(config);
+            }
+        }
+
+        [Fact]
         public void ASavedConfigurationIsReportedToTheMonitoringCloudThatItNames()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
