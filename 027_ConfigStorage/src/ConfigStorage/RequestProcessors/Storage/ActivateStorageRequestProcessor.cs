@@ -39,6 +39,7 @@ namespace ConfigStorage.RequestProcessors.Storage
 	            catch (System.Exception Exc)
 	            {
 		            Log.LogException(Exc, "Не смогли считать конфигурацию, необходимую для проверки прав на выставление статуса хранилища.");
+		            throw;
 	            }
 
                 if (publicData != null 
