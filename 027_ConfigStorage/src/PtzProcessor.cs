@@ -220,9 +220,9 @@ internal class PtzRequestProcessor : PtzProcessorBase
 		PtzCommand command = new GetCapabilitiesPtzCommand();
 		_rtChannel.ExecCommand(command);
 
-		// The cast is safe only because WaitChannelEvent returns null or an event of the requested
-		// type; on timeout it returns the last unmatched event, which would make this cast throw.
-		var caps = (PtzCapabilitiesEvent) WaitChannelEvent(command.GetExpectedEventType());
+		// WaitChannelEvent returns the requested event or null, but on timeout the last unmatched
+		// event, which this cast turns into null (reported as a timeout).
+		var caps = WaitChannelEvent(command.GetExpectedEventType()) as PtzCapabilitiesEvent;
 
 		return caps?.Capabilities;
 	}
