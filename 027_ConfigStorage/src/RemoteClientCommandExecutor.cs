@@ -145,14 +145,13 @@ class RemoteClientCommandExecutor {
 
 	object ExecuteOnParentServer(CommandProcessor commandProcessor, AuthInfo authInfo) {
 		try {
-			// Any failure is reported and null is returned, so the caller cannot tell a failure
-			// from a null result.
+			// Any failure is reported and then passed on to the caller.
 			return RequestDispatcher._0JkZAmXc4vUMF9uycX0R5lgsOFi(new RedirectClientSideProcessorRequest(_serverProvidingService._DdXDD8dsiaGNBqKslwBzJq3VdcF._2XLXGX8AzkfdFD94hauG58Eu4YX().StorageUrl, authInfo, commandProcessor));
 		}
 		catch (Exception e) {
 			ErrorReporter._sPiDpgIsFUlzZiC2gjuxYtdBIsF(e, "fdkgkgfm,dgfldgffdg");
+			throw;
 		}
-		return null;
 	}
 
 	#endregion
