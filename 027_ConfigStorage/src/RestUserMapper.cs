@@ -31,7 +31,13 @@ internal class RestUserMapper
 
     public void ModifyConfig(CommonConfig config, RestUser restUser)
     {
+        if (restUser.UserType == RestUserType.ActiveDirectory)
+        {
+            throw new RestParsingException(string.Format("value of {0} ({1}) is incorrect, because it is impossible to add/modify Active Directory user using REST API.", "UserType", restUser.UserType));
+        }
+
         var user = config.GetUserById(restUser.Id);
+        var isNew = user == null;
         if (user == null)
         {
             var group = config.GetGroupById(restUser.GroupId);
@@ -40,7 +46,6 @@ internal class RestUserMapper
                 throw new RestParsingException(string.Format("value of {0} ({1}) is not found in config", "GroupId", restUser.GroupId));
             }
             user = new User { Group = group };
-            config.AddUser(user);
         }
         else if (restUser.GroupId != System.Guid.Empty)
         {
@@ -69,16 +74,15 @@ internal class RestUserMapper
         {
             throw new RestParsingException(string.Format("value of {0} is required", "Login"));
         }
+        if (isNew)
+        {
+            config.AddUser(user);
+        }
 
         if (restUser.NewPassword != null)
         {
             var newPasswordHash = MD5Helper.MD5HashWithCheckEmpty(restUser.NewPassword.Trim());
             user.PassHash = newPasswordHash;
-        }
-
-        if (restUser.UserType == RestUserType.ActiveDirectory)
-        {
-            throw new RestParsingException(string.Format("value of {0} ({1}) is incorrect, because it is impossible to add/modify Active Directory user using REST API.", "UserType", restUser.UserType));
         }
 
         if (restUser.Comment != null)
