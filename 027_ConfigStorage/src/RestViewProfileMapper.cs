@@ -63,6 +63,7 @@ internal class RestViewProfileMapper
             var position = restViewProfile.ChannelsPositions.FirstOrDefault(item => item.ChannelId == bindings.Key);
             if (position == null)
             {
+                bindings.Value.MapRemoveSecMap(map);
                 continue;
             }
 
