@@ -109,9 +109,19 @@ internal class SecObjectMapper
         // it twice to the same parent.
         if (newParentSecObject.childObjects.All(o => o.Id != secObject.Id))
         {
+            if (ContainsSecObject(secObject, newParentSecObject.Id))
+            {
+                throw new RestParsingException($"value of {nameof(restSecObject.ParentId)} is incorrect, because object cannot be moved under itself or its descendant");
+            }
+
             config.ChannelsConfig.GetParentSecObject(secObject.Id).childObjects.Remove(secObject);
             newParentSecObject.childObjects.Add(secObject);
         }
+    }
+
+    private static bool ContainsSecObject(SecObject secObject, Guid id)
+    {
+        return secObject.Id == id || secObject.childObjects.Any(o => ContainsSecObject(o, id));
     }
 
     private void ChangeChildSecChannels(CommonConfig config, SecObject secObject, RestSecObject restSecObject)
@@ -154,6 +164,11 @@ internal class SecObjectMapper
             if (childSecObject.Id == config.ChannelsConfig.RootSecObject.Id)
             {
                 throw new RestParsingException($"value of {nameof(RestSecObject.ChildObjects)} is incorrect, because impossible to modify root object");
+            }
+
+            if (ContainsSecObject(childSecObject, secObject.Id))
+            {
+                throw new RestParsingException($"value of {nameof(RestSecObject.ChildObjects)} is incorrect, because object cannot be moved under itself or its descendant");
             }
 
             config.ChannelsConfig.GetParentSecObject(childSecObject.Id).childObjects.Remove(childSecObject);

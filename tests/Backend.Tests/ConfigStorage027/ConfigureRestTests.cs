@@ -84,6 +84,18 @@ namespace Backend.Tests.ConfigStorage027
         }
 
         [Fact]
+        public void AnObjectIsNotMovedUnderItsOwnChild()
+        {
+            var site = (Guid)_server.Send("POST", "/configure/secobjects", "admin", new[] { new { Name = "Site" } }).Json["CreatedObjectsIds"][0];
+            var floor = (Guid)_server.Send("POST", "/configure/secobjects", "admin", new[] { new { Name = "Floor", ParentId = site } }).Json["CreatedObjectsIds"][0];
+
+            Assert.Equal(400, _server.Send("PUT", "/configure/secobjects", "admin", new[] { new { Id = site, ParentId = floor } }).Status);
+            var stored = ConfigStorageServer.StoredConfig().ChannelsConfig;
+            Assert.Equal(stored.RootSecObject.Id, stored.GetParentSecObject(site).Id);
+            Assert.Equal(200, _server.Send("DELETE", "/configure/secobjects/" + site, "admin").Status);
+        }
+
+        [Fact]
         public void MalformedOrUnknownIdsAndUnknownResourcesAreNotFound()
         {
             Assert.Equal(404, _server.Send("GET", "/configure/channels/not-a-guid", "admin").Status);
