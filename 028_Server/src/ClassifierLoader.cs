@@ -113,8 +113,7 @@ internal sealed class ClassifierLoader : IClassifierSource
             // part file throws here because it is outside the try.
             using (var fs_enc_stream = new FileStream(file_enc.FullName.Substring(0, file_enc.FullName.Length - file_enc.Extension.Length - 1) + i + file_enc.Extension, FileMode.Open, FileAccess.Read))
             {
-                // A part that fails to decrypt is logged and skipped, so the stage bytes can come
-                // out shorter without any error reaching the caller.
+                // A part that fails to decrypt is logged and the error is rethrown to the caller.
                 try
                 {
                     var b = StreamDecryptor.Decrypt(fs_enc_stream);
@@ -123,6 +122,7 @@ internal sealed class ClassifierLoader : IClassifierSource
                 catch (Exception ex)
                 {
                     AppLogger.GetLogger()?.LogException(ex, "hgfeqkjpvmekv9301ml");
+                    throw;
                 }
             }
         }
