@@ -97,6 +97,7 @@ internal sealed class DetectionPipeline : IDisposable
             {
                 // The first rejection stops the cascade, so WeakClassifiers holds the rejecting
                 // stage as the last entry.
+                resultCode = 0;
                 break;
             }
             resultCode = 1;

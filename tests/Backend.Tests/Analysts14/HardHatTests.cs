@@ -12,6 +12,7 @@ using HardHatDetection.Common;
 using HardHatDetection.Common.Events;
 using Xunit;
 using ClassifierModel = HardHat::ClassifierModel;
+using DetectionPipeline = HardHat::DetectionPipeline;
 using DetectionRegion = HardHat::DetectionRegion;
 using DetectionSample = HardHat::DetectionSample;
 using DetectivalneNixer = HardHat::DetectivalneNixer;
@@ -45,7 +46,7 @@ namespace Backend.Tests.Analysts14
             }
 
             /// <summary>Outputs: the constant box values, then scale * (mean of R + G - 2B over the top rows - 0.9).</summary>
-            private static byte[] Yellowness(int size, int rows, float scale, float[] box)
+            internal static byte[] Yellowness(int size, int rows, float scale, float[] box)
             {
                 int inputs = size * size * 3, outputs = box.Length + 1;
                 var stream = new MemoryStream();
@@ -115,6 +116,21 @@ namespace Backend.Tests.Analysts14
                 Assert.Equal(DetectionResultType.HumanWithoutHardHat, without.ResultType);
                 // Motion of a height outside the settings' range (here a fifth of the minimum) is not searched.
                 Assert.Empty(detector.DetectHardHats(Person(false, 2), Frames.Motion(64, 48, new Rectangle(28, 15, 8, 2))));
+            }
+        }
+
+        [Fact]
+        public void A_later_stage_that_rejects_makes_the_cascade_reject()
+        {
+            var parameters = new StageParameters(0.5, 0.5, new Size(2, 2), false);
+            using (var pipeline = new DetectionPipeline())
+            {
+                // On a yellow image the first stage scores 11 (accepts) and the second -11 (rejects).
+                pipeline.Configure(new[] { new ClassifierModel(parameters, new[] { Models.Yellowness(2, 2, 10, new float[0]) }, "a"),
+                    new ClassifierModel(parameters, new[] { Models.Yellowness(2, 2, -10, new float[0]) }, "b") });
+                var level = pipeline.Evaluate(Frames.Make(2, 2, (x, y) => ((byte)0, (byte)255, (byte)255)));
+                Assert.Equal(2, level.WeakClassifiers.Count);
+                Assert.Equal(0, level.Scale);
             }
         }
 
