@@ -197,11 +197,10 @@ namespace PlateRecognition.Client.CarDatabase
                 message = string.Format(CarCatalog.SureRemoveCatalogAll, SelectedCarGroupList.Count);
             }
             if (!GUISDK.Controls.McMessageBox.ConfirmDlg(AncestorHelper.FindActiveWindow(), message)) return;
-            // Loops while the selection is not empty; each deletion must shrink
-            // SelectedCarGroupList through selection changes, or this loop does not end.
-            while (SelectedCarGroupList.Count > 0)
+            // Deletes each group from a snapshot of the selection taken before the first removal.
+            foreach (var groupId in SelectedCarGroupList.Select(g => g.Id).ToList())
             {
-                await DeleteGroupAsync(SelectedCarGroup.Id);
+                await DeleteGroupAsync(groupId);
             }
         }
 
