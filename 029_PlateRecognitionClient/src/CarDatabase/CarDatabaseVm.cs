@@ -492,13 +492,14 @@ namespace PlateRecognition.Client.CarDatabase
       IsLoadingData = true;
       try
       {
-        // Loop ends only when the grid's selection list shrinks as removed items leave
-        // _allRecords.
+        // Each deleted item is taken out of _allRecords and the selection list, so the loop ends.
         while (SelectedRecordList.Count > 0)
         {
-          CarRecord carRecord = SelectedRecordList.First().GetRecord();
+          CarDatabaseRecordVm recordVm = SelectedRecordList.First();
+          CarRecord carRecord = recordVm.GetRecord();
           await _carDatabaseRemoteProvider.RemoveRecordAsync(carRecord);
-          _allRecords.Remove(SelectedRecord);
+          _allRecords.Remove(recordVm);
+          SelectedRecordList.Remove(recordVm);
         }
 
         CarDatabaseModified?.Invoke();
@@ -583,10 +584,15 @@ namespace PlateRecognition.Client.CarDatabase
       catch (Exception e)
       {
         PlateRecognitionCommon.Logger.LogException(e, nameof(SaveRecordAsync));
-        // A failed update is only logged; the edited values stay in the grid.
+        // A failed save is reported; an update reverts the grid row to its saved values.
+        ShowInfo?.Invoke(e.Message);
         if (_isNewRecord)
         {
           _allRecords.Remove(SelectedRecord);
+        }
+        else if (_lastSelectedItem != null)
+        {
+          SelectedRecord.FillItemFromAnother(_lastSelectedItem);
         }
       }
       finally
