@@ -32,41 +32,49 @@ namespace PlateRecognition.Client.Common
         {
             base.OnPreviewTextInput(e);
 
-            // Convert.ToChar throws unless the composed text is exactly one character.
-            var c = Convert.ToChar(e.Text);
-            switch (Type)
+            if (Type == FilteredTextBoxType.Any)
             {
-                case FilteredTextBoxType.Digits:
-                    if (!char.IsDigit(c))
-                    {
-                        e.Handled = true;
-                    }
-                    break;
-                case FilteredTextBoxType.Letters:
-                    if (!char.IsLetter(c))
-                    {
-                        e.Handled = true;
-                    }
-                    break;
-                case FilteredTextBoxType.Punctuation:
-                    if (!char.IsPunctuation(c))
-                    {
-                        e.Handled = true;
-                    }
-                    break;
-                case FilteredTextBoxType.Symbol:
-                    if (!char.IsSymbol(c))
-                    {
-                        e.Handled = true;
-                    }
-                    break;
-                case FilteredTextBoxType.Text:
-                    // Text allows letters, digits, whitespace and the hyphen.
-                    if (!char.IsDigit(c) && !char.IsLetter(c) && !char.IsWhiteSpace(c) && c != '-')
-                    {
-                        e.Handled = true;
-                    }
-                    break;
+                return;
+            }
+
+            // Text composed of several characters (IME input, surrogate pairs) is checked one
+            // character at a time.
+            foreach (var c in e.Text)
+            {
+                switch (Type)
+                {
+                    case FilteredTextBoxType.Digits:
+                        if (!char.IsDigit(c))
+                        {
+                            e.Handled = true;
+                        }
+                        break;
+                    case FilteredTextBoxType.Letters:
+                        if (!char.IsLetter(c))
+                        {
+                            e.Handled = true;
+                        }
+                        break;
+                    case FilteredTextBoxType.Punctuation:
+                        if (!char.IsPunctuation(c))
+                        {
+                            e.Handled = true;
+                        }
+                        break;
+                    case FilteredTextBoxType.Symbol:
+                        if (!char.IsSymbol(c))
+                        {
+                            e.Handled = true;
+                        }
+                        break;
+                    case FilteredTextBoxType.Text:
+                        // Text allows letters, digits, whitespace and the hyphen.
+                        if (!char.IsDigit(c) && !char.IsLetter(c) && !char.IsWhiteSpace(c) && c != '-')
+                        {
+                            e.Handled = true;
+                        }
+                        break;
+                }
             }
         }
     }
