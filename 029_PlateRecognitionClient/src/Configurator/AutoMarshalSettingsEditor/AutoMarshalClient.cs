@@ -30,9 +30,9 @@ namespace PlateRecognition.Client.Configurator.AutoMarshalSettingsEditor
         {
             var dataContext = new SettingsEditorDataContext();
 
-            // A channel object of another type becomes null here and replaces the default the data
-            // context created.
-            dataContext.ChannelSettings = settings.channelSpecificSettings as ChannelSettings;
+            // With no channel settings, or a channel object of another type, the data context keeps
+            // the default it created.
+            dataContext.ChannelSettings = settings.channelSpecificSettings as ChannelSettings ?? dataContext.ChannelSettings;
 
             // With no general settings, the data context keeps the default it created. A general
             // object of another type is replaced by a new default.
