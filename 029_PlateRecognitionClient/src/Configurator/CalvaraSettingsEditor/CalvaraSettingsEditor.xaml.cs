@@ -385,7 +385,7 @@ namespace PlateRecognition.Client.Configurator.CalvaraSettingsEditor
                 }
             }
             // Templates is null when no country is selected.
-            return Templates.FirstOrDefault();
+            return Templates?.FirstOrDefault();
         }
         
         private void FrameSavingSettingsButtonClicked(object sender, RoutedEventArgs e)
