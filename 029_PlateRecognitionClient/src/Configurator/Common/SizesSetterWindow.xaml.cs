@@ -143,7 +143,7 @@ namespace PlateRecognition.Client.Configurator.Common
                 TextBlockNoConnection.Visibility = Visibility.Collapsed;
             }
 
-            _wBmp.WritePixels(new Int32Rect(0, 0, width, height), pixels, stride, 0);
+            _wBmp.WritePixels(new Int32Rect(0, 0, width, height), pixels, stride, offset);
         }
 
         private void BtSubmitClick(object sender, RoutedEventArgs e)
