@@ -134,21 +134,28 @@ namespace PlateRecognition.Client.ImportExport
                 var strToExport =
                 $"{licencePlateNumber};" +
                 $"{plateNumberType};" +
-                $"{carCatalogRecord.CarOwnerSecondName};" +
-                $"{carCatalogRecord.CarOwnerFirstName};" +
-                $"{carCatalogRecord.CarOwnerThirdName};" +
+                $"{CsvField(carCatalogRecord.CarOwnerSecondName)};" +
+                $"{CsvField(carCatalogRecord.CarOwnerFirstName)};" +
+                $"{CsvField(carCatalogRecord.CarOwnerThirdName)};" +
                 $"{regionCode};" +
                 $"{propertyFormType};" +
                 $"{propertyKind};" +
-                $"{carCatalogRecord.AdditionalInfo};" +
-                $"{carCatalogRecord.CarModel};" +
-                $"{carCatalogRecord.CarColor};" +
+                $"{CsvField(carCatalogRecord.AdditionalInfo)};" +
+                $"{CsvField(carCatalogRecord.CarModel)};" +
+                $"{CsvField(carCatalogRecord.CarColor)};" +
                 $"{groupsName};";
 
                 sb.AppendLine(strToExport);
             }
 
             return sb.ToString();
+        }
+
+        // Separators and line breaks inside a value are replaced by spaces so that every record
+        // stays on one line with the same number of fields.
+        private static string CsvField(object value)
+        {
+            return value?.ToString()?.Replace(';', ' ').Replace('\r', ' ').Replace('\n', ' ');
         }
     }
 }

@@ -1,12 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using Backend.Tests.MainServer041;
 using Backend.Tests.PlateRecognition048;
 using Gardalor.Config;
 using Gardalor.Util;
 using PlateRecognition.Client;
 using PlateRecognition.Client.Common;
+using PlateRecognition.Client.ImportExport;
 using PlateRecognition.Common;
 using PlateRecognition.Common.Settings.AutoMarshal;
 using Xunit;
@@ -96,6 +100,49 @@ namespace Backend.Tests.PlatePlugins
                     Assert.IsType<CarCommandProcessingException>(again.InnerException);
                 }
             }
+        }
+
+        /// <summary>A car database in memory, as the client's window reaches it.</summary>
+        private sealed class Cars : ICarDatabaseRemoteProvider
+        {
+            public readonly List<CarRecord> Records = new List<CarRecord>();
+            public readonly List<CarGroup> Groups = new List<CarGroup>();
+            public Task<List<CarRecord>> GetRecordsAsync() { return Task.FromResult(Records.ToList()); }
+            public Task AddRecordAsync(CarRecord carRecord) { Records.Add(carRecord); return Task.CompletedTask; }
+            public Task RemoveRecordAsync(CarRecord carRecord) { throw new NotSupportedException(); }
+            public Task UpdateRecordAsync(CarRecord carRecord) { throw new NotSupportedException(); }
+            public Task<List<CarGroup>> GetGroupsAsync() { return Task.FromResult(Groups.ToList()); }
+            public Task AddGroupAsync(CarGroup carGroup) { Groups.Add(carGroup); return Task.CompletedTask; }
+            public Task RemoveGroupAsync(CarGroup carGroup) { throw new NotSupportedException(); }
+            public Task UpdateGroupAsync(CarGroup carGroup) { throw new NotSupportedException(); }
+        }
+
+        [Fact]
+        public void A_car_database_exported_to_a_file_is_imported_back_from_it()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "cars-" + Guid.NewGuid() + ".csv");
+            var fileName = typeof(CarDatabaseExporter).GetField("_fullPathFileName", BindingFlags.NonPublic | BindingFlags.Instance);
+            var source = new Cars();
+            source.Records.Add(new CarRecord { LicensePlateNumber = "A123BC77", CarModel = "Lada", CarColor = "Red", AdditionalInfo = "Gate 2;\r\nnight" });
+            var target = new Cars();
+            try
+            {
+                var exporter = new CarDatabaseExporter(source);
+                fileName.SetValue(exporter, path);
+                Assert.True(exporter.ExportAsync().Result);
+                // The file as an editor leaves it, with a blank last line.
+                File.AppendAllText(path, Environment.NewLine);
+                var importer = new CarDatabaseImporter(target);
+                typeof(CarDatabaseImporter).GetField("_fullPathFileName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(importer, path);
+                Assert.True(importer.ImportAsync().Result);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+
+            var record = Assert.Single(target.Records);
+            Assert.Equal(new[] { "A123BC77", "Lada", "Red", "Gate 2   night" }, new[] { record.LicensePlateNumber, record.CarModel, record.CarColor, record.AdditionalInfo });
         }
 
         /// <summary>The Calvara SDK installed, its plug-in in the server's folder and its analyst on a channel.</summary>
