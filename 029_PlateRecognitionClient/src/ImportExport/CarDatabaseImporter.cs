@@ -118,8 +118,8 @@ namespace PlateRecognition.Client.ImportExport
         }
 
         /// <summary>
-        /// Returns the groups that are not yet in the catalogue, plus one record per line. Reading
-        /// stops at the first line with too few fields.
+        /// Returns the groups that are not yet in the catalogue, plus one record per line. Lines
+        /// with too few fields are skipped.
         /// </summary>
         private RecordsGroupsSnapshot ReadRecordsFromCsvFile(List<CarGroup> allCarCatalogGroups)
         {
@@ -138,13 +138,12 @@ namespace PlateRecognition.Client.ImportExport
                 {
                     var strArray = str.Split(';');
 
-                    // A short line, including a blank line (one field), discards every record read
-                    // so far and ends the loop. Groups collected from earlier lines are still
-                    // returned and get added, and the import then reports 0 records.
+                    // A short line, including a blank line (one field), is skipped and reading
+                    // goes on with the next line.
                     if (strArray.Length < 12)
                     {
-                        outCollection.Clear();
-                        break;
+                        str = sr.ReadLine();
+                        continue;
                     }
 
                     // Field 1 (plate type) is skipped.
