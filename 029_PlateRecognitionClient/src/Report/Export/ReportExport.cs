@@ -97,6 +97,8 @@ namespace PlateRecognition.Client.Report.Export
             catch (Exception ex)
             {
                 PlateRecognitionCommon.Logger.LogException(ex, "Car->ExportAsync");
+                if (!cancellationToken.IsCancellationRequested)
+                    MessageBox.Show(ExportControlMain.ErrorMsg);
             }
         }
         private void OnNewResultItem(AutoVPRSExportResult autoVprsExportResult)
