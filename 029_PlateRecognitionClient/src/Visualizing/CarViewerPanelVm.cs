@@ -562,7 +562,16 @@ namespace PlateRecognition.Client.Visualizing
 
         private async void OnCarDatabaseModified()
         {
-            var carRecords = await _carContext.RemoteProvider.GetRecordsAsync();
+            List<CarRecord> carRecords;
+            try
+            {
+                carRecords = await _carContext.RemoteProvider.GetRecordsAsync();
+            }
+            catch (Exception exc)
+            {
+                PlateRecognitionCommon.Logger.LogException(exc, "Error happends while trying load records");
+                return;
+            }
 
             foreach (var carReportRecordVm in Items)
             {
