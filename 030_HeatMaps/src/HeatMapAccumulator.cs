@@ -291,7 +291,7 @@ public class HeatMapAccumulator
 		var tempByteArray = new byte[width*height];
 		// Scales counts so the busiest pixel maps to 255; e.g. max 50 gives coef 5.1 and a count
 		// of 10 becomes 51.
-		var coef = 255.0/max;
+		var coef = 255.0/Math.Max(max, 1);
 
 		for (var i = 0; i < height; i++)
 		{

@@ -96,6 +96,12 @@ namespace Backend.Tests.HeatMaps030
             Assert.Equal(255, dump.Field[5]);
             Assert.False(accumulator.ReadyForDbDump(time.AddMinutes(4)));
             Assert.True(accumulator.ReadyForDbDump(time.AddMinutes(6)));
+
+            // A period without motion: the counts are scaled as if the busiest pixel had one hit.
+            Feed(accumulator, ref time, 2, Map());
+            dump = accumulator.ExportActivity(time);
+            Assert.Equal(0, dump.Field[5]);
+            Assert.Equal(510, dump.Period);
         }
     }
 }
