@@ -253,6 +253,7 @@ namespace HeatMaps.GUI
                 Owner = null
             };
             win.ShowDialog();
+            win.Content = null;
         }
 
         #region INotifyPropertyChanged implementation
