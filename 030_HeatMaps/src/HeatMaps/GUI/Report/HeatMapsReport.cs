@@ -135,6 +135,8 @@ namespace HeatMaps.GUI.Report
     {
       TimeSpan timeSpan1 = TimeSpan.FromMinutes(60.0);
       string format = "";
+      foreach (System.Tuple<IHeatMapGenerator, string> dynamicPicturesGenerator in this._dynamicPicturesGenerators)
+        dynamicPicturesGenerator?.Item1?.Dispose();
       this._dynamicPicturesGenerators.Clear();
       TimeSpan timeSpan2 = setting.Query.ToTime - setting.Query.FromTime;
       DateTime dateTime1;
