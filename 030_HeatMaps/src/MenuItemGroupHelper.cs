@@ -69,9 +69,9 @@ public class MenuItemGroupHelper : DependencyObject
 	private static void RemoveMeI(MenuItem d)
 	{
 		MenuItemCollection.Remove(d);
-		// Only the Checked handler is detached; the Unchecked handler stays attached after
-		// removal.
+		// Both the Checked and the Unchecked handlers are detached on removal.
 		d.Checked -= RadioButtonsEmu_Click;
+		d.Unchecked -= RadioButtonsEmu_Click;
 	}
 
 	// это происходит при щелчке по пункту. для того, что бы имитировать радиобаттан должны быть выполнены следующее условие:
