@@ -8,7 +8,7 @@ using HeatMaps.GUI.Report;
 
 public partial class HeatMapsReportSettingsView : UserControl
 {
-	static readonly DateTime _utcNow = DateTime.Now;
+	static readonly DateTime _utcNow = DateTime.UtcNow;
 	static readonly DateTime _utcHourAgo = _utcNow.AddHours(-1);
 
 	public static readonly DependencyProperty StartUtcProperty =
@@ -61,6 +61,9 @@ public partial class HeatMapsReportSettingsView : UserControl
 
 	public HeatMapsReportSettingsView(HeatMapsReportSettingsViewModel d)
 	{
+		var utcNow = DateTime.UtcNow;
+		SetCurrentValue(StartUtcProperty, utcNow.AddHours(-1));
+		SetCurrentValue(EndUtcProperty, utcNow);
 		InitializeComponent();
 		DataContext = d;
 		d.DaysOfWeekCombo = SelectableObjectDayOfWeek.DefaultDaysOfWeekCombo;
