@@ -146,7 +146,11 @@ namespace CameraView.Controls.TimeLine
                 {
                     var selectedTime = GetTime(GetMousePosCoord(e));
                     if (selectedTime == DateTime.MinValue)
+                    {
+                        _mouseDown = false;
+                        DrawingPanel.ReleaseMouseCapture();
                         return;
+                    }
                     else
                     {
                         SetCurrentTime(selectedTime);
@@ -499,7 +503,7 @@ namespace CameraView.Controls.TimeLine
                 return;
             }
             CurrentTime.Visibility = Visibility.Visible;
-            var pos = GetDatePos(currentTime.Value);
+            var pos = GetDatePos(_currentTime.Value);
             //show or hide current time cursor depends on its TimeLine position
             if (pos < 1)
                 CurrentTime.Visibility = Visibility.Collapsed;
