@@ -217,7 +217,9 @@ namespace CameraView.Grids
 
         public void RemoveChild(UserControl control)
         {
-            LayoutRoot.Children.Remove(control);
+            var wrapper = LayoutRoot.Children.OfType<DraggableGridItem>()
+                                    .FirstOrDefault(i => i.GetChildren()[0] as UserControl == control);
+            LayoutRoot.Children.Remove(wrapper != null ? (UIElement)wrapper : control);
         }
 
 
