@@ -29,8 +29,8 @@ namespace CameraView.MelneDor
         private const double MaxResolution = 2202009.6;
         private const int MaxFrameDisplayTimeoutMs = 10000;
         /// <summary>
-        /// StreamNotSupported fires only after the 10 second timeout and only once more than this
-        /// many frames have been fed. The counter stops rising at this value, so the count must
+        /// StreamNotSupported fires only after the 10 second timeout and only once this many
+        /// frames have been fed. The counter stops rising at this value, so the count must
         /// reach it through the check below.
         /// </summary>
         private const int MaxMediaElementFrameBuffer = 100;
@@ -224,7 +224,7 @@ namespace CameraView.MelneDor
 
             // The fallback needs both conditions: 10 s since the first SPS and the frame count
             // capped at 100. A slow stream that has sent fewer frames keeps buffering.
-            if (Common.IsTimeOver(_firstInitInfoReceivedTick, MaxFrameDisplayTimeoutMs) && _h264StartFrameCount > MaxMediaElementFrameBuffer)
+            if (Common.IsTimeOver(_firstInitInfoReceivedTick, MaxFrameDisplayTimeoutMs) && _h264StartFrameCount >= MaxMediaElementFrameBuffer)
             {
                 State.Text = "";
                 _displayStatusChecktimer.Stop();
