@@ -166,8 +166,6 @@ namespace CameraView.Views
         {
             _isShiftDown = Keyboard.Modifiers == ModifierKeys.Shift ? true : false;
 
-            e.Handled = true;
-
             //cursor pos
             int ss = TbUsername.SelectionStart;
 
@@ -198,6 +196,11 @@ namespace CameraView.Views
                 cc = key.Substring(1);
             }
 
+            if (cc.Length == 0)
+                return;
+
+            e.Handled = true;
+
             StringBuilder sb = new StringBuilder(TbUsername.Text);
             sb.Remove(ss, sl);
             sb.Insert(ss, cc);
@@ -225,6 +228,9 @@ namespace CameraView.Views
             {
                 cc = key.Substring(1);
             }
+
+            if (cc.Length == 0)
+                return;
 
             TbPassword.Password = TbPassword.Password + cc;
             TbPassword.SelectAll();
