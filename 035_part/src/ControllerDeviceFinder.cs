@@ -127,11 +127,12 @@ internal class ControllerDeviceFinder: IInputControllerService
         var query = string.Format(@"SELECT * FROM Win32_PnPEntity WHERE Caption LIKE '%{0}%'", escapedName);
         _osPnpEntity.Query = new ObjectQuery(query);
 
-        // The ClassGuid of the first matching PnP entity is used. When nothing matches, a new
+        // An id hashed from the PNPDeviceID of the first matching PnP entity is used. When nothing matches, a new
         // random GUID is returned, so the id is not stable between searches.
         foreach (ManagementBaseObject result in _osPnpEntity.Get())
         {
-            return Guid.Parse(result["ClassGuid"].ToString());
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                return new Guid(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(result["PNPDeviceID"].ToString())));
         }
 
         return Guid.NewGuid();
