@@ -54,6 +54,8 @@ namespace SolveTro
 			catch (Exception ex)
 			{
 				SLogger.LogException(ex);
+				if (configLoadedEvent != null)
+					configLoadedEvent(null, new ConfigLoadedEventArgs { Result = ConfigLoadedEventArgs.StatusResult.Fail });
 			}
 		}
 
@@ -113,6 +115,10 @@ namespace SolveTro
 			{
 				SLogger.LogException(ex);
 				Console.WriteLine(ex);
+				RequestState failedState = (RequestState)asyncResult.AsyncState;
+				if (failedState.ResponseStream != null)
+					failedState.ResponseStream.Close();
+				failedState.ConfigLoadedEvent(failedState, new ConfigLoadedEventArgs { Result = ConfigLoadedEventArgs.StatusResult.Fail });
 			}
 		}
 
@@ -155,6 +161,7 @@ namespace SolveTro
 			{
 				SLogger.LogException(ex);
 				Console.WriteLine(ex);
+				rs.ConfigLoadedEvent(rs, new ConfigLoadedEventArgs { Result = ConfigLoadedEventArgs.StatusResult.Fail });
 			}
 		}
 
@@ -162,7 +169,7 @@ namespace SolveTro
         {
             if(rootSecObject == null) rootSecObject = new XmlSecObjectInfo();
 
-            if(confReader.ReadToNextSibling("RootSecurityObject"))
+            if(IsAt(confReader, "RootSecurityObject") || confReader.ReadToNextSibling("RootSecurityObject"))
             {
                 var secObjsInfoStr = confReader.ReadOuterXml().Trim(new char[] { ' ', '\n' });
                 var strInfosStack = new Stack<string>();
@@ -190,7 +197,7 @@ namespace SolveTro
                 var childSecObjStr = curInfoReader.ReadOuterXml().Trim(new char[] { ' ', '\n' });
                 var childSecObjReader = XmlReader.Create(new StringReader(childSecObjStr));
 
-                while (childSecObjReader.ReadToFollowing("SecObjectInfo"))
+                while (IsAt(childSecObjReader, "SecObjectInfo") || childSecObjReader.ReadToFollowing("SecObjectInfo"))
                 {
                     var childSecObject = new XmlSecObjectInfo();
                     curObj.ChildSecObjects.Add(childSecObject);
@@ -208,12 +215,12 @@ namespace SolveTro
                 }
             }
 
-            if (curInfoReader.ReadToFollowing("ChildChannels"))
+            if (IsAt(curInfoReader, "ChildChannels") || curInfoReader.ReadToFollowing("ChildChannels"))
             {
                 var childChannelsStr = curInfoReader.ReadOuterXml().Trim(new char[] { ' ', '\n' });
                 var childChannelsReader = XmlReader.Create(new StringReader(childChannelsStr));
 
-                while (childChannelsReader.ReadToFollowing("ChannelId"))
+                while (IsAt(childChannelsReader, "ChannelId") || childChannelsReader.ReadToFollowing("ChannelId"))
                 {
                     Guid channelId;
                     var channelIdStr = childChannelsReader.ReadElementContentAsString();
@@ -227,7 +234,7 @@ namespace SolveTro
 	    {
             UserGroup userGroup = null;
 
-            if (confReader.ReadToNextSibling("UserGroup"))
+            if (IsAt(confReader, "UserGroup") || confReader.ReadToNextSibling("UserGroup"))
 	        {
 	            var userGroupStr = confReader.ReadOuterXml().Trim(new char[] { ' ', '\n' });
 
@@ -244,16 +251,28 @@ namespace SolveTro
 	        return userGroup;
 	    }
 
+        /// <summary>
+        /// True when the reader already sits on the element, as it does after reading the element
+        /// just before it with no whitespace between; the searches would read past it.
+        /// </summary>
+        private static bool IsAt(XmlReader reader, string name)
+        {
+            return reader.NodeType == XmlNodeType.Element && reader.Name == name;
+        }
+
         static private void ReadChannels(RequestState rs, XmlReader confReader)
         {
             if (confReader.ReadToFollowing("Channels"))
             {
                 var channelsStr = confReader.ReadOuterXml();
                 var rdr = XmlReader.Create(new StringReader(channelsStr));
-                while (rdr.ReadToFollowing("ChannelInfo"))
+                while (IsAt(rdr, "ChannelInfo") || rdr.ReadToFollowing("ChannelInfo"))
                 {
                     if (rdr.GetAttribute("IsDisabled") != "false")
+                    {
+                        rdr.Skip();
                         continue;
+                    }
                     var chIdStr = rdr.GetAttribute("Id");
                     var chDesr = new ChannelDescription
                                      {

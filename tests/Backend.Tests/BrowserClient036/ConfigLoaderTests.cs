@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using System.Threading;
 using SolveTro;
 using Xunit;
@@ -61,7 +62,9 @@ namespace Backend.Tests.BrowserClient036
         [Fact]
         public void ConfigGivesEnabledChannelsSecurityTreeAndUserGroup()
         {
-            using (var server = new LoopbackServer((r, s) => LoopbackServer.WriteResponse(s, "text/xml", Config)))
+            // Written without whitespace between the elements, it reads the same.
+            foreach (var config in new[] { Config, Regex.Replace(Config, @">\s+<", "><") })
+            using (var server = new LoopbackServer((r, s) => LoopbackServer.WriteResponse(s, "text/xml", config)))
             {
                 var channels = new List<ChannelDescription>();
                 var root = new XmlSecObjectInfo();
@@ -95,7 +98,7 @@ namespace Backend.Tests.BrowserClient036
         [Fact]
         public void AnswerWithoutConfigurationIsIncorrectLoginOrFailure()
         {
-            foreach (var answer in new[] { "Incorrect login or password", "Service unavailable" })
+            foreach (var answer in new[] { "Incorrect login or password", "Service unavailable", "<Configuration><Channels><ChannelInfo Id=\"7\" IsDisabled=\"false\" />" })
             {
                 using (var server = new LoopbackServer((r, s) => LoopbackServer.WriteResponse(s, "text/html", answer)))
                 {
