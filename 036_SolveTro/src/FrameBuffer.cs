@@ -25,11 +25,13 @@ namespace SolveTro
         private readonly DateTimeFlowStatistics _frameStatistics = new DateTimeFlowStatistics(5000, 5);
         private readonly BackgroundWorker _frameDequeuer = new BackgroundWorker { WorkerSupportsCancellation = true };
         private int _averageInterval = 50;
+        private volatile bool _running;
         private Guid _id = Guid.NewGuid();
         
         public FrameBuffer()
         {
             _frameDequeuer.DoWork += frameDequeuer_DoWork;
+            _frameDequeuer.RunWorkerCompleted += (s, e) => { if (_running) Start(); };
         }
 
         void frameDequeuer_DoWork(object sender, DoWorkEventArgs e)
@@ -122,6 +124,7 @@ namespace SolveTro
 
         public void Start()
         {
+            _running = true;
             if (_frameDequeuer.IsBusy)
                 return;
             _frameDequeuer.RunWorkerAsync();
@@ -133,6 +136,7 @@ namespace SolveTro
             {
                 _frameQueue.Clear();
             }
+            _running = false;
             _frameDequeuer.CancelAsync();
         }
 

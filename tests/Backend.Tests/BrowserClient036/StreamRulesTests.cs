@@ -58,5 +58,23 @@ namespace Backend.Tests.BrowserClient036
                 Assert.Equal(MuLawDecoder.MuLawDecode((byte)expected), BitConverter.ToInt16(pcm, 0));
             }
         }
+
+        [Fact]
+        public void BufferStartedRightAfterStopShowsFramesAgain()
+        {
+            var shown = new BlockingCollection<FrameInfo>();
+            var buffer = new SolveTro.FrameBuffer();
+            buffer.SetPicture += shown.Add;
+            buffer.Start();
+            buffer.Stop();
+            buffer.Start();
+            var frame = new FrameInfo { Frame = new byte[1] };
+            buffer.Add(frame);
+
+            FrameInfo taken;
+            Assert.True(shown.TryTake(out taken, 5000));
+            Assert.Same(frame, taken);
+            buffer.Stop();
+        }
     }
 }
