@@ -49,6 +49,7 @@ namespace SolveTro
                                     if (_receiveWorker != null)
                                     {
                                         _receiveWorker.CancelAsync();
+                                        Stop();
                                         // Waiting until the old worker ends keeps two workers from
                                         // sharing _webRequest and _response.
                                         while (_receiveWorker.IsBusy)
@@ -135,7 +136,8 @@ namespace SolveTro
 
             try
             {
-                Thread.CurrentThread.Name = "ConnectAndReceiveThreadStart";
+                if (Thread.CurrentThread.Name == null)
+                    Thread.CurrentThread.Name = "ConnectAndReceiveThreadStart";
 
                 var uri = args.Argument as Uri;
                 // The session is joined with "&", so Source must already hold a query string.
@@ -223,6 +225,8 @@ namespace SolveTro
                 // Null means end of stream or a parse error; both lead to a reconnect.
                 if (bytes == null)
                 {
+                    if (_receiveWorker != null && _receiveWorker.CancellationPending)
+                        return;
                     TryReconnect();
                     return;
                 }
