@@ -108,7 +108,12 @@ namespace SolveTro
             // Only these profiles carry chroma format, bit depth and scaling matrices; for any
             // other profile_idc those fields stay zero.
             if (spsHelper.profile_idc == 100 || spsHelper.profile_idc == 110 ||
-                spsHelper.profile_idc == 122 || spsHelper.profile_idc == 144) {
+                spsHelper.profile_idc == 122 || spsHelper.profile_idc == 144 ||
+                spsHelper.profile_idc == 244 || spsHelper.profile_idc == 44 ||
+                spsHelper.profile_idc == 83 || spsHelper.profile_idc == 86 ||
+                spsHelper.profile_idc == 118 || spsHelper.profile_idc == 128 ||
+                spsHelper.profile_idc == 138 || spsHelper.profile_idc == 139 ||
+                spsHelper.profile_idc == 134 || spsHelper.profile_idc == 135) {
                 
                 spsHelper.chroma_format_idc = bs.ReadUe();
         
@@ -194,7 +199,7 @@ namespace SolveTro
             // Example: pic_height_in_map_units_minus1 = 67, frame_mbs_only_flag 1,
             // frame_crop_bottom_offset 4 gives 68 * 16 - 8 = 1080.
             spsHelper.Height = ((2 - spsHelper.frame_mbs_only_flag)* (spsHelper.pic_height_in_map_units_minus1 + 1) * 16
-                - spsHelper.frame_crop_top_offset * 2 - spsHelper.frame_crop_bottom_offset * 2);
+                - (spsHelper.frame_crop_top_offset + spsHelper.frame_crop_bottom_offset) * 2 * (2 - spsHelper.frame_mbs_only_flag));
         }
 
         /// <summary>

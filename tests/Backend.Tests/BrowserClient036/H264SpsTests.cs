@@ -46,6 +46,10 @@ namespace Backend.Tests.BrowserClient036
             Assert.Equal(1, info.mb_adaptive_frame_field_flag);
             Assert.Equal(720, info.Width);
             Assert.Equal(576, info.Height);
+
+            // With field pictures a crop unit spans four lines: 1088 - 2 * 4 = 1080.
+            var cropped = BitWriter.Sps(77).Picture(120, 34, frameMbsOnly: false, cropBottom: 2).U(1, 0).ToNal();
+            Assert.Equal(1080, H264SpsHelper.Read(cropped).Height);
         }
 
         [Fact]
