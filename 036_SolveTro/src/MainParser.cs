@@ -167,8 +167,11 @@ namespace SolveTro
         public override byte[] GetNextData()
         {
             byte[] data = null;
-            contentLength = -1;
-            contentType = string.Empty;
+            if (!hasHeader)
+            {
+                contentLength = -1;
+                contentType = string.Empty;
+            }
             // Each pass does one of three things. It returns a frame when a header is parsed and
             // its whole body is buffered, parses a header when there is enough tail, or reads
             // more. It blocks on the stream and returns null only at end of stream.
