@@ -173,7 +173,7 @@ namespace SolveTro.Sound
             // Queue bounds come from the first non-empty frame, with f frames making one second.
             // For 160-byte frames, f = 50, min 25 and max 50. Frames over 8000 bytes give f = 0,
             // so max stays 0 and the bounds are computed again on the next frame.
-            if (_maxQueueSize==0 && frame!=null && frame.Frame!=null)
+            if (_maxQueueSize==0 && frame!=null && frame.Frame!=null && frame.Frame.Length > 0)
             {
                 int f =SampleRate /frame.Frame.Length;
                 _minQueueSize = f/2;
