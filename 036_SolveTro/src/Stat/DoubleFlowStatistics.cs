@@ -9,7 +9,7 @@ namespace SolveTro.Stat
 
         private readonly int _portionMaxElementsCount;
         #endregion
-        public DoubleFlowStatistics(int maxElementsCount, int analysePortions = 5) : base(5)
+        public DoubleFlowStatistics(int maxElementsCount, int analysePortions = 5) : base(analysePortions)
         {
             lock (ObjLocker)
             {
