@@ -25,6 +25,7 @@ namespace SolveTro
             public readonly byte[] BufferRead;
             public WebRequest Request;
             public Stream ResponseStream;
+            public StringBuilder Output;
 
             // Create Decoder for appropriate enconding type.
             public readonly System.Text.Decoder StreamDecode = System.Text.Encoding.UTF8.GetDecoder();
@@ -50,6 +51,7 @@ namespace SolveTro
         public static WaitHandle GetStringAsync(string uri, StringBuilder str, Object state)
         {
             var rs = new RequestState();
+            rs.Output = str;
             try
             {
                 // Sends http requests through the client HTTP stack instead of the browser stack.
@@ -124,6 +126,8 @@ namespace SolveTro
                     if (rs.RequestData.Length > 0)
                     {
                         string resp = rs.RequestData.ToString();
+                        if (rs.Output != null)
+                            rs.Output.Append(resp);
                     }
                     rs.WaitHandle.Set();
                 }
