@@ -110,7 +110,10 @@ internal class HardHatVisualiser : Gardalor.GUI.PluginVisualiser
         // In live mode the menu toggle hides boxes; archive playback always draws them regardless
         // of the toggle.
         if (!ArchiveMode && !visualizerParams.ShowObjRects)
+        {
+            Clear();
             return;
+        }
 
         var DrawingSize = new Size(DrawingPanel.PanelWidth, DrawingPanel.PanelHeight);
         // RenderOpen replaces the previous content, so every redraw starts from an empty visual.
