@@ -78,10 +78,17 @@ internal static class DebugExporter
 					graphics.DrawRectangle(current[cell].HitRatio >= 0.1f ? hitPen : normalPen, rectangle);
 				}
 			}
+			stillBrush.Dispose();
+			motionBrush.Dispose();
+			normalPen.Dispose();
+			hitPen.Dispose();
 		}
 		// The index is zero-padded to five digits, so file names sort in frame order. Each index
 		// overwrites any earlier file of that name.
 		canvas.Save($"{OutputDirectory}/{index:D5}.png", ImageFormat.Png);
+		frameBitmap.Dispose();
+		backgroundBitmap.Dispose();
+		canvas.Dispose();
 	}
 
 	/// <summary>Saves the hits, samples and hit ratio of the 4x4 grid</summary>
