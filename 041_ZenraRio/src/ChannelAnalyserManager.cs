@@ -211,27 +211,36 @@ partial class ChannelAnalyserManager : ChannelAlias, IService, ChannelAnalysersC
 	/// </summary>
 	public ChannelAnalyser2 GetChannelAnalyser(Guid channelId)
 	{
-		if (!_channelAnalysers.ContainsKey(channelId))
+		lock (_syncRoot)
 		{
-			throw new GardalorException(string.Format("There is no channel in server with id: {0}", channelId));
+			if (!_channelAnalysers.ContainsKey(channelId))
+			{
+				throw new GardalorException(string.Format("There is no channel in server with id: {0}", channelId));
+			}
+			return _channelAnalysers[channelId];
 		}
-		return _channelAnalysers[channelId];
 	}
 	public ChannelAnalyser2 GetReplicationAnalyser(Guid channelId)
 	{
-		if (!_replicationAnalysers.ContainsKey(channelId))
+		lock (_syncRoot)
 		{
-			throw new GardalorException(string.Format("There is no channel in server with id: {0}", channelId));
+			if (!_replicationAnalysers.ContainsKey(channelId))
+			{
+				throw new GardalorException(string.Format("There is no channel in server with id: {0}", channelId));
+			}
+			return _replicationAnalysers[channelId];
 		}
-		return _replicationAnalysers[channelId];
 	}
 	public ChannelAnalyser2 GetReservedAnalyser(Guid channelId)
 	{
-		if (!_reservedAnalysers.ContainsKey(channelId))
+		lock (_syncRoot)
 		{
-			throw new GardalorException(string.Format("There is no channel in server with id: {0}", channelId));
+			if (!_reservedAnalysers.ContainsKey(channelId))
+			{
+				throw new GardalorException(string.Format("There is no channel in server with id: {0}", channelId));
+			}
+			return _reservedAnalysers[channelId];
 		}
-		return _reservedAnalysers[channelId];
 	}
 	/// <summary>
 	/// Returns null when nothing matches. The search order is ordinary, then replication, then
@@ -239,28 +248,31 @@ partial class ChannelAnalyserManager : ChannelAlias, IService, ChannelAnalysersC
 	/// </summary>
 	public ChannelAnalyser2 FindAnalyser(Guid channelId, bool searchChannels = true, bool searchReserved = false, bool searchReplication = false)
 	{
-		ChannelAnalyser2 found = null;
-		if (searchChannels)
+		lock (_syncRoot)
 		{
-			found = _channelAnalysers.Where(pair => pair.Key == channelId).Select(pair => pair.Value).FirstOrDefault();
-		}
-		if (found != null)
-		{
+			ChannelAnalyser2 found = null;
+			if (searchChannels)
+			{
+				found = _channelAnalysers.Where(pair => pair.Key == channelId).Select(pair => pair.Value).FirstOrDefault();
+			}
+			if (found != null)
+			{
+				return found;
+			}
+			if (searchReplication)
+			{
+				found = _replicationAnalysers.Where(pair => pair.Key == channelId).Select(pair => pair.Value).FirstOrDefault();
+			}
+			if (found != null)
+			{
+				return found;
+			}
+			if (searchReserved)
+			{
+				found = _reservedAnalysers.Where(pair => pair.Key == channelId).Select(pair => pair.Value).FirstOrDefault();
+			}
 			return found;
 		}
-		if (searchReplication)
-		{
-			found = _replicationAnalysers.Where(pair => pair.Key == channelId).Select(pair => pair.Value).FirstOrDefault();
-		}
-		if (found != null)
-		{
-			return found;
-		}
-		if (searchReserved)
-		{
-			found = _reservedAnalysers.Where(pair => pair.Key == channelId).Select(pair => pair.Value).FirstOrDefault();
-		}
-		return found;
 	}
 
 	/// <summary>
