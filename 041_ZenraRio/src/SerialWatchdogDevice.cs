@@ -45,7 +45,7 @@ internal class SerialWatchdogDevice : ISerialDevice
             _logger.LogDebug(string.Format(Module.u<string>(1877923425u), _portName, BitConverter.ToString(response)));
             return new WatchdogResponse(response);
         }
-        catch (IOException exception)
+        catch (Exception exception) when (exception is IOException || exception is TimeoutException)
         {
             _logger.LogException(exception, Module.u<string>(2069988231u));
             return WatchdogResponse.CreateErrorResponse();
