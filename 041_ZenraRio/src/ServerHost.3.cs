@@ -34,12 +34,11 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 				p.StartInfo.FileName = "net.exe";
 				StringBuilder net_use_cmd = new StringBuilder();
 				net_use_cmd.Append(@"use ");
-				// The login is passed only when it is not blank and has at least two characters,
-				// and then only its first two characters are used.
+				// The login is passed only when it is not blank and has at least two characters.
 				if (!String.IsNullOrWhiteSpace(ds.login) && ds.login.Length >= 2)
 				{
 					net_use_cmd.Append("/user:");
-					net_use_cmd.Append(StripQuotes(ds.login.Substring(0, 2)));
+					net_use_cmd.Append(StripQuotes(ds.login));
 					net_use_cmd.Append(@" ");
 				}
 				p.StartInfo.Arguments = net_use_cmd.ToString();
@@ -126,7 +125,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 				{
 					// Each value is wrapped in double quotes after its own quotes are stripped, so
 					// a path containing spaces stays one argument.
-					net_use_cmd.AppendFormat("/user:{0} ", StripQuotes(ds.login.Substring(0, 2)));
+					net_use_cmd.AppendFormat("/user:{0} ", StripQuotes(ds.login));
 				}
 				if (!String.IsNullOrWhiteSpace(ds.localPath))
 					net_use_cmd.AppendFormat("\"{0}\" ", StripQuotes(ds.localPath));
