@@ -38,9 +38,10 @@ internal class FileMigrator
                 try
                 {
                     MoveDirectoryContents(source, target);
-                    // The recursive delete runs after the move loop. Files that failed to move,
-                    // which were only logged, are removed along with the folder.
-                    DeleteDirectory(legacyFolder, true);
+                    // The recursive delete runs after the move loop, and only when no files remain,
+                    // so files that failed to move stay in the old folder.
+                    if (source.GetFiles("*", SearchOption.AllDirectories).Length == 0)
+                        DeleteDirectory(legacyFolder, true);
                 }
                 catch (Exception ex)
                 {

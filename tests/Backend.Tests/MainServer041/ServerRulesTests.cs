@@ -1,5 +1,6 @@
 extern alias zenrario;
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using Xunit;
@@ -7,7 +8,7 @@ using WatchdogCommandType = zenrario::GardalorServer.Watchdog.WatchdogCommandTyp
 
 namespace Backend.Tests.MainServer041
 {
-    /// <summary>The rules under the server's watchdog (its commands, their CRC, the board's answers).</summary>
+    /// <summary>The rules under the server's watchdog (its commands, their CRC, the board's answers) and its start's file migration.</summary>
     public class ServerRulesTests
     {
         [Fact]
@@ -25,6 +26,30 @@ namespace Backend.Tests.MainServer041
             Assert.True(new zenrario::WatchdogResponse(new byte[] { 0x05, 0x00, 0x00, 0x6C, 0x27 }).ResetStatus);
             Assert.Equal(WatchdogCommandType.Error, new zenrario::WatchdogResponse(new byte[] { 0x04, 0x01, 0x08, 0x8A, 0x53 }).Type);
             Assert.Throws<ArgumentException>(() => new zenrario::WatchdogResponse(new byte[] { 0x42, 0x00, 0x00, 0x00, 0x00 }));
+        }
+
+        [Fact]
+        public void A_legacy_file_that_cannot_be_moved_stays_in_the_legacy_folder()
+        {
+            var legacy = Path.Combine(AppPaths.LegacyDataFolder, zenrario::Module.v<string>(963225242u));
+            var name = Guid.NewGuid().ToString("N") + ".cfg";
+            var taken = Path.Combine(AppPaths.GetConfigFolder(), name);
+            Directory.CreateDirectory(legacy);
+            Directory.CreateDirectory(AppPaths.GetConfigFolder());
+            File.WriteAllText(Path.Combine(legacy, name), "old");
+            File.WriteAllText(taken, "new");    // the move fails: the name is taken in the configuration folder
+            try
+            {
+                zenrario::FileMigrator.Migrate();
+
+                Assert.Equal("old", File.ReadAllText(Path.Combine(legacy, name)));
+            }
+            finally
+            {
+                File.Delete(taken);
+                if (Directory.Exists(legacy))
+                    Directory.Delete(legacy, true);
+            }
         }
     }
 }
