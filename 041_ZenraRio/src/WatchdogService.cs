@@ -188,8 +188,8 @@ internal class WatchdogService : IDisposable, IService, ChannelRegistry, IWatchd
     }
 
     /// <summary>
-    /// Sends the interval byte from settings every 15000 ms until cancelled. Any exception,
-    /// including the cancellation from Task.Delay, ends the loop quietly.
+    /// Sends the interval byte from settings every 15000 ms until cancelled. A failed send is
+    /// logged and retried on the next cycle; cancellation ends the loop quietly.
     /// </summary>
     private async Task SendCommandTask(byte interval, CancellationToken cancellationToken)
     {
@@ -197,7 +197,14 @@ internal class WatchdogService : IDisposable, IService, ChannelRegistry, IWatchd
         {
             while (!cancellationToken.IsCancellationRequested)
             {
-                await m_transport.SendCommandAsync(interval, cancellationToken);
+                try
+                {
+                    await m_transport.SendCommandAsync(interval, cancellationToken);
+                }
+                catch (Exception e) when (!cancellationToken.IsCancellationRequested)
+                {
+                    m_logger.LogException(e, nameof(SendCommandTask));
+                }
                 await Task.Delay(SendCommandIntervalMillis, cancellationToken);
             }
         }
