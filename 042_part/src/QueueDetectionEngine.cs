@@ -190,9 +190,10 @@ internal sealed class QueueDetectionEngine
 
     public void ReplaceZone(ChannelFrame zone)
     {
-        // The indexer adds or overwrites the frame for the next pass. Only ids enqueued by AddZone
-        // are visited by the loop.
-        _zones[zone.ZoneId] = zone;
+        // Overwrites the frame for the next pass of a zone that AddZone added; a frame that comes
+        // after RemoveZone does not add the zone back.
+        if (_zones.TryGetValue(zone.ZoneId, out var current))
+            _zones.TryUpdate(zone.ZoneId, zone, current);
     }
 
     #endregion
@@ -285,11 +286,12 @@ internal sealed class QueueDetectionEngine
                 }
 
                 // Get counter zone
-                var zone = _zones[zoneId];
+                if (!_zones.TryGetValue(zoneId, out var zone))
+                    continue;
                 // Taking the frame and leaving null marks it as consumed. ReplaceZone supplies the
                 // next one, and until then this zone is skipped with a 100 ms pause, so a frame is
                 // never detected twice.
-                _zones[zoneId] = null;
+                _zones.TryUpdate(zoneId, null, zone);
                 if (zone == null)
                 {
                     await Task.Delay(100, ct);
@@ -319,6 +321,8 @@ internal sealed class QueueDetectionEngine
         catch (Exception exc)
         {
             LogProvider.GetLogger()?.LogException(exc, "Exception in queue counter detection engine");
+            if (!ct.IsCancellationRequested)
+                Stop();
         }
     }
 
