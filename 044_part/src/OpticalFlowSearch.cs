@@ -113,6 +113,7 @@ public static class OpticalFlowSearch
 
                         if (step_sh < a4)
                         {
+                            step_min = step_sh;
                             hmin = h_new;
                             wmin = w_new;
                             hind = 1;
