@@ -53,7 +53,7 @@ internal sealed class PeopleCountingReportImageData
 			g.FillRectangle(whiteBrush,
 				rect);
 
-			int count = data.Samples.Count;
+			int count = data.Samples.Count > 0 ? data.Samples.Count : data.RawSamples.Count;
 			// Each time slot gets an equal share of the plot width, which is the bitmap width
 			// minus 50 pixels on each side. For example, an 800-pixel bitmap with 25 samples gives
 			// 700 / 25 = 28 pixels per slot.
@@ -64,7 +64,10 @@ internal sealed class PeopleCountingReportImageData
 			_yScale = ReportCalculator.GetYScale(data, size.Height - TopMargin - BottomMargin);
 			DrawLegend(g);
 			DrawAxes(bitmap.Size, data, g);
-			DrawSamples(bitmap.Size, data.Samples, pc, g);
+			if (data.Samples.Count > 0)
+				DrawSamples(bitmap.Size, data.Samples, pc, g);
+			else
+				DrawRawSamples(bitmap.Size, data.RawSamples, pc, g);
 		}
 
 		return bitmap;
