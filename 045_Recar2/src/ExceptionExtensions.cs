@@ -43,6 +43,7 @@ namespace Recar2
                             yield return ex;
                         }
                     }
+                    exception = null;
                 }
                 else
                 {
