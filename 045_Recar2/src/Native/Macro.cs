@@ -24,19 +24,19 @@ namespace Native
             => (int)((lp.ToInt64() >> 16) & 0xffff);
 
         /// <summary>
-        /// The low word is taken unsigned, so the result is 0..65535; a screen coordinate of -1
-        /// comes back as 65535, not -1.
+        /// The low word is taken signed, so the result is -32768..32767; a screen coordinate of -1
+        /// comes back as -1.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static int GET_X_LPARAM(IntPtr lp)
-            => LOWORD(lp);
+            => unchecked((short)LOWORD(lp));
 
         /// <summary>
-        /// Same unsigned range as the x coordinate; a y of -2 comes back as 65534.
+        /// Same signed range as the x coordinate; a y of -2 comes back as -2.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static int GET_Y_LPARAM(IntPtr lp)
-            => HIWORD(lp);
+            => unchecked((short)HIWORD(lp));
 
         /// <summary>
         /// True only when every bit of flag is present in the high word, so a combined flag needs
