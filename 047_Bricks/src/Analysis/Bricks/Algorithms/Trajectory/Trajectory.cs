@@ -87,11 +87,10 @@ namespace Analysis.Bricks.Algorithms.Trajectory
             for (int i = 1; i < count; i++)
             {
                 Point temp = _nodes[i].Position;
-                double t = (temp - prev).LengthSquared;
+                double t = (temp - prev).Length;
                 sum += t;
                 prev = temp;
             }
-            sum = Math.Sqrt(sum);
             return sum;
         }
         public double GetAverageStep()
