@@ -46,12 +46,12 @@ namespace Analysis.Bricks
 		}
 
 		/// <summary>
-		/// Row-major indexing with stride Target.Column, e.g. row 2, column 3 of a 5-column image
+		/// Row-major indexing with stride Width (Target.Row), e.g. row 2, column 3 of an image 5 wide
 		/// reads element 13.
 		/// </summary>
 		public unsafe float this[int row, int column]
 		{
-			get { return Target.Values[column + row * Target.Column]; }
+			get { return Target.Values[column + row * Target.Row]; }
 		}
 
 		/// <summary>
