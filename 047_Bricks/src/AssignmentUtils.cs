@@ -411,6 +411,7 @@ public static class AssignmentUtils
 
 		var lscPts = new List<Point>();
 		var lscIdxs = new List<int>();
+		var lscTimes = new List<DateTime>();
 		for (int gIdx = 1; gIdx < n1; ++gIdx)
 		{
 			if (objectGroups[gIdx].Count != pointGroups[gIdx].Count)
@@ -419,6 +420,9 @@ public static class AssignmentUtils
 			var pts1 = pointGroups[gIdx - 1].ToArray();
 			var pts2 = pointGroups[gIdx].ToArray();
 			var objs2 = objectGroups[gIdx].ToArray();
+			var pts1Times = new DateTime[pts1.Length];
+			for (int i = 0; i < pts1Times.Length; ++i)
+				pts1Times[i] = timestamps[gIdx - 1];
 
 			// Points held back by the speed check are appended to the previous frame's points
 			// along with their track indices, so they can be matched again.
@@ -428,21 +432,24 @@ public static class AssignmentUtils
 				int lscCount = lscPts.Count;
 				Array.Resize(ref pts1, s + lscCount);
 				Array.Resize(ref lastGroupIndices, s + lscCount);
+				Array.Resize(ref pts1Times, s + lscCount);
 				for (int i = 0; i < lscCount; ++i)
 				{
 					pts1[s + i] = lscPts[i];
 					lastGroupIndices[s + i] = lscIdxs[i];
+					pts1Times[s + i] = lscTimes[i];
 				}
 
 				lscPts.Clear();
 				lscIdxs.Clear();
+				lscTimes.Clear();
 			}
 
 			// points count
 			int n1Count = pts1.Length;
 			int n2Count = pts2.Length;
 
-			var assignments = MatchPoints(pts1, pts2);
+			var assignments = (n1Count == 0 || n2Count == 0) ? CreateAssignmentsArray(n1Count) : MatchPoints(pts1, pts2);
 
 			// indicators of original group point use
 			var usedIndicesInv = CreateAssignmentsArray(n2Count);
@@ -464,7 +471,7 @@ public static class AssignmentUtils
 				int gidx = lastGroupIndices[i];
 
 				// Speed is distance per second between the matched points.
-				double speedValue = (pts2[aidx] - pts1[i]).Length / dt;
+				double speedValue = (pts2[aidx] - pts1[i]).Length / (timestamps[gIdx] - pts1Times[i]).TotalSeconds;
 				double aveSpeed = groupIndicesSpeedSum[gidx];
 				int objCount = resultGroups[gidx].Count;
 
@@ -477,6 +484,7 @@ public static class AssignmentUtils
 					{
 						lscPts.Add(pts1[i]);
 						lscIdxs.Add(gidx);
+						lscTimes.Add(pts1Times[i]);
 						continue;
 					}
 				}

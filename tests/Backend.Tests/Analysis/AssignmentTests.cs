@@ -106,5 +106,32 @@ namespace Backend.Tests.Analysis
             Assert.Equal(new[] { "b0", "b1", "b2" }, tracks[1]);
             Assert.Equal(new[] { "b3" }, tracks[2]);
         }
+
+        [Fact]
+        public void ChainTrajectoriesGoesOnAfterAnEmptyFrameAndTimesACarriedPointFromItsFrame()
+        {
+            var t0 = new DateTime(2020, 1, 1);
+            var times = Enumerable.Range(0, 5).Select(i => t0.AddSeconds(i)).ToList();
+            var empty = new List<List<Point>> { new List<Point> { new Point(0, 0) }, new List<Point>(), new List<Point> { new Point(5, 5) } };
+            var tracks = AssignmentUtils.ChainTrajectories(empty.Select((g, f) => g.Select(p => "e" + f).ToList()).ToList(), empty, times.Take(3).ToList(), 5);
+            Assert.Equal(new[] { new[] { "e0" }, new[] { "e2" } }, tracks.Select(t => t.ToArray()).ToArray());
+
+            // b's point of frame 3 jumps away and is refused; its point of frame 2 is carried and
+            // reaches frame 4 two seconds later at b's usual speed.
+            var points = new List<List<Point>>
+            {
+                new List<Point> { new Point(0, 100) },
+                new List<Point> { new Point(1, 100) },
+                new List<Point> { new Point(2, 100) },
+                new List<Point> { new Point(52, 100) },
+                new List<Point> { new Point(4, 100) },
+            };
+            var objects = points.Select((g, f) => g.Select(p => "b" + f).ToList()).ToList();
+
+            tracks = AssignmentUtils.ChainTrajectories(objects, points, times, 1.5);
+
+            Assert.Equal(new[] { "b0", "b1", "b2", "b4" }, tracks[0]);
+            Assert.Equal(new[] { "b3" }, tracks[1]);
+        }
     }
 }
