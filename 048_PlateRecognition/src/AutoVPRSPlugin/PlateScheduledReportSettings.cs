@@ -88,7 +88,8 @@ namespace AutoVPRSPlugin
       // be null.
       _directionForPlateNumbers = new List<Directions>(settings.DirectionForPlateNumbers);
       _groups = new List<CarGroup>(settings.Groups);
-      Period = new ReportPeriod(settings.Period.EndTimeUtc, settings.Period.PeriodLength);
+      Period = settings.Period == null ? null : new ReportPeriod(settings.Period.EndTimeUtc, settings.Period.PeriodLength);
+      _scheduledReportType = settings.ScheduledReportType;
     }
 
     /// <summary>
@@ -132,7 +133,26 @@ namespace AutoVPRSPlugin
 
     protected bool Equals(PlateScheduledReportSettings other)
     {
-      return Equals(_directionForPlateNumbers, other._directionForPlateNumbers) && Equals(_groups, other._groups) && Equals(_period, other._period) && _scheduledReportType == other._scheduledReportType;
+      return ListsEqual(_directionForPlateNumbers, other._directionForPlateNumbers) && ListsEqual(_groups, other._groups) && Equals(_period, other._period) && _scheduledReportType == other._scheduledReportType;
+    }
+
+    private static bool ListsEqual<T>(List<T> a, List<T> b)
+    {
+      if (ReferenceEquals(a, b)) return true;
+      if (a == null || b == null) return false;
+      return a.SequenceEqual(b);
+    }
+
+    private static int ListHash<T>(IEnumerable<T> list)
+    {
+      if (list == null) return 0;
+      unchecked
+      {
+        var hash = 0;
+        foreach (var item in list)
+          hash = (hash * 397) ^ EqualityComparer<T>.Default.GetHashCode(item);
+        return hash;
+      }
     }
 
     public override int GetHashCode()
@@ -140,8 +160,9 @@ namespace AutoVPRSPlugin
       // unchecked lets the multiply and xor wrap on overflow instead of throwing.
       unchecked
       {
-        var hashCode = (_directionForPlateNumbers?.GetHashCode() ?? 0);
-        hashCode = (hashCode * 397) ^ (_groups?.GetHashCode() ?? 0);
+        var hashCode = ListHash(_directionForPlateNumbers);
+        // Groups are equal by Id alone (CarGroup keeps object's hash), so they are hashed by Id.
+        hashCode = (hashCode * 397) ^ ListHash(_groups?.Select(g => g?.Id));
         hashCode = (hashCode * 397) ^ (_period != null ? _period.GetHashCode() : 0);
         hashCode = (hashCode * 397) ^ (int)_scheduledReportType;
         return hashCode;
