@@ -78,10 +78,10 @@ namespace PlateRecognition.Export
                 while (!_cancellationToken.IsCancellationRequested)
                 {
                     bool firstElem = true;
-                    // The loop ends only when a batch comes back empty or null; a batch shorter
-                    // than Part does not stop it.
+                    // The loop ends when a batch holds nothing past the event already delivered;
+                    // a batch shorter than Part does not stop it.
                     results = await GetPlatesAsync(_reader, _channelId, timeOffset, _finishTime, offset, Part, _options);
-                    if (results != null && results.Count > 0 && !_cancellationToken.IsCancellationRequested)
+                    if (results != null && results.Count > 1 && !_cancellationToken.IsCancellationRequested)
                     {
                         foreach (AutoVPRSExportResult plateResult in results)
                         {
@@ -93,7 +93,7 @@ namespace PlateRecognition.Export
                             // starts at B with offset 2 and returns the third B first, which is
                             // then skipped.
                             if (plateResult.TimeUtc == lastTime)
-                                offset++;
+                                offset += firstElem ? 0 : 1;
                             else
                                 offset = 0;
 
