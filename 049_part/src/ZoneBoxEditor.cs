@@ -240,12 +240,12 @@ public class ZoneBoxEditor
         // area ends up aligned to the right or bottom edge.
         FitInAllowed();
 
-        // The canvas is touched only when the bounds differ from the drag start by more than
-        // 0.001.
-        if (Math.Abs(ZoneX - DragStartX) > 0.001
-            || Math.Abs(ZoneY - DragStartY) > 0.001
-            || Math.Abs(ZoneWidth - DragStartWidth) > 0.001
-            || Math.Abs(ZoneHeight - DragStartHeight) > 0.001)
+        // The canvas is touched only when the bounds differ from what the canvas shows by more
+        // than 0.001.
+        if (Math.Abs(ZoneX - Canvas.GetLeft(ZoneRectangle)) > 0.001
+            || Math.Abs(ZoneY - Canvas.GetTop(ZoneRectangle)) > 0.001
+            || Math.Abs(ZoneWidth - ZoneRectangle.Width) > 0.001
+            || Math.Abs(ZoneHeight - ZoneRectangle.Height) > 0.001)
         {
             Canvas.SetLeft(ZoneRectangle, ZoneX);
             Canvas.SetTop(ZoneRectangle, ZoneY);
