@@ -174,8 +174,8 @@ namespace CalviRa
 		{
 			var mcmFiles = _mcmFilesStorage.Files.ToList();
 			var fileNameForSearching = fileName;
-			// Same substring match as the storage uses, so both pick the same first file.
-			var mcmFilesFind = mcmFiles.Find(info => info.FileName.Contains(fileNameForSearching));
+			// Same match as the storage uses, so both pick the same file.
+			var mcmFilesFind = mcmFiles.Find(info => info.FileName == fileNameForSearching || System.IO.Path.GetFileName(info.FileName) == fileNameForSearching);
 			if (mcmFilesFind == null)
 			{
 				return;

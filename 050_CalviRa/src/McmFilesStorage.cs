@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using Gardalor.Archiving;
 
@@ -82,9 +83,9 @@ namespace CalviRa
 		public void DeleteFile(string fileName)
 		{
 			var fileNameForSearching = fileName;
-			// Matches by substring and removes only the first hit, so a short name can remove a
-			// file whose longer name merely contains it.
-			var find = _mcmFilesInfo.Find(info => info.FileName.Contains(fileNameForSearching));
+			// Matches the whole path or the file's name (the channels tree names a file by its
+			// name alone), never a part of a longer name.
+			var find = _mcmFilesInfo.Find(info => info.FileName == fileNameForSearching || Path.GetFileName(info.FileName) == fileNameForSearching);
 			if (find != null)
 			{
 				_mcmFilesInfo.Remove(find);

@@ -61,6 +61,22 @@ namespace Backend.Tests.Programs010
         }
 
         [Fact]
+        public void DeletingAFileByItsNameRemovesThatFileAndNotOneWhoseNameHoldsIt()
+        {
+            string file = TwoTrackFile();
+            string longer = Path.Combine(Path.GetDirectoryName(file), "x" + Path.GetFileName(file));
+            File.Move(new McmFile().Track(Guid.NewGuid(), "Gate").Save(), longer);
+            var storage = new McmFilesStorage(new McmFrameDecodingService());
+            storage.TryAddFile(longer);
+            storage.TryAddFile(file);
+
+            // The channels tree names a file by its name alone.
+            storage.DeleteFile(Path.GetFileName(file));
+
+            Assert.Equal(new[] { longer }, storage.Files.Select(f => f.FileName));
+        }
+
+        [Fact]
         public void FragmentsAreTheFramesOfTheChannelsTrack()
         {
             var storage = new McmFilesStorage(new McmFrameDecodingService());
