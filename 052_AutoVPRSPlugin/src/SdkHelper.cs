@@ -30,7 +30,7 @@ public class PluginConstants
 public class SdkPaths
 {
     /// <summary>
-    /// Expected SDK version; the version file must match it exactly, apart from case.
+    /// Expected SDK version; the version file must match it exactly, apart from case and surrounding whitespace.
     /// </summary>
     public static readonly string SdkVersion;
     public static readonly string FeaturesConfigPath;
@@ -91,8 +91,8 @@ public class SdkPaths
     {
         if (!File.Exists(SdkVersionPath))
             return string.Empty;
-        // Compared verbatim, so a trailing newline in the file makes the version check fail.
-        return File.ReadAllText(SdkVersionPath);
+        // Surrounding whitespace, such as a trailing newline, is not part of the version.
+        return File.ReadAllText(SdkVersionPath).Trim();
     }
 
     public static bool IsSdkVersionCurrent()

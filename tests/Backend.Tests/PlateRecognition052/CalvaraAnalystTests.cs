@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using AutoVPRSPlugin;
 using Gardalor;
 using Backend.Tests.PlateRecognition048;
@@ -35,6 +36,21 @@ namespace Backend.Tests.PlateRecognition052
             finally
             {
                 analyst.Dispose();
+            }
+        }
+
+        [Fact]
+        public void A_version_file_that_ends_in_a_line_break_holds_the_current_SDK()
+        {
+            _engine.InstallCalvaraSdk(new PlateTestHost(_engine.Folder));
+            File.WriteAllText(SdkPaths.SdkVersionPath, SdkPaths.SdkVersion + "\r\n");
+            try
+            {
+                Assert.True(SdkPaths.IsSdkVersionCurrent());
+            }
+            finally
+            {
+                File.WriteAllText(SdkPaths.SdkVersionPath, SdkPaths.SdkVersion);
             }
         }
     }
