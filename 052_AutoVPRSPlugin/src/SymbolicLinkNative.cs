@@ -23,6 +23,7 @@ internal abstract class SymbolicLinkNative
     private const uint VolumeNameDos = 0;
 
     [DllImport("kernel32.dll", EntryPoint = "CreateSymbolicLink")]
+    [return: MarshalAs(UnmanagedType.I1)]
     private static extern bool CreateSymbolicLink(string symlinkFileName, string targetFileName, SymbolicLink flags);
 
     [DllImport("Kernel32.dll", EntryPoint = "GetFinalPathNameByHandle", CharSet = CharSet.Auto, SetLastError = true)]
