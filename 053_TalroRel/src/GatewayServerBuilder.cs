@@ -204,7 +204,7 @@ namespace TalroRel
             private set
             {
                 _config = value;
-                if (_serverId != Guid.Empty)
+                if (_serverId != Guid.Empty && _config != null)
                 {
                     //Клиенты подключаются к шлюзу по локалхосту
                     _config.GetServer(_serverId).Ip = "127.0.0.1";
