@@ -166,6 +166,9 @@ namespace TalroRel.RequestProcessors
             if (preferedStreamTypeHasSupportableFormat)
                 return ChannelStreamTypes.AlternativeVideo;
 
+            if (preferedStreamType == ChannelStreamTypes.AlternativeVideo && chDef.AlternativeStreamSettings.StreamFormat != VideoStreamFormats.H264)
+                return ChannelStreamTypes.MainVideo;
+
             return preferedStreamType;
         }
 
