@@ -110,13 +110,14 @@ namespace TalroRel.RequestProcessors
                         break;
                     default:
                         // Info requests parse successfully but end here, so they are logged as
-                        // failures and get no response body.
+                        // failures and get an error status.
                         throw new HlsException("Request not implemented");
                 }
             }
             catch (Exception ex)
             {
                 HlsLogger.LogException(ex, "Process request RequestId " + _requestId.ToString("N").ToLowerInvariant());
+                SetErrorStatus("Process request fail");
             }
         }
 
@@ -155,7 +156,7 @@ namespace TalroRel.RequestProcessors
             _hlsLogger.DebugLogInfo("Wait portion: {0} ms", (DateTime.UtcNow - start).TotalMilliseconds);
 
             using (var stream = new MemoryStream())
-            using (var sw = new StreamWriter(stream, Encoding.UTF8) {AutoFlush = true})
+            using (var sw = new StreamWriter(stream, new UTF8Encoding(false)) {AutoFlush = true})
             {
                 sw.Write(playListName);
                 WriteResponse(_requestTypes, stream.ToArray(), default);

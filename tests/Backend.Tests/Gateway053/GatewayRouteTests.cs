@@ -175,7 +175,7 @@ namespace Backend.Tests.Gateway053
         [Fact]
         public void HlsSessionGivesItsPlaylistNameAndAnEmptyPlaylistWhileNoVideoCame()
         {
-            var name = Text(Gateway.Get("/hls/?" + Channel)).Trim('\uFEFF');
+            var name = Text(Gateway.Get("/hls/?" + Channel));
             Assert.Matches("^[0-9a-f]{32}\\.m3u8$", name);
             // A player asks for the playlist by its name alone, with HTTP Basic credentials.
             using (var response = Gateway.Get("/hls/" + name, basicAuth: true))
