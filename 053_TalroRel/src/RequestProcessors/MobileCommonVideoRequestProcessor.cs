@@ -326,16 +326,17 @@ namespace TalroRel.RequestProcessors
                         _gatewayEncoderSettings = new EncoderSettings(_gatewayResolution.Type, streamType);
 
                         // The new encoder is attached to this request's queue before the old one
-                        // is detached. CreateRtFrameEncoder returns the new encoder, and the
-                        // variable is used only as a non-null flag; the instance actually disposed
-                        // below is sourceEncoder.
+                        // is detached. CreateRtFrameEncoder returns the new encoder, which this
+                        // request uses from now on; the instance actually disposed below is
+                        // sourceEncoder.
                         deletingEncoder = CreateRtFrameEncoder(resolutionToEncoderMap);
                     }
                     // A custom resolution keeps the source's real size instead of a preset.
                     if (_gatewayResolution.Type == ResolutionTypes.Custom)
                     {
-                        sourceEncoder.ResolutionX = sourceEncoder.OriginalResolutionX;
-                        sourceEncoder.ResolutionY = sourceEncoder.OriginalResolutionY;
+                        FrameEncoder activeEncoder = deletingEncoder ?? sourceEncoder;
+                        activeEncoder.ResolutionX = originalResolution.Item1;
+                        activeEncoder.ResolutionY = originalResolution.Item2;
                     }
                 }
 
