@@ -70,6 +70,7 @@ sealed class DeviceClient : IDisposable
 	volatile String authenticate;
 	readonly CancellationTokenSource cancellationTokenSource;
 	Boolean enabled;
+	String pendingIncoming = String.Empty;
 
 	public DeviceClient(String deviceAddress, ChannelSpecificSettings s, String a)
 	{
@@ -135,8 +136,11 @@ sealed class DeviceClient : IDisposable
 				// surfaces as IOException, which drops the link and waits before reconnecting. The
 				// write task is started before it, so queued commands go out while the read waits.
 				Int32 receivedCount = this.perseeStream.Read(this.incomingDataBuffer, 0, this.incomingDataBuffer.Length);
-				String receivedMessages = Encoding.UTF8.GetString(this.incomingDataBuffer, 0, receivedCount);
-				this.ProcessReceivedMessages(receivedMessages);
+				String receivedMessages = this.pendingIncoming + Encoding.UTF8.GetString(this.incomingDataBuffer, 0, receivedCount);
+				// The piece after the last '!' may be cut short, so it is kept and read with what comes next.
+				Int32 ixLastTerminator = receivedMessages.LastIndexOf('!');
+				this.pendingIncoming = receivedMessages.Substring(ixLastTerminator + 1);
+				this.ProcessReceivedMessages(receivedMessages.Substring(0, ixLastTerminator + 1));
 				await enqueueOutgoingTask;
 			}
 			catch (SocketException e)
@@ -166,9 +170,15 @@ sealed class DeviceClient : IDisposable
 	async Task EnqueueOutgoingMessagesAsync(CancellationToken cancelToken)
 	{
 		// Drains everything queued so far; messages are written in the order they were enqueued.
-		while (this.outgoingMessages.Count > 0)
+		while (true)
 		{
-			String outgoingMessage = this.outgoingMessages.Dequeue();
+			String outgoingMessage;
+			lock (this.outgoingMessages)
+			{
+				if (this.outgoingMessages.Count == 0)
+					break;
+				outgoingMessage = this.outgoingMessages.Dequeue();
+			}
 			Byte[] encodedData = Encoding.UTF8.GetBytes(outgoingMessage);
 			await this.perseeStream.WriteAsync(encodedData, 0, encodedData.Length, cancelToken);
 		}
@@ -210,7 +220,7 @@ sealed class DeviceClient : IDisposable
 				case "h": this.HandleStatusCode(payloadPieces); break;
 			}
 		}
-		catch (Exception e)
+		catch (Exception e) when (!(e is SocketException))
 		{
 			LoggerHost.GetLogger()?.LogException(e, "PC3D: Failed to parse a message");
 		}
@@ -240,7 +250,7 @@ sealed class DeviceClient : IDisposable
 		{
 			LoggerHost.GetLogger()?.LogInfo($"PC3D: logged in with {this.perseeAddress}");
 			String encodedSettings = this.protocolAdapter.EncodeSettingsCommand(this.settingsToApply);
-			this.outgoingMessages.Enqueue(encodedSettings);
+			lock (this.outgoingMessages) this.outgoingMessages.Enqueue(encodedSettings);
 			return;
 		}
 
@@ -288,6 +298,7 @@ sealed class DeviceClient : IDisposable
 			};
 			this.perseeTcp.Connect(this.perseeAddress, commandPort);
 			this.perseeStream = this.perseeTcp.GetStream();
+			this.pendingIncoming = String.Empty;
 
 			// Authorization is queued first so it precedes the counting state on the wire.
 			// Settings are sent only after the device acknowledges the login.
@@ -331,13 +342,21 @@ sealed class DeviceClient : IDisposable
 	void EnqueueCountingState()
 	{
 		String state = this.protocolAdapter.EncodeEventCommand(this.enabled);
-		this.outgoingMessages.Enqueue(state);
+		lock (this.outgoingMessages) this.outgoingMessages.Enqueue(state);
 	}
 
 	void EnqueueAuthorization()
 	{
 		String authorization = this.protocolAdapter.EncodeMd5Message(this.authenticate);
-		this.outgoingMessages.Enqueue(authorization);
+		// Authorization goes ahead of any commands queued while disconnected.
+		lock (this.outgoingMessages)
+		{
+			String[] pending = this.outgoingMessages.ToArray();
+			this.outgoingMessages.Clear();
+			this.outgoingMessages.Enqueue(authorization);
+			foreach (String message in pending)
+				this.outgoingMessages.Enqueue(message);
+		}
 	}
 
 	/// <summary>
@@ -349,10 +368,10 @@ sealed class DeviceClient : IDisposable
 		if (erase)
 		{
 			String startErase = this.protocolAdapter.EncodeEraseCounters();
-			this.outgoingMessages.Enqueue(startErase);
+			lock (this.outgoingMessages) this.outgoingMessages.Enqueue(startErase);
 		}
 		String countingState = this.protocolAdapter.EncodeEditEventCommand(erase);
-		this.outgoingMessages.Enqueue(countingState);
+		lock (this.outgoingMessages) this.outgoingMessages.Enqueue(countingState);
 	}
 	#endregion
 

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using Backend.Tests.CrowdCounter007;
 using Backend.Tests.PeopleCounting044;
@@ -113,6 +116,40 @@ namespace Backend.Tests.PeopleCounting3D056
                 {
                     analyst.Dispose();
                 }
+            }
+        }
+
+        [Fact]
+        public void Counts_that_come_in_two_pieces_are_read_whole()
+        {
+            var device = new TcpListener(IPAddress.Loopback, 12345);
+            device.Start();
+            try
+            {
+                var (analyst, events, _) = StartAnalyst(Guid.NewGuid(), Password);
+                try
+                {
+                    var accept = device.AcceptTcpClientAsync();
+                    Assert.True(accept.Wait(TimeSpan.FromSeconds(10)));
+                    using (var client = accept.Result)
+                    {
+                        var stream = client.GetStream();
+                        var first = Encoding.UTF8.GetBytes("!a#+#!c#12");
+                        stream.Write(first, 0, first.Length);
+                        Thread.Sleep(300);
+                        var rest = Encoding.UTF8.GetBytes("#7#!p#");
+                        stream.Write(rest, 0, rest.Length);
+                        Assert.NotNull(WaitForCounts(events, e => e.InCount == 12 && e.OutCount == 7));
+                    }
+                }
+                finally
+                {
+                    analyst.Dispose();
+                }
+            }
+            finally
+            {
+                device.Stop();
             }
         }
 
