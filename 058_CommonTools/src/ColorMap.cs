@@ -66,15 +66,15 @@ public class ColorMap
 	}
 
 	/// <summary>
-	/// An empty list yields zero bytes, not a four-byte zero count, so a file saved from an empty
-	/// list cannot be read back by DeserializeList.
+	/// An empty list yields a four-byte zero count, so a file saved from an empty list reads back
+	/// as an empty list in DeserializeList.
 	/// </summary>
 	public static byte[] SerializeList(List<ColorMap> list)
 	{
 		byte[] result;
 		if (list.Count == 0)
 		{
-			result = new byte[0];
+			result = new byte[4];
 		}
 		else
 		{
