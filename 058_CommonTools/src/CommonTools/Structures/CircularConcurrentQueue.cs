@@ -11,6 +11,7 @@ namespace CommonTools.Structures
     public class CircularConcurrentQueue<T>
     {
         private ConcurrentQueue<T> _queue;
+        private readonly object _sync = new object();
 
         public int Count
         { get { return _queue.Count; } }
@@ -30,10 +31,13 @@ namespace CommonTools.Structures
 
             // Another thread may empty the queue after the IsEmpty check, so a failed dequeue
             // still returns false.
-            if (!_queue.TryDequeue(out item)) return false;
-            // Re-adding at the tail is what makes the queue circular; between the two calls other
-            // threads can see one item fewer.
-            _queue.Enqueue(item);
+            lock (_sync)
+            {
+                if (!_queue.TryDequeue(out item)) return false;
+                // Re-adding at the tail is what makes the queue circular; between the two calls other
+                // threads can see one item fewer.
+                _queue.Enqueue(item);
+            }
             return true;
         }
 
@@ -42,7 +46,10 @@ namespace CommonTools.Structures
         /// </summary>
         public void Enqueue(T item)
         {
-            _queue.Enqueue(item);
+            lock (_sync)
+            {
+                _queue.Enqueue(item);
+            }
         }
 
         public bool TryPeek(out T item)
@@ -66,10 +73,13 @@ namespace CommonTools.Structures
         {
             // Removes only the first equal item; other copies stay, and the rebuilt queue keeps
             // the original order.
-            var list = _queue.ToArray().ToList();
-            list.Remove(item);
+            lock (_sync)
+            {
+                var list = _queue.ToArray().ToList();
+                list.Remove(item);
 
-            _queue = new ConcurrentQueue<T>(list);
+                _queue = new ConcurrentQueue<T>(list);
+            }
         }
     }
 }
