@@ -105,14 +105,14 @@ public static class RegistryPaths
     }
 
     /// <summary>
-    /// Software\CurrentControlSet\Services\&lt;brand&gt;Xxx
+    /// System\CurrentControlSet\Services\&lt;brand&gt;Xxx
     /// </summary>
     public static string GetServiceAppKeyPath (string brandAppName, RegistryKeyLocation registryKeyLocation = RegistryKeyLocation.Default)
     {
         if (string.IsNullOrEmpty(brandAppName)) throw new ArgumentException("brandAppName");
         if (brandAppName.ToLowerInvariant().Contains(_brandName.ToLowerInvariant())) throw new InvalidOperationException("BrandName");
-        // The Services sub path sits under the Software root here, not under System.
-        var pathLocation = registryKeyLocation.ToLocationPath(RegistryKeyLocationMode.Software);
+        // The Services sub path sits under the System root.
+        var pathLocation = registryKeyLocation.ToLocationPath(RegistryKeyLocationMode.System);
 
         return $"{pathLocation}\\{_subPathServices}\\{_brandName}{brandAppName}";
     }
