@@ -78,8 +78,8 @@ public class ArchiveController : IDeviceArchiveController
 
         if (_currentTask == null)
         {
-            // The very first task is tracked by the token list with no lock and is never replaced
-            // afterwards, so every later continuation hangs off this one task.
+            // The very first task is tracked by the token list with no lock; each later
+            // continuation replaces it, so requests run one after another.
             _currentTask = new Task(abortPerviousAndKeepCurrent, TaskCreationOptions.LongRunning);
             _currentCancellationTokenSrcList.Add(cancellationTokenSrc);
             _currentTask.Start();
@@ -103,10 +103,10 @@ public class ArchiveController : IDeviceArchiveController
             if (cancelForced && !_currentTask.Wait(15000))
                 throw new TimeoutException("Не удалось дождаться завершения предыдущих задач на получение фрагментов");
 
-            // The continuation is passed the new token, so cancelling before it starts skips
-            // keepPrevAndAbortCurrent entirely and no callback fires. This request's source is
+            // The continuation always runs, so cancelling before it starts still lets
+            // keepPrevAndAbortCurrent report an empty result. This request's source is
             // never added to the list.
-            _currentTask.ContinueWith(keepPrevAndAbortCurrent, cancellationTokenSrc.Token);
+            _currentTask = _currentTask.ContinueWith(keepPrevAndAbortCurrent);
         }
 
         return cancellationTokenSrc;

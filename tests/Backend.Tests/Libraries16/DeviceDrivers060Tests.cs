@@ -258,6 +258,15 @@ namespace Backend.Tests.Libraries16
             List<ArchiveFragment> found;
             Assert.True(result.TryTake(out found, 10000));
             Assert.Equal(2, found.Count);
+            // Requests run in turn; one cancelled before its turn still gets an answer, an empty list.
+            var turn = new ManualResetEvent(false);
+            controller.GetFragmentsAsync(t0, t0.AddMinutes(35), (s, e, fragments) => { turn.WaitOne(); result.Add(fragments); });
+            controller.GetFragmentsAsync(t0, t0.AddMinutes(35), (s, e, fragments) => result.Add(fragments)).Cancel();
+            turn.Set();
+            Assert.True(result.TryTake(out found, 10000));
+            Assert.Equal(2, found.Count);
+            Assert.True(result.TryTake(out found, 10000));
+            Assert.Empty(found);
 
             controller.SetPlayParameters(t0, DvrSearchMode.Greater, true, 1);
             Assert.Equal(t0, ((ArchiveController)controller).GetPlayParameters().StartTime);
