@@ -300,6 +300,8 @@ namespace Backend.Tests.Libraries16
             Assert.Equal(t0.AddMinutes(39), start(t0.AddHours(2), DvrSearchMode.Nearest, true));           // after all
             Assert.Equal(t0.AddMinutes(40), start(t0.AddHours(2), DvrSearchMode.Nearest, false));          // backward from after all
             Assert.Equal(t0.AddMinutes(-1), start(t0.AddMinutes(-5), DvrSearchMode.Nearest, false));       // backward from before all
+            fragments[1] = new ArchiveFragment(t0.AddMinutes(30), t0.AddSeconds(1830));
+            Assert.Equal(t0.AddSeconds(1830), start(t0.AddMinutes(28), DvrSearchMode.Nearest, false));      // backward, nearer a next one under a minute: its end
 
             fragments.Clear();
             Assert.Throws<EndOfArchiveException>(() => start(t0, DvrSearchMode.Greater, true));

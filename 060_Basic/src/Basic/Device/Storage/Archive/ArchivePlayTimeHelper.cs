@@ -119,7 +119,7 @@ namespace Basic.Device.Storage.Archive
         /// <summary>
         /// If the time falls in a gap nearer the earlier fragment, playback starts at that
         /// fragment's end. Nearer the later one, it starts one minute into it, but only when that
-        /// fragment is longer than a minute; otherwise the start time is left unchanged.
+        /// fragment is longer than a minute; otherwise it starts at that fragment's end.
         /// </summary>
         private void SetNearestBackwardActualStartTime()
         {
@@ -145,6 +145,10 @@ namespace Basic.Device.Storage.Archive
                         {
                             //если в начале фрагмента нет возможности запустить воспроизведение, сдвигаем старт немного вперед
                             _actualStartTime = nextFragment.StartTime.AddMinutes(PlayingTimeFromEndOfFragmentMin);                            
+                        }
+                        else
+                        {
+                            _actualStartTime = nextFragment.EndTime;
                         }
                     }
 
