@@ -449,7 +449,7 @@ namespace Backend.Tests.Libraries16
             Assert.False(HevcNaluType.NAL_CRA.IsIdr());
             Assert.True(HevcNaluType.NAL_BLA_N_LP.IsBla());
             Assert.True(HevcNaluType.NAL_CRA.IsVclIrapOrReserved());
-            Assert.True(HevcNaluType.NAL_VPS.IsVclIrapOrReserved());
+            Assert.False(HevcNaluType.NAL_VPS.IsVclIrapOrReserved());
             Assert.False(HevcNaluType.NAL_SPS.IsVclIrapOrReserved());
             Assert.True(HevcNaluType.NAL_TRAIL_R.IsCodedSlice());
             Assert.True(HevcNaluType.NAL_CRA.IsCodedSlice());

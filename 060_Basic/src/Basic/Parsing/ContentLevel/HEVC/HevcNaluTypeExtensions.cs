@@ -4,9 +4,9 @@ namespace Basic.Parsing.ContentLevel.HEVC
     {
         public static bool IsVclIrapOrReserved(this HevcNaluType a)
         {
-            // Relies on the enum's numeric order, with both bounds inclusive, so every value from
-            // NAL_BLA_W_LP through NAL_VPS matches.
-            return a >= HevcNaluType.NAL_BLA_W_LP && a <= HevcNaluType.NAL_VPS;
+            // Relies on the enum's numeric order, with the lower bound inclusive and the upper bound
+            // exclusive, so every value from NAL_BLA_W_LP up to but not including NAL_VPS matches.
+            return a >= HevcNaluType.NAL_BLA_W_LP && a < HevcNaluType.NAL_VPS;
         }
 
         public static bool IsIdr(this HevcNaluType a)
