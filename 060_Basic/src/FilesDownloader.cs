@@ -148,12 +148,13 @@ public abstract class FilesDownloader
 
             // Back-pressure: the thread blocks while the queue is more than half full, and a
             // dequeue or Stop wakes it. With a limit of 4, it waits while the count is 3 or more.
+            // The reset comes before each count check, so a signal sent after the check releases
+            // the wait.
+            _parseBuffersReaderEvent.Reset();
             while (_bufferToParse.Count > _bufferToParse.MaxSize/2)
             {
-                // The reset comes before the wait, so only a signal sent after this point releases
-                // it.
-                _parseBuffersReaderEvent.Reset();
                 _parseBuffersReaderEvent.WaitOne();
+                _parseBuffersReaderEvent.Reset();
             }
 #endregion
         }
