@@ -100,6 +100,7 @@ while (t < b)
     {
         for (int by = 1; by <= x; by++)
         {
+            if (t < by + 1 || t >= b - by || w < by + 1 || w >= c - by) { break; }
             byte fl = (byte)y[by][t, w];
             byte cl = (byte)z[by][t, w];
             byte @do = (byte)@as[by][t, w];

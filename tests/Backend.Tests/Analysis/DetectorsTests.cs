@@ -101,6 +101,8 @@ namespace Backend.Tests.Analysis
             Assert.Equal(3, first.Scale);
             Assert.Equal(200, first.Channel1);
             Assert.True(changes.Skip(1).All(d => d.Scale <= first.Scale));
+            // A uniform picture has no change, at its border neither.
+            Assert.Empty(ChangeDetector.FindChanges(Enumerable.Repeat((byte)100, w * h * 3).ToArray(), w, h, w * 3));
         }
 
         [Fact]
