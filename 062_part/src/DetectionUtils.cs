@@ -213,10 +213,10 @@ internal static class DetectionUtils
                         detection.FeaturePoints = points;
                         result.Add(detection);
                     }
-                    offsetX += ComputeStep(offsetX + windowWidth / 2d, areaWidth, widthSlope, 2d);
+                    offsetX += ComputeStep(offsetX - left + windowWidth / 2d, areaWidth, widthSlope, 2d);
                 }
             }
-            offsetY += ComputeStep(offsetY + windowHeight / 2d, areaHeight, heightSlope, 2d);
+            offsetY += ComputeStep(offsetY - top + windowHeight / 2d, areaHeight, heightSlope, 2d);
         }
         return result;
     }

@@ -128,6 +128,7 @@ namespace Backend.Tests.Analysis
             Assert.Empty(detector.FindObjects(Picture(), 120, 90, new List<Rectangle> { new Rectangle(0, 0, 40, 90) }, 10, options));
             Assert.Empty(detector.FindObjects(Picture(), 120, 90, new List<Rectangle>(), 10, options));
             Assert.NotEmpty(detector.FindObjects(Picture(), 120, 90, new List<Rectangle> { new Rectangle(45, 15, 30, 50) }, 10, options));
+            Assert.NotEmpty(detector.FindObjects(Picture(), 120, 90, new List<Rectangle> { new Rectangle(48, 0, 24, 90) }, 10, options));
             Assert.Single(detector.FindObjects(Picture(), 120, 90, null, 1, options));
             Assert.Empty(detector.FindObjects(Picture(), 120, 90, null, 10, new DetectionOptions { MinScore = 0.95 }));
 
