@@ -74,7 +74,7 @@ public class HumanDetector : IDisposable, IHumanDetector
             || scaledSize.Height < ReferenceHeight)
         {
             // пересчитываем размер кадра
-            var imageScale = Math.Max(
+            var imageScale = Math.Min(
                 sourceImage.Width / BlobMinWidth,
                 sourceImage.Height / ReferenceHeight);
             scaledSize.Width = (int)Math.Round(sourceImage.Width / imageScale);

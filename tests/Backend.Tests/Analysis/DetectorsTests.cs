@@ -47,11 +47,11 @@ namespace Backend.Tests.Analysis
                 ImageData scaled;
                 var found = detector.Detect(FrameWithFigure(), null, out scaled);
 
-                Assert.Equal(533, scaled.Width);
-                Assert.Equal(400, scaled.Height);
+                Assert.Equal(550, scaled.Width);
+                Assert.Equal(412, scaled.Height);
                 Assert.NotEmpty(found);
-                // The figure on the scaled frame: x 247..286, y 120..280.
-                var figure = new RectangleF(247, 120, 40, 160);
+                // The figure on the scaled frame: x 254..295, y 124..288.
+                var figure = new RectangleF(254, 124, 42, 165);
                 Assert.All(found, d => Assert.True(figure.IntersectsWith(new RectangleF((float)d.X, (float)d.Y, (float)d.Width, (float)d.Height))));
                 Assert.All(found, d => Assert.True(d.ClassificationScore >= 0.5));
             }
