@@ -9,8 +9,8 @@ const float VerticalDriftPerMs = 0.0006f;public static bool TryEstimateMatch(Tra
 g = 0.0;
 RectangleF i = h.Bounds;
 RectangleF p = a.Bounds;
-// pred is the span covered by the last up to three observations; num4 shrinks the prediction as
-// the gap grows, e.g. a 200 ms gap over a 400 ms history scales by 1/3.
+// pred is the span covered by the last up to three observations; num4 scales the drift allowance by
+// the gap's share of gap plus history, e.g. a 200 ms gap over a 400 ms history scales by 1/3.
 InterpolateBounds(b, a.Timestamp, out var c2, out var pred);
 float num3 = (float)(a.Timestamp - h.Timestamp).TotalMilliseconds;
 float num4 = num3 / (num3 + pred);
@@ -24,14 +24,14 @@ return false;
 // 0.06 vertically.
 float num5 = HorizontalDriftPerMs * num3;
 float num6 = VerticalDriftPerMs * num3;
-float num7 = (c2.Left + num5) * num4;
-float num8 = (c2.Right + num5) * num4;
-float num9 = (c2.Top + num6) * num4;
-float num10 = (c2.Bottom + num6) * num4;
-float num11 = (c2.Left - num5) * num4;
-float num12 = (c2.Right - num5) * num4;
-float num13 = (c2.Top - num6) * num4;
-float num14 = (c2.Bottom - num6) * num4;
+float num7 = c2.Left + num5 * num4;
+float num8 = c2.Right + num5 * num4;
+float num9 = c2.Top + num6 * num4;
+float num10 = c2.Bottom + num6 * num4;
+float num11 = c2.Left - num5 * num4;
+float num12 = c2.Right - num5 * num4;
+float num13 = c2.Top - num6 * num4;
+float num14 = c2.Bottom - num6 * num4;
 RectangleF rectangleF = new RectangleF(num11, num13, num12 - num11, num14 - num13);
 RectangleF rectangleF2 = new RectangleF(num7, num9, num8 - num7, num10 - num9);
 if (!IsWithinBounds(rectangleF, rectangleF2, p, CoarseHorizontalTolerance, CoarseVerticalTolerance))
@@ -54,13 +54,13 @@ if (num19 < ThresholdDefaults.MatchThreshold)
 {
 num15++;
 }
-}
 
-// Observations without a descriptor still count in the divisor, lowering the mean.
+// Only observations with a descriptor count in the divisor; with none the score is zero.
 num16++;
 }
+}
 
-num17 /= (double)num16;
+num17 = num16 > 0 ? num17 / (double)num16 : double.PositiveInfinity;
 // Logistic on the mean descriptor score, centred at 0.15 with slope 50; a mean of 0.05 gives about
 // 0.993 and accepts without the fine check.
 double num20 = (g = 1.0 / (1.0 + Math.Exp(50.0 * (num17 - 0.15))));
@@ -76,7 +76,7 @@ return false;
 
 return SizeRatioPenalty(i, p) < ThresholdDefaults.MatchThreshold;
 }private static bool IsBetween(double a, double b, double c, double g)
-{return g >= a && g <= b;
+{return g >= a - c && g <= b + c;
 }public static void InterpolateBounds(List<TrackedObservation> a, DateTime b, out RectangleF c, out float g)
 {float num = 0f;
 float num2 = 0f;

@@ -124,6 +124,13 @@ namespace Backend.Tests.Analysis
             double score;
             var late = new TrackedObservation(new RectangleF(0.4f, 0.2f, 0.1f, 0.3f), t0.AddSeconds(11), null);
             Assert.False(TrajectoryValidator.TryEstimateMatch(late, history, false, out score));
+
+            // A standing object goes on; without descriptors the fine check decides, so a jump past its tolerance does not.
+            var box = new RectangleF(0.4f, 0.2f, 0.1f, 0.3f);
+            var still = Enumerable.Range(0, 3).Select(i => new TrackedObservation(box, t0.AddMilliseconds(100 * i), null)).ToList();
+            Assert.True(TrajectoryValidator.TryEstimateMatch(new TrackedObservation(box, t0.AddMilliseconds(300), null), still, false, out score));
+            box.Offset(0.2f, 0);
+            Assert.False(TrajectoryValidator.TryEstimateMatch(new TrackedObservation(box, t0.AddMilliseconds(300), null), still, false, out score));
         }
     }
 }
