@@ -367,15 +367,23 @@ namespace FaceRecognition.Client.FaceDatabase
         /// </summary>
         private async void FillFacePatterns()
         {
-            var faceObs = await _provider.GetFacePatternsAsync(new List<Guid> { Id }).ConfigureAwait(true);
-            // A null result keeps the current patterns and only resets the loading flag.
-            if (faceObs.FirstOrDefault().Value != null)
+            try
             {
-                FacePatterns = faceObs.FirstOrDefault().Value;
+                var faceObs = await _provider.GetFacePatternsAsync(new List<Guid> { Id }).ConfigureAwait(true);
+                // A null result keeps the current patterns and only resets the loading flag.
+                if (faceObs.FirstOrDefault().Value != null)
+                {
+                    FacePatterns = faceObs.FirstOrDefault().Value;
+                }
+            }
+            catch (Exception)
+            {
+                _isLoadingStarted = false;
+                return;
             }
 
-            _isLoadingStarted = false;
             NotifyRecordUpdated();
+            _isLoadingStarted = false;
         }
 
         private void AddPhotos(object o)

@@ -325,6 +325,10 @@ namespace FaceRecognition.Client.FaceDatabase
 				// Количество лицензий в данный момент исчерпано
 				IsLicenseErrorDetected = true;
 			}
+			catch (Exception ex)
+			{
+				LogManager.LogException(ex, "FaceDatabaseVm");
+			}
 			finally
 			{
 				// Runs after a licence error too, so the editor opens even though the new record
@@ -483,11 +487,14 @@ namespace FaceRecognition.Client.FaceDatabase
 			var faceRecord = SelectedRecord.GetRecord();
 			try
 			{
-				// Any server error propagates out of this async void handler; only the loading
-				// flag is reset.
+				// A server error is logged and leaves the record in the list.
 				await _faceDatabaseRemoteProvider.RemoveRecordsAsync(new System.Collections.Generic.List<Guid> { faceRecord.Id });
 				_allRecords.Remove(SelectedRecord);
 				FaceDatabaseModified?.Invoke();
+			}
+			catch (Exception ex)
+			{
+				LogManager.LogException(ex, "FaceDatabaseVm");
 			}
 			finally
 			{

@@ -234,7 +234,16 @@ namespace FaceRecognition.Client.Visualizing
         /// </summary>
         private async void OnFaceDatabaseModified()
         {
-            var records = await _faceContext.RemoteProvider.GetRecordsAsync();
+            List<FaceRecord> records;
+            try
+            {
+                records = await _faceContext.RemoteProvider.GetRecordsAsync();
+            }
+            catch (Exception e)
+            {
+                LogManager.LogException(e, "Error happends while trying load records");
+                return;
+            }
             var itemsForRemove = new List<FaceViewerPanelItemVm>();
             foreach (var viewItem in Items)
             {
