@@ -293,6 +293,8 @@ namespace FaceRecognition.Client.Report.Export
                 {
                     sw.Dispose();
                 }
+
+                return false;
             }
 
             return true;
