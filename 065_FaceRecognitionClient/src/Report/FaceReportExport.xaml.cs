@@ -34,7 +34,7 @@ namespace FaceRecognition.Client.Report
 			set { SetValue(CloseCommandProperty, value); }
 		}
 		public static readonly DependencyProperty IsExportStartedProperty =
-			DependencyProperty.Register("IsExportStarted", typeof(bool), typeof(FaceReportExport), new PropertyMetadata(null));
+			DependencyProperty.Register("IsExportStarted", typeof(bool), typeof(FaceReportExport), new PropertyMetadata(false));
 
 		CancellationToken _cancellationToken;
 		public bool IsExportStarted
