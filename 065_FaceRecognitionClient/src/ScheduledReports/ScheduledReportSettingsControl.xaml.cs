@@ -19,6 +19,7 @@ namespace FaceRecognition.Client.ScheduledReports
 	internal partial class ScheduledReportSettingsControl : UserControl, IScheduledReportSettingsControl
 	{
 		private readonly IFaceContext _faceContext;
+		private ICollection<FaceGroup> _unloadedGroups;
 		/// <summary>
 		/// Returns the capability passed to the constructor, never changed afterwards.
 		/// </summary>
@@ -66,8 +67,10 @@ namespace FaceRecognition.Client.ScheduledReports
 		{
 			var selectedGroups = new List<FaceGroup>();
 
-			// Only groups the user checked are saved; an empty list is stored when none are
-			// checked.
+			// Only groups the user checked are saved, or the stored groups if loading failed;
+			// an empty list is stored when none are checked.
+			if (_unloadedGroups != null)
+				selectedGroups.AddRange(_unloadedGroups);
 			foreach (var group in Groups)
 			{
 				if (group.IsSelected)
@@ -104,12 +107,13 @@ namespace FaceRecognition.Client.ScheduledReports
 						isSelected,
 						BrushColorIntConverterHelper.GetColorFromInt(faceGroup.Color)));
 				}
-				// If loading fails, Groups keeps the empty list set in the constructor and the
-				// error is only logged.
+				// If loading fails, Groups keeps the empty list set in the constructor, the
+				// stored selection is kept for saving and the error is logged.
 				Groups = itemsSource;
 			}
 			catch (Exception e)
 			{
+				_unloadedGroups = selectedGroups;
 				LogManager.LogException(e, "ReportSettings-InitGroups");
 			}
 		}
