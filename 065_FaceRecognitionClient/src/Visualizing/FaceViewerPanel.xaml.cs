@@ -122,13 +122,15 @@ namespace FaceRecognition.Client.Visualizing
 			if (Math.Abs(panelHeight) < 0.01) return;
 
 			// Below 370 px of frame width the panel is hidden. At 370 or more it is shown only
-			// when main info is on; otherwise Visibility stays as it was.
+			// when main info is on; otherwise it is hidden.
 			if (panelWidth < 370)
 				Visibility = Visibility.Collapsed;
 			else
 			{
 				if (_showMainInfo)
 					Visibility = Visibility.Visible;
+				else
+					Visibility = Visibility.Collapsed;
 			}
 
 			// Room left for face items after two button rows and the indicator strip. Example: 400
