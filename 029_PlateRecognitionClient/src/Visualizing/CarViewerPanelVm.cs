@@ -380,6 +380,7 @@ namespace PlateRecognition.Client.Visualizing
             if (_isGroupIdenticalPlates != settings.IsGroupIdenticalPlates)
             {
                 _isGroupIdenticalPlates = settings.IsGroupIdenticalPlates;
+                _isLoadingErrorDetected = true;
                 LoadElements();
             }
 

@@ -175,6 +175,7 @@ namespace FaceRecognition.Client.Visualizing
             if (_onlyIdentifiedFaces != faceVisualizerParams.OnlyIdentifiedFaces)
             {
                 _onlyIdentifiedFaces = faceVisualizerParams.OnlyIdentifiedFaces;
+                _isLoadingErrorDetected = true;
                 LoadElements();
             }
             _facePanelAdditionalInfoTypes = faceVisualizerParams.FacePanelAdditionalInfoType;
