@@ -81,7 +81,7 @@ internal abstract class FrameDecoderBase : DecoderContext
         }
 
         VideoRequiredTypes requiredTypes = this.RequireImageData;
-        DecodedFrame2 decodedFrame = new DecodedFrame2() { Data = this.CurrentBytes as byte[] };
+        DecodedFrame2 decodedFrame = new DecodedFrame2() { ImageData = this.CurrentBytes as byte[] };
         ConvertedFrame convertedFrame = new ConvertedFrame() { Data = this.TmpIntData, PixelFormat = this.TmpIntDataPixelFormat };
 
         bool decoded;
@@ -115,7 +115,7 @@ internal abstract class FrameDecoderBase : DecoderContext
 
                 if (withFrameInfo)
                 {
-                    this.CurrentBytes = decodedFrame.Data;
+                    this.CurrentBytes = decodedFrame.ImageData;
                     this.UpdateSnapshotDataInfo(decodedFrame.DisplaySize, decodedFrame.PixelFormat, decodedFrame.CodedSize);
                 }
             }

@@ -337,12 +337,12 @@ internal class Mpeg4WithDelayDecoder : VideoDecoderBase, IDisposable
     {
         // The output array is reused when its length already matches and reallocated only when the
         // result size changes.
-        if (decodedFrame.Data == null || decodedFrame.Data.Length != resultLength)
+        if (decodedFrame.ImageData == null || decodedFrame.ImageData.Length != resultLength)
         {
-            decodedFrame.Data = new byte[(int)resultLength];
+            decodedFrame.ImageData = new byte[(int)resultLength];
         }
 
-        Marshal.Copy((IntPtr)pResult, decodedFrame.Data, 0, decodedFrame.Data.Length);
+        Marshal.Copy((IntPtr)pResult, decodedFrame.ImageData, 0, decodedFrame.ImageData.Length);
         // Display and coded size are both reported as the unaligned frame size, although the YUV
         // buffers use the aligned line sizes.
         decodedFrame.DisplaySize = new Int32Size(_frameWidth, _frameHeight);

@@ -199,7 +199,7 @@ public class PartialFrame : DecoderContext
         VideoRequiredTypes requiredTypes = this.RequireImageData;
         // The previous buffers are passed in so the decoder can reuse them; it may return other
         // arrays, which replace the old ones under the lock.
-        DecodedFrame2 decodedFrame = new DecodedFrame2() { Data = this.CurrentBytes as byte[] };
+        DecodedFrame2 decodedFrame = new DecodedFrame2() { ImageData = this.CurrentBytes as byte[] };
         ConvertedFrame convertedFrame = new ConvertedFrame() { Data = this.TmpIntData, PixelFormat = this.TmpIntDataPixelFormat };
 
         bool decoded = decoder.TryDecodeFrame(this.FrameData, ref requiredTypes, ref decodedFrame, ref convertedFrame, this.RequiredSize);
@@ -208,7 +208,7 @@ public class PartialFrame : DecoderContext
             lock (this)
             {
                 this.ResultFrameDataType = requiredTypes;
-                this.CurrentBytes = decodedFrame.Data;
+                this.CurrentBytes = decodedFrame.ImageData;
                 this.UpdateSnapshotDataInfo(decodedFrame.DisplaySize, decodedFrame.PixelFormat, decodedFrame.CodedSize);
                 this.TmpIntData = convertedFrame.Data;
                 this.TmpIntDataPixelFormat = convertedFrame.PixelFormat;
