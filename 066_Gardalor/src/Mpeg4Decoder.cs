@@ -108,6 +108,7 @@ internal class Mpeg4WithDelayDecoder : VideoDecoderBase, IDisposable
                 // 1280x720 that is 921600, 230400 and 1382400 bytes.
                 _whLength = _lineSizeWidth * _lineSizeHeight;
                 _halfWhLength = _whLength >> 2;
+                _lastYuvData = null;
                 _pCodec = pCodec;
                 _pCodecContext = pCodecContext;
                 _pInFrame = pInFrame;
@@ -262,9 +263,12 @@ internal class Mpeg4WithDelayDecoder : VideoDecoderBase, IDisposable
         }
 
         // The preview is built from _lastYuvData even when decoding failed, so the caller still
-        // sees the last good frame; frameRequired is flagged in both cases.
-        FrameConversion.UpsampleYuv420Planar(_lastYuvData, _lineSizeWidth, _lineSizeHeight, ref previewFrame);
-        frameRequired |= VideoRequiredTypes.PreviewFrame;
+        // sees the last good frame; frameRequired is flagged whenever such a frame exists.
+        if (_lastYuvData != null)
+        {
+            FrameConversion.UpsampleYuv420Planar(_lastYuvData, _lineSizeWidth, _lineSizeHeight, ref previewFrame);
+            frameRequired |= VideoRequiredTypes.PreviewFrame;
+        }
 
         if (ret == 0)
         {
@@ -323,8 +327,11 @@ internal class Mpeg4WithDelayDecoder : VideoDecoderBase, IDisposable
             _lastDataEnd = dataEndFlag[0];
         }
 
-        FrameConversion.UpsampleYuv420Planar(_lastYuvData, _lineSizeWidth, _lineSizeHeight, ref previewFrame);
-        frameRequired |= VideoRequiredTypes.PreviewFrame;
+        if (_lastYuvData != null)
+        {
+            FrameConversion.UpsampleYuv420Planar(_lastYuvData, _lineSizeWidth, _lineSizeHeight, ref previewFrame);
+            frameRequired |= VideoRequiredTypes.PreviewFrame;
+        }
 
         if (ret == 0)
         {
