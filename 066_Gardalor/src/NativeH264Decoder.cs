@@ -62,10 +62,10 @@ internal unsafe class NativeH264Decoder: DecoderBase, IDisposable {
          }
 
          if (result == 0) {
-            BytesPerLine = H264NativeMethods.GetPlaneWidth(&pU);
-            ChannelCount = H264NativeMethods.GetPlaneHeight(&pU);
+            BytesPerLine = H264NativeMethods.GetPlaneWidth(&pY);
+            Int32 planeHeight = H264NativeMethods.GetPlaneHeight(&pY);
             Width = BitMath.AlignUp(BytesPerLine, 8);
-            Height = BitMath.AlignUp(ChannelCount, 8);
+            Height = BitMath.AlignUp(planeHeight, 8);
             _lumaLength = Width * Height;
             _chromaLength = _lumaLength >> 2;
 
