@@ -143,7 +143,7 @@ public class PartialFrame : DecoderContext
                 ref this.LastSampling, ref this.LastChannels, ref step, ref surfaceHeight, ref width, ref height, ref stride);
             // A full decode must also give the intermediate bytes; success without them is treated
             // as a broken frame, not as a failure.
-            if (tmpBuffer == null)
+            if (decoded && tmpBuffer == null)
                 throw new FrameException("Кадр декодирован, а декодированных данных нет.");
         }
         else
