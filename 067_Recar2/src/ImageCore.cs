@@ -42,7 +42,7 @@ namespace Recar2
         {
             // Only one call per channel at a time. A second concurrent call on the same channel
             // fails here instead of waiting.
-            Argument.IsFalse(_isBusyProcessImageChannel.ContainsKey(channelNum), nameof(channelNum), $"Канал занят обработкой изображения.");
+            Argument.IsFalse(!_isBusyProcessImageChannel.TryAdd(channelNum, false), nameof(channelNum), $"Канал занят обработкой изображения.");
 
             // The busy marker is removed in the finally block, so the channel is freed even when
             // pacing, the limit or recognition throws.
@@ -92,7 +92,7 @@ namespace Recar2
         /// <returns>Представляет решение с множеством вариантов.</returns>
         public IReadOnlyCollection<PlateVariant> ProcessImageByVariants(IImageMatrix matrix, int channelNum = 0, CancellationToken cancellationToken = default)
         {
-            Argument.IsFalse(_isBusyProcessImageChannel.ContainsKey(channelNum), nameof(channelNum), $"Канал занят обработкой изображения.");
+            Argument.IsFalse(!_isBusyProcessImageChannel.TryAdd(channelNum, false), nameof(channelNum), $"Канал занят обработкой изображения.");
 
             _isBusyProcessImageChannel.AddOrUpdate(channelNum, false, (i, b) => b);
 
