@@ -15,7 +15,7 @@ namespace Recar2
 
 
         protected override AreaF CreateNewStruct(PropertyInfo pi, AreaF val, double value) {
-            return val;
+            return base.CreateNewStruct(pi, val, value);
         }
     }
 
