@@ -85,8 +85,8 @@ namespace Recar2
 
                 // Each default zone corner gets its own X and Y entry, for example ZoneX0 and
                 // ZoneY0. The number of entries is fixed by the default polygon's corner count,
-                // not by the current Roi, so a Roi with fewer corners than the default would fail
-                // on the missing index.
+                // not by the current Roi. A corner missing from the current Roi reads as its
+                // default value and ignores writes.
                 for (var index = 0; index < Roi.Default[0].Length; index++)
                 {
                     // The loop variable is copied because the getter and setter lambdas run later.
@@ -97,16 +97,16 @@ namespace Recar2
                     // Coordinates are relative, from 0 to 1 in steps of 0.01. Writing one axis
                     // rebuilds the point and keeps the other axis unchanged.
                     var xCoordinateSetting = new FloatSetting(new GetAndSetSettingValueStorage<float>(
-                        () => Roi.Value[0][zoneIndex].X,
-                        val => Roi.Value[0][zoneIndex] = new PointF(val, Roi.Value[0][zoneIndex].Y)),
+                        () => zoneIndex < Roi.Value[0].Length ? Roi.Value[0][zoneIndex].X : Roi.Default[0][zoneIndex].X,
+                        val => { if (zoneIndex < Roi.Value[0].Length) Roi.Value[0][zoneIndex] = new PointF(val, Roi.Value[0][zoneIndex].Y); }),
                         "ZoneX" + zoneIndex, "ZoneX" + zoneIndex,
                         null, true, "", 0, 1, 0.01f, Roi.Default[0][zoneIndex].X);
 
                     _repository.RegisterParameter(nameSpace, xCoordinateSetting);
 
                     var yCoordinateSetting = new FloatSetting(new GetAndSetSettingValueStorage<float>(
-                        () => Roi.Value[0][zoneIndex].Y,
-                        val => Roi.Value[0][zoneIndex] = new PointF(Roi.Value[0][zoneIndex].X, val)),
+                        () => zoneIndex < Roi.Value[0].Length ? Roi.Value[0][zoneIndex].Y : Roi.Default[0][zoneIndex].Y,
+                        val => { if (zoneIndex < Roi.Value[0].Length) Roi.Value[0][zoneIndex] = new PointF(Roi.Value[0][zoneIndex].X, val); }),
                         "ZoneY" + zoneIndex, "ZoneY" + zoneIndex,
                         null, true, "", 0, 1, 0.01f, Roi.Default[0][zoneIndex].Y);
 
