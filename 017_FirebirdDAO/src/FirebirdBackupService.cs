@@ -36,14 +36,14 @@ internal class FirebirdBackupService : BackupProviderBase
             {
                 // Used here only for the log line; BuildBackupArguments asks for the same path
                 // again.
-                string s = fileSet.GetNextBackupPath();
+                string backupPath = fileSet.GetNextBackupPath();
                 logger.LogDebug(string.Format("Делаем бэкап файла {0} ==> {1}",
-                    fileSet.DatabasePath, s));
-                string p = BuildBackupArguments(fileSet);
-                string s2 = GetNbackupPath();
+                    fileSet.DatabasePath, backupPath));
+                string arguments = BuildBackupArguments(fileSet);
+                string toolPath = GetNbackupPath();
                 // A non-zero exit code or a timeout throws inside RunProcess and ends up in the
                 // catch below as false.
-                return RunProcess(s2, p, timeout);
+                return RunProcess(toolPath, arguments, timeout);
             }
             catch (Exception ex)
             {
@@ -62,12 +62,12 @@ internal class FirebirdBackupService : BackupProviderBase
         {
             try
             {
-                string p = fileSet.GetLatestBackupPath();
+                string backupPath = fileSet.GetLatestBackupPath();
                 logger.LogDebug(string.Format("Восстанавливаем файл {0} <== {1}",
-                    fileSet.RestoreFilePath, p));
-                string p2 = BuildRestoreArguments(fileSet);
-                string s = GetNbackupPath();
-                return RunProcess(s, p2, timeout);
+                    fileSet.RestoreFilePath, backupPath));
+                string arguments = BuildRestoreArguments(fileSet);
+                string toolPath = GetNbackupPath();
+                return RunProcess(toolPath, arguments, timeout);
             }
             catch (Exception ex)
             {
@@ -122,11 +122,11 @@ internal class FirebirdBackupService : BackupProviderBase
         {
             // The level equals the current number of backups. With no files it is 0, a full
             // backup; with 3 files it is 3.
-            int num = GetLastBackupLevel(fileSet) + 1;
-            string s = fileSet.GetNextBackupPath();
+            int level = GetLastBackupLevel(fileSet) + 1;
+            string backupPath = fileSet.GetNextBackupPath();
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append("-U SYSDBA -P masterkey ");
-            stringBuilder.Append(string.Format("-B {0} \"{1}\" \"{2}\"", num, fileSet.DatabasePath, s));
+            stringBuilder.Append(string.Format("-B {0} \"{1}\" \"{2}\"", level, fileSet.DatabasePath, backupPath));
             // The log text has the password replaced by asterisks.
             logger.LogDebug(
                 string.Format("Сформированы параметры бэкапа: {0}", stringBuilder.ToString().Replace("-P masterkey", "-P ***")));
@@ -139,13 +139,13 @@ internal class FirebirdBackupService : BackupProviderBase
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append("-U SYSDBA -P masterkey ");
             stringBuilder.Append(string.Format("-R \"{0}\" ", fileSet.RestoreFilePath));
-            List<string> list = fileSet.ListBackupFiles();
+            List<string> backupFiles = fileSet.ListBackupFiles();
             // The backup files must be passed in level order. Sorting by length first puts a name
             // ending in 10 after one ending in 9, which plain text order would not.
-            list.Sort(CompareBackupFileNames);
-            foreach (string str in list)
+            backupFiles.Sort(CompareBackupFileNames);
+            foreach (string backupFile in backupFiles)
             {
-                stringBuilder.Append("\"" + str + "\" ");
+                stringBuilder.Append("\"" + backupFile + "\" ");
             }
 
             logger.LogDebug(
