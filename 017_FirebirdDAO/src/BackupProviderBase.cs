@@ -92,12 +92,12 @@ internal abstract class BackupProviderBase
         bool databaseExists = file.DatabaseExists;
         bool markedAsPerfectly = file.MarkedAsPerfectly;
         bool hasLevelZeroBackup = file.HasLevelZeroBackup;
-        bool flag1 = databaseExists & markedAsPerfectly & hasLevelZeroBackup;
+        bool allPresent = databaseExists & markedAsPerfectly & hasLevelZeroBackup;
         // With none of the three present there is nothing to restore from, so no restore is
         // needed.
         if (!databaseExists && !markedAsPerfectly && !hasLevelZeroBackup)
             return false;
-        if (flag1)
+        if (allPresent)
         {
             long databaseSize = file.GetDatabaseSize();
             long cryptedFileSize = file.GetCryptedFileSize();
@@ -106,10 +106,10 @@ internal abstract class BackupProviderBase
             if (databaseSize < cryptedFileSize)
                 return true;
         }
-        bool flag2 = this.VerifyDatabaseFile(file.DatabasePath);
-        if (databaseExists & flag2)
+        bool isValid = this.VerifyDatabaseFile(file.DatabasePath);
+        if (databaseExists & isValid)
             return false;
-        if (databaseExists && !flag2)
+        if (databaseExists && !isValid)
             return true;
         if (markedAsPerfectly & hasLevelZeroBackup)
             return true;

@@ -72,12 +72,12 @@ internal class DatabaseBackupManager
     /// </summary>
     public bool WaitForExit(int timeout) {
         this._terminate = true;
-        bool flag = true;
+        bool exited = true;
         if (this._managerThread != null) {
-            flag = this._managerThread.Join(timeout);
+            exited = this._managerThread.Join(timeout);
             this._managerThread = (Thread) null;
         }
-        return flag;
+        return exited;
     }
 
     private void BackupManagerThreadWork() {
@@ -158,11 +158,11 @@ internal class DatabaseBackupManager
                     continue;
                 DateTime backupCreationTime = dbFile.GetBackupCreationTimeUtc();
                 bool lastBackupLongTimeAgo = TimeHelper.CheckTimeoutExpired(DateTime.UtcNow, backupCreationTime, Convert.ToDouble(86400000), true);
-                int num = dbFile.GetDatabaseSizeInGigabytes();
+                int sizeInGigabytes = dbFile.GetDatabaseSizeInGigabytes();
                 // A backup is made when there are fewer backups than the database size in
                 // gigabytes, or when the last one is over a day old. For example, a 3 GB file with
                 // 2 backups gets another one.
-                if (!(dbFile.CountBackups() < num | lastBackupLongTimeAgo))
+                if (!(dbFile.CountBackups() < sizeInGigabytes | lastBackupLongTimeAgo))
                     continue;
                 if (!dbFile.TryDeleteObsoleteBackups())
                     this._logger.LogInfo(string.Format("Не удалось удалить старые бекапы. Текущий файл: {0}", (object) dbFile.DatabasePath));

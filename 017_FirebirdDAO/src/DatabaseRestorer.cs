@@ -34,36 +34,36 @@ internal class DatabaseRestorer
             return false;
         foreach (string restoreArchiveExtension in this._provider.GetBackupFileTypes().Select<BackupFileType, string>((Func<BackupFileType, string>) (x => x.Extension)).ToList<string>()) {
             try {
-                string str = this._backupper.GetArchivePath(restoreArchiveExtension);
-                BackupFileSet file = new BackupFileSet(str);
+                string databasePath = this._backupper.GetArchivePath(restoreArchiveExtension);
+                BackupFileSet file = new BackupFileSet(databasePath);
                 if (!this._backupper.NeedsRestore(file)) {
-                    this._logger.LogInfo(string.Format("Файл не требует восстановления: {0}", (object) str));
+                    this._logger.LogInfo(string.Format("Файл не требует восстановления: {0}", (object) databasePath));
                     continue;
                 }
                 // The damaged file is moved aside first. If that fails while the database still
                 // exists, the file is skipped so it is not overwritten.
                 if (!file.TrySwitchToCryptedFile() && file.DatabaseExists) {
-                    this._logger.LogInfo(string.Format("Не удалось отметить файл как поврежденный: {0}", (object) str));
+                    this._logger.LogInfo(string.Format("Не удалось отметить файл как поврежденный: {0}", (object) databasePath));
                     continue;
                 }
                 if (TimeHelper.CheckTimeoutExpired(DateTime.UtcNow, utcNow, Convert.ToDouble(restoreExecutionTimeoutMilliseconds), true))
                 {
-                    this._logger.LogError(string.Format("Не успели пройти весь цикл проверки. Остановились на {0}", (object) str));
+                    this._logger.LogError(string.Format("Не успели пройти весь цикл проверки. Остановились на {0}", (object) databasePath));
                     return false;
                 }
                 // Passes on only the time left. Once the budget is used up this can be zero or
                 // negative.
                 int ms = this.CalculateTimeoutExpiry(restoreExecutionTimeoutMilliseconds, utcNow);
                 if (!this._backupper.RestoreBackup(file, ms)) {
-                    this._logger.LogInfo(string.Format("Не удалось восстановить файл: {0}", (object) str));
+                    this._logger.LogInfo(string.Format("Не удалось восстановить файл: {0}", (object) databasePath));
                     file.ResetRestoreAttemptsCounter(0);
                     continue;
                 }
                 // The restore wrote to the restore path. It is moved into place before the live
                 // path is verified.
                 file.TryRestoreFromRestoreFile();
-                if (!this._backupper.VerifyDatabaseFile(str)) {
-                    this._logger.LogInfo(string.Format("Файл восстановлен с повреждениями: {0}", (object) str));
+                if (!this._backupper.VerifyDatabaseFile(databasePath)) {
+                    this._logger.LogInfo(string.Format("Файл восстановлен с повреждениями: {0}", (object) databasePath));
                     file.ResetRestoreAttemptsCounter(0);
                     continue;
                 }
@@ -71,10 +71,10 @@ internal class DatabaseRestorer
                 // verification.
                 file.TryDeleteCryptedFile(0);
                 if (!this._backupper.FinalizeRestore(file)) {
-                    this._logger.LogInfo(string.Format("Не удалось финализировать востановление для файла {0}", (object) str));
+                    this._logger.LogInfo(string.Format("Не удалось финализировать востановление для файла {0}", (object) databasePath));
                     continue;
                 }
-                this._logger.LogInfo(string.Format("Файл успешно восстановлен: {0}", (object) str));
+                this._logger.LogInfo(string.Format("Файл успешно восстановлен: {0}", (object) databasePath));
             }
             catch (System.TimeoutException) {
                 this._logger.LogError("Нe успели восстановить файлы БД за время таймаута.");
