@@ -58,8 +58,8 @@ internal class DatabaseBackupper : BackupProviderBase
             string databaseBackupArchiveFile = file.GetLatestBackupPath();
             this.logger.LogDebug(string.Format("Восстанавливаем файл {0} <== {1}", (object) file.RestoreFilePath, (object) databaseBackupArchiveFile));
             FbRestore fbRestore = new FbRestore();
-            string file1 = this.BuildFirebirdConnectionString(file.RestoreFilePath, true);
-            fbRestore.ConnectionString = file1;
+            string connectionString = this.BuildFirebirdConnectionString(file.RestoreFilePath, true);
+            fbRestore.ConnectionString = connectionString;
             fbRestore.BackupFiles.Add(new FbBackupFile(databaseBackupArchiveFile));
             fbRestore.Verbose = true;
             // Replace lets the restore overwrite a restore file left by an earlier attempt; Create
