@@ -32,12 +32,11 @@ internal class DatabaseBackupper : BackupProviderBase
             // cleanup removes them.
             string databaseBackupArchiveFile = file.GetNextBackupPath();
             this.logger.LogDebug(string.Format("Делаем бэкап файла {0} ==> {1}", (object) file.DatabasePath, (object) databaseBackupArchiveFile));
-            FbBackup fbBackup1 = new FbBackup();
-            fbBackup1.BackupFiles.Add(new FbBackupFile(databaseBackupArchiveFile));
-            FbBackup fbBackup2 = fbBackup1;
-            fbBackup2.ConnectionString = this.BuildFirebirdConnectionString(file.DatabasePath);
-            fbBackup2.Verbose = true;
-            fbBackup2.Execute();
+            FbBackup fbBackup = new FbBackup();
+            fbBackup.BackupFiles.Add(new FbBackupFile(databaseBackupArchiveFile));
+            fbBackup.ConnectionString = this.BuildFirebirdConnectionString(file.DatabasePath);
+            fbBackup.Verbose = true;
+            fbBackup.Execute();
             return true;
         }
         catch (Exception ex)
