@@ -156,9 +156,9 @@ namespace Configurator.TabServers
                     _checkTimeTimer = null;
                 }
             }
-            catch (Exception f1bmWgL0y70UjOcfwYGtA)
+            catch (Exception ex)
             {
-                Logger.Error(f1bmWgL0y70UjOcfwYGtA, "nvrdxssdl");
+                Logger.Error(ex, "nvrdxssdl");
             }
         }
         public ServerSettingsEditor(ISessionCredentials credentials, bool? isReplicationServer, CommonConfig config, DisabledFeaturesInfo disabledFeaturesInfo) : this()
