@@ -84,16 +84,16 @@ namespace EvtaVel.Session
         private const string JpegLibName = "jpeglib.dll";
 
         [DllImport(JpegLibName, EntryPoint = "j_create")]
-        private static extern int abc(ref DomCx12DecompressStruct decompressInfo);
+        private static extern int CreateDecoder(ref DomCx12DecompressStruct decompressInfo);
 
         [DllImport(JpegLibName, EntryPoint = "j_free")]
-        private static extern int abcd(ref DomCx12DecompressStruct decompressInfo);
+        private static extern int FreeDecoder(ref DomCx12DecompressStruct decompressInfo);
 
         [DllImport(JpegLibName, EntryPoint = "j_header")]
-        private static extern int zxc(ref DomCx12DecompressStruct decompressInfo);
+        private static extern int ReadHeader(ref DomCx12DecompressStruct decompressInfo);
 
         [DllImport(JpegLibName, EntryPoint = "j_output")]
-        private static extern int kjb(ref DomCx12DecompressStruct decompressInfo);
+        private static extern int DecodeToOutput(ref DomCx12DecompressStruct decompressInfo);
 
         private byte[] _outputBuffer;
         #endregion
@@ -128,7 +128,7 @@ namespace EvtaVel.Session
                             // Reads the JPEG header into image_width, image_height and
                             // jpeg_color_space; the output buffer cannot be sized before this
                             // call.
-                            if (zxc(ref _decompressInfo) < 0)
+                            if (ReadHeader(ref _decompressInfo) < 0)
                             {
                                 throw new Exception("5BE496C1-07B4-479D-8D90-04787D6DCAB9");
                             }
@@ -159,7 +159,7 @@ namespace EvtaVel.Session
 						
                                 _decompressInfo.gistogram = null;
 
-                                if (kjb(ref _decompressInfo) != 0)
+                                if (DecodeToOutput(ref _decompressInfo) != 0)
                                 {
                                     throw new Exception("7EAA4DBC-5907-4B39-9A9C-9201F4892A31");
                                 }
@@ -210,7 +210,7 @@ namespace EvtaVel.Session
 
             // The decoder is created after the shared buffers and before the thread, because the
             // thread uses all three from its first read.
-            if (abc(ref _decompressInfo) < 0)
+            if (CreateDecoder(ref _decompressInfo) < 0)
             {
                 throw new Exception("Ошибка создания декодера");
             }
@@ -253,7 +253,7 @@ namespace EvtaVel.Session
             {
                 // Runs even when the thread failed to join in time; failures here are only logged
                 // so Dispose always finishes.
-                if (abcd(ref _decompressInfo) < 0)
+                if (FreeDecoder(ref _decompressInfo) < 0)
                 {
                     throw new Exception("Ошибка освобождения декодера");
                 }
