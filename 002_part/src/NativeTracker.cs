@@ -77,7 +77,7 @@ public class NativeTracker : NativeTrackerBase
     {
         if (_nativePtrMD != IntPtr.Zero)
         {
-            NativeTrackerApi.f22(ref _nativePtrMD);
+            NativeTrackerApi.DestroyEngine(ref _nativePtrMD);
         }
     }
 
@@ -92,7 +92,7 @@ public class NativeTracker : NativeTrackerBase
             ChannelOptions options = new ChannelOptions();
             // A failed native create is raised as a bare ApplicationException; the rethrow below
             // passes it on unchanged.
-            error = NativeTrackerApi.f21(ref _nativePtrMD, ref options);
+            error = NativeTrackerApi.CreateEngine(ref _nativePtrMD, ref options);
             if (error != ChannelErrors.CE_SUCCESS)
             {
                 throw new ApplicationException();
@@ -254,7 +254,7 @@ public class NativeTracker : NativeTrackerBase
     {
         if (_nativePtrMD != IntPtr.Zero)
         {
-            NativeTrackerApi.f22(ref _nativePtrMD);
+            NativeTrackerApi.DestroyEngine(ref _nativePtrMD);
         }
 
         if (_resultFilter != null)

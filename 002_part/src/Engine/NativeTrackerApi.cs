@@ -11,9 +11,9 @@ internal static unsafe class NativeTrackerApi
     internal const string LibraryName = "Tracker64.dll";
 
     /// <summary>Creates the engine.</summary>
-    [DllImport(LibraryName)] public static extern ChannelErrors f21(ref IntPtr detector, ref ChannelOptions options);
+    [DllImport(LibraryName, EntryPoint = "f21")] public static extern ChannelErrors CreateEngine(ref IntPtr detector, ref ChannelOptions options);
     /// <summary>Destroys the engine and clears the handle.</summary>
-    [DllImport(LibraryName)] public static extern void f22(ref IntPtr detector);
+    [DllImport(LibraryName, EntryPoint = "f22")] public static extern void DestroyEngine(ref IntPtr detector);
     [DllImport(LibraryName)] public static extern MDErrorCode Detect(ref IntPtr detector, ref DetectionInfo info);
     [DllImport(LibraryName)] public static extern int GetGroupCount(ref IntPtr detector);
     [DllImport(LibraryName)] public static extern MDErrorCode GetGroup(ref IntPtr detector, int index, out GroupDescription group);
