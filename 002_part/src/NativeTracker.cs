@@ -201,7 +201,7 @@ public class NativeTracker : NativeTrackerBase
         // most once every five minutes of result time.
         DateTime d = DateTime.FromFileTime(res.Time);
 
-        if (d > _lastUpdateChSettings + __m5)
+        if (d > _lastUpdateChSettings + SettingsUpdateInterval)
         {
             _recognizer.UpdateSettings(_channelSettings);
             _lastUpdateChSettings = d;
@@ -300,5 +300,5 @@ public class NativeTracker : NativeTrackerBase
     /// <summary>
     /// This interval throttles the settings pushes in RecognizerRecognitionComplete.
     /// </summary>
-    private static readonly TimeSpan __m5 = TimeSpan.FromMinutes(5);
+    private static readonly TimeSpan SettingsUpdateInterval = TimeSpan.FromMinutes(5);
 }
