@@ -270,20 +270,20 @@ namespace Recar2
         public T Minimum { get; }
         public T Maximum { get; }
 
-        private readonly Func<T> _f1;
-        private readonly Action<T> _a1;
+        private readonly Func<T> _getValue;
+        private readonly Action<T> _setValue;
         public T Value {
             get {
-                if (_f1 != null)
-                    return _f1();
+                if (_getValue != null)
+                    return _getValue();
                 return _value;
             }
             set {
                 // The read-only check comes before either write path.
                 Dalledor.Verify.State.IsFalse(base.ReadOnly, "Setting is read-only.");
 
-                if (_a1 != null)
-                    _a1(value);
+                if (_setValue != null)
+                    _setValue(value);
                 else
                     _value = value;
             }
@@ -298,8 +298,8 @@ namespace Recar2
             : base(name, name, null, false, @default) {
             Minimum = minimum;
             Maximum = maximum;
-            this._f1 = f;
-            this._a1 = a;
+            this._getValue = f;
+            this._setValue = a;
         }
 
         public override bool ValidateValue(T value) {
