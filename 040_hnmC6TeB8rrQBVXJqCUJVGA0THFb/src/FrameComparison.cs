@@ -1,6 +1,6 @@
- using _hnmC6TeB8rrQBVXJqCUJVGA0THFb;
+ using Tampering.Detection;
 
-internal sealed class FrameComparison : _hnmC6TeB8rrQBVXJqCUJVGA0THFb._iGUAkit0CYumUaNZckfXsFkzOon {
+internal sealed class FrameComparison : Tampering.Detection._iGUAkit0CYumUaNZckfXsFkzOon {
     private readonly _C6vXQpUiJJPLBioTkCfbitKu5nd[] _currentBlocks;
     private readonly _C6vXQpUiJJPLBioTkCfbitKu5nd[] _referenceBlocks;
     private readonly float _difference;

@@ -1,4 +1,4 @@
- namespace _hnmC6TeB8rrQBVXJqCUJVGA0THFb {
+ namespace Tampering.Detection {
     internal static class TamperingDetectionSettings {
         /// <summary>
         /// A 4 x 4 grid splits each frame into 16 blocks.
