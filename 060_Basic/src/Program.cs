@@ -30,14 +30,14 @@ public class DigestChallenge
 	
 	public DigestChallenge (String head, String log, String pass)
 	{
-	    this.Realm = HeaderParser._2sPdDDJA0yUvxIeEJEtqZui7VFJ (
+	    this.Realm = HeaderParser.ExtractValue (
 	        head,
 	        "realm=",
 	        new [] { Convert.ToChar ('"') },
 	        new [] { Convert.ToChar ('"') }
 	    );
 	    
-	    this.Nonce = HeaderParser._2sPdDDJA0yUvxIeEJEtqZui7VFJ (
+	    this.Nonce = HeaderParser.ExtractValue (
 	        head,
 	        "nonce=",
 	        new [] { Convert.ToChar ('"') },
@@ -46,7 +46,7 @@ public class DigestChallenge
 	    
 	    // The check is case-sensitive. Without "qop", Qop stays null.
 	    if (head.Contains ("qop")) {
-	        this.Qop = HeaderParser._2sPdDDJA0yUvxIeEJEtqZui7VFJ (
+	        this.Qop = HeaderParser.ExtractValue (
 	            head,
 	            "qop=",
 	            new [] { Convert.ToChar ('"') },
