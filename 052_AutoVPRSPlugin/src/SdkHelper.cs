@@ -119,7 +119,7 @@ public class SdkPaths
             var view = Environment.Is64BitProcess ? RegistryView.Registry64 : RegistryView.Registry32;
             lm_key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view);
             autoSdkPathRegKey = lm_key.OpenSubKey(
-                RegistryPathResolver._XMWShJKd6fGUXYTr7BiC3cTg2Z2("Auto\\",
+                CommonTools.RegistryKey.RegistryKeyUtil.GetComplexBrandKey("Auto\\",
                     default(CommonTools.RegistryKey.RegistryKeyLocation),
                     default(CommonTools.RegistryKey.RegistryKeyLocationMode)),
                 false);

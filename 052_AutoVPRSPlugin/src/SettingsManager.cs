@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Serialization;
 using AutoVPRSPlugin;
-using CommonTools.RegistryKey;
 using PlateRecognition.Common;
 
 /// <summary>
@@ -68,11 +67,4 @@ internal sealed class ServersCalvaraCountriesParser
         (PluginTemplatesReader.ReadPluginTemplatesConfig()?.Countries ?? new System.Collections.Generic.List<PlateRecognition.Server.Calvara.Features.FeatureXml.CalvaraXmlFeatureCountry>())
             .Select(c => c.ToCountry())
             .ToList();
-}
-
-/// <summary>Registry paths of the product (obfuscated name kept as the caller has it).</summary>
-internal static class RegistryPathResolver
-{
-    public static string _XMWShJKd6fGUXYTr7BiC3cTg2Z2(string brandAppName, RegistryKeyLocation location, RegistryKeyLocationMode mode) =>
-        RegistryKeyUtil.GetComplexBrandKey(brandAppName, location, mode);
 }
