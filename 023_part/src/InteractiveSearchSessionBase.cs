@@ -35,9 +35,9 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 
 	private List<FramePartLink> _collectedLinks;
 
-	public event _1jgX5KwaGG6NdAcyg4j5pIzKLkR LinksCollected;
+	public event LinksCollectedHandler LinksCollected;
 
-	public event Action<_j99KkN1iC9ydNBepixZz8fm0Jdb> FramePartFound;
+	public event Action<SearchItem> FramePartFound;
 
 	public event ActiveChangedHandler ActiveChanged;
 
@@ -73,7 +73,7 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 		}
 	}
 
-	public _j99KkN1iC9ydNBepixZz8fm0Jdb SourceItem
+	public SearchItem SourceItem
 	{
 		get
 		{
@@ -81,7 +81,7 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 		}
 	}
 
-	public ISearchHandle CreateHandle(_j99KkN1iC9ydNBepixZz8fm0Jdb item)
+	public ISearchHandle CreateHandle(SearchItem item)
 	{
 		if (!FeatureGate._k4CCiEJrRCuuwBUKiiJe5c3EnnAA())
 		{
@@ -100,15 +100,15 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 		return list;
 	}
 
-	public virtual bool StartSearch(DateTime from, DateTime to, List<_j99KkN1iC9ydNBepixZz8fm0Jdb> items, List<Guid> channels)
+	public virtual bool StartSearch(DateTime from, DateTime to, List<SearchItem> items, List<Guid> channels)
 	{
 		// items must not be null and, through BuildChannelParams, must not be empty; frameParts[0]
 		// is read there when no part falls in the window.
-		InteractiveSearchParams searchParams = BuildSearchParams(items.Select<_j99KkN1iC9ydNBepixZz8fm0Jdb, FramePartWithReqId>(FramePartItem._xrAwbe2IHhW2RglrZ6ECW5bpPol).ToList<FramePartWithReqId>(), channels, from, to);
+		InteractiveSearchParams searchParams = BuildSearchParams(items.Select<SearchItem, FramePartWithReqId>(FramePartItem._xrAwbe2IHhW2RglrZ6ECW5bpPol).ToList<FramePartWithReqId>(), channels, from, to);
 		return StartSearch(searchParams, items);
 	}
 
-	private bool StartSearch(InteractiveSearchParams searchParams, List<_j99KkN1iC9ydNBepixZz8fm0Jdb> items)
+	private bool StartSearch(InteractiveSearchParams searchParams, List<SearchItem> items)
 	{
 		// Links from the previous run are reported before StopSearch, and the list is cleared, so
 		// each report covers exactly one finished run.
@@ -175,7 +175,7 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 		}
 		// The handler is copied to a local so that an unsubscribe between the check and the call
 		// cannot leave it null.
-		Action<_j99KkN1iC9ydNBepixZz8fm0Jdb> handler = FramePartFound;
+		Action<SearchItem> handler = FramePartFound;
 		if (handler != null)
 		{
 			handler(new FramePartItem(framePart));
@@ -378,7 +378,7 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 		}
 	}
 
-	private void ReportCollectedLinks(List<_j99KkN1iC9ydNBepixZz8fm0Jdb> items)
+	private void ReportCollectedLinks(List<SearchItem> items)
 	{
 		if (LinksCollected != null && _collectedLinks != null && _collectedLinks.Count > 0 && items != null && items.Count > 0)
 		{
