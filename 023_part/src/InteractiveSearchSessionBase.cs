@@ -87,7 +87,7 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 		{
 			return null;
 		}
-		return new SearchHandle(FramePartItem._xrAwbe2IHhW2RglrZ6ECW5bpPol(item));
+		return new SearchHandle(FramePartItem.ToFramePart(item));
 	}
 
 	public List<Guid> GetLinkedChannels()
@@ -104,7 +104,7 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 	{
 		// items must not be null and, through BuildChannelParams, must not be empty; frameParts[0]
 		// is read there when no part falls in the window.
-		InteractiveSearchParams searchParams = BuildSearchParams(items.Select<SearchItem, FramePartWithReqId>(FramePartItem._xrAwbe2IHhW2RglrZ6ECW5bpPol).ToList<FramePartWithReqId>(), channels, from, to);
+		InteractiveSearchParams searchParams = BuildSearchParams(items.Select<SearchItem, FramePartWithReqId>(FramePartItem.ToFramePart).ToList<FramePartWithReqId>(), channels, from, to);
 		return StartSearch(searchParams, items);
 	}
 
@@ -123,7 +123,7 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 		FromTime = ((SearchParams)searchParams).fromTime;
 		ToTime = ((SearchParams)searchParams).toTime;
 		_searchTask = CreateSearchTask(searchParams, new Action<FramePartWithReqId>(OnFramePartFound), ActiveChanged, _linkedChannels);
-		_searchTask._b4lBo6r81b9k2K2ynq7bt1rb6PY();
+		_searchTask.Start();
 		return true;
 	}
 
@@ -131,7 +131,7 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 	{
 		if (_searchTask != null)
 		{
-			_searchTask._PWMDJVss69m5f7a81ESz0zS3sNP();
+			_searchTask.Stop();
 			_searchTask = null;
 		}
 	}
@@ -157,7 +157,7 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 		}
 		_plans = plans;
 		_systemFabricAnalyser = analyseSystemFabric;
-		_linkedChannels = settings._pnWaMza1UButwBIaTPLk3GCaObEA();
+		_linkedChannels = settings.GetLinkedChannels();
 		InitializePlanIndex();
 		_searchDone = false;
 		// Subscribing here keeps SearchDone in step with the handler that is passed to every
@@ -267,7 +267,7 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 		{
 			return;
 		}
-		_planIndex = _systemFabricAnalyser._faTF36auN84Q0wq5ftnKst7kUmw();
+		_planIndex = _systemFabricAnalyser.CreatePlanIndex();
 		_planIndex.Initialize(_plans.ToList<Plan>());
 	}
 
@@ -328,7 +328,7 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 
 	private void AdjustFromTimes(DateTime from, DateTime linkTime, List<InteractiveSearchChannelParams> channelParams, Guid channelId)
 	{
-		SortedList<Guid, TimeSpan> sortedList = _planIndex._gp3BntZFMSlPoWMGmPefNRBMHxzA(channelId, linkTime);
+		SortedList<Guid, TimeSpan> sortedList = _planIndex.GetChannelDelays(channelId, linkTime);
 		for (int i = 0; i < channelParams.Count; i++)
 		{
 			InteractiveSearchChannelParams interactiveSearchChannelParams = channelParams[i];
@@ -355,7 +355,7 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 
 	private void AdjustToTimes(DateTime linkTime, DateTime to, List<InteractiveSearchChannelParams> channelParams, Guid channelId)
 	{
-		SortedList<Guid, TimeSpan> sortedList = _planIndex._gp3BntZFMSlPoWMGmPefNRBMHxzA(channelId, linkTime);
+		SortedList<Guid, TimeSpan> sortedList = _planIndex.GetChannelDelays(channelId, linkTime);
 		for (int i = 0; i < channelParams.Count; i++)
 		{
 			InteractiveSearchChannelParams interactiveSearchChannelParams = channelParams[i];
@@ -383,8 +383,8 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 		if (LinksCollected != null && _collectedLinks != null && _collectedLinks.Count > 0 && items != null && items.Count > 0)
 		{
 			List<FramePartLink> itemLinks = (from item in items
-				select (item as FramePartItem)._sUHXezJ4XIEOVFN4TfH0fz2F5XD.Link).ToList<FramePartLink>();
-			LinksCollected((SourceItem as FramePartItem)._sUHXezJ4XIEOVFN4TfH0fz2F5XD.Link, _collectedLinks, itemLinks);
+				select (item as FramePartItem).FramePart.Link).ToList<FramePartLink>();
+			LinksCollected((SourceItem as FramePartItem).FramePart.Link, _collectedLinks, itemLinks);
 		}
 		if (_collectedLinks != null)
 		{
