@@ -20,7 +20,7 @@ public class CrossCameraTrackingSearch : ProcessStepSearch
 	/// Only the request type differs from the base class; the id, auth info, parameters and archive
 	/// type pass through unchanged.
 	/// </summary>
-	protected override ServerRequest _QTjVOhRYlX3ohDclNjPbQhCUwOL(string requestId, InteractiveSearchParams searchParams, AuthInfo authInfo, ArchiveTypes archiveType)
+	protected override ServerRequest CreateRequest(string requestId, InteractiveSearchParams searchParams, AuthInfo authInfo, ArchiveTypes archiveType)
 	{
 		return new CrossCameraTrackingProcessStepRequest(requestId, authInfo, searchParams, archiveType);
 	}
