@@ -69,27 +69,27 @@ internal sealed class ServiceInstaller : ServiceInstallerBase
 
 	internal static void SetServiceName(ServiceInstallerBase installer, string value)
 	{
-		installer._5CeANAsLfWiMJz62zJzQWFYdiceA(value);
+		installer.SetServiceName(value);
 	}
 
 	internal static void SetDisplayName(ServiceInstallerBase installer, string value)
 	{
-		installer._wS0iiwDKZgrPyvSNluE9k1a4TMF(value);
+		installer.SetDisplayName(value);
 	}
 
 	internal static void SetDescription(ServiceInstallerBase installer, string value)
 	{
-		installer._zOfOc50H9vXChphOuMzaWGW3roh(value);
+		installer.SetDescription(value);
 	}
 
 	internal static void SetCanStop(ServiceInstallerBase installer, bool value)
 	{
-		installer._WodrZjHuYcZAKAroW1u0rVYobmL(value);
+		installer.SetCanStop(value);
 	}
 
 	internal static void SetStartMode(ServiceInstallerBase installer, ServiceStartMode startMode)
 	{
-		installer._Woi5qYxC0fs3TkhKGFGxS44iXHg(startMode);
+		installer.SetStartType(startMode);
 	}
 
 	internal static bool FileExists(string path)

@@ -201,13 +201,13 @@ internal abstract class ServiceInstallerBase : System.ServiceProcess.ServiceInst
 
     public bool CanStop { get; private set; }
 
-    public void _5CeANAsLfWiMJz62zJzQWFYdiceA(string value) => ServiceName = value;
+    public void SetServiceName(string value) => ServiceName = value;
 
-    public void _wS0iiwDKZgrPyvSNluE9k1a4TMF(string value) => DisplayName = value;
+    public void SetDisplayName(string value) => DisplayName = value;
 
-    public void _zOfOc50H9vXChphOuMzaWGW3roh(string value) => Description = value;
+    public void SetDescription(string value) => Description = value;
 
-    public void _WodrZjHuYcZAKAroW1u0rVYobmL(bool value) => CanStop = value;
+    public void SetCanStop(bool value) => CanStop = value;
 
-    public void _Woi5qYxC0fs3TkhKGFGxS44iXHg(System.ServiceProcess.ServiceStartMode value) => StartType = value;
+    public void SetStartType(System.ServiceProcess.ServiceStartMode value) => StartType = value;
 }
