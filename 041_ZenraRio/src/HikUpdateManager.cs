@@ -75,7 +75,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 			this.LogStatus("InstallUpdateInternal");
 			lock (this._syncRoot)
 			{
-				string path = System.IO.Path.Combine(this.GetUpdateDirectory(), string.Format("{0}.exe", ServerUpdateConstants._lZoURLPb3KTluQkVKMgqJjL3SrC));
+				string path = System.IO.Path.Combine(this.GetUpdateDirectory(), string.Format("{0}.exe", ServerUpdateConstants.UpdaterName));
 				if (!System.IO.File.Exists(path))
 				{
 					this._logger.LogError("FatalError: updateBootstrapper exe not found");
@@ -140,7 +140,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 			this.LogStatus("RevertToPreviousVersion");
 			lock (this._syncRoot)
 			{
-				string str = System.IO.Path.Combine(backupDirectory, string.Format("{0}.exe", ServerUpdateConstants._lZoURLPb3KTluQkVKMgqJjL3SrC));
+				string str = System.IO.Path.Combine(backupDirectory, string.Format("{0}.exe", ServerUpdateConstants.UpdaterName));
 				if (!System.IO.File.Exists(str))
 				{
 					throw new System.IO.FileNotFoundException(str);
@@ -235,7 +235,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 				newUpdateInfo.IsRevertPossible = !string.IsNullOrEmpty(this._revertVersion);
 				newUpdateInfo.Error = this._updateError;
 				ServerUpdateInfo serverUpdateInfo = newUpdateInfo;
-				string serializedInfo = ObjectSerializer._Mod5iwyAGTXkqNOEOjt7aEbWHZDA<ServerUpdateInfo>(serverUpdateInfo);
+				string serializedInfo = ObjectSerializer.Serialize<ServerUpdateInfo>(serverUpdateInfo);
 				this._logger.LogInfo("ServerUpdateInfo = " + serializedInfo);
 				return serverUpdateInfo;
 			}
@@ -260,8 +260,8 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 			ProductEditions productEditions = LicenseCheckHelper.DetermineProductEdition(this._serverInfoProvider._8q0iTBkWARnnb4oMgCLsSuGdy6().LicenseParameters);
 			return new ServerType
 			{
-				InstallationType = this._installationTypeReader._qbhaCnmWtjpCTWjY1wyrulIcwN8(),
-				OsType = OsVersionChecker._zAxfD0jaGWQHpXnbjdAx66zkTCaA(Environment.OSVersion) ? Gardalor.OSType.Windows : Gardalor.OSType.Linux,
+				InstallationType = this._installationTypeReader.GetInstallationType(),
+				OsType = OsVersionChecker.IsWindows(Environment.OSVersion) ? Gardalor.OSType.Windows : Gardalor.OSType.Linux,
 				ServerEdition = ((productEditions == ProductEditions.Pro) ? ServerEditions.Pro : ServerEditions.Standard),
 				IsNvrMode = Gardalor.CommandLineArgs.Create().NvrFlag,
 				Platform = (Environment.Is64BitProcess ? Platforms.X64 : Platforms.X86)

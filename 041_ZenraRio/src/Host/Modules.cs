@@ -489,7 +489,7 @@ namespace Gardalor.Server
     /// <summary>The kind of installation that the server runs as.</summary>
     public abstract class InstallationTypeBase
     {
-        public abstract InstallationTypes _qbhaCnmWtjpCTWjY1wyrulIcwN8();
+        public abstract InstallationTypes GetInstallationType();
     }
 
     public class InstallationTypeSelector : InstallationTypeBase
@@ -501,7 +501,7 @@ namespace Gardalor.Server
             _type = type;
         }
 
-        public override InstallationTypes _qbhaCnmWtjpCTWjY1wyrulIcwN8() => _type;
+        public override InstallationTypes GetInstallationType() => _type;
     }
 
     /// <summary>What a client reads of the server's update.</summary>

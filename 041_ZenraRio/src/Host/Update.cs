@@ -84,17 +84,17 @@ public class UpdateException : Exception
 internal static class ServerUpdateConstants
 {
     /// <summary>The updater program (006) that an update runs with -safeserverupdate.</summary>
-    public const string _lZoURLPb3KTluQkVKMgqJjL3SrC = "CallevelGorizontUpdater";
+    public const string UpdaterName = "CallevelGorizontUpdater";
 }
 
 internal static class ObjectSerializer
 {
-    public static string _Mod5iwyAGTXkqNOEOjt7aEbWHZDA<T>(T value) => Newtonsoft.Json.JsonConvert.SerializeObject(value);
+    public static string Serialize<T>(T value) => Newtonsoft.Json.JsonConvert.SerializeObject(value);
 }
 
 internal static class OsVersionChecker
 {
-    public static bool _zAxfD0jaGWQHpXnbjdAx66zkTCaA(OperatingSystem os) => os.Platform == PlatformID.Win32NT;
+    public static bool IsWindows(OperatingSystem os) => os.Platform == PlatformID.Win32NT;
 }
 
 /// <summary>
