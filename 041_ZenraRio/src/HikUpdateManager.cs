@@ -12,7 +12,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 		this._logger = ErrorLog._FmtE7JGd2anpiP6gkvLlfaLDymw("McfUpdateManager");
 		this._installationTypeReader = installationTypeReader;
 		var serverUpdatingOperations = new ServerUpdateDependencies(serverConfigReader, serverStatusService, ipDevicePackInfo, platformServicesProvider, serverReserving);
-		this._serverInfoProvider = new _jP04Fvtj0TUgnampO9f8QeuD8qi(serverUpdatingOperations);
+		this._serverInfoProvider = new LocalServerInfoProvider(serverUpdatingOperations);
 		this._updateDirectory = System.IO.Path.Combine(AppPaths._DzDAattdH8BDtzmKOpaJPCvl92cA(), "Update");
 		this._downloadedVersion = this.GetDownloadedVersion();
 		// A valid downloaded package for this server type means an update is waiting; otherwise
@@ -198,7 +198,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 	{
 		try
 		{
-			ServerInfo serverInfo = this._serverInfoProvider._8q0iTBkWARnnb4oMgCLsSuGdy6();
+			ServerInfo serverInfo = this._serverInfoProvider.GetEnteredServerInfo();
 			lock (this._syncRoot)
 			{
 				this._downloadedVersion = this.GetDownloadedVersion();
@@ -257,7 +257,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 		{
 			// The server info is fetched again here and also on every package check, since
 			// ReadPackageVersion calls this per directory.
-			ProductEditions productEditions = LicenseCheckHelper.DetermineProductEdition(this._serverInfoProvider._8q0iTBkWARnnb4oMgCLsSuGdy6().LicenseParameters);
+			ProductEditions productEditions = LicenseCheckHelper.DetermineProductEdition(this._serverInfoProvider.GetEnteredServerInfo().LicenseParameters);
 			return new ServerType
 			{
 				InstallationType = this._installationTypeReader.GetInstallationType(),
@@ -485,7 +485,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 
 	private readonly Gardalor.IMcLogger _logger;
 
-	private readonly _jP04Fvtj0TUgnampO9f8QeuD8qi _serverInfoProvider;
+	private readonly LocalServerInfoProvider _serverInfoProvider;
 
 	private readonly string _updateDirectory;
 

@@ -429,7 +429,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 
     private ArchiveSender channelSubscription;
 
-    private _jP04Fvtj0TUgnampO9f8QeuD8qi storageNotifier;
+    private LocalServerInfoProvider storageNotifier;
 
     private LicenseChecker licenseChecker;
 

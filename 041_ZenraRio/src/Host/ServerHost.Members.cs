@@ -329,7 +329,7 @@ public partial class ServerHost
     }
 
     /// <summary>The new configuration's storage settings: the storage is told about the server's archive.</summary>
-    private static void ApplyStorageSettings(CommonConfig config, _jP04Fvtj0TUgnampO9f8QeuD8qi storageNotifier, ArchiveStore archiveStore)
+    private static void ApplyStorageSettings(CommonConfig config, LocalServerInfoProvider storageNotifier, ArchiveStore archiveStore)
     {
         if (config != null && storageNotifier != null)
             storageNotifier.SetArchivePath(archiveStore.ArchivePath);

@@ -583,24 +583,22 @@ public class ServerUpdateDependencies
 
     public Gardalor.ClientServer.IServerReserving ServerReserving { get; private set; }
 
-    public _jP04Fvtj0TUgnampO9f8QeuD8qi CreateStorageNotifier() => new _jP04Fvtj0TUgnampO9f8QeuD8qi(this);
+    public LocalServerInfoProvider CreateStorageNotifier() => new LocalServerInfoProvider(this);
 }
 
 /// <summary>
 /// The server's information as the config storage, the update and the watchdog read it: its id, port, state and
-/// archive folder (the obfuscated name of the server information provider).
+/// archive folder.
 /// </summary>
-public class _jP04Fvtj0TUgnampO9f8QeuD8qi : WatchDogServer, StreamHub
+public class LocalServerInfoProvider : WatchDogServer, StreamHub
 {
     private readonly ServerUpdateDependencies _dependencies;
     private string _archivePath;
 
-    public _jP04Fvtj0TUgnampO9f8QeuD8qi(ServerUpdateDependencies dependencies)
+    public LocalServerInfoProvider(ServerUpdateDependencies dependencies)
     {
         _dependencies = dependencies;
     }
-
-    public ServerInfo _8q0iTBkWARnnb4oMgCLsSuGdy6() => GetEnteredServerInfo();
 
     public ServerInfo GetEnteredServerInfo()
     {
