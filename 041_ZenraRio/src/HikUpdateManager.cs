@@ -9,7 +9,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 {
 	public HikUpdateManager(ISingleServerConfigReader serverConfigReader, ConfigKey serverStatusService, IpDevicePackInfo ipDevicePackInfo, ArchiveStore platformServicesProvider, InstallationTypeBase installationTypeReader, IServerReserving serverReserving)
 	{
-		this._logger = ErrorLog._FmtE7JGd2anpiP6gkvLlfaLDymw("McfUpdateManager");
+		this._logger = ErrorLog.GetLogger("McfUpdateManager");
 		this._installationTypeReader = installationTypeReader;
 		var serverUpdatingOperations = new ServerUpdateDependencies(serverConfigReader, serverStatusService, ipDevicePackInfo, platformServicesProvider, serverReserving);
 		this._serverInfoProvider = new LocalServerInfoProvider(serverUpdatingOperations);

@@ -534,7 +534,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         _1hcgTF2DBBS4uXQ5llgPVyHBR3v();
         // This static flag is set for the whole process before debug parameters are read, so it is
         // already in effect while the rest of construction runs.
-        AppInfo._Q0qVzzmUkmVzgv6ttRSDivCNdsd = true;
+        AppInfo.IsServerHostCreated = true;
         debugParams = ge(gd());
     }
 

@@ -28,8 +28,6 @@ internal static class ErrorLog
 
     public static IMcLogger GetModuleLogger(string name) => Logger.CreateLogger(name);
 
-    public static IMcLogger _FmtE7JGd2anpiP6gkvLlfaLDymw(string name) => Logger.CreateLogger(name);
-
     /// <summary>The server's own logger (its reporter's, else the default one).</summary>
     public static IMcLogger CreateMcLogger() => _reporter?.Logger ?? Logger.CreateLogger("ServerHost");
 
@@ -73,7 +71,7 @@ internal static class ErrorReporter
 internal static class AppInfo
 {
     /// <summary>Set by the server host as it is created.</summary>
-    public static bool _Q0qVzzmUkmVzgv6ttRSDivCNdsd;
+    public static bool IsServerHostCreated;
 
     public static string GetRootFolder() => AppPaths.GetRootDirectory();
 
