@@ -83,7 +83,7 @@ internal class ChannelAnalyserFactory
 
 	internal static ServerStateSaveable GetServerStatesSaveable(ServerStatesManager serverStatesManager)
 	{
-		return serverStatesManager._EfnepmTPpz4fAcRKcC1Ccq6omhZ();
+		return serverStatesManager.GetServerInstanceForStateSaving();
 	}
 
 	internal static Guid GetChannelId(SecChannel secChannel)

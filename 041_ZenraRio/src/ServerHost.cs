@@ -568,7 +568,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         return isApplyingConfig;
     }
 
-    ServerStates IChannelHost._txx6jY5cu72zvuNYGHXNH8zq40C()
+    ServerStates IChannelHost.GetServerState()
     {
         return fw(serverStateHolder);
     }

@@ -269,8 +269,6 @@ public class ServerReservingValue : ServerStatesManager, IService
             return _saveable;
     }
 
-    public ServerStateSaveable _EfnepmTPpz4fAcRKcC1Ccq6omhZ() => GetServerInstanceForStateSaving();
-
     public void RequestSyncRegion(ServerStateAccess access, Action action)
     {
         if (access == ServerStateAccess.Write)

@@ -22,7 +22,7 @@ public interface IServerLifecycle
 /// <summary>The server as its channels and analysers see it.</summary>
 public interface IChannelHost
 {
-    ServerStates _txx6jY5cu72zvuNYGHXNH8zq40C();
+    ServerStates GetServerState();
 
     IEnumerable<RealTimeCameraChannel> GetServerRealtimeCameraChannels();
 
@@ -78,8 +78,6 @@ public interface ServerStatesManager : Gardalor.ClientServer.IServerStatesManage
     string GetConfigFile();
 
     ServerStateSaveable GetServerInstanceForStateSaving();
-
-    ServerStateSaveable _EfnepmTPpz4fAcRKcC1Ccq6omhZ();
 
     void RequestSyncRegion(ServerStateAccess access, Action action);
 
