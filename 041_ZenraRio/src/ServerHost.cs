@@ -70,7 +70,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         isStarted = a;
     }
 
-    private readonly Guid serverId = ArchiveManager._kzu2LTZpAehCNi4a6YFgWmzhcpZ;
+    private readonly Guid serverId = ArchiveManager.OwnChannelsVolumeId;
 
     public Guid GetSessionId()
     {
@@ -235,7 +235,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
                     // current one, so readers under replicationLock never see a half-updated
                     // config.
                     var archiveReplicationConfig = fl();
-                    archiveReplicationConfig.ArchiveId = archiveContext._uuaU4cTzbeSBKZneTs6YQjuthdP.ArchiveId;
+                    archiveReplicationConfig.ArchiveId = archiveContext.CurrentArchive.ArchiveId;
                     archiveReplicationConfig.IsEnableManualReplication = a;
                     // The in-memory config is replaced before the save call. If the save throws,
                     // the new flag stays in effect in memory and the exception is only reported.

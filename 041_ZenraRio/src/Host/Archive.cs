@@ -111,7 +111,7 @@ public class PendingArchiveProcessor
 public class ArchiveManager : ArchiveWriter, IArchiveManager, ArchiveSynchronizer, VideoArchiver, IRealTimeFuncs
 {
     /// <summary>The archive volume of the server's own channels.</summary>
-    public static readonly Guid _kzu2LTZpAehCNi4a6YFgWmzhcpZ = new Guid("3b5e8a1f-6c0d-4f2e-9a47-1d8c2b6e0f53");
+    public static readonly Guid OwnChannelsVolumeId = new Guid("3b5e8a1f-6c0d-4f2e-9a47-1d8c2b6e0f53");
 
     private readonly ArchiveConfig _config;
     private readonly ArchiveDriveContext _drives;
@@ -131,8 +131,6 @@ public class ArchiveManager : ArchiveWriter, IArchiveManager, ArchiveSynchronize
         PendingArchive = new PendingArchiveProcessor();
         ServerContext.Archive = new ServerArchiveReader(this);
     }
-
-    public ArchiveConfig _uuaU4cTzbeSBKZneTs6YQjuthdP => _config;
 
     public ArchiveConfig CurrentArchive => _config;
 

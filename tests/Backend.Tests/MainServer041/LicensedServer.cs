@@ -80,7 +80,7 @@ namespace Backend.Tests.MainServer041
                 locator.Resolve<IArchiveEventsReader>();
                 var archive = new zenrario::ArchiveManager(new ArchiveConfig(), false, new zenrario::ArchiveDriveContext(Path.GetTempPath()),
                     locator.Resolve<FrameDecodingService>(), config);
-                archive.SetArchiveEnabled(zenrario::ArchiveManager._kzu2LTZpAehCNi4a6YFgWmzhcpZ, true);
+                archive.SetArchiveEnabled(zenrario::ArchiveManager.OwnChannelsVolumeId, true);
                 _analysers = locator.Resolve<zenrario::ChannelAnalysersController>();
                 var hub = locator.Resolve<zenrario::SecurityManager>().GetConfigHub(port);
                 // As InitializeSingleServerConfig: a configuration saved for the server is applied to it (OnSingleServerConfigChanged).
