@@ -67,7 +67,7 @@ internal class ChannelAnalyserFactory
 		ChannelAnalyser2 channelAnalyser = ChannelAnalyserFactory.CreateChannelAnalyserInstance(secChannel, channelAnalyserState, this._archiveWriter, this._archiveSynchronizer, serverEventReceiver, channelType == ChannelInServerType.Reserved, this._replicationArchiveProvider, this._pluginAnalystToolSet, this._multiServerConfigReader, this._channelsConfigReader, this._scheduledReportEngine);
 		// Set after creation, so the option is in place before the analyser is returned to the
 		// caller.
-		channelAnalyser._aweja43AAs6mIOPItK1uPJWMBjP._MEw7dj1trHtz7xJutEetfQ3AgPR = isReleasingFramesAfterAnalyse;
+		channelAnalyser.Settings.IsReleasingFramesAfterAnalyse = isReleasingFramesAfterAnalyse;
 		return channelAnalyser;
 	}
 

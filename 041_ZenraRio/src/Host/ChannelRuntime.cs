@@ -481,7 +481,7 @@ public class ChannelAnalyserSettings
     public bool IsEnabled { get; set; } = true;
 
     /// <summary>The frames are let go of as soon as the analysts have had them.</summary>
-    public bool _MEw7dj1trHtz7xJutEetfQ3AgPR;
+    public bool IsReleasingFramesAfterAnalyse;
 
     /// <summary>The analyser runs a test outside the server (the configurator's motion tests, which give it no archive writer).</summary>
     public bool IsTestMode { get; set; }
@@ -621,8 +621,6 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
     public ChannelStatusSnapshot StatusSnapshot { get; private set; }
 
     public ChannelAnalyserSettings Settings { get; private set; }
-
-    public ChannelAnalyserSettings _aweja43AAs6mIOPItK1uPJWMBjP => Settings;
 
     public ChannelArchiveController GetArchiveController() => _archiveController;
 
