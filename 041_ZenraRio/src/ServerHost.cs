@@ -463,7 +463,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 
     private FrameDecodingService powerMonitor;
 
-    private _VRZ5rO5fBPamed4llPPda6cLEH6 archiveWriter;
+    private ArchiveWriter archiveWriter;
 
     private volatile bool isApplyingConfig;
 

@@ -1,3 +1,2 @@
-// The obfuscated names under which the server host's fields hold two of its classes (reproduced as they stand).
+// The obfuscated name under which a field of the server host holds one of its classes (reproduced as it stands).
 global using _OTajlKjcOgWs5MuMerwF4vCODaC = ServerConfigHub;
-global using _VRZ5rO5fBPamed4llPPda6cLEH6 = ArchiveWriter;
