@@ -35,7 +35,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
                 eventHandler2 = eventHandler;
                 // The combined delegate is a new object; the snapshot in eventHandler2 is never
                 // mutated, which is what lets the compare-exchange detect a race.
-                EventHandler value2 = (EventHandler)fh(eventHandler2, value);
+                EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
                 eventHandler = Interlocked.CompareExchange(ref eventHandlers, value2, eventHandler2);
             }
             while (eventHandler != eventHandler2);
@@ -49,7 +49,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
             do
             {
                 eventHandler2 = eventHandler;
-                EventHandler value2 = (EventHandler)fi(eventHandler2, value);
+                EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
                 eventHandler = Interlocked.CompareExchange(ref eventHandlers, value2, eventHandler2);
             }
             while (eventHandler != eventHandler2);
@@ -103,7 +103,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         return port;
     }
 
-    private readonly object hostLock = gc();
+    private readonly object hostLock = new object();
 
     private List<Gardalor.Config.SecChannel> _myReplicationChannelsDefs = new List<Gardalor.Config.SecChannel>();
 
@@ -196,7 +196,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 
     public LicParams UsedLicenses { get; set; }
 
-    private Gardalor.Archiving.ArchiveReplicationConfig replicationConfig = fl();
+    private Gardalor.Archiving.ArchiveReplicationConfig replicationConfig = new Gardalor.Archiving.ArchiveReplicationConfig();
 
     public bool IsManualReplicationEnabled()
     {
@@ -234,17 +234,17 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
                     // A fresh config object is built and swapped in whole instead of editing the
                     // current one, so readers under replicationLock never see a half-updated
                     // config.
-                    var archiveReplicationConfig = fl();
+                    var archiveReplicationConfig = new Gardalor.Archiving.ArchiveReplicationConfig();
                     archiveReplicationConfig.ArchiveId = archiveContext.CurrentArchive.ArchiveId;
                     archiveReplicationConfig.IsEnableManualReplication = a;
                     // The in-memory config is replaced before the save call. If the save throws,
                     // the new flag stays in effect in memory and the exception is only reported.
                     replicationConfig = archiveReplicationConfig;
-                    fn(replicationConfig, fm());
+                    replicationConfig.Serialize(AppPaths.GetConfigFolder4());
                 }
                 catch (Exception ex)
                 {
-                    fo(ex, "");
+                    ErrorLog.LogException(ex, "");
                 }
             }
         }
@@ -266,10 +266,10 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
             if (ServerSettings != null && fp(ServerSettings).HasValue)
             {
                 // The flag alone is not enough: both values read from ServerSettings must also
-                // pass fr as false.
+                // be non-empty.
                 return fp(ServerSettings).Value
-                       && !fr(fq(ServerSettings))
-                       && !fr(fs(ServerSettings));
+                       && !string.IsNullOrEmpty(fq(ServerSettings))
+                       && !string.IsNullOrEmpty(fs(ServerSettings));
             }
             return false;
         }
@@ -311,21 +311,21 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         }
     }
 
-    private readonly object stateLock = gc();
+    private readonly object stateLock = new object();
 
-    private readonly object licenseLock = gc();
+    private readonly object licenseLock = new object();
 
-    private readonly object channelLock = gc();
+    private readonly object channelLock = new object();
 
-    private readonly object archiveLock = gc();
+    private readonly object archiveLock = new object();
 
-    private readonly object replicationLock = gc();
+    private readonly object replicationLock = new object();
 
-    private readonly object driveLock = gc();
+    private readonly object driveLock = new object();
 
-    private readonly object smartInfoLock = gc();
+    private readonly object smartInfoLock = new object();
 
-    private readonly object ioLock = gc();
+    private readonly object ioLock = new object();
 
     private readonly List<Gardalor.Config.SecChannel> _myDisabledChannelsDefs = new List<Gardalor.Config.SecChannel>();
 
@@ -335,9 +335,9 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 
     private readonly PendingChanges pendingChannelChanges = new PendingChanges();
 
-    private readonly IMcLogger ownLogger = fx(Module.y<string>(845637948u));
+    private readonly IMcLogger ownLogger = ErrorLog.GetLogger(Module.y<string>(845637948u));
 
-    private readonly IMcLogger logger2 = fx(Module.z<string>(793443226u));
+    private readonly IMcLogger logger2 = ErrorLog.GetLogger(Module.z<string>(793443226u));
 
     private readonly BackupSaver channelChanges = new BackupSaver();
 
@@ -570,7 +570,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 
     ServerStates IChannelHost.GetServerState()
     {
-        return fw(serverStateHolder);
+        return serverStateHolder.GetState();
     }
 
     static ServerHost()
@@ -580,14 +580,14 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         noiseX = new int[1000];
         noiseY = new int[1000];
         isRunning = false;
-        staticLogger = fx(Module.z<string>(2052285035u));
+        staticLogger = ErrorLog.GetLogger(Module.z<string>(2052285035u));
 
-        fy(
+        ErrorLog.ConfigureLogger(
             Module.z<string>(2845100887u),
             Module.z<string>(601791252u)
         );
 
-        staticSupportLogger = fx(Module.v<string>(202274944u));
+        staticSupportLogger = ErrorLog.GetLogger(Module.v<string>(202274944u));
         // Seeded from the current time, so each process start produces different offset tables.
         var random = ga(fz(DateTime.Now));
 

@@ -16,23 +16,9 @@ public partial class ServerHost : ServerBuilder
 
     #region Obfuscator call proxies (the operation each stands for at its call sites; nothing is decoded)
 
-    private static Delegate fh(Delegate a, Delegate b) => Delegate.Combine(a, b);
-
-    private static Delegate fi(Delegate a, Delegate b) => Delegate.Remove(a, b);
-
     private static void fj(object o, ref bool lockTaken) => Monitor.Enter(o, ref lockTaken);
 
     private static void fk(object o) => Monitor.Exit(o);
-
-    private static object gc() => new object();
-
-    private static Gardalor.Archiving.ArchiveReplicationConfig fl() => new Gardalor.Archiving.ArchiveReplicationConfig();
-
-    private static string fm() => AppPaths.GetConfigFolder4();
-
-    private static void fn(Gardalor.Archiving.ArchiveReplicationConfig config, string path) => config.Serialize(path);
-
-    private static void fo(Exception e, string message) => ErrorLog.LogException(e, message);
 
     private static bool? fp(Gardalor.Config.ServerSettings settings) => null;
 
@@ -40,19 +26,11 @@ public partial class ServerHost : ServerBuilder
 
     private static string fs(Gardalor.Config.ServerSettings settings) => null;
 
-    private static bool fr(string value) => string.IsNullOrEmpty(value);
-
     private static bool? ft(Gardalor.Config.ServerSettings settings) => null;
 
     private static bool fu(object a, object b) => a == b;
 
     private static T fv<T>(T value) => value;
-
-    private static ServerStates fw(ServerStatesManager states) => states.GetState();
-
-    private static IMcLogger fx(string name) => ErrorLog.GetLogger(name);
-
-    private static void fy(string name, string pattern) => ErrorLog.ConfigureLogger(name, pattern);
 
     private static int fz(DateTime time) => (int)time.Ticks;
 
