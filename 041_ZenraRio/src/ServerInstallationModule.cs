@@ -5,16 +5,16 @@ using Gardalor.Server;
 public class ServerInstallationModule :
 	ProductSubmodule
 {
-	public override void RegisterSubModules(IModuleRegistrator a, IEnvironment f)
+	public override void RegisterSubModules(IModuleRegistrator moduleRegistrator, IEnvironment environment)
 	{
 		// Core services are declared as a dependency so this module only adds the installation
 		// type on top of them.
-		a.AddModule<CoreServicesModule>();
+		moduleRegistrator.AddModule<CoreServicesModule>();
 	}
 	
-	public override void RegisterServices(IServiceRegistrator a, IEnvironment f)
+	public override void RegisterServices(IServiceRegistrator serviceRegistrator, IEnvironment environment)
 	{
 		// Binds a single selector instance fixed to RemoteWorkstation as the installation type.
-		a.RegisterInstance<InstallationTypeBase>(new InstallationTypeSelector(InstallationTypes.RemoteWorkstation));
+		serviceRegistrator.RegisterInstance<InstallationTypeBase>(new InstallationTypeSelector(InstallationTypes.RemoteWorkstation));
 	}
 }
