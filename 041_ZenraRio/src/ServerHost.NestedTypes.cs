@@ -129,7 +129,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         public int lastTotalCount;
         public ServerHost host;
 
-        internal void OnTimerElapsed(object a, EventArgs f) {
+        internal void OnTimerElapsed(object sender, EventArgs e) {
             // The statistics work is queued on the thread pool so the timer callback returns at
             // once. Two runs can overlap if one is slow, and both would share the same baseline
             // fields.

@@ -65,9 +65,9 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         return isStarted;
     }
 
-    public void SetStarted(bool a)
+    public void SetStarted(bool started)
     {
-        isStarted = a;
+        isStarted = started;
     }
 
     private readonly Guid serverId = ArchiveManager.OwnChannelsVolumeId;
@@ -134,7 +134,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         }
     }
 
-    public void SetDriveSmartInfos(List<DriveHardwareSmartInfo> a)
+    public void SetDriveSmartInfos(List<DriveHardwareSmartInfo> infos)
     {
         object obj = smartInfoLock;
         bool lockTaken = false;
@@ -143,7 +143,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
             fj(obj, ref lockTaken);
             // The whole list is replaced rather than edited in place, so readers holding the old
             // reference keep a consistent snapshot.
-            driveSmartInfos = a;
+            driveSmartInfos = infos;
         }
         finally
         {
@@ -218,7 +218,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         }
     }
 
-    public void SetManualReplicationEnabled(bool a)
+    public void SetManualReplicationEnabled(bool enabled)
     {
         object obj = replicationLock;
         bool lockTaken = false;
@@ -227,7 +227,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
             fj(obj, ref lockTaken);
             // Nothing is rebuilt or saved when the requested value already matches, so repeated
             // calls with the same flag cause no writes. A null config always triggers a rebuild.
-            if (replicationConfig == null || replicationConfig.IsEnableManualReplication != a)
+            if (replicationConfig == null || replicationConfig.IsEnableManualReplication != enabled)
             {
                 try
                 {
@@ -236,7 +236,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
                     // config.
                     var archiveReplicationConfig = new Gardalor.Archiving.ArchiveReplicationConfig();
                     archiveReplicationConfig.ArchiveId = archiveContext.CurrentArchive.ArchiveId;
-                    archiveReplicationConfig.IsEnableManualReplication = a;
+                    archiveReplicationConfig.IsEnableManualReplication = enabled;
                     // The in-memory config is replaced before the save call. If the save throws,
                     // the new flag stays in effect in memory and the exception is only reported.
                     replicationConfig = archiveReplicationConfig;
