@@ -130,7 +130,7 @@ internal partial class OnvifEventDistributor : IDisposable
                         break;
                 }
 
-                var losKeyExpired = RateLimiter._pE4Q1pmZ3px4qNQVHpBD0pADkR0(_channelsChangedTickCount, 10000);
+                var losKeyExpired = RateLimiter.HasTimePassed(_channelsChangedTickCount, 10000);
                 var updateChannels = _channelsChanged && losKeyExpired;
                 // An empty list also forces a refresh, so with no compatible channels the provider
                 // is queried on every 20 ms pass.

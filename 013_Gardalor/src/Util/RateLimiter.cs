@@ -12,12 +12,6 @@ public static class RateLimiter
         return unchecked(Environment.TickCount - lastTick) >= intervalMs;
     }
 
-    /// <summary>The same check under the name that OnvifEventDistributor calls (an obfuscated name, kept as it stands).</summary>
-    public static bool _pE4Q1pmZ3px4qNQVHpBD0pADkR0(int lastTick, int intervalMs)
-    {
-        return HasTimePassed(lastTick, intervalMs);
-    }
-
     public static bool HasElapsed(int lastTick, int intervalMs)
     {
         return HasTimePassed(lastTick, intervalMs);
