@@ -21,12 +21,6 @@ public static class CameraServiceFactory
         return _instance;
     }
 
-    /// <summary>The same registry, under the name the proxy of live video calls it.</summary>
-    public static DeviceRegistry _YXTJ3wR4xgjgJZrYPPss1lHCkIm()
-    {
-        return _instance;
-    }
-
     /// <summary>The registered models by brand, and their names.</summary>
     public static DeviceStructure GetDeviceStructure()
     {

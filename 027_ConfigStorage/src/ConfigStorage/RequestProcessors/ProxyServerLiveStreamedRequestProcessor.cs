@@ -107,7 +107,7 @@ namespace ConfigStorage.RequestProcessors {
 			// server using this request's credentials.
 			RealTimeCameraChannel channel = new RealTimeCameraChannel(true, true) {
 				CameraService = !chDef.IsProxyEnabled
-			                    ? CameraServiceFactory._YXTJ3wR4xgjgJZrYPPss1lHCkIm().ConstructCameraService(chDef)
+			                    ? CameraServiceFactory.GetInstance().ConstructCameraService(chDef)
 			                    : (ICameraServiceProvider)new ProxyCameraServiceProvider(serverForChannelResolver, _multiServerConfigReader, chDef.ExtractConnectionParameters(), chDef.ExtractSubStreamParameters(), requestFromClient.AuthInfo),
 				ChannelId = chDef.Id,
 				Name = chDef.Name
