@@ -57,9 +57,6 @@ public static partial class AppPaths
 
     public static string CrashCounterPath => Path.Combine(GetConfigFolder(), "CrashCounter.txt");
 
-    /// <summary>The folder that the server's update runs from.</summary>
-    public static string _DzDAattdH8BDtzmKOpaJPCvl92cA() => GetAppDirectory();
-
     /// <summary>The folder of the update's error file.</summary>
     public static string _zLjK1iYpDH6eJoASdZCZHfQ4JT() => GetConfigFolder();
 

@@ -13,7 +13,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 		this._installationTypeReader = installationTypeReader;
 		var serverUpdatingOperations = new ServerUpdateDependencies(serverConfigReader, serverStatusService, ipDevicePackInfo, platformServicesProvider, serverReserving);
 		this._serverInfoProvider = new LocalServerInfoProvider(serverUpdatingOperations);
-		this._updateDirectory = System.IO.Path.Combine(AppPaths._DzDAattdH8BDtzmKOpaJPCvl92cA(), "Update");
+		this._updateDirectory = System.IO.Path.Combine(AppPaths.GetAppDirectory(), "Update");
 		this._downloadedVersion = this.GetDownloadedVersion();
 		// A valid downloaded package for this server type means an update is waiting; otherwise
 		// the server is at its base version.
