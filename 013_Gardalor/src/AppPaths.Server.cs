@@ -57,9 +57,6 @@ public static partial class AppPaths
 
     public static string CrashCounterPath => Path.Combine(GetConfigFolder(), "CrashCounter.txt");
 
-    /// <summary>The folder of the update's error file.</summary>
-    public static string _zLjK1iYpDH6eJoASdZCZHfQ4JT() => GetConfigFolder();
-
     /// <summary>The folder of the update's backups.</summary>
     public static string _NFshfzp80Bcs9FjaxSa9Erm2xbb() => Path.Combine(GetAppDirectory(), "Backup");
 

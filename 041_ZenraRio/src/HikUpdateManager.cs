@@ -181,7 +181,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 
 	private ServerUpdateErrors ReadSavedUpdateError()
 	{
-		string str = System.IO.Path.Combine(AppPaths._zLjK1iYpDH6eJoASdZCZHfQ4JT(), "SystemUpdateError.err");
+		string str = System.IO.Path.Combine(AppPaths.GetConfigFolder(), "SystemUpdateError.err");
 		if (System.IO.File.Exists(str))
 		{
 			// The file holds a bare integer helper exit code; it is deleted after reading so a
