@@ -58,7 +58,7 @@ public static partial class AppPaths
     public static string CrashCounterPath => Path.Combine(GetConfigFolder(), "CrashCounter.txt");
 
     /// <summary>The folder of the update's backups.</summary>
-    public static string _NFshfzp80Bcs9FjaxSa9Erm2xbb() => Path.Combine(GetAppDirectory(), "Backup");
+    public static string GetUpdateBackupFolder() => Path.Combine(GetAppDirectory(), "Backup");
 
     /// <summary>The file that names the server's Windows service.</summary>
     public static string _T0u0aVWnTo0yd06GoCjiuPy69ke => Path.Combine(GetAppDirectory(), "ServiceName.txt");

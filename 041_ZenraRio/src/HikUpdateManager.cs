@@ -373,7 +373,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 
 	private string GetLatestBackupDirectory()
 	{
-		string text = AppPaths._NFshfzp80Bcs9FjaxSa9Erm2xbb();
+		string text = AppPaths.GetUpdateBackupFolder();
 		string[] directories = System.IO.Directory.GetDirectories(text);
 		// Seeds the search with the first matching directory so the loop below only needs pairwise
 		// comparison.
@@ -434,7 +434,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 
 	private string FindBackupDirectory(int version)
 	{
-		string[] directories = System.IO.Directory.GetDirectories(AppPaths._NFshfzp80Bcs9FjaxSa9Erm2xbb());
+		string[] directories = System.IO.Directory.GetDirectories(AppPaths.GetUpdateBackupFolder());
 		// Null when the backup root has no subdirectories.
 		if (string.IsNullOrWhiteSpace(System.Linq.Enumerable.FirstOrDefault<string>(directories)))
 		{
