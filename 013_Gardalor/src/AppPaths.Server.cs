@@ -4,7 +4,6 @@ using System.IO;
 /// <summary>
 /// The main server's folders and files (041_ZenraRio): its configuration folder beside the program (Config, as the
 /// server's config store keeps it), the files that its backups save, its markers, and the machine's data folder.
-/// Three of its members keep the obfuscated names under which the server's files call them.
 /// </summary>
 public static partial class AppPaths
 {
@@ -61,5 +60,5 @@ public static partial class AppPaths
     public static string GetUpdateBackupFolder() => Path.Combine(GetAppDirectory(), "Backup");
 
     /// <summary>The file that names the server's Windows service.</summary>
-    public static string _T0u0aVWnTo0yd06GoCjiuPy69ke => Path.Combine(GetAppDirectory(), "ServiceName.txt");
+    public static string ServiceNameFilePath => Path.Combine(GetAppDirectory(), "ServiceName.txt");
 }

@@ -13,7 +13,7 @@ namespace Gardalor.Common
         /// <summary>The file whose first line names the server's Windows service (the server's installer reads it too).</summary>
         public static string ServiceSettingsFilePath
         {
-            get { return AppPaths._T0u0aVWnTo0yd06GoCjiuPy69ke; }
+            get { return AppPaths.ServiceNameFilePath; }
         }
 
         /// <summary>The configurator's executable (005).</summary>

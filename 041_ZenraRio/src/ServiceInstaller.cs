@@ -44,9 +44,9 @@ internal sealed class ServiceInstaller : ServiceInstallerBase
 	{
 		try
 		{
-			if (FileExists(AppPaths._T0u0aVWnTo0yd06GoCjiuPy69ke))
+			if (FileExists(AppPaths.ServiceNameFilePath))
 			{
-				using (StreamReader streamReader = OpenStreamReader(AppPaths._T0u0aVWnTo0yd06GoCjiuPy69ke, GetUtf8Encoding()))
+				using (StreamReader streamReader = OpenStreamReader(AppPaths.ServiceNameFilePath, GetUtf8Encoding()))
 				{
 					string text = ReadFirstLine(streamReader);
 					// ReadLine returns null for an empty file; that is passed on rather than
