@@ -2,7 +2,6 @@ using System;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
-using UsernameValidator = _rkqIE8csamshIrLx8ukuJ8prU7i;
 
 internal class OnvifServiceHostFactory
 {

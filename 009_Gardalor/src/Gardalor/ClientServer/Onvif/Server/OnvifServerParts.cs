@@ -6,12 +6,11 @@ using Gardalor.ClientServer.Onvif.ServiceReferences.Analytics;
 using Gardalor.RealTimeFrameProviding;
 
 /// <summary>
-/// The WS-Security check of every ONVIF endpoint under the name that OnvifServiceHostFactory gives it (an obfuscated
-/// name, kept as it stands): the digest of the "onvif" user, salted with the ONVIF password.
+/// The WS-Security check of every ONVIF endpoint: the digest of the "onvif" user, salted with the ONVIF password.
 /// </summary>
-internal class _rkqIE8csamshIrLx8ukuJ8prU7i : SoapParsingMessageInspector
+internal class UsernameValidator : SoapParsingMessageInspector
 {
-	public _rkqIE8csamshIrLx8ukuJ8prU7i(string wsSecuritySha1PasswordDigestSalt)
+	public UsernameValidator(string wsSecuritySha1PasswordDigestSalt)
 		: base(wsSecuritySha1PasswordDigestSalt)
 	{
 	}
