@@ -149,7 +149,7 @@ class RemoteClientCommandExecutor {
 			return RequestDispatcher._0JkZAmXc4vUMF9uycX0R5lgsOFi(new RedirectClientSideProcessorRequest(_serverProvidingService._DdXDD8dsiaGNBqKslwBzJq3VdcF._2XLXGX8AzkfdFD94hauG58Eu4YX().StorageUrl, authInfo, commandProcessor));
 		}
 		catch (Exception e) {
-			ErrorReporter._sPiDpgIsFUlzZiC2gjuxYtdBIsF(e, "fdkgkgfm,dgfldgffdg");
+			ErrorReporter.Report(e, "fdkgkgfm,dgfldgffdg");
 			throw;
 		}
 	}
