@@ -68,7 +68,7 @@ class RemoteClientCommandExecutor {
 		}
 		// On a receiving station client-side commands go to a workstation and others run locally;
 		// otherwise everything goes to the parent server.
-		if (_serverProvidingService._DdXDD8dsiaGNBqKslwBzJq3VdcF._vdStrXAifj6a6Tq3x0l9MMneePw()) {	// приёмная станция
+		if (_serverProvidingService.RedirectService._vdStrXAifj6a6Tq3x0l9MMneePw()) {	// приёмная станция
 			var clientSideProcessor = commandProcessor as ClientSideProcessor;
 			if (clientSideProcessor == null) {
 				return commandProcessor.Execute(context);
@@ -146,7 +146,7 @@ class RemoteClientCommandExecutor {
 	object ExecuteOnParentServer(CommandProcessor commandProcessor, AuthInfo authInfo) {
 		try {
 			// Any failure is reported and then passed on to the caller.
-			return RequestDispatcher._0JkZAmXc4vUMF9uycX0R5lgsOFi(new RedirectClientSideProcessorRequest(_serverProvidingService._DdXDD8dsiaGNBqKslwBzJq3VdcF._2XLXGX8AzkfdFD94hauG58Eu4YX().StorageUrl, authInfo, commandProcessor));
+			return RequestDispatcher._0JkZAmXc4vUMF9uycX0R5lgsOFi(new RedirectClientSideProcessorRequest(_serverProvidingService.RedirectService._2XLXGX8AzkfdFD94hauG58Eu4YX().StorageUrl, authInfo, commandProcessor));
 		}
 		catch (Exception e) {
 			ErrorReporter.Report(e, "fdkgkgfm,dgfldgffdg");
