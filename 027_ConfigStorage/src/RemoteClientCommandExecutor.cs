@@ -146,7 +146,7 @@ class RemoteClientCommandExecutor {
 	object ExecuteOnParentServer(CommandProcessor commandProcessor, AuthInfo authInfo) {
 		try {
 			// Any failure is reported and then passed on to the caller.
-			return RequestDispatcher._0JkZAmXc4vUMF9uycX0R5lgsOFi(new RedirectClientSideProcessorRequest(_serverProvidingService.RedirectService._2XLXGX8AzkfdFD94hauG58Eu4YX().StorageUrl, authInfo, commandProcessor));
+			return RequestDispatcher._0JkZAmXc4vUMF9uycX0R5lgsOFi(new RedirectClientSideProcessorRequest(_serverProvidingService.RedirectService.GetStorageInfo().StorageUrl, authInfo, commandProcessor));
 		}
 		catch (Exception e) {
 			ErrorReporter.Report(e, "fdkgkgfm,dgfldgffdg");
