@@ -68,7 +68,7 @@ class RemoteClientCommandExecutor {
 		}
 		// On a receiving station client-side commands go to a workstation and others run locally;
 		// otherwise everything goes to the parent server.
-		if (_serverProvidingService.RedirectService._vdStrXAifj6a6Tq3x0l9MMneePw()) {	// приёмная станция
+		if (_serverProvidingService.RedirectService.IsReceivingStation()) {	// приёмная станция
 			var clientSideProcessor = commandProcessor as ClientSideProcessor;
 			if (clientSideProcessor == null) {
 				return commandProcessor.Execute(context);
