@@ -78,7 +78,7 @@ internal class ClientInfoCollector
 
     private CommonConfig GetConfigFromBackup()
     {
-        return _serverProvidingService._PwtCoWED2OKYmYeOwt9sVDhHW4aA.GetConfig();
+        return _serverProvidingService.ConfigProvider.GetConfig();
     }
 
     /// <summary>

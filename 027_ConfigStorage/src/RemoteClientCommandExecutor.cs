@@ -80,7 +80,7 @@ class RemoteClientCommandExecutor {
 	}
 
 	CommonConfig GetConfigFromBackup() {
-		return _serverProvidingService._PwtCoWED2OKYmYeOwt9sVDhHW4aA.GetConfig();
+		return _serverProvidingService.ConfigProvider.GetConfig();
 	}
 
 	public object ExecuteOnClient(ClientSideProcessor clientSideProcessor) {
