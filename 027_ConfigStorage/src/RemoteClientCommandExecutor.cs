@@ -95,7 +95,7 @@ class RemoteClientCommandExecutor {
 			_remoteExecuteWaitHandlesMap.Add(clientSideProcessor.Id, remoteExecuteWaitHandle);
 		}
 		try {
-			var newCoreEvent = CoreEvent.CreateSystemEvent(new UnifiedExternalCommandEvent(GetConfigFromBackup().Servers.First(x => x.Id == ChannelSupport._NwU9FUVTcoP9UyyJ9lhA1nYrfNK()).Id, clientSideProcessor, clientSideProcessor.MonitorId), InitiatorProvider.GetInitiator(SystemInitiatorTypes.Server), EventCategories.Unknown);
+			var newCoreEvent = CoreEvent.CreateSystemEvent(new UnifiedExternalCommandEvent(GetConfigFromBackup().Servers.First(x => x.Id == ChannelSupport.GetServerId()).Id, clientSideProcessor, clientSideProcessor.MonitorId), InitiatorProvider.GetInitiator(SystemInitiatorTypes.Server), EventCategories.Unknown);
 			SendCoreEventToClient(clientSideProcessor, newCoreEvent);
 
 			// Without delivery notification nothing is awaited and null is returned straight away.
@@ -193,7 +193,7 @@ class RemoteClientCommandExecutor {
 
 		var remoteClientsInfo = _systemRemoteClientsControlService._sqbw8Qoar9X63vILSitAmHJJXvt._3yWIjTj3Sn3sfQIGLUb5IMAVqw();
 
-		var suitableInfoChannelClients = remoteClientsInfo.GetAllRemoteClientsInfo(ChannelSupport._NwU9FUVTcoP9UyyJ9lhA1nYrfNK()).Where(a => IsTheClient(clientSideProcessor, a)).ToList();
+		var suitableInfoChannelClients = remoteClientsInfo.GetAllRemoteClientsInfo(ChannelSupport.GetServerId()).Where(a => IsTheClient(clientSideProcessor, a)).ToList();
 
 		if (!suitableInfoChannelClients.Any()) {
 			return null;
