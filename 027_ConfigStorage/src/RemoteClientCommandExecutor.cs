@@ -146,7 +146,7 @@ class RemoteClientCommandExecutor {
 	object ExecuteOnParentServer(CommandProcessor commandProcessor, AuthInfo authInfo) {
 		try {
 			// Any failure is reported and then passed on to the caller.
-			return RequestDispatcher._0JkZAmXc4vUMF9uycX0R5lgsOFi(new RedirectClientSideProcessorRequest(_serverProvidingService.RedirectService.GetStorageInfo().StorageUrl, authInfo, commandProcessor));
+			return RequestDispatcher.Execute(new RedirectClientSideProcessorRequest(_serverProvidingService.RedirectService.GetStorageInfo().StorageUrl, authInfo, commandProcessor));
 		}
 		catch (Exception e) {
 			ErrorReporter.Report(e, "fdkgkgfm,dgfldgffdg");
