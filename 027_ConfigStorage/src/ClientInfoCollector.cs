@@ -52,7 +52,7 @@ internal class ClientInfoCollector
 
     private static IEnumerable<RequestProcessor<InfoChannelRequest>> GetInfoChannelProcessors()
     {
-        return ChannelRegistry._BixqRdm4dM7fBkPK41bccxZCcjn()
+        return ChannelRegistry.GetWorkers()
             .Select(worker => worker.Value._gHbEYR3kQmeeDBnHOw56RlKElgn())
             .OfType<RequestProcessor<InfoChannelRequest>>();
     }

@@ -180,7 +180,7 @@ class RemoteClientCommandExecutor {
 	}
 
 	_W1K2FHl5OTjAdg2DNDI2HKbcftE GetInfoChannelClient(ClientSideProcessor clientSideProcessor) {
-		var allInfoChannelClients = ChannelRegistry._BixqRdm4dM7fBkPK41bccxZCcjn();
+		var allInfoChannelClients = ChannelRegistry.GetWorkers();
 
 		var infoChannelClients = allInfoChannelClients.
 			Where(x => x.Value._gHbEYR3kQmeeDBnHOw56RlKElgn() is _W1K2FHl5OTjAdg2DNDI2HKbcftE).
