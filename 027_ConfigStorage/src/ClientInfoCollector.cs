@@ -53,7 +53,7 @@ internal class ClientInfoCollector
     private static IEnumerable<RequestProcessor<InfoChannelRequest>> GetInfoChannelProcessors()
     {
         return ChannelRegistry.GetWorkers()
-            .Select(worker => worker.Value._gHbEYR3kQmeeDBnHOw56RlKElgn())
+            .Select(worker => worker.Value.GetProcessor())
             .OfType<RequestProcessor<InfoChannelRequest>>();
     }
 

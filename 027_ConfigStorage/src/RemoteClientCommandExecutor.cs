@@ -183,8 +183,8 @@ class RemoteClientCommandExecutor {
 		var allInfoChannelClients = ChannelRegistry.GetWorkers();
 
 		var infoChannelClients = allInfoChannelClients.
-			Where(x => x.Value._gHbEYR3kQmeeDBnHOw56RlKElgn() is _W1K2FHl5OTjAdg2DNDI2HKbcftE).
-			Select(x => x.Value._gHbEYR3kQmeeDBnHOw56RlKElgn()).Cast<_W1K2FHl5OTjAdg2DNDI2HKbcftE>();
+			Where(x => x.Value.GetProcessor() is _W1K2FHl5OTjAdg2DNDI2HKbcftE).
+			Select(x => x.Value.GetProcessor()).Cast<_W1K2FHl5OTjAdg2DNDI2HKbcftE>();
 
 		// A known monitor Id selects the info channel directly, skipping the IP or login match.
 		if (clientSideProcessor.MonitorId != Guid.Empty) {
