@@ -41,8 +41,8 @@ internal class ClientInfoCollector
             ClientConnectionInfo item = new ClientConnectionInfo(
                 ResolveClientAddress(clientData._tstb01IbSG97R95iyUs9SNZVr3m),
                 clientData._8pMEwbQMdHHmQZW1aRS7txSdsgs,
-                ((_W1K2FHl5OTjAdg2DNDI2HKbcftE)(object)circleRequestProcessor).UserName,
-                ((_W1K2FHl5OTjAdg2DNDI2HKbcftE)(object)circleRequestProcessor).ProcssorId,
+                ((InfoChannelClient)(object)circleRequestProcessor).UserName,
+                ((InfoChannelClient)(object)circleRequestProcessor).ProcssorId,
                 clientData._Nft71xE1i604balFSvj5rs8NgeL,
                 circleRequestProcessor.User);
             processorIsActiveAndHasChannelIdS.Add(item);

@@ -179,12 +179,12 @@ class RemoteClientCommandExecutor {
 		return false;
 	}
 
-	_W1K2FHl5OTjAdg2DNDI2HKbcftE GetInfoChannelClient(ClientSideProcessor clientSideProcessor) {
+	InfoChannelClient GetInfoChannelClient(ClientSideProcessor clientSideProcessor) {
 		var allInfoChannelClients = ChannelRegistry.GetWorkers();
 
 		var infoChannelClients = allInfoChannelClients.
-			Where(x => x.Value.GetProcessor() is _W1K2FHl5OTjAdg2DNDI2HKbcftE).
-			Select(x => x.Value.GetProcessor()).Cast<_W1K2FHl5OTjAdg2DNDI2HKbcftE>();
+			Where(x => x.Value.GetProcessor() is InfoChannelClient).
+			Select(x => x.Value.GetProcessor()).Cast<InfoChannelClient>();
 
 		// A known monitor Id selects the info channel directly, skipping the IP or login match.
 		if (clientSideProcessor.MonitorId != Guid.Empty) {
