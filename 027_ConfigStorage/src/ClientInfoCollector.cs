@@ -33,7 +33,7 @@ internal class ClientInfoCollector
         foreach (var circleRequestProcessor in circleRequestProcessorS)
         {
             ClientSessionData clientData = circleRequestProcessor?.ClientData;
-            if (clientData == null || clientData._Nft71xE1i604balFSvj5rs8NgeL == Guid.Empty)
+            if (clientData == null || clientData.MonitorId == Guid.Empty)
             {
                 continue;
             }
@@ -43,7 +43,7 @@ internal class ClientInfoCollector
                 clientData._8pMEwbQMdHHmQZW1aRS7txSdsgs,
                 ((InfoChannelClient)(object)circleRequestProcessor).UserName,
                 ((InfoChannelClient)(object)circleRequestProcessor).ProcssorId,
-                clientData._Nft71xE1i604balFSvj5rs8NgeL,
+                clientData.MonitorId,
                 circleRequestProcessor.User);
             processorIsActiveAndHasChannelIdS.Add(item);
         }

@@ -188,7 +188,7 @@ class RemoteClientCommandExecutor {
 
 		// A known monitor Id selects the info channel directly, skipping the IP or login match.
 		if (clientSideProcessor.MonitorId != Guid.Empty) {
-			return infoChannelClients.FirstOrDefault(a => a.ClientData._Nft71xE1i604balFSvj5rs8NgeL == clientSideProcessor.MonitorId);
+			return infoChannelClients.FirstOrDefault(a => a.ClientData.MonitorId == clientSideProcessor.MonitorId);
 		}
 
 		var remoteClientsInfo = _systemRemoteClientsControlService._sqbw8Qoar9X63vILSitAmHJJXvt._3yWIjTj3Sn3sfQIGLUb5IMAVqw();
@@ -199,7 +199,7 @@ class RemoteClientCommandExecutor {
 			return null;
 		}
 		// If several workstations match, only the first one's monitor gets the command.
-		return infoChannelClients.FirstOrDefault(a => a.ClientData._Nft71xE1i604balFSvj5rs8NgeL == suitableInfoChannelClients.First().RemoteConnectionInfo.MonitorId);
+		return infoChannelClients.FirstOrDefault(a => a.ClientData.MonitorId == suitableInfoChannelClients.First().RemoteConnectionInfo.MonitorId);
 	}
 
 	#endregion
