@@ -39,7 +39,7 @@ internal class ClientInfoCollector
             }
 
             ClientConnectionInfo item = new ClientConnectionInfo(
-                ResolveClientAddress(clientData._tstb01IbSG97R95iyUs9SNZVr3m),
+                ResolveClientAddress(clientData.IpAddress),
                 clientData._8pMEwbQMdHHmQZW1aRS7txSdsgs,
                 ((InfoChannelClient)(object)circleRequestProcessor).UserName,
                 ((InfoChannelClient)(object)circleRequestProcessor).ProcssorId,
