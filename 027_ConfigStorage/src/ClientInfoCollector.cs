@@ -40,7 +40,7 @@ internal class ClientInfoCollector
 
             ClientConnectionInfo item = new ClientConnectionInfo(
                 ResolveClientAddress(clientData.IpAddress),
-                clientData._8pMEwbQMdHHmQZW1aRS7txSdsgs,
+                clientData.ClientDescription,
                 ((InfoChannelClient)(object)circleRequestProcessor).UserName,
                 ((InfoChannelClient)(object)circleRequestProcessor).ProcssorId,
                 clientData.MonitorId,
