@@ -191,7 +191,7 @@ class RemoteClientCommandExecutor {
 			return infoChannelClients.FirstOrDefault(a => a.ClientData.MonitorId == clientSideProcessor.MonitorId);
 		}
 
-		var remoteClientsInfo = _systemRemoteClientsControlService._sqbw8Qoar9X63vILSitAmHJJXvt._3yWIjTj3Sn3sfQIGLUb5IMAVqw();
+		var remoteClientsInfo = _systemRemoteClientsControlService._sqbw8Qoar9X63vILSitAmHJJXvt.GetRemoteClientsInfo();
 
 		var suitableInfoChannelClients = remoteClientsInfo.GetAllRemoteClientsInfo(ChannelSupport.GetServerId()).Where(a => IsTheClient(clientSideProcessor, a)).ToList();
 
