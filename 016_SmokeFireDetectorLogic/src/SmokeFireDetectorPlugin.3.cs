@@ -1,43 +1,49 @@
-using Gardalor;
 using System;
 using System.Runtime.InteropServices;
-using SmokeFireDetectorLogic;
+using Gardalor;
+using Localization;
 
-using Localization.Strings.Plugins;
-
-/// <summary>
-/// This Guid repeats the one returned by Id; change both together or the class carries two
-/// identifiers.
-/// </summary>
 [Guid("F41B3543-2738-4D8B-9FCE-E2399A7E9220")]
 public class SmokeFireDetectorPlugin : IPlugin
 {
-    #region IPlugin implementation        
-    /// <summary>
-    /// уникальный идентификатор модуля
-    /// </summary>
-    public Guid Id => new Guid("F41B3543-2738-4D8B-9FCE-E2399A7E9220");
-    /// <summary>
-    /// Наименование плагина
-    /// </summary>
-    public string Name => SmokeFireDetector.PluginName + ". Common.";
-    /// <summary>
-    /// код плагина
-    /// </summary>
-    public string Manufacturer => "LtvGorizont";
-    /// <summary>
-    /// Метод загрузки плагина
-    /// </summary>
-    /// <param name="host"></param>
+    #region IPlugin Members
+
+    public Guid Id
+    {
+        // Returns the same GUID as the class attribute; the two literals must be changed together
+        // or the COM identity and the plugin Id will differ.
+        get { return new Guid("F41B3543-2738-4D8B-9FCE-E2399A7E9220"); }
+    }
+
+    public string Name
+    {
+        get { return Strings.Plugins.SmokeFireDetector.PluginName + ". Common."; }
+    }
+
+    public string ModuleTag
+    {
+        get { return "LtvGorizont"; }
+    }
+
     public void Initialize(IPluginHost host)
     {
-        // Set before the event types are registered, so the shared info already exists during
-        // registration.
-        AppInfoHolder.AppInfo = host.GetAppInfo();
-        host.RegisterExternalEvent(typeof(SmokeAlarmEvent));
-        host.RegisterExternalEvent(typeof(SmokeVisualisatorEvent));
-        host.RegisterExternalEvent(typeof(FireAlarmEvent));
-        host.RegisterExternalEvent(typeof(FireVisualisatorEvent));
+        // Stored before the events are registered, so AppInfo is set by the time Initialize
+        // returns.
+        AppInfoStore.AppInfo = host.GetAppInfo();
+
+        host.RegisterExternalEvent(typeof (SmokeFireDetectorLogic.SmokeAlarmEvent));
+        host.RegisterExternalEvent(typeof (SmokeFireDetectorLogic.SmokeVisualisatorEvent));
+        host.RegisterExternalEvent(typeof (SmokeFireDetectorLogic.FireAlarmEvent));
+        host.RegisterExternalEvent(typeof (SmokeFireDetectorLogic.FireVisualisatorEvent));
     }
-   #endregion
+
+    #endregion
+}
+
+public static class AppInfoStore
+{
+    /// <summary>
+    /// Null until Initialize runs.
+    /// </summary>
+    public static IPluginAppInfo AppInfo;
 }
