@@ -122,11 +122,11 @@ public class HeatMapCache : System.IDisposable, IHeatMapGenerator
         BitmapPanelBase lastplugin = null;
         while (passThrough != null)
         {
-            bool flag = lastplugin is HeatMapInfoPanel;
-            bool flag2 = lastplugin is LegendLayer;
-            bool flag3 = passThrough is HeatMapInfoPanel;
-            bool flag4 = passThrough is LegendLayer;
-            if ((flag2 || flag) && !flag4 && !flag3)
+            bool previousIsInfoPanel = lastplugin is HeatMapInfoPanel;
+            bool previousIsLegend = lastplugin is LegendLayer;
+            bool currentIsInfoPanel = passThrough is HeatMapInfoPanel;
+            bool currentIsLegend = passThrough is LegendLayer;
+            if ((previousIsLegend || previousIsInfoPanel) && !currentIsLegend && !currentIsInfoPanel)
             {
                 opacityFilter = passThrough;
                 break;
@@ -256,13 +256,13 @@ public class HeatMapCache : System.IDisposable, IHeatMapGenerator
     /// and header panel are kept and relinked onto the new base, so their state survives between
     /// builds.
     /// </summary>
-    private Bitmap BuildImage(CameraFieldOfViewPictureParameters d, IMotionActivityProvider o)
+    private Bitmap BuildImage(CameraFieldOfViewPictureParameters pictureParameters, IMotionActivityProvider activityProvider)
     {
-        if (d == null)
+        if (pictureParameters == null)
         {
             return null;
         }
-        Guid currentId = d.Query.ChannelId;
+        Guid currentId = pictureParameters.Query.ChannelId;
         ActivityLayer renderTargetAccumulator = null;
         LegendLayer legendImageProvider = null;
         HeatMapInfoPanel headerImageProvider = null;
@@ -281,47 +281,47 @@ public class HeatMapCache : System.IDisposable, IHeatMapGenerator
             }
             cachedPlugin = cachedPlugin.GetNext();
         }
-        BitmapPanelBase terminatingPlugin = new BackgroundLayer(d.ImageSize, Color.Black);
-        terminatingPlugin = new HeatMapLayer(this._archiveEventsReader, this._options, this._pluginsConfigReader, terminatingPlugin, d.Query);
+        BitmapPanelBase terminatingPlugin = new BackgroundLayer(pictureParameters.ImageSize, Color.Black);
+        terminatingPlugin = new HeatMapLayer(this._archiveEventsReader, this._options, this._pluginsConfigReader, terminatingPlugin, pictureParameters.Query);
         // The style is configured before any layer that takes it, so new and reused layers see the
         // same palette and scale.
-        d.Style.SetSettings(
-            d.ColorScheme,
-            d.ScaleType,
-            OpacityLookup.GetOpacity(d.Opacity),
-            d.Threshold);
+        pictureParameters.Style.SetSettings(
+            pictureParameters.ColorScheme,
+            pictureParameters.ScaleType,
+            OpacityLookup.GetOpacity(pictureParameters.Opacity),
+            pictureParameters.Threshold);
         if (renderTargetAccumulator == null)
         {
-            terminatingPlugin = new ActivityLayer(this._pluginsConfigReader, terminatingPlugin, d.Query, d.Style, o);
+            terminatingPlugin = new ActivityLayer(this._pluginsConfigReader, terminatingPlugin, pictureParameters.Query, pictureParameters.Style, activityProvider);
         }
         else
         {
             // A reused activity layer only picks up the new query and provider when the grid is
             // shown. Otherwise it keeps the previous ones.
-            if (d.IsShowGrid)
+            if (pictureParameters.IsShowGrid)
             {
-                renderTargetAccumulator.SetParameters(d.Query);
-                renderTargetAccumulator.SetActivityProvider(o);
+                renderTargetAccumulator.SetParameters(pictureParameters.Query);
+                renderTargetAccumulator.SetActivityProvider(activityProvider);
             }
-            if (d.IsStyleChanged)
+            if (pictureParameters.IsStyleChanged)
             {
-                renderTargetAccumulator.SetSource(d.Style);
+                renderTargetAccumulator.SetSource(pictureParameters.Style);
             }
             // The reused layer is relinked above the freshly built heat map, replacing its old
             // lower chain.
             renderTargetAccumulator.SetNext(terminatingPlugin);
             terminatingPlugin = renderTargetAccumulator;
         }
-        if (d.IsShowLegend)
+        if (pictureParameters.IsShowLegend)
         {
-            HeatMapImageGenerator legendSource = new HeatMapImageGenerator(d.Style.Palette, d.Style.ScaleType);
+            HeatMapImageGenerator legendSource = new HeatMapImageGenerator(pictureParameters.Style.Palette, pictureParameters.Style.ScaleType);
             if (legendImageProvider == null)
             {
-                terminatingPlugin = new LegendLayer(terminatingPlugin, d.Query, legendSource);
+                terminatingPlugin = new LegendLayer(terminatingPlugin, pictureParameters.Query, legendSource);
             }
             else
             {
-                if (d.IsStyleChanged)
+                if (pictureParameters.IsStyleChanged)
                 {
                     legendImageProvider.SetSource(legendSource);
                 }
@@ -329,18 +329,18 @@ public class HeatMapCache : System.IDisposable, IHeatMapGenerator
                 terminatingPlugin = legendImageProvider;
             }
         }
-        if (d.IsShowHeader)
+        if (pictureParameters.IsShowHeader)
         {
             if (headerImageProvider == null)
             {
-                terminatingPlugin = new HeatMapInfoPanel(this._pluginsConfigReader, terminatingPlugin, d.Query);
+                terminatingPlugin = new HeatMapInfoPanel(this._pluginsConfigReader, terminatingPlugin, pictureParameters.Query);
             }
             else
             {
                 // The header's query is refreshed only under the grid flag, not the header flag.
-                if (d.IsShowGrid)
+                if (pictureParameters.IsShowGrid)
                 {
-                    headerImageProvider.SetParameters(d.Query);
+                    headerImageProvider.SetParameters(pictureParameters.Query);
                 }
                 headerImageProvider.SetNext(terminatingPlugin);
                 terminatingPlugin = headerImageProvider;
