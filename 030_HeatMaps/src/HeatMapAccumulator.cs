@@ -271,10 +271,10 @@ public class HeatMapAccumulator
 	/// </summary>
 	public MotionActivity<byte> ExportActivity(DateTime current)
 	{
-		var res = GetByteMotionActivity();
+		var activity = GetByteMotionActivity();
 		_lastMstmtSendTimestamp = current;
 		_needToResetDbDump = true;
-		return res;
+		return activity;
 	}
 
 	private MotionActivity<byte> GetByteMotionActivity()

@@ -166,9 +166,9 @@ internal class HeatMapFieldOfViewPictureProvider : ICameraFieldOfViewPictureProv
         }
     }
 
-    private List<Gardalor.IChannelDescription> GetListChannelDescriptions(IEnumerable<Gardalor.IChannelDescription> d)
+    private List<Gardalor.IChannelDescription> GetListChannelDescriptions(IEnumerable<Gardalor.IChannelDescription> channelDescriptions)
     {
-        return d.Where(IsPresentedOnChannel).ToList();
+        return channelDescriptions.Where(IsPresentedOnChannel).ToList();
     }
 
     /// <summary>

@@ -61,8 +61,8 @@ public class HeatMapPlugin : VideoAnalyst
 				{
 					if (imageToShow != null)
 					{
-						var f = new HeatMapShowOnScreenEvent(imageToShow);
-						GenerateEvent(f, false);
+						var showOnScreenEvent = new HeatMapShowOnScreenEvent(imageToShow);
+						GenerateEvent(showOnScreenEvent, false);
 					}
 				}
 				_needToSendNewFlowImage = false;
