@@ -29,15 +29,15 @@ public class MenuItemGroupHelper : DependencyObject
 	}
 
 
-	private static void OnGroupNameChange(DependencyObject d, DependencyPropertyChangedEventArgs o)
+	private static void OnGroupNameChange(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
 		var item = d as MenuItem;
 		if (item != null)
 		{
 			// OldValue and NewValue are never null here, because the default is string.Empty; an
 			// explicit null would throw NullReferenceException.
-			var newName = o.NewValue.ToString();
-			var old = o.OldValue.ToString();
+			var newName = e.NewValue.ToString();
+			var old = e.OldValue.ToString();
 			if (string.IsNullOrEmpty(newName))
 			{
 				RemoveMeI(item);
@@ -55,7 +55,7 @@ public class MenuItemGroupHelper : DependencyObject
 				}
 
 				// хранится ссылка на пункт и имя группы
-				MenuItemCollection.Add(item, o.NewValue.ToString());
+				MenuItemCollection.Add(item, e.NewValue.ToString());
 
 				// подключение события
 				item.Checked += RadioButtonsEmu_Click;
@@ -66,12 +66,12 @@ public class MenuItemGroupHelper : DependencyObject
 		}
 	}
 
-	private static void RemoveMeI(MenuItem d)
+	private static void RemoveMeI(MenuItem item)
 	{
-		MenuItemCollection.Remove(d);
+		MenuItemCollection.Remove(item);
 		// Both the Checked and the Unchecked handlers are detached on removal.
-		d.Checked -= RadioButtonsEmu_Click;
-		d.Unchecked -= RadioButtonsEmu_Click;
+		item.Checked -= RadioButtonsEmu_Click;
+		item.Unchecked -= RadioButtonsEmu_Click;
 	}
 
 	// это происходит при щелчке по пункту. для того, что бы имитировать радиобаттан должны быть выполнены следующее условие:
@@ -79,11 +79,11 @@ public class MenuItemGroupHelper : DependencyObject
 	// 2 - должен быть как минимум один выделенный пункт в группе
 	// 3 - когда выделен пункт, то снимается выделение с других пунктов лежащих в этой же группе
 
-	private static void RadioButtonsEmu_Click(object d, RoutedEventArgs o)
+	private static void RadioButtonsEmu_Click(object sender, RoutedEventArgs e)
 	{
 		// OriginalSource is used because Checked and Unchecked are routed events, so this may fire
 		// for a nested item.
-		var thisMenuItem = o.OriginalSource as MenuItem;
+		var thisMenuItem = e.OriginalSource as MenuItem;
 		if (thisMenuItem == null)
 			return;
 

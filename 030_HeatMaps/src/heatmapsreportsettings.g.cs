@@ -37,22 +37,22 @@ public partial class HeatMapsReportSettingsView : UserControl
 			new PropertyMetadata(false, null)
 			);
 
-	private static void OnStartUtcChanged(DependencyObject d, DependencyPropertyChangedEventArgs o)
+	private static void OnStartUtcChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
 		var user = d as HeatMapsReportSettingsView;
 
-		var newDate = (DateTime)o.NewValue;
+		var newDate = (DateTime)e.NewValue;
 		if (user != null)
 		{
 			user.ChangeNeedToSpecify(newDate, user.EndUtc);
 		}
 	}
 
-	private static void OnEndUtcChanged(DependencyObject d, DependencyPropertyChangedEventArgs o)
+	private static void OnEndUtcChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
 		var user = d as HeatMapsReportSettingsView;
 
-		var newDate = (DateTime)o.NewValue;
+		var newDate = (DateTime)e.NewValue;
 		if (user != null)
 		{
 			user.ChangeNeedToSpecify(user.StartUtc, newDate);
