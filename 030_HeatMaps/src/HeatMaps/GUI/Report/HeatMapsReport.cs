@@ -90,18 +90,18 @@ namespace HeatMaps.GUI.Report
 
     protected override bool IsInvalidInputParams(out ReportBuildingException exception)
     {
-      bool flag1 = this._channelsTreeBuilder.GetCheckedChannelsGuids().Count == 0;
-      bool flag2 = this._heatMapsReportSettingsViewModel.StartPeriod.Date > this._heatMapsReportSettingsViewModel.EndPeriod.Date;
+      bool noChannelsChecked = this._channelsTreeBuilder.GetCheckedChannelsGuids().Count == 0;
+      bool startDateAfterEndDate = this._heatMapsReportSettingsViewModel.StartPeriod.Date > this._heatMapsReportSettingsViewModel.EndPeriod.Date;
       // Times of day are compared in minutes since midnight, e.g. 08:30 gives 510. This check runs
       // even when the dates differ, so 20:00 on one day to 06:00 on the next is still rejected.
-      bool flag3 = this._heatMapsReportSettingsViewModel.TimeMinHours * 60 + this._heatMapsReportSettingsViewModel.TimeMinMinutes > this._heatMapsReportSettingsViewModel.TimeMaxHours * 60 + this._heatMapsReportSettingsViewModel.TimeMaxMinutes;
-      if (flag1)
+      bool startTimeAfterEndTime = this._heatMapsReportSettingsViewModel.TimeMinHours * 60 + this._heatMapsReportSettingsViewModel.TimeMinMinutes > this._heatMapsReportSettingsViewModel.TimeMaxHours * 60 + this._heatMapsReportSettingsViewModel.TimeMaxMinutes;
+      if (noChannelsChecked)
       {
         exception = new ReportBuildingException(Localization.LocalizationManager.Instance.Translate("GUI.Report.MessageNoZones"));
         return true;
       }
       // With no channels checked, the "no zones" message wins over any time error.
-      if (!(flag2 | flag3))
+      if (!(startDateAfterEndDate | startTimeAfterEndTime))
       {
         exception = (ReportBuildingException) null;
         return false;
@@ -133,50 +133,50 @@ namespace HeatMaps.GUI.Report
 
     private void GenerateDynamicBitmaps(CameraFieldOfViewPictureParameters setting)
     {
-      TimeSpan timeSpan1 = TimeSpan.FromMinutes(60.0);
+      TimeSpan step = TimeSpan.FromMinutes(60.0);
       string format = "";
       foreach (System.Tuple<IHeatMapGenerator, string> dynamicPicturesGenerator in this._dynamicPicturesGenerators)
         dynamicPicturesGenerator?.Item1?.Dispose();
       this._dynamicPicturesGenerators.Clear();
-      TimeSpan timeSpan2 = setting.Query.ToTime - setting.Query.FromTime;
-      DateTime dateTime1;
-      if (timeSpan2 > TimeSpan.FromDays(2.0))
+      TimeSpan range = setting.Query.ToTime - setting.Query.FromTime;
+      DateTime firstSliceStart;
+      if (range > TimeSpan.FromDays(2.0))
       {
-        timeSpan1 = TimeSpan.FromHours(24.0);
+        step = TimeSpan.FromHours(24.0);
         DateTime localTime = setting.Query.FromTime.ToLocalTime();
-        dateTime1 = new DateTime(localTime.Year, localTime.Month, localTime.Day).ToUniversalTime();
+        firstSliceStart = new DateTime(localTime.Year, localTime.Month, localTime.Day).ToUniversalTime();
         format = "dd-MM";
       }
       else
       {
         // Ranges of two hours or less get no per-period maps; the list stays empty after the Clear
         // above.
-        if (!(timeSpan2 > TimeSpan.FromHours(2.0)))
+        if (!(range > TimeSpan.FromHours(2.0)))
           return;
-        timeSpan1 = TimeSpan.FromMinutes(60.0);
+        step = TimeSpan.FromMinutes(60.0);
         // Hourly slices start at the query start itself, not on a whole hour, so a 09:30 start
         // gives 09:30-10:30, 10:30-11:30 and so on.
-        dateTime1 = setting.Query.FromTime;
+        firstSliceStart = setting.Query.FromTime;
         format = "t";
       }
       // The first slice ends one step after the aligned start, so each slice covers exactly one
       // step and is labelled by its end time.
-      DateTime dateTime2 = dateTime1 + timeSpan1;
+      DateTime sliceEnd = firstSliceStart + step;
       // The extra minute lets a final slice that ends on ToTime itself, or up to a minute after
       // it, still be built; a partial slice shorter than one step past that is dropped.
-      while (dateTime2 <= setting.Query.ToTime.AddMinutes(1.0))
+      while (sliceEnd <= setting.Query.ToTime.AddMinutes(1.0))
       {
         // Each slice gets its own copy of the settings and its own generator, so changing its
         // query times leaves the main settings and the other slices untouched.
-        CameraFieldOfViewPictureParameters local = new CameraFieldOfViewPictureParameters(setting);
-        local.Query.FromTime = dateTime2 - timeSpan1;
-        local.Query.ToTime = dateTime2;
+        CameraFieldOfViewPictureParameters sliceSettings = new CameraFieldOfViewPictureParameters(setting);
+        sliceSettings.Query.FromTime = sliceEnd - step;
+        sliceSettings.Query.ToTime = sliceEnd;
         IHeatMapGenerator self = new HeatMapGeneratorWrapper(this._clientToolSet.ArchiveEventsReader, this._clientToolSet.ConfigReader, this._archiveIntervalsReceiver);
-        self.ApplyParameters(local);
+        self.ApplyParameters(sliceSettings);
         // The label is the slice end in local time: "dd-MM" for daily maps, the short time pattern
         // for hourly ones.
-        this._dynamicPicturesGenerators.Add(new System.Tuple<IHeatMapGenerator, string>(self, local.Query.ToTime.ToLocalTime().ToString(format)));
-        dateTime2 += timeSpan1;
+        this._dynamicPicturesGenerators.Add(new System.Tuple<IHeatMapGenerator, string>(self, sliceSettings.Query.ToTime.ToLocalTime().ToString(format)));
+        sliceEnd += step;
       }
     }
 
@@ -237,10 +237,10 @@ namespace HeatMaps.GUI.Report
       CameraFieldOfViewPictureParameters settings)
     {
       // Channels whose entry is false had no data for the period.
-      List<Guid> list = successfulChannels.Where<KeyValuePair<Guid, bool>>((Func<KeyValuePair<Guid, bool>, bool>) (chResult => !chResult.Value)).Select<KeyValuePair<Guid, bool>, Guid>((Func<KeyValuePair<Guid, bool>, Guid>) (chResult => chResult.Key)).ToList<Guid>();
-      bool flag1 = list.Count == 0;
+      List<Guid> channelsWithoutData = successfulChannels.Where<KeyValuePair<Guid, bool>>((Func<KeyValuePair<Guid, bool>, bool>) (chResult => !chResult.Value)).Select<KeyValuePair<Guid, bool>, Guid>((Func<KeyValuePair<Guid, bool>, Guid>) (chResult => chResult.Key)).ToList<Guid>();
+      bool allChannelsHaveData = channelsWithoutData.Count == 0;
       // This is also true when the map is empty, and that case is reported as no data too.
-      bool flag2 = list.Count == successfulChannels.Count;
+      bool noChannelHasData = channelsWithoutData.Count == successfulChannels.Count;
       this._heatMapsReportPresentationViewModel.ChannelsToPreview = this.CheckedChannels;
       this._heatMapsReportPresentationViewModel.CheckedChannels = this.CheckedChannels;
       this._heatMapsReportPresentationViewModel.ReportSettings = new CameraFieldOfViewPictureParameters(settings);
@@ -252,20 +252,20 @@ namespace HeatMaps.GUI.Report
       this._heatMapsReportSettingsViewModel.IsColorLegendTypeChanged = false;
       // The report is still shown and the buttons enabled before any exception, so the no-data
       // message appears on top of a built report.
-      if (flag2)
+      if (noChannelHasData)
         throw new ReportBuildingException(Strings.Plugins.HeatMaps.NoData);
       // All channels had data, so there is nothing to report.
-      if (flag1)
+      if (allChannelsHaveData)
         return;
       // Lists the channels without data, e.g. "<NoData>: Cam1, Cam2".
-      string str = Strings.Plugins.HeatMaps.NoData + ": ";
-      for (int index = 0; index < list.Count; ++index)
+      string message = Strings.Plugins.HeatMaps.NoData + ": ";
+      for (int index = 0; index < channelsWithoutData.Count; ++index)
       {
-        str += this.GetChannelName(list[index]);
-        if (index < list.Count - 1)
-          str += ", ";
+        message += this.GetChannelName(channelsWithoutData[index]);
+        if (index < channelsWithoutData.Count - 1)
+          message += ", ";
       }
-      throw new ReportBuildingException(str);
+      throw new ReportBuildingException(message);
     }
 
     private string GetChannelName(Guid id)
