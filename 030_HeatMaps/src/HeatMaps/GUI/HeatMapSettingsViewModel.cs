@@ -23,7 +23,7 @@ namespace HeatMaps.GUI
         /// <summary>
         /// Сохранять ли данные карт тепла в CSV.
         /// </summary>
-        private bool _isSaveHMDataInCSV;
+        private bool _isSaveHMData;
 
         /// <summary>
         /// Период сохранения данных карт тепла в файл
@@ -91,7 +91,7 @@ namespace HeatMaps.GUI
             _heatMapsId = heatMapModuleId;
             // The editable values are copies; the settings objects change only when SaveSettings
             // runs.
-            _isSaveHMDataInCSV = settings.IsSaveHMData;
+            _isSaveHMData = settings.IsSaveHMData;
             _saveHMDataUnloadPeriod = generalSettings.SaveHMDataUnloadPeriod;
             _pathToSavedHMData = generalSettings.PathToSavedHMData;
             _decayTime = settings.DecayTime;
@@ -106,14 +106,14 @@ namespace HeatMaps.GUI
         {
             get
             {
-                return _isSaveHMDataInCSV;
+                return _isSaveHMData;
             }
 
             set
             {
-                if (_isSaveHMDataInCSV != value)
+                if (_isSaveHMData != value)
                 {
-                    _isSaveHMDataInCSV = value;
+                    _isSaveHMData = value;
                     OnPropertyChanged("IsSaveHMData");
                 }
             }
