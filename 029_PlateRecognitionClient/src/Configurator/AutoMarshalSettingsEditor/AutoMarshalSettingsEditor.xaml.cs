@@ -371,8 +371,8 @@ namespace PlateRecognition.Client.Configurator.AutoMarshalSettingsEditor
             // Frames from the host are routed to the dialog so the operator can draw over live
             // video.
             _settingsHost.SetFramesHandler(dirEditorVm.OnNewFrameCame);
-            var res = win.ShowDialog();
-            if (res != null && res.Value)
+            var dialogResult = win.ShowDialog();
+            if (dialogResult != null && dialogResult.Value)
                 Settings.ChannelSettings.PluginMotionDirection = dirEditorVm.Dir;
         }
 
@@ -383,12 +383,12 @@ namespace PlateRecognition.Client.Configurator.AutoMarshalSettingsEditor
             e.Handled = IsTextNumeric(e.Text);
         }
 
-        private static bool IsTextNumeric(string str)
+        private static bool IsTextNumeric(string text)
         {
             // The pattern matches any character that is not a digit, so the method returns true
             // for disallowed input.
             var re = new Regex("[^0-9]"); //regex that matches disallowed text
-            return re.IsMatch(str);
+            return re.IsMatch(text);
         }
 
         private void OnRestoreDefaultsButtonClicked(object sender, RoutedEventArgs e)
@@ -472,8 +472,8 @@ namespace PlateRecognition.Client.Configurator.AutoMarshalSettingsEditor
             // The current size is shown as a rectangle centred in a frame of size 1. For example,
             // width 0.2 gives X = 0.5 - 0.1 = 0.4.
             wnd.Value = new Rect(0.5 - width / 2, 0.5 - height / 2, width, height);
-            var res = wnd.ShowDialog();
-            if (res != null && res.Value)
+            var dialogResult = wnd.ShowDialog();
+            if (dialogResult != null && dialogResult.Value)
             {
                 // The result is capped at the slider maximum of 0.5 and rounded to two places. For
                 // example, 0.5371 becomes 0.5 and 0.2371 becomes 0.24.
@@ -496,8 +496,8 @@ namespace PlateRecognition.Client.Configurator.AutoMarshalSettingsEditor
 
 
             wnd.Value = new Rect(0.5 - width / 2, 0.5 - height / 2, width, height);
-            var res = wnd.ShowDialog();
-            if (res != null && res.Value)
+            var dialogResult = wnd.ShowDialog();
+            if (dialogResult != null && dialogResult.Value)
             {
                 // Same cap of 0.5 and two-place rounding as for the minimum size.
                 MaximumPlateWidthSlider.Value = Math.Round(Math.Min(wnd.Value.Width, 0.5), 2);
@@ -520,17 +520,17 @@ namespace PlateRecognition.Client.Configurator.AutoMarshalSettingsEditor
             // The search zone is stored in fractions of the frame. Each component is capped at 1.0
             // and rounded to two places when the dialog is accepted.
             wnd.Value = Settings.ChannelSettings.RecognitionArea;
-            var res = wnd.ShowDialog();
-            if (res != null && res.Value)
+            var dialogResult = wnd.ShowDialog();
+            if (dialogResult != null && dialogResult.Value)
             {
-                var round0 = Math.Round(Math.Min(wnd.Value.X, 1.0), 2);
-                var round1 = Math.Round(Math.Min(wnd.Value.Y, 1.0), 2);
-                var round2 = Math.Round(Math.Min(wnd.Value.Width, 1.0), 2);
-                var round3 = Math.Round(Math.Min(wnd.Value.Height, 1.0), 2);
-                Settings.ChannelSettings.RecognitionArea = new Rect(round0,
-                    round1,
-                    round2,
-                    round3);
+                var areaX = Math.Round(Math.Min(wnd.Value.X, 1.0), 2);
+                var areaY = Math.Round(Math.Min(wnd.Value.Y, 1.0), 2);
+                var areaWidth = Math.Round(Math.Min(wnd.Value.Width, 1.0), 2);
+                var areaHeight = Math.Round(Math.Min(wnd.Value.Height, 1.0), 2);
+                Settings.ChannelSettings.RecognitionArea = new Rect(areaX,
+                    areaY,
+                    areaWidth,
+                    areaHeight);
             }
         }
 

@@ -108,12 +108,12 @@ internal sealed class ScheduledReportSettingsEditorVm : BaseViewModel
     /// </summary>
     public PlateScheduledReportSettings GetReportSettings()
     {
-        var list = new List<CarGroup>();
+        var selectedGroups = new List<CarGroup>();
         foreach (var item in FilterGroups)
         {
             if (item.IsSelected)
             {
-                list.Add(item.GroupVm.CarGroup);
+                selectedGroups.Add(item.GroupVm.CarGroup);
             }
         }
 
@@ -127,6 +127,6 @@ internal sealed class ScheduledReportSettingsEditorVm : BaseViewModel
             }
         }
 
-        return new PlateScheduledReportSettings(list, directions);
+        return new PlateScheduledReportSettings(selectedGroups, directions);
     }
 }
