@@ -24,7 +24,7 @@ namespace PlateRecognition.Client {
       if (plateText.Length != plateTextFormat.Length)
         return plateText;
       plateText = plateText.ToUpper();
-      var str = string.Empty;
+      var formatted = string.Empty;
       bool? lastValue = null;
       for (int i = 0; i < plateText.Length; i++) {
         char c = plateText[i];
@@ -32,11 +32,11 @@ namespace PlateRecognition.Client {
         bool isNumberFormatLetter = char.IsNumber(plateTextFormat[i]);
         if (lastValue != null)
           if (lastValue != isNumberFormatLetter)
-            str += " ";
+            formatted += " ";
         lastValue = isNumberFormatLetter;
-        str += c;
+        formatted += c;
       }
-      return str;
+      return formatted;
     }
 
     public static bool IsTextNumeric(string str) {

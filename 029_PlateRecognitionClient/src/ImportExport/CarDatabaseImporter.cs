@@ -133,32 +133,32 @@ namespace PlateRecognition.Client.ImportExport
             // writing.
             using (var sr = new StreamReader(new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
-                var str = sr.ReadLine();
-                while (str != null)
+                var line = sr.ReadLine();
+                while (line != null)
                 {
-                    var strArray = str.Split(';');
+                    var fields = line.Split(';');
 
                     // A short line, including a blank line (one field), is skipped and reading
                     // goes on with the next line.
-                    if (strArray.Length < 12)
+                    if (fields.Length < 12)
                     {
-                        str = sr.ReadLine();
+                        line = sr.ReadLine();
                         continue;
                     }
 
                     // Field 1 (plate type) is skipped.
-                    var licencePlateNumber = strArray[0];
-                    var carOwnerSecondName = strArray[2];
-                    var carOwnerFirstName = strArray[3];
-                    var carOwnerThirdName = strArray[4];
-                    var regionCode = strArray[5];
-                    var propertyFormType = strArray[6];
-                    var propertyKind = strArray[7];
-                    var additionalInfo = strArray[8];
+                    var licencePlateNumber = fields[0];
+                    var carOwnerSecondName = fields[2];
+                    var carOwnerFirstName = fields[3];
+                    var carOwnerThirdName = fields[4];
+                    var regionCode = fields[5];
+                    var propertyFormType = fields[6];
+                    var propertyKind = fields[7];
+                    var additionalInfo = fields[8];
 
-                    var carMake = strArray[9];
-                    var carColor = strArray[10];
-                    var carGroupsStr = strArray[11];
+                    var carMake = fields[9];
+                    var carColor = fields[10];
+                    var carGroupsStr = fields[11];
 
                     // An empty group field splits into a single "", which the filter below drops.
                     var carGroupNames = carGroupsStr.Split(',');
@@ -207,7 +207,7 @@ namespace PlateRecognition.Client.ImportExport
                         
                     };
                     outCollection.Add(carCatalogRecord);
-                    str = sr.ReadLine();
+                    line = sr.ReadLine();
                 }
             }
 
