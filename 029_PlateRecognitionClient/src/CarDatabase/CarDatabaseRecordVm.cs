@@ -155,9 +155,9 @@ namespace PlateRecognition.Client.CarDatabase
 
         public CarDatabaseGroupsEditor()
         {
-            var list = new ListView { DisplayMemberPath = nameof(CarDatabaseGroupVm.Name) };
-            list.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("GroupsEditorVm.Groups"));
-            list.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, new Binding("GroupsEditorVm.SelectedCarGroup"));
+            var groupList = new ListView { DisplayMemberPath = nameof(CarDatabaseGroupVm.Name) };
+            groupList.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("GroupsEditorVm.Groups"));
+            groupList.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, new Binding("GroupsEditorVm.SelectedCarGroup"));
             var buttons = new StackPanel { Orientation = Orientation.Horizontal };
             foreach (var (caption, command) in new[] { ("+", "AddGroupCommand"), ("Edit", "EditGroupCommand"), ("-", "DeleteGroupCommand"), ("Save", "SaveGroupCommand"), ("Cancel", "CancelEditingCommand") })
             {
@@ -168,7 +168,7 @@ namespace PlateRecognition.Client.CarDatabase
             var root = new DockPanel();
             DockPanel.SetDock(buttons, Dock.Top);
             root.Children.Add(buttons);
-            root.Children.Add(list);
+            root.Children.Add(groupList);
             Content = root;
             SetBinding(VisibilityProperty, new Binding(nameof(CarDatabaseVm.IsInGroupEditingMode)) { Converter = new System.Windows.Controls.BooleanToVisibilityConverter() });
             IsVisibleChanged += (s, e) =>

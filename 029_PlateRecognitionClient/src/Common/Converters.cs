@@ -94,8 +94,8 @@ namespace PlateRecognition.Client.Common
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // The bound value must be a boxed uint, or the unboxing cast throws.
-            DetectionQuality q = GetQuality((uint)value);
-            return _internalConverter.Convert(q, targetType, parameter, culture);
+            DetectionQuality quality = GetQuality((uint)value);
+            return _internalConverter.Convert(quality, targetType, parameter, culture);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

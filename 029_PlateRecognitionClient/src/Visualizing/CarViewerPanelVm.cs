@@ -617,8 +617,8 @@ namespace PlateRecognition.Client.Visualizing
             }
             carReportRecordVm.GroupsStr = groups;
             // One colour per group in the same order as the names, combined into one brush.
-            var list = source.Groups.Select(group => BrushColorIntConverterHelper.GetColorFromInt(@group.Color)).ToList();
-            carReportRecordVm.GroupsBrush = BrushColorIntConverterHelper.GetBrushFromColor(list);
+            var groupColors = source.Groups.Select(group => BrushColorIntConverterHelper.GetColorFromInt(@group.Color)).ToList();
+            carReportRecordVm.GroupsBrush = BrushColorIntConverterHelper.GetBrushFromColor(groupColors);
 
             carReportRecordVm.SetToolTip();
             carReportRecordVm.CarPanelAdditionalInfoType = _carPanelAdditionalInfoType;
