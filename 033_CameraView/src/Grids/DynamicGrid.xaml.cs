@@ -72,12 +72,12 @@ namespace CameraView.Grids
         /// </summary>
         private int GetInsertNumber(int number)
         {
-            var ret = number;
-            for (int i = 0; i <= ret; i++)
+            var insertNumber = number;
+            for (int i = 0; i <= insertNumber; i++)
             {
-                ret += _spannedNumbers.Count(spannedCell => i > spannedCell && ((i - spannedCell) % Columns) < (_span + 1) && (i - spannedCell) / Columns < (_span + 1));
+                insertNumber += _spannedNumbers.Count(spannedCell => i > spannedCell && ((i - spannedCell) % Columns) < (_span + 1) && (i - spannedCell) / Columns < (_span + 1));
             }
-            return ret;
+            return insertNumber;
 
         }
 
@@ -140,16 +140,16 @@ namespace CameraView.Grids
 
                         //display positions
                         var tgtSrc = target.GetChildren()[0] as UserControl;
-                        var item1 = item.GetChildren()[0] as UserControl;
+                        var itemView = item.GetChildren()[0] as UserControl;
 
                         Grid.SetRow(tgtSrc, itemRow);
                         Grid.SetColumn(tgtSrc, itemColumn);
                         Grid.SetRowSpan(tgtSrc, itemRowSpan);
                         Grid.SetColumnSpan(tgtSrc, itemColumnSpan);
-                        Grid.SetRow(item1, targetRow);
-                        Grid.SetColumn(item1, targetColumn);
-                        Grid.SetRowSpan(item1, targetRowSpan);
-                        Grid.SetColumnSpan(item1, targetColumnSpan);
+                        Grid.SetRow(itemView, targetRow);
+                        Grid.SetColumn(itemView, targetColumn);
+                        Grid.SetRowSpan(itemView, targetRowSpan);
+                        Grid.SetColumnSpan(itemView, targetColumnSpan);
                         // Hit areas must be recomputed after the swap, before the next drag.
                         UpdatePositions();
 

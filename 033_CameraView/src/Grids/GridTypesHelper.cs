@@ -333,24 +333,24 @@ namespace CameraView.Grids
         {
             get
             {
-                var ret = new List<GridTypes>();
-                foreach (var g in GridTypes.GetValues(typeof (GridTypes)))
+                var sorted = new List<GridTypes>();
+                foreach (var gridType in GridTypes.GetValues(typeof (GridTypes)))
                 {
-                    if((GridTypes) g == GridTypes.GridTypeUnknown)
+                    if((GridTypes) gridType == GridTypes.GridTypeUnknown)
                         continue;
                     int index = 0;
-                    for (int i = 0; i < ret.Count; i++)
+                    for (int i = 0; i < sorted.Count; i++)
                     {
-                        if (TypeCapacity(ret[i]) > TypeCapacity((GridTypes) g))
+                        if (TypeCapacity(sorted[i]) > TypeCapacity((GridTypes) gridType))
                         {
                             break;
                         }
                         index++;
                     }
-                    ret.Insert(index, (GridTypes)g);
+                    sorted.Insert(index, (GridTypes)gridType);
                 }
 
-                return ret;
+                return sorted;
             }
         }
 
@@ -361,17 +361,17 @@ namespace CameraView.Grids
         /// </summary>
         public static GridTypes GetGridTypeByChannelNum(int num, List<GridTypes> availableGridTypes)
         {
-            var ret = availableGridTypes.First();
+            var result = availableGridTypes.First();
             
-            foreach (var g in availableGridTypes)
+            foreach (var candidate in availableGridTypes)
             {
-                ret = g;
-                if (num <= TypeCapacity(g))
+                result = candidate;
+                if (num <= TypeCapacity(candidate))
                 {
-                    return g;
+                    return candidate;
                 }
             }
-            return ret;
+            return result;
         }
         
         /// <summary>
@@ -381,20 +381,20 @@ namespace CameraView.Grids
         /// </summary>
         public static GridTypes GetEqualSizeGridTypeByChannelNum(int num, List<GridTypes> availableGridTypes)
         {
-            var ret = availableGridTypes.First();
+            var result = availableGridTypes.First();
 
-            foreach (var g in availableGridTypes)
+            foreach (var candidate in availableGridTypes)
             {
-                if (IsEqualSizeGrid(g))
+                if (IsEqualSizeGrid(candidate))
                 {
-                    ret = g;
-                    if (num <= TypeCapacity(g))
+                    result = candidate;
+                    if (num <= TypeCapacity(candidate))
                     {
-                        return g;
+                        return candidate;
                     }
                 }
             }
-            return ret;
+            return result;
         }
 
         /// <summary>
@@ -452,8 +452,8 @@ namespace CameraView.Grids
         {
             if (IsEqualSizeGrid(gridType))
             {
-                var c = TypeCapacity(gridType);
-                return (int) System.Math.Ceiling(System.Math.Sqrt(c));
+                var capacity = TypeCapacity(gridType);
+                return (int) System.Math.Ceiling(System.Math.Sqrt(capacity));
             }
             switch (gridType)
             {
@@ -485,8 +485,8 @@ namespace CameraView.Grids
         {
             if (IsEqualSizeGrid(gridType))
             {
-                var c = TypeCapacity(gridType);
-                return (int) System.Math.Ceiling(System.Math.Sqrt(c));
+                var capacity = TypeCapacity(gridType);
+                return (int) System.Math.Ceiling(System.Math.Sqrt(capacity));
             }
             switch (gridType)
             {
