@@ -157,10 +157,10 @@ namespace CameraView
                     return false;
                 }
 
-                bool val;
-                if (Boolean.TryParse(Settings["sound"] as string ?? "false", out val))
+                bool soundEnabled;
+                if (Boolean.TryParse(Settings["sound"] as string ?? "false", out soundEnabled))
                 {
-                    return val;
+                    return soundEnabled;
                 }
                 return false;
             }

@@ -122,13 +122,13 @@ namespace CameraView.Controls
         private void channelItem_Selected(object sender, RoutedEventArgs e)
         {
             var item = sender as TreeViewItem;
-            var m = ApplicationState.LtvGorizont;
-            if ((item == null) || (m == null) || (!_tvItemToGuid.ContainsKey(item)))
+            var manager = ApplicationState.LtvGorizont;
+            if ((item == null) || (manager == null) || (!_tvItemToGuid.ContainsKey(item)))
                 return;
 
             if (CcPreview.Description != null)
             {
-                m.StopCamera(CcPreview.Description.Id, CcPreview.SetPicture);
+                manager.StopCamera(CcPreview.Description.Id, CcPreview.SetPicture);
             }
 
             _selectedChannelId = _tvItemToGuid[item].Id;
@@ -137,7 +137,7 @@ namespace CameraView.Controls
             _cameraManager.ChangeChannel(CcPreview, CcPreview.Description);
 
             CcPreview.EnablePreviewView();
-            m.UpdateCamerasWithDelay();
+            manager.UpdateCamerasWithDelay();
         }
 
         private void OKButton_Click(object sender, RoutedEventArgs e)

@@ -35,11 +35,11 @@ namespace CameraView.Controls
             {
                 _imageUri = value;
                 _imageSource = new BitmapImage(_imageUri);
-                var p = _imageUri.ToString();
+                var imagePath = _imageUri.ToString();
                 // The hover image is found by inserting "_a" before a three-character extension,
                 // e.g. "Images/grid6.png" becomes "Images/grid6_a.png". The URI text must end in a
                 // dot and three characters, and the result is always relative.
-                var pa = new System.Uri(p.Substring(0, p.Length - 4) + "_a." + p.Substring(p.Length - 3, 3), System.UriKind.Relative);
+                var pa = new System.Uri(imagePath.Substring(0, imagePath.Length - 4) + "_a." + imagePath.Substring(imagePath.Length - 3, 3), System.UriKind.Relative);
                 _aimageSource = new BitmapImage(pa);
                 OnPropertyChanged("ImageSource");
                 // Shows the image that matches the current pointer state, so a change made while

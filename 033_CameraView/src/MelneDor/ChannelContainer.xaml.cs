@@ -173,8 +173,8 @@ namespace CameraView.MelneDor
                     _frameDisplayer.SetVolume(ApplicationState.SoundVolume);
                     ActionsPanelSwitchSound.SoundSlider.Value = ApplicationState.SoundVolume;
 
-                    var u = _frameDisplayer as UserControl;
-                    CameraContainer.Children.Add(u);
+                    var displayerControl = _frameDisplayer as UserControl;
+                    CameraContainer.Children.Add(displayerControl);
                     _frameDisplayer.SetRotationAngle(_description.GetRotationDegree());
 
                     // Only the H.264 displayer reports an unsupported stream, so only it gets the
