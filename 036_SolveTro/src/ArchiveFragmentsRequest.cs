@@ -139,7 +139,7 @@ namespace SolveTro
         private static void ProcessResp(RequestState rs)
         {
             var body = rs.RequestData.ToString();
-            var s = new XmlSerializer(typeof (FragmentsList), null, null, null, "http://www.videovendor.example");
+            var serializer = new XmlSerializer(typeof (FragmentsList), null, null, null, "http://www.videovendor.example");
 
             int startOfXml = body.IndexOf("<ArchiveFragmentsList", StringComparison.OrdinalIgnoreCase);
             if (startOfXml < 0)
@@ -153,11 +153,11 @@ namespace SolveTro
 
             // When the first element does not match the expected name and namespace, the response
             // is dropped without calling the handler.
-            if (s.CanDeserialize(xmlReader))
+            if (serializer.CanDeserialize(xmlReader))
             {
                 // Malformed XML throws here. ReadCallBack logs the exception and the handler is
                 // not called.
-                var rec = s.Deserialize(xmlReader);
+                var rec = serializer.Deserialize(xmlReader);
 
 
                 var frList = rec as FragmentsList;

@@ -243,8 +243,8 @@ namespace SolveTro
 	            var stringReader = XmlReader.Create(new StringReader(userGroupStr));
                 if (serializer.CanDeserialize(stringReader))
                 {
-                    object obj = serializer.Deserialize(stringReader);
-                    userGroup = obj as UserGroup;
+                    object deserialized = serializer.Deserialize(stringReader);
+                    userGroup = deserialized as UserGroup;
                 }
 	        }
 
@@ -286,11 +286,11 @@ namespace SolveTro
                                          IsSoundArchivingEnabled = rdr.GetAttribute("IsSoundArchivingEnabled") == "true",
                                      };
                     var chSI = rdr.ReadInnerXml().Trim(new char[] { ' ', '\n' });
-                    var rdr2 = XmlReader.Create(new StringReader(chSI));
-                    while(rdr2.ReadToFollowing("StreamInfo"))
+                    var streamInfoReader = XmlReader.Create(new StringReader(chSI));
+                    while(streamInfoReader.ReadToFollowing("StreamInfo"))
                     {
-                        var streamType = rdr2.GetAttribute("StreamType");
-                        var fmtAttr = rdr2.GetAttribute("StreamFormat");
+                        var streamType = streamInfoReader.GetAttribute("StreamType");
+                        var fmtAttr = streamInfoReader.GetAttribute("StreamFormat");
                         VideoStreamFormats videoStreamFormats;
                         if(Enum.TryParse(fmtAttr, out videoStreamFormats))
                         {
@@ -300,7 +300,7 @@ namespace SolveTro
                                 chDesr.AlternativetreamFormat = videoStreamFormats;
                         }
 
-                        var rotModeAttr = rdr2.GetAttribute("RotationMode");
+                        var rotModeAttr = streamInfoReader.GetAttribute("RotationMode");
                         RotationModes rotModes;
                         if(Enum.TryParse(rotModeAttr, out rotModes))
                         {

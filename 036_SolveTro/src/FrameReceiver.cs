@@ -130,7 +130,7 @@ namespace SolveTro
         /// DoWork handler: sends the request, waits up to 10 s for OnGetResponse, then reads parts
         /// on this worker thread until the stream ends or a cancel is asked for.
         /// </summary>
-        private void ReceiveWorkerConnectAndStartReceive(object obj, DoWorkEventArgs args)
+        private void ReceiveWorkerConnectAndStartReceive(object sender, DoWorkEventArgs args)
         {
             //обработчик конекта
 
@@ -196,9 +196,9 @@ namespace SolveTro
         /// Runs until a cancel is asked for or the parser gives null; the null case starts a new
         /// connection on another thread and returns.
         /// </summary>
-        private void ReceiveFramesLoop(object obj)
+        private void ReceiveFramesLoop(object state)
         {
-            var stream = obj as Stream;
+            var stream = state as Stream;
             var parser = new MainParser(stream);
 
             while (true)

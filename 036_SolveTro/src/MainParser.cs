@@ -63,13 +63,13 @@ namespace SolveTro
         /// <returns></returns>
         private bool ReadHeader()
         {
-            bool f = false;
+            bool headerComplete = false;
             int point = currentPos;
             int oldPoint = point;
             int i = point + 1;
             // point trails i by one byte. A line ends where buffer[point] is CR and buffer[i] is
             // LF, and its text runs from oldPoint up to, but not including, the CR.
-            for (; (!f && i < dataSize); i++)
+            for (; (!headerComplete && i < dataSize); i++)
             {
                 if (buffer[point] == 13 && buffer[i] == 10)
                 {
@@ -140,7 +140,7 @@ namespace SolveTro
 
                     // The header ends at an empty line, but only after a positive length has been
                     // seen. An empty line without one does not end it.
-                    f = (hl == "" && contentLength > 0);
+                    headerComplete = (hl == "" && contentLength > 0);
                 }
 
                 point = i;
@@ -148,7 +148,7 @@ namespace SolveTro
 
             // On success the body starts right after the LF of the empty line. Otherwise the
             // header is parsed again from the same currentPos once more data has arrived.
-            if (f)
+            if (headerComplete)
             {
                 currentPos = i; tailSize = dataSize - currentPos;
             }
@@ -157,7 +157,7 @@ namespace SolveTro
                 contentLength = -1;
 
             }
-            return f;
+            return headerComplete;
         }
 
         /// <summary>
