@@ -570,11 +570,11 @@ namespace SolveTro
             {
                 lock (AvailableChannels)
                 {
-                    var c = AvailableChannels.FirstOrDefault(c1 => c1.Id == channelId); //ищем интересующую камеру в доступных, т.е. с сервера
+                    var channel = AvailableChannels.FirstOrDefault(c => c.Id == channelId); //ищем интересующую камеру в доступных, т.е. с сервера
 
-                    if (c == null) return;
+                    if (channel == null) return;
 
-                    c.DisableH264 = true;
+                    channel.DisableH264 = true;
                     // отменяем H264
                 }
                 lock (CurrentChannels)

@@ -170,14 +170,14 @@ namespace SolveTro.Sound
 
         public void SetFrame(SoundFrameInfo frame)
         {
-            // Queue bounds come from the first non-empty frame, with f frames making one second.
-            // For 160-byte frames, f = 50, min 25 and max 50. Frames over 8000 bytes give f = 0,
+            // Queue bounds come from the first non-empty frame, with framesPerSecond frames making one second.
+            // For 160-byte frames, framesPerSecond = 50, min 25 and max 50. Frames over 8000 bytes give framesPerSecond = 0,
             // so max stays 0 and the bounds are computed again on the next frame.
             if (_maxQueueSize==0 && frame!=null && frame.Frame!=null && frame.Frame.Length > 0)
             {
-                int f =SampleRate /frame.Frame.Length;
-                _minQueueSize = f/2;
-                 _maxQueueSize = _minQueueSize+ f / 2;
+                int framesPerSecond =SampleRate /frame.Frame.Length;
+                _minQueueSize = framesPerSecond/2;
+                 _maxQueueSize = _minQueueSize+ framesPerSecond / 2;
             }
             lock (_frameQueue)
             {

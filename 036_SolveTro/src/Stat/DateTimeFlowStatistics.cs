@@ -25,8 +25,8 @@ namespace SolveTro.Stat
             double? value = null;
             if (_lastValueTicks != default(DateTime))
             {
-                var d = rawValue - _lastValueTicks;
-                value = d.TotalMilliseconds;
+                var elapsed = rawValue - _lastValueTicks;
+                value = elapsed.TotalMilliseconds;
             }
 
             if (value < 0 && value != null)
