@@ -144,7 +144,7 @@ public class ColorMap
 
 	public static List<ColorMap> DeserializeList(byte[] data)
 	{
-		List<ColorMap> list = new List<ColorMap>();
+		List<ColorMap> colorMaps = new List<ColorMap>();
 		try
 		{
 			using (MemoryStream memoryStream = new MemoryStream(data))
@@ -160,7 +160,7 @@ public class ColorMap
 						// Deserialize throws on the short record.
 						byte[] record = binaryReader.ReadBytes(34);
 						colorMap.Deserialize(record);
-						list.Add(colorMap);
+						colorMaps.Add(colorMap);
 					}
 				}
 			}
@@ -169,7 +169,7 @@ public class ColorMap
 		{
 			throw new Exception("Ошибка при десериализации ColorMapList", innerException);
 		}
-		return list;
+		return colorMaps;
 	}
 
 	/// <summary>
@@ -185,10 +185,10 @@ public class ColorMap
 			{
 				using (FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 				{
-					byte[] array = new byte[fileStream.Length];
+					byte[] fileBytes = new byte[fileStream.Length];
 					// Assumes the whole file arrives in one Read call.
-					fileStream.Read(array, 0, (int)fileStream.Length);
-					result = ColorMap.DeserializeList(array);
+					fileStream.Read(fileBytes, 0, (int)fileStream.Length);
+					result = ColorMap.DeserializeList(fileBytes);
 				}
 			}
 			catch (Exception innerException)
