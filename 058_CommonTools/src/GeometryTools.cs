@@ -21,9 +21,9 @@ public static class GeometryTools
 		}
 		else
 		{
-			Vector vector = firstEnd - firstStart;
-			Vector vector2 = secondEnd - secondStart;
-			if (!(Vector.CrossProduct(vector, vector2) >= 0.0))
+			Vector firstDirection = firstEnd - firstStart;
+			Vector secondDirection = secondEnd - secondStart;
+			if (!(Vector.CrossProduct(firstDirection, secondDirection) >= 0.0))
 			{
 				result = -1;
 			}
@@ -68,11 +68,11 @@ public static class GeometryTools
 
 	private static bool IsStraddling(Point lineStart, Point lineEnd, Point first, Point second)
 	{
-		Vector vector = first - lineStart;
-		Vector vector2 = second - lineStart;
-		Vector vector3 = lineEnd - lineStart;
-		double firstSide = Vector.CrossProduct(vector, vector3);
-		double secondSide = Vector.CrossProduct(vector2, vector3);
+		Vector toFirst = first - lineStart;
+		Vector toSecond = second - lineStart;
+		Vector lineDirection = lineEnd - lineStart;
+		double firstSide = Vector.CrossProduct(toFirst, lineDirection);
+		double secondSide = Vector.CrossProduct(toSecond, lineDirection);
 		return firstSide * secondSide <= 0.0;
 	}
 }
