@@ -98,15 +98,15 @@ internal static class CommonConfigExtensions
 	{
 		ChannelsConfig channelsConfig = config.ChannelsConfig;
 		Dictionary<Guid, ChannelBindings> channelsBindings = config.ChannelsBindings;
-		var list = new List<Guid>();
+		var forbidden = new List<Guid>();
 		foreach (var channel in channelsConfig.SecChannels)
 		{
 			if (channelsBindings[channel.Id].IsArchiveForbidden(userGroup))
 			{
-				list.Add(channel.Id);
+				forbidden.Add(channel.Id);
 			}
 		}
-		return list;
+		return forbidden;
 	}
 
 	/// <summary>
@@ -116,14 +116,14 @@ internal static class CommonConfigExtensions
 	{
 		ChannelsConfig channelsConfig = config.ChannelsConfig;
 		Dictionary<Guid, ChannelBindings> channelsBindings = config.ChannelsBindings;
-		var list = new List<Guid>();
+		var forbidden = new List<Guid>();
 		foreach (var channel in channelsConfig.SecChannels)
 		{
 			if (channelsBindings[channel.Id].IsRealTimeForbidden(userGroup))
 			{
-				list.Add(channel.Id);
+				forbidden.Add(channel.Id);
 			}
 		}
-		return list;
+		return forbidden;
 	}
 }
