@@ -141,7 +141,7 @@ internal class HtmlReportPresenter
     /// </summary>
     private static Dictionary<DateTime, List<PlateRecognizedEvent>> GroupedRightPlates(IEnumerable<PlateRecognizedEvent> events)
     {
-        var list = new Dictionary<DateTime, List<PlateRecognizedEvent>>();
+        var eventsByDate = new Dictionary<DateTime, List<PlateRecognizedEvent>>();
         foreach (var eventi in events)
         {
             var date = eventi.EventTime.ToLocalTime().Date;
@@ -162,18 +162,18 @@ internal class HtmlReportPresenter
 
             // The first event of a date creates that date's list, and later events on the same
             // date are added to it.
-            if (list.ContainsKey(date))
+            if (eventsByDate.ContainsKey(date))
             {
-                list[date].Add(newEvent);
+                eventsByDate[date].Add(newEvent);
             }
             else
             {
-                list[date] = new List<PlateRecognizedEvent>
+                eventsByDate[date] = new List<PlateRecognizedEvent>
                 {
                     newEvent
                 };
             }
         }
-        return list;
+        return eventsByDate;
     }
 }
