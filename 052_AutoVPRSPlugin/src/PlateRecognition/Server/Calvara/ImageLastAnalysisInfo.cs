@@ -70,9 +70,9 @@ namespace PlateRecognition.Server.Calvara
             if (MM != null)
             {
                 this.MotionRegions = new List<Rect>(MM.motionObjects.Count);
-                foreach (MotionObject obj in MM.motionObjects)
+                foreach (MotionObject motionObject in MM.motionObjects)
                 {
-                    this.MotionRegions.Add(obj.GetRelativeResponse());
+                    this.MotionRegions.Add(motionObject.GetRelativeResponse());
                 }
             }
         }
