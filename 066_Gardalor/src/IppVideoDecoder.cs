@@ -81,7 +81,7 @@ internal class IppVideoDecoder : IDisposable
             // Kept even when init fails, so SpecInitData always shows the last data passed in.
             SpecInitData = specInitData;
 
-            int res = -1;
+            int status = -1;
             IntPtr instance = IntPtr.Zero;
 
             // Pinned so the native side can read the array in place; the handle is freed in the
@@ -89,10 +89,10 @@ internal class IppVideoDecoder : IDisposable
             GCHandle gcOption = GCHandle.Alloc(SpecInitData, GCHandleType.Pinned);
             try
             {
-                res = IppDecoderNative.CreateEx(ref instance, codecID);
+                status = IppDecoderNative.CreateEx(ref instance, codecID);
                 // This result overwrites the InitDecoder result, so only the extradata call's
                 // return code decides success.
-                res = IppDecoderNative.SetExtradataBuffer(ref instance, gcOption.AddrOfPinnedObject(), (uint)SpecInitData.Length);
+                status = IppDecoderNative.SetExtradataBuffer(ref instance, gcOption.AddrOfPinnedObject(), (uint)SpecInitData.Length);
 
                 int dec = 0;
                 try
@@ -107,7 +107,7 @@ internal class IppVideoDecoder : IDisposable
                 catch (Exception ex)
                 {
                     // A failure here is only logged; initialization still counts as successful
-                    // when res is 0.
+                    // when status is 0.
                     ErrorLog.LogException(ex, string.Format("{0}", dec));
                 }
             }
@@ -118,13 +118,13 @@ internal class IppVideoDecoder : IDisposable
 
             // The field is set only on success, so after a failure the instance stays released
             // with IntPtr.Zero.
-            if (res == 0)
+            if (status == 0)
             {
                 IsInitialized = true;
                 this.instance = instance;
             } //if
 
-            return res;
+            return status;
         }
     } //InitializeWithSpec
 
