@@ -456,16 +456,16 @@ namespace SolraRix
 						// Suspend this thread for a while.
 						ThreadUtils.SleepSmart( AskInfoInterval );
 					}
-					catch (Exception e1)
+					catch (Exception ex)
 					{
-						Log.Error(e1);
+						Log.Error(ex);
 						ThreadUtils.SleepSmart( AskInfoInterval );
 					}
 				}
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
-				Log.Error(e2);
+				Log.Error(ex);
 			}
 		}
 
