@@ -43,11 +43,11 @@ public class HeatMapInfoPanel : BitmapPanelBase
     protected override void InvalidateInner()
     {
         string totalString = GetReportNameInfo();
-        string[] str = totalString.Split('\n');
+        string[] lines = totalString.Split('\n');
         // The text always ends with a newline, so Split leaves an empty last element that is not
         // counted as a row.
-        int numRows = str.Length - 1;
-        int numSymbols = StringSize(str);
+        int numRows = lines.Length - 1;
+        int numSymbols = StringSize(lines);
         // Sizes the bitmap for a 12 px monospaced font, about 7 px per character and 14 px per
         // row; e.g. 20 characters by 4 rows gives 148 x 56.
         _curSize = new Size(numSymbols * 7 + 8, numRows * 14);
@@ -61,14 +61,14 @@ public class HeatMapInfoPanel : BitmapPanelBase
         _invalidated = false;
     }
 
-    private int StringSize(string[] str)
+    private int StringSize(string[] lines)
     {
         int maxlength = 0;
-        for (int i = 0; i < str.Length; i++)
+        for (int i = 0; i < lines.Length; i++)
         {
-            if (str[i].Length > maxlength)
+            if (lines[i].Length > maxlength)
             {
-                maxlength = str[i].Length;
+                maxlength = lines[i].Length;
             }
         }
         return maxlength;
