@@ -103,7 +103,7 @@ namespace HeatMaps.GUI.Report
       // With no channels checked, the "no zones" message wins over any time error.
       if (!(startDateAfterEndDate | startTimeAfterEndTime))
       {
-        exception = (ReportBuildingException) null;
+        exception = null;
         return false;
       }
       exception = new ReportBuildingException(Localization.LocalizationManager.Instance.Translate("GUI.Report.MessageWrongTime"));
@@ -125,7 +125,7 @@ namespace HeatMaps.GUI.Report
       // A null request ends the build with no report state.
       this._lastHeatMapRequest = this._heatMapsReportSettingsViewModel.FillRequest(currentDisplayedChannel, this.CheckedChannels, startPeriod, endPeriod);
       if (this._lastHeatMapRequest == null)
-        return (CameraFieldOfViewPictureParameters) null;
+        return null;
       System.Drawing.Size reportSize = this._heatMapsReportSettingsViewModel.ReportSize;
       HeatMapImageGenerator hmImageGenerator = this._heatMapsReportSettingsViewModel.HmImageGenerator;
       return this._heatMapsReportSettingsViewModel.GetHeatMapReportMultiChannelSettings(this.CheckedChannels, this._lastHeatMapRequest, reportSize, hmImageGenerator);
