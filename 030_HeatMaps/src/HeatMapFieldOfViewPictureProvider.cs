@@ -51,15 +51,15 @@ internal class HeatMapFieldOfViewPictureProvider : ICameraFieldOfViewPictureProv
     /// </summary>
     public ICameraFieldOfViewPictureSettingsEditor CreateSettingsEditor()
     {
-        var t = this._parameters;
-        if (t == null)
+        var pictureParameters = this._parameters;
+        if (pictureParameters == null)
         {
             var nowDtUtc = DateTime.Now.Date.ToUniversalTime();
             var tomorrowDtUtc = DateTime.Now.Date.AddDays(1).ToUniversalTime();
-            t = CameraFieldOfViewPictureParameters.Create(null, null, null, nowDtUtc, tomorrowDtUtc);
+            pictureParameters = CameraFieldOfViewPictureParameters.Create(null, null, null, nowDtUtc, tomorrowDtUtc);
         }
 
-        return new HeatMapSettingsEditor(t);
+        return new HeatMapSettingsEditor(pictureParameters);
     }
 
     /// <summary>
