@@ -157,8 +157,8 @@ sealed class PlateScheduledReportReader
         {
             // The cast assumes every raw event returned for this search is a PlateRecognizedEvent;
             // any other type throws.
-            var e = (PlateRecognizedEvent)searchResult.RawEvent;
-            plateEvents.Add(e);
+            var plateEvent = (PlateRecognizedEvent)searchResult.RawEvent;
+            plateEvents.Add(plateEvent);
         }
 
         token.ThrowIfCancellationRequested();
