@@ -1,20 +1,16 @@
-using Gardalor;
+using Microsoft.Win32;
+using System.Windows;
 
-/// <summary>
-/// Fixed identity values reported for this edition; ConfigRevision is an integer, unlike the string
-/// versions.
-/// </summary>
-public class ProductInfo : IService, IProductInfo
+public class ProductInfo : Gardalor.IService, IProductInfo
 {
-  [System.Runtime.CompilerServices.SpecialName]
-  public string EditionName() => "Ultra";
-
-  [System.Runtime.CompilerServices.SpecialName]
-  public string VersionNumber() => "1.5.163";
-
-  [System.Runtime.CompilerServices.SpecialName]
-  public string ProtocolVersion() => "2.1";
-
-  [System.Runtime.CompilerServices.SpecialName]
-  public int ConfigRevision() => 4;
+    #region members
+    /// <summary>
+    /// Fixed values for this edition; the version and the compatible version are kept separately
+    /// and read as two distinct values.
+    /// </summary>
+    public string ProductEdition { get { return "Ultra"; } }
+    public string ProductVersion { get { return "1.3.341"; } }
+    public string CompatibleVersion { get { return "2.1"; } }
+    public int Revision { get { return 1; } }
+    #endregion members
 }
