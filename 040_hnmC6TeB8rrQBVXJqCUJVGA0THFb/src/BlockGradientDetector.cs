@@ -32,31 +32,31 @@ public class BlockGradientDetector : TamperDetectorBase
         MotionSample[] блокиЭлемента = curRes.FrameBlocks;
         MotionSample[] блокиФона = curRes.BackgroundBlocks;
 
-        int num = 0;
-        int num2 = 0;
+        int blurredBlocks = 0;
+        int texturedBlocks = 0;
         for (int i = 0; i < 16; i++)
         {
             // A block counts as covered when all three hold: its edge sum has dropped below 40% of
             // the background's, the background block has real edges (mean step of at least 32),
             // and fewer than 20% of its pixels are set in the mask.
-            bool flag = блокиЭлемента[i].Gradient < 0.4f * блокиФона[i].Gradient;
-            bool flag2 = блокиФона[i].AverageGradient >= 32f;
-            bool flag3 = блокиЭлемента[i].HitRatio < 0.2f;
-            if (flag && flag3 && flag2)
+            bool edgesLost = блокиЭлемента[i].Gradient < 0.4f * блокиФона[i].Gradient;
+            bool textured = блокиФона[i].AverageGradient >= 32f;
+            bool fewHits = блокиЭлемента[i].HitRatio < 0.2f;
+            if (edgesLost && fewHits && textured)
             {
-                num++;
+                blurredBlocks++;
             }
 
-            if (flag2)
+            if (textured)
             {
-                num2++;
+                texturedBlocks++;
             }
         }
 
         // At least 3 textured blocks are needed, since an integer count of at least 2.88 means 3
-        // or more. Also, at least 60% of those blocks must have lost their edges. The num2 check
+        // or more. Also, at least 60% of those blocks must have lost their edges. The texturedBlocks check
         // comes first, so the division never sees zero.
-        return num2 >= 2.88f && (float)num / (float)num2 >= 0.6f;
+        return texturedBlocks >= 2.88f && (float)blurredBlocks / (float)texturedBlocks >= 0.6f;
     }
 
     protected override Tampering.Common.TamperingType ToTamperingType(bool b)
@@ -68,57 +68,57 @@ public class BlockGradientDetector : TamperDetectorBase
 
     private MotionSample[] РазбитьНаБлоки(byte[] dataImg, bool[] маска, bool[] фоновые)
     {
-        MotionSample[] array = new MotionSample[16];
-        int num = 0;
+        MotionSample[] blocks = new MotionSample[16];
+        int blockIndex = 0;
         // The image is split into a 4x4 grid of 16 blocks in row-major order. Remainder pixels
         // past Width / 4 * 4 and Height / 4 * 4 are never examined.
-        int num2 = Width / 4;
-        int num3 = Height / 4;
+        int blockWidth = Width / 4;
+        int blockHeight = Height / 4;
         for (int i = 0; i < 4; i++)
         {
             for (int j = 0; j < 4; j++)
             {
-                array[num] = АнализБлока(маска, dataImg, j, i, num2, num3, фоновые);
-                num++;
+                blocks[blockIndex] = АнализБлока(маска, dataImg, j, i, blockWidth, blockHeight, фоновые);
+                blockIndex++;
             }
         }
-        return array;
+        return blocks;
     }
 
     private MotionSample АнализБлока(bool[] маска, byte[] dataImg, int xPart, int yPart, int xWight, int yWight, bool[] фоновые)
     {
-        float num = 0f;
-        int num2 = 0;
-        int num3 = 0;
-        int num4 = 0;
-        int num5 = Width * yPart * yWight + xPart * xWight;
+        float gradientSum = 0f;
+        int sampleCount = 0;
+        int hitCount = 0;
+        int edgeCount = 0;
+        int blockStart = Width * yPart * yWight + xPart * xWight;
         // The last row and column of each block are skipped, so the right and down neighbours stay
         // inside the block.
         for (int i = 0; i < yWight-1; i++)
         {
-            int num6 = i * Width + num5;
+            int pixel = i * Width + blockStart;
             for (int j = 0; j < xWight-1; j++)
             {
-                if (фоновые[num6] && фоновые[num6 + 1] && фоновые[num6 + Width])
+                if (фоновые[pixel] && фоновые[pixel + 1] && фоновые[pixel + Width])
                 {
-                    float num7 = Math.Max(Math.Abs(dataImg[num6] - dataImg[num6 + 1]), Math.Abs(dataImg[num6] - dataImg[num6 + Width]));
+                    float step = Math.Max(Math.Abs(dataImg[pixel] - dataImg[pixel + 1]), Math.Abs(dataImg[pixel] - dataImg[pixel + Width]));
                     // Only steps larger than 32 grey levels count as edges. The average is taken
                     // over those steps alone, and is 0 when there are none.
-                    if (num7 > 32f)
+                    if (step > 32f)
                     {
-                        num += num7;
-                        num4++;
+                        gradientSum += step;
+                        edgeCount++;
                     }
                 }
-                num2++;
-                if (маска[num6])
+                sampleCount++;
+                if (маска[pixel])
                 {
-                    num3++;
+                    hitCount++;
                 }
-                num6++;
+                pixel++;
             }
         }
-        float num8 = ((num4 > 0) ? (num / (float)num4) : 0f);
-        return new MotionSample(num, num8, num3, num2);
+        float averageGradient = ((edgeCount > 0) ? (gradientSum / (float)edgeCount) : 0f);
+        return new MotionSample(gradientSum, averageGradient, hitCount, sampleCount);
     }
 }

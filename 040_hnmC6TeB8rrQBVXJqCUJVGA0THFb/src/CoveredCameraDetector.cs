@@ -82,7 +82,7 @@ internal class CoveredCameraDetector : TamperDetectorBase
 
     protected override bool IsTampered(DetectionResultBase values)
     {
-        bool flag = false;
+        bool covered = false;
         if (values is CoveredCameraFeatures features)
         {
             float brightnessMean = features.BrightnessMean;
@@ -91,10 +91,10 @@ internal class CoveredCameraDetector : TamperDetectorBase
             float foregroundRatio = features.ForegroundRatio;
             // Covered means the frame at the peak is over 5 times the background there, under 60%
             // of pixels match the background, and the peak bin holds over 20% of pixels.
-            flag = (brightnessMean > BrightnessFactor * backgroundMean && differenceRatio < MaxDifferenceRatio && foregroundRatio > MinForegroundRatio);
+            covered = (brightnessMean > BrightnessFactor * backgroundMean && differenceRatio < MaxDifferenceRatio && foregroundRatio > MinForegroundRatio);
         }
 
-        return flag;
+        return covered;
     }
 
     protected override TamperingType ToTamperingType(bool detectionEvent)

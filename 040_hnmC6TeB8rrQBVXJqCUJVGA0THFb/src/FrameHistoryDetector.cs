@@ -18,17 +18,17 @@ internal class FrameHistoryDetector : TamperDetectorBase
     protected override TamperDetectorBase.DetectionResultBase ComputeAnalysis(byte[] ЭлементImage, BackgroundImage фонImage)
     {
         byte[] image = GetBackgroundGray(фонImage);
-        float num = ComputeBackgroundRatio(GetBackgroundMask(фонImage));
+        float backgroundRatio = ComputeBackgroundRatio(GetBackgroundMask(фонImage));
         // The history only advances while more than half the mask is set. Otherwise the background
         // is compared with itself and the score is 0.
-        byte[] array = ((num > 0.5f) ? Помощник(image) : image);
+        byte[] oldestBackground = ((backgroundRatio > 0.5f) ? Помощник(image) : image);
         // The score is the fraction of pixels whose grey level moved by more than 20 against the
         // oldest stored background.
-        float num2 = ДоляИзменений(image, array, PixelCount);
+        float score = ДоляИзменений(image, oldestBackground, PixelCount);
         return new FrameHistoryDetector.FrameDifferenceResult
         {
-            Score = num2,
-            BackgroundRatio = num
+            Score = score,
+            BackgroundRatio = backgroundRatio
         };
     }
     protected override bool IsTampered(TamperDetectorBase.DetectionResultBase результат)
@@ -48,15 +48,15 @@ internal class FrameHistoryDetector : TamperDetectorBase
 
     private float ДоляИзменений(byte[] фон1, byte[] фон2, int count)
     {
-        int num = 0;
+        int changedCount = 0;
         for (int i = 0; i < count; i++)
         {
             if (Math.Abs(фон1[i] - фон2[i]) > 20)
             {
-                num++;
+                changedCount++;
             }
         }
-        return (float)num / (float)count;
+        return (float)changedCount / (float)count;
     }
 
     /// <summary>
