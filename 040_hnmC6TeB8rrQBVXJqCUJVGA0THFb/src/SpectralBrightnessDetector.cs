@@ -38,32 +38,32 @@ public class SpectralBrightnessDetector : TamperDetectorBase
     }
     protected override bool IsTampered(TamperDetectorBase.DetectionResultBase результат)
     {
-        bool flag = false;
+        bool defocused = false;
         SpectralBrightnessDetector.BrightnessResult текущий = результат as SpectralBrightnessDetector.BrightnessResult;
         if (текущий != null)
         {
             SpectralBrightnessDetector.РезультатАнализаИзображения суммы = текущий.Sums;
             float доляФона = текущий.ContrastScore;
             float средняяРазница = текущий.DifferenceScore;
-            float num = 0f;
+            float backgroundDetail = 0f;
             // Flags only when three things hold: more than half as many frame lines as background
             // lines are usable, the mask ratio is below 0.5, and the difference score exceeds the
             // threshold. Only then is the detail ratio tested, which also keeps the divisions
             // below away from a zero Front.Count.
             if (суммы.Front.Count > 0.5f * суммы.Back.Count && доляФона < 0.5f && средняяРазница > DifferenceScoreThreshold)
             {
-                float num2 = суммы.Front.Total / суммы.Front.Count;
-                num = суммы.Back.Total / суммы.Back.Count;
+                float frameDetail = суммы.Front.Total / суммы.Front.Count;
+                backgroundDetail = суммы.Back.Total / суммы.Back.Count;
                 // Tampering means the frame keeps less than 60% of the background's average
                 // high-frequency energy per line.
-                if (num2 < BrightnessRatioLimit * num)
+                if (frameDetail < BrightnessRatioLimit * backgroundDetail)
                 {
-                    flag = true;
+                    defocused = true;
                 }
             }
         }
 
-        return flag;
+        return defocused;
     }
 
     protected override Tampering.Common.TamperingType ToTamperingType(bool b)
@@ -102,53 +102,53 @@ public class SpectralBrightnessDetector : TamperDetectorBase
 
     private bool[] ВырезатьГоризонтали(int space, bool[] маска, float percent)
     {
-        bool[] array = new bool[space];
-        // Spacing that places `space` sample columns evenly inside the width, at (i + 1) * num,
-        // never on column 0. Example: Width 320, space 5 gives num 53 and columns 53, 106, 159,
+        bool[] usableColumns = new bool[space];
+        // Spacing that places `space` sample columns evenly inside the width, at (i + 1) * columnSpacing,
+        // never on column 0. Example: Width 320, space 5 gives columnSpacing 53 and columns 53, 106, 159,
         // 212, 265.
-        int num = (Width - 1) / (space + 1);
+        int columnSpacing = (Width - 1) / (space + 1);
         for (int i = 0; i < space; i++)
         {
-            int num2 = 0;
-            array[i] = true;
+            int maskedCount = 0;
+            usableColumns[i] = true;
             for (int j = 0; j < Height; j++)
             {
-                if (маска[j * Width + (i + 1) * num])
+                if (маска[j * Width + (i + 1) * columnSpacing])
                 {
-                    num2++;
+                    maskedCount++;
                 }
             }
             // A column is excluded once more than `percent` of its pixels are set in the mask.
-            if ((float)num2 > percent * Height)
+            if ((float)maskedCount > percent * Height)
             {
-                array[i] = false;
+                usableColumns[i] = false;
             }
         }
-        return array;
+        return usableColumns;
     }
 
     private bool[] РазвернутьГоризонтали(int space, bool[] маска, float percent)
     {
-        bool[] array = new bool[space];
+        bool[] usableRows = new bool[space];
         // Same even spacing as above, applied to rows across the height.
-        int num = (Height - 1) / (space + 1);
+        int rowSpacing = (Height - 1) / (space + 1);
         for (int i = 0; i < space; i++)
         {
-            int num2 = 0;
-            array[i] = true;
+            int maskedCount = 0;
+            usableRows[i] = true;
             for (int j = 0; j < Width; j++)
             {
-                if (маска[(i + 1) * num * Width + j])
+                if (маска[(i + 1) * rowSpacing * Width + j])
                 {
-                    num2++;
+                    maskedCount++;
                 }
             }
-            if ((float)num2 > percent * Width)
+            if ((float)maskedCount > percent * Width)
             {
-                array[i] = false;
+                usableRows[i] = false;
             }
         }
-        return array;
+        return usableRows;
     }
     /// <summary>
     /// Naive DFT over the first DataSize samples, returning only the lower half of bins (DataSize /
@@ -157,25 +157,25 @@ public class SpectralBrightnessDetector : TamperDetectorBase
     /// </summary>
     private float[] Преобразование(float[] nunbers, int DataSize)
     {
-        int num = DataSize / 2;
-        float[] array = new float[num];
-        float[] array2 = new float[num];
-        float[] array3 = new float[num];
-        for (int i = 0; i < num; i++)
+        int binCount = DataSize / 2;
+        float[] real = new float[binCount];
+        float[] imaginary = new float[binCount];
+        float[] power = new float[binCount];
+        for (int i = 0; i < binCount; i++)
         {
-            array[i] = 0f;
-            array2[i] = 0f;
-            int num2 = 0;
+            real[i] = 0f;
+            imaginary[i] = 0f;
+            int sampleCount = 0;
             for (int j = 0; j < DataSize; j++)
             {
-                float num3 = -6.2831855f * (j * i) / DataSize;
-                array[i] += nunbers[j] * (float)Math.Cos(num3);
-                array2[i] += nunbers[j] * (float)Math.Sin(num3);
-                num2++;
+                float angle = -6.2831855f * (j * i) / DataSize;
+                real[i] += nunbers[j] * (float)Math.Cos(angle);
+                imaginary[i] += nunbers[j] * (float)Math.Sin(angle);
+                sampleCount++;
             }
-            array3[i] = ((float)Math.Pow(array[i], 2.0) + (float)Math.Pow(array2[i], 2.0)) / (float)Math.Pow(num2, 2.0);
+            power[i] = ((float)Math.Pow(real[i], 2.0) + (float)Math.Pow(imaginary[i], 2.0)) / (float)Math.Pow(sampleCount, 2.0);
         }
-        return array3;
+        return power;
     }
     /// <summary>
     /// Sums spectrum power weighted by a Gaussian high-pass, 1 - exp(-i² / (2·s²)) with s = Count /
@@ -184,24 +184,24 @@ public class SpectralBrightnessDetector : TamperDetectorBase
     /// </summary>
     private float Основное(float[] visG, int Count, float valueOfHZ)
     {
-        float num = 0f;
-        float num2 = (float)Count / valueOfHZ;
+        float weightedPower = 0f;
+        float sigma = (float)Count / valueOfHZ;
         // Example: Count = 120 (a 240-pixel line) and valueOfHZ = 20 give s = 6, so bin 6 keeps
         // about 39% of its power and bin 12 about 86%.
-        float num3 = (float)(0.5 / (float)Math.Pow(num2, 2.0));
+        float gaussianFactor = (float)(0.5 / (float)Math.Pow(sigma, 2.0));
         for (int i = 0; i < Count; i++)
         {
-            num += visG[i] * (1f - (float)Math.Exp(-num3 * (float)Math.Pow(i, 2.0)));
+            weightedPower += visG[i] * (1f - (float)Math.Exp(-gaussianFactor * (float)Math.Pow(i, 2.0)));
         }
-        return num;
+        return weightedPower;
     }
     private SpectralBrightnessDetector.BrightnessSum ПолучитьСреднеквадратичное(byte[] dataImg, int spaceCount, bool[] buff, string Img, float percent)
     {
         SpectralBrightnessDetector.BrightnessSum result;
-        float[] array = new float[Height];
-        int num = 0;
-        float num2 = 0f;
-        int num3 = (Width - 1) / (spaceCount + 1);
+        float[] line = new float[Height];
+        int lineCount = 0;
+        float total = 0f;
+        int columnSpacing = (Width - 1) / (spaceCount + 1);
         // Only half the line length is passed on as the bin count, which matches the number of
         // bins Преобразование returns.
         int valueOfHZ = Height / 2;
@@ -214,25 +214,25 @@ public class SpectralBrightnessDetector : TamperDetectorBase
             {
                 for (int j = 0; j < Height; j++)
                 {
-                    array[j] = (float)dataImg[j * Width + (i + 1) * num3];
+                    line[j] = (float)dataImg[j * Width + (i + 1) * columnSpacing];
                 }
-                float[] спектр = Преобразование(array, Height);
-                float num4 = Основное(спектр, valueOfHZ, percent);
-                num2 += num4;
-                num++;
+                float[] спектр = Преобразование(line, Height);
+                float detail = Основное(спектр, valueOfHZ, percent);
+                total += detail;
+                lineCount++;
             }
         }
-        result.Total = num2;
-        result.Count = num;
+        result.Total = total;
+        result.Count = lineCount;
         return result;
     }
     private SpectralBrightnessDetector.BrightnessSum ПолучитьСреднеквадратичноеПоСтрокам(byte[] dataImg, int spaceCount, bool[] buff, string Img, float percent)
     {
         SpectralBrightnessDetector.BrightnessSum result;
-        float[] array = new float[Width];
-        int num = 0;
-        float num2 = 0f;
-        int num3 = (Height - 1) / (spaceCount + 1);
+        float[] line = new float[Width];
+        int lineCount = 0;
+        float total = 0f;
+        int rowSpacing = (Height - 1) / (spaceCount + 1);
         int valueOfHZ = Width / 2;
         for (int i = 0; i < spaceCount; i++)
         {
@@ -240,16 +240,16 @@ public class SpectralBrightnessDetector : TamperDetectorBase
             {
                 for (int j = 0; j < Width; j++)
                 {
-                    array[j] = (float)dataImg[(i + 1) * num3 * Width + j];
+                    line[j] = (float)dataImg[(i + 1) * rowSpacing * Width + j];
                 }
-                float[] спектр = Преобразование(array, Width);
-                float num4 = Основное(спектр, valueOfHZ, percent);
-                num2 += num4;
-                num++;
+                float[] спектр = Преобразование(line, Width);
+                float detail = Основное(спектр, valueOfHZ, percent);
+                total += detail;
+                lineCount++;
             }
         }
-        result.Total = num2;
-        result.Count = num;
+        result.Total = total;
+        result.Count = lineCount;
         return result;
     }
     protected bool IsBelowDriftLimit(TamperDetectorBase.DetectionResultBase результат)
@@ -259,18 +259,18 @@ public class SpectralBrightnessDetector : TamperDetectorBase
 
     protected TamperDetectorBase.DetectionResultBase TrackBrightnessState(byte[] ЭлементImage, float[] вHistogram, BackgroundImage фонImage)
     {
-        bool[] array = new bool[5];
-        bool[] array2 = new bool[5];
+        bool[] allColumns = new bool[5];
+        bool[] allRows = new bool[5];
         for (int i = 0; i < 5; i++)
         {
-            array[i] = true;
+            allColumns[i] = true;
         }
         for (int j = 0; j < 5; j++)
         {
-            array2[j] = true;
+            allRows[j] = true;
         }
-        SpectralBrightnessDetector.BrightnessSum среднеквадратичное = ПолучитьСреднеквадратичное(ЭлементImage, 5, array, "Brightness", 20f);
-        SpectralBrightnessDetector.BrightnessSum среднеквадратичное2 = ПолучитьСреднеквадратичноеПоСтрокам(ЭлементImage, 5, array2, "Brightness", 20f);
+        SpectralBrightnessDetector.BrightnessSum среднеквадратичное = ПолучитьСреднеквадратичное(ЭлементImage, 5, allColumns, "Brightness", 20f);
+        SpectralBrightnessDetector.BrightnessSum среднеквадратичное2 = ПолучитьСреднеквадратичноеПоСтрокам(ЭлементImage, 5, allRows, "Brightness", 20f);
         // All lines are forced on here, so the count is 10 whenever Height and Width allow the
         // sampling.
         this.текущееСостояние.Current = (среднеквадратичное.Total + среднеквадратичное2.Total) / (среднеквадратичное.Count + среднеквадратичное2.Count);
