@@ -4,7 +4,7 @@ static string libraryDirectory;
 static Exception searchError;
 static readonly object syncRoot;
 static readonly Dictionary<Guid, string> modules;
-[DllImport("kernel32.dll", EntryPoint = "LoadLibrary", CharSet = CharSet.Unicode, SetLastError = true)] static extern IntPtr LoadLibrary(string p0);static TensorFlowLoader()
+[DllImport("kernel32.dll", EntryPoint = "LoadLibrary", CharSet = CharSet.Unicode, SetLastError = true)] static extern IntPtr LoadLibrary(string fileName);static TensorFlowLoader()
 {modules = new Dictionary<Guid, string>(2);
 syncRoot = new object();
 }
@@ -35,10 +35,10 @@ Logger.LogError(searchError, "Failed to load TensorFlow");
 LoadLibrary(libraryPath);
 // This reads the last Win32 error regardless of whether the load returned a handle, so a stale
 // code can produce a warning.
-int c = Marshal.GetLastWin32Error();
-if (c != 0)
+int errorCode = Marshal.GetLastWin32Error();
+if (errorCode != 0)
 {
-Logger.LogError(string.Format("Tensorflow load failed with error code {0}", c));
+Logger.LogError(string.Format("Tensorflow load failed with error code {0}", errorCode));
 }
 
 return;
@@ -51,20 +51,20 @@ catch (Exception)
 }
 
 try
-{string a = Environment.GetEnvironmentVariable("PATH") ?? "";
+{string pathVariable = Environment.GetEnvironmentVariable("PATH") ?? "";
 // Entries are split on ';' and only a directory whose path contains "NeuralNetworks" is accepted,
 // even when the file also sits elsewhere.
-string[] array = a.Split(';');
-foreach (string text in array)
-{if (File.Exists(Path.Combine(text, LibraryName)) && text.Contains("NeuralNetworks"))
-{libraryPath = Path.Combine(text, LibraryName);
-libraryDirectory = text;
+string[] entries = pathVariable.Split(';');
+foreach (string directory in entries)
+{if (File.Exists(Path.Combine(directory, LibraryName)) && directory.Contains("NeuralNetworks"))
+{libraryPath = Path.Combine(directory, LibraryName);
+libraryDirectory = directory;
 break;
 }
 }
 
 if (libraryPath == null)
-{searchError = new FileNotFoundException(string.Format("Couldn't find TensorFlow library! Path var = {0}", a), LibraryName);
+{searchError = new FileNotFoundException(string.Format("Couldn't find TensorFlow library! Path var = {0}", pathVariable), LibraryName);
 }
 }
 catch (Exception inner)
@@ -79,13 +79,13 @@ if (string.IsNullOrEmpty(libraryDirectory))
 return;
 }
 
-foreach (string text in Directory.GetDirectories(libraryDirectory))
-{switch (Path.GetFileName(text))
+foreach (string directory in Directory.GetDirectories(libraryDirectory))
+{switch (Path.GetFileName(directory))
 {case "QueueCounter":
-modules.Add(Guid.Parse("35FC4843-AE5F-4954-8C38-B899224ED576"), text);
+modules.Add(Guid.Parse("35FC4843-AE5F-4954-8C38-B899224ED576"), directory);
 break;
 case "HardHatDetection":
-modules.Add(Guid.Parse("AC4507D5-3F91-43B2-BD43-7832E7A984AD"), text);
+modules.Add(Guid.Parse("AC4507D5-3F91-43B2-BD43-7832E7A984AD"), directory);
 break;
 }
 }}}
