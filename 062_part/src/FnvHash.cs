@@ -2,17 +2,17 @@ internal sealed class FnvHash
 {
     internal static uint ComputeHash(string text)
     {
-        uint num = 0U;
+        uint hash = 0U;
         // A null string hashes to 0, while an empty string gets the FNV offset basis.
         if (text != null)
         {
-            num = 2166136261U;
+            hash = 2166136261U;
             for (int i = 0; i < text.Length; i++)
             {
                 // The multiply wraps silently in the default unchecked context.
-                num = (uint)(((int)text[i] ^ (int)num) * 16777619);
+                hash = (uint)(((int)text[i] ^ (int)hash) * 16777619);
             }
         }
-        return num;
+        return hash;
     }
 }
