@@ -67,7 +67,7 @@ public class HumanDetector : IDisposable, IHumanDetector
 
         // Flag passed to the classifier: 0 means search only the motion areas in ars, 1 means
         // search the whole frame with an empty area list.
-        var is2 = (byte)0;
+        var wholeFrame = (byte)0;
         var scaledSize = new Size(sourceImage.Width, sourceImage.Height);
         // сначала масштабируем кадр, если его размер меньше чем наш минимальный
         if (scaledSize.Width < BlobMinWidth
@@ -95,7 +95,7 @@ public class HumanDetector : IDisposable, IHumanDetector
         else
         {
             // информации нет, надо обнаруживать на всем кадре
-            is2 = 1;
+            wholeFrame = 1;
         }
 
         try
@@ -124,7 +124,7 @@ public class HumanDetector : IDisposable, IHumanDetector
                             sourceImage.Height, sourceImage.Stride, (ulong)sourceImage.Timestamp.Ticks);
 
                         // Areas are relative (0..1) rectangles from MapRectsToDetectRects. When
-                        // there is no motion map the array is empty and is2 tells the classifier
+                        // there is no motion map the array is empty and wholeFrame tells the classifier
                         // to scan everything.
                         var safeAreas = new NativeBox[ars.Count];
                         var index = 0;
@@ -139,7 +139,7 @@ public class HumanDetector : IDisposable, IHumanDetector
 
                         using (var safeRectArray = new SafeRectArray(safeAreas))
                         {
-                            var safeClassifierData = new SafeClassificationData(safeImageVar, is2, safeRectArray);
+                            var safeClassifierData = new SafeClassificationData(safeImageVar, wholeFrame, safeRectArray);
 
                             // обработка кадра
                             var struggleResult = (SafeClassificationResult)_processor.Process(safeClassifierData);
