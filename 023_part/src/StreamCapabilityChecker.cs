@@ -122,7 +122,7 @@ internal class StreamCapabilityChecker
     /// </summary>
     public bool HasOutputSoundStream(Guid  devTypeId)
     {
-        bool flag = false;
+        bool hasOutputSound = false;
         var devTypeRegInfo = _devTypeLookup.FindDevTypeInfo(devTypeId);
         if (devTypeRegInfo == null)
         {
@@ -133,10 +133,10 @@ internal class StreamCapabilityChecker
         {
             if ((mediaStreamRegInfo.Capabilities.SupportedStreamTypes & Gardalor.IpDevices.ChannelStreamTypes.OutputSound) != 0)
             {
-                flag = true;
+                hasOutputSound = true;
             }
         }
-        return flag && (devTypeRegInfo.SupportedOutputSoundCodec != null);
+        return hasOutputSound && (devTypeRegInfo.SupportedOutputSoundCodec != null);
     }
 
     public bool HasCapabilityBit32768(Guid  devTypeId)
