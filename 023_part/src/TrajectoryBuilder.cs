@@ -42,9 +42,9 @@ public class TrajectoryBuilder : ITrajectoryProvider
             throw new MissingPlanException();
         }
 
-        PlanTrajectoryPart f = this.parts.GetPositionAt(a);
-        f.PathPosition = this.path.GetPathPositionAt(a);
-        return f;
+        PlanTrajectoryPart position = this.parts.GetPositionAt(a);
+        position.PathPosition = this.path.GetPathPositionAt(a);
+        return position;
     }
 
     public bool Smoothed
@@ -71,20 +71,20 @@ public class TrajectoryBuilder : ITrajectoryProvider
     /// </summary>
     private System.Collections.Generic.List<SampleGroup> GroupByCamera(System.Collections.Generic.List<TrajectorySample> source)
     {
-        System.Collections.Generic.List<TrajectorySample> list = new System.Collections.Generic.List<TrajectorySample>(source);
+        System.Collections.Generic.List<TrajectorySample> sorted = new System.Collections.Generic.List<TrajectorySample>(source);
         System.Collections.Generic.List<SampleGroup> result = new System.Collections.Generic.List<SampleGroup>();
-        if (list.Count > 0)
+        if (sorted.Count > 0)
         {
-            list.Sort((TrajectorySample x, TrajectorySample y) =>
+            sorted.Sort((TrajectorySample x, TrajectorySample y) =>
             {
                 return x.GetTime().CompareTo(y.GetTime());
             });
-            SampleGroup group = new SampleGroup(list[0].GetCameraId());
-            group.Samples.Add(list[0]);
+            SampleGroup group = new SampleGroup(sorted[0].GetCameraId());
+            group.Samples.Add(sorted[0]);
             result.Add(group);
-            for (int count = list.Count, i = 1; i < count; i++)
+            for (int count = sorted.Count, i = 1; i < count; i++)
             {
-                TrajectorySample sample = list[i];
+                TrajectorySample sample = sorted[i];
                 if (sample.GetCameraId() == group.CameraId)
                 {
                     group.Samples.Add(sample);
@@ -121,16 +121,16 @@ public class TrajectoryBuilder : ITrajectoryProvider
         Gardalor.Config.PlansCamera cameraById = plan.GetCameraById(cameraGuid);
         if (cameraById != null)
         {
-            double num = cameraById.abscissa;
-            double num2 = cameraById.ordinata;
-            return new System.Windows.Point(num, num2);
+            double x = cameraById.abscissa;
+            double y = cameraById.ordinata;
+            return new System.Windows.Point(x, y);
         }
         Gardalor.Config.PlansCoordLink planLink = this.GetPlanLink(plan, cameraPlan);
         if (planLink != null)
         {
-            double num3 = planLink.abscissa;
-            double num4 = planLink.ordinata;
-            return new System.Windows.Point(num3, num4);
+            double x = planLink.abscissa;
+            double y = planLink.ordinata;
+            return new System.Windows.Point(x, y);
         }
         return new System.Windows.Point(double.MinValue, double.MinValue);
     }
@@ -378,7 +378,7 @@ public class TrajectoryBuilder : ITrajectoryProvider
         System.Guid planId = this.parts.Parts[0].PlanId;
         System.DateTime segmentStart = this.parts.Parts[0].StartTime;
         System.DateTime segmentEnd = segmentStart;
-        System.Collections.Generic.List<System.Windows.Point> list = new System.Collections.Generic.List<System.Windows.Point>();
+        System.Collections.Generic.List<System.Windows.Point> segmentPoints = new System.Collections.Generic.List<System.Windows.Point>();
         System.Windows.Point lastEnd = new System.Windows.Point(0.0, 0.0);
         System.Windows.Point origin = new System.Windows.Point(0.0, 0.0);
         for (int i = 0; i < this.parts.Parts.Count; i++)
@@ -391,9 +391,9 @@ public class TrajectoryBuilder : ITrajectoryProvider
                 {
                     // Skips repeated consecutive points, so shared ends of adjacent parts appear
                     // only once.
-                    if (list.Count == 0 || (list.Count > 0 && list[list.Count - 1] != waypoint.Position))
+                    if (segmentPoints.Count == 0 || (segmentPoints.Count > 0 && segmentPoints[segmentPoints.Count - 1] != waypoint.Position))
                     {
-                        list.Add(waypoint.Position);
+                        segmentPoints.Add(waypoint.Position);
                     }
                 }
 
@@ -405,23 +405,23 @@ public class TrajectoryBuilder : ITrajectoryProvider
                 // A point at the origin is not added, so a real end point at (0,0) is lost.
                 if (lastEnd != origin)
                 {
-                    list.Add(lastEnd);
+                    segmentPoints.Add(lastEnd);
                 }
-                this.path.AddSegment(planId, list, segmentStart, segmentEnd);
+                this.path.AddSegment(planId, segmentPoints, segmentStart, segmentEnd);
                 // The next segment starts where the previous one ended, not at the start of the
                 // new part.
                 segmentStart = segmentEnd;
-                list.Clear();
-                list.Add(part.StartPoint);
+                segmentPoints.Clear();
+                segmentPoints.Add(part.StartPoint);
                 foreach (TrajectoryPoint waypoint in points)
                 {
-                    list.Add(waypoint.Position);
+                    segmentPoints.Add(waypoint.Position);
                 }
                 segmentEnd = part.EndTime;
                 planId = part.PlanId;
             }
         }
-        this.path.AddSegment(planId, list, segmentStart, segmentEnd);
+        this.path.AddSegment(planId, segmentPoints, segmentStart, segmentEnd);
     }
 
     public string Describe()
