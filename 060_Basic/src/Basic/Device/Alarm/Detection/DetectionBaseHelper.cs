@@ -152,8 +152,8 @@ namespace Basic.Device.Alarm.Detection
 
 		public void ProcessDetectionData(TData rawDetectionData)
 		{
-			bool flag = true;
-			System.Collections.Generic.List<System.Windows.Rect> list = new System.Collections.Generic.List<System.Windows.Rect>();
+			bool unchanged = true;
+			System.Collections.Generic.List<System.Windows.Rect> detectedRects = new System.Collections.Generic.List<System.Windows.Rect>();
 			// Null data is dropped without any callback unless IsNullableDataAllowed is true.
 			if (object.Equals(null, rawDetectionData) && !this.IsNullableDataAllowed)
 			{
@@ -161,12 +161,12 @@ namespace Basic.Device.Alarm.Detection
 			}
 			foreach (TArea current in this._areas)
 			{
-				bool? flag2;
+				bool? newState;
 				try
 				{
 					// Null means no information: the area keeps its previous state. An exception
 					// counts as false.
-					flag2 = this._ProcessDetectionData(current, rawDetectionData);
+					newState = this._ProcessDetectionData(current, rawDetectionData);
 				}
 				catch (System.OutOfMemoryException)
 				{
@@ -174,35 +174,35 @@ namespace Basic.Device.Alarm.Detection
 				}
 				catch (System.Exception ex)
 				{
-					flag2 = new bool?(false);
+					newState = new bool?(false);
 					Logger.LogException(ex, "Произошла ошибка при обработке данных детекции");
 				}
-				if (flag2.HasValue)
+				if (newState.HasValue)
 				{
-					bool? flag3 = flag2;
+					bool? flag3 = newState;
 					bool isDetected = current.IsDetected;
-					// flag stays true only while no area has changed state.
+					// unchanged stays true only while no area has changed state.
 					if (!(flag3.GetValueOrDefault() == isDetected & flag3.HasValue))
 					{
-						flag = false;
-						current.IsDetected = flag2.Value;
+						unchanged = false;
+						current.IsDetected = newState.Value;
 					}
 				}
 				if (current.IsDetected)
 				{
-					list.Add(new System.Windows.Rect(current.X, current.Y, current.Width, current.Height));
+					detectedRects.Add(new System.Windows.Rect(current.X, current.Y, current.Width, current.Height));
 				}
 			}
 			// An unchanged state is reported again only after 1000 ms by _lastStateUpdateTime. Any
 			// change is reported at once.
-			if (flag && !TimeHelper.IsTimeElapsed(ref this._lastStateUpdateTime, 1000.0, false))
+			if (unchanged && !TimeHelper.IsTimeElapsed(ref this._lastStateUpdateTime, 1000.0, false))
 			{
 				return;
 			}
 			// The callback gets the rectangles of all detected areas, not only those that changed.
-			if (list.Count > 0)
+			if (detectedRects.Count > 0)
 			{
-				this._proccessMDresults.Invoke(list.ToArray());
+				this._proccessMDresults.Invoke(detectedRects.ToArray());
 				return;
 			}
 			this._processNoDetection.Invoke();
