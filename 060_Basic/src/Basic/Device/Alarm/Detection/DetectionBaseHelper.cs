@@ -179,10 +179,9 @@ namespace Basic.Device.Alarm.Detection
 				}
 				if (newState.HasValue)
 				{
-					bool? flag3 = newState;
 					bool isDetected = current.IsDetected;
 					// unchanged stays true only while no area has changed state.
-					if (!(flag3.GetValueOrDefault() == isDetected & flag3.HasValue))
+					if (!(newState.GetValueOrDefault() == isDetected & newState.HasValue))
 					{
 						unchanged = false;
 						current.IsDetected = newState.Value;
