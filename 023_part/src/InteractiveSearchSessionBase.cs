@@ -92,12 +92,12 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 
 	public List<Guid> GetLinkedChannels()
 	{
-		List<Guid> list = new List<Guid>();
-		foreach (KeyValuePair<Guid, List<Guid>> current in _linkedChannels)
+		List<Guid> linkedChannels = new List<Guid>();
+		foreach (KeyValuePair<Guid, List<Guid>> pair in _linkedChannels)
 		{
-			list.AddRange(current.Value);
+			linkedChannels.AddRange(pair.Value);
 		}
-		return list;
+		return linkedChannels;
 	}
 
 	public virtual bool StartSearch(DateTime from, DateTime to, List<SearchItem> items, List<Guid> channels)
@@ -190,7 +190,7 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 
 	protected List<InteractiveSearchChannelParams> BuildChannelParams(DateTime from, DateTime to, List<FramePartWithReqId> frameParts, List<Guid> channels)
 	{
-		List<InteractiveSearchChannelParams> list = (from channel in channels
+		List<InteractiveSearchChannelParams> channelParams = (from channel in channels
 			select new InteractiveSearchChannelParams
 			{
 				Channel = channel,
@@ -204,40 +204,40 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 		List<FramePartWithReqId> inWindow = FilterByTime(frameParts, windowStart, windowEnd);
 		// The channel of the latest part in the shifted window goes first; if nothing falls in it,
 		// the first part's channel is used, which throws on an empty list.
-		Guid guid = inWindow.Count != 0 ? inWindow[inWindow.Count - 1].Link.srcid : frameParts[0].Link.srcid;
-		for (int i = 0; i < list.Count; i++)
+		Guid firstChannel = inWindow.Count != 0 ? inWindow[inWindow.Count - 1].Link.srcid : frameParts[0].Link.srcid;
+		for (int i = 0; i < channelParams.Count; i++)
 		{
-			InteractiveSearchChannelParams interactiveSearchChannelParams = list[i];
-			if (interactiveSearchChannelParams.Channel.Equals(guid))
+			InteractiveSearchChannelParams interactiveSearchChannelParams = channelParams[i];
+			if (interactiveSearchChannelParams.Channel.Equals(firstChannel))
 			{
-				list.RemoveAt(i);
+				channelParams.RemoveAt(i);
 				// The moved channel is rebuilt with the full from..to range, but
 				// AdjustChannelTimes runs later and can still narrow it.
-				list.Insert(0, new InteractiveSearchChannelParams
+				channelParams.Insert(0, new InteractiveSearchChannelParams
 				{
-					Channel = guid,
+					Channel = firstChannel,
 					FromTime = from,
 					ToTime = to
 				});
 				break;
 			}
 		}
-		return list;
+		return channelParams;
 	}
 
 	protected List<FramePartWithReqId> FilterByTime(List<FramePartWithReqId> frameParts, DateTime after, DateTime before)
 	{
-		List<FramePartWithReqId> list = new List<FramePartWithReqId>();
+		List<FramePartWithReqId> filtered = new List<FramePartWithReqId>();
 		for (int i = 0; i < frameParts.Count; i++)
 		{
 			FramePartWithReqId framePartWithReqId = frameParts[i];
 			// Both bounds are strict, so a part stamped exactly at after or before is left out.
 			if (framePartWithReqId.Link.timestmp > after && framePartWithReqId.Link.timestmp < before)
 			{
-				list.Add(framePartWithReqId);
+				filtered.Add(framePartWithReqId);
 			}
 		}
-		return list;
+		return filtered;
 	}
 
 	protected InteractiveSearchParams BuildSearchParams(List<FramePartWithReqId> frameParts, List<Guid> channels, DateTime from, DateTime to)
@@ -283,15 +283,15 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 		{
 			return;
 		}
-		DateTime dateTime;
-		DateTime dateTime2;
+		DateTime nextTime;
+		DateTime prevTime;
 		Guid sID;
 		Guid eID;
-		FindNearestLinks(from, to, frameParts, out dateTime, out dateTime2, out sID, out eID);
+		FindNearestLinks(from, to, frameParts, out nextTime, out prevTime, out sID, out eID);
 		// The link at or before from (prevTime, eID) sets the lower bounds, and the link at or
 		// after to (nextTime, sID) sets the upper bounds.
-		AdjustFromTimes(from, dateTime2, channelParams, eID);
-		AdjustToTimes(dateTime, to, channelParams, sID);
+		AdjustFromTimes(from, prevTime, channelParams, eID);
+		AdjustToTimes(nextTime, to, channelParams, sID);
 		if (channelParams.Count > 0)
 		{
 			channelParams.Sort((InteractiveSearchChannelParams first, InteractiveSearchChannelParams second) => first.FromTime.CompareTo(second.FromTime));
@@ -304,24 +304,24 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 		// the first part's channel.
 		prevChannel = frameParts[0].Link.srcid;
 		prevTime = DateTime.MinValue;
-		foreach (FramePartWithReqId current in frameParts)
+		foreach (FramePartWithReqId part in frameParts)
 		{
-			if (current.Link.timestmp > prevTime && current.Link.timestmp <= from)
+			if (part.Link.timestmp > prevTime && part.Link.timestmp <= from)
 			{
-				prevTime = current.Link.timestmp;
-				prevChannel = current.Link.srcid;
+				prevTime = part.Link.timestmp;
+				prevChannel = part.Link.srcid;
 			}
 		}
 		nextChannel = frameParts[0].Link.srcid;
 		// If no part is at or after to, nextTime stays MaxValue; that value then reaches
 		// AdjustToTimes.
 		nextTime = DateTime.MaxValue;
-		foreach (FramePartWithReqId current2 in frameParts)
+		foreach (FramePartWithReqId part in frameParts)
 		{
-			if (current2.Link.timestmp < nextTime && current2.Link.timestmp >= to)
+			if (part.Link.timestmp < nextTime && part.Link.timestmp >= to)
 			{
-				nextTime = current2.Link.timestmp;
-				nextChannel = current2.Link.srcid;
+				nextTime = part.Link.timestmp;
+				nextChannel = part.Link.srcid;
 			}
 		}
 	}
