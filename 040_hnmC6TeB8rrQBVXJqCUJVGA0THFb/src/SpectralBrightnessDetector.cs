@@ -81,21 +81,21 @@ public class SpectralBrightnessDetector : TamperDetectorBase
     {
         bool[] столбцы = ВырезатьГоризонтали(5, разрешённыкКадры, 0.5f);
         bool[] строки = РазвернутьГоризонтали(5, разрешённыкКадры, 0.5f);
-        SpectralBrightnessDetector.BrightnessSum среднеквадратичное = ПолучитьСреднеквадратичное(img, 5, столбцы, "Brightness", 20f);
-        SpectralBrightnessDetector.BrightnessSum среднеквадратичное2 = ПолучитьСреднеквадратичноеПоСтрокам(img, 5, строки, "Brightness", 20f);
-        SpectralBrightnessDetector.BrightnessSum среднеквадратичное3 = ПолучитьСреднеквадратичное(импФона, 5, столбцы, "Background", 20f);
-        SpectralBrightnessDetector.BrightnessSum среднеквадратичное4 = ПолучитьСреднеквадратичноеПоСтрокам(импФона, 5, строки, "Background", 20f);
+        SpectralBrightnessDetector.BrightnessSum frameColumns = ПолучитьСреднеквадратичное(img, 5, столбцы, "Brightness", 20f);
+        SpectralBrightnessDetector.BrightnessSum frameRows = ПолучитьСреднеквадратичноеПоСтрокам(img, 5, строки, "Brightness", 20f);
+        SpectralBrightnessDetector.BrightnessSum backgroundColumns = ПолучитьСреднеквадратичное(импФона, 5, столбцы, "Background", 20f);
+        SpectralBrightnessDetector.BrightnessSum backgroundRows = ПолучитьСреднеквадратичноеПоСтрокам(импФона, 5, строки, "Background", 20f);
         return new SpectralBrightnessDetector.РезультатАнализаИзображения
         {
             Front = new SpectralBrightnessDetector.BrightnessSum
             {
-                Total = среднеквадратичное.Total + среднеквадратичное2.Total,
-                Count = среднеквадратичное.Count + среднеквадратичное2.Count
+                Total = frameColumns.Total + frameRows.Total,
+                Count = frameColumns.Count + frameRows.Count
             },
             Back = new SpectralBrightnessDetector.BrightnessSum
             {
-                Total = среднеквадратичное3.Total + среднеквадратичное4.Total,
-                Count = среднеквадратичное3.Count + среднеквадратичное4.Count
+                Total = backgroundColumns.Total + backgroundRows.Total,
+                Count = backgroundColumns.Count + backgroundRows.Count
             }
         };
     }
@@ -269,11 +269,11 @@ public class SpectralBrightnessDetector : TamperDetectorBase
         {
             allRows[j] = true;
         }
-        SpectralBrightnessDetector.BrightnessSum среднеквадратичное = ПолучитьСреднеквадратичное(ЭлементImage, 5, allColumns, "Brightness", 20f);
-        SpectralBrightnessDetector.BrightnessSum среднеквадратичное2 = ПолучитьСреднеквадратичноеПоСтрокам(ЭлементImage, 5, allRows, "Brightness", 20f);
+        SpectralBrightnessDetector.BrightnessSum columnSums = ПолучитьСреднеквадратичное(ЭлементImage, 5, allColumns, "Brightness", 20f);
+        SpectralBrightnessDetector.BrightnessSum rowSums = ПолучитьСреднеквадратичноеПоСтрокам(ЭлементImage, 5, allRows, "Brightness", 20f);
         // All lines are forced on here, so the count is 10 whenever Height and Width allow the
         // sampling.
-        this.текущееСостояние.Current = (среднеквадратичное.Total + среднеквадратичное2.Total) / (среднеквадратичное.Count + среднеквадратичное2.Count);
+        this.текущееСостояние.Current = (columnSums.Total + rowSums.Total) / (columnSums.Count + rowSums.Count);
         // The extrapolated state replaces the current one, so the next call builds on it.
         // DriftScore reports its Curvature, which is compared against -0.6.
         this.прогнозСостояния = ComputeExtrapolation(this.текущееСостояние);
