@@ -46,12 +46,12 @@ internal class FrameHistoryDetector : TamperDetectorBase
         return Tampering.Common.TamperingType.CameraMoving;
     }
 
-    private float ДоляИзменений(byte[] фон1, byte[] фон2, int count)
+    private float ДоляИзменений(byte[] background, byte[] oldestBackground, int count)
     {
         int changedCount = 0;
         for (int i = 0; i < count; i++)
         {
-            if (Math.Abs(фон1[i] - фон2[i]) > 20)
+            if (Math.Abs(background[i] - oldestBackground[i]) > 20)
             {
                 changedCount++;
             }
