@@ -159,14 +159,14 @@ namespace Basic.Device.Alarm.Detection
 			{
 				return;
 			}
-			foreach (TArea current in this._areas)
+			foreach (TArea area in this._areas)
 			{
 				bool? newState;
 				try
 				{
 					// Null means no information: the area keeps its previous state. An exception
 					// counts as false.
-					newState = this._ProcessDetectionData(current, rawDetectionData);
+					newState = this._ProcessDetectionData(area, rawDetectionData);
 				}
 				catch (System.OutOfMemoryException)
 				{
@@ -179,17 +179,17 @@ namespace Basic.Device.Alarm.Detection
 				}
 				if (newState.HasValue)
 				{
-					bool isDetected = current.IsDetected;
+					bool isDetected = area.IsDetected;
 					// unchanged stays true only while no area has changed state.
 					if (!(newState.GetValueOrDefault() == isDetected & newState.HasValue))
 					{
 						unchanged = false;
-						current.IsDetected = newState.Value;
+						area.IsDetected = newState.Value;
 					}
 				}
-				if (current.IsDetected)
+				if (area.IsDetected)
 				{
-					detectedRects.Add(new System.Windows.Rect(current.X, current.Y, current.Width, current.Height));
+					detectedRects.Add(new System.Windows.Rect(area.X, area.Y, area.Width, area.Height));
 				}
 			}
 			// An unchanged state is reported again only after 1000 ms by _lastStateUpdateTime. Any
