@@ -7,8 +7,8 @@ internal static class HevcNaluTypeExtensions
 		// Inclusive range from 16 through 32; a type below 16 or above 32 returns false.
 		if ((int)naluType >= 16)
 		{
-			int num = (int)naluType;
-			if (num <= 32)
+			int typeValue = (int)naluType;
+			if (typeValue <= 32)
 			{
 				return true;
 			}
@@ -54,16 +54,16 @@ internal static class HevcNaluTypeExtensions
 		// Two inclusive ranges, 41 to 44 and 48 to 55; types 45 to 47 return false.
 		if ((int)naluType >= 41)
 		{
-			int num = (int)naluType;
-			if (num <= 44)
+			int typeValue = (int)naluType;
+			if (typeValue <= 44)
 			{
 				return true;
 			}
 		}
 		if ((int)naluType >= 48)
 		{
-			int num = (int)naluType;
-			if (num <= 55)
+			int typeValue = (int)naluType;
+			if (typeValue <= 55)
 			{
 				return true;
 			}
@@ -81,8 +81,8 @@ internal static class HevcNaluTypeExtensions
 		}
 		if ((int)naluType >= 16)
 		{
-			int num = (int)naluType;
-			if (num <= 21)
+			int typeValue = (int)naluType;
+			if (typeValue <= 21)
 			{
 				return true;
 			}
