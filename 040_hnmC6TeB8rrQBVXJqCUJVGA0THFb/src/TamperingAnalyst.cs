@@ -171,17 +171,17 @@ public class TamperingAnalyst : VideoAnalyst
 
     private string BuildStatusMessage(TamperingType type)
     {
-        System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
+        System.Text.StringBuilder message = new System.Text.StringBuilder();
         if (!HasAnyFlag(type, TamperingType.Any))
         {
-            stringBuilder.Append(Plugins.Tampering.TamperingNotDetectedMessage);
+            message.Append(Plugins.Tampering.TamperingNotDetectedMessage);
         }
         else
         {
-            stringBuilder.Append(Plugins.Tampering.TamperingDetectedMessage);
+            message.Append(Plugins.Tampering.TamperingDetectedMessage);
         }
 
-        return stringBuilder.ToString();
+        return message.ToString();
     }
 
     private static bool HasAnyFlag(TamperingType value, TamperingType flags)
