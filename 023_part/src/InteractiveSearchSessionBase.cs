@@ -328,13 +328,13 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 
 	private void AdjustFromTimes(DateTime from, DateTime linkTime, List<InteractiveSearchChannelParams> channelParams, Guid channelId)
 	{
-		SortedList<Guid, TimeSpan> sortedList = _planIndex.GetChannelDelays(channelId, linkTime);
+		SortedList<Guid, TimeSpan> delays = _planIndex.GetChannelDelays(channelId, linkTime);
 		for (int i = 0; i < channelParams.Count; i++)
 		{
 			InteractiveSearchChannelParams interactiveSearchChannelParams = channelParams[i];
 			Guid channel = interactiveSearchChannelParams.Channel;
 			TimeSpan delay;
-			if (sortedList.TryGetValue(channel, out delay))
+			if (delays.TryGetValue(channel, out delay))
 			{
 				// FromTime becomes the later of from and linkTime + delay. Example: from 10:00,
 				// link 09:58, delay 5 min gives 10:03.
@@ -355,23 +355,23 @@ public abstract class InteractiveSearchSessionBase : SearchBase
 
 	private void AdjustToTimes(DateTime linkTime, DateTime to, List<InteractiveSearchChannelParams> channelParams, Guid channelId)
 	{
-		SortedList<Guid, TimeSpan> sortedList = _planIndex.GetChannelDelays(channelId, linkTime);
+		SortedList<Guid, TimeSpan> delays = _planIndex.GetChannelDelays(channelId, linkTime);
 		for (int i = 0; i < channelParams.Count; i++)
 		{
 			InteractiveSearchChannelParams interactiveSearchChannelParams = channelParams[i];
 			Guid channel = interactiveSearchChannelParams.Channel;
-			TimeSpan timeSpan;
-			if (sortedList.TryGetValue(channel, out timeSpan))
+			TimeSpan delay;
+			if (delays.TryGetValue(channel, out delay))
 			{
 				// ToTime becomes the earlier of to and linkTime - delay. Example: to 10:30, link
 				// 10:32, delay 5 min gives 10:27.
-				if (linkTime - timeSpan > to)
+				if (linkTime - delay > to)
 				{
 					interactiveSearchChannelParams.ToTime = to;
 				}
 				else
 				{
-					interactiveSearchChannelParams.ToTime = linkTime - timeSpan;
+					interactiveSearchChannelParams.ToTime = linkTime - delay;
 				}
 			}
 			channelParams[i] = interactiveSearchChannelParams;
