@@ -169,9 +169,9 @@ public class CommonConfigManager : IService, ICommonConfigReader, ICommonConfigC
 		var commonConfig = GetCommonConfig();
 		CommonConfig newConfig = null;
 		// создаем провайдер для конфигурации для подкючения к врменному серверу
-		foreach (var test in commonConfig.Servers)
+		foreach (var server in commonConfig.Servers)
 		{
-			string serverName = ServerAddressBuilder.ComposePath(test.Ip, test.Port);
+			string serverName = ServerAddressBuilder.ComposePath(server.Ip, server.Port);
 			try
 			{
 				var tempProvider = new ConfigProvider(serverName, session.GetServerConnectionKey());
