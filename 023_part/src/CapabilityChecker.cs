@@ -17,21 +17,21 @@ internal class CapabilityChecker {
         }
         // A recorder needs both the DVR and the Video flags; a type with DVR alone is not treated
         // as one.
-        return ((System.Enum)devType.Capabilities).HasFlag((System.Enum)DevType_Capabilities.DeviceIsDvr) && ((System.Enum)devType.Capabilities).HasFlag((System.Enum)DevType_Capabilities.SupportsCameras);
+        return devType.Capabilities.HasFlag(DevType_Capabilities.DeviceIsDvr) && devType.Capabilities.HasFlag(DevType_Capabilities.SupportsCameras);
     }
     public bool IsVideoServer(Guid devTypeId) {
         DevType_RegInfo devType = _devTypeLookup.FindDevTypeInfo(devTypeId);
         if (devType == null) {
             return false;
         }
-        return ((System.Enum)devType.Capabilities).HasFlag((System.Enum)DevType_Capabilities.SupportsCamerasAndServers);
+        return devType.Capabilities.HasFlag(DevType_Capabilities.SupportsCamerasAndServers);
     }
     public bool IsDoorphone(Guid devTypeId) {
         DevType_RegInfo devType = _devTypeLookup.FindDevTypeInfo(devTypeId);
         if (devType == null) {
             return false;
         }
-        return ((System.Enum)devType.Capabilities).HasFlag((System.Enum)DevType_Capabilities.SupportsDoorphone);
+        return devType.Capabilities.HasFlag(DevType_Capabilities.SupportsDoorphone);
     }
     public bool IsServerStartChannelFromOne(Guid devTypeId) {
         DevType_RegInfo devType = _devTypeLookup.FindDevTypeInfo(devTypeId);
@@ -49,7 +49,7 @@ internal class CapabilityChecker {
         }
         // Despite the name, this only checks that the Camera flag is set; other flags set
         // alongside it do not change the result.
-        return ((System.Enum)devType.Capabilities).HasFlag((System.Enum)DevType_Capabilities.SupportsCameras);
+        return devType.Capabilities.HasFlag(DevType_Capabilities.SupportsCameras);
     }
     public string GetDeviceModelName(Guid devTypeId) {
         DevType_RegInfo devType = _devTypeLookup.FindDevTypeInfo(devTypeId);
