@@ -164,7 +164,11 @@ namespace TalroRel.Hls
 
         public bool WaitFirstPortion(int timeoutMs)
         {
-            return _firstPortion.WaitOne(timeoutMs);
+            // The request that waits is using the session: it is not idle before the wait ends.
+            LastAccessUtc = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+            var arrived = _firstPortion.WaitOne(timeoutMs);
+            LastAccessUtc = DateTime.UtcNow;
+            return arrived;
         }
 
         public HlsDataWithLifeTime GetHlsDataWithLifeTime(HlsTypes type, string name)
