@@ -79,17 +79,17 @@ internal sealed class PeopleCountingReportImageData
 	/// </summary>
 	static void InitializeResources()
 	{
-		var obj = System.Windows.Media.ColorConverter.ConvertFromString("#FF0094D1");
-		if (obj != null)
-			_enterMediaColor = (System.Windows.Media.Color)obj;
+		var enterColor = System.Windows.Media.ColorConverter.ConvertFromString("#FF0094D1");
+		if (enterColor != null)
+			_enterMediaColor = (System.Windows.Media.Color)enterColor;
 		
-		var obj1 = System.Windows.Media.ColorConverter.ConvertFromString("#FFE84D30");
-		if (obj1 != null)
-			_exitMediaColor = (System.Windows.Media.Color)obj1;
+		var exitColor = System.Windows.Media.ColorConverter.ConvertFromString("#FFE84D30");
+		if (exitColor != null)
+			_exitMediaColor = (System.Windows.Media.Color)exitColor;
 		
-		var obj2 = System.Windows.Media.ColorConverter.ConvertFromString("#FF364050");
-		if (obj2 != null)
-			_axisMediaColor = (System.Windows.Media.Color)obj2;
+		var axisColor = System.Windows.Media.ColorConverter.ConvertFromString("#FF364050");
+		if (axisColor != null)
+			_axisMediaColor = (System.Windows.Media.Color)axisColor;
 
 		_enterColor = Color.FromArgb(255, _enterMediaColor.R, _enterMediaColor.G, _enterMediaColor.B);
 		_exitColor = Color.FromArgb(255, _exitMediaColor.R, _exitMediaColor.G, _exitMediaColor.B);
