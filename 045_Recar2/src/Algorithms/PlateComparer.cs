@@ -65,8 +65,6 @@ namespace Recar2.Algorithms
                 dist = Math.Max(dist, ComputePlatesSimilarity(plate2, plate1, i, charSimilarityTable ?? DefaultSymbolSimilarityTable));
             }
 
-            var maxDist = dist;
-
             // Default is Max. Any value other than Max or First divides by the second plate's
             // length.
             var maxLenStr = normalizeMode switch
@@ -78,7 +76,7 @@ namespace Recar2.Algorithms
 
             // Compare "A123" with "A12": Max divides 3 by 4 for 0.75, while Second divides 3 by 3
             // for 1.0. Only Max keeps the result at or below 1.
-            return maxDist / maxLenStr;
+            return dist / maxLenStr;
         }
 
         private static double ComputePlatesSimilarity(
