@@ -304,14 +304,14 @@ internal static class EngineLoader
 
             return false;
         }
-        catch (FileLoadException ex2)
+        catch (FileLoadException ex)
         {
-            PlateRecognition.Common.PlateRecognitionCommon.Logger.LogException(ex2, "PelraLia plates Light. Ошибка загрузки библиотеки распознавания автономеров. Необходимо переустановить Модуль распознавания автомобильных номеров.");
+            PlateRecognition.Common.PlateRecognitionCommon.Logger.LogException(ex, "PelraLia plates Light. Ошибка загрузки библиотеки распознавания автономеров. Необходимо переустановить Модуль распознавания автомобильных номеров.");
             return false;
         }
-        catch (BadImageFormatException ex3)
+        catch (BadImageFormatException ex)
         {
-            PlateRecognition.Common.PlateRecognitionCommon.Logger.LogException(ex3, "PelraLia plates Light. Ошибка загрузки библиотеки распознавания автономеров. Возможно, не совпадает разрядность Jalmevio и Модуля автономеров.");
+            PlateRecognition.Common.PlateRecognitionCommon.Logger.LogException(ex, "PelraLia plates Light. Ошибка загрузки библиотеки распознавания автономеров. Возможно, не совпадает разрядность Jalmevio и Модуля автономеров.");
             return false;
         }
      }
