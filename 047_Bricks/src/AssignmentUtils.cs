@@ -144,21 +144,21 @@ public static class AssignmentUtils
 	}
 
 	/// <summary>
-	/// result[i, j] is the Euclidean distance from array1[i] to array2[j]; both arrays must be
+	/// result[i, j] is the Euclidean distance from rowPoints[i] to columnPoints[j]; both arrays must be
 	/// non-empty.
 	/// </summary>
-	public static double[,] PairwiseDistances(Point[] array1, Point[] array2)
+	public static double[,] PairwiseDistances(Point[] rowPoints, Point[] columnPoints)
 	{
-		if (array1 == null || array2 == null || array1.Length == 0 || array2.Length == 0)
+		if (rowPoints == null || columnPoints == null || rowPoints.Length == 0 || columnPoints.Length == 0)
 			throw new ArgumentException("Нулевое количество точек");
 
-		int l1 = array1.Length;
-		int l2 = array2.Length;
+		int l1 = rowPoints.Length;
+		int l2 = columnPoints.Length;
 
 		double[,] result = new double[l1, l2];
 		for (int i = 0; i < l1; ++i)
 			for (int j = 0; j < l2; ++j)
-				result[i, j] = (array2[j] - array1[i]).Length;
+				result[i, j] = (columnPoints[j] - rowPoints[i]).Length;
 
 		return result;
 	}

@@ -248,7 +248,7 @@ public static class BlobDetector {
     /// dequeue cost the length of the list.
     /// </summary>
     private static void FloodFill(IList<int> labels, int width, int height, int startX, int startY, int label) {
-        List<ShortPoint> start = new List<ShortPoint>();
+        List<ShortPoint> queue = new List<ShortPoint>();
         {
             ShortPoint point;
             point = default(ShortPoint);
@@ -256,10 +256,9 @@ public static class BlobDetector {
             // axis.
             point.X = (short)startX;
             point.Y = (short)startY;
-            start.Add(point);
+            queue.Add(point);
         }
 
-        var queue = start;
         // The seed is labelled before the loop, so TryMark never enqueues it again.
         labels[(startY * width) + startX] = label;
         while (queue.Count > 0) {
@@ -335,13 +334,12 @@ public static class BlobDetector {
 
         Graphics graphics = Graphics.FromImage(bitmap);
         foreach (BlobBounds box in boxes) {
-            BlobBounds current = box;
             graphics.DrawRectangle(new Pen(Color.BlueViolet),
                 new Rectangle(
-                  (int)(current.Gradient.X * width),
-                  (int)(current.Gradient.Y * height),
-                  (int)(current.Offset.X * width),
-                  (int)(current.Offset.Y * height)));
+                  (int)(box.Gradient.X * width),
+                  (int)(box.Gradient.Y * height),
+                  (int)(box.Offset.X * width),
+                  (int)(box.Offset.Y * height)));
         }
 
         // Writes to a fixed folder, with the frame number zero-padded to five digits, such as
