@@ -173,9 +173,8 @@ namespace CalviRa
 		private void DeleteChannelsFromConfig(string fileName)
 		{
 			var mcmFiles = _mcmFilesStorage.Files.ToList();
-			var fileNameForSearching = fileName;
 			// Same match as the storage uses, so both pick the same file.
-			var mcmFilesFind = mcmFiles.Find(info => info.FileName == fileNameForSearching || System.IO.Path.GetFileName(info.FileName) == fileNameForSearching);
+			var mcmFilesFind = mcmFiles.Find(info => info.FileName == fileName || System.IO.Path.GetFileName(info.FileName) == fileName);
 			if (mcmFilesFind == null)
 			{
 				return;

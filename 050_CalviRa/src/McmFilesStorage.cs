@@ -82,10 +82,9 @@ namespace CalviRa
 		/// <param name="fileName">Имя файла</param>
 		public void DeleteFile(string fileName)
 		{
-			var fileNameForSearching = fileName;
 			// Matches the whole path or the file's name (the channels tree names a file by its
 			// name alone), never a part of a longer name.
-			var find = _mcmFilesInfo.Find(info => info.FileName == fileNameForSearching || Path.GetFileName(info.FileName) == fileNameForSearching);
+			var find = _mcmFilesInfo.Find(info => info.FileName == fileName || Path.GetFileName(info.FileName) == fileName);
 			if (find != null)
 			{
 				_mcmFilesInfo.Remove(find);

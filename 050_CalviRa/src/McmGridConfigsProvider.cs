@@ -187,11 +187,11 @@ namespace CalviRa
 				// Channels offered for export come from the tree built by FillRootSecObject;
 				// before that call the root is null and this query throws, which the catch below
 				// only logs.
-				List<Guid> list = (from description in GetRootSecObjectDescription().GetAllChildrenChannelDescriptions()
+				List<Guid> allowedChannels = (from description in GetRootSecObjectDescription().GetAllChildrenChannelDescriptions()
 					select description.Id into guid
 					where !IsArchiveForbidden(guid)
 					select guid).ToList<Guid>();
-				List<Guid> list2 = new List<Guid>();
+				List<Guid> selectedChannels = new List<Guid>();
 				// Guid.Empty means no channel was chosen, so every distinct channel shown in the
 				// grid is exported instead; a channel shown in several cells is listed once.
 				if (selectedChannelId == Guid.Empty)
@@ -199,17 +199,17 @@ namespace CalviRa
 					foreach (GridViewerInfo gridViewerInfo in _gridConfig.GetViewersInfo())
 					{
 						Guid channelId = gridViewerInfo.ChannelId;
-						if (!list2.Contains(channelId))
+						if (!selectedChannels.Contains(channelId))
 						{
-							list2.Add(channelId);
+							selectedChannels.Add(channelId);
 						}
 					}
 				}
 				else
 				{
-					list2.Add(selectedChannelId);
+					selectedChannels.Add(selectedChannelId);
 				}
-				GridArchiveExportParams exportParams = new GridArchiveExportParams(list2, list, new Dictionary<Guid, bool>());
+				GridArchiveExportParams exportParams = new GridArchiveExportParams(selectedChannels, allowedChannels, new Dictionary<Guid, bool>());
 				McmArchiveViewerInitParams archiveViewerInitParams = new McmArchiveViewerInitParams(_secObjectDescription);
 				VideoViewerInitParamsDependencyInjector.Instance.InjectDependencies(archiveViewerInitParams);
 				// The export window spans one minute either side of the given moment, so 12:00:00
