@@ -240,19 +240,19 @@ namespace TalroRel
             throw new NotImplementedException();
         }
 
-        private static bool IsObjectTheSame(object obj1, object obj2)
+        private static bool IsObjectTheSame(object first, object second)
         {
             try
             {
-                var obj1Bytes = SerializationHelper.TrySerialize(obj1);
-                var obj2Bytes = SerializationHelper.TrySerialize(obj2);
+                var firstBytes = SerializationHelper.TrySerialize(first);
+                var secondBytes = SerializationHelper.TrySerialize(second);
 
-                if (obj1Bytes.Length != obj2Bytes.Length)
+                if (firstBytes.Length != secondBytes.Length)
                 {
                     return false;
                 }
 
-                return !obj1Bytes.Where((t, i) => (t != obj2Bytes[i])).Any();
+                return !firstBytes.Where((t, i) => (t != secondBytes[i])).Any();
             }
             catch (Exception exception)
             {
@@ -304,9 +304,8 @@ namespace TalroRel
                         var oldSecChan in
                             Config.ChannelsConfig.SecChannels.Where(x => _rtChannelProvider.IsRealTimeCameraChannelExist(x.Id)))
                     {
-                        var chan = oldSecChan;
                         var correspondingNewSecChannel = newCommonConfig.ChannelsConfig.SecChannels.
-                            FirstOrDefault(x => (x.Id == chan.Id));
+                            FirstOrDefault(x => (x.Id == oldSecChan.Id));
                         if (correspondingNewSecChannel == null || (!IsObjectTheSame(oldSecChan, correspondingNewSecChannel)))
                         {
                             foreach (var client in NetworkServer.NetworkConnectedClients.Values)

@@ -84,29 +84,29 @@ namespace TalroRel.Hls
         /// </summary>
         private static void TestInternalFfmpegApi(string inputFilePath, string outputFilePath, CustomIoFabric fabric)
         {
-            var str1 = IntPtr.Zero;
+            var inputPathPtr = IntPtr.Zero;
 
             try
             {
-                str1 = Marshal.StringToHGlobalAnsi(inputFilePath);
-                var str2 = IntPtr.Zero;
+                inputPathPtr = Marshal.StringToHGlobalAnsi(inputFilePath);
+                var outputPathPtr = IntPtr.Zero;
                 try
                 {
-                    str2 = Marshal.StringToHGlobalAnsi(outputFilePath);
+                    outputPathPtr = Marshal.StringToHGlobalAnsi(outputFilePath);
 
-                    Testff.SetAnsiString(fabric.GetCustomIoFabricPtr(), str1, str2);
+                    Testff.SetAnsiString(fabric.GetCustomIoFabricPtr(), inputPathPtr, outputPathPtr);
                 }
                 finally
                 {
                     // FreeHGlobal accepts IntPtr.Zero, so this is a no-op when the allocation
                     // failed.
-                    Marshal.FreeHGlobal(str2);
+                    Marshal.FreeHGlobal(outputPathPtr);
                 }
             }
             finally
             {
                 
-                Marshal.FreeHGlobal(str1);
+                Marshal.FreeHGlobal(inputPathPtr);
             }
         }
     }

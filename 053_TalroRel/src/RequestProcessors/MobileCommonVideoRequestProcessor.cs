@@ -821,10 +821,10 @@ namespace TalroRel.RequestProcessors
             // Each frame is framed as a MIME header followed by the payload. For example, a header
             // of h bytes and a 5000-byte JPEG produce a buffer of h + 5000 bytes.
             var mime = MimeHelper.GetMimeHeader("image/jpeg", frameData.Length, frame.FrameWrapper.TimeStamp);
-            var data2 = new byte[mime.Length + frameData.Length];
-            Buffer.BlockCopy(mime, 0, data2, 0, mime.Length);
-            Buffer.BlockCopy(frameData.Buffer, frameData.Offset, data2, mime.Length, frameData.Length);
-            return new ReferencedBytes(data2);
+            var imageWithHeader = new byte[mime.Length + frameData.Length];
+            Buffer.BlockCopy(mime, 0, imageWithHeader, 0, mime.Length);
+            Buffer.BlockCopy(frameData.Buffer, frameData.Offset, imageWithHeader, mime.Length, frameData.Length);
+            return new ReferencedBytes(imageWithHeader);
         }
     }
 }
