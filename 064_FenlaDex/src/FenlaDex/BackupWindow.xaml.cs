@@ -154,20 +154,19 @@ namespace FenlaDex
                 // other channels still appear.
                 try
                 {
-                    var cId = availableChannelId;
-                    var p = new StackPanel { Orientation = Orientation.Horizontal, Tag = cId };
-                    var c = new CheckBox { Tag = cId, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(2) };
-                    c.Tag = cId;
+                    var p = new StackPanel { Orientation = Orientation.Horizontal, Tag = availableChannelId };
+                    var c = new CheckBox { Tag = availableChannelId, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(2) };
+                    c.Tag = availableChannelId;
                     var t = new TextBlock
                     {
-                        Text = reader.GetSchedulerManager.GetChannelDisplayName(cId),
-                        Tag = cId,
+                        Text = reader.GetSchedulerManager.GetChannelDisplayName(availableChannelId),
+                        Tag = availableChannelId,
                         VerticalAlignment = VerticalAlignment.Center,
                         Margin = new Thickness(2)
                     };
                     p.Children.Add(c);
                     p.Children.Add(t);
-                    var lbItem = new ListBoxItem { Content = p, Tag = cId };
+                    var lbItem = new ListBoxItem { Content = p, Tag = availableChannelId };
                     lbItem.Selected += item_Selected;
                     ChannelsListBox.Items.Add(lbItem);
                 }
