@@ -27,7 +27,6 @@ namespace FaceRecognition.Client.Common
             {
                 brushwidth = width / colors.Count;
             }
-            var brushheight = height;
 
             if (colors.Count == 0)
             {
@@ -40,7 +39,7 @@ namespace FaceRecognition.Client.Common
             foreach (var color in colors)
             {
                 var df = new GeometryDrawing(new SolidColorBrush(color), new Pen(Brushes.Black, 0D),
-                        new RectangleGeometry(new Rect(currentBrushNumber * brushwidth, 0, brushwidth, brushheight)));
+                        new RectangleGeometry(new Rect(currentBrushNumber * brushwidth, 0, brushwidth, height)));
                 drawingGroup.Children.Add(df);
                 currentBrushNumber++;
             }
