@@ -41,8 +41,8 @@ namespace Recar2
                 // and the walk then stops.
                 if (exception is AggregateException ae) {
                     foreach (var ex in ae.InnerExceptions) {
-                        foreach (var ex2 in ex.AsEnumerable()) {
-                            yield return ex2;
+                        foreach (var nested in ex.AsEnumerable()) {
+                            yield return nested;
                         }
                     }
                     // Breaking here keeps the first inner exception from being yielded twice,
