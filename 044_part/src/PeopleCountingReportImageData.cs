@@ -142,7 +142,7 @@ internal sealed class PeopleCountingReportImageData
 		SolidBrush exitSeriesBrush = new SolidBrush(_exitColor);
 
 		string pattern = ReportCalculator.GetDateFormat(settings);
-		string pattern2 = ReportCalculator.GetTimeFormat(settings);
+		string secondLinePattern = ReportCalculator.GetTimeFormat(settings);
 		string prevSubDateString = "";
 
 		var dateString = series[0].EndTime.ToLocalTime().ToString(pattern);
@@ -157,18 +157,18 @@ internal sealed class PeopleCountingReportImageData
 		// the closing tick and the label for the final end time.
 		for (int i = 0; i <= series.Count; i++)
 		{
-			int count;
-			int count1;
+			int enterCount;
+			int exitCount;
 
 			if (i < series.Count)
 			{
-				count = (int)series[i].EnterCount;
-				count1 = (int)series[i].ExitCount;
+				enterCount = (int)series[i].EnterCount;
+				exitCount = (int)series[i].ExitCount;
 			}
 			else
 			{
-				count = 0;
-				count1 = 0;
+				enterCount = 0;
+				exitCount = 0;
 			}
 
 			int posX = (int) Math.Ceiling(i * _slotWidth) + LeftMargin;
@@ -177,32 +177,32 @@ internal sealed class PeopleCountingReportImageData
 
 			// The bar rises from the baseline. The 1-pixel offset keeps it from covering the
 			// baseline, and a zero count gives a height of -1.
-			Rectangle graph1 = new Rectangle(x1,
-				height - BottomMargin - (int) (count * _yScale) + 1,
+			Rectangle enterBar = new Rectangle(x1,
+				height - BottomMargin - (int) (enterCount * _yScale) + 1,
 				w1,
-				(int) (count * _yScale) - 1);
+				(int) (enterCount * _yScale) - 1);
 
 			// The exit bar begins where the entry bar ends, so the two bars sit side by side
 			// within the slot.
-			int x2 = graph1.Right;
+			int x2 = enterBar.Right;
 			int w2 = (int) (_slotWidth / 2) - widthEntrySeries / 2;
 
-			Rectangle graph2 = new Rectangle(x2,
-				height - BottomMargin - (int) (count1 * _yScale) + 1,
+			Rectangle exitBar = new Rectangle(x2,
+				height - BottomMargin - (int) (exitCount * _yScale) + 1,
 				w2,
-				(int) (count1 * _yScale) - 1);
+				(int) (exitCount * _yScale) - 1);
 			
-			t.FillRectangle(entrySeriesBrush, graph1);
-			t.FillRectangle(exitSeriesBrush, graph2);
+			t.FillRectangle(entrySeriesBrush, enterBar);
+			t.FillRectangle(exitSeriesBrush, exitBar);
 
 			// Every slot gets a short 2-pixel tick. Only the labelled slots get the longer 5-pixel
 			// tick.
-			t.DrawLine(_axisPen, posX, graph1.Bottom, posX, graph1.Bottom + 2);
+			t.DrawLine(_axisPen, posX, enterBar.Bottom, posX, enterBar.Bottom + 2);
 
 			if (i % textsStep != 0)
 				continue;
 
-			t.DrawLine(_axisPen, posX, graph1.Bottom, posX, graph1.Bottom + 5);
+			t.DrawLine(_axisPen, posX, enterBar.Bottom, posX, enterBar.Bottom + 5);
 
 			string subDateString;
 			if (i < series.Count)
@@ -211,25 +211,25 @@ internal sealed class PeopleCountingReportImageData
 				subDateString = series[i - 1].EndTime.ToLocalTime().ToString(pattern);
 
 			var size2 = t.MeasureString(subDateString, _font);
-			t.DrawString(subDateString, _font, Brushes.Black, posX - size2.Width / 2, graph1.Bottom + 7);
+			t.DrawString(subDateString, _font, Brushes.Black, posX - size2.Width / 2, enterBar.Bottom + 7);
 			
-			if (pattern2 == "")
+			if (secondLinePattern == "")
 				continue;
 
 
-			string subDateString2;
+			string secondLineString;
 			if (i < series.Count)
-				subDateString2 = series[i].StartTime.ToLocalTime().ToString(pattern2);
+				secondLineString = series[i].StartTime.ToLocalTime().ToString(secondLinePattern);
 			else
-				subDateString2 = series[i - 1].EndTime.ToLocalTime().ToString(pattern2);
+				secondLineString = series[i - 1].EndTime.ToLocalTime().ToString(secondLinePattern);
 
 			// The second line, the day for hourly slots, is written only when it changes from the
 			// last one written. This way the day appears once under the first hour of each day.
-			if (subDateString2 == prevSubDateString)
+			if (secondLineString == prevSubDateString)
 				continue;
 
-			t.DrawString(subDateString2, _font, Brushes.Black, posX - size2.Width / 2, graph1.Bottom + 21);
-			prevSubDateString = subDateString2;
+			t.DrawString(secondLineString, _font, Brushes.Black, posX - size2.Width / 2, enterBar.Bottom + 21);
+			prevSubDateString = secondLineString;
 		}
 	}
 
