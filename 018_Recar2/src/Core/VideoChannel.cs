@@ -823,9 +823,9 @@ namespace Recar2.Core
                     {
                         if (bitmap != null)
                         {
-                            using (Bitmap bitmap2 = AddTextOnImage(bitmap, metadata.Preset.ToString()))
+                            using (Bitmap stampedBitmap = AddTextOnImage(bitmap, metadata.Preset.ToString()))
                             {
-                                using (var bmpData = bitmap2.Lock(ImageLockMode.ReadOnly))
+                                using (var bmpData = stampedBitmap.Lock(ImageLockMode.ReadOnly))
                                 {
                                     ColorSpaceConverter.Convert(bmpData, metadata.DisplayMatrix);
                                 }
