@@ -122,8 +122,8 @@ internal sealed class ImageCropper
     public void ApplyMask(ImageData image, Rectangle region, byte[,] mask, double scale)
     {
         // Dimension 0 of the mask is rows (y) and dimension 1 is columns (x).
-        int height1 = mask.GetLength(0);
-        int width1 = mask.GetLength(1);
+        int maskHeight = mask.GetLength(0);
+        int maskWidth = mask.GetLength(1);
         int stride = image.Stride;
 
         for (int j = region.Y; j < region.Y + region.Height; j++)
@@ -136,8 +136,8 @@ internal sealed class ImageCropper
             {
                 // Coordinates are clamped to the last mask row or column, so the rounding of scale
                 // never reads out of bounds.
-                int y = (int)(j / scale) < height1 ? (int)(j / scale) : height1 - 1;
-                int x = (int)(i / scale) < width1 ? (int)(i / scale) : width1 - 1;
+                int y = (int)(j / scale) < maskHeight ? (int)(j / scale) : maskHeight - 1;
+                int x = (int)(i / scale) < maskWidth ? (int)(i / scale) : maskWidth - 1;
 
                 if (mask[y, x] == 0)
                 {
