@@ -419,14 +419,14 @@ public static class OpticalFlowSearch
         int result = 0;
         int startIndex, stopIndex;
         int cnt = 0;
-        int cnt1 = I_current.Data.Length;
+        int dataLength = I_current.Data.Length;
         for (int y = 0; y < strip.Height; y++)
         {
             for (int x = 0; x < strip.Width; x++)
             {
                 startIndex = ((startPoint.Y + y) * width + startPoint.X + x) * 3;
                 stopIndex = ((stopPoint.Y + y) * width + stopPoint.X + x) * 3;
-                if (startIndex + 2 < cnt1 && stopIndex + 2 < cnt1)
+                if (startIndex + 2 < dataLength && stopIndex + 2 < dataLength)
                 {
 
                     result += (Math.Abs(I_previous.Data[stopIndex] - I_current.Data[startIndex]) +
