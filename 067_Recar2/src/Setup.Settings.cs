@@ -182,10 +182,10 @@ namespace Recar2
             Dalledor.Verify.Argument.IsNotNull(memberExpression1, nameof(memberExpression1));
             Dalledor.Verify.Argument.IsNotNull(memberExpression2, nameof(memberExpression2));
 
-            var memberInfo11 = ((MemberExpression)memberExpression1.Body).Member;
-            var memberInfo21 = ((MemberExpression)memberExpression2.Body).Member;
+            var outerMember = ((MemberExpression)memberExpression1.Body).Member;
+            var innerMember = ((MemberExpression)memberExpression2.Body).Member;
 
-            return new StructSettingValueStorage<TProperty1, TProperty2>(instance, memberInfo11.Name, memberInfo21.Name);
+            return new StructSettingValueStorage<TProperty1, TProperty2>(instance, outerMember.Name, innerMember.Name);
         }
 
         public static ISettingValueStorage CreateStorageByRoi<TObject, TProperty>(TObject instance, Expression<Func<TObject, AreaF>> memberExpression1, Expression<Func<AreaF, TProperty>> memberExpression2) where TObject : class where TProperty : struct {
@@ -193,10 +193,10 @@ namespace Recar2
             Dalledor.Verify.Argument.IsNotNull(memberExpression1, nameof(memberExpression1));
             Dalledor.Verify.Argument.IsNotNull(memberExpression2, nameof(memberExpression2));
 
-            var memberInfo1 = ((MemberExpression)memberExpression1.Body).Member;
-            var memberInfo21 = ((MemberExpression)memberExpression2.Body).Member;
+            var outerMember = ((MemberExpression)memberExpression1.Body).Member;
+            var innerMember = ((MemberExpression)memberExpression2.Body).Member;
 
-            return new AreaSettingValueStorage(instance, memberInfo1.Name, memberInfo21.Name);
+            return new AreaSettingValueStorage(instance, outerMember.Name, innerMember.Name);
         }
 
         /// <summary>
