@@ -1,9 +1,10 @@
+using System;
+
 /// <summary>
-/// A span of time with a start and an end.
+/// Time span given by start and end times.
 /// </summary>
 internal interface ITimeRange
 {
-	System.DateTime StartTime { get; }
-
-	System.DateTime EndTime { get; }
+    DateTime Start { get; }
+    DateTime End { get; }
 }

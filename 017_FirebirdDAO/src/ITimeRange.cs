@@ -1,10 +1,9 @@
-using System;
-
 /// <summary>
-/// Time span given by start and end times.
+/// A span of time with a start and an end.
 /// </summary>
 internal interface ITimeRange
 {
-    DateTime Start { get; }
-    DateTime End { get; }
+	System.DateTime StartTime { get; }
+
+	System.DateTime EndTime { get; }
 }
