@@ -52,13 +52,13 @@ internal class DatabaseBackupManager
                 this._managerThread.Start();
             } else if (!this._managerThread.IsAlive)
                 this._managerThread.Resume();
-        } catch (DatabaseException ex1) {
-            this._logger.LogException((Exception)ex1, "Ошибка при запуске менеджера бекапов");
+        } catch (DatabaseException ex) {
+            this._logger.LogException((Exception)ex, "Ошибка при запуске менеджера бекапов");
             throw;
-        } catch (Exception ex2) {
+        } catch (Exception ex) {
             this._terminate = true;
-            this._logger.LogException(ex2, "Ошибка при запуске менеджера бекапов");
-            throw new DatabaseException("Не удалось запустить менеджер бекапов.", ex2);
+            this._logger.LogException(ex, "Ошибка при запуске менеджера бекапов");
+            throw new DatabaseException("Не удалось запустить менеджер бекапов.", ex);
         }
     }
 
