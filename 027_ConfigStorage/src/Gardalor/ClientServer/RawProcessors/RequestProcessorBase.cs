@@ -28,9 +28,9 @@ namespace Gardalor.ClientServer.RawProcessors
         {
             get
             {
-                string text;
+                string channelIdText;
                 Guid channelId;
-                return HttpRequestFilePartParameters.TryGetValue("channelid", out text) && Guid.TryParse(text, out channelId) ? channelId : Guid.Empty;
+                return HttpRequestFilePartParameters.TryGetValue("channelid", out channelIdText) && Guid.TryParse(channelIdText, out channelId) ? channelId : Guid.Empty;
             }
         }
 
@@ -115,11 +115,11 @@ namespace Gardalor.ClientServer.RawProcessors
         /// <summary>The channel (channelid) must be there and be a Guid; ParameterParseException otherwise.</summary>
         public static void Validate(Dictionary<string, string> parameters)
         {
-            string text;
-            if (!parameters.TryGetValue("channelid", out text) || string.IsNullOrEmpty(text))
+            string channelIdText;
+            if (!parameters.TryGetValue("channelid", out channelIdText) || string.IsNullOrEmpty(channelIdText))
                 throw new ParameterParseException("Parameter \"ChannelId\" is absent");
             Guid channelId;
-            if (!Guid.TryParse(text, out channelId))
+            if (!Guid.TryParse(channelIdText, out channelId))
                 throw new ParameterParseException("Parsing \"ChannelId\" parameter is failed");
         }
     }
