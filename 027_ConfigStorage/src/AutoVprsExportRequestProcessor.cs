@@ -199,16 +199,16 @@ internal class AutoVprsExportRequestProcessor : HttpRequestProcessorBase
 		}
 	}
 
-	private static string FormatResult(AutoVPRSExportResult a, bool b)
+	private static string FormatResult(AutoVPRSExportResult result, bool isFirstRecord)
 	{
-		return $"{(b ? "[\r\n" : ",\r\n\r\n")}{{\r\n" +
-			$"\t\"TimeUtc\" : \"{a.TimeUtc.ToString(ExportTimeFormats.NormalDateTimeFormat)}\",\r\n" +
-			$"\t\"Numberplate\" : \"{EscapeJson(a.PlateText)}\",\r\n" +
-			$"\t\"LastName\" : \"{EscapeJson(a.LastName)}\",\r\n" +
-			$"\t\"FirstName\" : \"{EscapeJson(a.FirstName)}\",\r\n" +
-			$"\t\"PatronymicName\" : \"{EscapeJson(a.Patronymic)}\",\r\n" +
-			$"\t\"Group\" : \"{EscapeJson(a.Groups)}\",\r\n" +
-			$"\t\"Direction\" : \"{EscapeJson(a.Direction)}\"\r\n" +
+		return $"{(isFirstRecord ? "[\r\n" : ",\r\n\r\n")}{{\r\n" +
+			$"\t\"TimeUtc\" : \"{result.TimeUtc.ToString(ExportTimeFormats.NormalDateTimeFormat)}\",\r\n" +
+			$"\t\"Numberplate\" : \"{EscapeJson(result.PlateText)}\",\r\n" +
+			$"\t\"LastName\" : \"{EscapeJson(result.LastName)}\",\r\n" +
+			$"\t\"FirstName\" : \"{EscapeJson(result.FirstName)}\",\r\n" +
+			$"\t\"PatronymicName\" : \"{EscapeJson(result.Patronymic)}\",\r\n" +
+			$"\t\"Group\" : \"{EscapeJson(result.Groups)}\",\r\n" +
+			$"\t\"Direction\" : \"{EscapeJson(result.Direction)}\"\r\n" +
 			"}";
 	}
 
@@ -246,15 +246,15 @@ internal class AutoVprsExportRequestProcessor : HttpRequestProcessorBase
 		serverUrl = "";
 		try
 		{
-			var c = _serverProvidingService.ClientDataProvider.GetConfig();
+			var config = _serverProvidingService.ClientDataProvider.GetConfig();
 
-			var cb = c.ChannelsBindings.First(pair => pair.Key == channelId).Value;
+			var cb = config.ChannelsBindings.First(pair => pair.Key == channelId).Value;
 			var srcServerId = cb.ServerId;
 
 			var localServerId = _serverProvidingService.SingleServerConfigReader.TryGetServerId();
 			
 			// получаем конфиг, если канал из другого сервера - переадресация
-			serverUrl = c.Servers.First(server=>server.Id == srcServerId).GetServerUrl();
+			serverUrl = config.Servers.First(server=>server.Id == srcServerId).GetServerUrl();
 
 			return srcServerId != localServerId;
 		}

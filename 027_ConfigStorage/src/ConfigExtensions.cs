@@ -227,7 +227,7 @@ internal static class ConfigExtensions
             // не удаляем базовый объект
             if (!objId.Equals(config.ChannelsConfig.RootSecObject.Id))
             {
-                SecObject secObj = config.ChannelsConfig.SecObjects.FirstOrDefault((a) => { return a.Id == objId; });
+                SecObject secObj = config.ChannelsConfig.SecObjects.FirstOrDefault((secObject) => { return secObject.Id == objId; });
 
                 if (secObj != null)
                 {
@@ -437,8 +437,8 @@ internal static class ConfigExtensions
             // 8080 is passed as the fallback port to GetPortFromUrl.
             var port = UrlHelper.GetPortFromUrl(connectedServerUrl, 8080);
 
-            commonConfig.Servers.First(a => a.Id == connectedServerId).Ip = host;
-            commonConfig.Servers.First(a => a.Id == connectedServerId).Port = port;
+            commonConfig.Servers.First(server => server.Id == connectedServerId).Ip = host;
+            commonConfig.Servers.First(server => server.Id == connectedServerId).Port = port;
         }
         catch (Exception e)
         {
@@ -535,7 +535,7 @@ internal static class ConfigExtensions
             if (!newConfig.UserExists(user.Id)) return true;
 
             // Users with the same id are compared only by PassHash. Other fields are not checked.
-            if (newConfig.Users.First(a => a.Id == user.Id).PassHash != user.PassHash) return true;
+            if (newConfig.Users.First(newUser => newUser.Id == user.Id).PassHash != user.PassHash) return true;
         }
 
         return false;
@@ -550,7 +550,7 @@ internal static class ConfigExtensions
             var userGroup1 = userGroup;
             // The group from the new configuration is compared with Equals, so what counts as a
             // change depends on UserGroup's equality.
-            if (!newConfig.UserGroups.First(a => a.Id == userGroup1.Id).Equals(userGroup)) return true;
+            if (!newConfig.UserGroups.First(newGroup => newGroup.Id == userGroup1.Id).Equals(userGroup)) return true;
         }
 
         return false;

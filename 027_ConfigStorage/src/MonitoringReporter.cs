@@ -74,7 +74,7 @@ public class MonitoringReporter
         { 
             try
             {
-                var list = new List<MonitoringServerInfo>();
+                var serverInfos = new List<MonitoringServerInfo>();
                 // Ids with no matching server are skipped here, while the log line writes them as
                 // "null".
                 foreach (var id in servers)
@@ -97,11 +97,11 @@ public class MonitoringReporter
                                 listCamera.Add(new MonitoringCameraInfo(channel.Name, channel.Ip, channel.Id));
                             }
                         }
-                        list.Add(new MonitoringServerInfo(server.Name, server.GetServerUrl(), server.Id, listCamera));
+                        serverInfos.Add(new MonitoringServerInfo(server.Name, server.GetServerUrl(), server.Id, listCamera));
                     }
                 }
 
-                var info = new MonitoringStructureInfo(config.Id, list);
+                var info = new MonitoringStructureInfo(config.Id, serverInfos);
 
                 string resHash;
                 // The digest is SHA-1 despite the variable name; the cloud receives the lowercase

@@ -11,7 +11,7 @@ internal class MotionDetectorMapper
 {
     public RestMotionDetectorSettings ToRestMotionDetectorSettings(SecChannel secChannel)
     {
-        RestMotionDetectorSettings r = new RestMotionDetectorSettings
+        RestMotionDetectorSettings settings = new RestMotionDetectorSettings
         {
             BuildInCameraDetectorEnabled = secChannel.IsCamMDEnabled,
             GenerationOfEventMotionStartAndEndEnabled = secChannel.MotionStartEndEventEnabled,
@@ -22,8 +22,8 @@ internal class MotionDetectorMapper
         };
         // In MdBySensor mode the object size lives on the channel, so the first zone shows it in
         // place of the zone's own values.
-        FixRestZonesUpgrade25(secChannel, r);
-        return r;
+        FixRestZonesUpgrade25(secChannel, settings);
+        return settings;
     }
 
     /// <summary>
@@ -88,18 +88,18 @@ internal class MotionDetectorMapper
         CheckAndRepairProblems(secChannel, settings);
     }
 
-    private static void FixRestZonesUpgrade25(SecChannel secChannel, RestMotionDetectorSettings r)
+    private static void FixRestZonesUpgrade25(SecChannel secChannel, RestMotionDetectorSettings settings)
     {
         if (secChannel.MdConfigMode != MdConfigModes.Normal)
         {
             return;
         }
-        if (r.Zones.Count <= 0)
+        if (settings.Zones.Count <= 0)
         {
             return;
         }
-        r.Zones[0].MinObjHeight = secChannel.MinObjHeight;
-        r.Zones[0].MinObjWidth = secChannel.MinObjWidth;
+        settings.Zones[0].MinObjHeight = secChannel.MinObjHeight;
+        settings.Zones[0].MinObjWidth = secChannel.MinObjWidth;
     }
 
     /// <summary>
@@ -117,9 +117,9 @@ internal class MotionDetectorMapper
         secChannel.IsUseOprimizedAnalyzeTemp = true;
         secChannel.UseOnlyIFrame = false;
         secChannel.IsUseAnalyzeTemp = false;
-        foreach (MDZoneDef z in secChannel.Zones.ToList())
+        foreach (MDZoneDef zone in secChannel.Zones.ToList())
         {
-            secChannel.RemoveZone(z);
+            secChannel.RemoveZone(zone);
         }
 
         MDZoneDef newZone = new MDZoneDef
@@ -169,7 +169,7 @@ internal class MotionDetectorMapper
             return;
         }
         RemoveMissingZones(secChannel, settings);
-        settings.Zones.ForEach(a => ModifySecChannel(secChannel, a));
+        settings.Zones.ForEach(zone => ModifySecChannel(secChannel, zone));
     }
     /// <summary>
     /// Removes every stored zone whose id is absent from the request, before updating or adding the
@@ -177,7 +177,7 @@ internal class MotionDetectorMapper
     /// </summary>
     private void RemoveMissingZones(SecChannel secChannel, RestMotionDetectorSettings settings)
     {
-        secChannel.Zones.Where(zoneDef => settings.Zones.All(a => a.Id != zoneDef.ZoneId)).ToList().ForEach(secChannel.RemoveZone);
+        secChannel.Zones.Where(zoneDef => settings.Zones.All(zone => zone.Id != zoneDef.ZoneId)).ToList().ForEach(secChannel.RemoveZone);
     }
 
     public RestMotionDetectorZone CreateRestMotionDetectorZone(MDZoneDef zoneOld)
