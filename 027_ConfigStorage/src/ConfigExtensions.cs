@@ -547,10 +547,9 @@ internal static class ConfigExtensions
         {
             if (!newConfig.UserGroupExists(userGroup.Id)) return true;
 
-            var userGroup1 = userGroup;
             // The group from the new configuration is compared with Equals, so what counts as a
             // change depends on UserGroup's equality.
-            if (!newConfig.UserGroups.First(newGroup => newGroup.Id == userGroup1.Id).Equals(userGroup)) return true;
+            if (!newConfig.UserGroups.First(newGroup => newGroup.Id == userGroup.Id).Equals(userGroup)) return true;
         }
 
         return false;
