@@ -223,7 +223,7 @@ internal class BackupJob
 
         // Names follow a fixed-width year-month-day time format, so ordinal path order is
         // chronological order. OrderBy is lazy and sorts again for the second loop.
-        IOrderedEnumerable<string> dir_files = System.Linq.Enumerable.OrderBy(folders, (string f) => f);
+        IOrderedEnumerable<string> dir_files = System.Linq.Enumerable.OrderBy(folders, (string folder) => folder);
         Queue<string> a_hr = new Queue<string>();
         Queue<string> a_da = new Queue<string>();
         Queue<string> a_mi = new Queue<string>();

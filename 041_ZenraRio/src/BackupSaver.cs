@@ -14,13 +14,13 @@ internal class BackupSaver
 
 	public void SaveBackupsInProgramDataAndInLogicDrives(Guid serverId, ServerSettings serverSettings)
 	{
-		object a = syncRoot;
-		bool f = false;
+		object lockObject = syncRoot;
+		bool lockTaken = false;
 		try
 		{
 			// Serialises concurrent save requests so two jobs never write the same folders at
 			// once.
-			Monitor.Enter(a, ref f);
+			Monitor.Enter(lockObject, ref lockTaken);
 			try
 			{
 				// An empty server id, missing settings or a null drive list makes the call a
@@ -37,8 +37,8 @@ internal class BackupSaver
 					{
 						while (enumerator.MoveNext())
 						{
-							string current = enumerator.Current;
-							new BackupJob(now, current, serverId, fileNamesToSave, restorePathsToLogicDrives, sourceArchivePath).Run();
+							string backupFolder = enumerator.Current;
+							new BackupJob(now, backupFolder, serverId, fileNamesToSave, restorePathsToLogicDrives, sourceArchivePath).Run();
 						}
 					}
 				}
@@ -50,9 +50,9 @@ internal class BackupSaver
 		}
 		finally
 		{
-			if (f)
+			if (lockTaken)
 			{
-				ExitLock(a);
+				ExitLock(lockObject);
 			}
 		}
 	}
@@ -63,7 +63,7 @@ internal class BackupSaver
 	/// </summary>
 	private IEnumerable<string> GetBackupsFolders(ServerSettings srvSettings)
 	{
-		List<string> list = new List<string> { GetProgramDataFolder() };
+		List<string> backupFolders = new List<string> { GetProgramDataFolder() };
 		foreach (ArchiveDriveSettings archiveDrives in srvSettings.archiveDrivesList)
 		{
 			// A bad drive entry is logged and skipped without stopping the rest.
@@ -73,7 +73,7 @@ internal class BackupSaver
 				// sub-path.
 				if (IsValidPath(CombinePaths(CombinePaths(GetDriveName(archiveDrives), GetDrivePath(archiveDrives)), Module.v<string>(3516197791u))) && GetDriveStatus(archiveDrives) == ArchiveDriveStatus.Online && GetDriveType(archiveDrives) == DriveType.Fixed)
 				{
-					list.Add(CombinePaths(CombinePaths(GetDriveName(archiveDrives), GetDrivePath(archiveDrives)), Module.v<string>(3436874088u)));
+					backupFolders.Add(CombinePaths(CombinePaths(GetDriveName(archiveDrives), GetDrivePath(archiveDrives)), Module.v<string>(3436874088u)));
 				}
 			}
 			catch (Exception ex)
@@ -81,7 +81,7 @@ internal class BackupSaver
 				ErrorLog.LogException(ex, Module.u<string>(2763737020u));
 			}
 		}
-		return list;
+		return backupFolders;
 	}
 
 	/// <summary>
@@ -89,15 +89,15 @@ internal class BackupSaver
 	/// </summary>
 	private List<string> GetServerLogicDrivesConfigsList(ServerSettings srvSettings)
 	{
-		List<string> list = new List<string>();
+		List<string> logicDriveConfigPaths = new List<string>();
 		foreach (ArchiveDriveSettings archiveDrives in srvSettings.archiveDrivesList)
 		{
 			try
 			{
-				string text = CombinePaths(CombinePaths(GetDriveName(archiveDrives), GetDrivePath(archiveDrives)), Module.y<string>(1982662052u));
-				if (IsValidPath(text) && GetDriveStatus(archiveDrives) == ArchiveDriveStatus.Online)
+				string logicDriveConfigPath = CombinePaths(CombinePaths(GetDriveName(archiveDrives), GetDrivePath(archiveDrives)), Module.y<string>(1982662052u));
+				if (IsValidPath(logicDriveConfigPath) && GetDriveStatus(archiveDrives) == ArchiveDriveStatus.Online)
 				{
-					list.Add(text);
+					logicDriveConfigPaths.Add(logicDriveConfigPath);
 				}
 			}
 			catch (Exception ex)
@@ -105,7 +105,7 @@ internal class BackupSaver
 				ErrorLog.LogException(ex, Module.w<string>(377002438u));
 			}
 		}
-		return list;
+		return logicDriveConfigPaths;
 	}
 
 	private List<string> GetFileNamesToSave()
