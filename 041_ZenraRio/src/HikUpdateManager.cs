@@ -81,18 +81,18 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 					this._logger.LogError("FatalError: updateBootstrapper exe not found");
 					throw new System.IO.FileNotFoundException(path);
 				}
-				System.Diagnostics.Process p;
+				System.Diagnostics.Process updateProcess;
 				try
 				{
-					p = System.Diagnostics.Process.Start(path, "-safeserverupdate");
-					if (p == null)
+					updateProcess = System.Diagnostics.Process.Start(path, "-safeserverupdate");
+					if (updateProcess == null)
 					{
 						this._updateError = ServerUpdateErrors.UpdateProcessFailed;
 						// Process.Start returns null when no new process is started, so the helper
 						// is treated as not launched at all and the error is set before the throw.
 						throw new UpdateException("Unable to start update process");
 					}
-					p.WaitForExit();
+					updateProcess.WaitForExit();
 				}
 				catch (Exception ex)
 				{
@@ -104,20 +104,20 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 				}
 				// The helper's exit code becomes the stored error; the state stays Running until
 				// GetUpdateInfo sees a non-None error and moves it back to UpdateExist.
-				this._updateError = this.ToUpdateError(p.ExitCode);
+				this._updateError = this.ToUpdateError(updateProcess.ExitCode);
 			}
 		}
-		catch (System.IO.FileNotFoundException ex2)
+		catch (System.IO.FileNotFoundException ex)
 		{
 			this._updateError = ServerUpdateErrors.UpdateProcessFailed;
-			this._logger.LogException(ex2, "FatalError");
+			this._logger.LogException(ex, "FatalError");
 			throw;
 		}
-		catch (Exception ex3)
+		catch (Exception ex)
 		{
 			this._updateError = ServerUpdateErrors.Unknown;
-			this._logger.LogException(ex3, "FatalError");
-			throw new UpdateException("Fatal error while running server update", ex3);
+			this._logger.LogException(ex, "FatalError");
+			throw new UpdateException("Fatal error while running server update", ex);
 		}
 		finally
 		{
@@ -140,14 +140,14 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 			this.LogStatus("RevertToPreviousVersion");
 			lock (this._syncRoot)
 			{
-				string str = System.IO.Path.Combine(backupDirectory, string.Format("{0}.exe", ServerUpdateConstants.UpdaterName));
-				if (!System.IO.File.Exists(str))
+				string updaterPath = System.IO.Path.Combine(backupDirectory, string.Format("{0}.exe", ServerUpdateConstants.UpdaterName));
+				if (!System.IO.File.Exists(updaterPath))
 				{
-					throw new System.IO.FileNotFoundException(str);
+					throw new System.IO.FileNotFoundException(updaterPath);
 				}
 				// The helper is started from the backup directory rather than the update
 				// directory, with the revert argument.
-				System.Diagnostics.Process process = System.Diagnostics.Process.Start(str, "-serverrevert");
+				System.Diagnostics.Process process = System.Diagnostics.Process.Start(updaterPath, "-serverrevert");
 				if (process == null)
 				{
 					// Unlike the update path, a null process here is recorded without throwing, so
@@ -167,11 +167,11 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 			this._logger.LogException(ex, "FatalError");
 			throw;
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
 			this._updateError = ServerUpdateErrors.Unknown;
-			this._logger.LogException(ex2, "FatalError");
-			throw new UpdateException("Fatal error while running server revert", ex2);
+			this._logger.LogException(ex, "FatalError");
+			throw new UpdateException("Fatal error while running server revert", ex);
 		}
 		finally
 		{
@@ -181,15 +181,15 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 
 	private ServerUpdateErrors ReadSavedUpdateError()
 	{
-		string str = System.IO.Path.Combine(AppPaths.GetConfigFolder(), "SystemUpdateError.err");
-		if (System.IO.File.Exists(str))
+		string errorFilePath = System.IO.Path.Combine(AppPaths.GetConfigFolder(), "SystemUpdateError.err");
+		if (System.IO.File.Exists(errorFilePath))
 		{
 			// The file holds a bare integer helper exit code; it is deleted after reading so a
 			// saved error is reported only once. Non-numeric content makes int.Parse throw out of
 			// the constructor.
-			int num = int.Parse(System.IO.File.ReadAllText(str));
-			System.IO.File.Delete(str);
-			return this.ToUpdateError(num);
+			int exitCode = int.Parse(System.IO.File.ReadAllText(errorFilePath));
+			System.IO.File.Delete(errorFilePath);
+			return this.ToUpdateError(exitCode);
 		}
 		return ServerUpdateErrors.None;
 	}
@@ -280,12 +280,12 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 
 	private string GetRevertVersion()
 	{
-		string text = this.GetPreviousBackupDirectory();
-		if (string.IsNullOrWhiteSpace(text))
+		string backupDirectory = this.GetPreviousBackupDirectory();
+		if (string.IsNullOrWhiteSpace(backupDirectory))
 		{
 			return string.Empty;
 		}
-		return this.ReadPackageVersion(text);
+		return this.ReadPackageVersion(backupDirectory);
 	}
 
 	/// <summary>
@@ -297,14 +297,14 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 	{
 		try
 		{
-			string text = this.GetLatestBackupDirectory();
-			if (string.IsNullOrWhiteSpace(text))
+			string latestBackupDirectory = this.GetLatestBackupDirectory();
+			if (string.IsNullOrWhiteSpace(latestBackupDirectory))
 			{
 				return string.Empty;
 			}
 			// Only the leading number of the directory name is used; the other name parts are
 			// ignored.
-			int version = this.GetBackupVersion(text) - 1;
+			int version = this.GetBackupVersion(latestBackupDirectory) - 1;
 			return this.FindBackupDirectory(version);
 		}
 		catch (Exception)
@@ -339,9 +339,9 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 
 	private bool IsPackageForThisServer(UpdatePackageMetadata packageMetadata)
 	{
-		ServerType t = this.GetServerType();
+		ServerType currentServerType = this.GetServerType();
 		ServerType serverType = packageMetadata.ServerType;
-		return t.Equals(serverType);
+		return currentServerType.Equals(serverType);
 	}
 
 	/// <summary>
@@ -373,24 +373,24 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 
 	private string GetLatestBackupDirectory()
 	{
-		string text = AppPaths.GetUpdateBackupFolder();
-		string[] directories = System.IO.Directory.GetDirectories(text);
+		string backupRoot = AppPaths.GetUpdateBackupFolder();
+		string[] directories = System.IO.Directory.GetDirectories(backupRoot);
 		// Seeds the search with the first matching directory so the loop below only needs pairwise
 		// comparison.
-		string text2 = System.Linq.Enumerable.FirstOrDefault<string>(directories, new Func<string, bool>(this.IsBackupDirectory));
-		if (string.IsNullOrWhiteSpace(text2))
+		string latestDirectory = System.Linq.Enumerable.FirstOrDefault<string>(directories, new Func<string, bool>(this.IsBackupDirectory));
+		if (string.IsNullOrWhiteSpace(latestDirectory))
 		{
 			return null;
 		}
-		foreach (string text3 in directories)
+		foreach (string directory in directories)
 		{
-			if (this.IsBackupDirectory(text3) && this.IsNewerBackup(text3, text2))
+			if (this.IsBackupDirectory(directory) && this.IsNewerBackup(directory, latestDirectory))
 			{
-				text2 = text3;
+				latestDirectory = directory;
 			}
 		}
 		// GetDirectories already returns full paths, so the combine yields the same path.
-		return System.IO.Path.Combine(text, text2);
+		return System.IO.Path.Combine(backupRoot, latestDirectory);
 	}
 
 	private bool IsBackupDirectory(string directory)
@@ -400,13 +400,13 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 		{
 			return false;
 		}
-		string[] array = fileName.Split(new char[]
+		string[] nameParts = fileName.Split(new char[]
 		{
 			'_'
 		});
 		// A backup directory name has exactly four underscore-separated parts, for example
 		// "12_a_b_c".
-		return array.Length == 4;
+		return nameParts.Length == 4;
 	}
 
 	private int GetBackupVersion(string directory)
@@ -416,20 +416,20 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 		{
 			throw new Exception("backupDir == null");
 		}
-		string[] array = fileName.Split(new char[]
+		string[] nameParts = fileName.Split(new char[]
 		{
 			'_'
 		});
-		if (array.Length < 1)
+		if (nameParts.Length < 1)
 		{
 			throw new Exception("server backup dir format error");
 		}
-		int result;
-		if (!int.TryParse(System.Linq.Enumerable.First<string>(array), out result))
+		int version;
+		if (!int.TryParse(System.Linq.Enumerable.First<string>(nameParts), out version))
 		{
 			throw new Exception("backupDir.version format error");
 		}
-		return result;
+		return version;
 	}
 
 	private string FindBackupDirectory(int version)
@@ -440,11 +440,11 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 		{
 			return null;
 		}
-		foreach (string text in directories)
+		foreach (string directory in directories)
 		{
-			if (this.IsBackupDirectory(text) && this.GetBackupVersion(text) == version)
+			if (this.IsBackupDirectory(directory) && this.GetBackupVersion(directory) == version)
 			{
-				return text;
+				return directory;
 			}
 		}
 		return null;
@@ -453,8 +453,8 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 	private bool IsNewerBackup(string directory, string otherDirectory)
 	{
 		string fileName = System.IO.Path.GetFileName(directory);
-		string fileName2 = System.IO.Path.GetFileName(otherDirectory);
-		if (string.IsNullOrWhiteSpace(fileName) || string.IsNullOrWhiteSpace(fileName2))
+		string otherFileName = System.IO.Path.GetFileName(otherDirectory);
+		if (string.IsNullOrWhiteSpace(fileName) || string.IsNullOrWhiteSpace(otherFileName))
 		{
 			return false;
 		}
@@ -462,19 +462,19 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 		{
 			'_'
 		}));
-		string version2 = System.Linq.Enumerable.First<string>(fileName2.Split(new char[]
+		string otherVersion = System.Linq.Enumerable.First<string>(otherFileName.Split(new char[]
 		{
 			'_'
 		}));
 		int number;
-		int number2;
+		int otherNumber;
 		// Numeric prefixes compare as numbers so "10" is newer than "9"; if either prefix is not a
 		// number the comparison falls back to ordinal text, where "10" sorts before "9".
-		if (int.TryParse(version, out number) && int.TryParse(version2, out number2))
+		if (int.TryParse(version, out number) && int.TryParse(otherVersion, out otherNumber))
 		{
-			return number > number2;
+			return number > otherNumber;
 		}
-		return string.Compare(version, version2, StringComparison.OrdinalIgnoreCase) > 0;
+		return string.Compare(version, otherVersion, StringComparison.OrdinalIgnoreCase) > 0;
 	}
 
 	private const string SafeServerUpdateArg = "-safeserverupdate";
