@@ -42,9 +42,9 @@ internal sealed class MulticastListenerHost : IDisposable
 		// Cancel first so listeners observing the token stop before they are disposed.
 		CancelSource(_cancellationSource);
 		// Iterates a copy, so disposal cannot disturb enumeration of the live list.
-		foreach (NetworkListener current in new List<NetworkListener>(_listeners))
+		foreach (NetworkListener listener in new List<NetworkListener>(_listeners))
 		{
-			current.Dispose();
+			listener.Dispose();
 		}
 		_listeners.Clear();
 	}
@@ -62,8 +62,8 @@ internal sealed class MulticastListenerHost : IDisposable
 		{
 			while (AdvanceEnumerator(enumerator))
 			{
-				IPAddress current = enumerator.Current;
-				AddListener(ToText(current));
+				IPAddress address = enumerator.Current;
+				AddListener(ToText(address));
 			}
 		}
 	}
@@ -87,8 +87,8 @@ internal sealed class MulticastListenerHost : IDisposable
 			{
 				// listenPort is the free port just found, while _port is the port given at
 				// creation.
-				NetworkListener item = NetworkListener.Create(address, listenPort, _port, _description, GetCancellationToken(_cancellationSource));
-				_listeners.Add(item);
+				NetworkListener listener = NetworkListener.Create(address, listenPort, _port, _description, GetCancellationToken(_cancellationSource));
+				_listeners.Add(listener);
 			}
 		}
 		catch (Exception ex)
