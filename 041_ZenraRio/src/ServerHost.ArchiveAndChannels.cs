@@ -387,25 +387,25 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 		// loops run outside it.
 		lock (licenseLock)
 		{
-			foreach (SecChannel i in _myChannelsDefs)
+			foreach (SecChannel channel in _myChannelsDefs)
 			{
-				ArchiveChannelBinding channelBinding = GetChannelThinningsPlan(i, timeSyncService);
-				TryRegisterArchiveChannel(archiveContext, serverId, i.ID, i.Name, ArchiveChannelType.Default, channelBinding);
+				ArchiveChannelBinding channelBinding = GetChannelThinningsPlan(channel, timeSyncService);
+				TryRegisterArchiveChannel(archiveContext, serverId, channel.ID, channel.Name, ArchiveChannelType.Default, channelBinding);
 			}
 		}
-		foreach (SecChannel i2 in lifecycleHost.MyAllReservedChannelsDefs)
+		foreach (SecChannel channel in lifecycleHost.MyAllReservedChannelsDefs)
 		{
-			ArchiveChannelBinding channelBinding2 = GetChannelThinningsPlan(i2, timeSyncService);
-			TryRegisterArchiveChannel(archiveContext, serverId, i2.ID, i2.Name, ArchiveChannelType.Reserved, channelBinding2);
+			ArchiveChannelBinding channelBinding = GetChannelThinningsPlan(channel, timeSyncService);
+			TryRegisterArchiveChannel(archiveContext, serverId, channel.ID, channel.Name, ArchiveChannelType.Reserved, channelBinding);
 		}
-		foreach (SecChannel i3 in _myReplicationChannelsDefs)
+		foreach (SecChannel channel in _myReplicationChannelsDefs)
 		{
 			// Replication channels get a fresh plan with the default replication settings instead
 			// of one derived from the channel.
-			ArchiveChannelBinding channelBinding3 = CreateThinningsPlan();
+			ArchiveChannelBinding channelBinding = CreateThinningsPlan();
 			ReplicationSettings replicationSettings = ReplicationSettings.Default;
-			ApplyThinningsPlan(channelBinding3, replicationSettings);
-			TryRegisterArchiveChannel(archiveContext, serverId, i3.ID, i3.Name, ArchiveChannelType.Default, channelBinding3);
+			ApplyThinningsPlan(channelBinding, replicationSettings);
+			TryRegisterArchiveChannel(archiveContext, serverId, channel.ID, channel.Name, ArchiveChannelType.Default, channelBinding);
 		}
 		DisposeArchiveServices(archiveContext);
 	}
