@@ -74,18 +74,18 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 
     public Guid GetSessionId()
     {
-        object obj = stateLock;
+        object heldLock = stateLock;
         bool lockTaken = false;
         try
         {
-            fj(obj, ref lockTaken);
+            fj(heldLock, ref lockTaken);
             return instanceId;
         }
         finally
         {
             if (lockTaken)
             {
-                fk(obj);
+                fk(heldLock);
             }
         }
     }
@@ -115,11 +115,11 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 
     public List<DriveHardwareSmartInfo> GetDriveSmartInfos()
     {
-        object obj = smartInfoLock;
+        object heldLock = smartInfoLock;
         bool lockTaken = false;
         try
         {
-            fj(obj, ref lockTaken);
+            fj(heldLock, ref lockTaken);
             // Only the read of the reference is under the lock. The caller receives the same list
             // object that the setter stored, so later changes to its contents are not guarded by
             // smartInfoLock.
@@ -129,18 +129,18 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         {
             if (lockTaken)
             {
-                fk(obj);
+                fk(heldLock);
             }
         }
     }
 
     public void SetDriveSmartInfos(List<DriveHardwareSmartInfo> infos)
     {
-        object obj = smartInfoLock;
+        object heldLock = smartInfoLock;
         bool lockTaken = false;
         try
         {
-            fj(obj, ref lockTaken);
+            fj(heldLock, ref lockTaken);
             // The whole list is replaced rather than edited in place, so readers holding the old
             // reference keep a consistent snapshot.
             driveSmartInfos = infos;
@@ -149,7 +149,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         {
             if (lockTaken)
             {
-                fk(obj);
+                fk(heldLock);
             }
         }
     }
@@ -200,11 +200,11 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
 
     public bool IsManualReplicationEnabled()
     {
-        object obj = replicationLock;
+        object heldLock = replicationLock;
         bool lockTaken = false;
         try
         {
-            fj(obj, ref lockTaken);
+            fj(heldLock, ref lockTaken);
             // A null config counts as replication disabled.
             return replicationConfig != null
                    && replicationConfig.IsEnableManualReplication;
@@ -213,18 +213,18 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         {
             if (lockTaken)
             {
-                fk(obj);
+                fk(heldLock);
             }
         }
     }
 
     public void SetManualReplicationEnabled(bool enabled)
     {
-        object obj = replicationLock;
+        object heldLock = replicationLock;
         bool lockTaken = false;
         try
         {
-            fj(obj, ref lockTaken);
+            fj(heldLock, ref lockTaken);
             // Nothing is rebuilt or saved when the requested value already matches, so repeated
             // calls with the same flag cause no writes. A null config always triggers a rebuild.
             if (replicationConfig == null || replicationConfig.IsEnableManualReplication != enabled)
@@ -252,7 +252,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
         {
             if (lockTaken)
             {
-                fk(obj);
+                fk(heldLock);
             }
         }
     }
@@ -279,12 +279,12 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
     {
         get
         {
-            object obj = licenseLock;
+            object heldLock = licenseLock;
             bool lockTaken = false;
             bool result;
             try
             {
-                fj(obj, ref lockTaken);
+                fj(heldLock, ref lockTaken);
                 // True only when the settings flag is explicitly true (null counts as false) and
                 // at least one channel definition has multicast enabled. An empty channel list
                 // gives false.
@@ -296,7 +296,7 @@ public partial class ServerHost : IServerLifecycle, IChannelHost, AnalyserBase, 
             {
                 if (lockTaken)
                 {
-                    fk(obj);
+                    fk(heldLock);
                 }
             }
             return result;
