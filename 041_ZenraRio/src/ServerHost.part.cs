@@ -183,25 +183,25 @@ public partial class ServerHost : AnalyserBase, IServerLifecycle, IChannelHost, 
 				errorReporter.SetServerState(1, "WCF server not started");
 				return;
 			}
-			string text = string.Format("WCF server {0} successfully started, HTTP port {1}", port, httpPort);
-			((IMcLogger)logger2).Trace(text);
-			Log(text);
+			string startedMessage = string.Format("WCF server {0} successfully started, HTTP port {1}", port, httpPort);
+			((IMcLogger)logger2).Trace(startedMessage);
+			Log(startedMessage);
 			if (IsUpnpSupported(GetCurrentEdition()) && !File.Exists(AppPaths.MarkerFilePath) && (ServerSettings == null || GetUseUpnp(ServerSettings) == true))
 			{
-				string text2 = "";
+				string upnpStateNote = "";
 				if (serverStateHolder.GetState() == Gardalor.ServerStates.StartupExecuting)
 				{
-					text2 = " , но в процессе запуска";
+					upnpStateNote = " , но в процессе запуска";
 				}
 				else if (serverStateHolder.GetState() == Gardalor.ServerStates.StartupError)
 				{
-					text2 = " , но указанных портов нет в локальной конфигурации";
+					upnpStateNote = " , но указанных портов нет в локальной конфигурации";
 				}
 				else if (serverStateHolder.GetState() == Gardalor.ServerStates.StartupSuccess)
 				{
-					text2 = " в соответствии с локальной конфигурацией";
+					upnpStateNote = " в соответствии с локальной конфигурацией";
 				}
-				SetUpdSendingLogMessage(port, text2);
+				SetUpdSendingLogMessage(port, upnpStateNote);
 				((IMcLogger)logger2).Trace("lsnr: WCF-сервер успешно запущен");
 				Log("lsnr: WCF-сервер успешно запущен");
 			}
@@ -221,17 +221,17 @@ public partial class ServerHost : AnalyserBase, IServerLifecycle, IChannelHost, 
 					{
 						// Only channels passing the push-to-cloud filter are started, and only
 						// when a common config is present.
-						foreach (SecChannel item in from x in GetSecChannels(_commonConfigController.GetSettings().Config)
+						foreach (SecChannel channel in from x in GetSecChannels(_commonConfigController.GetSettings().Config)
 							where ChannelFilter.IsPushToCloud(x)
 							select x)
 						{
-							BeginChannelRecording(realTimeChannels, GetChannelId(item));
+							BeginChannelRecording(realTimeChannels, GetChannelId(channel));
 						}
 					}
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					TraceException(ex2, "Create and start ServerToClientSender");
+					TraceException(ex, "Create and start ServerToClientSender");
 					((IMcLogger)logger2).Trace("Error starting ServerToClientSender");
 				}
 				((IMcLogger)logger2).Trace("ServerToClientSender started");
@@ -254,9 +254,9 @@ public partial class ServerHost : AnalyserBase, IServerLifecycle, IChannelHost, 
 		{
 			RunPostStartActions();
 		}
-		catch (Exception ex3)
+		catch (Exception ex)
 		{
-			TraceException(ex3, "");
+			TraceException(ex, "");
 		}
 		ReleaseLicenseManager(GetLicenseManager());
 	}
