@@ -17,12 +17,12 @@ internal sealed class ServiceInstaller : ServiceInstallerBase
 	public ServiceInstaller(string serviceName) : base(string.Empty)
 	{
 		// Null when the file is missing, unreadable or empty, so the fallback branch runs.
-		string text = ServiceInstaller.ReadServiceNameFromFile();
-		if (!IsEmpty(text))
+		string fileServiceName = ServiceInstaller.ReadServiceNameFromFile();
+		if (!IsEmpty(fileServiceName))
 		{
-			SetServiceName(this, text);
-			SetDisplayName(this, text);
-			SetDescription(this, text);
+			SetServiceName(this, fileServiceName);
+			SetDisplayName(this, fileServiceName);
+			SetDescription(this, fileServiceName);
 		}
 		else
 		{
@@ -48,10 +48,10 @@ internal sealed class ServiceInstaller : ServiceInstallerBase
 			{
 				using (StreamReader streamReader = OpenStreamReader(AppPaths.ServiceNameFilePath, GetUtf8Encoding()))
 				{
-					string text = ReadFirstLine(streamReader);
+					string firstLine = ReadFirstLine(streamReader);
 					// ReadLine returns null for an empty file; that is passed on rather than
 					// trimmed.
-					return (text != null) ? TrimText(text) : null;
+					return (firstLine != null) ? TrimText(firstLine) : null;
 				}
 			}
 		}
