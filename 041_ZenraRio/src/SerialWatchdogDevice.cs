@@ -99,16 +99,16 @@ internal class SerialWatchdogDevice : ISerialDevice
         // Frame is command byte, length byte, length payload bytes and a two-byte trailer. For
         // example, length 5 gives a 9-byte array. Because length is one byte, the array is at most
         // 259 bytes.
-        var array = new byte[2 + length + trailerLength];
-        array[0] = commandByte;
-        array[1] = length;
+        var response = new byte[2 + length + trailerLength];
+        response[0] = commandByte;
+        response[1] = length;
         var offset = 2;
         // Read can return fewer bytes than requested, so keep reading until the whole frame is
         // filled.
-        while (offset < array.Length)
+        while (offset < response.Length)
         {
-            offset += port.Read(array, offset, array.Length - offset);
+            offset += port.Read(response, offset, response.Length - offset);
         }
-        return array;
+        return response;
     }
 }
