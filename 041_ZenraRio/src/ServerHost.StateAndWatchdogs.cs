@@ -718,9 +718,9 @@ public partial class ServerHost
   /// <summary>
   /// Index into the current config's server list. An index out of range throws.
   /// </summary>
-  private static Guid ServerIdAt(int num)
+  private static Guid ServerIdAt(int index)
   {
-    return GetServerId(new List<SecServer>(GetConfigServers(GetCommonConfig(currentInstance._commonConfigController))).ToArray()[num]);
+    return GetServerId(new List<SecServer>(GetConfigServers(GetCommonConfig(currentInstance._commonConfigController))).ToArray()[index]);
   }
 
   private CommonConfig GetCommonConfig2()
