@@ -674,8 +674,8 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
                 {
                     pluginSettings.channelSpecificSettings = SerializationHelper.Deserialize(settings);
                 }
-                CommonConfig c = _commonConfigController.GetCommonConfig();
-                if (c.PluginSettings.TryGetValue(pluginId, out settings))
+                CommonConfig commonConfig = _commonConfigController.GetCommonConfig();
+                if (commonConfig.PluginSettings.TryGetValue(pluginId, out settings))
                 {
                     pluginSettings.generalSettings = SerializationHelper.Deserialize(settings);
                 }
