@@ -130,8 +130,8 @@ namespace Gardalor.Archiving
             // The post-increment gives this single comparison the current order and moves the
             // counter on. After three calls the groups have orders 0, 1 and 2, and
             // ComparisonsCount is 3.
-            var a = new List<RawQueryOptionsItem>() { new RawQueryOptionsItem(colIndex, dbDataComparisonTypes, data, _maxCompareOrder++) };
-            Comparisons.Add(a);
+            var group = new List<RawQueryOptionsItem>() { new RawQueryOptionsItem(colIndex, dbDataComparisonTypes, data, _maxCompareOrder++) };
+            Comparisons.Add(group);
         }
 
         /// <summary>
@@ -152,13 +152,13 @@ namespace Gardalor.Archiving
             if (colsList.Count == 0) {
                 return;
             }
-            var a = new List<RawQueryOptionsItem>();
+            var group = new List<RawQueryOptionsItem>();
             for (var i = 0; i < colsList.Count; i++) {
                 // Every item in the group gets the same order; the counter moves on only once,
                 // after the whole group is added.
-                a.Add(new RawQueryOptionsItem(colsList[i], comparisonTypesList[i], dataList[i], _maxCompareOrder));
+                group.Add(new RawQueryOptionsItem(colsList[i], comparisonTypesList[i], dataList[i], _maxCompareOrder));
             }
-            Comparisons.Add(a);
+            Comparisons.Add(group);
             _maxCompareOrder++;
         }
 
