@@ -44,8 +44,8 @@ namespace Gardalor.Analysis
         public void AddFullFrameZone() {
             // The default zone covers the whole frame with noise level 0.3 and no minimum object
             // size.
-            var z = new MDZone();
-            zones.Add(z);
+            var zone = new MDZone();
+            zones.Add(zone);
             OnZonesChanged();
         }
 
@@ -56,8 +56,8 @@ namespace Gardalor.Analysis
         /// <param name="minObjHeight">Минимальная высота объекта, попадающего в данную зону</param>
         public void AddFullFrameZone(float minObjWidth, float minObjHeight) {
             // Noise level 0 here, unlike the parameterless overload, which uses 0.3.
-            var z = new MDZone(0, minObjWidth, minObjHeight);
-            zones.Add(z);
+            var zone = new MDZone(0, minObjWidth, minObjHeight);
+            zones.Add(zone);
             OnZonesChanged();
         }
 
