@@ -62,14 +62,14 @@ namespace Gardalor.Analysis.Classifier
 
         private static int Int(XElement e, string name)
         {
-            var a = e.Attribute(name);
-            return a == null ? 0 : int.Parse(a.Value, CultureInfo.InvariantCulture);
+            var attribute = e.Attribute(name);
+            return attribute == null ? 0 : int.Parse(attribute.Value, CultureInfo.InvariantCulture);
         }
 
         private static double Double(XElement e, string name)
         {
-            var a = e.Attribute(name);
-            return a == null ? 0 : double.Parse(a.Value, CultureInfo.InvariantCulture);
+            var attribute = e.Attribute(name);
+            return attribute == null ? 0 : double.Parse(attribute.Value, CultureInfo.InvariantCulture);
         }
     }
 
