@@ -14,19 +14,19 @@ namespace Gardalor
         {
             if (authorizationHeader == null || !authorizationHeader.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
                 return null;
-            string text;
+            string credentials;
             try
             {
-                text = Encoding.UTF8.GetString(Convert.FromBase64String(authorizationHeader.Substring(6).Trim()));
+                credentials = Encoding.UTF8.GetString(Convert.FromBase64String(authorizationHeader.Substring(6).Trim()));
             }
             catch (FormatException)
             {
                 return null;
             }
-            var colon = text.IndexOf(':');
+            var colon = credentials.IndexOf(':');
             if (colon < 0)
                 return null;
-            return AuthInfo.CreateFromStrings(text.Substring(0, colon), text.Substring(colon + 1));
+            return AuthInfo.CreateFromStrings(credentials.Substring(0, colon), credentials.Substring(colon + 1));
         }
     }
 }
