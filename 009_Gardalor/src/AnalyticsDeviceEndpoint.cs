@@ -28,11 +28,11 @@ internal class AnalyticsDeviceEndpoint : Gardalor.ClientServer.Onvif.ServiceRefe
 	{
 		// The control token is the analytic id itself. Any token that is not a Guid is rejected,
 		// and the token text is echoed in the message.
-		if (!System.Guid.TryParse(configurationToken, out var result))
+		if (!System.Guid.TryParse(configurationToken, out var analyticId))
 		{
 			throw new System.ArgumentException($"Unexpected analytic engine control token - {configurationToken}");
 		}
-		return profileGenerator.GenerateAnalyticsEngineControl(result);
+		return profileGenerator.GenerateAnalyticsEngineControl(analyticId);
 	}
 
 	public Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.GetAnalyticsEngineControlsResponse GetAnalyticsEngineControls(Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.GetAnalyticsEngineControlsRequest request)
@@ -44,11 +44,11 @@ internal class AnalyticsDeviceEndpoint : Gardalor.ClientServer.Onvif.ServiceRefe
 
 	public Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.AnalyticsEngine GetAnalyticsEngine(string configurationToken)
 	{
-		if (!System.Guid.TryParse(configurationToken, out var result))
+		if (!System.Guid.TryParse(configurationToken, out var analyticId))
 		{
 			throw new System.ArgumentException($"Unexpected analytic engine token - {configurationToken}");
 		}
-		return profileGenerator.GenerateAnalyticsEngine(result);
+		return profileGenerator.GenerateAnalyticsEngine(analyticId);
 	}
 
 	public Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.GetAnalyticsEnginesResponse GetAnalyticsEngines(Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.GetAnalyticsEnginesRequest request)
@@ -67,24 +67,24 @@ internal class AnalyticsDeviceEndpoint : Gardalor.ClientServer.Onvif.ServiceRefe
 
 	public Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.GetAnalyticsEngineInputsResponse GetAnalyticsEngineInputs(Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.GetAnalyticsEngineInputsRequest request)
 	{
-		System.Collections.Generic.List<Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.AnalyticsEngineInput> list = new System.Collections.Generic.List<Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.AnalyticsEngineInput>();
+		System.Collections.Generic.List<Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.AnalyticsEngineInput> inputs = new System.Collections.Generic.List<Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.AnalyticsEngineInput>();
 		// Only channels with at least one attached analyst or an enabled face detector get an
 		// input. Each gets exactly one, on its AnalyseStreamType stream.
-		foreach (Gardalor.Config.SecChannel item in System.Linq.Enumerable.Where(channelProvider.GetOnvifCompatibleSecChannels(), (Gardalor.Config.SecChannel ch) => ch.AttachedAnalysts.Count != 0 || ch.IsFaceDetectorEnabled))
+		foreach (Gardalor.Config.SecChannel channel in System.Linq.Enumerable.Where(channelProvider.GetOnvifCompatibleSecChannels(), (Gardalor.Config.SecChannel ch) => ch.AttachedAnalysts.Count != 0 || ch.IsFaceDetectorEnabled))
 		{
-			StreamToken internalToken = new StreamToken(item.Id, item.AnalyseStreamType);
-			Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.AnalyticsEngineInput item2 = profileGenerator.GenerateAnalyticsEngineInput(item, internalToken);
-			list.Add(item2);
+			StreamToken internalToken = new StreamToken(channel.Id, channel.AnalyseStreamType);
+			Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.AnalyticsEngineInput input = profileGenerator.GenerateAnalyticsEngineInput(channel, internalToken);
+			inputs.Add(input);
 		}
-		return new Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.GetAnalyticsEngineInputsResponse(list.ToArray());
+		return new Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.GetAnalyticsEngineInputsResponse(inputs.ToArray());
 	}
 
 	public Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.GetAnalyticsDeviceStreamUriResponse GetAnalyticsDeviceStreamUri(Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.GetAnalyticsDeviceStreamUriRequest request)
 	{
-		Gardalor.ClientServer.Onvif.ServiceReferences.Media.StreamSetup obj = request.StreamSetup;
+		Gardalor.ClientServer.Onvif.ServiceReferences.Media.StreamSetup streamSetup = request.StreamSetup;
 		// Multicast and UDP are refused. A null StreamSetup or Transport makes both comparisons
 		// false, so a request with no setup is accepted.
-		if (obj?.Stream == Gardalor.ClientServer.Onvif.ServiceReferences.Media.StreamType.RTPMulticast || obj?.Transport?.Protocol == Gardalor.ClientServer.Onvif.ServiceReferences.Media.TransportProtocol.UDP)
+		if (streamSetup?.Stream == Gardalor.ClientServer.Onvif.ServiceReferences.Media.StreamType.RTPMulticast || streamSetup?.Transport?.Protocol == Gardalor.ClientServer.Onvif.ServiceReferences.Media.TransportProtocol.UDP)
 		{
 			throw new System.ArgumentException("Requested RTSP stream parameters not supported");
 		}
@@ -114,14 +114,14 @@ internal class AnalyticsDeviceEndpoint : Gardalor.ClientServer.Onvif.ServiceRefe
 		// channel set.
 		System.Collections.Generic.List<Gardalor.Config.SecChannel> source = System.Linq.Enumerable.ToList(channelProvider.GetOnvifCompatibleSecChannels());
 		// Distinct collapses an analyst attached to several channels into one id.
-		System.Collections.Generic.List<System.Guid> list = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Distinct(System.Linq.Enumerable.SelectMany(source, (Gardalor.Config.SecChannel ch) => ch.AttachedAnalysts)));
+		System.Collections.Generic.List<System.Guid> analyticIds = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Distinct(System.Linq.Enumerable.SelectMany(source, (Gardalor.Config.SecChannel ch) => ch.AttachedAnalysts)));
 		// The face detector has no analyst id of its own. It is reported once as OnvifServiceId if
 		// any channel enables it.
 		if (System.Linq.Enumerable.Any(source, (Gardalor.Config.SecChannel channel) => channel.IsFaceDetectorEnabled))
 		{
-			list.Add(OnvifConstants.OnvifServiceId);
+			analyticIds.Add(OnvifConstants.OnvifServiceId);
 		}
-		return list;
+		return analyticIds;
 	}
 
 	public Gardalor.ClientServer.Onvif.ServiceReferences.AnalyticsDevice.Capabilities GetServiceCapabilities()
