@@ -119,19 +119,19 @@ internal class DeviceService : IDevice
     };
     // EscapeDataString turns spaces into %20, because a scope item is a URI and spaces separate
     // scopes in discovery. For example, "ONVIF Server" becomes "ONVIF%20Server".
-    string str1 = Uri.EscapeDataString(DeviceService.Model);
+    string escapedModel = Uri.EscapeDataString(DeviceService.Model);
     // The name scope is "<Manufacturer> <Model>" escaped as a whole, so the space between the two
     // parts also becomes %20.
-    string str2 = Uri.EscapeDataString(string.Format("{0} {1}", (object) DeviceService.Manufacturer, (object) DeviceService.Model));
+    string escapedName = Uri.EscapeDataString(string.Format("{0} {1}", (object) DeviceService.Manufacturer, (object) DeviceService.Model));
     Scope scope4 = new Scope()
     {
       ScopeDef = ScopeDefinition.Fixed,
-      ScopeItem = string.Format("onvif://www.onvif.org/name/{0}", (object) str2)
+      ScopeItem = string.Format("onvif://www.onvif.org/name/{0}", (object) escapedName)
     };
     Scope scope5 = new Scope()
     {
       ScopeDef = ScopeDefinition.Fixed,
-      ScopeItem = string.Format("onvif://www.onvif.org/hardware/{0}", (object) str1)
+      ScopeItem = string.Format("onvif://www.onvif.org/hardware/{0}", (object) escapedModel)
     };
     Scope scope6 = new Scope()
     {
