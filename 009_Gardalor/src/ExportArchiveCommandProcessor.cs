@@ -305,14 +305,14 @@ internal class ExportArchiveCommandProcessor
         fileName);
       // 2 MiB read buffer, 2097152 = 2 × 1024 × 1024.
       byte[] buffer = new byte[2097152];
-      int num;
-      while ((num = fileStream.Read(
+      int bytesRead;
+      while ((bytesRead = fileStream.Read(
           buffer,
           0,
           buffer.Length
         ))
         > 0)
-        binaryWriter.Write(buffer, 0, num, true);
+        binaryWriter.Write(buffer, 0, bytesRead, true);
     }
   }
 }
