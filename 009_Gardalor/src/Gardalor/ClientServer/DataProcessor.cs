@@ -312,13 +312,13 @@ class DataRequestProcessor : RequestProcessorBase {
             }
 
             var lastWrite = Environment.TickCount;
-            var d = 0;
+            var queueIndex = 0;
 
             while (true) {
 
                 bool written = false;
 
-                var result = this.DequeueQueue(ref d);
+                var result = this.DequeueQueue(ref queueIndex);
 
                 if (result != null) {
                     if (!this.SendFrame(result, clientStream)) {
@@ -516,16 +516,16 @@ class DataRequestProcessor : RequestProcessorBase {
                 }
                 // Workers to drop are collected first, because the list cannot be changed while it
                 // is being enumerated.
-                List<RawHttpDataWorker> t1 = new List<RawHttpDataWorker>(); 
-                foreach (RawHttpDataWorker q1 in queuegvs) {
-                    if (qp.QueryCameras.Find(q => q.QueryId == q1.QueryId) == null) {
-                        t1.Add(q1);
+                List<RawHttpDataWorker> workersToDrop = new List<RawHttpDataWorker>(); 
+                foreach (RawHttpDataWorker worker in queuegvs) {
+                    if (qp.QueryCameras.Find(q => q.QueryId == worker.QueryId) == null) {
+                        workersToDrop.Add(worker);
                     }
                 }
-                foreach (RawHttpDataWorker t11 in t1)
+                foreach (RawHttpDataWorker worker in workersToDrop)
                 {
-                    t11.Stop();
-                    _cmsSessionChannels[guid].Remove(t11);
+                    worker.Stop();
+                    _cmsSessionChannels[guid].Remove(worker);
                 }
             }
         }
