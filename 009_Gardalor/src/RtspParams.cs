@@ -111,26 +111,26 @@ internal class RtspParams
 
         if (values.TryGetValue("channelid", out value))
         {
-            Guid result;
+            Guid channelId;
             // Guid.Empty is rejected as well as unparsable text.
-            if (!Guid.TryParse(value, out result) || result == Guid.Empty)
+            if (!Guid.TryParse(value, out channelId) || channelId == Guid.Empty)
             {
                 throw new RtspParsingParamsException(string.Format(ParamParseError, "channelid"));
             }
 
-            instance.ChannelId = result;
+            instance.ChannelId = channelId;
         }
 
         if (values.TryGetValue("channelnum", out value))
         {
-            int result2;
+            int channelNum;
             // Negative numbers are rejected. Without the key, ChannelNum stays null.
-            if (!int.TryParse(value, out result2) || result2 < 0)
+            if (!int.TryParse(value, out channelNum) || channelNum < 0)
             {
                 throw new RtspParsingParamsException(string.Format(ParamParseError, "channelnum"));
             }
 
-            instance.ChannelNum = result2;
+            instance.ChannelNum = channelNum;
         }
 
         if (values.TryGetValue("sound", out value))
@@ -157,19 +157,19 @@ internal class RtspParams
 
         if (values.TryGetValue("speed", out value))
         {
-            double result;
+            double speed;
             try
             {
                 // en-US fixes the decimal point, so "1.5" parses as 1.5 whatever the server
                 // locale.
-                result = double.Parse(value, CultureInfo.GetCultureInfo("en-US"));
+                speed = double.Parse(value, CultureInfo.GetCultureInfo("en-US"));
             }
             catch
             {
                 throw new RtspParsingParamsException(string.Format(ParamParseError, "speed"));
             }
 
-            instance.Speed = result;
+            instance.Speed = speed;
             // Clamped to [0.1, 20]: 50 becomes 20, and 0.05 or a negative value becomes 0.1.
             // Direction comes only from "isforward".
             if (instance.Speed > 20.0)
@@ -184,27 +184,27 @@ internal class RtspParams
 
         if (values.TryGetValue("starttime", out value))
         {
-            DateTime result2;
+            DateTime startTime;
             // The form with milliseconds is tried first, then the seconds-only form. The result is
             // treated as UTC.
-            if (!DateTime.TryParseExact(value, "dd.MM.yyyy H:mm:ss.fff", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out result2) && !DateTime.TryParseExact(value, "dd.MM.yyyy H:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out result2))
+            if (!DateTime.TryParseExact(value, "dd.MM.yyyy H:mm:ss.fff", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out startTime) && !DateTime.TryParseExact(value, "dd.MM.yyyy H:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out startTime))
             {
                 throw new RtspParsingParamsException(string.Format(ParamParseError, "starttime"));
             }
 
-            instance.StartTime = result2;
+            instance.StartTime = startTime;
         }
 
         if (values.TryGetValue("isforward", out value))
         {
-            bool result3;
+            bool isForward;
             // Accepts only "true"/"false", in any case.
-            if (!bool.TryParse(value, out result3))
+            if (!bool.TryParse(value, out isForward))
             {
                 throw new RtspParsingParamsException(string.Format(ParamParseError, "isforward"));
             }
 
-            instance.IsForward = result3;
+            instance.IsForward = isForward;
         }
     }
 }
