@@ -70,11 +70,11 @@ public abstract class McHttpResponseBase
   }
 
   public void Respond(object response) {
-    string text = SerializeResponse(response);
+    string serializedResponse = SerializeResponse(response);
     _sendResponse(
       HttpStatusCode.OK,
       ContentType,
-      text);
+      serializedResponse);
   }
 
   public void RespondUnknownCommand()
@@ -155,9 +155,9 @@ internal static
     string[] values = headers.GetValues(header.ToString());
     if (values != null)
     {
-      foreach (string text in values)
+      foreach (string headerValue in values)
       {
-        if (text.Contains(value))
+        if (headerValue.Contains(value))
           return true;
       }
     }
@@ -178,11 +178,11 @@ internal static
   public static bool IsJsonpRequest(
     this Dictionary<string, string> parameters
   ) {
-    bool flag =
+    bool isJsonp =
       parameters.HasParameterValue("responsetype", "jsonp");
     // A "callback" parameter with any value makes the request JSONP, even without "responsetype".
-    flag |= parameters.ContainsKey("callback");
+    isJsonp |= parameters.ContainsKey("callback");
 
-    return flag;
+    return isJsonp;
   }
 }
