@@ -50,9 +50,9 @@ class JsonResponseProcessor : McHttpResponseBase
     (McOldLegacyStatusCode
       code, string message)
   {
-    JsonResult r = CreateJsonResult(null, code, message);
+    JsonResult errorResult = CreateJsonResult(null, code, message);
     return requestContext.
-      Serialize(r);
+      Serialize(errorResult);
   }
 
   /// <summary>
