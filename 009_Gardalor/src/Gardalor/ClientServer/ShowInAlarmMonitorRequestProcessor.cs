@@ -12,13 +12,13 @@ namespace Gardalor.ClientServer
 
 		protected override void ProcessRequestInternal( ShowInAlarmMonitorRequest request )
 		{
-			var m = CoreEvent.CreateSystemEvent
+			var systemEvent = CoreEvent.CreateSystemEvent
 			(
 				new ShowInAlarmMonitorEvent( request.ChId, request.Msg ),
 				EventInitiatorFactory.GetInitiator( SystemInitiatorTypes.AlarmMonitor ),
 				EventCategories.Configuration
 			);
-			ServerContext.DistributeCoreEvent( m );
+			ServerContext.DistributeCoreEvent( systemEvent );
 		}
 	}
 }
