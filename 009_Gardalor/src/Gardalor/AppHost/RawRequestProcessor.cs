@@ -285,14 +285,14 @@ namespace Gardalor.ClientServer
         {
             if (!ParseUserInfo())
                 return false;
-            string text;
-            if (!Params.TryGetValue("channelid", out text) || string.IsNullOrEmpty(text))
+            string channelIdText;
+            if (!Params.TryGetValue("channelid", out channelIdText) || string.IsNullOrEmpty(channelIdText))
             {
                 SendHttpError("Parameter \"ChannelId\" is absent");
                 return false;
             }
             Guid channelId;
-            if (!Guid.TryParse(text, out channelId))
+            if (!Guid.TryParse(channelIdText, out channelId))
             {
                 SendHttpError("Parsing \"ChannelId\" parameter is failed");
                 return false;
@@ -326,11 +326,11 @@ namespace Gardalor.ClientServer
         /// <summary>The group of channels that the request belongs to (channelgroupid, optional); false, with an error answer, when malformed.</summary>
         protected bool ParseChannelGroupId()
         {
-            string text;
-            if (!Params.TryGetValue("channelgroupid", out text) || string.IsNullOrEmpty(text))
+            string groupIdText;
+            if (!Params.TryGetValue("channelgroupid", out groupIdText) || string.IsNullOrEmpty(groupIdText))
                 return true;
             Guid groupId;
-            if (!Guid.TryParse(text, out groupId))
+            if (!Guid.TryParse(groupIdText, out groupId))
             {
                 SendHttpError("Parsing \"ChannelGroupId\" parameter is failed");
                 return false;
@@ -416,11 +416,11 @@ namespace Gardalor.ClientServer
         /// <summary>A text part of a MIME stream.</summary>
         protected static byte[] DumpString(string message)
         {
-            var text = Encoding.UTF8.GetBytes(message);
-            var header = MimeHelper.GetMimeHeader("text/plain", text.Length, DateTime.UtcNow);
-            var part = new byte[header.Length + text.Length];
+            var textBytes = Encoding.UTF8.GetBytes(message);
+            var header = MimeHelper.GetMimeHeader("text/plain", textBytes.Length, DateTime.UtcNow);
+            var part = new byte[header.Length + textBytes.Length];
             Buffer.BlockCopy(header, 0, part, 0, header.Length);
-            Buffer.BlockCopy(text, 0, part, header.Length, text.Length);
+            Buffer.BlockCopy(textBytes, 0, part, header.Length, textBytes.Length);
             return part;
         }
 
@@ -484,12 +484,12 @@ namespace Gardalor.ClientServer.RawProcessors
         /// <summary>A time in the clients' form (RawRequestProcessor.DateTimeFormats, else any form DateTime reads), as local time.</summary>
         public static void ParseDateTimeParam(Dictionary<string, string> parameters, string name, ref DateTime value)
         {
-            string text;
-            if (!parameters.TryGetValue(name, out text) || string.IsNullOrEmpty(text))
+            string parameterText;
+            if (!parameters.TryGetValue(name, out parameterText) || string.IsNullOrEmpty(parameterText))
                 throw new ParameterParseException(string.Format("Parameter \"{0}\" is absent", name));
             DateTime parsed;
-            if (!DateTime.TryParseExact(text, RawRequestProcessor.DateTimeFormats, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out parsed) &&
-                !DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out parsed))
+            if (!DateTime.TryParseExact(parameterText, RawRequestProcessor.DateTimeFormats, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out parsed) &&
+                !DateTime.TryParse(parameterText, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out parsed))
                 throw new ParameterParseException(string.Format("Parsing \"{0}\" parameter is failed", name));
             value = parsed;
         }
