@@ -32,9 +32,9 @@ namespace Gardalor.ClientServer
         {
             get
             {
-                string text;
+                string channelIdText;
                 Guid id;
-                return GetRequestParameters().TryGetValue("channelid", out text) && Guid.TryParse(text, out id) ? id : Guid.Empty;
+                return GetRequestParameters().TryGetValue("channelid", out channelIdText) && Guid.TryParse(channelIdText, out id) ? id : Guid.Empty;
             }
         }
 
@@ -111,12 +111,12 @@ namespace Gardalor.ClientServer
         /// <summary>A value of the query converted to the default's type; the default when it is missing or unreadable.</summary>
         protected T ReadOptionalAttributeFromQuery<T>(string parameterName, T defaultValue)
         {
-            string text;
-            if (!GetRequestParameters().TryGetValue(parameterName, out text) || text == null)
+            string parameterText;
+            if (!GetRequestParameters().TryGetValue(parameterName, out parameterText) || parameterText == null)
                 return defaultValue;
             try
             {
-                return (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
+                return (T)Convert.ChangeType(parameterText, typeof(T), CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -140,13 +140,13 @@ namespace Gardalor.ClientServer
         {
             value = DateTime.MinValue;
             error = null;
-            string text;
-            if (!GetRequestParameters().TryGetValue(parameterName, out text) || string.IsNullOrEmpty(text))
+            string parameterText;
+            if (!GetRequestParameters().TryGetValue(parameterName, out parameterText) || string.IsNullOrEmpty(parameterText))
             {
                 error = "Parameter \"" + parameterName + "\" is required";
                 return false;
             }
-            if (DateTime.TryParseExact(text, TimeFormats, CultureInfo.InvariantCulture,
+            if (DateTime.TryParseExact(parameterText, TimeFormats, CultureInfo.InvariantCulture,
                     DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out value))
                 return true;
             error = "Parameter \"" + parameterName + "\" is not a time";
