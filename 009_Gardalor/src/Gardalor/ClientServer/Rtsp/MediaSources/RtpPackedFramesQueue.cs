@@ -70,10 +70,10 @@ namespace Gardalor.ClientServer.Rtsp.MediaSources
 
                         if (nextIndependentVideoFrameIndex2 != -1)
                         {//Этот кадр удаляем
-                            var f = rtpPackedFrames.ElementAt(i);
+                            var removedFrame = rtpPackedFrames.ElementAt(i);
                             rtpPackedFrames.RemoveAt(i);
-                            if (f != null)
-                                f.Dispose();
+                            if (removedFrame != null)
+                                removedFrame.Dispose();
                             VideoFramesCount--;
                             isModified = true;
 
@@ -97,10 +97,10 @@ namespace Gardalor.ClientServer.Rtsp.MediaSources
                 else if ((rtpPackedFrame != null) && (!rtpPackedFrame.IsVideo) && (!isSoundEnough))
                 {
 					//Удаляем звук
-					var f = rtpPackedFrames.ElementAt(i);
+					var removedFrame = rtpPackedFrames.ElementAt(i);
 		            rtpPackedFrames.RemoveAt(i);
-					if (f != null)
-						f.Dispose();
+					if (removedFrame != null)
+						removedFrame.Dispose();
 					isModified = true;
                     SoundFramesCount--;
                 }
@@ -141,10 +141,10 @@ namespace Gardalor.ClientServer.Rtsp.MediaSources
                     continue;
                 }
 
-				var f = rtpPackedFrames.ElementAt(i);
+				var removedFrame = rtpPackedFrames.ElementAt(i);
 				rtpPackedFrames.RemoveAt(i);
-				if (f != null)
-					f.Dispose();
+				if (removedFrame != null)
+					removedFrame.Dispose();
 				isModified = true;
                 independentVideoFrameIndex--;
                 VideoFramesCount--;
