@@ -85,8 +85,8 @@ namespace Gardalor.ClientServer.RawProcessors.Queues
 
       for (int index = 0; index < frames.Count && (!videoFits || !audioFits); /* no iterator */)
       {
-        var item = frames.ElementAt(index);
-        if (item != null && item.
+        var frame = frames.ElementAt(index);
+        if (frame != null && frame.
           IsVideo() && !videoFits)
         {
           int nextIndependentVideoFrameIndex = frames.
@@ -117,7 +117,7 @@ namespace Gardalor.ClientServer.RawProcessors.Queues
             shrunk |= DeleteIndependentFrames(index, nextIndependentVideoFrameIndex, frames);
           }
         }
-        else if (item != null && item.
+        else if (frame != null && frame.
           IsAudio() && !audioFits)
         {
           frames.RemoveAt(index);
@@ -149,9 +149,9 @@ namespace Gardalor.ClientServer.RawProcessors.Queues
 
       for (int index = from; index < independentVideoFrameIndex; /* no iterator */)
       {
-        var f = framesList.ElementAt(index);
-        if (f != null &&
-              f.
+        var frame = framesList.ElementAt(index);
+        if (frame != null &&
+              frame.
                 IsAudio())
         {
           ++index;
