@@ -243,8 +243,8 @@ internal class EmptyActionMessageFilter : ActionMessageFilter
 
 	public override bool Match(MessageBuffer mb)
 	{
-		var m = mb.CreateMessage();
-		return Match(m);
+		var message = mb.CreateMessage();
+		return Match(message);
 	}
 }
 
