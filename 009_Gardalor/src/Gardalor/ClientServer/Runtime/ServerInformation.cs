@@ -323,8 +323,8 @@ internal static class ClientVersionSource
             using (var key = root.OpenSubKey(keyPath))
             {
                 Version version;
-                var text = key == null ? null : key.GetValue("Version") as string;
-                return text != null && Version.TryParse(text, out version) ? version : new Version();
+                var versionText = key == null ? null : key.GetValue("Version") as string;
+                return versionText != null && Version.TryParse(versionText, out version) ? version : new Version();
             }
         }
         catch (Exception ex)
