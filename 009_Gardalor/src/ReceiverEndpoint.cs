@@ -24,7 +24,7 @@ internal class ReceiverEndpoint : Gardalor.ClientServer.Onvif.ServiceReferences.
 	{
 		// Receivers are generated against the host the request came in on.
 		string host = System.ServiceModel.OperationContext.Current.IncomingMessageProperties.Via.Host;
-		System.Collections.Generic.List<Gardalor.ClientServer.Onvif.ServiceReferences.Receiver.Receiver> list = new System.Collections.Generic.List<Gardalor.ClientServer.Onvif.ServiceReferences.Receiver.Receiver>();
+		System.Collections.Generic.List<Gardalor.ClientServer.Onvif.ServiceReferences.Receiver.Receiver> receivers = new System.Collections.Generic.List<Gardalor.ClientServer.Onvif.ServiceReferences.Receiver.Receiver>();
 		foreach (Gardalor.Config.SecChannel onvifCompatibleSecChannel in channelProvider.GetOnvifCompatibleSecChannels())
 		{
 			Gardalor.RealTimeFrameProviding.SubStreamParameters mainStreamSettings = onvifCompatibleSecChannel.MainStreamSettings;
@@ -33,8 +33,8 @@ internal class ReceiverEndpoint : Gardalor.ClientServer.Onvif.ServiceReferences.
 			if (channelProvider.IsVideoStreamFormatDistributionSupported(mainStreamSettings.StreamFormat))
 			{
 				StreamToken internalToken = new StreamToken(onvifCompatibleSecChannel.Id, mainStreamSettings.StreamType);
-				Gardalor.ClientServer.Onvif.ServiceReferences.Receiver.Receiver item = profileGenerator.GenerateReceiver(host, internalToken);
-				list.Add(item);
+				Gardalor.ClientServer.Onvif.ServiceReferences.Receiver.Receiver receiver = profileGenerator.GenerateReceiver(host, internalToken);
+				receivers.Add(receiver);
 			}
 			// The alternative stream is only considered when the channel enables it.
 			if (onvifCompatibleSecChannel.UseAlternativeStream)
@@ -42,13 +42,13 @@ internal class ReceiverEndpoint : Gardalor.ClientServer.Onvif.ServiceReferences.
 				Gardalor.RealTimeFrameProviding.SubStreamParameters alternativeStreamSettings = onvifCompatibleSecChannel.AlternativeStreamSettings;
 				if (channelProvider.IsVideoStreamFormatDistributionSupported(alternativeStreamSettings.StreamFormat))
 				{
-					StreamToken internalToken2 = new StreamToken(onvifCompatibleSecChannel.Id, alternativeStreamSettings.StreamType);
-					Gardalor.ClientServer.Onvif.ServiceReferences.Receiver.Receiver item2 = profileGenerator.GenerateReceiver(host, internalToken2);
-					list.Add(item2);
+					StreamToken internalToken = new StreamToken(onvifCompatibleSecChannel.Id, alternativeStreamSettings.StreamType);
+					Gardalor.ClientServer.Onvif.ServiceReferences.Receiver.Receiver receiver = profileGenerator.GenerateReceiver(host, internalToken);
+					receivers.Add(receiver);
 				}
 			}
 		}
-		return new Gardalor.ClientServer.Onvif.ServiceReferences.Receiver.GetReceiversResponse(list.ToArray());
+		return new Gardalor.ClientServer.Onvif.ServiceReferences.Receiver.GetReceiversResponse(receivers.ToArray());
 	}
 
 	public Gardalor.ClientServer.Onvif.ServiceReferences.Receiver.Receiver GetReceiver(string receiverToken)
