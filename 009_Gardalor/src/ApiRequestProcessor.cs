@@ -140,8 +140,8 @@ internal class ApiRequestProcessor : RequestProcessorBase
         Response.ContentType = "text/json";
         Response.ContentEncoding = Encoding.UTF8;
 
-        var str = JsonConvert.SerializeObject(response);
-        var bytes = Encoding.UTF8.GetBytes(str);
+        var json = JsonConvert.SerializeObject(response);
+        var bytes = Encoding.UTF8.GetBytes(json);
 
         // This must be the UTF-8 byte count, not the string length, because non-ASCII names take
         // more than one byte per character.
