@@ -74,14 +74,14 @@ internal class OnvifNotificationBuilder
 				continue;
 			}
 			object value = field.GetValue(rawEvent);
-			string text = FormatFieldValue(field, value);
+			string fieldValue = FormatFieldValue(field, value);
 
 			// Created lazily, so null means no marked field was found and the defaults apply.
 			if (fields == null)
 			{
 				fields = new Dictionary<string, string>();
 			}
-			fields.Add(field.Name, text);
+			fields.Add(field.Name, fieldValue);
 		}
 
 		return fields ?? DefaultProperties;
