@@ -263,13 +263,13 @@ namespace Gardalor.Config
             return Find(RootSecObject, id);
         }
 
-        private static SecObject Find(SecObject obj, Guid id)
+        private static SecObject Find(SecObject secObject, Guid id)
         {
-            if (obj == null)
+            if (secObject == null)
                 return null;
-            if (obj.Id == id)
-                return obj;
-            return obj.childObjects.Select(child => Find(child, id)).FirstOrDefault(found => found != null);
+            if (secObject.Id == id)
+                return secObject;
+            return secObject.childObjects.Select(child => Find(child, id)).FirstOrDefault(found => found != null);
         }
     }
 
