@@ -137,7 +137,7 @@ internal class PtzRequestProcessor : PtzProcessorBase
 			int stopPtzTimeout;
 			// stoptimeout is optional; a missing or non-integer value falls back to 500 ms, so a
 			// continuous move stops half a second after its last request unless renewed.
-			if (!HttpRequestFilePartParameters.TryGetValue("stoptimeout", out string val) || !int.TryParse(val, out stopPtzTimeout))
+			if (!HttpRequestFilePartParameters.TryGetValue("stoptimeout", out string stopTimeoutText) || !int.TryParse(stopTimeoutText, out stopPtzTimeout))
 				stopPtzTimeout = 500;
 			timer.Start(stopPtzTimeout);
 		}
