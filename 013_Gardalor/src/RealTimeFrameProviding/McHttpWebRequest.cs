@@ -141,18 +141,18 @@ public class McHttpWebRequest
         int indexHttp = requestUriString.ToLowerInvariant().IndexOf("http://");
         if (indexHttp < 0)
             throw new Exception("Error in http response: requestUriString doesn't contain http://");
-        string tmp = requestUriString.Substring(indexHttp + "http://".Length);
+        string addressAfterScheme = requestUriString.Substring(indexHttp + "http://".Length);
         string requestString = string.Empty;
         string host = string.Empty;
-        int posSlash = tmp.IndexOf("/");
+        int posSlash = addressAfterScheme.IndexOf("/");
         if (posSlash > 0)
         {
-            host = tmp.Substring(0, posSlash);
-            requestString = tmp.Substring(posSlash);
+            host = addressAfterScheme.Substring(0, posSlash);
+            requestString = addressAfterScheme.Substring(posSlash);
         }
         else
         {
-            host = tmp;
+            host = addressAfterScheme;
             requestString = "/";
         }
         if (string.IsNullOrEmpty(host))
@@ -219,12 +219,12 @@ public class McHttpWebRequest
                 // whole buffer is decoded again on every byte.
                 if (offsetCounter > 3)
                 {
-                    string s = Encoding.UTF8.GetString(buffer, 0, offsetCounter);
-                    if (s.IndexOf("\r\n\r\n") >= 0)
+                    string receivedHeader = Encoding.UTF8.GetString(buffer, 0, offsetCounter);
+                    if (receivedHeader.IndexOf("\r\n\r\n") >= 0)
                     {
                         // Despite its name, this holds the status line and every header, with the
                         // final terminator removed.
-                        string fullFirstLine = s.Substring(0, s.Length - 4);
+                        string fullFirstLine = receivedHeader.Substring(0, receivedHeader.Length - 4);
                         int posHttp = fullFirstLine.ToLowerInvariant().IndexOf("http");
                         if (posHttp >= 0 && posHttp < (fullFirstLine.Length - 2))
                         {
@@ -244,7 +244,7 @@ public class McHttpWebRequest
                                         int posContentType = fullFirstLine.ToUpperInvariant().IndexOf("Content-Type".ToUpperInvariant());
                                         if (posContentType >= 0)
                                         {
-                                            int posContentTypeEnd = s.IndexOf("\r\n", posContentType + "Content-Type".Length);
+                                            int posContentTypeEnd = receivedHeader.IndexOf("\r\n", posContentType + "Content-Type".Length);
                                                 if (posContentTypeEnd >= 0)
                                                 {
                                                     string contentType0 = fullFirstLine.Substring(posContentType + "Content-Type".Length, posContentTypeEnd - posContentType - "Content-Type".Length);
