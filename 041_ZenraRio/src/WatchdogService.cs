@@ -244,10 +244,10 @@ internal class WatchdogService : IDisposable, IService, ChannelRegistry, IWatchd
             // Raised for every received command, Alive included.
             var watchdogNotRespondEvent = new WatchdogNotRespondEvent();
         
-            var initiator2 = EventInitiatorFactory.GetInitiator(SystemInitiatorTypes.Watchdog);
+            var initiator = EventInitiatorFactory.GetInitiator(SystemInitiatorTypes.Watchdog);
         
             EventDistributor.DistributeCoreEvent(
-                CoreEvent.CreateSystemEvent(watchdogNotRespondEvent, initiator2, EventCategories.Security));
+                CoreEvent.CreateSystemEvent(watchdogNotRespondEvent, initiator, EventCategories.Security));
         }
     }
 
