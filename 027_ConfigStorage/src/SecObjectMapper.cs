@@ -146,16 +146,16 @@ internal class SecObjectMapper
     
     private void ChangeChildSecObjects(CommonConfig config, SecObject secObject, RestSecObject restSecObject)
     {
-        restSecObject.ChildObjects?.ForEach(obj =>
+        restSecObject.ChildObjects?.ForEach(restChild =>
         {
             // Unknown child ids are silently skipped, while naming the root as a child fails the
             // whole request.
-            if (secObject.childObjects.Any(o => o.Id == obj.Id))
+            if (secObject.childObjects.Any(o => o.Id == restChild.Id))
             {
                 return;
             }
 
-            var childSecObject = config.ChannelsConfig.GetSecObject(obj.Id);
+            var childSecObject = config.ChannelsConfig.GetSecObject(restChild.Id);
             if (childSecObject == null)
             {
                 return;
