@@ -229,8 +229,8 @@ internal class RtspSession : IDisposable
 			{
 				// Malformed base64 throws here and ends the tunnel.
 				byte[] data = Convert.FromBase64String(content);
-				string text = System.Text.Encoding.UTF8.GetString(data);
-				channel.SendMessage(text);
+				string decodedRequest = System.Text.Encoding.UTF8.GetString(data);
+				channel.SendMessage(decodedRequest);
 				content = channel.ReceiveMessage();
 			}
 		}
