@@ -121,7 +121,7 @@ internal class RtspSourceStorage : IDisposable, ICredentialSessionFactory, ILast
 
     MediaSource ICredentialSessionFactory.OpenSessionStream(IRequestSession session, string parameters, IBytesMemoryManager bytesMemoryManager, AuthInfo connectionInfo)
     {
-        RtspSource tmpKey;
+        RtspSource source;
         lock (_lockObj)
         {
             EnsureClassNotDisposed();
@@ -133,25 +133,25 @@ internal class RtspSourceStorage : IDisposable, ICredentialSessionFactory, ILast
 
             // The first applicable source is reused. Otherwise a new one is registered with an
             // empty session list.
-            tmpKey = _dictionarySource.Keys.FirstOrDefault(f => f.IsSuitableFor(rtspParams));
-            if (tmpKey == null)
+            source = _dictionarySource.Keys.FirstOrDefault(f => f.IsSuitableFor(rtspParams));
+            if (source == null)
             {
-                tmpKey = new RtspSource(rtspParams, _rtspServerConfigsProvider, bytesMemoryManager, _archiveFramesReceiverFabric,
+                source = new RtspSource(rtspParams, _rtspServerConfigsProvider, bytesMemoryManager, _archiveFramesReceiverFabric,
                     _frameDecodingService, _timeoutMs);
-                tmpKey.SourceChanged += OnChannelRemoved;
-                _dictionarySource.Add(tmpKey, new List<IRequestSession>());
+                source.SourceChanged += OnChannelRemoved;
+                _dictionarySource.Add(source, new List<IRequestSession>());
             }
 
-            var tmpValue = _dictionarySource[tmpKey];
+            var sessions = _dictionarySource[source];
             // A session opening the same stream twice is listed once.
-            if (!tmpValue.Contains(session))
+            if (!sessions.Contains(session))
             {
-                tmpValue.Add(session);
+                sessions.Add(session);
             }
         }
 
-        tmpKey.WaitForFrame(_timeoutMs);
-        return tmpKey.StreamState;
+        source.WaitForFrame(_timeoutMs);
+        return source.StreamState;
     }
 
     IByteStreamReader ICredentialSessionFactory.WriteBatch(IRequestSession session, MediaSource mediaSource, ReadOnlyCollection<RtpTrackInfo> refElems, IBytesMemoryManager bytesMemoryManager)
@@ -160,13 +160,13 @@ internal class RtspSourceStorage : IDisposable, ICredentialSessionFactory, ILast
         {
             EnsureClassNotDisposed();
             // Matches by reference against the StreamState handed out by OpenSessionStream.
-            RtspSource pair = _dictionarySource.Keys.FirstOrDefault(f => ReferenceEquals(f.StreamState, mediaSource));
-            if (pair == null)
+            RtspSource source = _dictionarySource.Keys.FirstOrDefault(f => ReferenceEquals(f.StreamState, mediaSource));
+            if (source == null)
             {
                 throw new ArgumentOutOfRangeException("mediaSourceInfo");
             }
 
-            return pair.CreateConnection(refElems, bytesMemoryManager);
+            return source.CreateConnection(refElems, bytesMemoryManager);
         }
     }
 
@@ -176,14 +176,14 @@ internal class RtspSourceStorage : IDisposable, ICredentialSessionFactory, ILast
         {
             EnsureClassNotDisposed();
             // Iterates over a copy because entries are removed inside the loop.
-            foreach (KeyValuePair<RtspSource, List<IRequestSession>> item in _dictionarySource
+            foreach (KeyValuePair<RtspSource, List<IRequestSession>> entry in _dictionarySource
                          .ToList())
             {
-                item.Value.RemoveAll(o => ReferenceEquals(o, session));
-                if (item.Value.Count == 0)
+                entry.Value.RemoveAll(o => ReferenceEquals(o, session));
+                if (entry.Value.Count == 0)
                 {
-                    _dictionarySource.Remove(item.Key);
-                    item.Key.Dispose();
+                    _dictionarySource.Remove(entry.Key);
+                    entry.Key.Dispose();
                 }
             }
         }
@@ -192,24 +192,24 @@ internal class RtspSourceStorage : IDisposable, ICredentialSessionFactory, ILast
     /// <summary>
     /// Disposes the source even when it is no longer in the map.
     /// </summary>
-    private void OnChannelRemoved(RtspSource pair)
+    private void OnChannelRemoved(RtspSource source)
     {
         lock (_lockObj)
         {
-            List<IRequestSession> value;
-            if (_dictionarySource.TryGetValue(pair, out value))
+            List<IRequestSession> sessions;
+            if (_dictionarySource.TryGetValue(source, out sessions))
             {
                 // Iterates over a copy so the list may change while sessions are disposed.
-                foreach (IRequestSession item in value.ToList())
+                foreach (IRequestSession session in sessions.ToList())
                 {
-                    item.Dispose();
+                    session.Dispose();
                 }
 
-                value.Clear();
-                _dictionarySource.Remove(pair);
+                sessions.Clear();
+                _dictionarySource.Remove(source);
             }
 
-            pair.Dispose();
+            source.Dispose();
         }
     }
 
