@@ -102,17 +102,17 @@ internal class DeviceService : IDevice
   public GetScopesResponse GetScopes(GetScopesRequest request)
   {
     // All scopes are Fixed. In ONVIF, a client cannot remove or replace fixed scopes.
-    Scope scope1 = new Scope()
+    Scope encoderTypeScope = new Scope()
     {
       ScopeDef = ScopeDefinition.Fixed,
       ScopeItem = "onvif://www.onvif.org/type/video_encoder"
     };
-    Scope scope2 = new Scope()
+    Scope analyticTypeScope = new Scope()
     {
       ScopeDef = ScopeDefinition.Fixed,
       ScopeItem = "onvif://www.onvif.org/type/Network_Video_Analytic"
     };
-    Scope scope3 = new Scope()
+    Scope streamingProfileScope = new Scope()
     {
       ScopeDef = ScopeDefinition.Fixed,
       ScopeItem = "onvif://www.onvif.org/Profile/Streaming"
@@ -123,17 +123,17 @@ internal class DeviceService : IDevice
     // The name scope is "<Manufacturer> <Model>" escaped as a whole, so the space between the two
     // parts also becomes %20.
     string escapedName = Uri.EscapeDataString(string.Format("{0} {1}", (object) DeviceService.Manufacturer, (object) DeviceService.Model));
-    Scope scope4 = new Scope()
+    Scope nameScope = new Scope()
     {
       ScopeDef = ScopeDefinition.Fixed,
       ScopeItem = string.Format("onvif://www.onvif.org/name/{0}", (object) escapedName)
     };
-    Scope scope5 = new Scope()
+    Scope hardwareScope = new Scope()
     {
       ScopeDef = ScopeDefinition.Fixed,
       ScopeItem = string.Format("onvif://www.onvif.org/hardware/{0}", (object) escapedModel)
     };
-    Scope scope6 = new Scope()
+    Scope locationScope = new Scope()
     {
       ScopeDef = ScopeDefinition.Fixed,
       ScopeItem = "onvif://www.onvif.org/location/"
@@ -142,12 +142,12 @@ internal class DeviceService : IDevice
     // scope.
     return new GetScopesResponse(new Scope[6]
     {
-      scope1,
-      scope2,
-      scope3,
-      scope5,
-      scope4,
-      scope6
+      encoderTypeScope,
+      analyticTypeScope,
+      streamingProfileScope,
+      hardwareScope,
+      nameScope,
+      locationScope
     });
   }
 
@@ -163,7 +163,7 @@ internal class DeviceService : IDevice
     string url = OnvifMediaService.BuildMediaEndpoint(mediaServerUrl);
     string eventPort = OnvifEventProducer.AppendEventsPath(mediaServerUrl);
     string analyticsUrl = RuleEnginePortStub.BuildAnalyticsUrl(mediaServerUrl);
-    string deviceUrl1 = AnalyticsDeviceEndpoint.BuildServiceAddress(mediaServerUrl);
+    string analyticsDeviceUrl = AnalyticsDeviceEndpoint.BuildServiceAddress(mediaServerUrl);
     string receiverUrl = ReceiverEndpoint.BuildServiceAddress(mediaServerUrl);
     Capabilities capabilities1 = new Capabilities();
     // Both variables refer to the same instance, so assignments made through either one fill the
@@ -174,7 +174,7 @@ internal class DeviceService : IDevice
       XAddr = deviceUrl
     };
     // Minor is an integer, so version 2.10 is Major 2, Minor 10, not 2.1.
-    SystemCapabilities1 systemCapabilities1 = new SystemCapabilities1()
+    SystemCapabilities1 systemCapabilities = new SystemCapabilities1()
     {
       SupportedVersions = new OnvifVersion[4]
       {
@@ -200,7 +200,7 @@ internal class DeviceService : IDevice
         }
       }
     };
-    deviceCapabilities.System = systemCapabilities1;
+    deviceCapabilities.System = systemCapabilities;
     capabilities.Device = deviceCapabilities;
     // Each *Specified flag must be true for its paired value to be serialized. Without it, the
     // value is left out of the response, and a false RTPMulticast would not be reported at all.
@@ -235,7 +235,7 @@ internal class DeviceService : IDevice
     {
       AnalyticsDevice = new AnalyticsDeviceCapabilities()
       {
-        XAddr = deviceUrl1
+        XAddr = analyticsDeviceUrl
       },
       Receiver = new ReceiverCapabilities()
       {
