@@ -165,10 +165,7 @@ internal class DeviceService : IDevice
     string analyticsUrl = RuleEnginePortStub.BuildAnalyticsUrl(mediaServerUrl);
     string analyticsDeviceUrl = AnalyticsDeviceEndpoint.BuildServiceAddress(mediaServerUrl);
     string receiverUrl = ReceiverEndpoint.BuildServiceAddress(mediaServerUrl);
-    Capabilities capabilities1 = new Capabilities();
-    // Both variables refer to the same instance, so assignments made through either one fill the
-    // single object returned at the end.
-    Capabilities capabilities = capabilities1;
+    Capabilities capabilities = new Capabilities();
     DeviceCapabilities deviceCapabilities = new DeviceCapabilities()
     {
       XAddr = deviceUrl
@@ -204,7 +201,7 @@ internal class DeviceService : IDevice
     capabilities.Device = deviceCapabilities;
     // Each *Specified flag must be true for its paired value to be serialized. Without it, the
     // value is left out of the response, and a false RTPMulticast would not be reported at all.
-    capabilities1.Media = new MediaCapabilities()
+    capabilities.Media = new MediaCapabilities()
     {
       XAddr = url,
       StreamingCapabilities = new RealTimeStreamingCapabilities()
@@ -218,20 +215,20 @@ internal class DeviceService : IDevice
       }
     };
     // A PTZ element is returned with no address set.
-    capabilities1.PTZ = new PTZCapabilities();
+    capabilities.PTZ = new PTZCapabilities();
     // Subscription policies in WS-BaseNotification subscribe requests are advertised as supported.
-    capabilities1.Events = new EventCapabilities()
+    capabilities.Events = new EventCapabilities()
     {
       WSSubscriptionPolicySupport = true,
       XAddr = eventPort
     };
-    capabilities1.Analytics = new AnalyticsCapabilities()
+    capabilities.Analytics = new AnalyticsCapabilities()
     {
       XAddr = analyticsUrl
     };
     // Analytics-device and receiver addresses go under Extension, not at the top level of
     // Capabilities.
-    capabilities1.Extension = new CapabilitiesExtension()
+    capabilities.Extension = new CapabilitiesExtension()
     {
       AnalyticsDevice = new AnalyticsDeviceCapabilities()
       {
@@ -245,7 +242,7 @@ internal class DeviceService : IDevice
         SupportedReceivers = 500
       }
     };
-    return new GetCapabilitiesResponse(capabilities1);
+    return new GetCapabilitiesResponse(capabilities);
   }
 
   public GetNetworkInterfacesResponse GetNetworkInterfaces(
