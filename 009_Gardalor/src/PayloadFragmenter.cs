@@ -35,27 +35,27 @@ internal class PayloadFragmenter
                     // The two extra bytes hold the FU indicator and the FU header.
                     using (var rtpPacketPayload = memoryStorage.CreateReferencedBytes(bytesPerPacket + 2))
                     {
-                        var header2 = 0;
+                        var writeOffset = 0;
                         // Offset 1 means the first fragment, right after the stripped header byte,
                         // so it gets the start bit 0x80.
                         if (currentOffset == 1)
                         {
-                            rtpPacketPayload[header2++] = fuIndicator;
-                            rtpPacketPayload[header2++] = (byte) (0x80 | type);
+                            rtpPacketPayload[writeOffset++] = fuIndicator;
+                            rtpPacketPayload[writeOffset++] = (byte) (0x80 | type);
                         }
                         else if (currentOffset + bytesPerPacket >= nu.Length)
                         {
                             // The last fragment gets the end bit 0x40. isEndOfFile turns true only
                             // on the last fragment and only when sendAll, so earlier fragments never carry it.
-                            rtpPacketPayload[header2++] = fuIndicator;
-                            rtpPacketPayload[header2++] = (byte) (0x40 | type);
+                            rtpPacketPayload[writeOffset++] = fuIndicator;
+                            rtpPacketPayload[writeOffset++] = (byte) (0x40 | type);
 
                             isEndOfFile = sendAll;
                         }
                         else
                         {
-                            rtpPacketPayload[header2++] = fuIndicator;
-                            rtpPacketPayload[header2++] = type;
+                            rtpPacketPayload[writeOffset++] = fuIndicator;
+                            rtpPacketPayload[writeOffset++] = type;
                         }
 
                         // Example: 3000 bytes at 1440 give fragments of 1440, 1440 and 119 bytes
@@ -64,10 +64,10 @@ internal class PayloadFragmenter
                         if (nu.Length < currentOffset + bytesPerPacket)
                             payloadSize = nu.Length - currentOffset;
         
-                        Buffer.BlockCopy(nu.Buffer, nu.Offset + currentOffset, rtpPacketPayload.Buffer, rtpPacketPayload.Offset + header2, payloadSize);
-                        header2 += payloadSize;
+                        Buffer.BlockCopy(nu.Buffer, nu.Offset + currentOffset, rtpPacketPayload.Buffer, rtpPacketPayload.Offset + writeOffset, payloadSize);
+                        writeOffset += payloadSize;
 
-                        using (var payload = rtpPacketPayload.CreateSubReferencedBytes(0, header2))
+                        using (var payload = rtpPacketPayload.CreateSubReferencedBytes(0, writeOffset))
                         using (var rtpNalUnit = new RtpPacket(96, isEndOfFile, currentRtpSeqNumber,timestamp, 0, payload))
                             retval.Add(rtpNalUnit);
                     }
