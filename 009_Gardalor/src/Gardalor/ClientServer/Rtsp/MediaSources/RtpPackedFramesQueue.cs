@@ -66,9 +66,9 @@ namespace Gardalor.ClientServer.Rtsp.MediaSources
                     {
                         // Frame i is an I-frame. It is dropped only if another I-frame follows,
                         // and the P-frames between them go with it.
-                        var nextIndependentVideoFrameIndex2 = GetNextIndependentVideoFrame(rtpPackedFrames, i + 1);
+                        var secondIndependentVideoFrameIndex = GetNextIndependentVideoFrame(rtpPackedFrames, i + 1);
 
-                        if (nextIndependentVideoFrameIndex2 != -1)
+                        if (secondIndependentVideoFrameIndex != -1)
                         {//Этот кадр удаляем
                             var removedFrame = rtpPackedFrames.ElementAt(i);
                             rtpPackedFrames.RemoveAt(i);
@@ -78,9 +78,9 @@ namespace Gardalor.ClientServer.Rtsp.MediaSources
                             isModified = true;
 
                             // Compensates for the frame just removed at i.
-                            nextIndependentVideoFrameIndex2--;
+                            secondIndependentVideoFrameIndex--;
 
-                            DeleteIndependentFrames(i, nextIndependentVideoFrameIndex2, rtpPackedFrames);
+                            DeleteIndependentFrames(i, secondIndependentVideoFrameIndex, rtpPackedFrames);
                         }
                         else
                         {//Ничего не удаляем - не с чего начать
