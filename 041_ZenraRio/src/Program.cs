@@ -162,9 +162,9 @@ Guid archiveId)
         return new ArchiveChannelBinding();
     }
 
-    internal static void ApplyThinningsPlan(ArchiveChannelBinding t, ReplicationSettings replicationSettings)
+    internal static void ApplyThinningsPlan(ArchiveChannelBinding channelBinding, ReplicationSettings replicationSettings)
     {
-        t.Apply(replicationSettings);
+        channelBinding.Apply(replicationSettings);
     }
 
     internal static void DisposeArchiveServices(ArchiveManager archiveManager)
@@ -211,14 +211,14 @@ Guid archiveId)
         return secChannel.PushToCloud;
     }
 
-    internal static void BeginChannelRecording(ChannelStore t, Guid id)
+    internal static void BeginChannelRecording(ChannelStore channelStore, Guid id)
     {
-        t.StartChannel(id);
+        channelStore.StartChannel(id);
     }
 
-    internal static void StopChannelRecording(ChannelStore t, Guid id)
+    internal static void StopChannelRecording(ChannelStore channelStore, Guid id)
     {
-        t.StopChannel(id);
+        channelStore.StopChannel(id);
     }
 
     internal static bool IsMulticastEnabled(SecChannel secChannel)
@@ -236,9 +236,9 @@ Guid archiveId)
         return subStreamParameter.StreamType;
     }
 
-    internal static void SetStreamType(ChannelManager t, Guid securityChannelId, StreamTypes streamType)
+    internal static void SetStreamType(ChannelManager manager, Guid securityChannelId, StreamTypes streamType)
     {
-        t.SetStreamType(securityChannelId, streamType);
+        manager.SetStreamType(securityChannelId, streamType);
     }
 
     internal static void ReportServerProblem(ServerProblems serverState)
@@ -316,14 +316,14 @@ Guid archiveId)
         return archiveStore.GetPerformanceMonitor();
     }
 
-    internal static PerformanceSource GetPerformanceInfoSource(PerformanceMonitor t)
+    internal static PerformanceSource GetPerformanceInfoSource(PerformanceMonitor performanceMonitor)
     {
-        return t.GetSource();
+        return performanceMonitor.GetSource();
     }
 
-    internal static PerformanceServerInfo GetPerformanceServerInfo(PerformanceSource t)
+    internal static PerformanceServerInfo GetPerformanceServerInfo(PerformanceSource performanceSource)
     {
-        return PerformanceInfoMapper.Map(t);
+        return PerformanceInfoMapper.Map(performanceSource);
     }
 
     /// <summary>
@@ -424,24 +424,24 @@ Guid archiveId)
     /// Each call adds one more handler. Subscribing the same delegate twice makes it run twice per
     /// change, so call this once per listener.
     /// </summary>
-    internal static void AddSingleServerConfigListener(ServerConfigHub t, Action<SingleServerConfig> action)
+    internal static void AddSingleServerConfigListener(ServerConfigHub configHub, Action<SingleServerConfig> action)
     {
-        t.SingleServerConfigChanged += action;
+        configHub.SingleServerConfigChanged += action;
     }
 
-    internal static void SubscribeAvailabilityChanged(ServerConfigHub t, Action<AvailabilityStatus> action)
+    internal static void SubscribeAvailabilityChanged(ServerConfigHub configHub, Action<AvailabilityStatus> action)
     {
-        t.SubscribeAvailabilityChanged(action);
+        configHub.SubscribeAvailabilityChanged(action);
     }
 
-    internal static void SubscribeChannelAdded(ServerConfigHub t, Action<Guid> action)
+    internal static void SubscribeChannelAdded(ServerConfigHub configHub, Action<Guid> action)
     {
-        t.SubscribeChannelAdded(action);
+        configHub.SubscribeChannelAdded(action);
     }
 
-    internal static void SubscribeChannelRemoved(ServerConfigHub t, Action<Guid> action)
+    internal static void SubscribeChannelRemoved(ServerConfigHub configHub, Action<Guid> action)
     {
-        t.SubscribeChannelRemoved(action);
+        configHub.SubscribeChannelRemoved(action);
     }
 
     /// <summary>
@@ -544,9 +544,9 @@ Guid archiveId)
     /// <summary>
     /// Checks the given port and password against the holder. False means access is refused.
     /// </summary>
-    internal static bool CheckAuthorization(TcpRangesService t, int connectionPort, string commandServerPassword)
+    internal static bool CheckAuthorization(TcpRangesService tcpRangesService, int connectionPort, string commandServerPassword)
     {
-        return t.CheckRestictionsByOccupiedPort(connectionPort, commandServerPassword);
+        return tcpRangesService.CheckRestictionsByOccupiedPort(connectionPort, commandServerPassword);
     }
 
     internal static AuthorizedSession CreateAuthorizedSession(int commandServerPort, int sortQueryPort, string commandServerPassword, IAuthorizator arcAuthorizator)
@@ -559,17 +559,17 @@ Guid archiveId)
         return configHub.CreateSessionRequest();
     }
 
-    internal static void SendSessionRequest(AuthorizedSession t, SessionRequest sessionRequest)
+    internal static void SendSessionRequest(AuthorizedSession session, SessionRequest sessionRequest)
     {
-        t.Send(sessionRequest);
+        session.Send(sessionRequest);
     }
 
     /// <summary>
     /// False means the session did not start, and callers must not send on it afterwards.
     /// </summary>
-    internal static bool TryStartSession(AuthorizedSession t)
+    internal static bool TryStartSession(AuthorizedSession session)
     {
-        return t.Start();
+        return session.Start();
     }
 
     internal static LtvGorizontEdition GetCurrentEdition()
@@ -642,9 +642,9 @@ Guid archiveId)
         return Encoding.ASCII;
     }
 
-    internal static void ReleaseResources(ResourceOwner t)
+    internal static void ReleaseResources(ResourceOwner resourceOwner)
     {
-        t.ReleaseResources();
+        resourceOwner.ReleaseResources();
     }
 
     internal static StreamChannelsHolder GetStreamChannelsHolder(ArchiveStore archiveStore)
@@ -738,9 +738,9 @@ int connectionTimeoutSec)
         return new EventBridge(onvifHost, frameDecodingService, authorizator, channelsConfigReader, supressFramesTimestampsWarnings, serverPort, connectionTimeoutSec);
     }
 
-    internal static void StartOnvifServer(EventBridge t)
+    internal static void StartOnvifServer(EventBridge bridge)
     {
-        t.Start();
+        bridge.Start();
     }
 
     internal static bool IsOnvifEnabled(OnvifServerSettings onvifSettings)
@@ -761,9 +761,9 @@ int connectionTimeoutSec)
         return new RtspServer(soapHandlingQueueLimit, soapHandlingThreadsCount, serverId, rtspSettings, serverHostAddress, channelsConfigReader, rtChannelsController);
     }
 
-    internal static RtspServerHost CreateRtspServerHost(RtspServer t)
+    internal static RtspServerHost CreateRtspServerHost(RtspServer rtspServer)
     {
-        return RtspServerHost.Create(t);
+        return RtspServerHost.Create(rtspServer);
     }
 
     /// <summary>
@@ -929,9 +929,9 @@ int connectionTimeoutSec)
         return SystemInfoProvider.Create();
     }
 
-    internal static string GetSystemInfoText(SystemInfo t)
+    internal static string GetSystemInfoText(SystemInfo systemInfo)
     {
-        return t.GetText();
+        return systemInfo.GetText();
     }
 
     /// <summary>
@@ -997,14 +997,14 @@ int connectionTimeoutSec)
         archiveInfoToStorageSender.Stop();
     }
 
-    internal static void ShutdownService(ArchiveInfoService t)
+    internal static void ShutdownService(ArchiveInfoService archiveInfoService)
     {
-        t.Dispose();
+        archiveInfoService.Dispose();
     }
 
-    internal static void DisposeOnvifServer(EventBridge t)
+    internal static void DisposeOnvifServer(EventBridge bridge)
     {
-        t.Dispose();
+        bridge.Dispose();
     }
 
     /// <summary>
@@ -1021,33 +1021,33 @@ int connectionTimeoutSec)
         t.Stop();
     }
 
-    internal static void ShutdownSession(AuthorizedSession t)
+    internal static void ShutdownSession(AuthorizedSession session)
     {
-        t.Stop();
+        session.Stop();
     }
 
-    internal static void ShutdownArchiveManager(ArchiveManager t)
+    internal static void ShutdownArchiveManager(ArchiveManager archiveManager)
     {
-        t.Stop();
+        archiveManager.Stop();
     }
 
     /// <summary>
     /// The returned task must be awaited or observed. Otherwise exceptions from the dispatcher go
     /// unnoticed.
     /// </summary>
-    internal static Task RunAsyncOperation(AlertDispatcher t)
+    internal static Task RunAsyncOperation(AlertDispatcher dispatcher)
     {
-        return t.RunAsync();
+        return dispatcher.RunAsync();
     }
 
-    internal static void ShutdownSessionHandle(FrameSource t)
+    internal static void ShutdownSessionHandle(FrameSource source)
     {
-        t.Stop();
+        source.Stop();
     }
 
-    internal static void DisposeResource(IChannelFeedCollection t)
+    internal static void DisposeResource(IChannelFeedCollection channelFeeds)
     {
-        t.Dispose();
+        channelFeeds.Dispose();
     }
 
     /// <summary>
