@@ -81,9 +81,9 @@ Guid archiveId)
     /// Writes the double as eight IEEE 754 bytes in little-endian order. A reader must use
     /// ReadDouble at the same offset to get the value back.
     /// </summary>
-    internal static void WriteDouble(BinaryWriter w, double d)
+    internal static void WriteDouble(BinaryWriter writer, double value)
     {
-        w.Write(d);
+        writer.Write(value);
     }
 
     internal static void ProcessPendingArchive(PendingArchiveProcessor processor)
