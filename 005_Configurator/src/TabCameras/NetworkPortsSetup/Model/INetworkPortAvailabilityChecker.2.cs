@@ -2,11 +2,11 @@ using System.Threading.Tasks;
 
 namespace Configurator.TabCameras.NetworkPortsSetup.Model
 {
+    /// <summary>
+    /// Returns true when the port can be used, false otherwise.
+    /// </summary>
     internal interface INetworkPortAvailabilityChecker
     {
-        /// <summary>
-        /// Asynchronous, as it probes the network; true means the port is available.
-        /// </summary>
         Task<bool> CheckNetworkPortAvailibilityAsync(NetworkPortDescription portDescription);
     }
 }
