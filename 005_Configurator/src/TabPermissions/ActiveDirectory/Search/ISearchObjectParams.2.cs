@@ -1,13 +1,13 @@
 namespace Configurator.TabPermissions.ActiveDirectory.Search
 {
-    /// <summary>
-    /// Users, groups or both may be searched; filters narrow by name and description.
-    /// </summary>
-    public interface ISearchObjectParams
-    {
-        bool SearchUsers { get; }
-        bool SearchGroups { get; }
-        string NameFilter { get; }
-        string DescriptionFilter { get; }
-    }
+	/// <summary>
+	/// Read-only view of the directory search options.
+	/// </summary>
+	public interface ISearchObjectParams
+	{
+		bool SearchUsers { get;  }
+		bool SearchGroups { get;  }
+		string NameFilter { get;  }
+		string DescriptionFilter { get;  }
+	}
 }
