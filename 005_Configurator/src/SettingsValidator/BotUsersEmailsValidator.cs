@@ -24,11 +24,11 @@ namespace Configurator.SettingsValidator
 		/// </summary>
 		public BotUsersEmailsValidatorResult ValidateEmails(string[] emails)
 		{
-			BotUsersEmailsValidatorResult result2;
+			BotUsersEmailsValidatorResult result;
 			// Distinct compares exactly, so addresses differing only in case are not duplicates.
 			if (emails.Distinct<string>().Count<string>() != emails.Length)
 			{
-				result2 = BotUsersEmailsValidatorResult.DuplicateEmailsInMultiAddition;
+				result = BotUsersEmailsValidatorResult.DuplicateEmailsInMultiAddition;
 			}
 			else
 			{
@@ -40,9 +40,9 @@ namespace Configurator.SettingsValidator
 						return validationResult;
 					}
 				}
-				result2 = BotUsersEmailsValidatorResult.Valid;
+				result = BotUsersEmailsValidatorResult.Valid;
 			}
-			return result2;
+			return result;
 		}
 
 		private BotUsersEmailsValidatorResult GetValidationResult(string email)

@@ -14,24 +14,24 @@ namespace Configurator.SettingsValidator
 
 		public PasswordValidationResult ValidatePassword(string password)
 		{
-			PasswordValidationResult result2;
+			PasswordValidationResult result;
 			if (string.IsNullOrEmpty(password))
 			{
-				result2 = PasswordValidationResult.Invalid;
+				result = PasswordValidationResult.Invalid;
 			}
 			else
 			{
 				int length = password.Length;
 				if (length < this._minLength || length > this._maxLength)
 				{
-					result2 = PasswordValidationResult.Invalid;
+					result = PasswordValidationResult.Invalid;
 				}
 				else
 				{
-					result2 = PasswordValidationResult.Valid;
+					result = PasswordValidationResult.Valid;
 				}
 			}
-			return result2;
+			return result;
 		}
 
 		/// <summary>
