@@ -76,19 +76,19 @@ namespace Configurator.TabApplying
 			{
 				await Task.Delay(500);
 			}
-			bool result2;
+			bool changed;
 			try
 			{
 				bool result = await Task<bool>.Run<bool>(() => !EqualityHelper.AreObjectsEqualViaReflection<CommonConfig>(this.CommonConfig, this.CommonConfigInitialCopy, Array.Empty<string>()));
-				result2 = result;
+				changed = result;
 			}
 			catch (Exception ex)
 			{
 				Log.Error(ex, "error while determine config changed");
 				// A failed comparison is reported as "not changed".
-				result2 = false;
+				changed = false;
 			}
-			return result2;
+			return changed;
 		}
 
 		private readonly CancellationTokenSource _cancTokenSource;
