@@ -148,7 +148,7 @@ namespace Configurator.TabAutomation.TabScenario
             // GetSecObject is assumed to return an object here, because the result is dereferenced
             // without a check.
             var channel = _config.ChannelsConfig.GetSecObject(secObjectId);
-            var channelsWithMotionDetector = channel.GetAllChannels().Where(channel1 => channel1.IsMotionDetectorEnabled).ToList();
+            var channelsWithMotionDetector = channel.GetAllChannels().Where(siteChannel => siteChannel.IsMotionDetectorEnabled).ToList();
             // One channel with motion detection is enough for the site to pass.
             if (channelsWithMotionDetector.Count == 0)
             {
@@ -163,7 +163,7 @@ namespace Configurator.TabAutomation.TabScenario
         {
             var channel = _config.ChannelsConfig.GetSecObject(secObjectId);
             // The site fails as "not enabled" only when no channel has the analyst attached.
-            var channelsWithAnalyst = channel.GetAllChannels().Where(channel1 => channel1.IsAttachedAnalyst(analystId)).ToList();
+            var channelsWithAnalyst = channel.GetAllChannels().Where(siteChannel => siteChannel.IsAttachedAnalyst(analystId)).ToList();
             if (channelsWithAnalyst.Count == 0)
             {
                 SetWarningMessage(ModuleWarningState.AnalystNotEnabledForSecObject);
@@ -173,9 +173,9 @@ namespace Configurator.TabAutomation.TabScenario
             var isAnalystConfigured = true;
             // Every channel with the analyst attached must have at least one zone, and the first
             // one without a zone fails the whole site.
-            foreach (var channel2 in channelsWithAnalyst)
+            foreach (var channelWithAnalyst in channelsWithAnalyst)
             {
-                var configurateModules = _config.GetVideoAnalystZones(channel2.Id, analystId);
+                var configurateModules = _config.GetVideoAnalystZones(channelWithAnalyst.Id, analystId);
                 var isAnalyseZoneExist = configurateModules.Any();
                 if (isAnalyseZoneExist) continue;
                 isAnalystConfigured = false;
