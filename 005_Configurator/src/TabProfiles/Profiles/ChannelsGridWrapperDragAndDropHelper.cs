@@ -58,13 +58,13 @@ namespace Configurator.TabProfiles.Profiles
 			{
 				return;
 			}
-			var value2 = e.Data.GetData(DataFormatForDragAndDrop) as ContentControl;
-			if (value2 == null)
+			var draggedElement = e.Data.GetData(DataFormatForDragAndDrop) as ContentControl;
+			if (draggedElement == null)
 			{
 				return;
 			}
 			var firstChannelGridPanel = targetElement as ChannelGridPanel;
-			var secondChannelGridPanel = value2 as ChannelGridPanel;
+			var secondChannelGridPanel = draggedElement as ChannelGridPanel;
 			if (firstChannelGridPanel != null && secondChannelGridPanel != null)
 			{
 				// The dragged panel is passed first and the drop target second.
