@@ -33,7 +33,7 @@ namespace Configurator.TabServers.OneServerInfo
         public ServerInfo ReceiveData(Guid sourceId)
         {
             SecServer server = _servers
-                .FirstOrDefault(server1 => server1.Id == sourceId);
+                .FirstOrDefault(secServer => secServer.Id == sourceId);
             // An unknown id throws instead of returning null.
             if (server == null)
             {
