@@ -916,7 +916,7 @@ namespace Configurator.TabPlans
             var originalPlanCamera = _currentPlan.GetCameraById(container.ChannelId);
             var newChannelPlanCamera = _currentPlan.GetCameraById(newChannelId);
             // First throws when the current channel is not in SecChannels.
-            var channel = _commonConfig.ChannelsConfig.SecChannels.First(channel1 => channel1.Id == container.ChannelId);
+            var channel = _commonConfig.ChannelsConfig.SecChannels.First(secChannel => secChannel.Id == container.ChannelId);
             // Target channel not yet on the plan: the camera simply takes the new channel.
             if (newChannelPlanCamera == null)
             {
