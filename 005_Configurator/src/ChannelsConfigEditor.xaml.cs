@@ -1101,10 +1101,10 @@ namespace Configurator
                     }
                 }
 
-                string str = dlg.FileName;
+                string fileName = dlg.FileName;
                 try
                 {
-                    using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(str)))
+                    using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(fileName)))
                     {
                         BinaryFormatter bf = new BinaryFormatter();
                         ChannelsConfig conf2 = (ChannelsConfig)bf.Deserialize(ms);

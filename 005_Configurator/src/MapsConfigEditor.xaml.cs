@@ -917,21 +917,21 @@ namespace Configurator
             while (stack.Count > 0)
             {
                 ItemsControl itemsControl = stack.Pop();
-                bool flag = false;
+                bool showGroup = false;
                 if (string.IsNullOrEmpty(searchText))
-                    flag = true;
+                    showGroup = true;
                 else
                 {
                     foreach (ItemsControl internalItem in itemsControl.Items)
                     {
                         if (internalItem.Visibility == Visibility.Visible)
                         {
-                            flag = true;
+                            showGroup = true;
                             break;
                         }
                     }
                 }
-                itemsControl.Visibility = flag ? Visibility.Visible : Visibility.Collapsed;
+                itemsControl.Visibility = showGroup ? Visibility.Visible : Visibility.Collapsed;
             }
         }
     }

@@ -256,9 +256,9 @@ namespace Configurator
         /// </summary>
         void SwapPresets(int from, int to)
         {
-            object obj = tvPresetsView.Items[from];
+            object presetItem = tvPresetsView.Items[from];
             tvPresetsView.Items.RemoveAt(from);
-            tvPresetsView.Items.Insert(to, obj);
+            tvPresetsView.Items.Insert(to, presetItem);
             PtzTour ht = lbTours.SelectedItem as PtzTour;
             PtzTourState hs = ht.States.ElementAt(from);
             ht.RemoveStateAt(from);
