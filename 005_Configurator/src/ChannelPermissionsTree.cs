@@ -224,12 +224,12 @@ namespace Configurator
 			Queue<DependencyObject> q = new Queue<DependencyObject>();
 			q.Enqueue(ic);
 			while (q.Count > 0)
-				foreach (DependencyObject obj in LogicalTreeHelper.GetChildren(q.Dequeue()))
+				foreach (DependencyObject child in LogicalTreeHelper.GetChildren(q.Dequeue()))
 				{
-					if (obj is CheckBox)
-						return obj as CheckBox;
+					if (child is CheckBox)
+						return child as CheckBox;
 					else
-						q.Enqueue(obj);
+						q.Enqueue(child);
 				}
 			return null;
 		}

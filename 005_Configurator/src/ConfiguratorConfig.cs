@@ -51,12 +51,12 @@ namespace Configurator
 			try
 			{
 				var deserializer = new XmlSerializer(typeof(ConfiguratorConfig));
-				var obj = ApplicationExtensions.LoadFile(fileName);
+				var fileBytes = ApplicationExtensions.LoadFile(fileName);
 				// Null from LoadFile and any exception both yield null, so callers cannot tell a
 				// missing file from a damaged one.
-				if (obj != null)
+				if (fileBytes != null)
 				{
-					using (var sr = new MemoryStream(obj))
+					using (var sr = new MemoryStream(fileBytes))
 					{
 						return (ConfiguratorConfig)deserializer.Deserialize(sr);
 					}
