@@ -430,9 +430,9 @@ namespace Configurator.Plans
             _channelTreeViewItems.Clear();
             while (objects.Count > 0)
             {
-                var o = objects.Dequeue();
+                var parentObject = objects.Dequeue();
                 var panel = panels.Dequeue();
-                foreach (var secObject in o.childObjects)
+                foreach (var secObject in parentObject.childObjects)
                 {
                     if (IsAllowedThisObject(secObject, _currentUserAuthInfo))
                     {
@@ -440,7 +440,7 @@ namespace Configurator.Plans
                         panels.Enqueue(AddSecObject(panel, secObject));
                     }
                 }
-                foreach (var secChannel in o.channels)
+                foreach (var secChannel in parentObject.channels)
                 {
                     if (IsAllowedThisChannel(secChannel, _currentUserAuthInfo))
                     {
@@ -475,12 +475,12 @@ namespace Configurator.Plans
             q.Enqueue(secObject);
             while (q.Count > 0)
             {
-                var o = q.Dequeue();
-                foreach (var obj in o.childObjects)
+                var parentObject = q.Dequeue();
+                foreach (var childObject in parentObject.childObjects)
                 {
-                    q.Enqueue(obj);
+                    q.Enqueue(childObject);
                 }
-                foreach (var channel in o.channels)
+                foreach (var channel in parentObject.channels)
                 {
                     if (IsAllowedThisChannel(channel, curUser))
                         return true;
