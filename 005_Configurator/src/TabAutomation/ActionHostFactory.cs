@@ -50,8 +50,8 @@ namespace Configurator
 
             public object GetObject(Guid id)
             {
-                object obj;
-                return _objects.TryGetValue(id, out obj) ? obj : null;
+                object savedObject;
+                return _objects.TryGetValue(id, out savedObject) ? savedObject : null;
             }
         }
     }
