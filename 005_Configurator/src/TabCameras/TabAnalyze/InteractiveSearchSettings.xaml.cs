@@ -103,8 +103,8 @@ namespace Configurator.TabCameras.TabAnalyze
         Name = Localization.Strings.Common.Analysis.CamPosStreet,
         Cps = CamerasPositions.Street
       });
-      List<string> list = _camPositions.Select(cp => cp.Name).ToList();
-      CbCameraPositions.ItemsSource = list;
+      List<string> positionNames = _camPositions.Select(cp => cp.Name).ToList();
+      CbCameraPositions.ItemsSource = positionNames;
       CbCameraPositions.SelectedIndex = -1;
 
       for (int index = 0; index < _camPositions.Count; ++index)
