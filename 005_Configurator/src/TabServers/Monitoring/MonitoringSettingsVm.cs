@@ -198,14 +198,14 @@ namespace Configurator.TabServers.Monitoring
 			// write the values back and raise MonitoringInfoChanged during construction.
 			Password = _monitoringInfo.MonitoringPass;
 			MonitoringAddress = _monitoringInfo.MonitoringUrl;
-			List<SecServer> list = CommonConfig.Servers.ToList();
+			List<SecServer> servers = CommonConfig.Servers.ToList();
 			// This must run before the server loop. Its setter call rewrites
 			// MonitoringPushIntervalMs, which falls back to the first entry when the stored value
 			// matches none.
 			FillPushIntervalsAndSetSelected();
-			foreach (SecServer server in list)
+			foreach (SecServer server in servers)
 			{
-				bool isChecked = _monitoringInfo.ServerForMonitoring.Any((Guid a) => a == server.Id);
+				bool isChecked = _monitoringInfo.ServerForMonitoring.Any((Guid serverId) => serverId == server.Id);
 				string header = $"{server.Name}";
 				ServerItemVm serverItemVm = new ServerItemVm(isReadOnly: false, isEnabled: true, header, server)
 				{
@@ -240,8 +240,8 @@ namespace Configurator.TabServers.Monitoring
 			// An exception from Load is not caught here, which would leave the wait dialog open.
 			bool loadResult = await model.Load();
 			_waitDialog.Close();
-			string text = loadResult ? Localization.Strings.Configurator.Monitoring.CheckConnectionSuccessMessage : Localization.Strings.Configurator.Monitoring.CheckConnectionFailureMessage;
-			_userInteractiveService.ShowInfo(text);
+			string message = loadResult ? Localization.Strings.Configurator.Monitoring.CheckConnectionSuccessMessage : Localization.Strings.Configurator.Monitoring.CheckConnectionFailureMessage;
+			_userInteractiveService.ShowInfo(message);
 		}
 
 		private void FillPushIntervalsAndSetSelected()
@@ -270,9 +270,9 @@ namespace Configurator.TabServers.Monitoring
 		/// </summary>
 		private void CheckMonitoring()
 		{
-			List<ServerItemVm> list = ServersToMonitoring.Where((ServerItemVm a) => a.IsChecked == true).ToList();
+			List<ServerItemVm> checkedItems = ServersToMonitoring.Where((ServerItemVm serverItem) => serverItem.IsChecked == true).ToList();
 			_monitoringInfo.ServerForMonitoring.Clear();
-			foreach (ServerItemVm item in list)
+			foreach (ServerItemVm item in checkedItems)
 			{
 				if (item.Server != null)
 				{
