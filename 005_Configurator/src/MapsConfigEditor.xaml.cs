@@ -800,14 +800,14 @@ namespace Configurator
                 // Both channels are unbound before either is rebound, and the cell fields are
                 // swapped only after binding. For example, A at cell 3 dragged onto B at cell 7
                 // binds B to 3 and A to 7, then the cells show B and A the other way round.
-                ChannelGridPanel panel1 = dataFormatString as ChannelGridPanel;
-                commonConfig.UnbindChannelFromMap(panel1.Channel.Id, curMap);
+                ChannelGridPanel draggedPanel = dataFormatString as ChannelGridPanel;
+                commonConfig.UnbindChannelFromMap(draggedPanel.Channel.Id, curMap);
                 commonConfig.UnbindChannelFromMap(panel.Channel.Id, curMap);
-                commonConfig.BindChannelToMap(panel.Channel.Id, curMap, panels.IndexOf(panel1));
-                commonConfig.BindChannelToMap(panel1.Channel.Id, curMap, panels.IndexOf(panel));
+                commonConfig.BindChannelToMap(panel.Channel.Id, curMap, panels.IndexOf(draggedPanel));
+                commonConfig.BindChannelToMap(draggedPanel.Channel.Id, curMap, panels.IndexOf(panel));
                 SecChannel secChannel = panel.Channel;
-                panel.Channel = panel1.Channel;
-                panel1.Channel = secChannel;
+                panel.Channel = draggedPanel.Channel;
+                draggedPanel.Channel = secChannel;
             }
             // Marking the drop handled keeps it from bubbling to UserControl_Drop, which would
             // otherwise remove the channel just placed.
