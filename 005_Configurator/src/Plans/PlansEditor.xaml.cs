@@ -222,24 +222,24 @@ namespace Configurator.Plans
             {
                 if (a.PropertyName == "ChannelId")
                 {
-                    TreeViewItem treeViewItem1 = null;
+                    TreeViewItem movedItem = null;
                     foreach (var treeView in _channelTreeViewItems)
                     {
-                        treeViewItem1 = treeView.Items.SourceCollection.Cast<TreeViewItem>().FirstOrDefault(x => x.DataContext == s);
+                        movedItem = treeView.Items.SourceCollection.Cast<TreeViewItem>().FirstOrDefault(x => x.DataContext == s);
 
-                        if (treeViewItem1 != null)
+                        if (movedItem != null)
                         {
-                            treeView.Items.Remove(treeViewItem1);
+                            treeView.Items.Remove(movedItem);
                             break;
                         }
                     }
 
-                    if (treeViewItem1 is null)
+                    if (movedItem is null)
                         return;
 
-                    var treeViewItem2 = FindTreeViewItemByChannelId(((PlansUserControl)s).ChannelId);
-                    treeViewItem2.Items.Add(treeViewItem1);
-                    treeViewItem2.IsExpanded = true;
+                    var newParentItem = FindTreeViewItemByChannelId(((PlansUserControl)s).ChannelId);
+                    newParentItem.Items.Add(movedItem);
+                    newParentItem.IsExpanded = true;
                 }
             };
             treeViewItem.PreviewMouseLeftButtonDown += (s, a) =>
@@ -1426,10 +1426,10 @@ namespace Configurator.Plans
         {
             if (((EventArg<UIElement>)arg).Value is not ContentControl contentControl) { return; }
             if (contentControl.Tag is not PlansUserControl puc) { return; }
-            var treeViewItem1 = FindTreeViewItemByChannelId(puc.ChannelId);
-            if (treeViewItem1 is not null)
+            var channelItem = FindTreeViewItemByChannelId(puc.ChannelId);
+            if (channelItem is not null)
             {
-                treeViewItem1.Items.Remove(treeViewItem1.Items.Cast<TreeViewItem>().First(x => x.DataContext == puc));
+                channelItem.Items.Remove(channelItem.Items.Cast<TreeViewItem>().First(x => x.DataContext == puc));
             }
         }
     }
