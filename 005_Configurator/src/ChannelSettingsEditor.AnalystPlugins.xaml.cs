@@ -547,8 +547,8 @@ namespace Configurator
 
         public void ShowChangedStreamSettingsWarningBeginInvoke()
         {
-            var d = new Action(this.ShowChangedStreamSettingsWarning);
-            System.Windows.Application.Current.Dispatcher.BeginInvoke(d);
+            var showWarning = new Action(this.ShowChangedStreamSettingsWarning);
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(showWarning);
         }
     }
 }

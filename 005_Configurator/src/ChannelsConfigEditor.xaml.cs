@@ -334,10 +334,10 @@ namespace Configurator
             {
                 foreach (var tb in LogicalTreeHelper.GetChildren(sp))
                 {
-                    var be2 = BindingOperations.GetBindingExpression((DependencyObject)tb, UIElement.VisibilityProperty);
-                    if (be2 != null)
+                    var visibilityBinding = BindingOperations.GetBindingExpression((DependencyObject)tb, UIElement.VisibilityProperty);
+                    if (visibilityBinding != null)
                     {
-                        be2.UpdateTarget();
+                        visibilityBinding.UpdateTarget();
                     }
                 }
             }
