@@ -340,11 +340,11 @@ namespace Configurator.TabAutomation
                         // Explicit targets on a server other than this channel's are removed.
                         // Every listed id must exist in ChannelsBindings, or the indexer throws.
                         var channelServerId = CommonConfig.ChannelsBindings[channel.Id].ServerId;
-                        foreach (var id1 in scenarioActionForAdd.ChannelIdList.Select(guid => 
+                        foreach (var otherServerChannelId in scenarioActionForAdd.ChannelIdList.Select(guid => 
                             new {guid, chServerId = CommonConfig.ChannelsBindings[guid].ServerId}).Where(a => 
                                 a.chServerId != channelServerId).Select(a => a.guid).ToList())
                         {
-                            scenarioActionForAdd.ChannelIdList.Remove(id1);
+                            scenarioActionForAdd.ChannelIdList.Remove(otherServerChannelId);
                         }
                     }
                     scenarioActionForAdd.OwnerChannelId = channel.Id;
