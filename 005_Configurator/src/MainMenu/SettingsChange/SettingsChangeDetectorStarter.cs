@@ -165,12 +165,12 @@ namespace Configurator.MainMenu.SettingsChange
             // Both checks run in parallel on pool threads, and the method waits for both before
             // the next sleep.
             var tasks = new System.Collections.Generic.List<Task>();
-            var task1 = new Task(_settingsChangeDetector.UpdateSettingsChanged);
-            task1.Start();
-            tasks.Add(task1);
-            var task2 = new Task(_canApplyDetector.CheckConfigIsActual);
-            task2.Start();
-            tasks.Add(task2);
+            var settingsChangedTask = new Task(_settingsChangeDetector.UpdateSettingsChanged);
+            settingsChangedTask.Start();
+            tasks.Add(settingsChangedTask);
+            var configActualTask = new Task(_canApplyDetector.CheckConfigIsActual);
+            configActualTask.Start();
+            tasks.Add(configActualTask);
             await Task.WhenAll(tasks);
         }
 
