@@ -261,8 +261,8 @@ namespace Configurator.Common
 			var _s_servers = String.Format("\nMakeCurrentServerMain, Get new FullConfig, \nSERVERS: ({0}):", externalSender.ServerUrl);
 			foreach (var server in newConfig.Servers)
 			{
-				var s = newConfig.GetServer(server.Id);
-				_s_servers += String.Format("\n\tid: {0}, port: {1}, serverUrl: {2}, name: {3}", server.Id, s.Port, s.GetServerUrl(), s.Name);
+				var configServer = newConfig.GetServer(server.Id);
+				_s_servers += String.Format("\n\tid: {0}, port: {1}, serverUrl: {2}, name: {3}", server.Id, configServer.Port, configServer.GetServerUrl(), configServer.Name);
 			}
 			_actionLogger.LogInfo(_s_servers);
 
