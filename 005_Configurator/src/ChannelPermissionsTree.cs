@@ -106,11 +106,11 @@ namespace Configurator
 			sp.Children.Add(tb);
 			tvi.Header = sp;
 			tvi.DataContext = channel;
-			System.Windows.Data.Binding b1 = new System.Windows.Data.Binding();
-			b1.Source = channel;
-			b1.Mode = BindingMode.TwoWay;
-			b1.Path = new PropertyPath("Name");
-			tb.SetBinding(TextBlock.TextProperty, b1);
+			System.Windows.Data.Binding nameBinding = new System.Windows.Data.Binding();
+			nameBinding.Source = channel;
+			nameBinding.Mode = BindingMode.TwoWay;
+			nameBinding.Path = new PropertyPath("Name");
+			tb.SetBinding(TextBlock.TextProperty, nameBinding);
 			parItem.Items.Add(tvi);
 			if (parItem is TreeViewItem)
 				(parItem as TreeViewItem).IsExpanded = true;
@@ -160,11 +160,11 @@ namespace Configurator
 			sp.Children.Add(tb);
 			tvi.Header = sp;
 			tvi.DataContext = childSobj;
-			System.Windows.Data.Binding b1 = new System.Windows.Data.Binding();
-			b1.Source = childSobj;
-			b1.Mode = BindingMode.TwoWay;
-			b1.Path = new PropertyPath("Name");
-			tb.SetBinding(TextBlock.TextProperty, b1);
+			System.Windows.Data.Binding nameBinding = new System.Windows.Data.Binding();
+			nameBinding.Source = childSobj;
+			nameBinding.Mode = BindingMode.TwoWay;
+			nameBinding.Path = new PropertyPath("Name");
+			tb.SetBinding(TextBlock.TextProperty, nameBinding);
 			parItem.Items.Add(tvi);
 			if (parItem is TreeViewItem)
 				(parItem as TreeViewItem).IsExpanded = true;
