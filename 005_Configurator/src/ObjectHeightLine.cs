@@ -97,8 +97,8 @@ namespace Configurator
       var dataObject = this;
       // The effect only tells a move from a resize to the drop target. The drag data is this shape
       // itself.
-      DragDropEffects e1 = _selectState == DragMode.Move ? DragDropEffects.Move : DragDropEffects.Link;
-      DragDrop.DoDragDrop(this, dataObject, e1);
+      DragDropEffects effects = _selectState == DragMode.Move ? DragDropEffects.Move : DragDropEffects.Link;
+      DragDrop.DoDragDrop(this, dataObject, effects);
     }
 
     /// <summary>

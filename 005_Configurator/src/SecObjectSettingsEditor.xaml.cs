@@ -1204,10 +1204,10 @@ namespace Configurator
             if (ArchiveRecordSpeedLimitEnabledCheckBox.IsChecked != null)
                 dst.ArcRecTempEnabled = ArchiveRecordSpeedLimitEnabledCheckBox.IsChecked.Value;
 
-            int val;
+            int speedLimit;
             // Text that does not parse, including an empty box, keeps each channel's speed limit.
-            if (Int32.TryParse(ArchiveSpeedLimitTextBox.Text, out val))
-                dst.ArcRecTemp = val;
+            if (Int32.TryParse(ArchiveSpeedLimitTextBox.Text, out speedLimit))
+                dst.ArcRecTemp = speedLimit;
 
             dst.ArchiveMaxDeepnessInDays = ArchiveMaxDeepnessTimeControl.Current;
             dst.ArchiveMinDeepnessInDays = ArchiveMinDeepnessTimeControl.Current;
