@@ -143,11 +143,11 @@ namespace Configurator.TabAutomation.TabScenario
                 actions[from] = item;
             }
 
-            var temp = ScenarioActions[from];
+            var movedAction = ScenarioActions[from];
             // Removing and inserting at the target index gives the same result as a swap because
             // the two indexes are next to each other.
             ScenarioActions.RemoveAt(from);
-            ScenarioActions.Insert(to, temp);
+            ScenarioActions.Insert(to, movedAction);
 
             // All first and last flags are worked out again, since the swapped rows may have been
             // at either end.
@@ -161,7 +161,7 @@ namespace Configurator.TabAutomation.TabScenario
             }
             
             // Keeps the moved row selected so repeated moves act on the same action.
-            SelectedAction = temp;
+            SelectedAction = movedAction;
         }
         
         private void OnDeleteExecuted(object o)
