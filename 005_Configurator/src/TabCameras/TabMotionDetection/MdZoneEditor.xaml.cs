@@ -92,9 +92,9 @@ namespace Configurator.TabCameras.TabMotionDetection
 		{
 			// The relative size is capped at half the frame on each side and rounded to two
 			// places: 0.637 becomes 0.5, and 0.234 becomes 0.23.
-			double val = System.Math.Round(System.Math.Min(RegionSelector.RelativeRect.Width, 0.5), 2);
-			double val2 = System.Math.Round(System.Math.Min(RegionSelector.RelativeRect.Height, 0.5), 2);
-			Size materialSize = new Size(val, val2);
+			double relativeWidth = System.Math.Round(System.Math.Min(RegionSelector.RelativeRect.Width, 0.5), 2);
+			double relativeHeight = System.Math.Round(System.Math.Min(RegionSelector.RelativeRect.Height, 0.5), 2);
+			Size materialSize = new Size(relativeWidth, relativeHeight);
 			_viewModel.OnObjectSizeChanged(materialSize);
 		}
 
