@@ -960,12 +960,12 @@ namespace Configurator
 
                 // The list is cloned so the counters hold the clone's task instances, not the
                 // channel's own instances.
-                var t = ObjectCloner.DeepClone(ch.SheduledTasksList);
+                var taskList = ObjectCloner.DeepClone(ch.SheduledTasksList);
                 // Cleared for each channel, so a task listed twice on one channel adds one, not
                 // two. For example, 3 channels with task X, one listing it twice, give X a count
                 // of 3.
                 result.IncrementOnceTasks.Clear();
-                foreach (var task in t)
+                foreach (var task in taskList)
                 {
                     int cnt;
                     if (result.TaskCounters.TryGetValue(task, out cnt))
@@ -983,8 +983,8 @@ namespace Configurator
                     }
                 }
 
-                var s = ObjectCloner.DeepClone(ch.EventHandlers);
-                foreach (KeyValuePair<Guid, List<ScenarioAction>> eventAActions in s)
+                var eventHandlers = ObjectCloner.DeepClone(ch.EventHandlers);
+                foreach (KeyValuePair<Guid, List<ScenarioAction>> eventAActions in eventHandlers)
                 {
                     Dictionary<ScenarioAction, int> cntrActions;
                     if (!result.EventScenariosCounters.TryGetValue(eventAActions.Key, out cntrActions))
