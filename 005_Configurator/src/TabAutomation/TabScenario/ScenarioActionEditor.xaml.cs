@@ -549,10 +549,10 @@ namespace Configurator.TabAutomation.TabScenario
 
                         if ((a.RemovedItems == null || a.RemovedItems.Count == 0) && sCondition.Value != null)
                         {
-                            var b = (bool)sCondition.Value;
+                            var conditionValue = (bool)sCondition.Value;
                             // The combo has "No" at index 0 and "Yes" at index 1, so true maps to
                             // 1.
-                            valueBox.SelectedIndex = b ? 1 : 0;
+                            valueBox.SelectedIndex = conditionValue ? 1 : 0;
                         }
                         else
                         {
@@ -1137,10 +1137,10 @@ namespace Configurator.TabAutomation.TabScenario
         {
             if (inBoxPanel.Children.Count > 2)
             {
-                var t = inBoxPanel.Children[2] as ExtendedTree;
-                if (t != null)
+                var tree = inBoxPanel.Children[2] as ExtendedTree;
+                if (tree != null)
                 {
-                    inBoxPanel.Children.Remove(t);
+                    inBoxPanel.Children.Remove(tree);
                 }
             }
         }
@@ -1242,9 +1242,9 @@ namespace Configurator.TabAutomation.TabScenario
                         Height = 36
                     };
 
-            foreach (object t in objectsForInsertingInComboBox)
+            foreach (object option in objectsForInsertingInComboBox)
             {
-                valueBox.Items.Add(t);
+                valueBox.Items.Add(option);
             }
 
             valueSelectorPanel.Children.RemoveAt(0);
