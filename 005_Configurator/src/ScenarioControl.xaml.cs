@@ -516,10 +516,10 @@ namespace Configurator
                         continue;
                     }
                     cbi.Tag = condition;
-                    int k = comboCompareBox.Items.Add(cbi);
+                    int itemIndex = comboCompareBox.Items.Add(cbi);
                     if (sCondition.Comparison == condition)
                     {
-                        comboCompareBox.SelectedIndex = k;
+                        comboCompareBox.SelectedIndex = itemIndex;
                     }
                 }
 
@@ -1331,10 +1331,10 @@ namespace Configurator
                 osa[from] = a;
             }
 
-            object o = lbActionsList.Items[from];
+            object movedItem = lbActionsList.Items[from];
 
             lbActionsList.Items.RemoveAt(from);
-            lbActionsList.Items.Insert(to, o);
+            lbActionsList.Items.Insert(to, movedItem);
         }
     }
 }
