@@ -314,8 +314,7 @@ namespace Gardalor.ActiveDirectory
 			}
 			else
 			{
-				string val = (string)result.Properties[propertyName][0];
-				return val;
+				return (string)result.Properties[propertyName][0];
 			}
 		}
 
