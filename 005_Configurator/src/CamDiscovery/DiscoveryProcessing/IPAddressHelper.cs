@@ -26,7 +26,7 @@ namespace Configurator.CamDiscovery.DiscoveryProcessing
     {
         public static MachineAdressInfo[] GetAdressesAndSubnets()
         {
-            var list = new List<MachineAdressInfo>();
+            var addresses = new List<MachineAdressInfo>();
             try
 			{
 				foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces())
@@ -53,7 +53,7 @@ namespace Configurator.CamDiscovery.DiscoveryProcessing
 										subnetAddress[i] = (byte)(addr[i] & mask[i]);
 									}
 									var machineAddressInfo = new MachineAdressInfo(new IPAddress(addr), new IPAddress(subnetAddress), new IPAddress(mask));
-									list.Add(machineAddressInfo);
+									addresses.Add(machineAddressInfo);
 								}
 							}
 						}
@@ -63,12 +63,12 @@ namespace Configurator.CamDiscovery.DiscoveryProcessing
 						ex.ShowErrorMessage("fdgfgfdggdfgfdfg");
 					}
 				}
-				return list.ToArray();
+				return addresses.ToArray();
 			}
 			catch(Exception ex)
 			{
 				ex.ShowErrorMessage("Ошибка при получении списка подсетей");
-				return list.ToArray();
+				return addresses.ToArray();
 			}
         }
 
