@@ -90,9 +90,9 @@ namespace Configurator.TabProfiles
             {
                 return;
             }
-            var text = searchTextBox.Text.ToLower();
+            var searchText = searchTextBox.Text.ToLower();
             // Blank or whitespace text clears the result list instead of matching everything.
-            if (string.IsNullOrEmpty(text) || string.IsNullOrWhiteSpace(text))
+            if (string.IsNullOrEmpty(searchText) || string.IsNullOrWhiteSpace(searchText))
             {
                 searchTextBox.SearchListContent.Clear();
                 return;
@@ -101,7 +101,7 @@ namespace Configurator.TabProfiles
             var itemList = new List<ViewTreeViewModel>();
             foreach (var item in _vm.Items)
             {
-                if (!item.ItemContentVm.Name.ToLower().Contains(text.ToLower()))
+                if (!item.ItemContentVm.Name.ToLower().Contains(searchText.ToLower()))
                 {
                     continue;
                 }
