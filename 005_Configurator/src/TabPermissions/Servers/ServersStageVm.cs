@@ -100,9 +100,9 @@ namespace Configurator.TabPermissions.Servers
             var allServers = _config.Servers;
             foreach (var server in allServers)
             {
-                var text = $"{server.Name} ({server.Ip})";
+                var header = $"{server.Name} ({server.Ip})";
                 var isSelected = _config.UserGroupHasSecServer(_selectedGroup.Id, server.Id);
-                var item = new ServerItemVm(IsReadOnly, true, text, server) { IsChecked = isSelected };
+                var item = new ServerItemVm(IsReadOnly, true, header, server) { IsChecked = isSelected };
                 ServersVm.Add(item);
             }
 
