@@ -398,12 +398,12 @@ namespace Configurator
                             valueBox.TextChanged +=
                                 (snd, args) =>
                                 {
-                                    int res;
+                                    int parsedValue;
                                     // Text that does not parse leaves the previous value in place.
                                     // An empty or partial entry does not clear the condition.
-                                    if (Int32.TryParse(valueBox.Text, out res))
+                                    if (Int32.TryParse(valueBox.Text, out parsedValue))
                                     {
-                                        sCondition.Value = res;
+                                        sCondition.Value = parsedValue;
                                     }
                                 };
                         }
@@ -421,10 +421,10 @@ namespace Configurator
                             valueBox.TextChanged +=
                                 (snd, args) =>
                                 {
-                                    Int64 res;
-                                    if (Int64.TryParse(valueBox.Text, out res))
+                                    Int64 parsedValue;
+                                    if (Int64.TryParse(valueBox.Text, out parsedValue))
                                     {
-                                        sCondition.Value = res;
+                                        sCondition.Value = parsedValue;
                                     }
                                 };
                         }
@@ -444,10 +444,10 @@ namespace Configurator
                                 {
                                     // A Decimal field is stored as a double parsed with the
                                     // current culture.
-                                    double res;
-                                    if (Double.TryParse(valueBox.Text, out res))
+                                    double parsedValue;
+                                    if (Double.TryParse(valueBox.Text, out parsedValue))
                                     {
-                                        sCondition.Value = res;
+                                        sCondition.Value = parsedValue;
                                     }
                                 };
                         }
