@@ -577,14 +577,14 @@ namespace Configurator.TabCameras.TabConnection
 			if (e.AddedItems != null && e.AddedItems.Count > 0)
 			{
 				// Relies on a conversion from the display string to Resolution.
-				Resolution res = e.AddedItems[0] as string;
+				Resolution resolution = e.AddedItems[0] as string;
 				if (_isMainStream)
 				{
-					_channelConnectionSettings.MainStreamSettings.VideoResolution = res;
+					_channelConnectionSettings.MainStreamSettings.VideoResolution = resolution;
 				}
 				else
 				{
-					_channelConnectionSettings.AlternativeStreamSettings.VideoResolution = res;
+					_channelConnectionSettings.AlternativeStreamSettings.VideoResolution = resolution;
 				}
 
 				// This guard holds only while the combo lists exactly the ONVIF sizes. Without an
