@@ -762,12 +762,12 @@ namespace Configurator
         }
 
 
-        private void AddChannelsConfig(ItemsControl icParent, ChannelsConfig conf2)
+        private void AddChannelsConfig(ItemsControl icParent, ChannelsConfig addedConfig)
         {
             Queue<SecObject> tmpSecObjectQueue = new Queue<SecObject>();
             Queue<ItemsControl> tmpItemQueue = new Queue<ItemsControl>();
 
-            tmpSecObjectQueue.Enqueue(conf2.RootSecObject);
+            tmpSecObjectQueue.Enqueue(addedConfig.RootSecObject);
             tmpItemQueue.Enqueue(icParent);
             while (tmpSecObjectQueue.Count > 0)
             {
@@ -1107,9 +1107,9 @@ namespace Configurator
                     using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(fileName)))
                     {
                         BinaryFormatter bf = new BinaryFormatter();
-                        ChannelsConfig conf2 = (ChannelsConfig)bf.Deserialize(ms);
-                        _chConf.AddChannelsConfig(so, conf2);
-                        AddChannelsConfig(curTreeItem, conf2);
+                        ChannelsConfig loadedConfig = (ChannelsConfig)bf.Deserialize(ms);
+                        _chConf.AddChannelsConfig(so, loadedConfig);
+                        AddChannelsConfig(curTreeItem, loadedConfig);
                         sbChannelSearch.Text = String.Empty;
                     }
                 }
