@@ -239,22 +239,22 @@ namespace Configurator
                         // channel's stored values override matching keys and keep keys the model
                         // does not describe. Example: defaults {1:80, 2:554} merged with stored
                         // {2:8554, 5:9000} gives {1:80, 2:8554, 5:9000}.
-                        Dictionary<int, ExternalNetworkPortInfo> dictionary = CameraServiceFactory.GetInstance().DevTypeReferences[_chDef.DevTypeId].ExternalNetworkPortDescriptors.ToDictionary((ExternalNetworkPortDescriptor descriptor) => descriptor.PortKey, (ExternalNetworkPortDescriptor descriptor) => new ExternalNetworkPortInfo(descriptor.DefaultValue, isExternallyDefined: false));
+                        Dictionary<int, ExternalNetworkPortInfo> mergedPorts = CameraServiceFactory.GetInstance().DevTypeReferences[_chDef.DevTypeId].ExternalNetworkPortDescriptors.ToDictionary((ExternalNetworkPortDescriptor descriptor) => descriptor.PortKey, (ExternalNetworkPortDescriptor descriptor) => new ExternalNetworkPortInfo(descriptor.DefaultValue, isExternallyDefined: false));
                         if (_chDef.ExternalNetworkPorts != null)
                         {
                             foreach (KeyValuePair<int, ExternalNetworkPortInfo> externalNetworkPort in _chDef.ExternalNetworkPorts)
                             {
-                                if (dictionary.ContainsKey(externalNetworkPort.Key))
+                                if (mergedPorts.ContainsKey(externalNetworkPort.Key))
                                 {
-                                    dictionary[externalNetworkPort.Key] = externalNetworkPort.Value;
+                                    mergedPorts[externalNetworkPort.Key] = externalNetworkPort.Value;
                                 }
                                 else
                                 {
-                                    dictionary.Add(externalNetworkPort.Key, externalNetworkPort.Value);
+                                    mergedPorts.Add(externalNetworkPort.Key, externalNetworkPort.Value);
                                 }
                             }
                         }
-                        _chDef.ExternalNetworkPorts = dictionary;
+                        _chDef.ExternalNetworkPorts = mergedPorts;
                     }
                 }
                 else
@@ -300,12 +300,12 @@ namespace Configurator
                         SpAreaNum.IsEnabled = false;
                         DpPanoramaMode.Visibility = Visibility.Visible;
                         bool isModeSelected = false;
-                        Action<PanoramicMode> action = delegate (PanoramicMode panoramicMode)
+                        Action<PanoramicMode> addModeItem = delegate (PanoramicMode panoramicMode)
                         {
                             // If the translation comes back null, the raw name is used; modes
                             // whose text is empty are skipped and never listed.
-                            string text = LocalizationManager.Instance.LocalizationProvider.Translate(panoramicMode.NewName) ?? panoramicMode.NewName;
-                            if (!string.IsNullOrEmpty(text))
+                            string modeName = LocalizationManager.Instance.LocalizationProvider.Translate(panoramicMode.NewName) ?? panoramicMode.NewName;
+                            if (!string.IsNullOrEmpty(modeName))
                             {
                                 if (panoramicMode is PanoramicModeAreaNumber)
                                 {
@@ -323,7 +323,7 @@ namespace Configurator
                                 }
                                 ComboBoxItem newItem = new ComboBoxItem
                                 {
-                                    Content = text,
+                                    Content = modeName,
                                     Tag = panoramicMode
                                 };
                                 int index = CbPanoramaMode.Items.Add(newItem);
@@ -337,7 +337,7 @@ namespace Configurator
                         PanoramicMode[] modes = panoramicModes;
                         foreach (PanoramicMode mode in modes)
                         {
-                            action(mode);
+                            addModeItem(mode);
                         }
                         // The panoramic checkbox is ticked only when the stored mode matched one
                         // of the listed entries.
