@@ -19,7 +19,7 @@ namespace Gardalor.ActiveDirectory
 		/// </summary>
 		public override IEnumerable<ActiveDirectorySearchObject> LisObjects()
 		{
-			Task[] enumerable = new Task[_searchers.Count];
+			Task[] searchTasks = new Task[_searchers.Count];
 
 			int index = 0;
 			foreach (DirectorySearchBase searcher in _searchers)
@@ -31,15 +31,15 @@ namespace Gardalor.ActiveDirectory
 
 				lisUsersTask.Start(TaskScheduler.Default);
 
-				enumerable[index] = lisUsersTask;
+				searchTasks[index] = lisUsersTask;
 				index++;
 			}
 
-			Task.WaitAll(enumerable.ToArray());
+			Task.WaitAll(searchTasks.ToArray());
 
 			var lisCompositeResult = new List<ActiveDirectorySearchObject>();
 
-			foreach (SearchObjectsTask singleTypeSearch in enumerable.OfType<SearchObjectsTask>())
+			foreach (SearchObjectsTask singleTypeSearch in searchTasks.OfType<SearchObjectsTask>())
 			{
 				foreach (ActiveDirectorySearchObject item in singleTypeSearch.Result)
 				{
