@@ -65,12 +65,12 @@ namespace Configurator.TabCameras.TabConnection
 
 		private void AddOnvifResolutions(OnvifVideoConfiguration config)
 		{
-			foreach (var res in config.VideoEncoderResolutionsMap.Values)
+			foreach (var tokenResolutions in config.VideoEncoderResolutionsMap.Values)
 			{
 				// Removes sizes already collected from other encoder tokens, then orders the rest
 				// largest first by pixel count. For example, 1920x1080 (2073600) comes before
 				// 1280x720 (921600). The order only holds within one token's list.
-				var keys = res.Where(res1 => _onvifVideoSourceResolutions.All(x => x.Wdith != res1.Wdith || x.Height != res1.Height)).Select(y => new { Res = y, Rating = y.Wdith * y.Height }).OrderByDescending(z => z.Rating);
+				var keys = tokenResolutions.Where(resolution => _onvifVideoSourceResolutions.All(x => x.Wdith != resolution.Wdith || x.Height != resolution.Height)).Select(y => new { Res = y, Rating = y.Wdith * y.Height }).OrderByDescending(z => z.Rating);
 				foreach (var key in keys)
 				{
 					_onvifVideoSourceResolutions.Add(key.Res);
