@@ -334,8 +334,7 @@ namespace Configurator
                                 }
                             }
                         };
-                        PanoramicMode[] modes = panoramicModes;
-                        foreach (PanoramicMode mode in modes)
+                        foreach (PanoramicMode mode in panoramicModes)
                         {
                             addModeItem(mode);
                         }
