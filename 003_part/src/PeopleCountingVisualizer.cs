@@ -39,9 +39,9 @@ public class PeopleCountingVisualizer : PluginVisualiser
 
     private static TextBlock BoundText(string property, string format)
     {
-        var text = new TextBlock();
-        text.SetBinding(TextBlock.TextProperty, new Binding(property) { StringFormat = format });
-        return text;
+        var textBlock = new TextBlock();
+        textBlock.SetBinding(TextBlock.TextProperty, new Binding(property) { StringFormat = format });
+        return textBlock;
     }
 
     /// <summary>The totals of the channel's last counting event in the archive.</summary>
