@@ -245,8 +245,8 @@ public class CrowdCounterPlugin : VideoAnalyst
 	/// </summary>
 	public override byte[] SerializeSettingsJsonString(string aChannelSettings)
 	{
-		CrowdCounterSettingsSerialized obj = HostEnvironment.GetSerializer().DeserializeObj<CrowdCounterSettingsSerialized>(aChannelSettings);
-		var settings = SettingsConverter.Server2Common(obj);
+		CrowdCounterSettingsSerialized serializedSettings = HostEnvironment.GetSerializer().DeserializeObj<CrowdCounterSettingsSerialized>(aChannelSettings);
+		var settings = SettingsConverter.Server2Common(serializedSettings);
 		if (settings == null) return new byte[0];
 		using (MemoryStream stream = new MemoryStream())
 		{
