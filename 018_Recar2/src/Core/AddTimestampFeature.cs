@@ -46,24 +46,24 @@ namespace Recar2.Core
                 try
                 {
                     // получаем текущее время и формируем строку (можно отформатировать как душе вздумается):
-                    string text = DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy") + "_" + VideoChannelContext.VideoChannelName;
+                    string stampText = DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy") + "_" + VideoChannelContext.VideoChannelName;
 
                     // вычисляем размер шрифта из текущей ширины видеокадра:
                     int metaDataBmpHeight = Utils.GetHeight(matrix.Width);
                     // The label is right-aligned with a 5-pixel margin. For example, a width of
                     // 1920, a character size of 10 and 30 characters give a label width of 300, so
                     // X = 1920 - 5 - 300 = 1615.
-                    int metaDataBmpX = matrix.Width - 5 - Convert.ToInt32(Utils.GetSimSizeOnImage(matrix.Width) * text.Length);
+                    int metaDataBmpX = matrix.Width - 5 - Convert.ToInt32(Utils.GetSimSizeOnImage(matrix.Width) * stampText.Length);
                     // This must match the width used for X above, or the label will not end 5
                     // pixels from the right edge.
-                    int metaDataBmpWidth = Convert.ToInt32(Utils.GetSimSizeOnImage(matrix.Width) * text.Length);
+                    int metaDataBmpWidth = Convert.ToInt32(Utils.GetSimSizeOnImage(matrix.Width) * stampText.Length);
                     // The top margin is a fixed 5 pixels whatever the frame size.
                     int metaDataBmpY = 5;
                     // общая область, отведенная под надпись:
                     var metaDataRectangle = new System.Drawing.Rectangle(metaDataBmpX, metaDataBmpY, metaDataBmpWidth, metaDataBmpHeight);
 
                     // The bitmap is reused across frames and is recreated only when the label size
-                    // changes, for example when the text length or the frame width changes. The
+                    // changes, for example when the stampText length or the frame width changes. The
                     // old bitmap is disposed first so GDI+ memory is not leaked.
                     if (_bmpMetaData == null
                         || _bmpMetaData.Width != metaDataRectangle.Width
@@ -87,7 +87,7 @@ namespace Recar2.Core
                             _bmpMetaData?.Dispose();
                             _bmpMetaData = colorMatrix.TryCreateBitmap(metaDataRectangle);
                         }
-                        Utils.AddMetaDataToImage(_bmpMetaData, text, colorMatrix.Width);
+                        Utils.AddMetaDataToImage(_bmpMetaData, stampText, colorMatrix.Width);
                         // The drawn bitmap is loaded into the reusable small colour matrix. That
                         // matrix is then copied into the frame at the label's position.
                         _matrixColorSmall.Load(ColorMatrixBitmapReader.Instance, _bmpMetaData);
@@ -122,7 +122,7 @@ namespace Recar2.Core
                             }
 
                             // добавляем надпись в видеокадр:
-                            Utils.AddMetaDataToImage(_bmpMetaData, text, colorMatrix.Width);
+                            Utils.AddMetaDataToImage(_bmpMetaData, stampText, colorMatrix.Width);
                             _matrixColorSmall.Load(ColorMatrixBitmapReader.Instance, _bmpMetaData);
                             // отдаем видеооборудованию видеокадр с добавленной надписью:
                             _matrixColorSmall.CopyTo(matrix, new Rectangle(0, 0, metaDataRectangle.Width, metaDataRectangle.Height),
@@ -130,7 +130,7 @@ namespace Recar2.Core
                         }
 
                         // добавляем надпись в видеокадр:
-                        Utils.AddMetaDataToImage(_bmpMetaData, text, colorMatrix.Width);
+                        Utils.AddMetaDataToImage(_bmpMetaData, stampText, colorMatrix.Width);
                         _matrixColorSmall.Load(ColorMatrixBitmapReader.Instance, _bmpMetaData);
                         _matrixColorSmall.CopyTo(matrix, new Rectangle(0, 0, metaDataRectangle.Width, metaDataRectangle.Height),
                             metaDataRectangle.X, metaDataRectangle.Y);

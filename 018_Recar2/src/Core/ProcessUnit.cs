@@ -246,7 +246,7 @@ namespace Recar2.Core
                 if (evtArgs.Decision.BestFrame is FrameInfo frame)
                 {
                     // place time stamp onto frame image
-                    var text = string.Format ("{0:HH:mm:ss dd.MM.yyyy}_{1}",
+                    var stampText = string.Format ("{0:HH:mm:ss dd.MM.yyyy}_{1}",
                         frame.TimeStamp, VideoChannel.ChannelName);
                     if (_metadataHelper == null)
                     {
@@ -257,7 +257,7 @@ namespace Recar2.Core
                     // stamp.
                     try
                     {
-                        _metadataHelper.RenderMetadata (frame, text);
+                        _metadataHelper.RenderMetadata (frame, stampText);
                     }
                     catch (Exception ex)
                         when (!ex.IsCritical ())
