@@ -887,17 +887,17 @@ namespace Recar2.Core
                 // Every band uses the height of the whole unwrapped text plus 2. For example, with
                 // a height of 480, a text height of 22 and two lines, the bands start at y=432 and
                 // y=456.
-                int l = lines.Count;
+                int rowFromBottom = lines.Count;
                 foreach (var line in lines)
                 {
                     //Выводим нашу фоновую прямоугольную область
                     g.FillRectangle(new SolidBrush(bgColor), 0,
-                        sourceBitmap.Height - (textSize.Height + 2) * l, sourceBitmap.Width,
+                        sourceBitmap.Height - (textSize.Height + 2) * rowFromBottom, sourceBitmap.Width,
                         textSize.Height + 2);
                     //Выводим поверх нашего фона текст и т.д.
                     g.DrawString(line, font, new SolidBrush(fontColor), 4,
-                        sourceBitmap.Height - (textSize.Height + 2) * l);
-                    l--;
+                        sourceBitmap.Height - (textSize.Height + 2) * rowFromBottom);
+                    rowFromBottom--;
                 }
                 return img;
             }
