@@ -13,14 +13,14 @@ namespace Recar2.Core
         {
             Argument.IsNotNull(defaults, nameof(defaults));
 
-            var s = new Metadata(defaults);
+            var metadata = new Metadata(defaults);
 
             // Each property and the Settings array refer to the same setting objects.
             Settings = new IGeneralSetting[]
             {
-                IgnoreMovementDirection = s.IgnoreMovementDirection,
-                DecisionHistoryLength = s.DecisionHistoryLength,
-                KnownPlateListEnabled = s.KnownPlateListEnabled
+                IgnoreMovementDirection = metadata.IgnoreMovementDirection,
+                DecisionHistoryLength = metadata.DecisionHistoryLength,
+                KnownPlateListEnabled = metadata.KnownPlateListEnabled
             };
         }
 

@@ -39,21 +39,21 @@ namespace Recar2.Core
         public ProcessUnitSettings(VideoChannelMode defaultPreset)
         {
             // The defaults for this mode also become the default values of the UI settings.
-            var s = new Metadata(ProcessUnitParameters.GetDefaults(defaultPreset));
+            var metadata = new Metadata(ProcessUnitParameters.GetDefaults(defaultPreset));
 
             Settings = new IGeneralSetting[]
             {
-                MotionDetectMethod           = s.MotionDetectMethod,
-                DecisionKeepTimeout          = s.DecisionKeepTimeout,
-                FrameQueueSize               = s.FrameQueueSize,
-                IsCopyImagesInMotionsFrames  = s.IsCopyImagesInMotionsFrames,
-                BlockByPrevDecisionMode      = s.BlockByPrevDecisionMode,
-                BlockUp                      = s.BlockUp,
-                BlockDown                    = s.BlockDown,
-                BlockUndefined               = s.BlockUndefined,
-                FrozenBlockEnabled           = s.FrozenBlockEnabled,
-                FrozenCounter                = s.FrozenCounter,
-                FrozenPlateZoneIntersection  = s.FrozenPlateZoneIntersection
+                MotionDetectMethod           = metadata.MotionDetectMethod,
+                DecisionKeepTimeout          = metadata.DecisionKeepTimeout,
+                FrameQueueSize               = metadata.FrameQueueSize,
+                IsCopyImagesInMotionsFrames  = metadata.IsCopyImagesInMotionsFrames,
+                BlockByPrevDecisionMode      = metadata.BlockByPrevDecisionMode,
+                BlockUp                      = metadata.BlockUp,
+                BlockDown                    = metadata.BlockDown,
+                BlockUndefined               = metadata.BlockUndefined,
+                FrozenBlockEnabled           = metadata.FrozenBlockEnabled,
+                FrozenCounter                = metadata.FrozenCounter,
+                FrozenPlateZoneIntersection  = metadata.FrozenPlateZoneIntersection
             };
         }
 
