@@ -134,9 +134,9 @@ namespace Gardalor.LtvGorizontOrionBridge
         private static void Row(Panel panel, string label, UIElement input)
         {
             var row = new DockPanel { Margin = new Thickness(0, 2, 0, 2) };
-            var text = new TextBlock { Text = label, Width = 180 };
-            DockPanel.SetDock(text, Dock.Left);
-            row.Children.Add(text);
+            var labelBlock = new TextBlock { Text = label, Width = 180 };
+            DockPanel.SetDock(labelBlock, Dock.Left);
+            row.Children.Add(labelBlock);
             row.Children.Add(input);
             panel.Children.Add(row);
         }
