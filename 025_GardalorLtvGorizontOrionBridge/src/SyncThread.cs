@@ -951,8 +951,8 @@ namespace Gardalor.LtvGorizontOrionBridge
         {
             var AM = Instance.ActiveMonitors;
 
-            var p = new System.Windows.Point();
-            p.X = p.Y = 0;
+            var position = new System.Windows.Point();
+            position.X = position.Y = 0;
 
             if (Settings.Instance.MonitorsLocationSetting == MonitorsLocationSetting.Stacking)
             {
@@ -961,19 +961,19 @@ namespace Gardalor.LtvGorizontOrionBridge
                     if (AM.Count == 1)
                     {
                         // The first window is centred when stacking.
-                        p.X = (System.Windows.SystemParameters.PrimaryScreenWidth - width) / 2;
-                        p.Y = (System.Windows.SystemParameters.PrimaryScreenHeight - height) / 2;
+                        position.X = (System.Windows.SystemParameters.PrimaryScreenWidth - width) / 2;
+                        position.Y = (System.Windows.SystemParameters.PrimaryScreenHeight - height) / 2;
                     }
                     else
                     {
                         // Dictionary value order is not a guaranteed contract. This relies on new
                         // entries coming last while nothing has been removed.
-                        var w = System.Linq.Enumerable.ElementAt(AM.Values, AM.Count - 2);
+                        var previousWindow = System.Linq.Enumerable.ElementAt(AM.Values, AM.Count - 2);
 
                         // Each stacked window is offset by 39 from the previous one. HideMonitor
                         // and OnMonitorClosed undo the same step.
-                        p.X = w.Left + 39;
-                        p.Y = w.Top + 39;
+                        position.X = previousWindow.Left + 39;
+                        position.Y = previousWindow.Top + 39;
                     }
                 }
             }
@@ -983,45 +983,45 @@ namespace Gardalor.LtvGorizontOrionBridge
                 {
                     if (AM.Count == 1)
                     {
-                        p.X = 0;
-                        p.Y = 0;
+                        position.X = 0;
+                        position.Y = 0;
                     }
                     else
                     {
-                        var w = System.Linq.Enumerable.ElementAt(AM.Values, AM.Count - 2);
+                        var previousWindow = System.Linq.Enumerable.ElementAt(AM.Values, AM.Count - 2);
 
-                        var nextwW = w.Left + w.ActualWidth;
+                        var nextwW = previousWindow.Left + previousWindow.ActualWidth;
                         // The next window goes to the right if at least half of it still fits on
                         // the primary screen.
                         if ((nextwW + width/2) < System.Windows.SystemParameters.PrimaryScreenWidth)
                         {
-                            p.X = nextwW;
-                            p.Y = w.Top;
+                            position.X = nextwW;
+                            position.Y = previousWindow.Top;
                         }
                         else
                         {
-                            var nextwH = w.Top + w.ActualHeight;
+                            var nextwH = previousWindow.Top + previousWindow.ActualHeight;
                             // If it does not fit to the right, the next row starts at the current
                             // offset, again if half the window fits.
                             if ((nextwH + height/2) < System.Windows.SystemParameters.PrimaryScreenHeight)
                             {
-                                p.X = _monitorPositionOffset;
-                                p.Y = nextwH;
+                                position.X = _monitorPositionOffset;
+                                position.Y = nextwH;
                             }
                             else
                             {
                                 // When the screen is full, windows cascade diagonally in 39-unit
                                 // steps.
                                 _monitorPositionOffset += 39;
-                                p.X = _monitorPositionOffset;
-                                p.Y = _monitorPositionOffset;
+                                position.X = _monitorPositionOffset;
+                                position.Y = _monitorPositionOffset;
                             }
                         }
                     }
                 }
             }
 
-            return p;
+            return position;
         }
 
         public void Start()
