@@ -47,8 +47,8 @@ internal class ThreeDiViFaceRecognizer : IFaceRecognizer
 			{
 				try
 				{
-					var b = face.Bounds;
-					var location = new Rect((double)b.Left / width, (double)b.Top / height, (double)b.Width / width, (double)b.Height / height);
+					var bounds = face.Bounds;
+					var location = new Rect((double)bounds.Left / width, (double)bounds.Top / height, (double)bounds.Width / width, (double)bounds.Height / height);
 					found.Add(new FoundFace(timestamp, location, _matcher.Save(face.Index)));
 				}
 				finally
