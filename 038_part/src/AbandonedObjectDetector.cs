@@ -66,7 +66,7 @@ public class AbandonedObjectDetector : VideoAnalyst
     /// </summary>
     void ProgressObjects(IEnumerable<TrackedAbandonedObject> objs, DateTime dateTime)
     {
-        foreach (var obj in objs)
+        foreach (var detected in objs)
         {
             var isAddToObjectList = true;
 
@@ -74,7 +74,7 @@ public class AbandonedObjectDetector : VideoAnalyst
             {
                 var oldObj = _objectList[i];
                 var oldRectArr = oldObj.Position;
-                var newRectArr = obj.Position;
+                var newRectArr = detected.Position;
                 // Contains also holds for an identical rectangle, so the Equals check keeps a
                 // re-detection of the same box from deleting it.
                 if (newRectArr.Contains(oldRectArr) && !newRectArr.Equals(oldRectArr))
@@ -96,11 +96,11 @@ public class AbandonedObjectDetector : VideoAnalyst
             }
             if (isAddToObjectList)
             {
-                var alert = new AbandonedObjectAlertEvent(obj.PositionData, Guid.Empty)
+                var alert = new AbandonedObjectAlertEvent(detected.PositionData, Guid.Empty)
                 {
                     EventTime = dateTime
                 };
-                _objectList.Add(obj);
+                _objectList.Add(detected);
                 GenerateEvent(alert, true);
             }
         }
