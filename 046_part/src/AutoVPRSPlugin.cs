@@ -67,9 +67,9 @@ internal class AutoVprsAnalyst : AnalystBase
     {
         // Channels are collected from every recognition engine; if the id appears more than once,
         // the last match wins, and an unknown id yields an empty name.
-        List<Gardalor.Archiving.RawChannelInfo> list = GetRecognitionChannels(reader);
+        List<Gardalor.Archiving.RawChannelInfo> channels = GetRecognitionChannels(reader);
         string result = "";
-        foreach (Gardalor.Archiving.RawChannelInfo item in list)
+        foreach (Gardalor.Archiving.RawChannelInfo item in channels)
         {
             if (item.Id == channelId)
             {
@@ -82,13 +82,13 @@ internal class AutoVprsAnalyst : AnalystBase
 
     private static List<Gardalor.Archiving.RawChannelInfo> GetRecognitionChannels(Gardalor.Archiving.IArchiveEventsReader reader)
     {
-        List<Gardalor.Archiving.RawChannelInfo> list = new List<Gardalor.Archiving.RawChannelInfo>();
+        List<Gardalor.Archiving.RawChannelInfo> channels = new List<Gardalor.Archiving.RawChannelInfo>();
         foreach (Guid recognitionEnginesId in PlateRecognition.Common.PlateRecognitionCommon.RecognitionEnginesIds)
         {
-            list.AddRange(reader.GetChannels(recognitionEnginesId));
+            channels.AddRange(reader.GetChannels(recognitionEnginesId));
         }
 
-        return list;
+        return channels;
     }
 
     private void OnNumberRecognized(object sender, Recar2.NumberRecognizedEventArgs e)
