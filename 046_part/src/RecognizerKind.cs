@@ -106,11 +106,11 @@ internal sealed class RecognizerKind
     /// the decision rules, the blocked repeats and directions (entry is down the frame, exit up, as the engine's
     /// vehicle directions have it), the motion detector, and the countries as the enabled plate models.
     /// </summary>
-    private static void ApplySettings(VideoCore core, IVideoChannel channel, AutoMarshalChannelSettings c, AutoMarshalGeneralSettings g)
+    private static void ApplySettings(VideoCore core, IVideoChannel channel, AutoMarshalChannelSettings channelSettings, AutoMarshalGeneralSettings generalSettings)
     {
-        var s = core.Settings.Channel(channel.Id);
-        var area = c.RecognitionArea;
-        s.Roi.Value = new[]
+        var coreSettings = core.Settings.Channel(channel.Id);
+        var area = channelSettings.RecognitionArea;
+        coreSettings.Roi.Value = new[]
         {
             new[]
             {
@@ -118,20 +118,20 @@ internal sealed class RecognizerKind
                 new PointF((float)area.Right, (float)area.Bottom), new PointF((float)area.Left, (float)area.Bottom),
             },
         };
-        s.MinPlateSize.Value = new SizeD(c.MinPlateWidth, c.MinPlateHeight);
-        s.MaxPlateSize.Value = new SizeD(c.MaxPlateWidth, c.MaxPlateHeight);
-        s.MinDecisionFrames.Value = c.MinDecisionFrames;
-        s.MaxAllowedUnrecognizedChars.Value = c.UnrecognizedSymbolsMaxCount;
-        s.MakeUnrecogDecisionByMotion.Value = c.MakeUnrecogDecisionByMotion;
-        s.MinUnrecogDecisionFrames.Value = c.MinUnrecogDecisionFrames;
-        s.BlockByPrevDecisionMode.Value = c.IsSupressIdenticalDecisionOfFirstPlate ? BlockByPrevDecisionMode.First : BlockByPrevDecisionMode.None;
-        s.DecisionKeepTimeout.Value = TimeSpan.FromSeconds(c.SupressIdenticalDecisionTimeS);
-        s.BlockDirectionDown.Value = c.IsEntranceDecisionSupressed;
-        s.BlockDirectionUp.Value = c.IsExitDecisionSupressed;
-        s.BlockDirectionUndefined.Value = c.IsUndefinedDirectionDecisionSupressed;
-        s.MotionDetectMethod.Value = c.IsMotionDetectorEnabled ? MotionDetectMethod.VideoProcessing : MotionDetectMethod.External;
-        s.Apply();
+        coreSettings.MinPlateSize.Value = new SizeD(channelSettings.MinPlateWidth, channelSettings.MinPlateHeight);
+        coreSettings.MaxPlateSize.Value = new SizeD(channelSettings.MaxPlateWidth, channelSettings.MaxPlateHeight);
+        coreSettings.MinDecisionFrames.Value = channelSettings.MinDecisionFrames;
+        coreSettings.MaxAllowedUnrecognizedChars.Value = channelSettings.UnrecognizedSymbolsMaxCount;
+        coreSettings.MakeUnrecogDecisionByMotion.Value = channelSettings.MakeUnrecogDecisionByMotion;
+        coreSettings.MinUnrecogDecisionFrames.Value = channelSettings.MinUnrecogDecisionFrames;
+        coreSettings.BlockByPrevDecisionMode.Value = channelSettings.IsSupressIdenticalDecisionOfFirstPlate ? BlockByPrevDecisionMode.First : BlockByPrevDecisionMode.None;
+        coreSettings.DecisionKeepTimeout.Value = TimeSpan.FromSeconds(channelSettings.SupressIdenticalDecisionTimeS);
+        coreSettings.BlockDirectionDown.Value = channelSettings.IsEntranceDecisionSupressed;
+        coreSettings.BlockDirectionUp.Value = channelSettings.IsExitDecisionSupressed;
+        coreSettings.BlockDirectionUndefined.Value = channelSettings.IsUndefinedDirectionDecisionSupressed;
+        coreSettings.MotionDetectMethod.Value = channelSettings.IsMotionDetectorEnabled ? MotionDetectMethod.VideoProcessing : MotionDetectMethod.External;
+        coreSettings.Apply();
         foreach (var model in core.Settings.Models)
-            model.IsEnabled = g.CheckedCountries.ContainsKey(model.Id);
+            model.IsEnabled = generalSettings.CheckedCountries.ContainsKey(model.Id);
     }
 }
