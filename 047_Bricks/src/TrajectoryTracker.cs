@@ -65,14 +65,14 @@ public class TrajectoryTracker
     /// </summary>
     public List<Trajectory> RemoveFinished()
     {
-        List<Trajectory> list = new List<Trajectory>();
+        List<Trajectory> finished = new List<Trajectory>();
         for (int i = Trajectories.Count - 1; i >= 0; i--)
             if (trcs[i].Status == Status.Finish)
             {
-                list.Add(trcs[i]);
+                finished.Add(trcs[i]);
                 trcs.RemoveAt(i);
             }
-        return list;
+        return finished;
     }
     /// <summary>
     /// Replaces the whole list. Numbers keep growing across calls because counter is never reset.
