@@ -86,19 +86,19 @@ public class ZoneBoxEditor
 
         for (int i = 0; i < Handles.Length; i++)
         {
-            var a = new Rectangle
+            var handle = new Rectangle
             {
                 StrokeThickness = 1,
                 Stroke = new SolidColorBrush(Colors.YellowGreen),
                 Fill = new SolidColorBrush() { Color = Colors.YellowGreen }
             };
 
-            a.Cursor = i < 2 ? Cursors.SizeWE : Cursors.SizeNS;
-            a.AllowDrop = true; // Чтобы можно было переносить
-            a.MouseDown += MouseDown;
-            Handles[i] = a;
-            parent.Children.Add(a);
-            Panel.SetZIndex(a, 1);
+            handle.Cursor = i < 2 ? Cursors.SizeWE : Cursors.SizeNS;
+            handle.AllowDrop = true; // Чтобы можно было переносить
+            handle.MouseDown += MouseDown;
+            Handles[i] = handle;
+            parent.Children.Add(handle);
+            Panel.SetZIndex(handle, 1);
         }
 
         parent.Children.Add(magnifier);
