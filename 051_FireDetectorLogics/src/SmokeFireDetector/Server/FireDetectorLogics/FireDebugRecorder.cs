@@ -20,13 +20,13 @@ namespace SmokeFireDetector.Server.FireDetectorLogics
         {
             if (flags == FireDebugFlag.None)
                 return;
-            var text = $"Fire debug {region.Width}x{region.Height}:";
-            if ((flags & FireDebugFlag.Colors) != 0) text += Describe(" colors", colors);
-            if ((flags & FireDebugFlag.Temporal) != 0) text += Describe(" temporal", temporal);
-            if ((flags & FireDebugFlag.Spatial) != 0) text += Describe(" spatial", spatial);
-            if ((flags & FireDebugFlag.Fire) != 0) text += Describe(" fire", fire);
-            if ((flags & FireDebugFlag.Rect) != 0) text += $" rect {rect.X},{rect.Y} {rect.Width}x{rect.Height}";
-            SmokeFireDetectorPlugin.logManager?.LogDebug(text);
+            var message = $"Fire debug {region.Width}x{region.Height}:";
+            if ((flags & FireDebugFlag.Colors) != 0) message += Describe(" colors", colors);
+            if ((flags & FireDebugFlag.Temporal) != 0) message += Describe(" temporal", temporal);
+            if ((flags & FireDebugFlag.Spatial) != 0) message += Describe(" spatial", spatial);
+            if ((flags & FireDebugFlag.Fire) != 0) message += Describe(" fire", fire);
+            if ((flags & FireDebugFlag.Rect) != 0) message += $" rect {rect.X},{rect.Y} {rect.Width}x{rect.Height}";
+            SmokeFireDetectorPlugin.logManager?.LogDebug(message);
         }
 
         private static string Describe(string name, ChannelMap map)
