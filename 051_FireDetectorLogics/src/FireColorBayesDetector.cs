@@ -125,10 +125,10 @@ public class FireState
 		{
 			return false;
 		}
-		byte[] g;
-		using( var h = new MemoryStream() )
+		byte[] data;
+		using( var buffer = new MemoryStream() )
 		{
-			using( var i = new BinaryWriter( h ) )
+			using( var writer = new BinaryWriter( buffer ) )
 			{
 				// The file layout is flame, then smoke, then other, each row by row, as 8-byte
 				// doubles with no header. With GridSize 24 that is 3 * 576 * 8 = 13824 bytes, and
@@ -137,38 +137,38 @@ public class FireState
 				{
 					for( int k = 0; k < GridSize; k++ )
 					{
-						i.Write( flameDensity[j, k] );
+						writer.Write( flameDensity[j, k] );
 					}
 				}
 				for( int l = 0; l < GridSize; l++ )
 				{
 					for( int m = 0; m < GridSize; m++ )
 					{
-						i.Write( smokeDensity[l, m] );
+						writer.Write( smokeDensity[l, m] );
 					}
 				}
 				for( int n = 0; n < GridSize; n++ )
 				{
 					for( int o = 0; o < GridSize; o++ )
 					{
-						i.Write( otherDensity[n, o] );
+						writer.Write( otherDensity[n, o] );
 					}
 				}
 			}
-			h.Flush();
+			buffer.Flush();
 			// The data is first collected in memory, so a write error in the loops cannot leave a
 			// half-written file behind.
-			g = h.ToArray();
+			data = buffer.ToArray();
 		}
 		try
 		{
 			// OpenOrCreate does not truncate, so if the existing file is longer than the new data,
 			// its trailing bytes stay after the written ones.
-			using( var p = new FileStream( f, FileMode.OpenOrCreate ) )
+			using( var file = new FileStream( f, FileMode.OpenOrCreate ) )
 			{
-				using( var q = new BinaryWriter( p ) )
+				using( var fileWriter = new BinaryWriter( file ) )
 				{
-					q.Write( g );
+					fileWriter.Write( data );
 				}
 			}
 			return true;
@@ -192,29 +192,29 @@ public class FireState
 		otherDensity = new double[GridSize, GridSize];
 		// Unlike Save, I/O errors here are not caught and reach the caller. The method returns
 		// true only when all three grids were read.
-		using( var g = new FileStream( f, FileMode.Open ) )
+		using( var file = new FileStream( f, FileMode.Open ) )
 		{
-			using( var h = new BinaryReader( g ) )
+			using( var reader = new BinaryReader( file ) )
 			{
 				for( int i = 0; i < GridSize; i++ )
 				{
 					for( int j = 0; j < GridSize; j++ )
 					{
-						flameDensity[i, j] = h.ReadDouble();
+						flameDensity[i, j] = reader.ReadDouble();
 					}
 				}
 				for( int k = 0; k < GridSize; k++ )
 				{
 					for( int l = 0; l < GridSize; l++ )
 					{
-						smokeDensity[k, l] = h.ReadDouble();
+						smokeDensity[k, l] = reader.ReadDouble();
 					}
 				}
 				for( int m = 0; m < GridSize; m++ )
 				{
 					for( int n = 0; n < GridSize; n++ )
 					{
-						otherDensity[m, n] = h.ReadDouble();
+						otherDensity[m, n] = reader.ReadDouble();
 					}
 				}
 			}
@@ -268,47 +268,47 @@ public class RgbPixel
 			return false;
 		}
 		g = new List<RgbPixel>();
-		using( StreamReader h = new StreamReader( f ) )
+		using( StreamReader reader = new StreamReader( f ) )
 		{
 			try
 			{
-				while( !h.EndOfStream )
+				while( !reader.EndOfStream )
 				{
-					string i = h.ReadLine();
-					if( i != null )
+					string line = reader.ReadLine();
+					if( line != null )
 					{
 						// Any extra fields after the third are ignored. A line with fewer than
-						// three fields makes p[n] throw IndexOutOfRangeException, which neither
+						// three fields makes fields[n] throw IndexOutOfRangeException, which neither
 						// catch below handles.
-						string[] p = i.Split( new[]{' '} );
-						byte j = byte.Parse( p[0] );
-						byte k = byte.Parse( p[1] );
-						byte l = byte.Parse( p[2] );
+						string[] fields = line.Split( new[]{' '} );
+						byte red = byte.Parse( fields[0] );
+						byte green = byte.Parse( fields[1] );
+						byte blue = byte.Parse( fields[2] );
 						g.Add( new RgbPixel(){
-                            Red = j,
-                            Green = k,
-                            Blue = l
+                            Red = red,
+                            Green = green,
+                            Blue = blue
                         } );
 					}
 				}
 			}
-			catch( IOException m )
+			catch( IOException ex )
 			{
-				SmokeFireDetectorPlugin.logManager.LogException( m,
+				SmokeFireDetectorPlugin.logManager.LogException( ex,
 				                                                 "Ошибка при чтении Rgb-компонентов пикселей огня" );
 				// On a read or parse failure the list stays assigned but holds only the pixels
 				// read so far, so the caller must check the return value.
 				return false;
 			}
-			catch( FormatException q )
+			catch( FormatException ex )
 			{
-				SmokeFireDetectorPlugin.logManager.LogException( q,
+				SmokeFireDetectorPlugin.logManager.LogException( ex,
 				                                                 "Ошибка при чтении Rgb-компонентов пикселей огня" );
 				return false;
 			}
 			finally
 			{
-				h.Close();
+				reader.Close();
 			}
 		}
 		return true;
