@@ -98,8 +98,8 @@ namespace TalroRel.RequestProcessors
             // The serialisation format is chosen from the query values and headers, so the same
             // data can be sent in different content types.
             var format = ResponseSerializer.Create(ParseValues, Request.Headers, false);
-            var str = format.Serialize(result);
-            var bytes = System.Text.Encoding.UTF8.GetBytes(str);
+            var serialized = format.Serialize(result);
+            var bytes = System.Text.Encoding.UTF8.GetBytes(serialized);
             Response.ContentType = format.ContentType;
             Response.ContentLength64 = bytes.Length;
             Response.OutputStream.Write(bytes, 0, bytes.Length);
