@@ -204,17 +204,17 @@ namespace TalroRel.RequestProcessors
                         // Dequeue runs even after a timed-out wait, so a frame queued without a
                         // signal is still sent. A null result is treated as "nothing yet", not as
                         // the end of the stream.
-                        using (var obj = _queue.Dequeue())
+                        using (var frameRef = _queue.Dequeue())
                         {
-                            if (obj == null)
+                            if (frameRef == null)
                             {
                                 // The end of the archive is reported only once the provider has
                                 // ended and the queue is drained, so frames already queued are
                                 // still sent before the closing message.
                                 if (_archiveFramesProvider != null && _archiveFramesProvider.EndOfArchive && !_queue.HasData)
                                 {
-                                    var b1 = Encoding.Default.GetBytes(GetMessageContent("End of archive"));
-                                    sendTask.Write(b1, 0, b1.Length, false);
+                                    var endOfArchiveBytes = Encoding.Default.GetBytes(GetMessageContent("End of archive"));
+                                    sendTask.Write(endOfArchiveBytes, 0, endOfArchiveBytes.Length, false);
                                     break;
                                 }
                                 continue;
@@ -222,18 +222,18 @@ namespace TalroRel.RequestProcessors
                             waitActivityCnt = 0;
 
                             IReferencedBytes fragment;
-                            if (obj.FrameWrapper.IsSoundFrame())
+                            if (frameRef.FrameWrapper.IsSoundFrame())
                             {
                                 // A sound frame the converter cannot turn into a fragment is
                                 // dropped, and no part is written for it.
-                                fragment = _soundFrameConverter.GetSoundFragment(obj);
+                                fragment = _soundFrameConverter.GetSoundFragment(frameRef);
                                 if (fragment == null)
                                     continue;
                             }
                             else
-                                fragment = GetVideoFragment(obj);
+                                fragment = GetVideoFragment(frameRef);
 
-                            var headerBytes = GetHeaderForFragment(obj, fragment);
+                            var headerBytes = GetHeaderForFragment(frameRef, fragment);
                             var destBytes = new byte[headerBytes.Length + fragment.Length];
                             Buffer.BlockCopy(headerBytes, 0, destBytes, 0, headerBytes.Length);
                             Buffer.BlockCopy(fragment.Buffer, fragment.Offset, destBytes, headerBytes.Length, fragment.Length);
@@ -264,14 +264,14 @@ namespace TalroRel.RequestProcessors
             }
         }
 
-        private static byte[] GetHeaderForFragment(FrameRef obj, IReferencedBytes fragment)
+        private static byte[] GetHeaderForFragment(FrameRef frameRef, IReferencedBytes fragment)
         {
-            if (obj == null)
+            if (frameRef == null)
             {
                 return null;
             }
 
-            var rawFrame = obj.FrameWrapper;
+            var rawFrame = frameRef.FrameWrapper;
             if (rawFrame == null)
             {
                 return null;
@@ -298,9 +298,9 @@ namespace TalroRel.RequestProcessors
             return contentType;
         }
 
-        private static IReferencedBytes GetVideoFragment(FrameRef obj)
+        private static IReferencedBytes GetVideoFragment(FrameRef frameRef)
         {
-            return obj == null ? null : obj.FrameWrapper.UndecodedRefData;
+            return frameRef == null ? null : frameRef.FrameWrapper.UndecodedRefData;
         }
     }
 }
