@@ -28,20 +28,20 @@ internal sealed class CommandEncoder {
 			var zoneW = settings.Zone.MapWidth;
 			var zoneH = settings.Zone.MapHeight;
 
-			var zoneW2 = zoneW.ToString(CultureInfo.InvariantCulture);
-			var zoneH2 = zoneH.ToString(CultureInfo.InvariantCulture);
+			var zoneWidthText = zoneW.ToString(CultureInfo.InvariantCulture);
+			var zoneHeightText = zoneH.ToString(CultureInfo.InvariantCulture);
 
-			var array = new int[zoneW * zoneH];
+			var cells = new int[zoneW * zoneH];
 
-			for (var e1 = 0; e1 < zoneH; ++e1) {
-				for (var e2 = 0; e2 < zoneW; ++e2) {
-					array[e1 * zoneW + e2] = settings.Zone.Map[e1, e2];
+			for (var row = 0; row < zoneH; ++row) {
+				for (var column = 0; column < zoneW; ++column) {
+					cells[row * zoneW + column] = settings.Zone.Map[row, column];
 				}
 			}
 
-			var zoneMap = string.Join("", array.Select(x => x.ToString()));
+			var zoneMap = string.Join("", cells.Select(x => x.ToString()));
 
-			zoneString += $"{zoneW2};{zoneH2};{zoneMap}";
+			zoneString += $"{zoneWidthText};{zoneHeightText};{zoneMap}";
 		}
 		
 		return $"!s#{minHumanHeight}#{p1x};{p1y}#{p2x};{p2y}#{zoneString}";
