@@ -154,19 +154,19 @@ namespace FenlaDex
                 // other channels still appear.
                 try
                 {
-                    var p = new StackPanel { Orientation = Orientation.Horizontal, Tag = availableChannelId };
-                    var c = new CheckBox { Tag = availableChannelId, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(2) };
-                    c.Tag = availableChannelId;
-                    var t = new TextBlock
+                    var row = new StackPanel { Orientation = Orientation.Horizontal, Tag = availableChannelId };
+                    var checkBox = new CheckBox { Tag = availableChannelId, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(2) };
+                    checkBox.Tag = availableChannelId;
+                    var nameBlock = new TextBlock
                     {
                         Text = reader.GetSchedulerManager.GetChannelDisplayName(availableChannelId),
                         Tag = availableChannelId,
                         VerticalAlignment = VerticalAlignment.Center,
                         Margin = new Thickness(2)
                     };
-                    p.Children.Add(c);
-                    p.Children.Add(t);
-                    var lbItem = new ListBoxItem { Content = p, Tag = availableChannelId };
+                    row.Children.Add(checkBox);
+                    row.Children.Add(nameBlock);
+                    var lbItem = new ListBoxItem { Content = row, Tag = availableChannelId };
                     lbItem.Selected += item_Selected;
                     ChannelsListBox.Items.Add(lbItem);
                 }
@@ -205,10 +205,10 @@ namespace FenlaDex
                 var channelId = (Guid)(sender as FrameworkElement).Tag;
 
                 var secChannel = new SecChannel { Name = _readerArchive.GetSchedulerManager.GetChannelName(channelId) };
-                var p = new McArchivePlayerArchiveViewerInitParams(new SecObject { channels = { secChannel } });
-                p.SetSecChannel(secChannel);
+                var initParams = new McArchivePlayerArchiveViewerInitParams(new SecObject { channels = { secChannel } });
+                initParams.SetSecChannel(secChannel);
 
-                ArcViewer.Initialize(p);
+                ArcViewer.Initialize(initParams);
                 ArcViewer.GoToChannel(channelId, Utils.DefaultTime);
             }
         }
