@@ -48,9 +48,9 @@ namespace FaceRecognition.Client.Common
             using (var context = visual.RenderOpen())
             {
                 context.DrawRectangle(useDarkText ? Brushes.Gainsboro : Brushes.DimGray, null, new Rect(0, 0, side, side));
-                var text = new FormattedText("?", System.Globalization.CultureInfo.InvariantCulture, FlowDirection.LeftToRight,
+                var questionMark = new FormattedText("?", System.Globalization.CultureInfo.InvariantCulture, FlowDirection.LeftToRight,
                     new Typeface("Open Sans"), side / 2.0, useDarkText ? Brushes.Black : Brushes.White, 1.0);
-                context.DrawText(text, new Point((side - text.Width) / 2, (side - text.Height) / 2));
+                context.DrawText(questionMark, new Point((side - questionMark.Width) / 2, (side - questionMark.Height) / 2));
             }
 
             var bitmap = new RenderTargetBitmap(side, side, 96, 96, PixelFormats.Pbgra32);
