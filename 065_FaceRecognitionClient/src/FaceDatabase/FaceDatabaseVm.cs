@@ -348,14 +348,14 @@ namespace FaceRecognition.Client.FaceDatabase
 		/// <summary>
 		/// Построить отчет для выделенной записи базы данных
 		/// </summary>
-		/// <param name="obj"></param>
-		private void BuildReportForSelectedRecord(object obj)
+		/// <param name="recordId"></param>
+		private void BuildReportForSelectedRecord(object recordId)
 		{
 			// The command parameter must be a boxed Guid identifying the record; anything else is
 			// ignored.
-			if (!(obj is Guid))
+			if (!(recordId is Guid))
 				return;
-			var reportSettings = new FacePluginReportSettings((Guid)obj);
+			var reportSettings = new FacePluginReportSettings((Guid)recordId);
 			_pluginToolSet.InteractionController.OpenReports(_faceAnalystId, reportSettings);
 			// Opening reports counts as leaving the database screen.
 			FaceDatabaseClosed?.Invoke();
