@@ -151,14 +151,14 @@ namespace FaceRecognition.Client.Visualizing
         {
             // A direct cast throws on a non-Panel sender rather than giving null; the null check
             // only covers a null sender.
-            var p = (Panel)sender;
+            var panel = (Panel)sender;
 
-            if (null == p)
+            if (null == panel)
             {
                 return;
             }
-            _panelHeight = p.ActualHeight;
-            _panelWidth = p.ActualWidth;
+            _panelHeight = panel.ActualHeight;
+            _panelWidth = panel.ActualWidth;
             _faceViewerPanel.SetControlSizes(_panelHeight, _panelWidth, _isSelected);
             _faceViewerPanelVm.RemoveItemsIfNeed();
         }
