@@ -15,9 +15,9 @@ namespace Recar2
             Dalledor.Verify.Argument.IsNotNull(channel, nameof(channel));
 
             var context = channel.CreateDefaultCaptureAreaAndPlateSizeSetupContext(new ConvenientSetupUIConfiguration());
-            var f1 = new ImageMatrixAsImageSourceFactory(matrix);
+            var imageSourceFactory = new ImageMatrixAsImageSourceFactory(matrix);
             // This replaces whatever factories the default context held.
-            context.ImageSourceFactories = new IImageSourceFactory[] { f1 };
+            context.ImageSourceFactories = new IImageSourceFactory[] { imageSourceFactory };
 
             return channel.SetupCaptureAreaAndPlateSize(context, owner);
         }

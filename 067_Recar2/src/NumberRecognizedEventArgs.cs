@@ -34,7 +34,7 @@ namespace Recar2
             // Returns null when there is no best frame or it carries no metadata. Otherwise the
             // metadata is cast to FrameMetadata, and any other metadata type throws
             // InvalidCastException.
-            get { var r = Number.BestFrame; return ((r == null) || (r.Metadata == null) ? null : ((FrameMetadata) r.Metadata).DisplayMatrix); }
+            get { var bestFrame = Number.BestFrame; return ((bestFrame == null) || (bestFrame.Metadata == null) ? null : ((FrameMetadata) bestFrame.Metadata).DisplayMatrix); }
         }
 
 
