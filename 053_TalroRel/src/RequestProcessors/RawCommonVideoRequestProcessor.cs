@@ -96,8 +96,8 @@ namespace TalroRel.RequestProcessors
         /// </summary>
         private static byte[] GetHeaderForContent(string contentType, int contentLength, DateTime timestamp)
         {
-            const string s = "{0}\r\nContent-Type: {3}\r\nTimestamp: {1}\r\nContent-Length: {2}\r\nBinaryTimestamp: {4}\r\n\r\n";
-            return Encoding.Default.GetBytes(string.Format(s, "--myboundary", timestamp, contentLength, contentType, timestamp.ToBinary())); 
+            const string headerFormat = "{0}\r\nContent-Type: {3}\r\nTimestamp: {1}\r\nContent-Length: {2}\r\nBinaryTimestamp: {4}\r\n\r\n";
+            return Encoding.Default.GetBytes(string.Format(headerFormat, "--myboundary", timestamp, contentLength, contentType, timestamp.ToBinary())); 
         }
 
         private bool ParseInputParameters()
