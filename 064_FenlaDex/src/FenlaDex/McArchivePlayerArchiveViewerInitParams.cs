@@ -35,18 +35,18 @@ namespace FenlaDex
         /// </summary>
         private void RecursiveFindSecChannel(ISecObjectDescription rootSecObjectDescription, Guid channelId)
         {
-            foreach (var f in rootSecObjectDescription.Channels)
+            foreach (var channel in rootSecObjectDescription.Channels)
             {
-                if (f.Id == channelId)
+                if (channel.Id == channelId)
                 {
-                    ChDef = f.ConstructSecChannel();
+                    ChDef = channel.ConstructSecChannel();
                     return;
                 }
             }
 
-            foreach (ISecObjectDescription d in rootSecObjectDescription.ChildObject)
+            foreach (ISecObjectDescription child in rootSecObjectDescription.ChildObject)
             {
-                RecursiveFindSecChannel(d, channelId);
+                RecursiveFindSecChannel(child, channelId);
             }
         }
 
