@@ -369,13 +369,13 @@ namespace Recar2.Algorithms
     {
         public MotionDetectionAlgSettings()
         {
-            var d = MotionDetectionAlgParameters.Defaults;
+            var defaults = MotionDetectionAlgParameters.Defaults;
             Settings = new IGeneralSetting[]
             {
                 CoefMinThreshold = new DoubleSetting(new IntervalSettingMetadata<double>
-                    { Name = "CoefMinThreshold", MinimumValue = 0, MaximumValue = 1, Step = 0.01, DefaultValue = d.CoefMinThreshold }),
+                    { Name = "CoefMinThreshold", MinimumValue = 0, MaximumValue = 1, Step = 0.01, DefaultValue = defaults.CoefMinThreshold }),
                 CoefMaxThreshold = new DoubleSetting(new IntervalSettingMetadata<double>
-                    { Name = "CoefMaxThreshold", MinimumValue = 0, MaximumValue = 1, Step = 0.01, DefaultValue = d.CoefMaxThreshold }),
+                    { Name = "CoefMaxThreshold", MinimumValue = 0, MaximumValue = 1, Step = 0.01, DefaultValue = defaults.CoefMaxThreshold }),
             };
         }
 
@@ -410,14 +410,14 @@ namespace Recar2.Algorithms
     {
         public RecogStencilAlgSettings()
         {
-            var d = RecogStencilAlgParameters.Defaults;
+            var defaults = RecogStencilAlgParameters.Defaults;
             Settings = new IGeneralSetting[]
             {
-                ZoneSearchMethod = new EnumSetting<ZoneSearchMethod>(new SettingMetadata<ZoneSearchMethod> { Name = "ZoneSearchMethod", DefaultValue = d.ZoneSearchMethod }),
+                ZoneSearchMethod = new EnumSetting<ZoneSearchMethod>(new SettingMetadata<ZoneSearchMethod> { Name = "ZoneSearchMethod", DefaultValue = defaults.ZoneSearchMethod }),
                 LocalizationBrightStep = new IntegerSetting(new IntervalSettingMetadata<int>
-                    { Name = "LocalizationBrightStep", MinimumValue = 1, MaximumValue = 128, Step = 1, DefaultValue = d.LocalizationBrightStep }),
+                    { Name = "LocalizationBrightStep", MinimumValue = 1, MaximumValue = 128, Step = 1, DefaultValue = defaults.LocalizationBrightStep }),
                 RecognitionBrightStep = new IntegerSetting(new IntervalSettingMetadata<int>
-                    { Name = "RecognitionBrightStep", MinimumValue = 1, MaximumValue = 128, Step = 1, DefaultValue = d.RecognitionBrightStep }),
+                    { Name = "RecognitionBrightStep", MinimumValue = 1, MaximumValue = 128, Step = 1, DefaultValue = defaults.RecognitionBrightStep }),
             };
         }
 
