@@ -60,9 +60,9 @@ namespace ActivityMonitoring.Client.GUI
         {
             // Only the first zone with the id is removed; the break stops the enumeration before
             // it sees the modified list.
-            foreach (var z in _settings.MonitoringZones.Where(m => m.Id.Equals(zoneId)))
+            foreach (var zone in _settings.MonitoringZones.Where(m => m.Id.Equals(zoneId)))
             {
-                _settings.MonitoringZones.Remove(z);
+                _settings.MonitoringZones.Remove(zone);
                 break;
             }
 
@@ -99,26 +99,26 @@ namespace ActivityMonitoring.Client.GUI
         {
             get
             {
-                ObservableCollection<ZoneBase> z = new ObservableCollection<ZoneBase>();
+                ObservableCollection<ZoneBase> zones = new ObservableCollection<ZoneBase>();
 
-                foreach (var zst in _settings.MonitoringZones)
-                    z.Add(zst);
+                foreach (var zone in _settings.MonitoringZones)
+                    zones.Add(zone);
 
-                return z;
+                return zones;
             }
             set
             {
                 // The setter only copies names and non-null maps into zones with matching ids; it
                 // adds or removes no zones.
-                foreach (var nz in value)
+                foreach (var edited in value)
                 {
-                    foreach (var z in _settings.MonitoringZones)
+                    foreach (var zone in _settings.MonitoringZones)
                     {
-                        if (z.Id.Equals(nz.Id))
+                        if (zone.Id.Equals(edited.Id))
                         {
-                            z.Name = nz.Name;
-                            if(nz.Map!=null)
-                                z.Map = nz.Map;
+                            zone.Name = edited.Name;
+                            if(edited.Map!=null)
+                                zone.Map = edited.Map;
                             break;
                         }
                     }
