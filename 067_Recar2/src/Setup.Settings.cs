@@ -204,9 +204,7 @@ namespace Recar2
         /// Convert.ChangeType, so "12" gives 12 for int, while "x" gives def.
         /// </summary>
         private static T Unbox<T>(object val, T def) {
-			var obj = val as object;
-
-			if (obj != null && obj is T l)
+			if (val != null && val is T l)
 				return l;
 
 			if (val == null)
