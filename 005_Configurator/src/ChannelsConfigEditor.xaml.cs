@@ -1106,7 +1106,7 @@ namespace Configurator
                 {
                     using (MemoryStream ms = new MemoryStream(File.ReadAllBytes(fileName)))
                     {
-                        BinaryFormatter bf = new BinaryFormatter();
+                        BinaryFormatter bf = new BinaryFormatter { Binder = new ChannelsConfigBinder() };
                         ChannelsConfig loadedConfig = (ChannelsConfig)bf.Deserialize(ms);
                         _chConf.AddChannelsConfig(so, loadedConfig);
                         AddChannelsConfig(curTreeItem, loadedConfig);

@@ -1,9 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using Configurator;
 using Configurator.TabCameras;
+using Gardalor.Action_;
 using Gardalor.Config;
+using Gardalor.RealTimeFrameProviding;
 using Gardalor.Scenario;
+using Gardalor.Schedule;
 using Xunit;
 
 namespace Backend.Tests.Configurator005tree
@@ -94,6 +101,41 @@ namespace Backend.Tests.Configurator005tree
             Assert.False(site.MoveChannelDown(1));
             Assert.True(site.MoveChannelDown(0));
             Assert.Equal(new[] { second, first }, site.channels);
+        }
+
+        [Fact]
+        public void An_exported_tree_reads_back_and_a_file_of_another_type_is_refused()
+        {
+            ChannelsConfig config = ConfigWithSite(out SecObject site, out SecChannel camera);
+            ScenarioAction alarm = camera.EventHandlers.Values.Single().Single();
+            alarm.Action = new SendEmailAction { AdressTo = "guard@example.com" };
+            alarm.Conditions.Add(new ScenarioCondition { Value = 5 });
+            var task = new ScheduledEveryWeekTask("Night", string.Empty);
+            task.AddDay(DayOfWeek.Monday);
+            camera.SheduledTasksList.Add(task);
+            camera.ExternalNetworkPorts[554] = new ExternalNetworkPortInfo(554, true);
+            camera.AnalystsSettings[Guid.NewGuid()] = new byte[] { 1, 2 };
+            camera.DeviceTimeZone = TimeZoneInfo.Utc;
+            Func<object, object> exportAndImport = value =>
+            {
+                using (var stream = new MemoryStream())
+                {
+                    new BinaryFormatter().Serialize(stream, value);
+                    stream.Position = 0;
+                    return new BinaryFormatter { Binder = new ChannelsConfigBinder() }.Deserialize(stream);
+                }
+            };
+
+            var read = (ChannelsConfig)exportAndImport(config);
+
+            SecChannel readCamera = read.RootSecObject.childObjects.Single().channels.Single();
+            Assert.Equal("Gate", readCamera.Name);
+            Assert.Equal("guard@example.com", ((SendEmailAction)readCamera.EventHandlers.Values.Single().Single().Action).AdressTo);
+            Assert.Equal(5, readCamera.EventHandlers.Values.Single().Single().Conditions.Single().Value);
+            Assert.Equal(DayOfWeek.Monday, ((ScheduledEveryWeekTask)readCamera.SheduledTasksList.Single()).GetDaysList().Single());
+            Assert.Equal(554, readCamera.ExternalNetworkPorts[554].PortValue);
+            Assert.Equal(new byte[] { 1, 2 }, readCamera.AnalystsSettings.Values.Single());
+            Assert.Throws<SerializationException>(() => exportAndImport(new Version(1, 2)));
         }
     }
 }
