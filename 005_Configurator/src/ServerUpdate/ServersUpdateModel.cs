@@ -199,15 +199,18 @@ namespace Configurator.ServerUpdate
         /// </summary>
         public OverallUpdateStatus GetUpdateStatus()
         {
-            return new OverallUpdateStatus
+            lock (_lockObj)
             {
-                UpdateUploadState = _updateUploadState,
-                UpdateUploadProgress = _updateUploadProgress,
-                ServersUpdateInfo = new List<ServerUpdateInfo>(_serversUpdateInfoDict.Values),
-                UploadedUpdateVersion = _uploadedUpdateVersion,
-                UploadedUpdateDate = _updateUploadState == UpdateUploadStates.Uploaded ? Directory.GetLastWriteTime(_preparedUpdatePackagesFolder) : DateTime.MinValue,
-                DownloadUpdateProgress = new Dictionary<Guid, int>(_downloadUpdateProgress)
-            };
+                return new OverallUpdateStatus
+                {
+                    UpdateUploadState = _updateUploadState,
+                    UpdateUploadProgress = _updateUploadProgress,
+                    ServersUpdateInfo = new List<ServerUpdateInfo>(_serversUpdateInfoDict.Values),
+                    UploadedUpdateVersion = _uploadedUpdateVersion,
+                    UploadedUpdateDate = _updateUploadState == UpdateUploadStates.Uploaded ? Directory.GetLastWriteTime(_preparedUpdatePackagesFolder) : DateTime.MinValue,
+                    DownloadUpdateProgress = new Dictionary<Guid, int>(_downloadUpdateProgress)
+                };
+            }
         }
 
         public async Task UploadUpdate(string commonInstallerFilePath)
@@ -294,7 +297,10 @@ namespace Configurator.ServerUpdate
         public async Task DownloadUpdateToServer(Guid serverId)
         {
             var secServer = FindSecServerById(serverId);
-            _downloadUpdateProgress[serverId] = 0;
+            lock (_lockObj)
+            {
+                _downloadUpdateProgress[serverId] = 0;
+            }
             // Holds Downloading with no time limit until the sender reports that sending started,
             // so the poll cannot show an older state while the package is being picked.
             OverrideServerUpdateState(serverId, ServerUpdateStates.Downloading, int.MaxValue);
