@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Configurator;
 using Configurator.TabCamerasForSecObject.CommonConfigLogic;
+using Gardalor;
 using Gardalor.Config;
 using Xunit;
 
@@ -37,6 +38,20 @@ namespace Backend.Tests.Configurator005cam2
             Assert.False(recorderOnly.ArchiveEnabled);
             Assert.Equal(ChannelArchiveModes.Manual, recorderOnly.ArchiveMode);
             Assert.Equal(1, recorderOnly.ArcPreMDRecTime);
+        }
+
+        [Fact]
+        public void ArchiveTurnedOnWithAltStreamAndAllowChange_SetsBothOnTheCamera()
+        {
+            var camera = new SecChannel { ArchiveEnabled = false, UseAlternativeStream = true, ArchiveStreamType = StreamTypes.Main };
+            var site = Site(new List<SecChannel> { camera });
+
+            site.ArchiveStreamType = StreamTypes.Alternative;
+            site.IsAllowingChangeArchiveStreamActive = true;
+            site.IsArchiveActive = true;
+
+            Assert.Equal(StreamTypes.Alternative, camera.ArchiveStreamType);
+            Assert.True(camera.AllowChangeArchiveStream);
         }
 
         [Fact]

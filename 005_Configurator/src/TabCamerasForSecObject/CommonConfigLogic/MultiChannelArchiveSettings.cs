@@ -64,8 +64,8 @@ namespace Configurator.TabCamerasForSecObject.CommonConfigLogic
                 _isArchiveActive = value;
                 ApplyArchiveEnabledSettings();
                 ApplyArchiveModeSettings();
-                ApplyAllowChangeArchiveStreamSettings();
                 ApplyArchiveStreamTypeSettings();
+                ApplyAllowChangeArchiveStreamSettings();
                 ApplyArchiveSheduleWeekIntervalsSettings();
                 // Thinning values are pushed here too, because layer and depth rules depend on
                 // whether the archive is active on each channel.
