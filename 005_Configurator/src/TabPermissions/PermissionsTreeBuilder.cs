@@ -148,9 +148,8 @@ namespace Configurator.TabPermissions
                         newTreeItem.IsExpanded = true;
 
                         nodesOnTheSameLevel.Enqueue(newTreeItem);
+                        rightsToBuild.Enqueue(childSystemRight);
                     }
-
-                    rightsToBuild.Enqueue(childSystemRight);
                 }
             }
         }
