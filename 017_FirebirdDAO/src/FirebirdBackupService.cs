@@ -125,11 +125,9 @@ internal class FirebirdBackupService : BackupProviderBase
             int level = GetLastBackupLevel(fileSet) + 1;
             string backupPath = fileSet.GetNextBackupPath();
             StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.Append("-U SYSDBA -P masterkey ");
             stringBuilder.Append(string.Format("-B {0} \"{1}\" \"{2}\"", level, fileSet.DatabasePath, backupPath));
-            // The log text has the password replaced by asterisks.
             logger.LogDebug(
-                string.Format("Сформированы параметры бэкапа: {0}", stringBuilder.ToString().Replace("-P masterkey", "-P ***")));
+                string.Format("Сформированы параметры бэкапа: {0}", stringBuilder.ToString()));
             return stringBuilder.ToString();
         }
         
@@ -137,7 +135,6 @@ internal class FirebirdBackupService : BackupProviderBase
         private string BuildRestoreArguments(BackupFileSet fileSet)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.Append("-U SYSDBA -P masterkey ");
             stringBuilder.Append(string.Format("-R \"{0}\" ", fileSet.RestoreFilePath));
             List<string> backupFiles = fileSet.ListBackupFiles();
             // The backup files must be passed in level order. Sorting by length first puts a name
@@ -149,7 +146,7 @@ internal class FirebirdBackupService : BackupProviderBase
             }
 
             logger.LogDebug(
-                string.Format("Сформированы параметры восстановления: {0}", stringBuilder.ToString().Replace("-P masterkey", "-P ***")));
+                string.Format("Сформированы параметры восстановления: {0}", stringBuilder.ToString()));
             return stringBuilder.ToString();
         }
         
@@ -199,7 +196,13 @@ internal class FirebirdBackupService : BackupProviderBase
                 {
                     RedirectStandardOutput = true,
                     UseShellExecute = false,
-                    CreateNoWindow = true
+                    CreateNoWindow = true,
+                    // The tool reads the account from its environment, which stays off its command line.
+                    EnvironmentVariables =
+                    {
+                        ["ISC_USER"] = archiveConfig.FirebirdConfig.User,
+                        ["ISC_PASSWORD"] = archiveConfig.FirebirdConfig.Password
+                    }
                 };
                 process.Start();
                 WaitForProcess(process, timeout);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using FirebirdSql.Data.FirebirdClient;
@@ -133,6 +134,23 @@ namespace Backend.Tests.ArchiveDb017
             var restorer = new DatabaseRestorer(_backupper, new BackupFileSource(new BackupFileType("fdb")));
             Assert.False(restorer.RestoreDatabaseFiles(10000));
             Assert.False(new BackupFileSet(_databasePath).CryptedFileExists);
+        }
+
+        [Fact]
+        public void NbackupGetsTheAccountOfTheSettingsOutsideItsArguments()
+        {
+            File.WriteAllBytes(_databasePath, new byte[16]);
+            string tool = Path.Combine(_folder, "nbackup");
+            File.WriteAllText(tool, "#!/bin/sh\nprintf '%s\\n' \"$@\" \"$ISC_USER\" \"$ISC_PASSWORD\" > \"$0.out\"\n");
+            using (Process chmod = Process.Start(new ProcessStartInfo("chmod", "+x \"" + tool + "\"") { UseShellExecute = false }))
+                chmod.WaitForExit();
+            var config = new ArchiveConfig();
+            config.FirebirdConfig.NbackupPath = tool;
+            var files = new BackupFileSet(_databasePath);
+
+            Assert.True(new FirebirdBackupService(_archive, config).CreateBackup(files));
+            Assert.Equal(new[] { "-B", "0", _databasePath, files.GetNextBackupPath(), "SYSDBA", "masterkey" },
+                File.ReadAllLines(tool + ".out"));
         }
 
         private void CreateDatabaseWithRows(int rows)
