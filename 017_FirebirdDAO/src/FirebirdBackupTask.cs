@@ -10,11 +10,10 @@ using Gardalor.Archiving;
 class FirebirdBackupTask : BackupTaskBase // Класс для работы с бд Firebird
 {
     /// <summary>
-    /// Both argument builders put this prefix first, and their log lines cut exactly
-    /// Credentials.Length characters off the front, so it must stay at the very start of every
-    /// argument string.
+    /// The account goes to the tool in its environment, which stays off its command line.
     /// </summary>
-    const string Credentials = "-U SYSDBA -P YOUR_PASSWORD ";
+    const string User = "SYSDBA";
+    const string Password = "YOUR_PASSWORD";
 
     string _toolPath = string.Empty;
 
@@ -129,11 +128,10 @@ class FirebirdBackupTask : BackupTaskBase // Класс для работы с �
         string destinationFile = filePart.GetBackupFilePath();
 
         StringBuilder param = new StringBuilder();
-        param.Append(Credentials);
 
         // The paths are quoted so that spaces in them stay inside a single argument.
         param.Append(string.Format("-B {0} \"{1}\" \"{2}\"", timeoutBackupForMinutes, filePart.SourceFilePath, destinationFile));
-        AppLog.LogDebug(string.Format("Сформированы параметры бэкапа: {0}", param.ToString().Substring(Credentials.Length)));
+        AppLog.LogDebug(string.Format("Сформированы параметры бэкапа: {0}", param.ToString()));
 
         return param.ToString();
     }
@@ -141,7 +139,6 @@ class FirebirdBackupTask : BackupTaskBase // Класс для работы с �
     string BuildRestoreArguments(ArchiveJob filePart)
     {
         StringBuilder param = new StringBuilder();
-        param.Append(Credentials);
         // The trailing space keeps the first backup path separate from the target path.
         param.Append(string.Format("-R \"{0}\" ", filePart.TargetFilePath));
 
@@ -155,7 +152,7 @@ class FirebirdBackupTask : BackupTaskBase // Класс для работы с �
             param.Append("\"" + backupFile + "\" ");
         }
 
-        AppLog.LogDebug(string.Format("Сформированы параметры восстановления: {0}", param.ToString().Substring(Credentials.Length)));
+        AppLog.LogDebug(string.Format("Сформированы параметры восстановления: {0}", param.ToString()));
 
         return param.ToString();
     }
@@ -198,7 +195,8 @@ class FirebirdBackupTask : BackupTaskBase // Класс для работы с �
             {
                 RedirectStandardOutput = true,
                 UseShellExecute = false,
-                CreateNoWindow = true // скрытый процесс
+                CreateNoWindow = true, // скрытый процесс
+                EnvironmentVariables = { ["ISC_USER"] = User, ["ISC_PASSWORD"] = Password }
             };
 
             process.Start();
