@@ -358,6 +358,8 @@ internal class SoapParsingMessageInspector : IDispatchMessageInspector
 	private const string NonceHeaderName = "Nonce";
 	private const string CreatedHeaderName = "Created";
 	private static readonly Encoding UTF8InvariantCulture = Encoding.UTF8;
+	private static readonly TimeSpan NonceLifetime = TimeSpan.FromMinutes(5);
+	private static readonly Dictionary<string, DateTime> SeenNonces = new Dictionary<string, DateTime>();
 
 	private readonly byte[] _wsSecuritySha1PasswordDigestSalt;
 
@@ -454,6 +456,37 @@ internal class SoapParsingMessageInspector : IDispatchMessageInspector
 		if (!CheckPasswordDigest(nonce, creationTimestamp, passwordDigest))
 		{
 			throw new UnauthorizedAccessException("Incorrect password");
+		}
+
+		if (!IsFreshNonce(nonce, creationTimestamp))
+		{
+			throw new UnauthorizedAccessException("Expired or replayed WS-Security header");
+		}
+	}
+
+	private static bool IsFreshNonce(string nonce, string creationTimestamp)
+	{
+		var now = DateTime.UtcNow;
+		var created = XmlConvert.ToDateTime(creationTimestamp, XmlDateTimeSerializationMode.Utc);
+		if (created < now - NonceLifetime || created > now + NonceLifetime)
+		{
+			return false;
+		}
+
+		lock (SeenNonces)
+		{
+			foreach (var expiredNonce in SeenNonces.Where(seen => seen.Value < now - NonceLifetime).Select(seen => seen.Key).ToList())
+			{
+				SeenNonces.Remove(expiredNonce);
+			}
+
+			if (SeenNonces.ContainsKey(nonce))
+			{
+				return false;
+			}
+
+			SeenNonces.Add(nonce, created);
+			return true;
 		}
 	}
 

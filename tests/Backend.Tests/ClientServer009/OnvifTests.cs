@@ -66,6 +66,27 @@ namespace Backend.Tests.ClientServer009
         }
 
         [Fact]
+        public void ARepeatedOrOldDigestGetsNoAnswerAndAFreshOneDoes()
+        {
+            string url = DeviceService.BuildDeviceServiceAddress("http://127.0.0.1:" + TestServer.FreePort());
+            var host = OnvifServiceHostFactory.CreateServiceHost(new DeviceService(Guid.NewGuid()), typeof(IDevice), url, Password, OnvifConstants.Soap12Version);
+            host.Open();
+            try
+            {
+                const string body = "<GetDeviceInformation xmlns=\"" + DeviceNs + "\"/>";
+                string security = Security("onvif", Password);
+                Assert.Contains("GetDeviceInformationResponse", Post(url, DeviceNs, body, security));
+                Assert.DoesNotContain("GetDeviceInformationResponse", Post(url, DeviceNs, body, security));
+                Assert.DoesNotContain("GetDeviceInformationResponse", Post(url, DeviceNs, body, Security("onvif", Password, System.DateTime.UtcNow.AddMinutes(-10))));
+                Assert.Contains("GetDeviceInformationResponse", Post(url, DeviceNs, body, Security("onvif", Password)));
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+
+        [Fact]
         public void ServerGroupHandsOutTheProfilesAndRtspAddressesOfTheDistributableStreams()
         {
             var gate = Channel("Gate", VideoStreamFormats.H264);
@@ -184,9 +205,9 @@ namespace Backend.Tests.ClientServer009
         }
 
         /// <summary>A WS-Security UsernameToken with the password digest: Base64(SHA-1(nonce + created + password)).</summary>
-        private static string Security(string user, string password)
+        private static string Security(string user, string password, System.DateTime? createdAt = null)
         {
-            string created = System.DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            string created = (createdAt ?? System.DateTime.UtcNow).ToString("yyyy-MM-ddTHH:mm:ssZ");
             var nonce = Guid.NewGuid().ToByteArray();
             byte[] digestInput = nonce.Concat(Encoding.UTF8.GetBytes(created)).Concat(Encoding.UTF8.GetBytes(password)).ToArray();
             string digest;
