@@ -204,7 +204,7 @@ namespace SolveTro
                     return;
 
                 string input = string.Format("{0}/data?login={1}&password={2}&update=1&session={3}",
-                                  _serverUri, _username, _password, _frameReceiver.SessionId);
+                                  _serverUri, Uri.EscapeDataString(_username ?? string.Empty), Uri.EscapeDataString(_password ?? string.Empty), _frameReceiver.SessionId);
 
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(input);
                 
@@ -298,7 +298,7 @@ namespace SolveTro
 
 
                 _frameReceiver.Source = new Uri(string.Format("{0}/data?login={1}&password={2}",
-                                                              _serverUri, _username, _password));
+                                                              _serverUri, Uri.EscapeDataString(_username ?? string.Empty), Uri.EscapeDataString(_password ?? string.Empty)));
 
                 _frameReceiver.Start();
             }

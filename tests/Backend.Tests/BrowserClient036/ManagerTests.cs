@@ -88,5 +88,39 @@ namespace Backend.Tests.BrowserClient036
                 hold.Set();
             }
         }
+
+        [Fact]
+        public void LoginAndPasswordWithDelimitersReachTheServerWhole()
+        {
+            var config = "<Configuration>\r\n  <Channels>\r\n    <ChannelInfo Id=\"" + Gate + "\" Name=\"Gate\" IsDisabled=\"false\">" +
+                         "<Streams><StreamInfo StreamType=\"Main\" StreamFormat=\"MJPEG\" /></Streams></ChannelInfo>\r\n  </Channels>\r\n</Configuration>";
+            var hold = new ManualResetEvent(false);
+            using (var server = new LoopbackServer((r, s) =>
+            {
+                if (r.PathAndQuery.StartsWith("/configex"))
+                    LoopbackServer.WriteResponse(s, "text/xml", config);
+                else if (r.Method == "POST")
+                    LoopbackServer.WriteResponse(s, "text/html", "OK");
+                else
+                {
+                    LoopbackServer.WriteText(s, "HTTP/1.1 200 OK\r\nContent-Type: multipart/x-mixed-replace; boundary=--myboundary\r\n\r\n");
+                    hold.WaitOne(15000);
+                }
+            }))
+            {
+                var manager = new CallevelGorizontManager();
+                var loaded = new ManualResetEvent(false);
+                manager.ConfigLoadedEvent += (o, a) => loaded.Set();
+                manager.GetConfigAsync("127.0.0.1", server.Port.ToString(), "op&1", "5f&4d+=");
+                Assert.True(loaded.WaitOne(10000));
+                server.NextRequest();
+
+                manager.StartCamera(Gate, f => { }, xml => { }, null, 640, 480, false, 10);
+                Assert.StartsWith("/data?login=op%261&password=5f%264d%2B%3D&session=", server.NextRequest().PathAndQuery);
+                manager.UpdateCameras();
+                Assert.StartsWith("/data?login=op%261&password=5f%264d%2B%3D&update=1&session=", server.NextRequest().PathAndQuery);
+                hold.Set();
+            }
+        }
     }
 }
