@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using ZendeBex.Localization;
@@ -28,9 +29,12 @@ namespace ZendeBex.ClientUpdaters
             RestartWithWindow(args, mutex);
         }
 
+        [DllImport("kernel32.dll")]
+        private static extern IntPtr GetConsoleWindow();
+
         private static bool IsRunningWithoutWindow()
         {
-            return Process.GetCurrentProcess().StartInfo.CreateNoWindow;
+            return GetConsoleWindow() == IntPtr.Zero;
         }
 
         private static void RestartWithWindow(string[] args, Mutex mutex)
