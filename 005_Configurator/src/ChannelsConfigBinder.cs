@@ -22,9 +22,11 @@ namespace Configurator
 
         public override Type BindToType(string assemblyName, string typeName)
         {
-            var type = Type.GetType(typeName + ", " + assemblyName, true);
-            if (!IsAdmitted(type))
-                throw new SerializationException("A channels configuration holds no " + type.FullName);
+            // A type forwarded from an older assembly is found among the loaded ones, as SerializationHelper finds it.
+            var type = Type.GetType(typeName + ", " + assemblyName, false)
+                ?? AppDomain.CurrentDomain.GetAssemblies().Select(assembly => assembly.GetType(typeName)).FirstOrDefault(found => found != null);
+            if (type == null || !IsAdmitted(type))
+                throw new SerializationException("A channels configuration holds no " + typeName);
             return type;
         }
 

@@ -8,6 +8,7 @@ using GUISDK;
 using Gardalor.Config;
 using Microsoft.Win32;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using Configurator.Common;
 using Configurator.TabCameras.CommonConfigLogic;
 using Configurator.MainMenu;
@@ -1008,7 +1009,7 @@ namespace Configurator.TabCameras
 				try
 				{
 					using var memStream = new MemoryStream(File.ReadAllBytes(path));
-					var loadedChConfig = memStream.DeserializeForLocalWithType<ChannelsConfig>();
+					var loadedChConfig = (ChannelsConfig)new BinaryFormatter { Binder = new ChannelsConfigBinder() }.Deserialize(memStream);
 					// Loaded channels are upgraded before merging, so files from older formats fit
 					// the current model.
 					ConfigUpdater.UpdateConfig(loadedChConfig.SecChannels);
