@@ -32,9 +32,9 @@ namespace Configurator.SettingsValidator.Connection
 
             if (_basicCameraSettingsVm.IsGroupSettings)
             {
-                // Turning the stream off touches the channels that have it active, and turning it
-                // on touches the rest. Example: 8 channels with 5 active gives 3 when turning it
-                // on.
+                // The channels already hold the new value here: turning the stream off touches
+                // every channel, and turning it on touches the channels that now have it (those
+                // whose connection supports it).
                 int countOfChannelsWithAltStreamIsActive = _channelConnectionSettings.GetCountOfChannelsWithAltStreamIsActive();
 
                 if (ObjectToValidate.Value == false)
