@@ -263,8 +263,7 @@ namespace Configurator.TabPermissions
         }
 
         /// <summary>
-        /// Channel rows have their three rights read again. Object rows get only the visibility
-        /// updated, so their configure state stays as it was when created.
+        /// Channel rows have their three rights read again, object rows their configure right.
         /// </summary>
         private void UpdateReadOnlyTree(CommonConfig commonConfig, UserGroup currentGroup, IDisabledFeaturesInfo disabledFeaturesInfo)
         {
@@ -276,8 +275,9 @@ namespace Configurator.TabPermissions
                 {
                     node.IsRealTimeChecked = commonConfig.IsGrantedRtForGroup(currentGroup, node.Id);
                     node.IsArchiveTimeChecked = commonConfig.IsGrantedArchiveForGroup(currentGroup, node.Id);
-                    node.IsConfigureChecked = commonConfig.IsGrantedConfigureForGroup(currentGroup, node.Id);
                 }
+
+                node.IsConfigureChecked = commonConfig.IsGrantedConfigureForGroup(currentGroup, node.Id);
 
                 node.IsConfigureRightVisible = !disabledFeaturesInfo.HardwareKeyIsDefault() && !currentGroup.IsOperator;
             }
