@@ -116,13 +116,17 @@ internal class IppVideoDecoder : IDisposable
                 gcOption.Free();
             } //finally
 
-            // The field is set only on success, so after a failure the instance stays released
-            // with IntPtr.Zero.
+            // The field is set only on success; a decoder created before a failure is freed here,
+            // so the instance stays released with IntPtr.Zero.
             if (status == 0)
             {
                 IsInitialized = true;
                 this.instance = instance;
             } //if
+            else if (instance != IntPtr.Zero)
+            {
+                IppDecoderNative.FreeDecoder(ref instance);
+            } //else if
 
             return status;
         }
