@@ -21,10 +21,14 @@ sealed class PlateImageExtractor
         ImageData retval = null;
         try
         {
-            var plateImageInArchive = GetImageFromArchive(archiveReader, plateEvent, channelId);
-            var mid = GetPlateRectangle(plateImageInArchive, plateEvent);
-            var resizedPlateImage = ResizePlateImage(plateImageInArchive, mid);
-            retval = ImageStampService.ToSizedImageData(resizedPlateImage, default(DateTime));
+            using (var plateImageInArchive = GetImageFromArchive(archiveReader, plateEvent, channelId))
+            {
+                var mid = GetPlateRectangle(plateImageInArchive, plateEvent);
+                using (var resizedPlateImage = ResizePlateImage(plateImageInArchive, mid))
+                {
+                    retval = ImageStampService.ToSizedImageData(resizedPlateImage, default(DateTime));
+                }
+            }
         }
         catch (Exception e)
         {
