@@ -348,31 +348,36 @@ internal static class DetectionLogger
     private static void DrawDebugImage(ChannelFrame inputFrame,
         IEnumerable<Detection> detectedBounds, string message1, string outputPath)
     {
-        var img = ImageDataProcessor.ToBitmap(inputFrame.Image);
-        var graphics = Graphics.FromImage(img);
-        var w = inputFrame.Image.Width;
-        var h = inputFrame.Image.Height;
-        foreach (var box in detectedBounds)
+        using (var img = ImageDataProcessor.ToBitmap(inputFrame.Image))
+        using (var graphics = Graphics.FromImage(img))
+        using (var pen = new Pen(Color.FromArgb(220, 0, 255, 50), 2))
+        using (var font = new Font("Arial", 10))
+        using (var textBrush = new SolidBrush(Color.Fuchsia))
+        using (var backBrush = new SolidBrush(Color.White))
         {
-            var rect = new Rectangle((int)(box.X * w), (int)(box.Y * h), (int)(box.Width * w), (int)(box.Height * h));
-            graphics.DrawRectangle(new Pen(Color.FromArgb(220, 0, 255, 50), 2), rect);
+            var w = inputFrame.Image.Width;
+            var h = inputFrame.Image.Height;
+            foreach (var box in detectedBounds)
+            {
+                var rect = new Rectangle((int)(box.X * w), (int)(box.Y * h), (int)(box.Width * w), (int)(box.Height * h));
+                graphics.DrawRectangle(pen, rect);
 
-            // Draw score labels on image.
-            var x2 = (int)(box.X * w);
-            var y2 = (int)(box.Y * h);
-            graphics.DrawString(box.GetMaxScore().ToString("0.00"), new Font("Arial", 10),
-                new SolidBrush(Color.Fuchsia), x2, y2);
+                // Draw score labels on image.
+                var x2 = (int)(box.X * w);
+                var y2 = (int)(box.Y * h);
+                graphics.DrawString(box.GetMaxScore().ToString("0.00"), font, textBrush, x2, y2);
+            }
+
+            // Draw debug message
+            var maxStringWidth = message1.Length * 7;
+            var y22 = h - 18 - 1;
+            graphics.FillRectangle(backBrush, new Rectangle(0, y22, maxStringWidth, 18));
+            graphics.DrawString(message1, font, textBrush, 0, y22);
+
+            Directory.CreateDirectory(outputPath);
+            var filename = Path.Combine(outputPath, $"{DateTime.Now.Ticks}.png");
+            img.Save(filename);
         }
-
-        // Draw debug message
-        var maxStringWidth = message1.Length * 7;
-        var y22 = h - 18 - 1;
-        graphics.FillRectangle(new SolidBrush(Color.White), new Rectangle(0, y22, maxStringWidth, 18));
-        graphics.DrawString(message1, new Font("Arial", 10), new SolidBrush(Color.Fuchsia), 0, y22);
-
-        Directory.CreateDirectory(outputPath);
-        var filename = Path.Combine(outputPath, $"{DateTime.Now.Ticks}.png");
-        img.Save(filename);
     }
 
     #region SaveImgageSequence
