@@ -163,11 +163,13 @@ public class CrowdCounterPlugin : VideoAnalyst
 
 			for (int i = 0; i < result.Length; ++i)
 			{
-				// Returning here, not continuing, ends the whole frame: later zones, the calm
-				// event, the visualisation event and the frame counter increment are all skipped
-				// while any zone is inside its 10-second interval.
+				// A zone inside its 10-second interval is skipped and keeps the calm event back;
+				// later zones, the visualisation event and the frame counter still go on.
 				if (DateTime.Now.Subtract(_lastAlertFireTime[i]) < _thresholdNoticeIntrvl)
-					return;
+				{
+					commonStatusIsCalm = false;
+					continue;
+				}
 
 				_lastAlertFireTime[i] = DateTime.Now;
 
@@ -189,7 +191,8 @@ public class CrowdCounterPlugin : VideoAnalyst
 				}
 			}
 			
-			// Calm is raised only when no zone passed its CntMed limit in this pass.
+			// Calm is raised only when every zone was checked in this pass and none passed its
+			// CntMed limit.
 			if (commonStatusIsCalm)
 			{
 				var alarmEvent = new CrowdCountCalmEvent(Strings.Plugins.CrowdCounter.CalmMessage);
@@ -217,8 +220,8 @@ public class CrowdCounterPlugin : VideoAnalyst
 				}
 				GenerateEvent(visEvent, false);
 			}
-			// The counter advances only when the frame gets this far, so early returns and
-			// exceptions leave the pre-calculation schedule unchanged.
+			// The counter advances only when the frame gets this far, so exceptions leave the
+			// pre-calculation schedule unchanged.
 			System.Threading.Interlocked.Increment(ref _frameCounter);
 		}
 		catch (Exception e)

@@ -60,6 +60,12 @@ namespace Backend.Tests.CrowdCounter007
             events.Clear();
             analyst.Process(Frame(), Map(), null);
             Assert.Empty(events);
+
+            // The next counted frame comes before the zones' alarms are checked again: it still shows the zones, and no calm.
+            Thread.Sleep(3100);
+            analyst.Process(Frame(), Map(), null);
+            Assert.Single(events.Select(e => e.Item1).OfType<CrowdCountVisEvent>());
+            Assert.DoesNotContain(events, e => e.Item1 is CrowdCountCalmEvent);
         }
     }
 }
