@@ -36,10 +36,9 @@ internal sealed class HelmetAlertMarker
             var currentState = tracker.Samples[i].ResultType;
             switch (currentState)
             {
-                case DetectionResultType.Undefined:
-                    // An Undefined result resets the run, while other non-green results leave it
-                    // unchanged. Only the run still going at the newest sample counts, so an
-                    // earlier run that was reset is lost.
+                default:
+                    // Any other result resets the run. Only the run still going at the newest
+                    // sample counts, so an earlier run that was reset is lost.
                     consecutiveGreenCounter = 0;
                     break;
                 case DetectionResultType.HumanWithoutHardHat:

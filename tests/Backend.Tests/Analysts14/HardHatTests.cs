@@ -159,6 +159,21 @@ namespace Backend.Tests.Analysts14
         }
 
         [Fact]
+        public void A_sighting_in_a_hard_hat_breaks_the_run_of_sightings_without_one()
+        {
+            var tracks = new DetectivalneNixer();
+            var types = new[] { DetectionResultType.HumanWithoutHardHat, DetectionResultType.HumanInHardHat,
+                DetectionResultType.HumanWithoutHardHat, DetectionResultType.HumanWithoutHardHat };
+            for (int i = 0; i < types.Length; i++)
+            {
+                var region = new TrackedRegion(new System.Windows.Rect(0.4 + 0.01 * i, 0.3, 0.1, 0.5), new DetectionRegion(new Rectangle(0, 0, 1, 1)));
+                tracks.Update(new[] { new DetectionSample(region, null, types[i], Start.AddSeconds(0.2 * i)) });
+                new HelmetAlertMarker().MarkHelmetAlerts(tracks.Tracks);
+            }
+            Assert.False(Assert.Single(tracks.GetTrajectoryStates()).Alarm);
+        }
+
+        [Fact]
         public void The_analyst_raises_the_alarm_for_a_person_without_a_hard_hat()
         {
             var host = new AnalystHost();
