@@ -190,6 +190,16 @@ namespace Backend.Tests.ConfigStorage027
         }
 
         [Fact]
+        public void AScenariosRecordingStopHasTheInitiatorOfItsStart()
+        {
+            Gardalor.Action_.IAction Action(cs027::ConfigStorage.Rest.Objects.Channels.Scenarios.RestScenarioActionType type) =>
+                new cs027::RestScenarioMapper().CreateScenarioAction(Guid.NewGuid(),
+                    new cs027::ConfigStorage.Rest.Objects.Channels.Scenarios.RestScenarioAction { ActionType = type, ActionBodyJson = "{}" }).Action;
+            Assert.Equal(((Gardalor.Action_.EnableRecAction)Action(cs027::ConfigStorage.Rest.Objects.Channels.Scenarios.RestScenarioActionType.ArchiveRecordingOn)).Initiator,
+                ((Gardalor.Action_.DisableRecAction)Action(cs027::ConfigStorage.Rest.Objects.Channels.Scenarios.RestScenarioActionType.ArchiveRecordingOff)).Initiator);
+        }
+
+        [Fact]
         public void MotionZonesAreKeptAsFractionsOfTheFrame()
         {
             var id = NewChannel();

@@ -52,8 +52,8 @@ namespace ConfigStorage.Rest.Objects.Channels.Scenarios
 
         public override IAction ToAction()
         {
-            // The recording stop is always tagged with the initiator VmdBysm.
-            return new DisableRecAction( Gardalor.RecordInitiatorTypes.VmdBysm );
+            // The recording stop is tagged as stopped by a scenario, like the start.
+            return new DisableRecAction( Gardalor.RecordInitiatorTypes.Scenario );
         }
     }
 }
