@@ -687,24 +687,22 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
             channel.AttachEventProcessor(pluginId, pluginSettings);
         }
 
-        // A channel with this id may already be registered; the old one is removed here and the
-        // new channel object is then never stored in the collection, so a second add leaves no
-        // channel under this id until the next add.
+        // A channel with this id may already be registered: the old channel is stopped and
+        // disposed (CreateAndAddChannelAnalyser has replaced its analyser) and the new one takes
+        // its place.
         if (IsRealTimeCameraChannelExist(chDef.Id))
         {
             ErrorLog.LogWarning("Channel already exists, removing it");
 
-            RemoveRtChannel(chDef.Id);
+            SaveDisposeChannel(GetRealTimeCameraChannel(chDef.Id));
         }
-        else
+
+        lock (_syncRoot)
         {
-            lock (_syncRoot)
+            _commonConfigController.SynchronizedBlock(() =>
             {
-                _commonConfigController.SynchronizedBlock(() =>
-                {
-                    _rtChannels[chDef.Id] = channel;
-                });
-            }
+                _rtChannels[chDef.Id] = channel;
+            });
         }
 
         // PTZ state is restored after the channel is registered, so tour events raised by the

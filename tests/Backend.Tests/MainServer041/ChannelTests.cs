@@ -46,6 +46,22 @@ namespace Backend.Tests.MainServer041
         }
 
         [Fact]
+        public void A_channel_added_again_takes_the_place_of_the_running_one()
+        {
+            using (var folder = new ServerFolder())
+            {
+                var channel = folder.AddChannel(string.Empty);
+                using (var server = new LicensedServer(folder))
+                {
+                    server.Server.AddAgain(channel.Id);
+                    var request = new ProxyRequest(server.ServerUrl, channel.Id, new AuthInfo(ServerFolder.UserName, MD5Helper.MD5HashWithCheckEmpty(ServerFolder.Password)), Guid.NewGuid(), true, false);
+                    using (var client = new ServerRequestClient(request) { TimeoutMs = 20000 })
+                        Assert.Single(client.ReadAnswers().OfType<FrameRef>().Take(1));
+                }
+            }
+        }
+
+        [Fact]
         public void Plugin_analysts_run_on_a_channel_and_their_fire_alarm_reaches_the_archive_of_events()
         {
             using (var folder = new ServerFolder())

@@ -148,6 +148,13 @@ namespace Backend.Tests.MainServer041
                 camera.GetType().GetMethod("SetInput").Invoke(camera, new object[] { portId, level });
             }
 
+            /// <summary>The running channel added and started again, as a start of a channel that the server holds already.</summary>
+            public void AddAgain(Guid channelId)
+            {
+                _channels.AddRtChannel(channelId);
+                _channels.StartRtChannel(channelId);
+            }
+
             /// <summary>The analysts running on the channel (their type names).</summary>
             public string[] Analysts(Guid channelId) =>
                 zenrario::ChannelAnalyser2.All.Where(a => a.ChannelId == channelId).SelectMany(a => a.Analysts).Select(a => a.GetType().Name).ToArray();
