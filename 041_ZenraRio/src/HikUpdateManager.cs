@@ -64,7 +64,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 		}
 	}
 
-	public void RevertServer()
+	public void ApplyUpdate()
 	{
 		try
 		{
@@ -125,7 +125,7 @@ public class HikUpdateManager : Gardalor.IService, HostKey, IServerUpdateInfoRea
 		}
 	}
 
-	public void ApplyUpdate()
+	public void RevertServer()
 	{
 		try
 		{

@@ -51,5 +51,15 @@ namespace Backend.Tests.MainServer041
                     Directory.Delete(legacy, true);
             }
         }
+
+        [Fact]
+        public void Applying_an_update_runs_the_updater_of_the_update_folder()
+        {
+            var manager = new zenrario::HikUpdateManager(null, null, null, null, null, null);
+
+            var missing = Assert.Throws<FileNotFoundException>(() => manager.ApplyUpdate());
+
+            Assert.Equal(Path.Combine(AppPaths.GetAppDirectory(), "Update", "CallevelGorizontUpdater.exe"), missing.Message);
+        }
     }
 }
