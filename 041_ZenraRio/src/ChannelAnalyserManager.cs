@@ -12,7 +12,7 @@ using GardalorServer;
 
 partial class ChannelAnalyserManager : ChannelAlias, IService, ChannelAnalysersController
 {
-	bool _isEnabled;
+	bool _isEnabled = true;
 
 	public bool IsEnabled
 	{
@@ -106,10 +106,11 @@ partial class ChannelAnalyserManager : ChannelAlias, IService, ChannelAnalysersC
 		{
 			throw new GardalorException("Analysers fabric has not been initialized yet");
 		}
-		// The analyser is created outside the lock, passing the current IsEnabled, so it starts in
+		// The analyser is created outside the lock and given the current IsEnabled, so it starts in
 		// the manager-wide enabled state. A SetEnabled call that runs between this call and the
 		// insert below is not applied to it.
-		var analyser = _analysersFactory.CreateChannelAnalyser(analyserConfig, serverEventReceiver, channelType, IsEnabled);
+		var analyser = _analysersFactory.CreateChannelAnalyser(analyserConfig, serverEventReceiver, channelType, isReleasingFramesAfterAnalyse: false);
+		analyser.Settings.IsEnabled = IsEnabled;
 
 		if (channelType == ChannelInServerType.Replication)
 		{

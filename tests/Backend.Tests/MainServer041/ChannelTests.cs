@@ -62,6 +62,17 @@ namespace Backend.Tests.MainServer041
         }
 
         [Fact]
+        public void A_channel_added_after_the_analysers_stopped_does_not_analyse()
+        {
+            using (var folder = new ServerFolder())
+            {
+                var channel = folder.AddChannel(string.Empty);
+                using (var server = new LicensedServer(folder))
+                    Assert.False(server.Server.AnalysesWhenAddedAfterStop(channel.Id));
+            }
+        }
+
+        [Fact]
         public void Plugin_analysts_run_on_a_channel_and_their_fire_alarm_reaches_the_archive_of_events()
         {
             using (var folder = new ServerFolder())

@@ -155,6 +155,16 @@ namespace Backend.Tests.MainServer041
                 _channels.StartRtChannel(channelId);
             }
 
+            /// <summary>As the server's stop (the analysers told to stop), then the channel removed and added: whether its new analyser analyses.</summary>
+            public bool AnalysesWhenAddedAfterStop(Guid channelId)
+            {
+                _analysers.BeginStop();
+                _analysers.StopProcessing();
+                _channels.RemoveRtChannel(channelId);
+                _channels.AddRtChannel(channelId);
+                return zenrario::ChannelAnalyser2.All.Last(a => a.ChannelId == channelId).Settings.IsEnabled;
+            }
+
             /// <summary>The analysts running on the channel (their type names).</summary>
             public string[] Analysts(Guid channelId) =>
                 zenrario::ChannelAnalyser2.All.Where(a => a.ChannelId == channelId).SelectMany(a => a.Analysts).Select(a => a.GetType().Name).ToArray();
