@@ -74,6 +74,10 @@ class SpecialArchiveEventsRequestProcessor : AuthorizedRequestProcessor
 		{
 			outString = EmptyJsonArray;
 		}
+		else
+		{
+			outString = "[" + outString + "]";
+		}
 
 		using (StreamWriter writer =
 			new StreamWriter(GetResponse().OutputStream, System.Text.Encoding.UTF8) { AutoFlush = true })
@@ -168,8 +172,8 @@ class SpecialArchiveEventsRequestProcessor : AuthorizedRequestProcessor
 			EventDescription eventDescription = AnalyticsRegistry.GetEventCatalog().EventDescriptions[ev.RawEvent.GetType().GUID];
 			EventEnvelope convertResult = new EventEnvelope(ev.RawEvent, ev.ChannelId, ev.EventCategory, null, eventDescription);
 			string row = _eventConverter.SerializeEvent(convertResult);
-			// Rows are appended in result order with nothing added between them.
-			outString += row;
+			// Rows are appended in result order, separated by commas.
+			outString += (outString.Length > 0 ? "," : string.Empty) + row;
 		}
 		return outString;
 	}

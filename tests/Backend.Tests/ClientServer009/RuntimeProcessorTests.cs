@@ -220,6 +220,28 @@ namespace Backend.Tests.ClientServer009
         }
 
         [Fact]
+        public void SpecialEventsComeAsOneJsonArray()
+        {
+            TestChannels channels;
+            TestServerState state;
+            using (var server = CreateServer(out channels, out state))
+            {
+                var type = typeof(Gardalor.Analysis.TrackerNS.PeopleCountingCriticalFpsEvent);
+                AnalyticsRegistry.GetEventCatalog().EventDescriptions[type.GUID] = new EventDescription { GUID = type.GUID, GUIName = "Low fps" };
+                var events = Enumerable.Range(0, 2).Select(i => CrowdCounter007.InterfaceFake<IArchiveEvent>.Create((name, args) => name == "get_RawEvent"
+                    ? new Gardalor.Analysis.TrackerNS.PeopleCountingCriticalFpsEvent(true, i) { EventTime = Start } : name == "get_ChannelId" ? (object)ChannelId : null)).ToArray();
+                server.Services[typeof(ArchiveEventsReaderFactory)] = new ArchiveEventsReaderFactory(CrowdCounter007.InterfaceFake<IArchiveEventsReader>.Create((name, args) =>
+                    name == "FindSpecialEvents" ? new FindSpecialEventsResult(null, events) : null));
+                var admin = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("admin:secret"));
+                string time = Uri.EscapeDataString(Start.ToString("dd.MM.yyyy H:mm:ss"));
+                string body;
+                Assert.Equal(HttpStatusCode.OK, server.Get("/specialarchiveevents?channelid=" + ChannelId + "&starttime=" + time + "&endtime=" + time + "&eventid=" + type.GUID, out body, authorization: admin));
+
+                Assert.Equal(2, Newtonsoft.Json.Linq.JArray.Parse(body).Count);
+            }
+        }
+
+        [Fact]
         public void PluginCommandReachesTheAnalyserOfEachChannel()
         {
             TestChannels channels;
