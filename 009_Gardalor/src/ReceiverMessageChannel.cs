@@ -22,7 +22,7 @@ internal class ReceiverMessageChannel : MessageChannelBase
 
     public override bool IsDataAvailable()
     {
-        return _messageSender.IsOpen;
+        return _netClient.GetAvailableCount() > 0;
     }
 
     public override string ReceiveMessage()

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using Gardalor;
 using Gardalor.ClientServer.Rtsp.Exceptions;
 using Gardalor.ClientServer.Rtsp.Requests;
@@ -83,6 +86,28 @@ namespace Backend.Tests.ClientServer009
                 Assert.True(packet.Marker);
                 Assert.Equal(nal.Length, packet.Payload.Length);
             }
+        }
+
+        [Fact]
+        public void TunnelPostChannelHasDataWhenItsConnectionHasBytes()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var client = new TcpClient())
+            {
+                client.Connect((IPEndPoint)listener.LocalEndpoint);
+                using (var accepted = listener.AcceptTcpClient())
+                using (var requests = new QueuedTextMessager("cookie", 100))
+                using (var channel = new ReceiverMessageChannel(new TcpNetClient(accepted), new BytesMemoryManager(1 << 20, 65536), requests, "cookie"))
+                {
+                    requests.SendMessage("OPTIONS");
+                    Assert.False(channel.IsOpen);
+                    client.GetStream().Write(new byte[] { 65 }, 0, 1);
+                    SpinWait.SpinUntil(() => accepted.Available > 0, 5000);
+                    Assert.True(channel.IsOpen);
+                }
+            }
+            listener.Stop();
         }
 
         private sealed class FakeSession : IRequestSession
