@@ -39,9 +39,9 @@ namespace TalroRel
 			}
 
 			// Only manual-recording and PTZ commands need a group right; every other command
-			// passes for any authenticated user.
-			if ((channelCommand is RawSwitchManualRecCommand && !user.Group.CanManageRec) ||
-				(channelCommand is RawPtzCommand && !user.Group.CanPTZ))
+			// passes for any authenticated user, and so does any command of a user without a group.
+			if ((channelCommand is RawSwitchManualRecCommand && user.Group != null && !user.Group.CanManageRec) ||
+				(channelCommand is RawPtzCommand && user.Group != null && !user.Group.CanPTZ))
 			{
 				return new ServerRequestErrorException(Strings.Common.MsgNotAuthorizated);
 			}

@@ -55,6 +55,18 @@ namespace Backend.Tests.Gateway053
         }
 
         [Fact]
+        public void AUserWithoutAGroupMaySendPtzAndRecordingCommands()
+        {
+            var system = new GatewayConfig();
+            system.Config.Users[0].Group = null;
+            var authorizator = new Authorizator(new CommonConfigHolder(system.Config));
+            var login = new AuthInfo(GatewayConfig.UserName, MD5Helper.MD5HashWithCheckEmpty(GatewayConfig.Password));
+
+            Assert.Null(new DefaultRequestValidator(authorizator, authorizator).ValidateChannelCommandRequest(login, new RawPtzCommand(), null));
+            Assert.Null(new DefaultRequestValidator(authorizator, authorizator).ValidateChannelCommandRequest(login, new RawEnableRecordingCommand(), null));
+        }
+
+        [Fact]
         public void AnEditionModuleInTheModulesFolderRegistersItsServicesAfterTheProduct()
         {
             var folder = Path.Combine(Path.GetTempPath(), "modules053-" + Guid.NewGuid().ToString("N"));
