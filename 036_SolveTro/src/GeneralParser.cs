@@ -106,7 +106,7 @@ namespace SolveTro
             }
         }
 
-        public void CheckAndResize(byte[] buff, int _buffSize, int _dataSize, int portion)
+        public void CheckAndResize(ref byte[] buff, ref int _buffSize, int _dataSize, int portion)
         {
             while (_buffSize - _dataSize < portion)
             {

@@ -32,6 +32,16 @@ namespace Backend.Tests.BrowserClient036
         }
 
         [Fact]
+        public void TheCallersBufferAndSizeGrowToTakeThePortion()
+        {
+            var buffer = new byte[16];
+            int size = buffer.Length;
+            new GeneralParser(new MemoryStream()).CheckAndResize(ref buffer, ref size, 10, 100);
+            Assert.Equal(116, size);
+            Assert.Equal(116, buffer.Length);
+        }
+
+        [Fact]
         public void HeadersAreReadWhenTheStreamTricklesInAndDataLenAlsoGivesTheLength()
         {
             var query = Guid.NewGuid();
