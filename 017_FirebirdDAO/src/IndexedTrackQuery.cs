@@ -18,8 +18,7 @@ internal class IndexedTrackQuery : TrackIndexQuery
     /// so Ua = Ub = 0.5 and the row is kept. When Z is zero, the row is kept only if the two lie on
     /// the same line. A positive DIRECTION then drops rows with Z &gt; 0, and a negative one drops
     /// rows with Z &lt; 0. Zero keeps both crossing senses. Output stops once ELEMCOUNT rows have
-    /// been returned. SELECT DISTINCT removes repeats caused by the join. FILEPOSRES and FILEIDRES
-    /// are copied from variables that no select fills.
+    /// been returned. SELECT DISTINCT removes repeats caused by the join.
     /// </summary>
     private const string CreateScriptText = @"
 CREATE OR ALTER PROCEDURE FINDTRACKSWITHINDEXDATA (
@@ -141,7 +140,7 @@ rq_maxy = y2;
 end
 
 for select distinct te.TIMESTMP, te.SRCID, te.COMMENT, te.ALARM,
-         te.ID, te.FIRSTTIME, te.x, te.y, te.w, te.h, te.xnext, te.ynext, te.wnext, te.hnext, mo.DATA        
+         te.ID, te.FIRSTTIME, te.x, te.y, te.w, te.h, te.xnext, te.ynext, te.wnext, te.hnext, mo.DATA, te.FILEPOS, te.FILEID        
         FROM TRACKELEMENT te , TRACKMOLINK tmol, MOTIONOBJECTS mo
         where (te.TIMESTMP >= :t0) AND (te.TIMESTMP <= :tk) AND (te.SRCID = (:sourceID)) AND
             (te.w >= :w_min) AND (te.w <= :w_max) AND (te.h >= :h_min) AND (te.h <= :h_max) AND
@@ -150,7 +149,7 @@ for select distinct te.TIMESTMP, te.SRCID, te.COMMENT, te.ALARM,
         into
         :timestmp_t, :srcId_t, :comment_t, :alarm_t,
         :trackIDres_t, :firsttime_t, :x_t,:y_t,:w_t,:h_t, :xnext_t, :ynext_t, :wnext_t, :hnext_t,
-        :data_mo       
+        :data_mo, :filePos_t, :fileid_t       
 
     do
     begin

@@ -72,6 +72,21 @@ namespace Backend.Tests.ArchiveDb017
             }
         }
 
+        [Fact]
+        public void BothSearchesReturnTheFileOfTheElement()
+        {
+            Guid file = Guid.NewGuid();
+            Execute("update TRACKELEMENT set FILEPOS = 4096, FILEID = @file where ID = @id", ("@file", file), ("@id", CrossingTrack));
+            foreach (bool indexed in new[] { false, true })
+                using (FbCommand cmd = _connection.CreateCommand())
+                using (FbDataReader reader = TrackSearchProcedure.Create(indexed).ExecuteSearch(cmd, Source, 100, 0, 100, 200, 0, 0, 2000, 10, 0, 1000, 0, 1000, 0, 1000, 0, 1000))
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal(4096L, reader.GetInt64(reader.GetOrdinal("FILEPOSRES")));
+                    Assert.Equal(file, reader.GetGuid(reader.GetOrdinal("FILEIDRES")));
+                }
+        }
+
         private List<Guid> Search(TrackSearchProcedure search, int x1, int y1, int x2, int y2, int direction, long t0, long tk)
         {
             var tracks = new List<Guid>();

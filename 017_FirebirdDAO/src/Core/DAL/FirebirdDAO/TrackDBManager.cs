@@ -195,7 +195,7 @@ rq_maxy = y2;
 end
 
 for select distinct te.TIMESTMP, te.SRCID, te.COMMENT, te.ALARM,
-         te.ID, te.FIRSTTIME, te.x, te.y, te.w, te.h, te.xnext, te.ynext, te.wnext, te.hnext, mo.DATA        
+         te.ID, te.FIRSTTIME, te.x, te.y, te.w, te.h, te.xnext, te.ynext, te.wnext, te.hnext, mo.DATA, te.FILEPOS, te.FILEID        
         FROM TRACKELEMENT te , TRACKMOLINK tmol, MOTIONOBJECTS mo
         where (te.TIMESTMP >= :t0) AND (te.TIMESTMP <= :tk) AND (te.SRCID = (:sourceID)) AND
             (te.w >= :w_min) AND (te.w <= :w_max) AND (te.h >= :h_min) AND (te.h <= :h_max) AND
@@ -204,7 +204,7 @@ for select distinct te.TIMESTMP, te.SRCID, te.COMMENT, te.ALARM,
         into
         :timestmp_t, :srcId_t, :comment_t, :alarm_t,
         :trackIDres_t, :firsttime_t, :x_t,:y_t,:w_t,:h_t, :xnext_t, :ynext_t, :wnext_t, :hnext_t,
-        :data_mo       
+        :data_mo, :filePos_t, :fileid_t       
 
     do
     begin
@@ -432,14 +432,14 @@ rq_maxy = y2;
 end
 
 for select TIMESTMP, SRCID, COMMENT, ALARM,
-         ID, FIRSTTIME, x, y, w, h, xnext, ynext, wnext, hnext
+         ID, FIRSTTIME, x, y, w, h, xnext, ynext, wnext, hnext, FILEPOS, FILEID
         from trackelement
         where (TIMESTMP >= :t0) AND (TIMESTMP <= :tk) AND (SRCID = (:sourceID)) AND
             (w >= :w_min) AND (w <= :w_max) AND (h >= :h_min) AND (h <= :h_max) AND
             (x-w/2 >= :x_min) AND (y-h/2 >= :y_min) AND (x+w/2 <= :x_max) AND (y+h/2 <= :y_max)
         into
         :timestmp_t, :srcId_t, :comment_t, :alarm_t,
-        :trackIDres_t, :firsttime_t, :x_t,:y_t,:w_t,:h_t, :xnext_t, :ynext_t, :wnext_t, :hnext_t
+        :trackIDres_t, :firsttime_t, :x_t,:y_t,:w_t,:h_t, :xnext_t, :ynext_t, :wnext_t, :hnext_t, :filePos_t, :fileid_t
 
     do
     begin
