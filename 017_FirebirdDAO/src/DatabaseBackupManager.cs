@@ -37,21 +37,19 @@ internal class DatabaseBackupManager
     }
 
     /// <summary>
-    /// Only the first call creates the thread. A thread that has already ended cannot be started
-    /// again, so calling Start after it ends goes through the Resume branch.
+    /// Creates the thread on the first call and again once the previous thread has ended.
     /// </summary>
     public void Start() {
         this._terminate = false;
         try {
-            if (this._managerThread == null) {
+            if (this._managerThread == null || !this._managerThread.IsAlive) {
                 this._managerThread = new Thread(new ThreadStart(
                     this.BackupManagerThreadWork)) {
                      Name         = "DbBackup",
                      IsBackground = true
                 };
                 this._managerThread.Start();
-            } else if (!this._managerThread.IsAlive)
-                this._managerThread.Resume();
+            }
         } catch (DatabaseException ex) {
             this._logger.LogException((Exception)ex, "Ошибка при запуске менеджера бекапов");
             throw;

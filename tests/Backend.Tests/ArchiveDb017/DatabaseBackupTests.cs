@@ -128,6 +128,22 @@ namespace Backend.Tests.ArchiveDb017
         }
 
         [Fact]
+        public void BackupManagerStartsAgainAfterItsThreadEnded()
+        {
+            File.WriteAllBytes(_databasePath, new byte[64 * 1024]);
+            var manager = new DatabaseBackupManager(_backupper, new BackupFileSource(new BackupFileType("fdb")));
+            var failed = new SemaphoreSlim(0);
+            manager.BackupFailed += () => failed.Release();
+            manager.Start();
+            Assert.True(failed.Wait(30000));
+            // The thread ends right after BackupFailed.
+            Thread.Sleep(1000);
+            manager.Start();
+            Assert.True(failed.Wait(30000));
+            Assert.True(manager.WaitForExit(5000));
+        }
+
+        [Fact]
         public void RestorerGivesUpWhenTheFirebirdServiceCannotBeRestarted()
         {
             File.WriteAllBytes(_databasePath, new byte[64 * 1024]);
