@@ -36,9 +36,9 @@ namespace Recar2.Algorithms
             Argument.IsNotNull(variant, nameof(variant));
             Argument.IsNotNull(anotherVariant, nameof(anotherVariant));
 
-            // More recognised symbols always wins. If there are fewer, the variant can still win
-            // on estimate, so calling this in both directions can return true for both.
-            return variant.Symbols.Count(s => s.IsRecognized) > anotherVariant.Symbols.Count(s => s.IsRecognized) || IsBetterThan(variant.Estimate, anotherVariant.Estimate);
+            // More recognised symbols always wins; the estimate decides only between equal counts.
+            int recognized = variant.Symbols.Count(s => s.IsRecognized), anotherRecognized = anotherVariant.Symbols.Count(s => s.IsRecognized);
+            return recognized > anotherRecognized || recognized == anotherRecognized && IsBetterThan(variant.Estimate, anotherVariant.Estimate);
         }
     }
 }

@@ -71,6 +71,17 @@ namespace Backend.Tests.Recar2Engine
         }
 
         [Fact]
+        public void A_variant_with_more_recognized_symbols_is_better_whatever_the_estimates()
+        {
+            var box = Dalledor.Primitives.Rectangle.Empty;
+            var more = new SRVariant(PlateStencil.Undefined, 0, box, new[] { new Symbol("A", 0, box, 0.5), new Symbol("1", 1, box, 0.5) }, new VariantEstimate(0.5, 1));
+            var fewer = new SRVariant(PlateStencil.Undefined, 0, box, new[] { new Symbol("A", 0, box, 1), Symbol.CreateUnrecognized(1, box) }, new VariantEstimate(1, 1));
+
+            Assert.True(more.IsBetterThan(fewer));
+            Assert.False(fewer.IsBetterThan(more));
+        }
+
+        [Fact]
         public void Parameters_are_saved_and_a_missing_one_loads_as_its_default()
         {
             var configuration = new KnownPlatesAlgorithmConfiguration { Parameters = new KnownPlatesAlgorithmParameters(0.9, 2) };
