@@ -20,7 +20,7 @@ namespace Recar2.Core
         /// </summary>
         public ProcessUnitConfiguration(VideoChannelMode defaultPreset)
             : base(new ConfigurationName("Algorithms", "ProcessUnit"),
-                  ProcessUnitParameters.Serializer, ProcessUnitParameters.GetDefaults(defaultPreset))
+                  ProcessUnitParameters.GetSerializer(defaultPreset), ProcessUnitParameters.GetDefaults(defaultPreset))
         {
             DefaultPreset = defaultPreset;
             CompositeConfiguration = new CompositeConfiguration(defaultPreset);

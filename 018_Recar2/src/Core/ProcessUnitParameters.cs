@@ -92,31 +92,46 @@ namespace Recar2.Core
         /// Storage keys are the property names, so renaming a key strands values that were already
         /// stored.
         /// </summary>
-        public static IParametersSerializer<ProcessUnitParameters> Serializer { get; } = new SerializerImpl();
+        public static IParametersSerializer<ProcessUnitParameters> Serializer { get; } = new SerializerImpl(Defaults);
+
+        /// <summary>
+        /// The serializer whose missing values fall back to the defaults of the given mode.
+        /// </summary>
+        public static IParametersSerializer<ProcessUnitParameters> GetSerializer(VideoChannelMode defaultPreset)
+        {
+            return new SerializerImpl(GetDefaults(defaultPreset));
+        }
 
         /// <summary>
         /// Работает с сериализацией, хранением параметров в реестре
         /// </summary>
         private sealed class SerializerImpl : IParametersSerializer<ProcessUnitParameters>
         {
+            private readonly ProcessUnitParameters _defaults;
+
+            public SerializerImpl(ProcessUnitParameters defaults)
+            {
+                _defaults = defaults;
+            }
+
             public ProcessUnitParameters Load(IObjectStorageReader reader)
             {
                 Dalledor.Verify.Argument.IsNotNull(reader, nameof(reader));
 
-                // Each value missing from storage falls back to the standard Defaults, never to
-                // TabletDefaults, even on a tablet channel.
+                // Each value missing from storage falls back to the defaults that this serializer
+                // was made with.
                 return new ProcessUnitParameters(
-                    reader.TryReadParameter("MotionDetectMethod", Defaults.MotionDetectMethod),
-                    reader.TryReadParameter("DecisionKeepTimeout", Defaults.DecisionKeepTimeout),
-                    reader.TryReadParameter("FrameQueueSize", Defaults.FrameQueueSize),
-                    reader.TryReadParameter("IsCopyImagesInMotionsFrames", Defaults.IsCopyImagesInMotionsFrames),
-                    reader.TryReadParameter("BlockByPrevDecisionMode", Defaults.BlockByPrevDecisionMode),
-                    reader.TryReadParameter("BlockUp", Defaults.BlockUp),
-                    reader.TryReadParameter("BlockDown", Defaults.BlockDown),
-                    reader.TryReadParameter("BlockUndefined", Defaults.BlockUndefined),
-                    reader.TryReadParameter("FrozenBlockEnabled", Defaults.FrozenBlockEnabled),
-                    reader.TryReadParameter("FrozenCounter", Defaults.FrozenCounter),
-                    reader.TryReadParameter("FrozenPlateZoneIntersection", Defaults.FrozenPlateZoneIntersection));
+                    reader.TryReadParameter("MotionDetectMethod", _defaults.MotionDetectMethod),
+                    reader.TryReadParameter("DecisionKeepTimeout", _defaults.DecisionKeepTimeout),
+                    reader.TryReadParameter("FrameQueueSize", _defaults.FrameQueueSize),
+                    reader.TryReadParameter("IsCopyImagesInMotionsFrames", _defaults.IsCopyImagesInMotionsFrames),
+                    reader.TryReadParameter("BlockByPrevDecisionMode", _defaults.BlockByPrevDecisionMode),
+                    reader.TryReadParameter("BlockUp", _defaults.BlockUp),
+                    reader.TryReadParameter("BlockDown", _defaults.BlockDown),
+                    reader.TryReadParameter("BlockUndefined", _defaults.BlockUndefined),
+                    reader.TryReadParameter("FrozenBlockEnabled", _defaults.FrozenBlockEnabled),
+                    reader.TryReadParameter("FrozenCounter", _defaults.FrozenCounter),
+                    reader.TryReadParameter("FrozenPlateZoneIntersection", _defaults.FrozenPlateZoneIntersection));
             }
 
             /// <summary>

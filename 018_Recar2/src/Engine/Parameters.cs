@@ -271,18 +271,23 @@ namespace Recar2.Algorithms
                 Defaults.MinDecisionThreshold, Defaults.MotionTimeout)
             : Defaults;
 
-        public static IParametersSerializer<DecisionAlgParameters> Serializer { get; } = new DelegateSerializer<DecisionAlgParameters>(
+        public static IParametersSerializer<DecisionAlgParameters> Serializer { get; } = CreateSerializer(Defaults);
+
+        /// <summary>The serializer whose missing values fall back to the defaults of the given mode.</summary>
+        public static IParametersSerializer<DecisionAlgParameters> GetSerializer(VideoChannelMode mode) => CreateSerializer(GetDefaults(mode));
+
+        private static IParametersSerializer<DecisionAlgParameters> CreateSerializer(DecisionAlgParameters defaults) => new DelegateSerializer<DecisionAlgParameters>(
             r => new DecisionAlgParameters(
-                r.TryReadParameter("MakeUnrecogDecisionByMotion", Defaults.MakeUnrecogDecisionByMotion),
-                r.TryReadParameter("MaxAllowedUnrecognizedChars", Defaults.MaxAllowedUnrecognizedChars),
-                r.TryReadParameter("DecisionTimeout", Defaults.DecisionTimeout),
-                r.TryReadParameter("MinDecisionFrames", Defaults.MinDecisionFrames),
-                r.TryReadParameter("MaxDecisionFrames", Defaults.MaxDecisionFrames),
-                r.TryReadParameter("MinUnrecogDecisionFrames", Defaults.MinUnrecogDecisionFrames),
-                r.TryReadParameter("FrameNumberFromDetectMotion", Defaults.FrameNumberFromDetectMotion),
-                r.TryReadParameter("MaxProbDifference", Defaults.MaxProbDifference),
-                r.TryReadParameter("MinDecisionThreshold", Defaults.MinDecisionThreshold),
-                r.TryReadParameter("MotionTimeout", Defaults.MotionTimeout)),
+                r.TryReadParameter("MakeUnrecogDecisionByMotion", defaults.MakeUnrecogDecisionByMotion),
+                r.TryReadParameter("MaxAllowedUnrecognizedChars", defaults.MaxAllowedUnrecognizedChars),
+                r.TryReadParameter("DecisionTimeout", defaults.DecisionTimeout),
+                r.TryReadParameter("MinDecisionFrames", defaults.MinDecisionFrames),
+                r.TryReadParameter("MaxDecisionFrames", defaults.MaxDecisionFrames),
+                r.TryReadParameter("MinUnrecogDecisionFrames", defaults.MinUnrecogDecisionFrames),
+                r.TryReadParameter("FrameNumberFromDetectMotion", defaults.FrameNumberFromDetectMotion),
+                r.TryReadParameter("MaxProbDifference", defaults.MaxProbDifference),
+                r.TryReadParameter("MinDecisionThreshold", defaults.MinDecisionThreshold),
+                r.TryReadParameter("MotionTimeout", defaults.MotionTimeout)),
             (p, w) =>
             {
                 w.WriteParameter("MakeUnrecogDecisionByMotion", p.MakeUnrecogDecisionByMotion);
@@ -310,7 +315,7 @@ namespace Recar2.Algorithms
             MotionDetectionPhaseConfiguration = Create("MotionDetection", MotionDetectionAlgParameters.Serializer, MotionDetectionAlgParameters.Defaults);
             PlateLocalizationPhaseConfiguration = Create("PlateLocalization", PlateLocalizationAlgParameters.Serializer, PlateLocalizationAlgParameters.Defaults);
             PlateRecognitionPhaseConfiguration = Create("PlateRecognition", RecogStencilAlgParameters.Serializer, RecogStencilAlgParameters.Defaults);
-            DecisionPhaseConfiguration = Create("Decision", DecisionAlgParameters.Serializer, DecisionAlgParameters.GetDefaults(mode));
+            DecisionPhaseConfiguration = Create("Decision", DecisionAlgParameters.GetSerializer(mode), DecisionAlgParameters.GetDefaults(mode));
         }
 
         public SerializableConfiguration<CompositeAlgorithmParameters> CompositeAlgorithmConfiguration { get; }

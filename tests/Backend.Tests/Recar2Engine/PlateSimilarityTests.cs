@@ -100,5 +100,18 @@ namespace Backend.Tests.Recar2Engine
             Assert.Equal(KnownPlatesAlgorithmParameters.Defaults.MinSimilarity, fromPartial.MinSimilarity);
             Assert.Equal(3, fromPartial.MaxShift);
         }
+
+        [Fact]
+        public void A_tablet_channel_s_missing_parameters_load_as_the_tablet_defaults()
+        {
+            var configuration = new Recar2.Core.ProcessUnitConfiguration(VideoChannelMode.Tablet);
+            var storage = new XmlObjectStorage(new System.Xml.Linq.XElement("Channel"));
+            storage.BeginChildObject("ProcessUnit");
+            storage.BeginChildObject("Decision");
+            configuration.Load(storage);
+
+            Assert.Equal(Recar2.Core.MotionDetectMethod.ExternalPlugin, configuration.Parameters.MotionDetectMethod);
+            Assert.Equal(1, configuration.CompositeConfiguration.DecisionPhaseConfiguration.Parameters.MinDecisionFrames);
+        }
     }
 }
