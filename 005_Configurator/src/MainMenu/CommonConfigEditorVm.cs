@@ -131,8 +131,9 @@ namespace Configurator.MainMenu
             get { return NotifyPropertyGet(() => CurrentStage); }
             set
             {
-                // Setting the same stage again does nothing, so the current editor is not rebuilt.
-                if (CurrentStage == value)
+                // Setting the same stage again does nothing, so the current editor is not rebuilt;
+                // a forced switch still saves and disposes the old editor before it builds its own.
+                if (CurrentStage == value && !_stageWasForcedCreated)
                 {
                     return;
                 }
