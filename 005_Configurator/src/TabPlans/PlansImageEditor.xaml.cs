@@ -585,10 +585,11 @@ namespace Configurator.TabPlans
         /// </summary>
         private void CoordLinkChangeDistance_Click(object sender)
         {
-            // Stores the index of the plan the selected link points to; SetNewDistanceFromString
-            // writes the distance to this plan as well.
+            // Stores the index of the plan the selected link points to and the id of its twin link
+            // there; SetNewDistanceFromString writes the distance to this plan as well.
             _lastPlan = PlansCommonProcessor.GetPlansIndexById(_commonConfig.Plans[CurrentPlanNum].FindCoordLinkById(_selectedCoordLink).target_plan,
                 _commonConfig.Plans);
+            _selectedFirstCoordLink = _commonConfig.Plans[CurrentPlanNum].FindCoordLinkById(_selectedCoordLink).id2;
             BuildDistanceWindow();
         }
 
