@@ -1735,6 +1735,9 @@ namespace Configurator.TabPlans
         private void Camera_Popup_Build(object sender)
         {
             var senderCc = (ChannelPopup)sender;
+            // The previous viewer and the streams of its channel end before the new one replaces it.
+            (_borderInPopup.Child as RtViewer)?.Dispose();
+            _plansRtSettings?.RealTimeCameraChannel?.Dispose();
             _borderInPopup.Child = GetViewer(senderCc.ChannelId);
         }
 
