@@ -34,6 +34,7 @@ class ActivityReportBuilder
             int countGetRecord;
 
             DateTime dtTmp = dateTimeFrom;
+            int offset = 0;
 
             do
             {
@@ -44,7 +45,7 @@ class ActivityReportBuilder
                     startTime: dtTmp,
                     finishTime: dateTimeTo,
                     isSearchFromBegin: true,
-                    offset: 0,
+                    offset: offset,
                     limit: 1000,
                     comment: null,
                     queryOptions: null);
@@ -75,8 +76,9 @@ class ActivityReportBuilder
                         // so far.
                         td.Zones[aEvent.ZoneId].UpdateIntervals();
                     }
-                    // The next page starts at the last event's time; with startIndex 0, events at
-                    // that exact time may be returned again.
+                    // The next page starts at the last event's time and skips the events of that
+                    // time that were read already.
+                    offset = aEvent.EventTime == dtTmp ? offset + 1 : 1;
                     dtTmp = aEvent.EventTime;
                 }
                 countGetRecord = events.Count();

@@ -6,10 +6,13 @@ using ActivityMonitoring.Client;
 using ActivityMonitoring.Common;
 using Gardalor;
 using Gardalor.Analysis;
+using Gardalor.Archiving;
 using Gardalor.Config;
 using Gardalor.GUI;
 using Gardalor.GUI.Reports;
+using Gardalor.RealTimeFrameProviding;
 using Gardalor.Util;
+using Backend.Tests.FaceRecognition031;
 using Xunit;
 
 namespace Backend.Tests.ActivityClient015
@@ -63,6 +66,32 @@ namespace Backend.Tests.ActivityClient015
             viewModel.OnAddNewZoneAction(zone);
 
             Assert.Equal(ActivityMonitoringSettings.DefaultInactiveTime, viewModel.GetSettings().MonitoringZones.Single(z => z.Id == zone.Id).InactiveTime);
+        }
+
+        [Fact]
+        public void TheReportReadsEachEventOnceWhereItsPagesEndAmongEventsOfOneTime()
+        {
+            var zoneId = Guid.NewGuid();
+            var t0 = new DateTime(2024, 3, 1, 10, 0, 0, DateTimeKind.Utc);
+            // Two events a second (the first page of a thousand ends with both of one second), then 1001 of one time.
+            var saved = Enumerable.Range(0, 1500).Select(i => t0.AddSeconds(i / 2)).Concat(Enumerable.Repeat(t0.AddMinutes(30), 1001))
+                .Select((time, i) => new ActivityMonitoringReportEvent(zoneId, i % 2 == 0 ? Activity.Active : Activity.NotActive) { EventTime = time }).ToList();
+            int queries = 0;
+            var archive = Recorder<IArchiveEventsReader>.Create((name, args) =>
+            {
+                var query = (SpecialEventsSearchParams)args[0];
+                if (++queries > 10)
+                    throw new InvalidOperationException("The same page is asked for again and again.");
+                return new FindSpecialEventsResult(null, saved.Where(e => e.EventTime >= query.StartTime && e.EventTime <= query.FinishTime)
+                    .Skip(query.Offset).Take(query.Limit).Select(e => Recorder<IArchiveEvent>.Create((n, a) => e).Object).ToArray());
+            });
+            var state = new ActivityReportState { DateTimeFrom = t0, DateTimeTo = t0.AddHours(1) };
+            state.Devices.Add(Guid.NewGuid());
+            state.Zones.Add(new ReportZone { Id = zoneId, Name = "Till" });
+
+            var data = ActivityReportBuilder.BuildGraphHandler(state, archive.Object, Recorder<GUISDK.Reports.IReportBuildingContext>.Create().Object);
+
+            Assert.Equal(saved.Count, data.Zones[zoneId].TimeMarks.Count);
         }
 
         [Fact]
