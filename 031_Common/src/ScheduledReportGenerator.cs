@@ -148,6 +148,9 @@ internal class HtmlReportBuilder
     private static string GenerateReportAsTxtDetail(ReportData faceFaceScheduledReportData, IScheduledReportSettings settings)
     {
         var faceSettings = (FaceRecognitionScheduledReportSettings)settings;
+        // Works on a copy of the events, since the list is the one cached in
+        // ScheduledReportGenerator for later reports with the same settings.
+        faceFaceScheduledReportData = new ReportData(faceFaceScheduledReportData.ChannelId, new List<FaceDetectedNotifyEvent>(faceFaceScheduledReportData.Events));
 
         var total1TCount = 0;
         var totalRecCount = 0;
@@ -161,9 +164,6 @@ internal class HtmlReportBuilder
                 continue;
             }
             total1TCount++;
-            // This list is the one cached in ScheduledReportGenerator, so the removal changes it
-            // in place. A later report with unchanged settings, HTML or CSV, gets only the
-            // identified events.
             faceFaceScheduledReportData.Events.RemoveAt(index);
         }
 

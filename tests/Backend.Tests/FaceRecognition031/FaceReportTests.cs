@@ -95,6 +95,20 @@ namespace Backend.Tests.FaceRecognition031
         }
 
         [Fact]
+        public void ReportsAfterAnHtmlTableWithTheSameSettingsStillHaveTheUnknownFaces()
+        {
+            var generator = new face031::ScheduledReportGenerator(_archive.Object, new Persons { Records = new List<FaceRecord> { _anna, _boris } }, Guid.NewGuid());
+            var settings = new FaceRecognitionScheduledReportSettings(false, new List<FaceGroup>()) { Period = new ReportPeriod(End, TimeSpan.FromDays(2)), ScheduledReportType = ScheduledReportType.Table };
+            generator.GenerateReportAsync(settings, CancellationToken.None).Wait();
+
+            var again = (HtmlTableReportResult)generator.GenerateReportAsync(settings, CancellationToken.None).Result;
+            Assert.Equal(new[] { "3", "2" }, Regex.Matches(again.Html, "<b>(\\d+)</b>").Cast<Match>().Select(m => m.Groups[1].Value));
+            settings.ScheduledReportType = ScheduledReportType.Csv;
+            var csv = (CsvReportResult)generator.GenerateReportAsync(settings, CancellationToken.None).Result;
+            Assert.Equal(6, csv.Csv.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Length);
+        }
+
+        [Fact]
         public void OnlyRecognisedFacesOfTheChosenGroupsAreSearchedAndTheGroupsHeadTheTable()
         {
             var report = (HtmlTableReportResult)Generate(new FaceRecognitionScheduledReportSettings(true, new List<FaceGroup> { Staff }), ScheduledReportType.Table);
