@@ -69,13 +69,14 @@ internal sealed class ScheduledReportSettingsEditorVm : BaseViewModel
                 carGroups.Add(carGroupVM);
             }
 
-            // Assigned only after a full load; on error FilterGroups keeps the empty list made in
-            // the constructor.
+            // Assigned only after a full load; on error FilterGroups gets the saved groups, checked.
             FilterGroups = carGroups;
         }
         catch (Exception ex)
         {
             PlateRecognitionCommon.Logger.LogException(ex, "ReportSettings-InitGroups");
+            foreach (var group in groups)
+                FilterGroups.Add(new CarGroupComboWithCheckBoxesVm(group, true, group.Color.GetColorFromInt()));
         }
     }
 
@@ -104,7 +105,7 @@ internal sealed class ScheduledReportSettingsEditorVm : BaseViewModel
     }
 
     /// <summary>
-    /// Returns only checked items. If no group was loaded, the group list comes back empty.
+    /// Returns only checked items. If the groups could not be loaded, the saved ones come back.
     /// </summary>
     public PlateScheduledReportSettings GetReportSettings()
     {
