@@ -104,6 +104,8 @@ namespace CameraView.Controls
             if (_firstPoint.X < 1 || _firstPoint.Y<1)
                 return;
 
+            if (_isMoseLeftButtonDown)
+                OnRectangleDrawn(new RectangleSrawnEventArgs { P1 = _firstPoint, P2 = e.GetPosition(LayoutRoot) });
             DeleteRec();
         }
 
@@ -150,6 +152,7 @@ namespace CameraView.Controls
                 return;
             _rec.Visibility = Visibility.Collapsed;
             LayoutRoot.Children.Clear();
+            _isMoseLeftButtonDown = false;
         }
 
         /// <summary>
