@@ -40,6 +40,9 @@ namespace CalviRa
 		{
 			PropertyChanged = null;
 			Closed = null;
+			// Closing the panel (×) and disposing its button both dispose the selector.
+			if (_externalData != null)
+				_externalData.ConfigChanged -= UpdateChannelsTree;
 			_externalData = null;
 			_channelsBuilder.Dispose();
 		}
