@@ -59,7 +59,10 @@ internal class SoundTranscoder : IDisposable
                 throw new GardalorException("Error when transcoing Sound");
             }
             
-            var pcmRawFrameWrapper = RawFrameWrapper.CreateFromRawFrame(new Gardalor.Frames.Sound.RawG711UFrame(pcmBytes));
+            var sourceFrame = (Gardalor.Frames.Sound.RawSoundFrame)frameRef.FrameWrapper.Frame;
+            var pcmRawFrameWrapper = RawFrameWrapper.CreateFromRawFrame(_outputEncodingFormats == Gardalor.FrameEncodingFormats.PCM
+                ? new Gardalor.Frames.Sound.RawPCMFrame(pcmBytes, sourceFrame.SamplesPerSecond, 16, sourceFrame.Channels, Gardalor.Frames.Sound.GBitOrder.LittleEndian)
+                : _outputEncodingFormats == Gardalor.FrameEncodingFormats.G711A ? new Gardalor.Frames.Sound.RawG711AFrame(pcmBytes) : (Gardalor.Frames.Sound.RawSoundFrame)new Gardalor.Frames.Sound.RawG711UFrame(pcmBytes));
 			FrameId frameId = new FrameId { SeqId = _soundEncodeStream, NumInSeq = _numInStream++ };
 			pcmRawFrameWrapper.Id = frameId;
 

@@ -88,6 +88,20 @@ namespace Backend.Tests.ClientServer009
             }
         }
 
+        [Theory]
+        [InlineData(FrameEncodingFormats.G711A, 2)]
+        [InlineData(FrameEncodingFormats.PCM, 4)]
+        public void SoundIsConvertedToAFrameOfTheRequestedFormat(FrameEncodingFormats format, int length)
+        {
+            var muLaw = new Gardalor.Frames.Sound.RawG711UFrame(new ReferencedBytes(new byte[] { 0xFF, 0x7F }));
+            using (var transcoder = new SoundTranscoder(format, new FrameDecodingService()))
+            using (var converted = transcoder.CreateConvertedFrame(new Gardalor.RealTimeFrameProviding.FrameRef(Gardalor.RealTimeFrameProviding.RawFrameWrapper.CreateFromRawFrame(muLaw), Guid.NewGuid())))
+            {
+                Assert.Equal(format, converted.FrameWrapper.EncodingFormat);
+                Assert.Equal(length, converted.FrameWrapper.UndecodedRefData.Length);
+            }
+        }
+
         [Fact]
         public void TunnelPostChannelHasDataWhenItsConnectionHasBytes()
         {
