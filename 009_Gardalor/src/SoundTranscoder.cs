@@ -65,6 +65,7 @@ internal class SoundTranscoder : IDisposable
                 : _outputEncodingFormats == Gardalor.FrameEncodingFormats.G711A ? new Gardalor.Frames.Sound.RawG711AFrame(pcmBytes) : (Gardalor.Frames.Sound.RawSoundFrame)new Gardalor.Frames.Sound.RawG711UFrame(pcmBytes));
 			FrameId frameId = new FrameId { SeqId = _soundEncodeStream, NumInSeq = _numInStream++ };
 			pcmRawFrameWrapper.Id = frameId;
+			pcmRawFrameWrapper.Frame.TimeStamp = frameRef.FrameWrapper.TimeStamp;
 
 			result = new FrameRef(pcmRawFrameWrapper, frameRef.SrcId);
 		}

@@ -91,14 +91,15 @@ namespace Backend.Tests.ClientServer009
         [Theory]
         [InlineData(FrameEncodingFormats.G711A, 2)]
         [InlineData(FrameEncodingFormats.PCM, 4)]
-        public void SoundIsConvertedToAFrameOfTheRequestedFormat(FrameEncodingFormats format, int length)
+        public void SoundIsConvertedToAFrameOfTheRequestedFormatWithItsTime(FrameEncodingFormats format, int length)
         {
-            var muLaw = new Gardalor.Frames.Sound.RawG711UFrame(new ReferencedBytes(new byte[] { 0xFF, 0x7F }));
+            var muLaw = new Gardalor.Frames.Sound.RawG711UFrame(new ReferencedBytes(new byte[] { 0xFF, 0x7F })) { TimeStamp = new DateTime(2026, 1, 2) };
             using (var transcoder = new SoundTranscoder(format, new FrameDecodingService()))
             using (var converted = transcoder.CreateConvertedFrame(new Gardalor.RealTimeFrameProviding.FrameRef(Gardalor.RealTimeFrameProviding.RawFrameWrapper.CreateFromRawFrame(muLaw), Guid.NewGuid())))
             {
                 Assert.Equal(format, converted.FrameWrapper.EncodingFormat);
                 Assert.Equal(length, converted.FrameWrapper.UndecodedRefData.Length);
+                Assert.Equal(new DateTime(2026, 1, 2), converted.FrameWrapper.TimeStamp);
             }
         }
 
