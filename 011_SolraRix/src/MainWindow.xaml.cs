@@ -363,7 +363,7 @@ namespace SolraRix
 			bUnblock.Visibility = Visibility.Hidden;
 			if (!state.IsRunning)
 			{
-				if (_serverStatus != UiServerStatus.ServerStopped)
+				if (_cachedServerStatusText != MainWindowStrings.ServerIsStopped)
 				{
 					UpdateServerStateText(MainWindowStrings.ServerIsStopped, UiServerStatus.ServerStopped);
 					_newBalloonText = _cachedServerStatusText;
