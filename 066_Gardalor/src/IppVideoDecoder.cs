@@ -90,9 +90,11 @@ internal class IppVideoDecoder : IDisposable
             try
             {
                 status = IppDecoderNative.CreateEx(ref instance, codecID);
-                // This result overwrites the InitDecoder result, so only the extradata call's
-                // return code decides success.
-                status = IppDecoderNative.SetExtradataBuffer(ref instance, gcOption.AddrOfPinnedObject(), (uint)SpecInitData.Length);
+                // The extradata call runs only on a created decoder; its return code then decides success.
+                if (status == 0)
+                {
+                    status = IppDecoderNative.SetExtradataBuffer(ref instance, gcOption.AddrOfPinnedObject(), (uint)SpecInitData.Length);
+                } //if
 
                 int dec = 0;
                 try
