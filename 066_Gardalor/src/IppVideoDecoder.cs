@@ -407,9 +407,9 @@ internal class IppVideoDecoder : IDisposable
             imagePin.Free();
         } //finally
 
-        // Stride is worked out from requiredSize, so with an empty requiredSize it comes from a
-        // zero width.
-        stride = BitMath.GetStride(requiredSize.Width, PixelFormatInfo.GetBitsPerPixel(requiredFormat));
+        // Stride is worked out from requiredSize, or from the decoder's output width when requiredSize
+        // is empty.
+        stride = BitMath.GetStride(requiredSize.IsEmpty ? IppDecoderNative.GetWidth(ref thisInstance) : requiredSize.Width, PixelFormatInfo.GetBitsPerPixel(requiredFormat));
         return true;
     } //TryCopyFrame
 } //IppVideoDecoder

@@ -84,6 +84,8 @@ namespace Backend.Tests.Libraries16
             Assert.True(decoder.TryGetDecodedFrame(ref picture, ref number, new Int32Size(32, 24)));
             Assert.Equal(32 * 24 * 3, picture.Length);
             AssertHalves(picture, 32, 32 * 3, 24);
+            Assert.True(decoder.TryGetDecodedFrame(ref picture, ref number, Int32Size.Empty));   // the size set last stays
+            Assert.Equal(32 * 3, number);   // the stride
 
             Assert.False(decoder.TryDecodeFrame(new ReferencedBytes(new byte[] { 0, 0, 0, 1, 0x65, 1, 2, 3 }), ref required, ref decoded, ref converted, Int32Size.Empty));
             Assert.Throws<NotSupportedException>(() => service.CreateDecoder(FrameDecoderTypes.IntelH264Ipp61, Bgr));
