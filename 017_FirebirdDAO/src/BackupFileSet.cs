@@ -203,9 +203,9 @@ internal class BackupFileSet
     public bool TryDeleteLatestBackup(int nRetryCount = 0)
     {
         int cTimeoutMs = 5000;
-        // With no level 0 backup this passes an empty path, which File.Delete rejects with
-        // ArgumentException; that is not caught.
-        return TryDeleteFile(GetLatestBackupPath(), cTimeoutMs);
+        // With no level 0 backup there is nothing to delete.
+        string latestBackupPath = GetLatestBackupPath();
+        return latestBackupPath.Length == 0 || TryDeleteFile(latestBackupPath, cTimeoutMs);
     }
 
     /// <summary>

@@ -144,6 +144,15 @@ namespace Backend.Tests.ArchiveDb017
         }
 
         [Fact]
+        public void DeletingTheLatestBackupWithNoBackupDeletesNothing()
+        {
+            File.WriteAllBytes(_databasePath, new byte[16]);
+            var files = new BackupFileSet(_databasePath);
+            Assert.True(files.TryDeleteLatestBackup(0));
+            Assert.True(files.DatabaseExists);
+        }
+
+        [Fact]
         public void RestorerGivesUpWhenTheFirebirdServiceCannotBeRestarted()
         {
             File.WriteAllBytes(_databasePath, new byte[64 * 1024]);
