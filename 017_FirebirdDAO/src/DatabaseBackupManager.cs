@@ -65,15 +65,16 @@ internal class DatabaseBackupManager
     }
 
     /// <summary>
-    /// Also clears the thread reference, so a later Start creates a fresh thread, even when the
-    /// join timed out and the old thread is still running.
+    /// Clears the thread reference once the thread has ended. When the join times out the
+    /// reference is kept, so a later Start lets that thread go on instead of starting a second one.
     /// </summary>
     public bool WaitForExit(int timeout) {
         this._terminate = true;
         bool exited = true;
         if (this._managerThread != null) {
             exited = this._managerThread.Join(timeout);
-            this._managerThread = (Thread) null;
+            if (exited)
+                this._managerThread = (Thread) null;
         }
         return exited;
     }

@@ -144,6 +144,24 @@ namespace Backend.Tests.ArchiveDb017
         }
 
         [Fact]
+        public void BackupManagerStartedAgainAfterATimedOutWaitKeepsOneWorker()
+        {
+            File.WriteAllBytes(_databasePath, new byte[64 * 1024]);
+            var manager = new DatabaseBackupManager(_backupper, new BackupFileSource(new BackupFileType("fdb")));
+            var failed = new SemaphoreSlim(0);
+            manager.BackupFailed += () => failed.Release();
+            manager.Start();
+            // The worker sleeps 5 s before its first check, so the join times out.
+            Thread.Sleep(1000);
+            Assert.False(manager.WaitForExit(100));
+            manager.Start();
+            Assert.True(failed.Wait(30000));
+            // Each worker raises BackupFailed once for the damaged file before it ends.
+            Assert.False(failed.Wait(10000));
+            Assert.True(manager.WaitForExit(5000));
+        }
+
+        [Fact]
         public void DeletingTheLatestBackupWithNoBackupDeletesNothing()
         {
             File.WriteAllBytes(_databasePath, new byte[16]);
