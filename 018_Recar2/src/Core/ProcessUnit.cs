@@ -136,7 +136,7 @@ namespace Recar2.Core
         private FrameQueuePerformanceCounter _frameBufferPerformanceCounter;
         private readonly ManualResetEvent   _ewhActivate;                  // manual
         private readonly ManualResetEvent   _ewhGotFrame;                  // manual
-        private readonly LimitedConcurrencyEventQueue<DecisionEventArgs> _recognizedEventArgsQueue;
+        private LimitedConcurrencyEventQueue<DecisionEventArgs> _recognizedEventArgsQueue;
 
         private volatile CancellationTokenSource _stopCancellationSource;
 
@@ -561,6 +561,9 @@ namespace Recar2.Core
             State.IsNotDisposed (this, IsDisposed);
 
             _frameBufferPerformanceCounter = new FrameQueuePerformanceCounter();
+            // Deinit disposed the event queue; a unit initialized again gets a new one.
+            if (_recognizedEventArgsQueue.IsDisposed)
+                _recognizedEventArgsQueue = new LimitedConcurrencyEventQueue<DecisionEventArgs> (OnNumberRecognizedFromQueue, 35, 1);
             IsInitialized = true;
         }
 
