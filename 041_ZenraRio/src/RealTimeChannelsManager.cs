@@ -390,8 +390,15 @@ internal class RealTimeChannelsManager : IService, Gardalor.RealTimeFrameProvidi
     /// <exception cref="GardalorException"></exception>
     public void StopRtChannel(Guid channelId)
     {
-        // Unlike StartRtChannel this has no replication branch, so stopping in replication mode
-        // follows the normal path.
+        // In replication mode the channel is not stored; as in StartRtChannel only the
+        // replicated analyser is stopped.
+        if (IsReplicationMode())
+        {
+            _channelAnalysersController.GetReplicatedChannelAnalyser(channelId).StopDevicesAndPutAlarmQueueToPause();
+            RtChannelStoped?.Invoke(channelId);
+            return;
+        }
+
         ChannelFullConfig chck = _channelsConfigReader.FindChannelConfig(channelId);
         if (chck == null || !IsRealTimeCameraChannelExist(chck.ChDef.Id))
         {
