@@ -366,9 +366,9 @@ internal class BackupFileSet
         var startTime = DateTime.UtcNow;
         int nRetry = 0;
 
-        // Ends after the timeout or 10 tries, whichever comes first. With a timeout of 0 the loop
-        // may never run, and false is returned without any delete.
-        while (!TimeHelper.IsTimeElapsed(DateTime.UtcNow, startTime, nTimeoutMs, true) && nRetry < 10)
+        // Ends after the timeout or 10 tries, whichever comes first. The first try is always made,
+        // so a timeout of 0 tries once without waiting.
+        while ((nRetry == 0 || !TimeHelper.IsTimeElapsed(DateTime.UtcNow, startTime, nTimeoutMs, true)) && nRetry < 10)
         {
             try
             {

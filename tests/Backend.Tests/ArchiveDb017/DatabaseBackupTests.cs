@@ -171,6 +171,15 @@ namespace Backend.Tests.ArchiveDb017
         }
 
         [Fact]
+        public void DeletingTheDamagedCopyWithNoWaitDeletesIt()
+        {
+            var files = new BackupFileSet(_databasePath);
+            File.WriteAllBytes(files.CryptedFilePath, new byte[16]);
+            Assert.True(files.TryDeleteCryptedFile(0));
+            Assert.False(files.CryptedFileExists);
+        }
+
+        [Fact]
         public void RestorerGivesUpWhenTheFirebirdServiceCannotBeRestarted()
         {
             File.WriteAllBytes(_databasePath, new byte[64 * 1024]);
