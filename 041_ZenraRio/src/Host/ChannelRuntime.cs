@@ -525,6 +525,7 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
     private readonly ChannelArchiveController _archiveController = new ChannelArchiveController();
     private volatile bool _stopped;
     private volatile bool _analysing;
+    private Thread _analysis;
     private MotionDetector _motionDetector;
     private BackgroundImage _background;
 
@@ -632,16 +633,22 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
         get { lock (_analysts) return _analysts.Select(a => a.Analyst).ToList(); }
     }
 
-    /// <summary>Creates the channel's analysts and starts the analysis of its decoded frames.</summary>
+    /// <summary>Creates the channel's analysts (a stop keeps them for the next start) and starts the analysis of its decoded frames.</summary>
     public void Start()
     {
         if (SyncDistributor != null)
             SyncDistributor.Snapshot = StatusSnapshot;
+        if (!_analysing && _analysis != null)
+        {
+            _analysis.Join();
+            lock (_threads)
+                _threads.Remove(_analysis);
+        }
         lock (_analysts)
         {
             if (_analysing)
                 return;
-            foreach (var analystId in _channel.AttachedAnalysts)
+            foreach (var analystId in _channel.AttachedAnalysts.Where(id => _analysts.All(a => a.Id != id)))
             {
                 var analyst = CreateAnalyst(analystId);
                 if (analyst != null)
@@ -651,7 +658,7 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
             _analysing = true;
             DecodingSink.IsStopped = false;
         }
-        StartThread(Analyse, "Analysis " + _channel.Id);
+        _analysis = StartThread(Analyse, "Analysis " + _channel.Id);
     }
 
     private RunningAnalyst CreateAnalyst(Guid analystId)
@@ -883,12 +890,13 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
         }
     }
 
-    private void StartThread(ThreadStart start, string name)
+    private Thread StartThread(ThreadStart start, string name)
     {
         var thread = new Thread(start) { IsBackground = true, Name = name };
         lock (_threads)
             _threads.Add(thread);
         thread.Start();
+        return thread;
     }
 
     private sealed class RunningAnalyst

@@ -99,6 +99,24 @@ namespace Backend.Tests.MainServer041
         }
 
         [Fact]
+        public void A_channel_stopped_and_started_again_runs_each_analyst_once()
+        {
+            using (var folder = new ServerFolder())
+            {
+                folder.AddPlugin("040_hnmC6TeB8rrQBVXJqCUJVGA0THFb.dll");
+                folder.AddPlugin("Tampering.Common.dll");
+                var file = Path.Combine(folder.Path, "scene.jpg");
+                WriteScene(file, null);
+                var channel = folder.AddChannel(file, TamperingAnalyst);
+                using (var server = new LicensedServer(folder))
+                {
+                    server.Server.StopAndStart(channel.Id);
+                    Assert.Equal(new[] { "TamperingAnalyst" }, server.Server.Analysts(channel.Id));
+                }
+            }
+        }
+
+        [Fact]
         public void The_tampering_alert_of_a_covered_lens_reaches_the_archive_of_events_and_a_glare_raises_none()
         {
             using (var folder = new ServerFolder())

@@ -155,6 +155,13 @@ namespace Backend.Tests.MainServer041
                 _channels.StartRtChannel(channelId);
             }
 
+            /// <summary>The running channel stopped and started again, as the server does when its channel is removed and added.</summary>
+            public void StopAndStart(Guid channelId)
+            {
+                _channels.StopRtChannel(channelId);
+                _channels.StartRtChannel(channelId);
+            }
+
             /// <summary>As the server's stop (the analysers told to stop), then the channel removed and added: whether its new analyser analyses.</summary>
             public bool AnalysesWhenAddedAfterStop(Guid channelId)
             {
