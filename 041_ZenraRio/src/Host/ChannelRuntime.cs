@@ -646,6 +646,7 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
         }
         lock (_analysts)
         {
+            DecodingSink.IsStopped = false;
             if (_analysing)
                 return;
             foreach (var analystId in _channel.AttachedAnalysts.Where(id => _analysts.All(a => a.Id != id)))
@@ -656,7 +657,6 @@ public class ChannelAnalyser2 : ChannelAnalyser, ChannelAnalyserReference, Garda
             }
             StatusSnapshot.RunningAnalysts = _analysts.Count;
             _analysing = true;
-            DecodingSink.IsStopped = false;
         }
         _analysis = StartThread(Analyse, "Analysis " + _channel.Id);
     }

@@ -117,6 +117,28 @@ namespace Backend.Tests.MainServer041
         }
 
         [Fact]
+        public void A_reserved_channel_stopped_and_started_again_analyses_again()
+        {
+            using (var folder = new ServerFolder())
+            {
+                folder.AddPlugin("040_hnmC6TeB8rrQBVXJqCUJVGA0THFb.dll");
+                folder.AddPlugin("Tampering.Common.dll");
+                var file = Path.Combine(folder.Path, "scene.jpg");
+                WriteScene(file, null);
+                var channel = folder.AddChannel(file, TamperingAnalyst);
+                channel.ServerId = Guid.NewGuid();
+                folder.Config.BindChannelToReservedServer(channel.Id, folder.ServerId);
+                using (var server = new LicensedServer(folder))
+                {
+                    server.Server.StartReservedTwice(channel.Id);
+                    // More than the frames that the channel's decoding sink (3) may still hold from before the stop.
+                    long frames = server.Server.AnalysedFrames(channel.Id);
+                    Assert.True(WaitFor(() => server.Server.AnalysedFrames(channel.Id) > frames + 3));
+                }
+            }
+        }
+
+        [Fact]
         public void The_tampering_alert_of_a_covered_lens_reaches_the_archive_of_events_and_a_glare_raises_none()
         {
             using (var folder = new ServerFolder())

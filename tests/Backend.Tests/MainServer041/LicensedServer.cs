@@ -162,6 +162,14 @@ namespace Backend.Tests.MainServer041
                 _channels.StartRtChannel(channelId);
             }
 
+            /// <summary>The channel added as one that the server reserves (as StartChannels), then switched to reserve, stopped and switched again.</summary>
+            public void StartReservedTwice(Guid channelId)
+            {
+                ((zenrario::RealTimeChannelsManager)_channels).AddRealTimeCameraChannel(channelId, zenrario::GardalorServer.ChannelInServerType.Reserved);
+                _channels.StartRtChannel(channelId);
+                StopAndStart(channelId);
+            }
+
             /// <summary>As the server's stop (the analysers told to stop), then the channel removed and added: whether its new analyser analyses.</summary>
             public bool AnalysesWhenAddedAfterStop(Guid channelId)
             {
