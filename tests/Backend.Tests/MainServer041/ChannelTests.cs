@@ -103,11 +103,7 @@ namespace Backend.Tests.MainServer041
         {
             using (var folder = new ServerFolder())
             {
-                folder.AddPlugin("040_hnmC6TeB8rrQBVXJqCUJVGA0THFb.dll");
-                folder.AddPlugin("Tampering.Common.dll");
-                var file = Path.Combine(folder.Path, "scene.jpg");
-                WriteScene(file, null);
-                var channel = folder.AddChannel(file, TamperingAnalyst);
+                var channel = AddTamperingChannel(folder);
                 using (var server = new LicensedServer(folder))
                 {
                     server.Server.StopAndStart(channel.Id);
@@ -121,11 +117,7 @@ namespace Backend.Tests.MainServer041
         {
             using (var folder = new ServerFolder())
             {
-                folder.AddPlugin("040_hnmC6TeB8rrQBVXJqCUJVGA0THFb.dll");
-                folder.AddPlugin("Tampering.Common.dll");
-                var file = Path.Combine(folder.Path, "scene.jpg");
-                WriteScene(file, null);
-                var channel = folder.AddChannel(file, TamperingAnalyst);
+                var channel = AddTamperingChannel(folder);
                 channel.ServerId = Guid.NewGuid();
                 folder.Config.BindChannelToReservedServer(channel.Id, folder.ServerId);
                 using (var server = new LicensedServer(folder))
@@ -166,6 +158,16 @@ namespace Backend.Tests.MainServer041
                     Assert.Empty(server.Server.ArchivedEvents(glare.Id));
                 }
             }
+        }
+
+        /// <summary>A channel of the tampering plug-in's analyst on a still scene.</summary>
+        private static Gardalor.Config.SecChannel AddTamperingChannel(ServerFolder folder)
+        {
+            folder.AddPlugin("040_hnmC6TeB8rrQBVXJqCUJVGA0THFb.dll");
+            folder.AddPlugin("Tampering.Common.dll");
+            var file = Path.Combine(folder.Path, "scene.jpg");
+            WriteScene(file, null);
+            return folder.AddChannel(file, TamperingAnalyst);
         }
 
         private static bool WaitFor(Func<bool> condition)
